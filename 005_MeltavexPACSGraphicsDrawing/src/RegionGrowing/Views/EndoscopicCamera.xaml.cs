@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using CalbeTro.Undo;
+using Meltavex.PACS.Graphics.Drawing.Properties;
+using Meltavex.PACS.Graphics.Drawing.ImageLoader;
+using CalbeTro.Graphics.Core;
+
+namespace Meltavex.PACS.Graphics.Drawing.RegionGrowing.Views
+{
+    public partial class EndoscopicCamera : UserControl
+    {
+        /// <summary>
+        /// No logic of its own; the layout comes entirely from EndoscopicCamera.xaml.
+        /// </summary>
+        public EndoscopicCamera()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Meltavex.PACS.ClientData.Messages
+{
+	/// <summary>
+	/// Signals sent when authentication finishes, for one source or for the initial set.
+	/// </summary>
+	public enum AuthenticationMessages
+	{
+		SingleAuthenticationComplete,
+		InitialAuthenticationComplete
+	}
+}

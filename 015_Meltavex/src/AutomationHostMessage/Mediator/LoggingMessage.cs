@@ -1,0 +1,8 @@
+namespace AutomationHostMessage.Mediator
+{
+    public class LoggingMessage
+    {
+        public string LoggingFile;
+        public bool DeletePreviousFile;
+    }
+}

@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+using Meltavex.Common.Model;
+
+namespace Meltavex.Libraries.Dicom {
+    /// <summary>
+    /// General ellipse used as a region of interest.
+    /// </summary>
+    [XmlType(TypeName = "SerializedAnnotationROIGeneralEllipse")]
+    public class AnnotationROIGeneralEllipse : AnnotationGeneralEllipse, IAnnotationROI, IAnnotationText {
+    }
+}

@@ -1,0 +1,11 @@
+using Meltavex.Common.DicomData;
+
+namespace Meltavex.Libraries.Dicom
+{
+    public interface IPresentationStateManager
+    {
+        string MeltavexPRContentLabel { get; }
+
+        void AddPresentationState(DicomFile presentationState);
+    }
+}

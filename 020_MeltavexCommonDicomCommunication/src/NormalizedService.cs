@@ -1,0 +1,438 @@
+using System;
+using System.Collections.Generic;
+using Meltavex.Common.DicomData;
+
+namespace Meltavex.Common.DicomCommunications
+{
+  /// <summary>
+  /// This class serves as a base class for creating normalized SOP Classes.
+  /// </summary>
+  public class NormalizedService : DicomService
+  {
+    public NormalizedService(AbstractSyntax asn, Role role, TransferSyntax tsn)
+        : base(asn, role, tsn)
+    {
+    }
+
+    public NormalizedService(AbstractSyntax asn, Role role, List<TransferSyntax> tsnList)
+        : base(asn, role, tsnList)
+    {
+    }
+
+    /// <summary>
+    /// Returns the message ID for matching the response. A null iod sets the flag to 0x0101 (no
+    /// data set). An empty iod is dropped as null but keeps 0x0001, so a data set is still flagged.
+    /// </summary>
+    public ushort NCreateRequest(ElementList iod, Uid instanceUID, AbstractSyntax affectedSopClassUID)
+    {
+      ushort msgID = NextMessageID();
+
+      ushort hasDataset = 0x0001;
+      if (iod != null)
+      {
+        if (iod.Count > 0)
+        {
+          // Elements are sorted before sending so they go out in tag order.
+          iod.Sort();
+        }
+        else
+        {
+          iod = null;
+        }
+      }
+      else
+      {
+        hasDataset = 0x0101;
+      }
+
+      Message req = new Message(Message.CommandId.CreateRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      if (instanceUID != null)
+      {
+        // The affected instance UID is optional here; with null it is omitted from the command
+        // set.
+        req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      }
+      // The group length is computed after all other command elements are added and before
+      // sorting; adding any element after this line leaves the length stale.
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      // The sort places the group length, which was added last, at the front of group 0000.
+      req.CommandSet.Sort();
+      acse.Post(this, req);
+      return msgID;
+    }
+
+    /// <summary>
+    /// Both status and instanceUID are required. The status elements are cloned, so the caller's
+    /// list is not shared with the message.
+    /// </summary>
+    public void NCreateResponse(ElementList status, ElementList iod, ushort msgID, Uid instanceUID, AbstractSyntax affectedSopClassUID)
+    {
+      if (instanceUID == null)
+      {
+        throw new ArgumentNullException("instanceUID");
+      }
+
+      if (status == null)
+      {
+        throw new ArgumentNullException("status");
+      }
+
+      ushort hasDataset = 0x0001;
+      if (iod != null)
+      {
+        if (iod.Count > 0)
+        {
+          iod.Sort();
+        }
+        else
+        {
+          iod = null;
+        }
+      }
+      else
+      {
+        hasDataset = 0x0101;
+      }
+
+      Message rsp = new Message(Message.CommandId.CreateResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      rsp.CommandSet.AddRange(status.Clone());
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Sort();
+      acse.Post(this, rsp);
+    }
+
+    /// <summary>
+    /// Same data-set rules as NCreateRequest. The SOP class and instance go in the Requested UID
+    /// fields.
+    /// </summary>
+    public ushort NGetRequest(Uid instanceUID, ElementList iod, AbstractSyntax affectedSopClassUID)
+    {
+      if (instanceUID == null)
+      {
+        throw new ArgumentNullException("instanceUID");
+      }
+
+      ushort msgID = NextMessageID();
+
+      ushort hasDataset = 0x0001;
+      if (iod != null)
+      {
+        if (iod.Count > 0)
+        {
+          iod.Sort();
+        }
+        else
+        {
+          iod = null;
+        }
+      }
+      else
+      {
+        hasDataset = 0x0101;
+      }
+
+      Message req = new Message(Message.CommandId.GetRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      // A null affectedSopClassUID is not checked here.
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUID, VR.UI, (string)(Uid)affectedSopClassUID));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Sort();
+      acse.Post(this, req);
+      return msgID;
+    }
+
+    /// <summary>
+    /// Both status and instanceUID are required; the status elements are cloned into the command
+    /// set.
+    /// </summary>
+    public void NGetResponse(ElementList status, ElementList iod, ushort msgID, Uid instanceUID, AbstractSyntax affectedSopClassUID)
+    {
+      if (instanceUID == null)
+      {
+        throw new ArgumentNullException("instanceUID");
+      }
+
+      if (status == null)
+      {
+        throw new ArgumentNullException("status");
+      }
+
+      ushort hasDataset = 0x0001;
+      if (iod != null)
+      {
+        if (iod.Count > 0)
+        {
+          iod.Sort();
+        }
+        else
+        {
+          iod = null;
+        }
+      }
+      else
+      {
+        hasDataset = 0x0101;
+      }
+
+      Message rsp = new Message(Message.CommandId.GetResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      rsp.CommandSet.AddRange(status.Clone());
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Sort();
+      acse.Post(this, rsp);
+    }
+
+    /// <summary>
+    /// Throws on null instanceUID. Data-set flag rules are the same as in NCreateRequest.
+    /// </summary>
+    public ushort NSetRequest(Uid instanceUID, ElementList iod, AbstractSyntax affectedSopClassUID)
+    {
+      if (instanceUID == null)
+      {
+        throw new ArgumentNullException("instanceUID");
+      }
+
+      ushort msgID = NextMessageID();
+
+      ushort hasDataset = 0x0001;
+      if (iod != null)
+      {
+        if (iod.Count > 0)
+        {
+          iod.Sort();
+        }
+        else
+        {
+          iod = null;
+        }
+      }
+      else
+      {
+        hasDataset = 0x0101;
+      }
+
+      Message req = new Message(Message.CommandId.SetRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUID, VR.UI, (string)(Uid)affectedSopClassUID));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Sort();
+      acse.Post(this, req);
+      return msgID;
+    }
+
+    /// <summary>
+    /// Both status and instanceUID are required; the status elements are cloned into the command
+    /// set.
+    /// </summary>
+    public void NSetResponse(ElementList status, ElementList iod, ushort msgID, Uid instanceUID, AbstractSyntax affectedSopClassUID)
+    {
+      if (instanceUID == null)
+      {
+        throw new ArgumentNullException("instanceUID");
+      }
+
+      if (status == null)
+      {
+        throw new ArgumentNullException("status");
+      }
+
+      ushort hasDataset = 0x0001;
+      if (iod != null)
+      {
+        if (iod.Count > 0)
+        {
+          iod.Sort();
+        }
+        else
+        {
+          iod = null;
+        }
+      }
+      else
+      {
+        hasDataset = 0x0101;
+      }
+
+      Message rsp = new Message(Message.CommandId.SetResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      rsp.CommandSet.AddRange(status.Clone());
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Sort();
+      acse.Post(this, rsp);
+    }
+
+    /// <summary>
+    /// Uses the Affected rather than Requested instance UID and carries eventType in the command
+    /// set.
+    /// </summary>
+    public ushort NEventRequest(Uid instanceUID, AbstractSyntax affectedSopClassUID, ElementList iod, ushort eventType)
+    {
+      if (instanceUID == null)
+      {
+        throw new ArgumentNullException("instanceUID");
+      }
+
+      ushort msgID = NextMessageID();
+
+      ushort hasDataset = 0x0001;
+      if (iod != null)
+      {
+        if (iod.Count > 0)
+        {
+          iod.Sort();
+        }
+        else
+        {
+          iod = null;
+        }
+      }
+      else
+      {
+        hasDataset = 0x0101;
+      }
+
+      Message req = new Message(Message.CommandId.EventReportRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.EventTypeId, VR.US, eventType));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Sort();
+      acse.Post(this, req);
+      return msgID;
+    }
+
+    /// <summary>
+    /// Never carries a data set: the flag is always 0x0101 and the data set is null.
+    /// </summary>
+    public void NEventResponse(ElementList status, ushort msgID, Uid instanceUID, AbstractSyntax affectedSopClassUID, ushort eventType)
+    {
+      if (instanceUID == null)
+      {
+        throw new ArgumentNullException("instanceUID");
+      }
+
+      if (status == null)
+      {
+        throw new ArgumentNullException("status");
+      }
+
+      Message rsp = new Message(Message.CommandId.EventReportResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
+      rsp.CommandSet.AddRange(status.Clone());
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.EventTypeId, VR.US, eventType));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Sort();
+      acse.Post(this, rsp);
+    }
+
+    /// <summary>
+    /// Never carries a data set. The instance UID is written as both the affected and the requested
+    /// instance.
+    /// </summary>
+    public ushort NDeleteRequest(Uid instanceUID, AbstractSyntax affectedSopClassUID)
+    {
+      if (instanceUID == null)
+      {
+        throw new ArgumentNullException("instanceUID");
+      }
+
+      ushort msgID = NextMessageID();
+
+      Message req = new Message(Message.CommandId.DeleteRequest, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
+      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUID, VR.UI, (string)(Uid)affectedSopClassUID));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Sort();
+      acse.Post(this, req);
+      return msgID;
+    }
+
+    /// <summary>
+    /// Both status and instanceUID are required. No data set is sent.
+    /// </summary>
+    public void NDeleteResponse(ElementList status, ushort msgID, Uid instanceUID, AbstractSyntax affectedSopClassUID)
+    {
+      if (instanceUID == null)
+      {
+        throw new ArgumentNullException("instanceUID");
+      }
+
+      if (status == null)
+      {
+        throw new ArgumentNullException("status");
+      }
+
+      Message rsp = new Message(Message.CommandId.DeleteResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
+      rsp.CommandSet.AddRange(status.Clone());
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Sort();
+      acse.Post(this, rsp);
+    }
+
+    /// <summary>
+    /// The instance UID is written as both the requested and the affected instance.
+    /// </summary>
+    public ushort NActionRequest(Uid instanceUID, ElementList iod, AbstractSyntax affectedSopClassUID, ushort actionType)
+    {
+      if (instanceUID == null)
+      {
+        throw new ArgumentNullException("instanceUID");
+      }
+
+      ushort msgID = NextMessageID();
+
+      ushort hasDataset = 0x0001;
+      if (iod != null)
+      {
+        if (iod.Count > 0)
+        {
+          iod.Sort();
+        }
+        else
+        {
+          iod = null;
+        }
+      }
+      else
+      {
+        hasDataset = 0x0101;
+      }
+
+      Message req = new Message(Message.CommandId.ActionRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      req.CommandSet.Add(new Element(VrDictionary.Tags.ActionTypeId, VR.US, actionType));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUID, VR.UI, (string)(Uid)affectedSopClassUID));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Sort();
+      acse.Post(this, req);
+      return msgID;
+    }
+
+    /// <summary>
+    /// Never carries a data set, even when the action has reply data.
+    /// </summary>
+    public void NActionResponse(ElementList status, ushort msgID, Uid instanceUID, AbstractSyntax affectedSopClassUID, ushort actionType)
+    {
+      if (instanceUID == null)
+      {
+        throw new ArgumentNullException("instanceUID");
+      }
+
+      if (status == null)
+      {
+        throw new ArgumentNullException("status");
+      }
+
+      Message rsp = new Message(Message.CommandId.ActionResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
+      rsp.CommandSet.AddRange(status.Clone());
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.ActionTypeId, VR.US, actionType));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Sort();
+      acse.Post(this, rsp);
+    }
+  }
+}

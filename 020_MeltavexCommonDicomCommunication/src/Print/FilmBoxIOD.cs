@@ -1,0 +1,297 @@
+using Meltavex.Common.DicomData.Iod;
+using Meltavex.Common.DicomData;
+using Meltavex.Common.DicomData.VrDictionary;
+
+namespace Meltavex.Common.DicomCommunications.Print {
+    /// <summary>
+    /// Film box wrapper over a flat element list rather than a sequence item; the same attributes
+    /// as the content sequence class are read through elist.
+    /// </summary>
+    public sealed class FilmBoxIOD : IODLegacy {
+        /// <summary>
+        /// Default Constructor.
+        /// </summary>
+        public FilmBoxIOD() {
+        }
+
+        public FilmBoxIOD( ElementList el ) : base( el ) {
+        }
+
+		public ImageDisplayFormatIOD ImageDisplayFormat {
+			get {
+				// A read creates the missing sequence, so merely inspecting the format adds an
+				// element to the list.
+				if( ! elist.Exists( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE ) ) {
+					elist.Add( new Element( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE, VR.LT ) );
+				}
+				return new ImageDisplayFormatIOD(  elist.Get( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE ) );
+			}
+			set {
+				if ( value == null ) {
+					throw new System.ArgumentNullException("value");
+				}
+				// The old element is removed first so the list holds a single Image Display Format
+				// element after the Add.
+				if ( elist.Exists( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE ) ) {
+					elist.Remove( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE );
+				}
+				// A clone is stored, so later edits through the passed wrapper do not reach this
+				// list.
+				elist.Add( value.BaseElement.Clone() );
+			}		
+		}
+
+        /// <summary>
+        ///     Gets/Sets the ANNOTATION DISPLAY FORMAT ID att.
+        /// </summary>
+        /// <exception cref="System.ArgumentNullException">
+        /// Whenever an attempt to set it as null
+        /// </exception>
+        public string AnnotationDisplayFormatID {
+            get {
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.ANNOTATION_DISPLAY_FORMAT_ID );
+            }
+            set {
+                if( value == null ) {
+                    throw new System.ArgumentNullException("value");
+                }
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.ANNOTATION_DISPLAY_FORMAT_ID, VR.CS, value);
+            }
+        }
+
+        public string FilmOrientation {
+            get {
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.FILM_ORIENTATION );
+            }
+            set {
+                if( value == null ) {
+                    throw new System.ArgumentNullException("value");
+                }
+
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.FILM_ORIENTATION, VR.CS, value.ToString() );
+            }
+        }
+
+        /// <summary>
+        ///     Gets/Sets the FilmSizeID att.
+        /// </summary>
+        /// <exception cref="System.ArgumentNullException">
+        /// Whenever an attempt to set it as null
+        /// </exception>
+        public string FilmSizeID {
+            get {
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.FILM_SIZE_ID );
+            }
+            set {
+                if( value == null ) {
+                    throw new System.ArgumentNullException("value");
+                }
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.FILM_SIZE_ID, VR.CS, value );
+            }
+        }
+
+        /// <summary>
+        ///     Gets/Sets the MAGNIFICATION TYPE att.
+        /// </summary>
+        /// <exception cref="System.ArgumentNullException">
+        /// Whenever an attempt to set it as null
+        /// </exception>
+        public string MagnificationType {
+            get {
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.MAGNIFICATION_TYPE );
+            }
+            set {
+                if( value == null ) {
+                    throw new System.ArgumentNullException("value");
+                }
+
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.MAGNIFICATION_TYPE, VR.CS, value);
+            }
+        }
+
+        /// <summary>
+        ///     Get/set SMOOTHING TYPE att.
+        /// </summary>
+        /// <exception cref="System.ArgumentNullException">
+        /// Whenever an attempt to set it as null
+        /// </exception>
+        public string SmoothingType {
+            get {
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.SMOOTHING_TYPE );
+            }
+            set {
+                if( value == null ) {
+                    throw new System.ArgumentNullException("value");
+                }
+
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.SMOOTHING_TYPE, VR.CS, value);
+            }
+        }
+
+        /// <summary>
+        ///     Gets/Sets the BorderDensity att.
+        /// </summary>
+        /// <exception cref="System.ArgumentNullException">
+        /// Whenever an attempt to set it as null
+        /// </exception>
+        public string BorderDensity {
+            get {
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.BORDER_DENSITY );
+            }
+            set {
+                if( value == null ) {
+                    throw new System.ArgumentNullException("value");
+                }
+
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.BORDER_DENSITY, VR.CS, value);
+            }
+        }
+
+        /// <summary>
+        ///     Gets/Sets the EmptyImageDensity att.
+        /// </summary>
+        /// <exception cref="System.ArgumentNullException">
+        /// Whenever an attempt to set it as null
+        /// </exception>
+        public string EmptyImageDensity {
+            get {
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.EMPTY_IMAGE_DENSITY );
+            }
+            set {
+                if( value == null ) {
+                    throw new System.ArgumentNullException("value");
+                }
+
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.EMPTY_IMAGE_DENSITY, VR.CS, value);
+            }
+
+        }
+
+        /// <summary>
+        ///     Gets/Sets the MinDensity att.
+        /// </summary>
+        public int MinDensity {
+            get {
+                return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MIN_DENSITY );
+            }
+            set {
+                SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MIN_DENSITY, value );
+            }
+        }
+
+        /// <summary>
+        ///     Gets/Sets the MaxDensity att.
+        /// </summary>
+        public int MaxDensity {
+            get {
+                return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MAX_DENSITY );
+            }
+            set {
+                SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MAX_DENSITY, value );
+            }
+        }
+
+        /// <summary>
+        /// Gets/Sets the Trim att. Gets "True" if Trim string is "YES" and <c>false</c>
+        /// otherwise.
+        /// </summary>
+        public bool Trim {
+            get {
+                string s = GetString( Meltavex.Common.DicomData.VrDictionary.Tags.TRIM );
+                // Case and padding are ignored; any value other than YES, once trimmed and
+                // upper-cased, reads as false.
+                if( s.Trim().ToUpper() == "YES" ) {
+                    return true;
+                }
+                else {
+                    return false;
+                }
+            }
+            set {
+                string s = value ? "YES" : "NO";
+
+                // Writes through elist.Add directly, skipping SetString; the result for an
+                // existing Trim element depends on Add.
+                elist.Add( new Element( Meltavex.Common.DicomData.VrDictionary.Tags.TRIM, VR.CS, s ) );
+            }
+        }
+
+		public string ConfigurationInformation {
+			get {
+				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.CONFIGURATION_INFORMATION );
+			}
+			set {
+				if( value == null ) {
+						throw new System.ArgumentNullException( "value" );
+				}
+				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.CONFIGURATION_INFORMATION, VR.LT, value );
+			}
+		}
+
+		public int Illumination {
+			get {
+				return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.ILLUMINATION );
+			}
+			set {
+				SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.ILLUMINATION, value );
+			}
+		}
+		
+		public int ReflectedAmbientLight {
+			get {
+				return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.REFLECTED_AMBIENT_LIGHT );
+			}
+			set {
+				SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.REFLECTED_AMBIENT_LIGHT, value );
+			}
+		}
+
+		public string RequestedResolutionID {
+			get {
+				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.REQUESTED_RESOLUTION_ID);
+			}
+			set {
+				if( value == null ) {
+					throw new System.ArgumentNullException( "value" );
+				}
+
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.REQUESTED_RESOLUTION_ID, VR.CS, value );
+			}
+		}
+
+        public ReferencedInstanceIOD ReferencedFilmSessionSequence
+        {
+            get {
+                return GetReferencedInstanceIOD( Tags.REFERENCED_FILM_SESSION_SEQUENCE );
+            }
+        }
+
+        public ReferencedMultiInstanceIOD ReferencedImageBoxSequence
+        {
+            get {
+                // Creating the sequence on read lets callers append referenced image boxes without
+                // checking for its presence first.
+                if ( ! elist.Exists( Tags.REFERENCED_IMAGE_BOX_SEQUENCE ) ) {
+                    elist.Add( new Element( Tags.REFERENCED_IMAGE_BOX_SEQUENCE, VR.SEQ ) );
+                }
+                return new ReferencedMultiInstanceIOD( elist.Get( Tags.REFERENCED_IMAGE_BOX_SEQUENCE ) );
+            }
+        }
+        public ReferencedMultiInstanceIOD ReferencedBasicAnnotationBoxSequence
+        {
+            get {
+                // Same create-on-read rule as the image box references, so a read alone adds an
+                // empty sequence.
+                if ( ! elist.Exists( Tags.REFERENCED_BASIC_ANNOTATION_BOX_SEQUENCE ) ) {
+                    elist.Add( new Element( Tags.REFERENCED_BASIC_ANNOTATION_BOX_SEQUENCE, VR.SEQ ) );
+                }
+                return new ReferencedMultiInstanceIOD( elist.Get( Tags.REFERENCED_BASIC_ANNOTATION_BOX_SEQUENCE ) );
+            }
+        }
+        public ReferencedInstanceIOD ReferencedPresentationLUTSequence {
+            get {
+                return GetReferencedInstanceIOD( Tags.PRESENTATION_LUT_SEQUENCE );
+            }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using Meltavex.Common.DicomData.Iod;
+using Meltavex.Common.DicomData;
+using Meltavex.Common.DicomData.VrDictionary;
+
+namespace Meltavex.Common.DicomCommunications.Print 
+{
+    /// <summary>
+    /// Wraps the element list holding the instance number and the film box content sequence.
+    /// </summary>
+    public sealed class FilmBoxModuleIOD : IODLegacy 
+    {
+        public FilmBoxModuleIOD(ElementList el) : base(el) {}
+        public int InstanceNumber {
+            get {return GetInteger(Tags.INSTANCE_NUMBER);}
+            set {SetInteger(Tags.INSTANCE_NUMBER, value);}
+        }
+
+        /// <summary>
+        /// If the content sequence doesn't exist, this will create one
+        /// </summary>
+        public FilmBoxContentSequenceIOD FilmBoxContentSequence {
+            get {
+                // A read adds an empty content sequence if none exists, so the returned wrapper
+                // always has an element to write into.
+                if (!elist.Exists(Tags.FILM_BOX_CONTENT_SEQUENCE)) {
+                    elist.Add(new Element(Tags.FILM_BOX_CONTENT_SEQUENCE, VR.SEQ));
+                }
+                return new FilmBoxContentSequenceIOD(elist.Get(Tags.FILM_BOX_CONTENT_SEQUENCE));
+            }
+        }
+    }
+}

@@ -1,0 +1,113 @@
+using System;
+
+using Meltavex.Common.DicomData;
+using Meltavex.Common.DicomData.Iod;
+using Meltavex.Common.DicomCommunications;
+
+namespace Meltavex.Common.DicomCommunications.Print
+{
+	/// <summary>
+	/// Sequence wrapper for image overlay box content; the accessors take miIndex to pick the
+	/// sequence item.
+	/// </summary>
+	public sealed class ImageOverlayBoxContentSequenceIOD : SQIOD
+	{
+		public ImageOverlayBoxContentSequenceIOD() : base(VrDictionary.Tags.IMAGE_OVERLAY_BOX_CONTENT_SEQUENCE){}
+		public ImageOverlayBoxContentSequenceIOD(Element e) : base(e){
+		    if (e == null) {
+		        throw new ArgumentNullException("e");
+		    }
+		    // Rejects any other tag.
+		    if (e.Tag != VrDictionary.Tags.IMAGE_OVERLAY_BOX_CONTENT_SEQUENCE) {
+		       throw new ApplicationException("Invalid element for IMAGE_OVERLAY_BOX_CONTENT_SEQUENCE");
+		    }
+		}
+
+		public Uid SOPInstanceUID(int miIndex)
+		{
+			return GetUid(VrDictionary.Tags.SOPInstanceUID,miIndex);
+		}
+		public void SOPInstanceUID(Uid val, int miIndex)
+		{
+			SetUid(VrDictionary.Tags.SOPInstanceUID, val, miIndex);
+		}
+
+		/// <summary>
+		/// Unlike the other accessors, this one takes no index; the sequence is looked up and
+		/// created on e itself.
+		/// </summary>
+		public OverlayPixelDataSequenceIOD OverlayPixelDataSequence{
+		    get {
+				if (!e.Exists(VrDictionary.Tags.OverlayPixelDataSequence))
+				{
+					e.Add(new Element(VrDictionary.Tags.OverlayPixelDataSequence,VR.Sequence));
+				}
+				return new OverlayPixelDataSequenceIOD(e.GetSequenceElement(VrDictionary.Tags.OverlayPixelDataSequence));
+		    }
+		}
+
+		public string OverlayOrImageMagnification(int miIndex){
+			return GetString(VrDictionary.Tags.OverlayOrImageMagnification,miIndex);
+		}
+		public void	OverlayOrImageMagnification(string val, int miIndex){
+			if (val==null) {
+				throw new ArgumentNullException("value");
+			}
+			SetString(VrDictionary.Tags.OverlayOrImageMagnification,miIndex, VR.CodeString,val);
+		}
+	    
+		public int MagnifyToNumberOfColumns(int miIndex){
+			return GetUShort(VrDictionary.Tags.MagnifyToNumberOfColumns,miIndex);
+		}
+		/// <summary>
+		/// As with the other setters, the index comes before the value in the underlying call.
+		/// </summary>
+		public void	MagnifyToNumberOfColumns(int val, int miIndex){
+			SetUShort(VrDictionary.Tags.MagnifyToNumberOfColumns,miIndex, val);
+		}
+	    
+		public string OverlayMagnificationType(int miIndex){
+			return GetString(VrDictionary.Tags.OverlayMagnificationType,miIndex);
+		}
+		public void	OverlayMagnificationType(string val, int miIndex){
+			if (val==null) {
+				throw new ArgumentNullException("value");
+			}
+			SetString(VrDictionary.Tags.OverlayMagnificationType,miIndex, VR.CodeString,val);
+		}
+	    
+		public string OverlaySmoothingType(int miIndex){
+			return GetString(VrDictionary.Tags.OverlaySmoothingType,miIndex);
+		}
+		public void	OverlaySmoothingType(string val, int miIndex){
+			if (val==null) {
+				throw new ArgumentNullException("value");
+			}
+			SetString(VrDictionary.Tags.OverlaySmoothingType,miIndex, VR.CodeString,val);
+		}
+
+		public string OverlayForegroundDensity(int miIndex){
+			return GetString(VrDictionary.Tags.OverlayForegroundDensity, miIndex);
+		}
+		/// <summary>
+		/// The foreground and background densities are stored as CS strings, not numbers; null is
+		/// rejected.
+		/// </summary>
+		public void OverlayForegroundDensity(string val,  int miIndex){
+			if (val==null) {
+				throw new ArgumentNullException("value");
+			}
+			SetString(VrDictionary.Tags.OverlayForegroundDensity,miIndex, VR.CodeString,val);
+		}
+
+		public string OverlayBackgroundDensity(int miIndex){
+			return GetString(VrDictionary.Tags.OverlayBackgroundDensity, miIndex);
+		}
+		public void OverlayBackgroundDensity(string val,  int miIndex){
+			if (val==null) {
+				throw new ArgumentNullException("value");
+			}
+			SetString(VrDictionary.Tags.OverlayBackgroundDensity,miIndex, VR.CodeString,val);
+		}
+	}
+}

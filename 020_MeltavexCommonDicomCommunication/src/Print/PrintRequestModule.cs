@@ -1,0 +1,199 @@
+using System;
+
+using Meltavex.Common.DicomData;
+using Meltavex.Common.DicomData.Iod;
+
+namespace Meltavex.Common.DicomCommunications.Print
+{
+  /// <summary>
+  /// Typed view over the print request attributes in an element list; string setters reject null.
+  /// </summary>
+  public sealed class PrintRequestModule : IODLegacy
+  {
+    public PrintRequestModule(ElementList el) : base(el) { }
+
+    // Number of Copies (2000,0010) 
+    public int NumberOfCopies
+    {
+      get { return this.GetInteger(VrDictionary.Tags.NUMBER_OF_COPIES); }
+      set { this.SetInteger(VrDictionary.Tags.NUMBER_OF_COPIES, value); }
+    }
+
+    //Print Priority (2000,0020) 
+    public string PrintPriority
+    {
+      get { return GetString(VrDictionary.Tags.PRINT_PRIORITY); }
+      set
+      {
+        if (value == null) { throw new ArgumentNullException("value"); }
+        SetString(VrDictionary.Tags.PRINT_PRIORITY, VR.CS, value);
+      }
+    }
+
+    //Medium Type (2000,0030)
+    public string MediumType
+    {
+      get { return GetString(VrDictionary.Tags.MEDIUM_TYPE); }
+      set
+      {
+        if (value == null) { throw new ArgumentNullException("value"); }
+        SetString(VrDictionary.Tags.MEDIUM_TYPE, VR.CS, value);
+      }
+    }
+
+    // Film Destination (2000,0040) 
+    public string FilmDestination
+    {
+      get { return GetString(VrDictionary.Tags.FILM_DESTINATION); }
+      set
+      {
+        if (value == null) { throw new ArgumentNullException("value"); }
+        SetString(VrDictionary.Tags.FILM_DESTINATION, VR.CS, value.ToString());
+      }
+    }
+
+    // Film Session Label (2000,0050) 
+    public string FilmSessionLabel
+    {
+      get { return GetString(VrDictionary.Tags.FILM_SESSION_LABEL); }
+      set
+      {
+        if (value == null) { throw new ArgumentNullException("value"); }
+        SetString(VrDictionary.Tags.FILM_SESSION_LABEL, VR.LO, value.ToString());
+      }
+    }
+
+    // Memory Allocation (2000,0060) 
+    public int MemoryAllocation
+    {
+      get { return this.GetInteger(VrDictionary.Tags.MEMORY_ALLOCATION); }
+      set { this.SetInteger(VrDictionary.Tags.MEMORY_ALLOCATION, value); }
+    }
+
+    // Color Printing Flag (2000,0062) 
+    public string ColorImagePrintingFlag
+    {
+      get { return GetString(VrDictionary.Tags.COLOR_IMAGE_PRINTING_FLAG); }
+      set
+      {
+        if (value == null) { throw new ArgumentNullException("value"); }
+        SetString(VrDictionary.Tags.COLOR_IMAGE_PRINTING_FLAG, VR.CS, value);
+      }
+    }
+
+    // Collation Flag (2000,0063) 
+    public bool CollationFlag
+    {
+      get
+      {
+        // Comparison ignores case and surrounding spaces, so " yes " reads as true; any other
+        // value, empty included, reads as false.
+        return GetString(VrDictionary.Tags.COLLATION_FLAG).Trim().ToUpper() == "YES" ? true : false;
+      }
+      set
+      {
+        // Unlike the other setters this adds a new element instead of going through SetString,
+        // with the value written as "YES" or "NO".
+        string collationFlagValue = value ? "YES" : "NO";
+        this.elist.Add(new Element(VrDictionary.Tags.COLLATION_FLAG, VR.CS, collationFlagValue));
+      }
+    }
+
+    // Annotation Flag (2000,0065) 
+    public string AnnotationFlag
+    {
+      get { return GetString(VrDictionary.Tags.ANNOTATION_FLAG); }
+      set
+      {
+        if (value == null) { throw new ArgumentNullException("value"); }
+        SetString(VrDictionary.Tags.ANNOTATION_FLAG, VR.CS, value);
+      }
+    }
+
+    // Image Overlay Flag (2000,0067) 
+    public string ImageOverlayFlag
+    {
+      get { return GetString(VrDictionary.Tags.IMAGE_OVERLAY_FLAG); }
+      set
+      {
+        if (value == null) { throw new ArgumentNullException("value"); }
+        SetString(VrDictionary.Tags.IMAGE_OVERLAY_FLAG, VR.CS, value);
+      }
+    }
+
+    // Presentation LUT Flag (2000,0069) 
+    public string PresentationLUTFlag
+    {
+      get { return GetString(VrDictionary.Tags.PRESENTATION_LU_TFLAG); }
+      set
+      {
+        if (value == null) { throw new ArgumentNullException("value"); }
+        SetString(VrDictionary.Tags.PRESENTATION_LU_TFLAG, VR.CS, value);
+      }
+    }
+
+    // Image Box Presentation LUT Flag (2000,006A) 
+    public string ImageBoxPresentationLUTFlag
+    {
+      get { return GetString(VrDictionary.Tags.IMAGE_BOX_PRESENTATION_LU_TFLAG); }
+      set
+      {
+        if (value == null) { throw new ArgumentNullException("value"); }
+        SetString(VrDictionary.Tags.IMAGE_BOX_PRESENTATION_LU_TFLAG, VR.CS, value);
+      }
+    }
+
+    public string ConfigurationInformation
+    {
+      get { return GetString(VrDictionary.Tags.CONFIGURATION_INFORMATION); }
+      set
+      {
+        if (value == null) { throw new ArgumentNullException("value"); }
+        SetString(VrDictionary.Tags.CONFIGURATION_INFORMATION, VR.ST, value);
+      }
+    }
+
+    // Illumination (2010,015E) 
+    public int Illumination
+    {
+      get { return this.GetUShort(VrDictionary.Tags.ILLUMINATION); }
+      set { this.SetUShort(VrDictionary.Tags.ILLUMINATION, value); }
+    }
+
+    // Reflected Ambient Light (2010,0160) 
+    public int ReflectedAmbientLight
+    {
+      get { return this.GetUShort(VrDictionary.Tags.REFLECTED_AMBIENT_LIGHT); }
+      set { this.SetUShort(VrDictionary.Tags.REFLECTED_AMBIENT_LIGHT, value); }
+    }
+
+    // Owner ID (2100,0160) 
+    public string OwnerID
+    {
+      get { return GetString(VrDictionary.Tags.OWNER_ID); }
+      set
+      {
+        if (value == null) { throw new ArgumentNullException("value"); }
+        SetString(VrDictionary.Tags.OWNER_ID, VR.SH, value);
+      }
+    }
+
+    /// <summary>
+    /// Reading this inserts an empty SQ element when absent, so a getter call alone adds the
+    /// sequence to the element list.
+    /// </summary>
+    public ReferencedStoredPrintSequenceIOD ReferencedStoredPrintSequence
+    {
+      get
+      {
+        if (!elist.Exists(VrDictionary.Tags.REFERENCED_STORED_PRINT_SEQUENCE))
+        {
+          elist.Add(new Element(VrDictionary.Tags.REFERENCED_STORED_PRINT_SEQUENCE, VR.SQ));
+        }
+
+        ReferencedStoredPrintSequenceIOD list = new ReferencedStoredPrintSequenceIOD(elist.Get(VrDictionary.Tags.REFERENCED_STORED_PRINT_SEQUENCE));
+        return list;
+      }
+    }
+  }
+}

@@ -1,0 +1,64 @@
+using System;
+using Meltavex.Common.DicomData;
+using Meltavex.Common.DicomData.Iod;
+
+namespace Meltavex.Common.DicomCommunications.Print
+{
+    /// <summary>
+    /// Referenced Print Job Sequence IOD allows getting and setting the referenced print job.
+    /// </summary>
+    public sealed class ReferencedPrintJobSequenceIOD : SQIOD
+    {
+        /// <summary>
+        /// Constructor creates element list for use in interface.
+        /// </summary>
+        public ReferencedPrintJobSequenceIOD() : base(VrDictionary.Tags.REFERENCED_PRINT_JOB_SEQUENCE) { }
+        /// <summary>
+        /// Constructor to wrap an element.
+        /// </summary>
+        /// <param name="e">
+        /// Element to wrap.
+        /// </param>
+        /// <exception cref="System.ApplicationException">
+        /// Element tag is incorrect for this sequence.
+        /// </exception>
+        /// <exception cref="System.ArgumentNullException">
+        /// Element is null.
+        /// </exception>
+        public ReferencedPrintJobSequenceIOD(Element e) : base(e)
+        {
+            if (e == null) throw new ArgumentNullException("e");
+            // Both the referenced print job sequence tag and the print job sequence tag are
+            // accepted, so one wrapper serves both.
+            if ((e.Tag != VrDictionary.Tags.REFERENCED_PRINT_JOB_SEQUENCE) &&
+                (e.Tag != VrDictionary.Tags.PRINT_JOB_SEQUENCE)) throw new ApplicationException("Invalid element for REFERENCED_PRINT_JOB_SEQUENCE");
+        }
+
+        #region Referenced Print Job Sequence Properties
+
+        /// <summary>
+        /// Read as an abstract syntax but written through SetUid, both on item 0.
+        /// </summary>
+        public AbstractSyntax ReferencedSOPClassUID
+        {
+            get { return GetASN(VrDictionary.Tags.REFERENCED_SOP_CLASS_UID, 0); }
+            set { SetUid(VrDictionary.Tags.REFERENCED_SOP_CLASS_UID, value, 0); }
+        }
+        public Uid ReferencedSOPInstanceUID
+        {
+            get { return GetUid(VrDictionary.Tags.REFERENCED_SOP_INSTANCE_UID, 0); }
+            set { SetUid(VrDictionary.Tags.REFERENCED_SOP_INSTANCE_UID, value, 0); }
+        }
+        public string PrintJobID
+        {
+            get { return GetString(VrDictionary.Tags.PRINT_JOB_ID); }
+            set
+            {
+                // A null job ID is refused rather than written; an empty string is allowed.
+                if (value == null) throw new ArgumentNullException("value");
+                SetString(VrDictionary.Tags.PRINT_JOB_ID, VR.SH, value);
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,127 @@
+using System;
+using Meltavex.Common.DicomData;
+using Meltavex.Common.DicomData.Iod;
+
+namespace Meltavex.Common.DicomCommunications.QueryRetrieve
+{
+	#region SeriesIOD
+	/// <summary>
+	/// Summary description for SeriesIOD.
+	/// </summary>
+	public sealed class SeriesIOD : QueryRetrieveIOD
+	{
+		/// <summary>
+		/// Constructor for Series IOD
+		/// </summary>
+		public SeriesIOD()
+		{
+			// The default constructor seeds the query keys a series-level query returns, with the
+			// level fixed to "SERIES" and the other keys left empty so the peer fills them in.
+			BaseElementList.Add(new Element(
+				VrDictionary.Tags.QUERY_RETRIEVE_LEVEL, VR.CS,
+				"SERIES"));
+			BaseElementList.Add(new Element(
+				VrDictionary.Tags.MODALITY, VR.CS));
+			BaseElementList.Add(new Element(
+				VrDictionary.Tags.SERIES_NUMBER, VR.IS));
+			BaseElementList.Add(new Element(
+				VrDictionary.Tags.SERIES_INSTANCE_UID, VR.UI));
+			BaseElementList.Add(new Element(
+				VrDictionary.Tags.SERIES_DESCRIPTION, VR.LO));
+			// Sort after the adds so the list ends up in tag order whatever order the elements
+			// were added in.
+			BaseElementList.Sort();
+		}
+
+		/// <summary>
+		/// Construct Series from element list el
+		/// </summary>
+		/// <param name="el"></param>
+		public SeriesIOD(ElementList el) : base(el) {}
+
+		// accessors that are the same for study and series level:
+
+		/// <summary>
+		/// Get/set Modality in this element list.
+		/// </summary>
+		public string Modality 
+		{
+			get { return GetString(VrDictionary.Tags.MODALITY); }
+			set 
+			{
+				// Null is rejected here, so clearing the value means passing an empty string.
+				if (value == null)
+				{
+					throw new ArgumentNullException("value");
+				}
+				// Written with VR CS, the same VR the constructor uses for this key.
+				SetString(VrDictionary.Tags.MODALITY, VR.CS, value);
+			}
+		}
+		
+		/// <summary>
+		/// Get/set SeriesNumber in this element list.
+		/// </summary>
+		public int SeriesNumber
+		{
+			get { return this.GetInteger(VrDictionary.Tags.SERIES_NUMBER); }
+			set { this.SetInteger(VrDictionary.Tags.SERIES_NUMBER, value); }
+		}
+
+		/// <summary>
+		/// Get/set SeriesDescription in this element list.
+		/// </summary>
+		public string SeriesDescription 
+		{
+			get { return GetString(VrDictionary.Tags.SERIES_DESCRIPTION); }
+			set 
+			{
+				if (value == null)
+				{
+					throw new ArgumentNullException("value");
+				}
+				// Written with VR LO, matching the element the constructor adds.
+				SetString(VrDictionary.Tags.SERIES_DESCRIPTION, VR.LO, value);
+			}
+		}
+
+		/// <summary>
+		/// Get/set Study InstanceUID in this element list.
+		/// </summary>
+		public Uid StudyInstanceUID
+		{
+			get { return GetUid(VrDictionary.Tags.STUDY_INSTANCE_UID);}
+			// STUDY_INSTANCE_UID is not among the constructor's keys, so this setter is the only
+			// place a series query gets it.
+			set { SetUid(VrDictionary.Tags.STUDY_INSTANCE_UID, value); }
+		}
+
+		/// <summary>
+		/// Get/set SeriesInstanceUID in this element list.
+		/// </summary>
+		public Uid SeriesInstanceUID
+		{
+			get { return GetUid(VrDictionary.Tags.SERIES_INSTANCE_UID);}
+			set { SetUid(VrDictionary.Tags.SERIES_INSTANCE_UID, value); }
+		}
+
+		/// <summary>
+		/// Get/set NumberOfSeriesRelatedInstances in this element list.
+		/// </summary>
+		public int NumberOfSeriesRelatedInstances
+		{
+			get 
+			{
+				return this.GetInteger(
+					VrDictionary.Tags.NUMBER_OF_SERIES_RELATED_INSTANCES);
+			}
+			set 
+			{ this.SetInteger(
+				  VrDictionary.Tags.NUMBER_OF_SERIES_RELATED_INSTANCES,
+				  value);
+			}
+		}
+
+	}
+	#endregion
+}

@@ -1,0 +1,23 @@
+namespace Meltavex.Common.DicomData
+{
+    /// <summary>
+    /// Dicom Enumeration for filtering by attribute presence
+    /// </summary>
+    public enum FilterByAttributePresence
+    {
+        /// <summary>
+        /// Ignore
+        /// </summary>
+        Ignore,
+
+        /// <summary>
+        /// Present
+        /// </summary>
+        Present,
+
+        /// <summary>
+        /// Absent
+        /// </summary>
+        Absent,
+    }
+}

@@ -1,0 +1,39 @@
+namespace Meltavex.Multimedia.DictationLauncher.Properties {
+    
+    
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "11.0.0.0")]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
+        
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+        
+        public static Settings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public global::Meltavex.Applications.Multimedia.DictationLauncher.Preferences Preferences {
+            get {
+                return ((global::Meltavex.Applications.Multimedia.DictationLauncher.Preferences)(this["Preferences"]));
+            }
+            set {
+                this["Preferences"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("True")]
+        public bool CheckForOldPreferences {
+            get {
+                return ((bool)(this["CheckForOldPreferences"]));
+            }
+            set {
+                this["CheckForOldPreferences"] = value;
+            }
+        }
+    }
+}

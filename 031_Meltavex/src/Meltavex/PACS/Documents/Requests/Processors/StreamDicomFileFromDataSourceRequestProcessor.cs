@@ -1,0 +1,20 @@
+using System.Linq.Expressions;
+using Meltavex.Common.DicomData;
+using Meltavex.Common.DicomData.VrDictionary;
+using Meltavex.Pacs.Documents.Models;
+using Meltavex.Pacs.RequestProcessor;
+using Meltavex.Pacs.RequestProcessor.MultiSource;
+using Meltavex.PACS.Data;
+using Meltavex.PACS.IO;
+using Meltavex.Common.DicomData.Iod;
+using Meltavex.Instrumentation.Logging;
+
+namespace Meltavex.Pacs.Documents.Requests.Processors
+{
+    /// <summary>
+    /// Declares no members; it holds no state and does no processing.
+    /// </summary>
+    public class StreamDicomFileFromDataSourceRequestProcessor
+    {
+    }
+}

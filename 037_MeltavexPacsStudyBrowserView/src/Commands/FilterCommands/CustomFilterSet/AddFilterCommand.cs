@@ -1,0 +1,29 @@
+using System;
+using System.Windows.Input;
+using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
+
+namespace Meltavex.Pacs.StudyBrowserView.Commands.FilterCommands.CustomFilterSet
+{
+    /// <summary>
+    /// Always enabled. The parameter is passed through unchanged as the message payload.
+    /// </summary>
+    public class AddFilterCommand : ICommand
+    {
+
+        #region ICommand Members
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public void Execute(object parameter)
+        {
+            FilterMediator.Instance.NotifyColleagues(Messages.Mediators.FilterMessages.AddCustomQueryFilter, parameter);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,42 @@
+namespace Meltavex.Pacs.StudyBrowserView.Messages.Mediators
+{
+    public enum FilterMessages
+    {
+        QueryStudies,
+        AutoQueryStudiesEventTriggered,
+        FilteredStudiesCountChanged,
+        AutoLoadResultsChanged,
+        ComboCheckStateChanged,
+        QueryPendingStatusChanged,
+        AutoLoadTimerEventOccurred,
+        SelectedTabChanging,
+        CachedResultsAvailable,
+        NewSearchTabViewCreated,
+        NewAssignedWorklistTabViewCreated,
+        NewTeachingFilesTabViewCreated,
+        NewCustomQueryTabViewCreated,
+        AddCustomQueryFilter,
+        DeleteCustomQueryFilter,
+        WorklistTabDeleted,
+        /// <summary>
+        /// The filter tabs send the height as a double.
+        /// </summary>
+        FilterHeightChanged,
+        FilterTabSizeLoaded,
+        /// <summary>
+        /// The payload is the tab whose Header changed.
+        /// </summary>
+        FilterTabNameChanged,
+        ResetFilters,
+        NewPreliminaryReportsTabViewCreated,
+        QueryingStudies,
+        SavedFiltersRemoved,
+        SavedFilterAdded,
+        DataSourceListChanged,
+        ActiveFilterDataSourceListChanged,
+        /// <summary>
+        /// The payload is the tab being closed.
+        /// </summary>
+        WorklistTabClosed
+    }
+}

@@ -1,0 +1,24 @@
+namespace Meltavex.Pacs.StudyBrowserView.Messages.Mediators
+{
+    /// <summary>
+    /// Messages the patient history view receives: related studies, reports, thumbnails, series
+    /// data and retrieval errors.
+    /// </summary>
+    public enum PatientHistoryIncomingMessages
+    {
+        PatientHistoryRequested,
+        RelatedStudiesAvailable,
+        ReportURLAvailable,
+        SeriesDataAvailable,
+        SeriesThumbnailsClear,
+        RetrievingThumbnail,
+        NewThumbnailAvailable,
+        ThumbnailRetrievalFailed,
+        ReportTextChanged,
+        FormVisibilityChanged,
+        ExtendedPatientHistoryQueryResultsAvailable,
+        SeriesRetrieverError,
+        RelatedStudiesRetrieverError,
+        ExtendedPatientHistoryRetrieverError
+    }
+}

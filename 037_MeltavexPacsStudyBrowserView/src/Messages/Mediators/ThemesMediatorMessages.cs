@@ -1,0 +1,11 @@
+namespace Meltavex.Pacs.StudyBrowserView.Messages.Mediators 
+{
+    /// <summary>
+    /// ColorThemeChanged is 0, the default, and SizeChanged is 1.
+    /// </summary>
+    public enum ThemesMediatorMessages
+    {
+        ColorThemeChanged,
+        SizeChanged
+    }
+}

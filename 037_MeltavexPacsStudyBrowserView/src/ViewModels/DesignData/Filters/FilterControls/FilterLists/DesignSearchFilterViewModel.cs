@@ -1,0 +1,17 @@
+using Meltavex.Pacs.StudyBrowserView.ViewModels.Filters.FilterControls.FilterLists;
+
+namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.Filters.FilterControls.FilterLists
+{
+    /// <summary>
+    /// Design-time instance of the search filter list.
+    /// </summary>
+    public sealed class DesignSearchFilterViewModel : SearchFilterViewModel
+    {
+        public DesignSearchFilterViewModel()
+        {
+            // Runs the base class's own visibility rules at construction, so the designer shows
+            // that layout.
+            ResetVisibility();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Meltavex.PACS.Services
+{
+    /// <summary>
+    /// Adds no members; it publishes PathologicCategory under its own contract name.
+    /// </summary>
+    [DataContract]
+    [Serializable]
+    public class PathologicCategoryInfo : PathologicCategory
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace Meltavex.Pacs.PacsViewer.StudyBrowser.Controls
+{
+    using System.Windows.Forms;
+
+    using Meltavex.Applications.PacsViewer.AppCore.Options;
+    using Meltavex.CrashLogger;
+    using Meltavex.Interfaces;
+    using Meltavex.Multimedia;
+
+    internal partial class AddTemplatesControl : UserControl
+    {
+
+    }
+}

@@ -1,0 +1,5 @@
+namespace Meltavex.Libraries.Viewer.Extensions.AdvancedImaging
+{
+  /// <summary>Handles a capture.</summary>
+  public delegate void CaptureHandler();
+}
