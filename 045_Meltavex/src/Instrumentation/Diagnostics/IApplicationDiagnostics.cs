@@ -1,0 +1,12 @@
+using Meltavex.Common.Configuration;
+
+namespace Meltavex.Instrumentation.Diagnostics
+{
+    /// <summary>
+    /// Remote endpoint that hands out the licence the server runs under.
+    /// </summary>
+    public interface IApplicationDiagnostics
+    {
+        License License { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Meltavex.Instrumentation.Diagnostics
+{
+    /// <summary>
+    /// Remote endpoint a file server exposes to check that it answers.
+    /// </summary>
+    public interface IDiagnostics
+    {
+        void Test();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Meltavex.Instrumentation.Diagnostics
+{
+    /// <summary>
+    /// Remote endpoint that names the server it runs on.
+    /// </summary>
+    public interface IServerDiagnostics
+    {
+        string GetServerName();
+    }
+}
