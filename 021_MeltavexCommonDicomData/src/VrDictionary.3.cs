@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Meltavex.Instrumentation.Interfaces;
 
 namespace Meltavex.Common.DicomData
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Meltavex.ComponentModel.ExtensionMethods;
-using Meltavex.Instrumentation.Interfaces;
 
 namespace Meltavex.Common.DicomData
 {

@@ -1,5 +1,5 @@
 using System;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 
 /// <summary>
 /// Logging context with patient keys. A null argument leaves its key out entirely, but an empty

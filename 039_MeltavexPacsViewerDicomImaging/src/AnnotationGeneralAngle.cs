@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Xml.Serialization;
 using Meltavex.Common.DicomImaging.Interfaces;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 
 namespace Meltavex.Pacs.ViewerDicomImaging {
     [XmlType("SerializedAnnotationGeneralAngle")]

@@ -20,7 +20,6 @@ using Meltavex.Pacs.Globals;
 using Meltavex.Pacs.PacsServices.Interfaces;
 using Meltavex.Pacs.Viewer.ClientData;
 
-using Meltavex.Instrumentation.Interfaces;
 using Meltavex.Pacs.DicomImaging;
 using Meltavex.Pacs.ViewerGraphics;
 

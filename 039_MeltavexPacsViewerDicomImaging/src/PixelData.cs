@@ -6,7 +6,6 @@ namespace Meltavex.Pacs.ViewerDicomImaging
     using Meltavex.Common.DicomData;
     using Meltavex.Common.DicomData.Iod;
     using Meltavex.Instrumentation;
-    using Meltavex.Instrumentation.Interfaces;
     using Meltavex.Libraries.Compression;
 
     /// <summary>

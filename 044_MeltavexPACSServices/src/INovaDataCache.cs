@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Timers;
-using Meltavex.Instrumentation.Interfaces;
 using Meltavex.PACS.Services.DTOs;
 
 namespace Meltavex.PACS.Services

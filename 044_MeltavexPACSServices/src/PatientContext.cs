@@ -2,7 +2,7 @@ namespace Meltavex.PACS.Services
 {
 	using System;
 	using System.Linq;
-	using Meltavex.Instrumentation.Logging;
+	using static Meltavex.Instrumentation.Logging;
 
 	/// <summary>
 	/// Defines a set of logging context fields that are valid for MeltavexServices.

@@ -1,4 +1,4 @@
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 
 namespace Meltavex.PACS.Data
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using System.Windows.Forms;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.Libraries.Dicom;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.PACS.Data;

@@ -12,7 +12,7 @@ using System.IO;
 using System.Linq;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Libraries;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 namespace Meltavex.Applications.PacsViewer
 {
     /// <summary>

@@ -21,7 +21,7 @@ using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.PacsViewer.StudyBrowser;
 using Meltavex.Common.Configuration;
 using Meltavex.PACS.Services;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.Applications.PacsViewer.DicomViewer.Interfaces;
 
 namespace Meltavex.Applications.PacsViewer

@@ -20,7 +20,7 @@ using Meltavex.Common.DicomData.MeltavexIODs;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.Interfaces;
 using Meltavex.Applications.PacsViewer.Services.Application;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using PointF = System.Drawing.PointF;
 
 namespace Meltavex.Applications.PacsViewer

@@ -15,7 +15,7 @@ using Microsoft.Practices.Unity;
 using Meltavex.AutomationHost;
 using Meltavex.Common;
 using Meltavex.Common.ComponentModel;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.Libraries.Viewer.Extensions;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Messaging;

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
-using Meltavex.Instrumentation.Interfaces;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Pacs.ComponentModel.Options;
 using Meltavex.Pacs.DocumentServices;

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Windows.Forms;
 using Meltavex.Instrumentation;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.StudyBrowserView.Models.Series;
 using Meltavex.Pacs.StudyBrowserView.Views.PopupWindows.SeriesPicker;

@@ -8,7 +8,7 @@ using Meltavex.PACS;
 using Meltavex.PACS.Database;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.WindowsControls;
 
 

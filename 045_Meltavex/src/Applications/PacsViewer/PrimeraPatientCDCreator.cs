@@ -10,7 +10,7 @@ using Microsoft.Win32;
 using Meltavex.Common.Configuration;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.PacsViewer;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 
 namespace Meltavex.Applications.PacsViewer
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Threading;
 
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.PACS.Data;
 using Meltavex.Pacs.ImageGeneration;
 

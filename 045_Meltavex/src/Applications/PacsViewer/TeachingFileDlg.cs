@@ -8,7 +8,7 @@ using Meltavex.PACS.Services.DTOs;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.PacsViewer.Properties;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using System.Runtime.Remoting;
 using Meltavex.Pacs.Documents.Models;
 using Meltavex.Applications.PacsViewer.DicomViewer;

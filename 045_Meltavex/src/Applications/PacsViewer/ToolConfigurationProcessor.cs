@@ -12,7 +12,6 @@ using Meltavex.PACS.Services;
 using Meltavex.Common.Configuration;
 using Meltavex.Common.Interfaces;
 using Meltavex.Instrumentation;
-using Meltavex.Instrumentation.Interfaces;
 using Meltavex.Utilities;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.AppCore;

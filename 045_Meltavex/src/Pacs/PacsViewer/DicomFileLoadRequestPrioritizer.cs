@@ -5,7 +5,7 @@ using System.Linq;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.Interfaces;
 using Meltavex.Common.ComponentModel;
-using Meltavex.Instrumentation.MemoryMonitor;
+using static Meltavex.Instrumentation.MemoryMonitor;
 using Meltavex.Pacs.ComponentModel;
 using Meltavex.Pacs.DocumentServices;
 

@@ -3,7 +3,7 @@ using System.Threading;
 using Meltavex.Common.ComponentModel;
 using Meltavex.Pacs.ComponentModel;
 using Meltavex.Common.DicomData;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.Pacs.Documents.Interfaces;
 
 namespace Meltavex.Pacs.Documents

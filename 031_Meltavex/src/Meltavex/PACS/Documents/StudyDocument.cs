@@ -5,7 +5,7 @@ using System.Threading;
 
 using Meltavex.Common.ComponentModel;
 using Meltavex.Common.DicomData;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 
 
 namespace Meltavex.Pacs.Documents

@@ -1,6 +1,6 @@
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Instrumentation;
-using Meltavex.Instrumentation.MemoryMonitor;
+using static Meltavex.Instrumentation.MemoryMonitor;
 using Meltavex.Pacs.ViewerDicomImaging;
 using SlimDX;
 using SlimDX.Direct3D9;

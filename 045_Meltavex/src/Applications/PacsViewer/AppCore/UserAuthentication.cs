@@ -14,7 +14,7 @@ using Meltavex.Applications.PacsViewer.StudyBrowser.Util;
 using Meltavex.Common;
 using Meltavex.Common.Configuration;
 using Meltavex.Common.Remoting;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;

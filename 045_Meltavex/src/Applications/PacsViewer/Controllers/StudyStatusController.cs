@@ -3,7 +3,7 @@ using System.Diagnostics;
 using Microsoft.Practices.Unity;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Instrumentation;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.Documents.Models;
 using Meltavex.Pacs.PacsViewer;

@@ -26,7 +26,7 @@ using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Pacs.ViewerStatistics.Mediators;
 using Meltavex.Pacs.Plugins.Interfaces;
 using Meltavex.Instrumentation;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.Security;
 
 using Meltavex.Pacs.ViewerCore.Interface;

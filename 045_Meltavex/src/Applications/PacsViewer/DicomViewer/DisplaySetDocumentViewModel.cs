@@ -26,8 +26,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
     using Meltavex.Common.DicomData;
     using Meltavex.Common.DicomData.Iod;
     using Meltavex.Common.DicomData.MeltavexIODs;
-    using Meltavex.Instrumentation.Logging;
-    using Meltavex.Instrumentation.MemoryMonitor;
+    using static Meltavex.Instrumentation.Logging;
+    using static Meltavex.Instrumentation.MemoryMonitor;
     using Meltavex.Libraries.Dicom;
     using Meltavex.Libraries.Dicom.DicomConstants;
     using Meltavex.Libraries.Dicom.DicomDataset;

@@ -34,7 +34,7 @@ using Meltavex.Applications.PacsViewer.TeachingStudies;
 using Meltavex.Pacs.RequestProcessor;
 using Meltavex.PACS.Messages;
 using Meltavex.Pacs.AutomationHost.Utilities;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Microsoft.Practices.Unity;
 using Meltavex.PACS.Data.Interfaces;
 using Meltavex.Shared.Messaging;

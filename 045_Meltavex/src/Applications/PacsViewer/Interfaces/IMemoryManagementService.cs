@@ -1,5 +1,5 @@
 using Meltavex.Applications.PacsViewer.DicomViewer;
-using Meltavex.Instrumentation.MemoryMonitor;
+using static Meltavex.Instrumentation.MemoryMonitor;
 
 namespace Meltavex.Applications.PacsViewer.Interfaces
 {

@@ -4,7 +4,7 @@ using System.Threading;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.Interfaces;
 using Meltavex.Instrumentation;
-using Meltavex.Instrumentation.MemoryMonitor;
+using static Meltavex.Instrumentation.MemoryMonitor;
 using MemoryStatus=Meltavex.Instrumentation.MemoryMonitor.MemoryStatus;
 using SystemQuality=Meltavex.Instrumentation.MemoryMonitor.SystemQuality;
 

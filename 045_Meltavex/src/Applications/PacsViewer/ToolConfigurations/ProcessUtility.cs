@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Windows.Forms;
 using Meltavex.Applications.PacsViewer.Resources;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Pacs.PacsViewer;
 

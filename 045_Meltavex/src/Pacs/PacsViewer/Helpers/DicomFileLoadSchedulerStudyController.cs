@@ -8,7 +8,7 @@ using Microsoft.Practices.Unity;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.Interfaces;
 using Meltavex.Common.ComponentModel;
-using Meltavex.Instrumentation.MemoryMonitor;
+using static Meltavex.Instrumentation.MemoryMonitor;
 using Meltavex.Pacs.Documents;
 
 namespace Meltavex.Pacs.PacsViewer.Helpers

@@ -7,7 +7,6 @@ using System.Reactive.Threading;
 using Meltavex.Common.ComponentModel;
 using Meltavex.HealthInformation;
 using Meltavex.HealthInformation.Interfaces;
-using Meltavex.Instrumentation.Interfaces;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.Documents.Resources;
 

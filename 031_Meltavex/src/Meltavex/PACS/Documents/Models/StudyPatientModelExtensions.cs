@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.Documents.Models;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 
 namespace Meltavex.Pacs.Documents.Models
 {

@@ -1,7 +1,7 @@
 using System;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.VrDictionary;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.Pacs.Documents.Models;
 using Meltavex.Pacs.RequestProcessor;
 using Meltavex.Pacs.RequestProcessor.MultiSource;

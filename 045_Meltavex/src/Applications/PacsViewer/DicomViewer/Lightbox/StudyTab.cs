@@ -6,7 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Meltavex.Applications.PacsViewer.AppCore.Mediators;
 using Meltavex.Common.ComponentModel;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Pacs.DicomViewer.Interfaces;
 using Meltavex.Pacs.Documents;

@@ -1,4 +1,4 @@
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 using Meltavex.PACS.Services;
 

@@ -7,7 +7,7 @@ using Meltavex.Pacs.RequestProcessor.MultiSource;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.IO;
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Instrumentation.Logging;
+using static Meltavex.Instrumentation.Logging;
 
 namespace Meltavex.Pacs.Documents.Requests.Processors
 {
