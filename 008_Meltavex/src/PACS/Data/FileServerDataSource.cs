@@ -64,7 +64,7 @@ namespace Meltavex.PACS.Data
                 _source.Port );
 
             // All three remote objects share the address and port of the source.
-            m_diagnosticsService = Meltavex.Common.Remoting.RemotingHelper.GetRemoteObject<Meltavex.Instrumentation.Diagnostics.IDiagnostics>(ServiceNames.Diagnostics.ToString(), _source.IPAddress, _source.Port);
+            m_diagnosticsService = Meltavex.Common.Remoting.RemotingHelper.GetRemoteObject<Meltavex.Instrumentation.IDiagnostics>(ServiceNames.Diagnostics.ToString(), _source.IPAddress, _source.Port);
         }
         #region ClientPatientData Members
 

@@ -11,7 +11,6 @@ using Meltavex.Common.Remoting;
 using Meltavex.Dicom;
 using Meltavex.FileSystem;
 using Meltavex.Instrumentation;
-using Meltavex.Instrumentation.DicomLogging;
 using Meltavex.Integration.RIS;
 using Meltavex.Libraries.Configuration;
 using Meltavex.Libraries.Dicom;

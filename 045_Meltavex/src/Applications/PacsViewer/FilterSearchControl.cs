@@ -2,7 +2,7 @@ namespace Meltavex.Applications.PacsViewer
 {
   using AppCore;
   using AppCore.Options;
-  using Instrumentation.Logging;
+  using static Instrumentation.Logging;
   using Messages.Mediators;
   using Meltavex.Libraries.PACSEntitlements;
   using Meltavex.Libraries.WindowsControls;

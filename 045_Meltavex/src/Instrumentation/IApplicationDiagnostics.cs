@@ -1,6 +1,6 @@
 using Meltavex.Common.Configuration;
 
-namespace Meltavex.Instrumentation.Diagnostics
+namespace Meltavex.Instrumentation
 {
     /// <summary>
     /// Remote endpoint that hands out the licence the server runs under.

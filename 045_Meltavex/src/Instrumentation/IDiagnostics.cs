@@ -1,4 +1,4 @@
-namespace Meltavex.Instrumentation.Diagnostics
+namespace Meltavex.Instrumentation
 {
     /// <summary>
     /// Remote endpoint a file server exposes to check that it answers.

@@ -1,4 +1,4 @@
-namespace Meltavex.Instrumentation.Diagnostics
+namespace Meltavex.Instrumentation
 {
     /// <summary>
     /// Remote endpoint that names the server it runs on.
