@@ -3,7 +3,6 @@ using System.Data;
 using System.Resources;
 using System.Windows.Forms;
 using Devart.Data.PostgreSql;
-using Meltavex.Data.PgSql;
 using Meltavex.Data.SiteManagement;
 using Meltavex.SiteManagement.Data;
 

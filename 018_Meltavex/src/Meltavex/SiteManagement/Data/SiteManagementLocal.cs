@@ -6,7 +6,7 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Windows.Forms;
 using Meltavex.Common.Data;
-using Meltavex.Common.Data.SqlDatabaseInstaller;
+using static Meltavex.Common.Data.SqlDatabaseInstaller;
 
 namespace Meltavex.SiteManagement.Data
 {
