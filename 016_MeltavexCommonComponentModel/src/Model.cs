@@ -1,0 +1,104 @@
+namespace Meltavex.Common.ComponentModel
+{
+	using System;
+
+	using Meltavex.Shared.Messaging;
+
+	/// <summary>
+	/// Base of the project's models: property change notification (from NotifyPropertyObject),
+	/// events dispatched to each listener's own thread, a Disposed event and a hash code that
+	/// subclasses supply through GenerateHashCode.
+	/// </summary>
+	public abstract class Model : NotifyPropertyObject, IDisposable
+	{
+		private ThreadSafeEventDispatcher _dispatcher;
+		private bool _isDisposing;
+		private bool _isDisposed;
+
+		public event EventHandler Disposed;
+
+		/// <summary>
+		/// True while Dispose is running, so overrides and handlers can skip work on an object
+		/// being torn down.
+		/// </summary>
+		public bool IsDisposing
+		{
+			get
+			{
+				return this._isDisposing;
+			}
+		}
+
+		public bool IsDisposed
+		{
+			get
+			{
+				return this._isDisposed;
+			}
+		}
+
+		private ThreadSafeEventDispatcher Dispatcher
+		{
+			get
+			{
+				if (this._dispatcher == null)
+				{
+					this._dispatcher = new ThreadSafeEventDispatcher(null);
+				}
+
+				return this._dispatcher;
+			}
+		}
+
+		public void Dispose()
+		{
+			// Runs once; a second call, or a call from inside Dispose(bool), does nothing.
+			if (this._isDisposing || this._isDisposed)
+			{
+				return;
+			}
+
+			this._isDisposing = true;
+			try
+			{
+				this.Dispose(true);
+			}
+			finally
+			{
+				this._isDisposing = false;
+				this._isDisposed = true;
+			}
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				DispatchEvent<EventArgs>(this.Disposed, EventArgs.Empty);
+			}
+		}
+
+		/// <summary>
+		/// Raises an event with this model as the sender; each listener is called on the thread
+		/// it belongs to (see ThreadSafeEventDispatcher).
+		/// </summary>
+		protected void DispatchEvent<T>(Delegate handler, T e) where T : EventArgs
+		{
+			this.Dispatcher.DispatchEvent(handler, this, e);
+		}
+
+		public override int GetHashCode()
+		{
+			return this.GenerateHashCode();
+		}
+
+		/// <summary>
+		/// The hash code of this model; subclasses whose Equals compares values return a hash of
+		/// those values.
+		/// </summary>
+		protected virtual int GenerateHashCode()
+		{
+			return base.GetHashCode();
+		}
+	}
+}

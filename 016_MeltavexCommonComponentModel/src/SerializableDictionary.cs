@@ -1,0 +1,76 @@
+namespace Meltavex.Common.ComponentModel
+{
+	using System.Collections.Generic;
+	using System.Xml;
+	using System.Xml.Schema;
+	using System.Xml.Serialization;
+
+	/// <summary>
+	/// A dictionary that XmlSerializer can write and read (a plain Dictionary cannot be
+	/// serialized): each entry is written as an item element holding a key and a value element,
+	/// each serialized with its own type's XmlSerializer.
+	/// </summary>
+	[XmlRoot("dictionary")]
+	public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IXmlSerializable
+	{
+		public XmlSchema GetSchema()
+		{
+			return null;
+		}
+
+		public void ReadXml(XmlReader reader)
+		{
+			XmlSerializer keySerializer = new XmlSerializer(typeof(TKey));
+			XmlSerializer valueSerializer = new XmlSerializer(typeof(TValue));
+
+			bool isEmpty = reader.IsEmptyElement;
+			reader.Read();
+			if (isEmpty)
+			{
+				return;
+			}
+
+			reader.MoveToContent();
+			while (reader.NodeType != XmlNodeType.EndElement)
+			{
+				reader.ReadStartElement("item");
+
+				reader.ReadStartElement("key");
+				TKey key = (TKey)keySerializer.Deserialize(reader);
+				reader.ReadEndElement();
+
+				reader.ReadStartElement("value");
+				TValue value = (TValue)valueSerializer.Deserialize(reader);
+				reader.ReadEndElement();
+
+				this.Add(key, value);
+
+				reader.ReadEndElement();
+				reader.MoveToContent();
+			}
+
+			reader.ReadEndElement();
+		}
+
+		public void WriteXml(XmlWriter writer)
+		{
+			XmlSerializer keySerializer = new XmlSerializer(typeof(TKey));
+			XmlSerializer valueSerializer = new XmlSerializer(typeof(TValue));
+
+			foreach (KeyValuePair<TKey, TValue> entry in this)
+			{
+				writer.WriteStartElement("item");
+
+				writer.WriteStartElement("key");
+				keySerializer.Serialize(writer, entry.Key);
+				writer.WriteEndElement();
+
+				writer.WriteStartElement("value");
+				valueSerializer.Serialize(writer, entry.Value);
+				writer.WriteEndElement();
+
+				writer.WriteEndElement();
+			}
+		}
+	}
+}
