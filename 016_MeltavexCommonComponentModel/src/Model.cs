@@ -1,21 +1,24 @@
 namespace Meltavex.Common.ComponentModel
 {
 	using System;
+	using System.ComponentModel;
 
 	using Meltavex.Shared.Messaging;
 
 	/// <summary>
-	/// Base of the project's models: property change notification (from NotifyPropertyObject),
-	/// events dispatched to each listener's own thread, a Disposed event and a hash code that
-	/// subclasses supply through GenerateHashCode.
+	/// Base of the project's models: property change notification (from NotifyPropertyObject)
+	/// and its forewarning PropertyChanging, events dispatched to each listener's own thread, a
+	/// Disposed event and a hash code that subclasses supply through GenerateHashCode.
 	/// </summary>
-	public abstract class Model : NotifyPropertyObject, IDisposable
+	public abstract class Model : NotifyPropertyObject, INotifyPropertyChanging, IDisposable
 	{
 		private ThreadSafeEventDispatcher _dispatcher;
 		private bool _isDisposing;
 		private bool _isDisposed;
 
 		public event EventHandler Disposed;
+
+		public event PropertyChangingEventHandler PropertyChanging;
 
 		/// <summary>
 		/// True while Dispose is running, so overrides and handlers can skip work on an object
@@ -75,6 +78,18 @@ namespace Meltavex.Common.ComponentModel
 			if (disposing)
 			{
 				DispatchEvent<EventArgs>(this.Disposed, EventArgs.Empty);
+			}
+		}
+
+		/// <summary>
+		/// Raised before a property takes its new value, so listeners can let go of the old one.
+		/// </summary>
+		protected virtual void OnPropertyChanging(string propertyName)
+		{
+			PropertyChangingEventHandler handler = this.PropertyChanging;
+			if (handler != null)
+			{
+				handler(this, new PropertyChangingEventArgs(propertyName));
 			}
 		}
 

@@ -6,7 +6,7 @@ namespace Meltavex.Shared.Messaging
 {
     public abstract class NotifyPropertyObject : INotifyPropertyChanged
     {
-        protected void OnPropertyChanged(string name)
+        protected virtual void OnPropertyChanged(string name)
         {
             if (PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs(name));
