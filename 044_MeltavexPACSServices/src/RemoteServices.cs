@@ -102,8 +102,8 @@ namespace Meltavex.PACS.Services
 		private static void RegisterServiceInterfaces( )
 		{
 			_interfaceToServiceMap[typeof( IBarcodeData )] = PacsServiceNames.SiteDataService.ToString( );
-			_interfaceToServiceMap[typeof( IChangeProcedureCodes )] = Meltavex.HealthInformation.ServiceNames.NotificationService.ToString( );
-			_interfaceToServiceMap[typeof( IChangeProcedureCodeRelationships )] = Meltavex.HealthInformation.ServiceNames.HealthingformationEngineService.ToString( );
+			_interfaceToServiceMap[typeof( IChangeProcedureCodes )] = Meltavex.HealthInformation.ServiceNames.ProcedureCodesService.ToString( );
+			_interfaceToServiceMap[typeof( IChangeProcedureCodeRelationships )] = Meltavex.HealthInformation.ServiceNames.ProcedureCodeRelationshipsService.ToString( );
 			_interfaceToServiceMap[typeof( IDicomLabelsData )] = PacsServiceNames.SiteDataService.ToString( );
 			_interfaceToServiceMap[typeof( IDicomSourceData )] = PacsServiceNames.SiteDataService.ToString( );
 			_interfaceToServiceMap[typeof( IDocumentData )] = PacsServiceNames.SiteDataService.ToString( );
@@ -118,8 +118,8 @@ namespace Meltavex.PACS.Services
 			_interfaceToServiceMap[typeof( IOrthopedicTemplateData )] = PacsServiceNames.SiteDataService.ToString( );
 			_interfaceToServiceMap[typeof( IPathologyData )] = PacsServiceNames.PathologyDataService.ToString( );
 			_interfaceToServiceMap[typeof( IPrinterData )] = PacsServiceNames.SiteDataService.ToString( );
-			_interfaceToServiceMap[typeof( IReadProcedureCodes )] = Meltavex.HealthInformation.ServiceNames.NotificationService.ToString( );
-			_interfaceToServiceMap[typeof( IReadProcedureCodeRelationships )] = Meltavex.HealthInformation.ServiceNames.HealthingformationEngineService.ToString( );
+			_interfaceToServiceMap[typeof( IReadProcedureCodes )] = Meltavex.HealthInformation.ServiceNames.ProcedureCodesService.ToString( );
+			_interfaceToServiceMap[typeof( IReadProcedureCodeRelationships )] = Meltavex.HealthInformation.ServiceNames.ProcedureCodeRelationshipsService.ToString( );
 			_interfaceToServiceMap[typeof( IReadDestination )] = PacsServiceNames.RoutingDataService.ToString( );
 			_interfaceToServiceMap[typeof( IReportsData )] = PacsServiceNames.SiteDataService.ToString( );
 			_interfaceToServiceMap[typeof( IRouteQueue )] = PacsServiceNames.RoutingDataService.ToString( );

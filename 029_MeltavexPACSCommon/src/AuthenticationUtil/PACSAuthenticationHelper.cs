@@ -76,7 +76,7 @@ namespace Meltavex.PACS.Common.AuthenticationUtil
                 credentials.AuthenticationRequired += PluginAuthenticationRequired; 
                 credentials.ValidatePassword = e1 =>
                     {
-                        IUserData userData = RemotingHelper.GetRemoteObject<IUserData>(ServiceNames.USER_DATA_SERVICE.ToString(), ipAddress, port);
+                        IUserData userData = RemotingHelper.GetRemoteObject<IUserData>(Meltavex.Security.ServiceNames.UserData.ToString(), ipAddress, port);
                         AuthenticationToken authToken = e1.AuthToken as AuthenticationToken;
                         // token is the captured local, which is still null whenever the dialog is
                         // reached, so this check governs whether validation runs.
@@ -161,7 +161,7 @@ namespace Meltavex.PACS.Common.AuthenticationUtil
         {
             try
             {
-                var vl = RemotingHelper.GetRemoteObject<IUserData>(ServiceNames.USER_DATA_SERVICE.ToString(), e.HostName, e.Port);
+                var vl = RemotingHelper.GetRemoteObject<IUserData>(Meltavex.Security.ServiceNames.UserData.ToString(), e.HostName, e.Port);
 
                 int? userId = vl.GetUserID(e.UserName);
                 // An unknown user name leaves the password unchanged and reports no error.

@@ -257,8 +257,8 @@ namespace Meltavex.PACS.Data
             RemoteServices.RegisterServiceInterface(typeof(IConfigurationStore), "ConfigurationStore");
             RemoteServices.RegisterServiceInterface(typeof(IPathologyData), "PathologyDataService");
             RemoteServices.RegisterServiceInterface(typeof(ITeachingFileMapData), "TeachingFileDataService");
-            RemoteServices.RegisterServiceInterface(typeof(IAnonymizer), Meltavex.Pacs.Anonymizer.ServiceNames.Anonymizer.ToString());
-            RemoteServices.RegisterServiceInterface(typeof(IArchiveData), PacsServiceNames.ArchiveData.ToString());
+            RemoteServices.RegisterServiceInterface(typeof(IAnonymizer), Meltavex.Pacs.Anonymizer.ServiceNames.AnonymizationService.ToString());
+            RemoteServices.RegisterServiceInterface(typeof(IArchiveData), PacsServiceNames.SiteDataService.ToString());
         }
 
         public DataSource()

@@ -50,7 +50,7 @@ namespace Meltavex.PACS.Data
 
             // One remote patient data object serves the patient study, study, series and dataset
             // reads, so all four fields point to the same endpoint.
-            var service = RemotingHelper.GetRemoteObject<IPatientData>( PacsServiceNames.PatientData.ToString(),
+            var service = RemotingHelper.GetRemoteObject<IPatientData>( PacsServiceNames.PatientDataService.ToString(),
                                                                          _source.IPAddress,
                                                                          _source.Port );
             _patientStudies = service;
@@ -59,7 +59,7 @@ namespace Meltavex.PACS.Data
             _datasets = service;
 
             _datasetProvider = RemotingHelper.GetRemoteObject<IDatasetProvider>(
-                PacsServiceNames.DatasetProvider.ToString(),
+                PacsServiceNames.DatasetProviderService.ToString(),
                 _source.IPAddress,
                 _source.Port );
 

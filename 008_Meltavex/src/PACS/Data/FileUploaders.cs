@@ -81,7 +81,7 @@ namespace Meltavex.PACS.Data
 
                     var imageProcessor =
                         RemotingHelper.GetRemoteObject<IDatasetProcessor>(
-                            PacsServiceNames.ImageProcessService.ToString(),
+                            PacsServiceNames.DatasetProcessorService.ToString(),
                             archive.IPAddress,
                             archive.Port);
 

@@ -449,7 +449,7 @@ namespace Meltavex.Applications.PacsViewer
                             // Password validation talks to the address and port held by
                             // _dataSource, not the values typed into the page.
                             IUserData userData =  RemotingHelper.GetRemoteObject<IUserData>(
-                                Meltavex.Security.ServiceNames.UserDataService.ToString(),
+                                Meltavex.Security.ServiceNames.UserData.ToString(),
                                 _dataSource.IPAddress,
                                 _dataSource.Port );
 
@@ -505,7 +505,7 @@ namespace Meltavex.Applications.PacsViewer
             try
             {
                 IUserData userData = RemotingHelper.GetRemoteObject<IUserData>( 
-                    Meltavex.Security.ServiceNames.UserDataService.ToString(), 
+                    Meltavex.Security.ServiceNames.UserData.ToString(), 
                     args.HostName, 
                     args.Port );
                 

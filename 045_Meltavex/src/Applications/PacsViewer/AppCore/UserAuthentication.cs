@@ -80,7 +80,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
                     {
                         try
                         {
-                            IPacsUserAuthentication pacsUserAuthentication = RemotingHelper.GetRemoteObject<IPacsUserAuthentication>(PacsServiceNames.PacsUserAuthenticationService.ToString(), App.Instance.DataSources.PrimaryArchive.IPAddress, (int)App.Instance.DataSources.PrimaryArchive.Port);
+                            IPacsUserAuthentication pacsUserAuthentication = RemotingHelper.GetRemoteObject<IPacsUserAuthentication>(PacsServiceNames.SiteDataService.ToString(), App.Instance.DataSources.PrimaryArchive.IPAddress, (int)App.Instance.DataSources.PrimaryArchive.Port);
                             _forceRestartWhenNewUserAuthenticates = pacsUserAuthentication.ForceRestartWhenNewUserAuthenticates;
                         }
                         catch (Exception ex)
@@ -109,7 +109,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
 					{
 						try
 						{
-							IPacsUserAuthentication pacsUserAuthentication = RemotingHelper.GetRemoteObject<IPacsUserAuthentication>(PacsServiceNames.PacsUserAuthenticationService.ToString(), App.Instance.DataSources.PrimaryArchive.IPAddress, (int)App.Instance.DataSources.PrimaryArchive.Port);
+							IPacsUserAuthentication pacsUserAuthentication = RemotingHelper.GetRemoteObject<IPacsUserAuthentication>(PacsServiceNames.SiteDataService.ToString(), App.Instance.DataSources.PrimaryArchive.IPAddress, (int)App.Instance.DataSources.PrimaryArchive.Port);
 							_exitPacsIfNoSelectedWhenSessionExpires = pacsUserAuthentication.ExitPacsIfNoSelectedWhenSessionExpires;
 						}
 						catch (Exception ex)
@@ -163,7 +163,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
 			// Called from the user interface, so don't do anything slow in here, like a database operation.
 			try
 			{
-				var userData = RemotingHelper.GetRemoteObject<IUserData>(ServiceNames.UserService.ToString(), args.HostName, args.Port);
+				var userData = RemotingHelper.GetRemoteObject<IUserData>(ServiceNames.UserData.ToString(), args.HostName, args.Port);
 				var userID = userData.GetUserID(args.UserName);
 
 				// An unknown user name leaves the password unchanged without setting an error.
@@ -404,7 +404,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
 			// validate password against the user service of the datasource
 			dlg.ValidatePassword = authArgs =>
 				{
-					var userService = RemotingHelper.GetRemoteObject<IUserData>(ServiceNames.UserService.ToString(), source.IPAddress, (int)source.Port);
+					var userService = RemotingHelper.GetRemoteObject<IUserData>(ServiceNames.UserData.ToString(), source.IPAddress, (int)source.Port);
 
 					var token = authArgs.AuthToken as AuthenticationToken;
 					// The password is checked only when the dialog holds an AuthenticationToken.

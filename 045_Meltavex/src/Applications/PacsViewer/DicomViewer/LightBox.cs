@@ -1469,7 +1469,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 				contextData["PATIENTGROUP"] = studyDoc.Model.DocumentData.Patient.PatientGroup;
 				contextData["REMOTEADDRESS"] = studyDoc.Model.DocumentData.Datasource.IPAddress;
 				contextData["REMOTEPORT"] = studyDoc.Model.DocumentData.Datasource.Port;
-				contextData["REMOTINGOBJECT"] = PacsServiceNames.DictationService.ToString();
+				contextData["REMOTINGOBJECT"] = PacsServiceNames.RISIntegrationService.ToString();
 				contextData["TICKET"] = AuthenticationHelper.GetAuthenticationTicket(studyDoc.Model.DocumentData.Datasource.AuthToken).ToString();
 				contextData["CONTEXTDISPLAY"] = String.Format("{0}", displayString);
 				contextData["FACILITY"] = studyDoc.Model.DocumentData.FacilityName;

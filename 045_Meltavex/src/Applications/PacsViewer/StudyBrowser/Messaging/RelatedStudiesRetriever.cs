@@ -143,7 +143,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Messaging
                         if (relatedStudies != null)
                         {
                             // this can change for each loop iteration based on the datasource.
-                            var viewerRulesService = RemotingHelper.GetRemoteObject<IReadProcedureCodeRelationships>(ServiceNames.HIS.ToString(),
+                            var viewerRulesService = RemotingHelper.GetRemoteObject<IReadProcedureCodeRelationships>(ServiceNames.ProcedureCodeRelationshipsService.ToString(),
                                                                                                            loopDataSource.IPAddress,
                                                                                                            loopDataSource.Port);
 
