@@ -12,6 +12,6 @@ namespace Meltavex.Security
 
         public int ProductID { get; set; }
 
-        public string Name { get; set; }
+        public string RoleName { get; set; }
     }
 }

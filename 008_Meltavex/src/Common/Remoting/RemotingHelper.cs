@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
@@ -15,7 +16,7 @@ namespace Meltavex.Common.Remoting
     {
         private static readonly object _channelLock = new object();
         private static IChannel _clientChannel;
-        private static TcpChannel _hostChannel;
+        private static readonly Dictionary<int, TcpChannel> _hostChannels = new Dictionary<int, TcpChannel>();
 
         /// <summary>
         /// Gets a proxy to the object published under the given service name on a host.
@@ -56,7 +57,7 @@ namespace Meltavex.Common.Remoting
         {
             lock (_channelLock)
             {
-                if (_hostChannel != null)
+                if (_hostChannels.ContainsKey(port))
                 {
                     return;
                 }
@@ -72,13 +73,14 @@ namespace Meltavex.Common.Remoting
                 var serverProvider = new BinaryServerFormatterSinkProvider();
                 serverProvider.TypeFilterLevel = TypeFilterLevel.Full;
 
-                _hostChannel = new TcpChannel(properties, new BinaryClientFormatterSinkProvider(), serverProvider);
-                ChannelServices.RegisterChannel(_hostChannel, secure);
+                var channel = new TcpChannel(properties, new BinaryClientFormatterSinkProvider(), serverProvider);
+                ChannelServices.RegisterChannel(channel, secure);
+                _hostChannels[port] = channel;
             }
         }
 
         /// <summary>
-        /// Publishes an object under the given name on the channel opened by <see cref="PrepareHost"/>.
+        /// Publishes an object under the given name on the channels opened by <see cref="PrepareHost"/>.
         /// </summary>
         /// <param name="instance">The object to publish.</param>
         /// <param name="serviceName">The name callers reach it under.</param>
@@ -91,7 +93,7 @@ namespace Meltavex.Common.Remoting
         {
             lock (_channelLock)
             {
-                if (_clientChannel != null || _hostChannel != null)
+                if (_clientChannel != null || _hostChannels.Count > 0)
                 {
                     return;
                 }
