@@ -80,7 +80,7 @@ namespace Meltavex.PACS.Data
 
                     var imageProcessor =
                         RemotingHelper.GetRemoteObject<IDatasetProcessor>(
-                            PacsServiceNames.ImageProcessService.ToString(),
+                            PacsServiceNames.DatasetProcessorService.ToString(),
                             archive.IPAddress,
                             archive.Port);
 
