@@ -16,6 +16,7 @@ namespace Meltavex.Libraries.Configuration
         Meltavex3D = 4,
         BetaFeatures = 5,
         SupportsArchiving = 6,
-        PatientCentric = 7  // Gating specific PCM content when the license doesn't have it.
+        PatientCentric = 7,  // Gating specific PCM content when the license doesn't have it.
+        ViewerTemporaryServer = 8
     }
 }
