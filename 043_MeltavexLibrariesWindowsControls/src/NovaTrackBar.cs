@@ -17,8 +17,8 @@ namespace Meltavex.Libraries.WindowsControls
         {
             const uint WM_MOUSEWHEEL = 0x20A;
 
-            WindowMessage message = (WindowMessage)m.Msg;
-            if (((uint)message)== WM_MOUSEWHEEL) // WM_MOUSEWHEEL = 0x20A
+            uint message = (uint)m.Msg;
+            if (message == WM_MOUSEWHEEL) // WM_MOUSEWHEEL = 0x20A
             {
                 // The high word of WParam is the signed wheel delta, and 120 is one notch. One
                 // notch up with LargeChange 5 moves the value by +5, and a delta under 120 gives 0

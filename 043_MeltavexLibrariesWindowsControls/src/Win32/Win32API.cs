@@ -32,7 +32,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// Each BeginPaint must be followed by EndPaint on the same window with the same
 			// PaintStruct. Call EndPaint only after painting is complete.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.BeginPaint(hWnd, ref lpPaint);
+			return NativeMethods.BeginPaint(hWnd, ref lpPaint);
 		}
 
 		/// <summary>
@@ -53,7 +53,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// The next hook's result is passed on unchanged. A hook procedure should return it
 			// unless it means to block the hook.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.CallNextHookEx(
+			return NativeMethods.CallNextHookEx(
 				hhk, nCode, wParam, lParam);
 		}
 
@@ -73,7 +73,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		public static long CallWindowProc(IntPtr lpPrevWndFunc, IntPtr hWnd, uint msg,
 			IntPtr wParam, IntPtr lParam)
 		{
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.CallWindowProc(
+			return NativeMethods.CallWindowProcW(
 				lpPrevWndFunc, hWnd, msg, wParam, lParam);
 		}
 
@@ -96,7 +96,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 			winPoint.x = point.X;
 			winPoint.y = point.Y;
 
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.ChildWindowFromPoint(hWndParent, winPoint);
+			return NativeMethods.ChildWindowFromPoint(hWndParent, winPoint);
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// The memory DC is independent of the source DC, so releasing the source DC does not
 			// free it.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.CreateCompatibleDC(hdc);
+			return NativeMethods.CreateCompatibleDC(hdc);
 		}
 
 		/// <summary>
@@ -128,7 +128,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// The region handle belongs to the caller. Free it with DeleteObject unless it is
 			// handed to the system as a window region.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.CreateRoundRectRgn(
+			return NativeMethods.CreateRoundRectRgn(
 				nLeftRect, nTopRect, nRightRect, nBottomRect, nWidthEllipse, nHeightEllipse);
 		}
 
@@ -147,7 +147,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		/// the message.</returns>
 		public static int DefWindowProc(IntPtr hWnd, uint msg, uint wParam, int lParam)
 		{
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.DefWindowProc(hWnd, msg, wParam, lParam);
+			return NativeMethods.DefWindowProcW(hWnd, msg, wParam, lParam);
 		}
 
 		/// <summary>
@@ -163,7 +163,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// MenuFlag is cast to its uint bits, which decide whether uPosition is read as a
 			// command id or a position. Any nonzero native result counts as success.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.DeleteMenu(
+			return NativeMethods.DeleteMenu(
 				hMenu, uPosition, (uint)flags) != 0;
 		}
 
@@ -178,7 +178,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		public static bool DeleteObject(IntPtr hgdiobj)
 		{
 			// After this call the handle is invalid and must not be used again.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.DeleteObject(hgdiobj);
+			return NativeMethods.DeleteObject(hgdiobj);
 		}
 
 		/// <summary>
@@ -189,7 +189,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		/// fails, the return value is zero.</returns>
 		public static bool DestroyWindow(IntPtr hWnd)
 		{
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.DestroyWindow(hWnd) != 0;
+			return NativeMethods.DestroyWindow(hWnd) != 0;
 		}
 
 		/// <summary>
@@ -203,7 +203,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		public static bool EndPaint(IntPtr hWnd, ref PaintStruct lpPaint)
 		{
 			// Ends painting started by BeginPaint. Pass the PaintStruct that BeginPaint filled.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.EndPaint(hWnd, ref lpPaint) != 0;
+			return NativeMethods.EndPaint(hWnd, ref lpPaint) != 0;
 		}
 
 		/// <summary>
@@ -217,7 +217,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		/// significant bit is set, the key was pressed after the previous call to GetAsyncKeyState.</returns>
 		public static int GetAsyncKeyState(VirtualKey vKey)
 		{
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.GetAsyncKeyState((int)vKey);
+			return NativeMethods.GetAsyncKeyState((int)vKey);
 		}
 
 		/// <summary>
@@ -236,7 +236,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		public static int GetClassName(IntPtr hWnd, ref string lpClassName,
 			int nMaxCount)
 		{
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.GetClassName(hWnd,
+			return NativeMethods.GetClassNameW(hWnd,
 				ref lpClassName, nMaxCount);
 		}
 
@@ -254,7 +254,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		/// fails, the return value is zero.</returns>
 		public static bool GetClientRect(IntPtr hWnd, ref Rect lpRect)
 		{
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.GetClientRect(hWnd, ref lpRect) != 0;
+			return NativeMethods.GetClientRect(hWnd, ref lpRect) != 0;
 		}
 
 		/// <summary>
@@ -271,7 +271,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// A DC obtained here must be given back with ReleaseDC for the same window. A zero
 			// handle returns the DC for the whole screen.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.GetDC(hWnd);
+			return NativeMethods.GetDC(hWnd);
 		}
 
 		/// <summary>
@@ -290,7 +290,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// The DCExFlags value is passed as its raw uint bits. The returned DC is released with
 			// ReleaseDC like one from GetDC.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.GetDCEx(
+			return NativeMethods.GetDCEx(
 				hWnd, hRgnClip, (uint)flags);
 		}
 
@@ -309,7 +309,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// Reading form.Handle creates the handle if needed. true is passed as 1 and false as
 			// 0.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.GetSystemMenu(form.Handle,
+			return NativeMethods.GetSystemMenu(form.Handle,
 				revert ? 1 : 0);
 		}
 
@@ -332,7 +332,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		/// information, call GetLastError.</returns>
 		public static bool GetUpdateRect(IntPtr hWnd, ref Rect lpRect, bool bErase)
 		{
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.GetUpdateRect(hWnd, ref lpRect,
+			return NativeMethods.GetUpdateRect(hWnd, ref lpRect,
 				bErase ? 1 : 0) != 0;
 		}
 
@@ -350,7 +350,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// This DC covers the whole window, including the non-client area, with its origin at
 			// the window's top-left corner. Release it with ReleaseDC.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.GetWindowDC(hWnd);
+			return NativeMethods.GetWindowDC(hWnd);
 		}
 
 		/// <summary>
@@ -368,7 +368,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// The result is a 32-bit int, so it can hold a full pointer value only in a 32-bit
 			// process.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.GetWindowLong(hWnd, (int)offset);
+			return NativeMethods.GetWindowLongW(hWnd, (int)offset);
 		}
 
 		/// <summary>
@@ -383,7 +383,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		/// fails, the return value is zero.</returns>
 		public static bool GetWindowRect(IntPtr hWnd, ref Rect lpRect)
 		{
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.GetWindowRect(hWnd, ref lpRect) != 0;
+			return NativeMethods.GetWindowRect(hWnd, ref lpRect) != 0;
 		}
 
 		/// <summary>
@@ -397,7 +397,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		public static int GetWindowThreadProcessId(IntPtr hWnd, ref int lpdwProcessId)
 		{
 			// The return value is the thread id. The process id is written through lpdwProcessId.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.GetWindowThreadProcessId(
+			return NativeMethods.GetWindowThreadProcessId(
 				hWnd, ref lpdwProcessId);
 		}
 
@@ -419,7 +419,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// uPosition is read under the same flags as the new item's content. A nonzero native
 			// result means the item was inserted.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.InsertMenu(
+			return NativeMethods.InsertMenuW(
 				hMenu, uPosition, (uint)flags, idNewItem, newItem) != 0;
 		}
 
@@ -474,7 +474,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		/// is -1.</returns>
 		public static bool InvalidateRect(IntPtr hWnd, ref Rect lpRect, bool bErase)
 		{
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.InvalidateRect(
+			return NativeMethods.InvalidateRect(
 				hWnd, ref lpRect, bErase ? 1 : 0) != 0;
 		}
 
@@ -485,7 +485,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		/// <returns>If the window is iconic, TRUE; otherwise, FALSE.</returns>
 		public static bool IsIconic(IntPtr hWnd)
 		{
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.IsIconic(hWnd) != 0;
+			return NativeMethods.IsIconic(hWnd) != 0;
 		}
 
 		/// <summary>
@@ -495,7 +495,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		/// <returns>If the window is zoomed, the return value is nonzero; otherwise, it is 0.</returns>
 		public static bool IsZoomed(IntPtr hWnd)
 		{
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.IsZoomed(hWnd) != 0;
+			return NativeMethods.IsZoomed(hWnd) != 0;
 		}
 
 		/// <summary>
@@ -528,7 +528,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// Passing buffers that are too small makes the call fail and write the sizes needed
 			// into cbSid and cchReferenceDomainName. Call again with buffers of those sizes.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.LookupAccountName(
+			return NativeMethods.LookupAccountNameW(
 				lpSystemName, lpAccountName, Sid, ref cbSid, ref ReferenceDomainName,
 				ref cchReferenceDomainName, ref peUse) != 0;
 		}
@@ -553,7 +553,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// A zero result means success. The reply text comes back through returnBuffer, which
 			// holds returnBufferSizeInCharacters characters.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.MciSendString(
+			return NativeMethods.mciSendStringW(
 				command, ref returnBuffer, returnBufferSizeInCharacters, hWndCallback);
 		}
 
@@ -573,7 +573,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// PostMessage returns at once. The message is handled later by the thread that owns
 			// hWnd.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.PostMessage(
+			return NativeMethods.PostMessageW(
 				hWnd, msg, wParam, lParam) != 0;
 		}
 
@@ -589,7 +589,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// Success is true only when the native result is exactly 1. Zero, or any other value,
 			// gives false.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.ReleaseDC(hWnd, hDC) == 1;
+			return NativeMethods.ReleaseDC(hWnd, hDC) == 1;
 		}
 
 		/// <summary>
@@ -606,7 +606,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// SendMessage does not return until the target window procedure has handled the
 			// message. The result depends on the message.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.SendMessage(
+			return NativeMethods.SendMessageW(
 				hWnd, msg, wParam, lParam);
 		}
 
@@ -624,7 +624,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// The system may refuse to change the foreground window. That case returns false
 			// rather than throwing.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.SetForegroundWindow(hWnd) != 0;
+			return NativeMethods.SetForegroundWindow(hWnd) != 0;
 		}
 
 		/// <summary>
@@ -635,7 +635,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		public static bool SetProcessDefaultLayout(ProcessLayout layout)
 		{
 			// The layout applies only to windows created after this call in the current process.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.SetProcessDefaultLayout(
+			return NativeMethods.SetProcessDefaultLayout(
 				(uint)layout);
 		}
 
@@ -655,7 +655,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// The long overload is chosen for integer values. The previous value comes back
 			// widened to long.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.SetWindowLong(
+			return NativeMethods.SetWindowLongW(
 				hWnd, (int)offset, dwNewLong);
 		}
 
@@ -673,7 +673,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// This overload is picked whenever the new value is an IntPtr. SetWindowLongPtr relies
 			// on this in a 32-bit process.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.SetWindowLong(hWnd, (int)offset, dwNewLong);
+			return NativeMethods.SetWindowLongW(hWnd, (int)offset, dwNewLong);
 		}
 
 		/// <summary>
@@ -691,7 +691,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 			// For 32-bit host processes, SetWindowLongPtr is automatically mapped to the
 			// SetWindowLong function.
 			if (IntPtr.Size == 8)
-				return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.SetWindowLongPtr(hWnd, (int)offset, dwNewLong);
+				return NativeMethods.SetWindowLongPtrW(hWnd, (int)offset, dwNewLong);
 			else
 				return SetWindowLong(hWnd, offset, dwNewLong);
 		}
@@ -730,7 +730,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// The SetWindowPosFlags value is passed as raw uint bits. Any nonzero native result
 			// counts as success.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.SetWindowPos(
+			return NativeMethods.SetWindowPos(
 				hWnd, hWndInsertAfter, x, y, cx, cy, (uint)flags) != 0;
 		}
 
@@ -743,7 +743,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		/// the window was previously hidden, the return value is zero.</returns>
 		public static int ShowWindow(IntPtr hWnd, ShowWindowCommand cmdShow)
 		{
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.ShowWindow(hWnd, (int)cmdShow);
+			return NativeMethods.ShowWindow(hWnd, (int)cmdShow);
 		}
 
 		/// <summary>
@@ -758,7 +758,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// Each call must be matched by a TimeEndPeriod with the same period value. The
 			// requested resolution stays in effect until then.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.TimeBeginPeriod(period);
+			return NativeMethods.timeBeginPeriod(period);
 		}
 
 		/// <summary>
@@ -773,7 +773,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// The period must equal the one passed to an earlier TimeBeginPeriod. A different
 			// value is rejected.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.TimeEndPeriod(period);
+			return NativeMethods.timeEndPeriod(period);
 		}
 
 		/// <summary>
@@ -785,7 +785,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		/// <returns>TIMERR_NOERROR if successful.</returns>
 		public static int TimeGetDevCaps(ref TIMECAPS lpTimeCaps, UInt32 uSize)
 		{
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.TimeGetDevCaps(ref lpTimeCaps, uSize);
+			return NativeMethods.timeGetDevCaps(ref lpTimeCaps, uSize);
 		}
 
 		/// <summary>
@@ -797,7 +797,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 			// The millisecond count is unsigned 32-bit and wraps to zero after 2^32 ms. Compute
 			// elapsed time by unsigned subtraction. Example: a start of 4294967290 and a later
 			// reading of 5 give 5 - 4294967290 = 11 in UInt32 arithmetic.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.TimeGetTime();
+			return NativeMethods.timeGetTime();
 		}
 
 		/// <summary>
@@ -812,7 +812,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// The structure's size field must be filled in before the call. Tracking ends after
 			// one leave or hover notification and must be requested again.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.TrackMouseEvent(
+			return NativeMethods.TrackMouseEvent(
 				ref lpEventTrack) != 0;
 		}
 
@@ -826,7 +826,7 @@ namespace Meltavex.Libraries.WindowsControls.Win32
 		{
 			// After a successful unhook, the hook handle must not be passed to CallNextHookEx
 			// again.
-			return Meltavex.Libraries.WindowsControls.Win32.Win32Calls.UnhookWindowsHookEx(hhk) != 0;
+			return NativeMethods.UnhookWindowsHookEx(hhk) != 0;
 		}
 	}
 }
