@@ -4,7 +4,6 @@ using System.Security;
 using System.Security.Permissions;
 using System.Windows.Forms;
 
-using Meltavex.Libraries.WindowsControls.Properties;
 using Meltavex.Libraries.WindowsControls.Resources.Bitmaps;
 using Meltavex.Libraries.WindowsControls.Win32;
 
@@ -854,14 +853,14 @@ namespace Meltavex.Libraries.WindowsControls
         #region Windows Native I/O
         protected override void WndProc(ref System.Windows.Forms.Message m)
         {
-            WindowMessage msg = (WindowMessage)m.Msg;
+            uint msg = (uint)m.Msg;
 
             switch(msg)
             {
                 // The frame and caption are painted while erasing the background, and returning 1
                 // tells Windows the erase is done, so the default erase does not paint over the
                 // border.
-                case WindowMessage.EraseBackground:
+                case WindowMessage.EraseBkgnd:
 					drawBorder(ref m);
                     
 					// redraw caption bar
@@ -907,7 +906,7 @@ namespace Meltavex.Libraries.WindowsControls
                 // A press on the caption area is reported to the control as a click, because the
                 // caption hit test means no client mouse message will follow. LParam holds screen
                 // coordinates and must be mapped to client coordinates first.
-                case WindowMessage.NonClientLeftButtonDown:
+                case WindowMessage.NcLButtonDown:
                     if ((int)m.WParam == (int)HitTest.Caption)
                     {
                         Point snapPoint = new Point();
@@ -922,7 +921,7 @@ namespace Meltavex.Libraries.WindowsControls
 
                 // When the pointer is on a sizing border, the hit-test result has already been
                 // stored in m.Result and the default handler must not overwrite it.
-                case WindowMessage.NonClientHitTest:
+                case WindowMessage.NcHitTest:
                     if (ntHitTest(ref m))
                     {
                         return;

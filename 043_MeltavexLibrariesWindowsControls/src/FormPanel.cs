@@ -1,0 +1,72 @@
+using System.Windows.Forms;
+
+namespace Meltavex.Libraries.WindowsControls
+{
+    /// <summary>
+    /// Client panel of a FormControl. Its painting is handed to the given handlers, so the
+    /// owner's OnPaint and OnPaintBackground paint the client area.
+    /// </summary>
+    public class FormPanel : Panel
+    {
+        private PaintEventHandler onPaintHandler;
+        private PaintEventHandler onPaintBackgroundHandler;
+
+
+        public FormPanel()
+        {
+            this.SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw, true);
+        }
+
+
+        public PaintEventHandler OnPaintHandler
+        {
+            get
+            {
+                return this.onPaintHandler;
+            }
+            set
+            {
+                this.onPaintHandler = value;
+            }
+        }
+
+
+        public PaintEventHandler OnPaintBackgroundHandler
+        {
+            get
+            {
+                return this.onPaintBackgroundHandler;
+            }
+            set
+            {
+                this.onPaintBackgroundHandler = value;
+            }
+        }
+
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            if (this.onPaintHandler != null)
+            {
+                this.onPaintHandler(this, e);
+            }
+            else
+            {
+                base.OnPaint(e);
+            }
+        }
+
+
+        protected override void OnPaintBackground(PaintEventArgs e)
+        {
+            if (this.onPaintBackgroundHandler != null)
+            {
+                this.onPaintBackgroundHandler(this, e);
+            }
+            else
+            {
+                base.OnPaintBackground(e);
+            }
+        }
+    }
+}
