@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Meltavex.Tests.WindowsControls
 {
+    [Collection("WinForms")]
     public class ErrorBoxTests
     {
         [Fact]

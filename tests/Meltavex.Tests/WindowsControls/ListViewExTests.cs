@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Meltavex.Tests.WindowsControls
 {
+    [Collection("WinForms")]
     public class ListViewExTests
     {
         // Rows as the DICOM viewer fills them: name, tag, VR, value.
