@@ -15,7 +15,6 @@ using Meltavex.Common.SiteControl;
 using Meltavex.Common;
 using System.Data;
 using Devart.Data.PostgreSql;
-using Meltavex.Common.Diagnostics;
 
 
 namespace Meltavex.Data.PostgreSQL
