@@ -21,6 +21,12 @@ namespace Meltavex.Common.ComponentModel
 		public event PropertyChangingEventHandler PropertyChanging;
 
 		/// <summary>
+		/// Raised by any model that asks for a message to be logged; the application listens once
+		/// for all of them.
+		/// </summary>
+		public static event EventHandler<LogRequestEventArgs> LogRequest;
+
+		/// <summary>
 		/// True while Dispose is running, so overrides and handlers can skip work on an object
 		/// being torn down.
 		/// </summary>
@@ -100,6 +106,22 @@ namespace Meltavex.Common.ComponentModel
 		protected void DispatchEvent<T>(Delegate handler, T e) where T : EventArgs
 		{
 			this.Dispatcher.DispatchEvent(handler, this, e);
+		}
+
+		/// <summary>
+		/// Asks the application to log a message, with this model as the sender.
+		/// </summary>
+		protected void OnLogRequest(LogRequestEventArgs e)
+		{
+			DispatchEvent<LogRequestEventArgs>(LogRequest, e);
+		}
+
+		/// <summary>
+		/// A timer whose Stop logs the description with the time taken through OnLogRequest.
+		/// </summary>
+		protected MetricTimer CreateMetricTimer(string description)
+		{
+			return new MetricTimer(description, this.OnLogRequest);
 		}
 
 		public override int GetHashCode()
