@@ -119,7 +119,7 @@ namespace Meltavex.Applications.Multimedia.DictationLauncher
 
 		private static void SubscribeForMessages()
 		{
-			MultiMediaMediator.Instance.Register(MultiMediaMessages.AdjustTextBoxSize, UpdateTextSizeFromAnnotateClicked, null);
+			MultiMediaMediator.Instance.Register(MultiMediaMessages.FontSizeChanged, UpdateTextSizeFromAnnotateClicked, null);
 		}
 
 		private static void UpdateTextSizeFromAnnotateClicked(object textSize)
