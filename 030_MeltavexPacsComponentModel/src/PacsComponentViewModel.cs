@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
 using Meltavex.Instrumentation;
-using Meltavex.Configuration;
-using Meltavex.ComponentModel;
 using System.Xml.Serialization;
 
 namespace Meltavex.Pacs.ComponentModel

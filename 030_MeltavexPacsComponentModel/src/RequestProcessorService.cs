@@ -3,7 +3,6 @@ using Meltavex.Common.ComponentModel;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Threading;
-using Meltavex.Configuration;
 using System.Diagnostics;
 
 namespace Meltavex.Pacs.ComponentModel
@@ -511,7 +510,7 @@ namespace Meltavex.Pacs.ComponentModel
 
 
         /// <summary>
-        /// Falls back to a single lazily created SimpleRequestPrioritizer when the subclass
+        /// Falls back to a single lazily created first-in PacsComponentIRequestPrioritizer when the subclass
         /// supplies none.
         /// </summary>
         private IRequestPrioritizer GetRequestPrioritizer()
@@ -520,7 +519,7 @@ namespace Meltavex.Pacs.ComponentModel
 			if (RequestPrioritizer == null)
 			{
 				if (_requestPrioritizer == null)
-					_requestPrioritizer = new SimpleRequestPrioritizer();
+					_requestPrioritizer = new PacsComponentIRequestPrioritizer();
 				RequestPrioritizer = _requestPrioritizer;
 			}
 			return RequestPrioritizer;
