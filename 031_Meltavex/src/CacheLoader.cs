@@ -9,15 +9,13 @@ using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData.MeltavexIODs;
 using Meltavex.HealthInformation;
-using Meltavex.HealthInformation.Interfaces;
 using Meltavex.Instrumentation;
 using Meltavex.Libraries;
 using Meltavex.Pacs.Documents.Models;
 using Meltavex.Pacs.Documents.Resources;
-using Meltavex.Pacs.Documents.View;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
-using Meltavex.PACS.Services.DicomDetailsForHP;
+using static Meltavex.PACS.Services.DicomDetailsForHP;
 
 internal static class CacheLoader
 {

@@ -1,7 +1,7 @@
 using Microsoft.Practices.Unity;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 
 /// <summary>
 /// Resolves IOD wrappers through a private Unity container and points them at data from a loaded

@@ -1,12 +1,18 @@
 using System;
 using static Meltavex.Instrumentation.Logging;
 
+namespace Meltavex.PACS.Services;
+
 /// <summary>
-/// Logging context with patient keys. A null argument leaves its key out entirely, but an empty
+/// Constructors that fill the logging context's patient keys at once. A null argument leaves its key out entirely, but an empty
 /// string is still written.
 /// </summary>
-internal class PatientContext : Context
+partial class PatientContext : Context
 {
+    public PatientContext()
+    {
+    }
+
     public PatientContext(string patientGroup, string patientID)
     {
         if (patientGroup != null)
@@ -32,8 +38,12 @@ internal class PatientContext : Context
     }
 }
 
-internal class StudyContext : PatientContext
+partial class StudyContext : PatientContext
 {
+    public StudyContext()
+    {
+    }
+
     /// <summary>
     /// This short form never adds a patient name.
     /// </summary>
@@ -66,8 +76,12 @@ internal class StudyContext : PatientContext
     }
 }
 
-internal class SeriesContext : StudyContext
+partial class SeriesContext : StudyContext
 {
+    public SeriesContext()
+    {
+    }
+
     public SeriesContext(string patientGroup, string patientID, string accession, DateTime? studyDate, string seriesModality, string seriesID)
         : base(patientGroup, patientID, accession, studyDate, seriesModality)
     {

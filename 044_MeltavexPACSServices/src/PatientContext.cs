@@ -12,7 +12,7 @@ namespace Meltavex.PACS.Services
 	/// one instance of a service layer module from running if two modules with 
 	/// overlapping patient groups happen to collide.
 	/// </remarks>
-	public class PatientContext : Context
+	public partial class PatientContext : Context
 	{
 	    /// <summary>
 	    /// The setters are write-only. Null or empty input is ignored, so any earlier value stays

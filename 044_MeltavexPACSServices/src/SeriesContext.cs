@@ -10,7 +10,7 @@ namespace Meltavex.PACS.Services
 	/// for every possible context that a specialized class may provide. One example is that
 	/// this class does not provide for the series ID from a PACS server.
 	///	</remarks>
-	public class SeriesContext : StudyContext
+	public partial class SeriesContext : StudyContext
 	{
 		/// <summary>Gets or sets the series number for this image in the acquired procedure.</summary>
 		public string SeriesID

@@ -12,7 +12,7 @@ namespace Meltavex.PACS.Services
 	/// for every possible context that a specialized class may provide. One example is that
 	/// this class does not provide for the study ID from a PACS server.
 	///	</remarks>
-	public class StudyContext : PatientContext
+	public partial class StudyContext : PatientContext
 	{
 		/// <summary>Gets or sets unique ID of a StudyTable.DICOMStudyUID in a computer.</summary>
 		/// <remarks>This is considered a study identifier in DICOM</remarks>

@@ -4,7 +4,7 @@ namespace Meltavex.Pacs.Documents
     using Meltavex.Common.DicomData;
     using Meltavex.Common.DicomData.Iod;
     using Meltavex.Common.DicomData.MeltavexIODs;
-    using Meltavex.Common.DicomData.VrDictionary;
+    using static Meltavex.Common.DicomData.VrDictionary;
     using Meltavex.Instrumentation;
     using Meltavex.PACS.Data;
     using Meltavex.Pacs.ComponentModel;
@@ -795,6 +795,14 @@ namespace Meltavex.Pacs.Documents
         protected override DicomDocument CreateInstance()
         {
             return new DicomFileDocument();
+        }
+
+        /// <summary>
+        ///     Saves the document by writing its Dicom file to the local cache.
+        /// </summary>
+        protected override void SaveData()
+        {
+            this.RequestToCacheDicomFile(this.DicomFile);
         }
 
         #endregion Private Methods

@@ -4,6 +4,7 @@ using Meltavex.Pacs.Documents.Models;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
 using Meltavex.Common.DicomData;
+using Patient = Meltavex.Pacs.Documents.Models.Patient;
 
 namespace Meltavex.Pacs.Documents
 {

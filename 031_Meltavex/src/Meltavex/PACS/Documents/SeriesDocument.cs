@@ -5,6 +5,7 @@ using System.Threading;
 
 using Meltavex.Common.ComponentModel;
 using Meltavex.Common.DicomData;
+using Meltavex.PACS.Services;
 using Meltavex.Common.DicomData.Iod;
 using static Meltavex.Instrumentation.Logging;
 

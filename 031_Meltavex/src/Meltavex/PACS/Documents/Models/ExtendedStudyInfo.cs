@@ -6,7 +6,6 @@ using System.Reactive.Threading;
 
 using Meltavex.Common.ComponentModel;
 using Meltavex.HealthInformation;
-using Meltavex.HealthInformation.Interfaces;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.Documents.Resources;
 

@@ -1,12 +1,10 @@
 using System;
 using Meltavex.Common.DicomData;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 using static Meltavex.Instrumentation.Logging;
 using Meltavex.Pacs.Documents.Models;
 using Meltavex.Pacs.RequestProcessor;
-using Meltavex.Pacs.RequestProcessor.MultiSource;
 using Meltavex.PACS.Data;
-using Meltavex.PACS.IO;
 
 namespace Meltavex.Pacs.Documents.Requests
 {

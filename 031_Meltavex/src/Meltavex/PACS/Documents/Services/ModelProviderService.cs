@@ -18,6 +18,21 @@ internal sealed class ModelToken<T> : Model, IModelToken<T>
     private ReferenceCountedModel<T> _modelContainer;
 
     #endregion
+    #region Properties
+
+    /// <summary>
+    /// The shared model; default once this token has been disposed.
+    /// </summary>
+    public T Model
+    {
+        get
+        {
+            ReferenceCountedModel<T> model = _modelContainer;
+            return model != null ? model.Model : default(T);
+        }
+    }
+
+    #endregion
     #region Methods
 
     ~ModelToken()

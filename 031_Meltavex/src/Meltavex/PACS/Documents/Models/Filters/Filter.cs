@@ -36,7 +36,7 @@ namespace Meltavex.Pacs.Documents.Models.Filters
         #endregion
 
         #region ======================================================[ Properties ]==
-        public static readonly DefaultValue DefaultFilterValue;
+        public static readonly FilterValue DefaultFilterValue;
         /// <summary>
         /// Gets/sets the name of this Filter
         /// </summary>

@@ -1,11 +1,9 @@
 using System.Linq.Expressions;
 using Meltavex.Common.DicomData;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 using Meltavex.Pacs.Documents.Models;
 using Meltavex.Pacs.RequestProcessor;
-using Meltavex.Pacs.RequestProcessor.MultiSource;
 using Meltavex.PACS.Data;
-using Meltavex.PACS.IO;
 using Meltavex.Common.DicomData.Iod;
 using static Meltavex.Instrumentation.Logging;
 
