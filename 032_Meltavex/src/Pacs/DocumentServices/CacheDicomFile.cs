@@ -58,7 +58,7 @@ namespace Meltavex.Pacs.DocumentServices
             if (this.ShouldCacheDicomFile(execParams.DicomFile))
             {
                 // We do not exist, so cache us.
-                this.CacheDicomFile(execParams);
+                this.CacheFile(execParams);
             }
             else
             {
@@ -84,7 +84,7 @@ namespace Meltavex.Pacs.DocumentServices
 
         #region Private Methods
 
-        private void CacheDicomFile(CacheDicomFileParams e)
+        private void CacheFile(CacheDicomFileParams e)
         {
             // The copy is built from clones of the metadata element list and the data set, so the
             // caller's DicomFile is not the object handed to the cache call below.

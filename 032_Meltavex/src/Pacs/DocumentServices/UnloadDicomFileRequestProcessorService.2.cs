@@ -5,7 +5,7 @@ namespace Meltavex.Pacs.DocumentServices
     /// <summary>
     /// Dicom file unload request processor
     /// </summary>
-    public sealed class UnloadDicomFileRequestProcessorService : RequestProcessorService<DicomFileUnloadRequest>, IUnloadDicomFileRequestProcessorService
+    public sealed partial class UnloadDicomFileRequestProcessorService : RequestProcessorService<DicomFileUnloadRequest>, IUnloadDicomFileRequestProcessorService
     {
         /// <summary>
         /// Constructor

@@ -8,7 +8,7 @@ namespace Meltavex.Pacs.DocumentServices
 {
     #region IUnloadDicomFileRequestProcessorService Interface
 
-    internal interface IUnloadDicomFileRequestProcessorService : IRequestProcessorService<UnloadDicomFileRequest>
+    internal interface IUnloadDicomFileRequestProcessorService : IRequestProcessorService<DicomFileUnloadRequest>
     {
     }
 
@@ -20,37 +20,9 @@ namespace Meltavex.Pacs.DocumentServices
     /// UnloadDicomFile request processor.  This is a custom request processor for multiple reasons:
     /// 1. so we can unload as quickly as possible
     /// </summary>
-    public sealed class UnloadDicomFileRequestProcessorService : RequestProcessorService<UnloadDicomFileRequest>, IUnloadDicomFileRequestProcessorService
+    public sealed partial class UnloadDicomFileRequestProcessorService : RequestProcessorService<DicomFileUnloadRequest>, IUnloadDicomFileRequestProcessorService
     {
-        #region Constructors and Destructor
-
-        public UnloadDicomFileRequestProcessorService()
-        {
-            this.Name = "Unload Dicom files";
-            // Unloads run one at a time.
-            this.MaximumSimultaneousExecutingRequests = 1;
-        }
-
-        #endregion
-
-        #region Overrides
-
-        public override IRequestPrioritizer RequestPrioritizer
-        {
-            // Queue order comes from the unload prioritizer service.
-            get { return this.GetService<IUnloadDicomFileRequestPrioritizer>(); }
-        }
-
-        protected override IExecutable CreateExecutable()
-        {
-            return new UnloadDicomFile();
-        }
-
-        protected override void RegisterServices()
-        {
-            base.RegisterServiceInterface(typeof(IUnloadDicomFileRequestProcessorService));
-        }
-        #endregion
+        // The constructor and overrides are in UnloadDicomFileRequestProcessorService.2.cs.
     }
 
     #endregion
