@@ -8,7 +8,6 @@ using System.Windows.Shapes;
 using Meltavex.OrbitalMenuMessaging;
 using Meltavex.Pacs.OrbitalMenu.Helpers;
 using Meltavex.Pacs.OrbitalMenu.Models;
-using Meltavex.Pacs.WPFCommon.Drawing;
 
 namespace Meltavex.Pacs.OrbitalMenu.DrawElements
 {

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Meltavex.Pacs.OrbitalMenu.Controls;
 using Meltavex.Pacs.OrbitalMenu.DrawElements;
 
 namespace Meltavex.Pacs.OrbitalMenu.Views
