@@ -48,17 +48,17 @@ namespace Meltavex.Common.DicomData
 		{
 			// Lookups compare the stored text with the date written as yyyyMMdd. A value stored in
 			// a dotted form such as 2004.01.15 does not match 20040115.
-			return m_Element.BaseList.IndexOf( item.ToString( "yyyyMMdd" ) );
+			return m_Element.ValuesLocal.IndexOf( item.ToString( "yyyyMMdd" ) );
 		}
 
 		void IList<System.DateTime>.Insert( int index, System.DateTime item )
 		{
-			m_Element.BaseList.Insert( index, item.ToString( "yyyyMMdd" ) );
+			m_Element.ValuesLocal.Insert( index, item.ToString( "yyyyMMdd" ) );
 		}
 
 		void IList<System.DateTime>.RemoveAt( int index )
 		{
-			m_Element.BaseList.RemoveAt( index );
+			m_Element.ValuesLocal.RemoveAt( index );
 		}
 
 		System.DateTime IList<System.DateTime>.this[int index]
@@ -115,14 +115,14 @@ namespace Meltavex.Common.DicomData
 
 		bool ICollection<System.DateTime>.Contains( System.DateTime item )
 		{
-			return m_Element.BaseList.Contains( item.ToString( "yyyyMMdd" ) );
+			return m_Element.ValuesLocal.Contains( item.ToString( "yyyyMMdd" ) );
 		}
 
 		void ICollection<System.DateTime>.CopyTo( System.DateTime[] array, int arrayIndex )
 		{
 			// The enumerator covers a range given by arrayIndex and the array length. The copy
 			// always fills the array from position 0, not from arrayIndex.
-			IEnumerator e = m_Element.BaseList.GetEnumerator( arrayIndex, array.Length );
+			IEnumerator e = m_Element.ValuesLocal.GetEnumerator( arrayIndex, array.Length );
 			int i = -1;
 
 			while(e.MoveNext())
@@ -132,21 +132,21 @@ namespace Meltavex.Common.DicomData
 
 		int ICollection<System.DateTime>.Count
 		{
-			get { return m_Element.BaseList.Count; }
+			get { return m_Element.ValuesLocal.Count; }
 		}
 
 		bool ICollection<System.DateTime>.IsReadOnly
 		{
-			get { return m_Element.BaseList.IsReadOnly; }
+			get { return m_Element.ValuesLocal.IsReadOnly; }
 		}
 
 		bool ICollection<System.DateTime>.Remove( System.DateTime item )
 		{
 			// Only the first matching text is removed, so a duplicate date leaves any later copies
 			// in place.
-			if(m_Element.BaseList.Contains( item.ToString( "yyyyMMdd" ) ))
+			if(m_Element.ValuesLocal.Contains( item.ToString( "yyyyMMdd" ) ))
 			{
-				m_Element.BaseList.Remove( item.ToString( "yyyyMMdd" ) );
+				m_Element.ValuesLocal.Remove( item.ToString( "yyyyMMdd" ) );
 
 				return true;
 			}
@@ -167,19 +167,19 @@ namespace Meltavex.Common.DicomData
 		/// <summary> Index of the specified date </summary>
 		public int IndexOf( System.DateTime item )
 		{
-			return m_Element.BaseList.IndexOf( item.ToString( "yyyyMMdd" ) );
+			return m_Element.ValuesLocal.IndexOf( item.ToString( "yyyyMMdd" ) );
 		}
 
 		/// <summary> Inserts a date at the specified index </summary>
 		public void Insert( int index, System.DateTime item )
 		{
-			m_Element.BaseList.Insert( index, item.ToString( "yyyyMMdd" ) );
+			m_Element.ValuesLocal.Insert( index, item.ToString( "yyyyMMdd" ) );
 		}
 
 		/// <summary> Removes the date at the specified index </summary>
 		public void RemoveAt( int index )
 		{
-			m_Element.BaseList.RemoveAt( index );
+			m_Element.ValuesLocal.RemoveAt( index );
 		}
 
 		/// <summary> Date at the specified index </summary>
@@ -219,25 +219,25 @@ namespace Meltavex.Common.DicomData
 		/// <summary> Adds a date </summary>
 		public void Add( System.DateTime item )
 		{
-			m_Element.BaseList.Add( item.ToString( "yyyyMMdd" ) );
+			m_Element.ValuesLocal.Add( item.ToString( "yyyyMMdd" ) );
 		}
 
 		/// <summary> Removes all dates </summary>
 		public void Clear()
 		{
-			m_Element.BaseList.Clear();
+			m_Element.ValuesLocal.Clear();
 		}
 
 		/// <summary> Whether the specified date is present </summary>
 		public bool Contains( System.DateTime item )
 		{
-			return m_Element.BaseList.Contains( item.ToString( "yyyyMMdd" ) );
+			return m_Element.ValuesLocal.Contains( item.ToString( "yyyyMMdd" ) );
 		}
 
 		/// <summary> Copies the dates into the array </summary>
 		public void CopyTo( System.DateTime[] array, int arrayIndex )
 		{
-			IEnumerator e = m_Element.BaseList.GetEnumerator( arrayIndex, array.Length );
+			IEnumerator e = m_Element.ValuesLocal.GetEnumerator( arrayIndex, array.Length );
 			int i = -1;
 
 			while(e.MoveNext())
@@ -248,21 +248,21 @@ namespace Meltavex.Common.DicomData
 		/// <summary> Number of dates </summary>
 		public int Count
 		{
-			get { return m_Element.BaseList.Count; }
+			get { return m_Element.ValuesLocal.Count; }
 		}
 
 		/// <summary> Whether the list is read only </summary>
 		public bool IsReadOnly
 		{
-			get { return m_Element.BaseList.IsReadOnly; }
+			get { return m_Element.ValuesLocal.IsReadOnly; }
 		}
 
 		/// <summary> Removes the specified date </summary>
 		public bool Remove( System.DateTime item )
 		{
-			if(m_Element.BaseList.Contains( item.ToString( "yyyyMMdd" ) ))
+			if(m_Element.ValuesLocal.Contains( item.ToString( "yyyyMMdd" ) ))
 			{
-				m_Element.BaseList.Remove( item.ToString( "yyyyMMdd" ) );
+				m_Element.ValuesLocal.Remove( item.ToString( "yyyyMMdd" ) );
 
 				return true;
 			}

@@ -72,17 +72,17 @@ namespace Meltavex.Common.DicomData
 			// Values are written as "yyyyMMdd HH:mm:ss:ffffff", with a space and colons. For
 			// example, 2004-01-15 13:05:09.25 becomes "20040115 13:05:09:250000". Lookups only
 			// match text stored in that exact form.
-			return m_Element.BaseList.IndexOf( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
+			return m_Element.ValuesLocal.IndexOf( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
 		}
 
 		void IList<System.DateTime>.Insert( int index, System.DateTime item )
 		{
-			m_Element.BaseList.Insert( index, item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
+			m_Element.ValuesLocal.Insert( index, item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
 		}
 
 		void IList<System.DateTime>.RemoveAt( int index )
 		{
-			m_Element.BaseList.RemoveAt( index );
+			m_Element.ValuesLocal.RemoveAt( index );
 		}
 
 		System.DateTime IList<System.DateTime>.this[int index]
@@ -137,14 +137,14 @@ namespace Meltavex.Common.DicomData
 
 		bool ICollection<System.DateTime>.Contains( System.DateTime item )
 		{
-			return m_Element.BaseList.Contains( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
+			return m_Element.ValuesLocal.Contains( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
 		}
 
 		void ICollection<System.DateTime>.CopyTo( System.DateTime[] array, int arrayIndex )
 		{
 			// The array is filled from position 0. arrayIndex and the array length only choose the
 			// range of stored values that are read.
-			IEnumerator e = m_Element.BaseList.GetEnumerator( arrayIndex, array.Length );
+			IEnumerator e = m_Element.ValuesLocal.GetEnumerator( arrayIndex, array.Length );
 			int i = -1;
 
 			while(e.MoveNext())
@@ -154,20 +154,20 @@ namespace Meltavex.Common.DicomData
 
 		int ICollection<System.DateTime>.Count
 		{
-			get { return m_Element.BaseList.Count; }
+			get { return m_Element.ValuesLocal.Count; }
 		}
 
 		bool ICollection<System.DateTime>.IsReadOnly
 		{
-			get { return m_Element.BaseList.IsReadOnly; }
+			get { return m_Element.ValuesLocal.IsReadOnly; }
 		}
 
 		bool ICollection<System.DateTime>.Remove( System.DateTime item )
 		{
 			// Only the first occurrence of the formatted text is removed.
-			if(m_Element.BaseList.Contains( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) ))
+			if(m_Element.ValuesLocal.Contains( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) ))
 			{
-				m_Element.BaseList.Remove( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
+				m_Element.ValuesLocal.Remove( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
 
 				return true;
 			}
@@ -188,19 +188,19 @@ namespace Meltavex.Common.DicomData
 		/// <summary> Index of the specified date and time </summary>
 		public int IndexOf( System.DateTime item )
 		{
-			return m_Element.BaseList.IndexOf( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
+			return m_Element.ValuesLocal.IndexOf( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
 		}
 
 		/// <summary> Inserts a date and time at the specified index </summary>
 		public void Insert( int index, System.DateTime item )
 		{
-			m_Element.BaseList.Insert( index, item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
+			m_Element.ValuesLocal.Insert( index, item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
 		}
 
 		/// <summary> Removes the date and time at the specified index </summary>
 		public void RemoveAt( int index )
 		{
-			m_Element.BaseList.RemoveAt( index );
+			m_Element.ValuesLocal.RemoveAt( index );
 		}
 
 		/// <summary> Date and time at the specified index </summary>
@@ -240,25 +240,25 @@ namespace Meltavex.Common.DicomData
 		/// <summary> Adds a date and time </summary>
 		public void Add( System.DateTime item )
 		{
-			m_Element.BaseList.Add( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
+			m_Element.ValuesLocal.Add( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
 		}
 
 		/// <summary> Removes all values </summary>
 		public void Clear()
 		{
-			m_Element.BaseList.Clear();
+			m_Element.ValuesLocal.Clear();
 		}
 
 		/// <summary> Whether the specified date and time is present </summary>
 		public bool Contains( System.DateTime item )
 		{
-			return m_Element.BaseList.Contains( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
+			return m_Element.ValuesLocal.Contains( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
 		}
 
 		/// <summary> Copies the values into the array </summary>
 		public void CopyTo( System.DateTime[] array, int arrayIndex )
 		{
-			IEnumerator e = m_Element.BaseList.GetEnumerator( arrayIndex, array.Length );
+			IEnumerator e = m_Element.ValuesLocal.GetEnumerator( arrayIndex, array.Length );
 			int i = -1;
 
 			while(e.MoveNext())
@@ -269,21 +269,21 @@ namespace Meltavex.Common.DicomData
 		/// <summary> Number of values </summary>
 		public int Count
 		{
-			get { return m_Element.BaseList.Count; }
+			get { return m_Element.ValuesLocal.Count; }
 		}
 
 		/// <summary> Whether the list is read only </summary>
 		public bool IsReadOnly
 		{
-			get { return m_Element.BaseList.IsReadOnly; }
+			get { return m_Element.ValuesLocal.IsReadOnly; }
 		}
 
 		/// <summary> Removes the specified date and time </summary>
 		public bool Remove( System.DateTime item )
 		{
-			if(m_Element.BaseList.Contains( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) ))
+			if(m_Element.ValuesLocal.Contains( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) ))
 			{
-				m_Element.BaseList.Remove( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
+				m_Element.ValuesLocal.Remove( item.ToString( "yyyyMMdd HH:mm:ss:ffffff" ) );
 
 				return true;
 			}

@@ -53,5 +53,49 @@ namespace Meltavex.Common.DicomData
         /// A required element is missing.
         /// </summary>
         ErrorMissingRequiredElement,
+        /// <summary>
+        /// A required attribute is missing.
+        /// </summary>
+        MissingRequiredAttribute,
+        /// <summary>
+        /// The image data could not be read or converted.
+        /// </summary>
+        ImageIODataError,
+        /// <summary>
+        /// The image content (format, bit depth, photometric interpretation) is not supported.
+        /// </summary>
+        UnsupportedImageContent,
+        /// <summary>
+        /// A parameter asks for a feature that is not supported.
+        /// </summary>
+        UnsupportedParameterFeature,
+        /// <summary>
+        /// A parameter is invalid.
+        /// </summary>
+        InvalidParameter,
+        /// <summary>
+        /// The operation is not valid in the current state.
+        /// </summary>
+        InvalidOperation,
+        /// <summary>
+        /// The operation is not supported.
+        /// </summary>
+        NotSupported,
+        /// <summary>
+        /// The feature is not implemented yet.
+        /// </summary>
+        FeatureNotImplementedYet,
+        /// <summary>
+        /// The imaging operation is not implemented.
+        /// </summary>
+        ImagingNotImplemented,
+        /// <summary>
+        /// The data is not validly encoded for its transfer syntax.
+        /// </summary>
+        InvalidEncodingError,
+        /// <summary>
+        /// The data goes beyond what the implementation can handle.
+        /// </summary>
+        FunctionalityExceededError,
     }
 }

@@ -388,7 +388,7 @@ namespace Meltavex.Common.DicomData
 
             // Explicit VR headers are 8 bytes for most VRs and 12 bytes for OB, OW, SQ, UN, OF and
             // UT; implicit VR headers are always 8 bytes.
-            if (tsn.Vr == TransferSyntax.VrEncoding.Explicit) {
+            if (tsn.Vr == TransferSyntax.TVR.Explicit) {
                 retVal += NumberOfBytes_VR;
 
                 switch (elementVR) {
@@ -453,7 +453,7 @@ namespace Meltavex.Common.DicomData
             // Index 0 is read before Count is checked, so the character set must hold at least one
             // entry; when the first entry is the default character set, the encoder of the second
             // entry is used.
-            if (cs[0] == CharacterSet.SupportedCharacterSet.DefaultCharacter) {
+            if (cs[0] == CharacterSet.CharacterSets.Empty) {
                 if (cs.Count > 0) {
                     encoder = cs.GetEncoder(1);
                 } else {

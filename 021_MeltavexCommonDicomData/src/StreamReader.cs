@@ -907,7 +907,7 @@ namespace Meltavex.Common.DicomData
 				return prefaceSize;
 			}
 
-			if (_transfer_syntax.Vr == TransferSyntax.VM.Explicit)
+			if (_transfer_syntax.Vr == TransferSyntax.TVR.Explicit)
 			{
 				vr = new string(ReadChars(2));
 				prefaceSize += 2;

@@ -148,7 +148,7 @@ namespace Meltavex.Common.DicomData
                 // tag = 4 bytes
                 length += 4;
 
-                if (tsn.Vr == VRType.Explicit)
+                if (tsn.Vr == TransferSyntax.TVR.Explicit)
                 {
                     // explicit VR = 2 bytes
                     length += 2;
@@ -227,7 +227,7 @@ namespace Meltavex.Common.DicomData
                     Encoding encoding;
                     // This reads cs[0] before Count is checked, so the set must already hold at
                     // least one entry at this point.
-                    if (cs[0] == CharacterSet.CharSetString.ISO_IR_100)
+                    if (cs[0] == CharacterSet.CharacterSets.IsoIr100)
                     {
                         if(cs.Count > 0)
                             encoding = cs.GetEncoder(1);
@@ -562,7 +562,7 @@ namespace Meltavex.Common.DicomData
                     // string types
                     // JIS_X_0202 will report a code page of 50220 when it should be 932  fix it if necessary
                     Encoding encoding;
-                    if (cs[0] == CharacterSet.CharSetString.ISO_IR_100)
+                    if (cs[0] == CharacterSet.CharacterSets.IsoIr100)
                     {
                         if (cs.Count > 0)
                             encoding = cs.GetEncoder(1);
@@ -965,7 +965,7 @@ namespace Meltavex.Common.DicomData
             }
             else
             {
-                if (this.mTsn.Vr == VRType.Explicit)
+                if (this.mTsn.Vr == TransferSyntax.TVR.Explicit)
                 {
                     Write(vr.ToString());
                     switch (vr)
@@ -1006,9 +1006,9 @@ namespace Meltavex.Common.DicomData
 
         public void Write(short val)
         {
-            // Regular means the writer's native order is used as is. Otherwise bytes are swapped
+            // Little endian is the writer's native order and is written as is. Otherwise bytes are swapped
             // through HostToNetworkOrder, which gives big-endian on a little-endian host.
-            if (mTsn.Endian == EndianType.Regular)
+            if (mTsn.Endian == TransferSyntax.ByteOrder.LittleEndian)
             {
                 mCore.Write(val);
             }
@@ -1020,7 +1020,7 @@ namespace Meltavex.Common.DicomData
 
         public void Write(ushort val)
         {
-            if (mTsn.Endian == EndianType.Regular)
+            if (mTsn.Endian == TransferSyntax.ByteOrder.LittleEndian)
             {
                 mCore.Write(val);
             }
@@ -1032,7 +1032,7 @@ namespace Meltavex.Common.DicomData
 
         public void Write(uint val)
         {
-            if (mTsn.Endian == EndianType.Regular)
+            if (mTsn.Endian == TransferSyntax.ByteOrder.LittleEndian)
             {
                 mCore.Write(val);
             }
@@ -1044,7 +1044,7 @@ namespace Meltavex.Common.DicomData
 
         public void Write(int val)
         {
-            if (mTsn.Endian == EndianType.Regular)
+            if (mTsn.Endian == TransferSyntax.ByteOrder.LittleEndian)
             {
                 mCore.Write(val);
             }
@@ -1056,7 +1056,7 @@ namespace Meltavex.Common.DicomData
 
         public void Write(ulong val)
         {
-            if (mTsn.Endian == EndianType.Regular)
+            if (mTsn.Endian == TransferSyntax.ByteOrder.LittleEndian)
             {
                 mCore.Write(val);
             }
@@ -1068,7 +1068,7 @@ namespace Meltavex.Common.DicomData
 
         public void Write(long val)
         {
-            if (mTsn.Endian == EndianType.Regular)
+            if (mTsn.Endian == TransferSyntax.ByteOrder.LittleEndian)
             {
                 mCore.Write(val);
             }

@@ -1,28 +1,25 @@
 using System.Collections.Generic;
-using Meltavex.Instrumentation.Interfaces;
 
 namespace Meltavex.Common.DicomData
 {
     public sealed partial class VrDictionary : IVrDictionary
     {
-        private static Dictionary<Tags, Meltavex.Common.DicomData.VR> vrByTag;
-
         public bool Exists(uint tag)
         {
             // Casting to Tags never fails for a uint, so any tag number can be asked about;
             // unmapped numbers just return false.
-            return vrByTag.ContainsKey((Tags)tag);
+            return _dictionary.ContainsKey((Tags)tag);
         }
 
         public Meltavex.Common.DicomData.VR Vr(uint tag)
         {
             // Throws KeyNotFoundException for an unmapped tag; call Exists first.
-            return vrByTag[(Tags)tag];
+            return _dictionary[(Tags)tag];
         }
 
         public Meltavex.Common.DicomData.VR Vr(Tags tag)
         {
-            return vrByTag[tag];
+            return _dictionary[tag];
         }
     }
 }

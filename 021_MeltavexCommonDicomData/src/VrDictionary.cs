@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 
-using Meltavex.ComponentModel.ExtensionMethods;
-using Meltavex.Instrumentation.Interfaces;
 
 namespace Meltavex.Common.DicomData
 {

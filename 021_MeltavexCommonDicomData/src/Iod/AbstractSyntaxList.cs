@@ -66,47 +66,47 @@ namespace Meltavex.Common.DicomData.Iod
         {
             // Lookups compare by the UID string, so two AbstractSyntax objects with the same
             // AsString are treated as equal.
-            return _element.TsList.IndexOf(item.AsString);
+            return _element.ValuesLocal.IndexOf(item.AsString);
         }
 
         void IList<AbstractSyntax>.Insert(int index, AbstractSyntax item)
         {
-            _element.TsList.Insert(index, item.AsString);
+            _element.ValuesLocal.Insert(index, item.AsString);
         }
 
         void IList<AbstractSyntax>.RemoveAt(int index)
         {
-            _element.TsList.RemoveAt(index);
+            _element.ValuesLocal.RemoveAt(index);
         }
 
         AbstractSyntax IList<AbstractSyntax>.this[int index]
         {
-            get { return WellKnownASNs.GetOrCreatePrivateASN(_element.TsList[index].ToString()); }
-            set { _element.TsList[index] = value.AsString; }
+            get { return WellKnownASNs.GetOrCreatePrivateASN(_element.ValuesLocal[index].ToString()); }
+            set { _element.ValuesLocal[index] = value.AsString; }
         }
         #endregion
 
         #region ICollection
         void ICollection<AbstractSyntax>.Add(AbstractSyntax item)
         {
-            _element.TsList.Add(item.AsString);
+            _element.ValuesLocal.Add(item.AsString);
         }
 
         void ICollection<AbstractSyntax>.Clear()
         {
-            _element.TsList.Clear();
+            _element.ValuesLocal.Clear();
         }
 
         bool ICollection<AbstractSyntax>.Contains(AbstractSyntax item)
         {
-            return _element.TsList.Contains(item.AsString);
+            return _element.ValuesLocal.Contains(item.AsString);
         }
 
         void ICollection<AbstractSyntax>.CopyTo(AbstractSyntax[] array, int arrayIndex)
         {
             // The enumerator is bounded by arrayIndex and array.Length, and writing starts at
             // array[0].
-            IEnumerator en = _element.TsList.GetEnumerator(arrayIndex, array.Length);
+            IEnumerator en = _element.ValuesLocal.GetEnumerator(arrayIndex, array.Length);
             int i = -1;
             while (en.MoveNext())
                 array[++i] = WellKnownASNs.GetOrCreatePrivateASN(en.Current.ToString());
@@ -114,20 +114,20 @@ namespace Meltavex.Common.DicomData.Iod
 
         int ICollection<AbstractSyntax>.Count
         {
-            get { return _element.TsList.Count; }
+            get { return _element.ValuesLocal.Count; }
         }
 
         bool ICollection<AbstractSyntax>.IsReadOnly
         {
-            get { return _element.TsList.IsReadOnly; }
+            get { return _element.ValuesLocal.IsReadOnly; }
         }
 
         bool ICollection<AbstractSyntax>.Remove(AbstractSyntax item)
         {
             // Contains is checked first so the return value reports whether anything was removed.
-            if (_element.TsList.Contains(item.AsString))
+            if (_element.ValuesLocal.Contains(item.AsString))
             {
-                _element.TsList.Remove(item.AsString);
+                _element.ValuesLocal.Remove(item.AsString);
                 return true;
             }
             return false;
@@ -153,45 +153,45 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         public int IndexOf(AbstractSyntax item)
         {
-            return _element.TsList.IndexOf(item.AsString);
+            return _element.ValuesLocal.IndexOf(item.AsString);
         }
 
         public void Insert(int index, AbstractSyntax item)
         {
-            _element.TsList.Insert(index, item.AsString);
+            _element.ValuesLocal.Insert(index, item.AsString);
         }
 
         public void RemoveAt(int index)
         {
-            _element.TsList.RemoveAt(index);
+            _element.ValuesLocal.RemoveAt(index);
         }
 
         public AbstractSyntax this[int index]
         {
-            get { return WellKnownASNs.GetOrCreatePrivateASN(_element.TsList[index].ToString()); }
-            set { _element.TsList[index] = value.AsString; }
+            get { return WellKnownASNs.GetOrCreatePrivateASN(_element.ValuesLocal[index].ToString()); }
+            set { _element.ValuesLocal[index] = value.AsString; }
         }
         #endregion
 
         #region ICollection shortcuts
         public void Add(AbstractSyntax item)
         {
-            _element.TsList.Add(item.AsString);
+            _element.ValuesLocal.Add(item.AsString);
         }
 
         public void Clear()
         {
-            _element.TsList.Clear();
+            _element.ValuesLocal.Clear();
         }
 
         public bool Contains(AbstractSyntax item)
         {
-            return _element.TsList.Contains(item.AsString);
+            return _element.ValuesLocal.Contains(item.AsString);
         }
 
         public void CopyTo(AbstractSyntax[] array, int arrayIndex)
         {
-            IEnumerator en = _element.TsList.GetEnumerator(arrayIndex, array.Length);
+            IEnumerator en = _element.ValuesLocal.GetEnumerator(arrayIndex, array.Length);
             int i = -1;
             while (en.MoveNext())
                 array[++i] = WellKnownASNs.GetOrCreatePrivateASN(en.Current.ToString());
@@ -199,19 +199,19 @@ namespace Meltavex.Common.DicomData.Iod
 
         public int Count
         {
-            get { return _element.TsList.Count; }
+            get { return _element.ValuesLocal.Count; }
         }
 
         public bool IsReadOnly
         {
-            get { return _element.TsList.IsReadOnly; }
+            get { return _element.ValuesLocal.IsReadOnly; }
         }
 
         public bool Remove(AbstractSyntax item)
         {
-            if (_element.TsList.Contains(item.AsString))
+            if (_element.ValuesLocal.Contains(item.AsString))
             {
-                _element.TsList.Remove(item.AsString);
+                _element.ValuesLocal.Remove(item.AsString);
                 return true;
             }
             return false;

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Meltavex.Instrumentation.Interfaces;
 
 namespace Meltavex.Common.DicomData.Iod 
 {

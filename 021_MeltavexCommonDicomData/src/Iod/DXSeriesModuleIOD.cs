@@ -1,5 +1,4 @@
 using System;
-using Meltavex.Instrumentation.Interfaces;
 
 namespace Meltavex.Common.DicomData.Iod
 {    

@@ -63,17 +63,17 @@ namespace Meltavex.Common.DicomData.Iod
 		{
 			// Lookup compares strings, so a value only matches if its current-culture ToString
 			// form equals the stored text; "1.50" stored will not match 1.5m.
-			return ed.ElementList.IndexOf(item.ToString());
+			return ed.ValuesLocal.IndexOf(item.ToString());
 		}
 
 		void IList<decimal>.Insert(int index, decimal item)
 		{
-			ed.ElementList.Insert(index, item.ToString());
+			ed.ValuesLocal.Insert(index, item.ToString());
 		}
 
 		void IList<decimal>.RemoveAt(int index)
 		{
-			ed.ElementList.RemoveAt(index);
+			ed.ValuesLocal.RemoveAt(index);
 		}
 
 		decimal IList<decimal>.this[int index]
@@ -109,7 +109,7 @@ namespace Meltavex.Common.DicomData.Iod
 
 		bool ICollection<decimal>.Contains(decimal item)
 		{
-			return ed.ElementList.Contains(item.ToString());
+			return ed.ValuesLocal.Contains(item.ToString());
 		}
 
 		void ICollection<decimal>.CopyTo(decimal[] array, int arrayIndex)
@@ -126,21 +126,21 @@ namespace Meltavex.Common.DicomData.Iod
 
 		int ICollection<decimal>.Count
 		{
-			get { return ed.ElementList.Count; }
+			get { return ed.ValuesLocal.Count; }
 		}
 
 		bool ICollection<decimal>.IsReadOnly
 		{
-			get { return ed.ElementList.IsReadOnly; }
+			get { return ed.ValuesLocal.IsReadOnly; }
 		}
 
 		bool ICollection<decimal>.Remove(decimal item)
 		{
 			// The value is formatted twice, once for the lookup and once for the removal; both
 			// must produce the same string for the removal to hit.
-			if (ed.ElementList.Contains(item.ToString()))
+			if (ed.ValuesLocal.Contains(item.ToString()))
 			{
-				ed.ElementList.Remove(item.ToString());
+				ed.ValuesLocal.Remove(item.ToString());
 				return true;
 			}
 			return false;
@@ -177,7 +177,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <returns>the index of the first occurrence of the value, or -1 if the value is not found</returns>
 		public int IndexOf(decimal item)
 		{
-			return ed.ElementList.IndexOf(item.ToString());
+			return ed.ValuesLocal.IndexOf(item.ToString());
 		}
 
 		/// <summary>
@@ -189,7 +189,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <param name="item">the new value</param>
 		public void Insert(int index, decimal item)
 		{
-			ed.ElementList.Insert(index, item.ToString());
+			ed.ValuesLocal.Insert(index, item.ToString());
 		}
 
 		/// <summary>
@@ -248,7 +248,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// was found</returns>
 		public bool Contains(decimal item)
 		{
-			return ed.ElementList.Contains(item.ToString());
+			return ed.ValuesLocal.Contains(item.ToString());
 		}
 
 		/// <summary>
@@ -262,7 +262,7 @@ namespace Meltavex.Common.DicomData.Iod
 		{
 			// Here arrayIndex and array.Length are handed to the element-list enumerator, yet
 			// writing still starts at array slot zero.
-			IEnumerator it = ed.ElementList.GetEnumerator(arrayIndex, array.Length);
+			IEnumerator it = ed.ValuesLocal.GetEnumerator(arrayIndex, array.Length);
 			int i = -1;
 			while (it.MoveNext())
 			{
@@ -275,7 +275,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// </summary>
 		public int Count
 		{
-			get { return ed.ElementList.Count; }
+			get { return ed.ValuesLocal.Count; }
 		}
 
 		/// <summary>
@@ -284,7 +284,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// </summary>
 		public bool IsReadOnly
 		{
-			get { return ed.ElementList.IsReadOnly; }
+			get { return ed.ValuesLocal.IsReadOnly; }
 		}
 
 		/// <summary>
@@ -295,9 +295,9 @@ namespace Meltavex.Common.DicomData.Iod
 		/// was found</returns>
 		public bool Remove(decimal item)
 		{
-			if (ed.ElementList.Contains(item.ToString()))
+			if (ed.ValuesLocal.Contains(item.ToString()))
 			{
-				ed.ElementList.Remove(item.ToString());
+				ed.ValuesLocal.Remove(item.ToString());
 				return true;
 			}
 			return false;

@@ -156,7 +156,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// 
 		/// Type: 1
 		/// </summary>
-		public Meltavex.Common.DicomData.Iod.Uid UID
+		public Meltavex.Common.DicomData.Uid UID
 		{
 			get
 			{

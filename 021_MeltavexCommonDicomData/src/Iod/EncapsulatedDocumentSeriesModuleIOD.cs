@@ -1,6 +1,5 @@
 using Meltavex.Common.DicomData.Iod;
 using System;
-using Meltavex.Instrumentation.Interfaces;
 
 namespace Meltavex.Common.DicomData.Iod
 {

@@ -1,5 +1,4 @@
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Common.DicomData.IOD;
 
 namespace Meltavex.Common.DicomData.Iod
 {

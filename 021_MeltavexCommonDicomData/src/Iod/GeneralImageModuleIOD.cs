@@ -1,6 +1,5 @@
 using System;
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Common.DicomData.IOD;
 
 namespace Meltavex.Common.DicomData.Iod
 {

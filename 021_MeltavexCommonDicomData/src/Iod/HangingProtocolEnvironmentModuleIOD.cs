@@ -1,5 +1,4 @@
 using System;
-using Meltavex.Common.DicomData.Query;
 
 namespace Meltavex.Common.DicomData.Iod
 {

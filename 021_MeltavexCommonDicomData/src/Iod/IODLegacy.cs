@@ -706,7 +706,7 @@ namespace Meltavex.Common.DicomData.Iod
             if (this.elist.Exists(tag))
             {
                 // The array comes from the element; a missing tag gives null, not an empty list.
-                return this.elist.Get(tag).GetArray();
+                return this.elist.Get(tag).ValuesLocal;
             }
             return null;
         }

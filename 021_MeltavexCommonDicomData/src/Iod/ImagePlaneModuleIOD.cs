@@ -197,7 +197,7 @@ namespace Meltavex.Common.DicomData.Iod
 				// values exist.
 				if (e.VM == 0)
 					return 0;
-				Object IPP = e.GetValueList()[0];
+				Object IPP = e.ValuesLocal[0];
 				// Parsing uses the invariant culture so a "." decimal point in the DS text is read
 				// the same on every machine.
 				return Decimal.Parse(IPP.ToString(), 
@@ -224,7 +224,7 @@ namespace Meltavex.Common.DicomData.Iod
 			{
 				if (e.VM < 2)
 					return 0;
-				Object IPP = e.GetValueList()[1];
+				Object IPP = e.ValuesLocal[1];
 				return Decimal.Parse(IPP.ToString(), 
 					System.Globalization.NumberStyles.Any, 
 					System.Globalization.NumberFormatInfo.InvariantInfo); 
@@ -249,7 +249,7 @@ namespace Meltavex.Common.DicomData.Iod
 			{
 				if (e.VM < 3)
 					return 0;
-				Object IPP = e.GetValueList()[2];
+				Object IPP = e.ValuesLocal[2];
 				return Decimal.Parse(IPP.ToString(), 
 					System.Globalization.NumberStyles.Any, 
 					System.Globalization.NumberFormatInfo.InvariantInfo); 

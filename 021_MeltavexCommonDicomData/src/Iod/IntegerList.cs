@@ -42,30 +42,30 @@ namespace Meltavex.Common.DicomData.Iod
       // throws OverflowException for items below 0 or above 65535 instead of answering -1.
       if (ei.VR == VRType.US || ei.VR == VRType.SL)
       {
-        return ei.GetValueList().IndexOf(Convert.ToUInt16(item));
+        return ei.ValuesLocal.IndexOf(Convert.ToUInt16(item));
       }
       else if (ei.VR == VRType.SS)
       {
-        return ei.GetValueList().IndexOf(Convert.ToInt16(item));
+        return ei.ValuesLocal.IndexOf(Convert.ToInt16(item));
       }
       // IS values are held as strings, so the search is by text: "7" is found for 7, but a stored
       // "007" or " 7" is not.
-      return ei.GetValueList().IndexOf(item.ToString());
+      return ei.ValuesLocal.IndexOf(item.ToString());
     }
 
     void IList<int>.Insert(int index, int item)
     {
       if (ei.VR == VRType.US || ei.VR == VRType.SL)
       {
-        ei.GetValueList().Insert(index, Convert.ToUInt16(item));
+        ei.ValuesLocal.Insert(index, Convert.ToUInt16(item));
       }
       else if (ei.VR == VRType.SS)
       {
-        ei.GetValueList().Insert(index, Convert.ToInt16(item));
+        ei.ValuesLocal.Insert(index, Convert.ToInt16(item));
       }
       else
       {
-        ei.GetValueList().Insert(index, item.ToString());
+        ei.ValuesLocal.Insert(index, item.ToString());
       }
     }
 
@@ -142,13 +142,13 @@ namespace Meltavex.Common.DicomData.Iod
     {
       if (ei.VR == VRType.US || ei.VR == VRType.SL)
       {
-        return ei.GetValueList().Contains(Convert.ToUInt16(item));
+        return ei.ValuesLocal.Contains(Convert.ToUInt16(item));
       }
       else if (ei.VR == VRType.SS)
       {
-        return ei.GetValueList().Contains(Convert.ToInt16(item));
+        return ei.ValuesLocal.Contains(Convert.ToInt16(item));
       }
-      return ei.GetValueList().Contains(item.ToString());
+      return ei.ValuesLocal.Contains(item.ToString());
     }
 
     void ICollection<int>.CopyTo(int[] array, int arrayIndex)
@@ -181,13 +181,13 @@ namespace Meltavex.Common.DicomData.Iod
 
     int ICollection<int>.Count
     {
-      get { return ei.GetValueList().Count; }
+      get { return ei.ValuesLocal.Count; }
     }
 
     bool ICollection<int>.IsReadOnly
     {
       // Reports the read-only state of the element's value list, not of this wrapper.
-      get { return ei.GetValueList().IsReadOnly; }
+      get { return ei.ValuesLocal.IsReadOnly; }
     }
 
     bool ICollection<int>.Remove(int item)
@@ -196,27 +196,27 @@ namespace Meltavex.Common.DicomData.Iod
       {
         // The Contains check comes first so the return value can say whether anything was removed;
         // only the first matching value is taken out.
-        if (ei.GetValueList().Contains(Convert.ToUInt16(item)))
+        if (ei.ValuesLocal.Contains(Convert.ToUInt16(item)))
         {
-          ei.GetValueList().Remove(Convert.ToUInt16(item));
+          ei.ValuesLocal.Remove(Convert.ToUInt16(item));
           return true;
         }
         return false;
       }
       if (ei.VR == VRType.SS)
       {
-        if (ei.GetValueList().Contains(Convert.ToInt16(item)))
+        if (ei.ValuesLocal.Contains(Convert.ToInt16(item)))
         {
-          ei.GetValueList().Remove(Convert.ToInt16(item));
+          ei.ValuesLocal.Remove(Convert.ToInt16(item));
           return true;
         }
         return false;
       }
       
       // IS values are compared as text, so a stored "+5" is not removed for 5.
-      if (ei.GetValueList().Contains(item.ToString()))
+      if (ei.ValuesLocal.Contains(item.ToString()))
       {
-        ei.GetValueList().Remove(item.ToString());
+        ei.ValuesLocal.Remove(item.ToString());
         return true;
       }
       return false;
@@ -256,28 +256,28 @@ namespace Meltavex.Common.DicomData.Iod
     {
       if (ei.VR == VRType.US || ei.VR == VRType.SL)
       {
-        return ei.GetValueList().IndexOf(Convert.ToUInt16(item));
+        return ei.ValuesLocal.IndexOf(Convert.ToUInt16(item));
       }
       if (ei.VR == VRType.SS)
       {
-        return ei.GetValueList().IndexOf(Convert.ToInt16(item));
+        return ei.ValuesLocal.IndexOf(Convert.ToInt16(item));
       }
-      return ei.GetValueList().IndexOf(item.ToString());
+      return ei.ValuesLocal.IndexOf(item.ToString());
     }
 
     public void Insert(int index, int item)
     {
       if (ei.VR == VRType.US || ei.VR == VRType.SL)
       {
-        ei.GetValueList().Insert(index, Convert.ToUInt16(item));
+        ei.ValuesLocal.Insert(index, Convert.ToUInt16(item));
       }
       else if (ei.VR == VRType.SS)
       {
-        ei.GetValueList().Insert(index, Convert.ToInt16(item));
+        ei.ValuesLocal.Insert(index, Convert.ToInt16(item));
       }
       else
       {
-        ei.GetValueList().Insert(index, item.ToString());
+        ei.ValuesLocal.Insert(index, item.ToString());
       }
     }
 
@@ -351,13 +351,13 @@ namespace Meltavex.Common.DicomData.Iod
     {
       if (ei.VR == VRType.US || ei.VR == VRType.SL)
       {
-        return ei.GetValueList().Contains(Convert.ToUInt16(item));
+        return ei.ValuesLocal.Contains(Convert.ToUInt16(item));
       }
       else if (ei.VR == VRType.SS)
       {
-        return ei.GetValueList().Contains(Convert.ToInt16(item));
+        return ei.ValuesLocal.Contains(Convert.ToInt16(item));
       }
-      return ei.GetValueList().Contains(item.ToString());
+      return ei.ValuesLocal.Contains(item.ToString());
     }
 
     public void CopyTo(int[] array, int arrayIndex)
@@ -387,38 +387,38 @@ namespace Meltavex.Common.DicomData.Iod
 
     public int Count
     {
-      get { return ei.GetValueList().Count; }
+      get { return ei.ValuesLocal.Count; }
     }
 
     public bool IsReadOnly
     {
-      get { return ei.GetValueList().IsReadOnly; }
+      get { return ei.ValuesLocal.IsReadOnly; }
     }
 
     public bool Remove(int item)
     {
       if (ei.VR == VRType.US || ei.VR == VRType.SL)
       {
-        if (ei.GetValueList().Contains(Convert.ToUInt16(item)))
+        if (ei.ValuesLocal.Contains(Convert.ToUInt16(item)))
         {
-          ei.GetValueList().Remove(Convert.ToUInt16(item));
+          ei.ValuesLocal.Remove(Convert.ToUInt16(item));
           return true;
         }
         return false;
       }
       if (ei.VR == VRType.SS)
       {
-        if (ei.GetValueList().Contains(Convert.ToInt16(item)))
+        if (ei.ValuesLocal.Contains(Convert.ToInt16(item)))
         {
-          ei.GetValueList().Remove(Convert.ToInt16(item));
+          ei.ValuesLocal.Remove(Convert.ToInt16(item));
           return true;
         }
         return false;
       }
 
-      if (ei.GetValueList().Contains(item.ToString()))
+      if (ei.ValuesLocal.Contains(item.ToString()))
       {
-        ei.GetValueList().Remove(item.ToString());
+        ei.ValuesLocal.Remove(item.ToString());
         return true;
       }
       return false;

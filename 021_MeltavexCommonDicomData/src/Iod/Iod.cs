@@ -1139,7 +1139,7 @@ namespace Meltavex.Common.DicomData.Iod
 				}
 				else
 				{
-					string s = this.baseElement.GetValues()[0].ToString();
+					string s = this.baseElement.ValuesLocal[0].ToString();
 					if (s.Length > 0)
 					{
 						// Values are read back as text and parsed with the invariant culture, so
@@ -1189,7 +1189,7 @@ namespace Meltavex.Common.DicomData.Iod
 				}
 				else
 				{
-					string s = this.baseElement.GetValues()[1].ToString();
+					string s = this.baseElement.ValuesLocal[1].ToString();
 					if (s.Length > 0)
 					{
 						return int.Parse(s, NumberStyles.Any, NumberFormatInfo.InvariantInfo);
@@ -1955,7 +1955,7 @@ namespace Meltavex.Common.DicomData.Iod
 		{
 			// The explicit interface members forward to the same element values as the public
 			// members, so both views always agree.
-			return baseElement.GetValues().IndexOf(item);
+			return baseElement.ValuesLocal.IndexOf(item);
 		}
 		
 		/// <summary>
@@ -1965,7 +1965,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <param name="item">The item to add to the list.</param>
 		void IList<float>.Insert(int index, float item)
 		{
-			baseElement.GetValues().Insert(index, item);
+			baseElement.ValuesLocal.Insert(index, item);
 		}
 		
 		/// <summary>
@@ -1974,7 +1974,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <param name="index">The 0-based position in the list.</param>
 		void IList<float>.RemoveAt(int index)
 		{
-			baseElement.GetValues().RemoveAt(index);
+			baseElement.ValuesLocal.RemoveAt(index);
 		}
 		
 		/// <summary>
@@ -1984,11 +1984,11 @@ namespace Meltavex.Common.DicomData.Iod
 		{
 			get
 			{
-				return (float) baseElement.GetValues()[index];
+				return (float) baseElement.ValuesLocal[index];
 			}
 			set
 			{
-				baseElement.GetValues()[index] = value;
+				baseElement.ValuesLocal[index] = value;
 			}
 		}
 		
@@ -1998,7 +1998,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <param name="item">The item to add to the list.</param>
 		void ICollection<float>.Add(float item)
 		{
-			baseElement.GetValues().Add(item);
+			baseElement.ValuesLocal.Add(item);
 		}
 		
 		/// <summary>
@@ -2006,7 +2006,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// </summary>
 		void ICollection<float>.Clear()
 		{
-			baseElement.GetValues().Clear();
+			baseElement.ValuesLocal.Clear();
 		}
 		
 		/// <summary>
@@ -2016,7 +2016,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <returns>True if the item is in the list, false that the item is not in the list.</returns>
 		bool ICollection<float>.Contains(float item)
 		{
-			return baseElement.GetValues().Contains(item);
+			return baseElement.ValuesLocal.Contains(item);
 		}
 		
 		/// <summary>
@@ -2026,7 +2026,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <param name="arrayIndex">The index of the array to begin copying to.</param>
 		void ICollection<float>.CopyTo(float[] array, int arrayIndex)
 		{
-			baseElement.GetValues().CopyTo(array, arrayIndex);
+			baseElement.ValuesLocal.CopyTo(array, arrayIndex);
 		}
 		
 		/// <summary>
@@ -2036,7 +2036,7 @@ namespace Meltavex.Common.DicomData.Iod
 		{
 			get
 			{
-				return baseElement.GetValues().Count;
+				return baseElement.ValuesLocal.Count;
 			}
 		}
 		
@@ -2047,7 +2047,7 @@ namespace Meltavex.Common.DicomData.Iod
 		{
 			get
 			{
-				return baseElement.GetValues().IsReadOnly;
+				return baseElement.ValuesLocal.IsReadOnly;
 			}
 		}
 		
@@ -2060,9 +2060,9 @@ namespace Meltavex.Common.DicomData.Iod
 		{
 			// Contains is checked first so the method can report whether anything was removed,
 			// since the result of the underlying Remove is not used.
-			if (baseElement.GetValues().Contains(item))
+			if (baseElement.ValuesLocal.Contains(item))
 			{
-				baseElement.GetValues().Remove(item);
+				baseElement.ValuesLocal.Remove(item);
 				return true;
 			}
 			return false;
@@ -2092,7 +2092,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <returns>The index in the list of the specified item.  Returns -1 if not found.</returns>
 		public int IndexOf(float item)
 		{
-			return baseElement.GetValues().IndexOf(item);
+			return baseElement.ValuesLocal.IndexOf(item);
 		}
 		
 		/// <summary>
@@ -2102,7 +2102,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <param name="item">The item to add to the list.</param>
 		public void Insert(int index, float item)
 		{
-			baseElement.GetValues().Insert(index, item);
+			baseElement.ValuesLocal.Insert(index, item);
 		}
 		
 		/// <summary>
@@ -2111,7 +2111,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <param name="index">The 0-based position in the list.</param>
 		public void RemoveAt(int index)
 		{
-			baseElement.GetValues().RemoveAt(index);
+			baseElement.ValuesLocal.RemoveAt(index);
 		}
 		
 		/// <summary>
@@ -2121,11 +2121,11 @@ namespace Meltavex.Common.DicomData.Iod
 		{
 			get
 			{
-				return (float) baseElement.GetValues()[index];
+				return (float) baseElement.ValuesLocal[index];
 			}
 			set
 			{
-				baseElement.GetValues()[index] = value;
+				baseElement.ValuesLocal[index] = value;
 			}
 		}
 		
@@ -2135,7 +2135,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <param name="item">The item to add to the list.</param>
 		public void Add(float item)
 		{
-			baseElement.GetValues().Add(item);
+			baseElement.ValuesLocal.Add(item);
 		}
 		
 		/// <summary>
@@ -2143,7 +2143,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// </summary>
 		public void Clear()
 		{
-			baseElement.GetValues().Clear();
+			baseElement.ValuesLocal.Clear();
 		}
 		
 		/// <summary>
@@ -2153,7 +2153,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <returns>True if the item is in the list, false that the item is not in the list.</returns>
 		public bool Contains(float item)
 		{
-			return baseElement.GetValues().Contains(item);
+			return baseElement.ValuesLocal.Contains(item);
 		}
 		
 		/// <summary>
@@ -2163,7 +2163,7 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <param name="arrayIndex">The index of the array to begin copying to.</param>
 		public void CopyTo(float[] array, int arrayIndex)
 		{
-			baseElement.GetValues().CopyTo(array, arrayIndex);
+			baseElement.ValuesLocal.CopyTo(array, arrayIndex);
 		}
 		
 		/// <summary>
@@ -2173,7 +2173,7 @@ namespace Meltavex.Common.DicomData.Iod
 		{
 			get
 			{
-				return baseElement.GetValues().Count;
+				return baseElement.ValuesLocal.Count;
 			}
 		}
 		
@@ -2184,7 +2184,7 @@ namespace Meltavex.Common.DicomData.Iod
 		{
 			get
 			{
-				return baseElement.GetValues().IsReadOnly;
+				return baseElement.ValuesLocal.IsReadOnly;
 			}
 		}
 		
@@ -2195,9 +2195,9 @@ namespace Meltavex.Common.DicomData.Iod
 		/// <returns>True if removal succeeds, false if the item is not in the list.</returns>
 		public bool Remove(float item)
 		{
-			if (baseElement.GetValues().Contains(item))
+			if (baseElement.ValuesLocal.Contains(item))
 			{
-				baseElement.GetValues().Remove(item);
+				baseElement.ValuesLocal.Remove(item);
 				return true;
 			}
 			return false;

@@ -34,45 +34,45 @@ namespace Meltavex.Common.DicomData.Iod
         {
             // Values are stored as UInt32, so a long outside 0..4294967295, a negative one
             // included, makes Convert.ToUInt32 throw OverflowException.
-            return _element.ValueCollection.IndexOf((UInt32)Convert.ToUInt32(item));
+            return _element.ValuesLocal.IndexOf((UInt32)Convert.ToUInt32(item));
         }
 
         void IList<long>.Insert(int index, long item)
         {
-            _element.ValueCollection.Insert(index, Convert.ToUInt32(item));
+            _element.ValuesLocal.Insert(index, Convert.ToUInt32(item));
         }
 
         void IList<long>.RemoveAt(int index)
         {
-            _element.ValueCollection.RemoveAt(index);
+            _element.ValuesLocal.RemoveAt(index);
         }
 
         long IList<long>.this[int index]
         {
             get
             {
-                return Convert.ToInt64(_element.ValueCollection[index]);
+                return Convert.ToInt64(_element.ValuesLocal[index]);
             }
             set
             {
-                _element.ValueCollection[index] = Convert.ToUInt32(value);
+                _element.ValuesLocal[index] = Convert.ToUInt32(value);
             }
         }
 
         void ICollection<long>.Add(long item)
         {
-            _element.ValueCollection.Add(Convert.ToUInt32(item));
+            _element.ValuesLocal.Add(Convert.ToUInt32(item));
         }
 
         void ICollection<long>.Clear()
         {
-            _element.ValueCollection.Clear();
+            _element.ValuesLocal.Clear();
         }
 
         bool ICollection<long>.Contains(long item)
         {
             uint i = Convert.ToUInt32(item);
-            return _element.ValueCollection.Contains(i);
+            return _element.ValuesLocal.Contains(i);
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Meltavex.Common.DicomData.Iod
         {
             int i = -1;
 
-            IEnumerator ie = _element.ValueCollection.GetEnumerator(arrayIndex, array.Length);
+            IEnumerator ie = _element.ValuesLocal.GetEnumerator(arrayIndex, array.Length);
             while(ie.MoveNext())
             {
                 uint u = (uint)ie.Current;
@@ -94,13 +94,13 @@ namespace Meltavex.Common.DicomData.Iod
 
         int ICollection<long>.Count
         {
-            get { return _element.ValueCollection.Count; }
+            get { return _element.ValuesLocal.Count; }
         }
 
 
         bool ICollection<long>.IsReadOnly
         {
-            get { return _element.ValueCollection.IsReadOnly; }
+            get { return _element.ValuesLocal.IsReadOnly; }
         }
 
         /// <summary>
@@ -110,9 +110,9 @@ namespace Meltavex.Common.DicomData.Iod
         bool ICollection<long>.Remove(long item)
         {
             uint i = Convert.ToUInt32(item);
-            if (_element.ValueCollection.Contains(i))
+            if (_element.ValuesLocal.Contains(i))
             {
-                _element.ValueCollection.Remove(i);
+                _element.ValuesLocal.Remove(i);
                 return true;
             }
 
@@ -135,52 +135,52 @@ namespace Meltavex.Common.DicomData.Iod
 
         public int IndexOf(long item)
         {
-            return _element.ValueCollection.IndexOf((UInt32)Convert.ToUInt32(item));
+            return _element.ValuesLocal.IndexOf((UInt32)Convert.ToUInt32(item));
         }
 
         public void Insert(int index, long item)
         {
-            _element.ValueCollection.Insert(index, Convert.ToUInt32(item));
+            _element.ValuesLocal.Insert(index, Convert.ToUInt32(item));
         }
 
         public void RemoveAt(int index)
         {
-            _element.ValueCollection.RemoveAt(index);
+            _element.ValuesLocal.RemoveAt(index);
         }
 
         public long this[int index]
         {
             get
             {
-                return Convert.ToInt64(_element.ValueCollection[index]);
+                return Convert.ToInt64(_element.ValuesLocal[index]);
             }
             set
             {
-                _element.ValueCollection[index] = Convert.ToUInt32(value);
+                _element.ValuesLocal[index] = Convert.ToUInt32(value);
             }
         }
 
         public void Add(long item)
         {
-            _element.ValueCollection.Add(Convert.ToUInt32(item));
+            _element.ValuesLocal.Add(Convert.ToUInt32(item));
         }
 
         public void Clear()
         {
-            _element.ValueCollection.Clear();
+            _element.ValuesLocal.Clear();
         }
 
         public bool Contains(long item)
         {
             uint i = Convert.ToUInt32(item);
-            return _element.ValueCollection.Contains(i);
+            return _element.ValuesLocal.Contains(i);
         }
 
         public void CopyTo(long[] array, int arrayIndex)
         {
             int i = -1;
 
-            IEnumerator ie = _element.ValueCollection.GetEnumerator(arrayIndex, array.Length);
+            IEnumerator ie = _element.ValuesLocal.GetEnumerator(arrayIndex, array.Length);
             while(ie.MoveNext())
             {
                 uint u = (uint)ie.Current;
@@ -190,21 +190,21 @@ namespace Meltavex.Common.DicomData.Iod
 
         public int Count
         {
-            get { return _element.ValueCollection.Count; }
+            get { return _element.ValuesLocal.Count; }
         }
 
 
         public bool IsReadOnly
         {
-            get { return _element.ValueCollection.IsReadOnly; }
+            get { return _element.ValuesLocal.IsReadOnly; }
         }
 
         public bool Remove(long item)
         {
             uint i = Convert.ToUInt32(item);
-            if (_element.ValueCollection.Contains(i))
+            if (_element.ValuesLocal.Contains(i))
             {
-                _element.ValueCollection.Remove(i);
+                _element.ValuesLocal.Remove(i);
                 return true;
             }
 

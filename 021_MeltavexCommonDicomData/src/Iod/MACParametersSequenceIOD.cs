@@ -49,7 +49,7 @@ namespace Meltavex.Common.DicomData.Iod
                 }
                 return null;
             }
-            set { SetUid(VrDictionary.Tags.MacCalculationTransferSyntaxUid, value); }
+            set { SetString(VrDictionary.Tags.MacCalculationTransferSyntaxUid, VR.UI, value.ToString()); }
         }
 
         public string MACAlgorithm

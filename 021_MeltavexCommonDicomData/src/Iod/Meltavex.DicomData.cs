@@ -1,7 +1,5 @@
 using System;
 using Meltavex.Common;
-using Meltavex.Common.Diagnostics;
-using Meltavex.Common.DicomData.Iod.Macros;
 
 namespace Meltavex.Common.DicomData.Iod
 {
@@ -81,17 +79,17 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         int System.Collections.Generic.IList<double>.IndexOf(double item)
         {
-            return ee.GetArrayValue().IndexOf(item);
+            return ee.ValuesLocal.IndexOf(item);
         }
 
         void System.Collections.Generic.IList<double>.Insert(int index, double item)
         {
-            ee.GetArrayValue().Insert(index, item);
+            ee.ValuesLocal.Insert(index, item);
         }
 
         void System.Collections.Generic.IList<double>.RemoveAt(int index)
         {
-            ee.GetArrayValue().RemoveAt(index);
+            ee.ValuesLocal.RemoveAt(index);
         }
 
         double System.Collections.Generic.IList<double>.this[int index]
@@ -100,11 +98,11 @@ namespace Meltavex.Common.DicomData.Iod
             {
                 // The unboxing cast only succeeds when the stored object is a double. A value of
                 // any other type throws InvalidCastException here.
-                return (double)ee.GetArrayValue()[index];
+                return (double)ee.ValuesLocal[index];
             }
             set
             {
-                ee.GetArrayValue()[index] = value;
+                ee.ValuesLocal[index] = value;
             }
         }
 
@@ -114,29 +112,29 @@ namespace Meltavex.Common.DicomData.Iod
 
         void System.Collections.Generic.ICollection<double>.Add(double item)
         {
-            ee.GetArrayValue().Add(item);
+            ee.ValuesLocal.Add(item);
         }
 
         void System.Collections.Generic.ICollection<double>.Clear()
         {
-            ee.GetArrayValue().Clear();
+            ee.ValuesLocal.Clear();
         }
 
         bool System.Collections.Generic.ICollection<double>.Contains(double item)
         {
-            return ee.GetArrayValue().Contains(item);
+            return ee.ValuesLocal.Contains(item);
         }
 
         void System.Collections.Generic.ICollection<double>.CopyTo(double[] array, int arrayIndex)
         {
-            ee.GetArrayValue().CopyTo(array, arrayIndex);
+            ee.ValuesLocal.CopyTo(array, arrayIndex);
         }
 
         int System.Collections.Generic.ICollection<double>.Count
         {
             get
             {
-                return ee.GetArrayValue().Count;
+                return ee.ValuesLocal.Count;
             }
         }
 
@@ -144,7 +142,7 @@ namespace Meltavex.Common.DicomData.Iod
         {
             get
             {
-                return ee.GetArrayValue().IsReadOnly;
+                return ee.ValuesLocal.IsReadOnly;
             }
         }
 
@@ -154,9 +152,9 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         bool System.Collections.Generic.ICollection<double>.Remove(double item)
         {
-            if (ee.GetArrayValue().Contains(item))
+            if (ee.ValuesLocal.Contains(item))
             {
-                ee.GetArrayValue().Remove(item);
+                ee.ValuesLocal.Remove(item);
                 return true;
             }
             else
@@ -193,17 +191,17 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         public int IndexOf(double item)
         {
-            return ee.GetArrayValue().IndexOf(item);
+            return ee.ValuesLocal.IndexOf(item);
         }
 
         public void Insert(int index, double item)
         {
-            ee.GetArrayValue().Insert(index, item);
+            ee.ValuesLocal.Insert(index, item);
         }
 
         public void RemoveAt(int index)
         {
-            ee.GetArrayValue().RemoveAt(index);
+            ee.ValuesLocal.RemoveAt(index);
         }
 
         public double this[int index]
@@ -211,11 +209,11 @@ namespace Meltavex.Common.DicomData.Iod
             get
             {
                 // Index range checks are left to the list returned by GetArrayValue.
-                return (double)ee.GetArrayValue()[index];
+                return (double)ee.ValuesLocal[index];
             }
             set
             {
-                ee.GetArrayValue()[index] = value;
+                ee.ValuesLocal[index] = value;
             }
         }
 
@@ -228,7 +226,7 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         public void Add(double item)
         {
-            ee.GetArrayValue().Add(item);
+            ee.ValuesLocal.Add(item);
         }
 
         /// <summary>
@@ -236,12 +234,12 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         public void Clear()
         {
-            ee.GetArrayValue().Clear();
+            ee.ValuesLocal.Clear();
         }
 
         public bool Contains(double item)
         {
-            return ee.GetArrayValue().Contains(item);
+            return ee.ValuesLocal.Contains(item);
         }
 
         /// <summary>
@@ -249,14 +247,14 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         public void CopyTo(double[] array, int arrayIndex)
         {
-            ee.GetArrayValue().CopyTo(array, arrayIndex);
+            ee.ValuesLocal.CopyTo(array, arrayIndex);
         }
 
         public int Count
         {
             get
             {
-                return ee.GetArrayValue().Count;
+                return ee.ValuesLocal.Count;
             }
         }
 
@@ -264,7 +262,7 @@ namespace Meltavex.Common.DicomData.Iod
         {
             get
             {
-                return ee.GetArrayValue().IsReadOnly;
+                return ee.ValuesLocal.IsReadOnly;
             }
         }
 
@@ -274,9 +272,9 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         public bool Remove(double item)
         {
-            if (ee.GetArrayValue().Contains(item))
+            if (ee.ValuesLocal.Contains(item))
             {
-                ee.GetArrayValue().Remove(item);
+                ee.ValuesLocal.Remove(item);
                 return true;
             }
             else

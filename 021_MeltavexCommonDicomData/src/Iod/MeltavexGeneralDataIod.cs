@@ -66,8 +66,8 @@ namespace Meltavex.Common.DicomData.Iod
       {
         // The current tag wins whenever it exists; the deprecated tag is only read when the
         // current one is absent.
-        if (Exists(VrDictionary.Tags.MeltavexCompressionRatio))
-          return GetFloat(VrDictionary.Tags.MeltavexCompressionRatio);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_COMPRESSION_RATIO))
+          return GetFloat((VrDictionary.Tags)PrivateDictionary.Tags.NR_COMPRESSION_RATIO);
         else if (BaseElementList.Exists(0x30003))   // deprecated value.
         {
           // The deprecated element's first value is cast straight to float, so a value stored with
@@ -85,7 +85,7 @@ namespace Meltavex.Common.DicomData.Iod
         // The deprecated tag is removed before writing, so both tags never hold competing values
         // after a set.
         RemoveTag(0x30003);
-        SetFloat(VrDictionary.Tags.MeltavexCompressionRatio, value);
+        SetFloat((VrDictionary.Tags)PrivateDictionary.Tags.NR_COMPRESSION_RATIO, value);
       }
     }
     /// <summary>
@@ -97,9 +97,9 @@ namespace Meltavex.Common.DicomData.Iod
       get
       {
         // Any nonzero integer counts as true, e.g. a stored 2 reads back as true.
-        if (Exists(VrDictionary.Tags.MeltavexKeyImageFlag))
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_KEY_IMAGE_FLAG))
         {
-          if (GetInteger(VrDictionary.Tags.MeltavexKeyImageFlag) != 0)
+          if (GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_KEY_IMAGE_FLAG) != 0)
             return true;
           return false;
         }
@@ -117,7 +117,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x30005);
-        SetInteger(VrDictionary.Tags.MeltavexKeyImageFlag, (value ? 1 : 0));
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_KEY_IMAGE_FLAG, (value ? 1 : 0));
       }
     }
     /// <summary>
@@ -127,9 +127,9 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexTeachingFileFlag))
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_TEACHING_FILE_FLAG))
         {
-          if (GetInteger(VrDictionary.Tags.MeltavexTeachingFileFlag) != 0)
+          if (GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_TEACHING_FILE_FLAG) != 0)
             return true;
           return false;
         }
@@ -144,7 +144,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x30007);
-        SetInteger(VrDictionary.Tags.MeltavexTeachingFileFlag, (value ? 1 : 0));
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_TEACHING_FILE_FLAG, (value ? 1 : 0));
       }
     }
     /// <summary>
@@ -155,9 +155,9 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexStudyOfInterestFlag))
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_IS_STUDY_OF_INTEREST_DEPRECATED))
         {
-          if (GetInteger(VrDictionary.Tags.MeltavexStudyOfInterestFlag) != 0)
+          if (GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_IS_STUDY_OF_INTEREST_DEPRECATED) != 0)
             return true;
           return false;
         }
@@ -172,7 +172,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x30009);
-        SetInteger(VrDictionary.Tags.MeltavexStudyOfInterestFlag, (value ? 1 : 0));
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_IS_STUDY_OF_INTEREST_DEPRECATED, (value ? 1 : 0));
       }
     }
     /// <summary>
@@ -185,9 +185,9 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexHasAudioAnnotation))
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_AUDIO_ANNOTATION))
         {
-          if (GetInteger(VrDictionary.Tags.MeltavexHasAudioAnnotation) != 0)
+          if (GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_AUDIO_ANNOTATION) != 0)
             return true;
           return false;
         }
@@ -208,7 +208,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x3001B);
-        SetInteger(VrDictionary.Tags.MeltavexHasAudioAnnotation, (value ? 1 : 0));
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_AUDIO_ANNOTATION, (value ? 1 : 0));
       }
     }
     /// <summary>
@@ -220,9 +220,9 @@ namespace Meltavex.Common.DicomData.Iod
       {
         // There is no deprecated tag for this flag, so an absent tag reads as false and nothing is
         // migrated.
-        if (Exists(VrDictionary.Tags.MeltavexIsAnonymized))
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_IS_ANONYMIZED))
         {
-          if (GetInteger(VrDictionary.Tags.MeltavexIsAnonymized) != 0)
+          if (GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_IS_ANONYMIZED) != 0)
             return true;
           return false;
         }
@@ -230,7 +230,7 @@ namespace Meltavex.Common.DicomData.Iod
       }
       set
       {
-        SetInteger(VrDictionary.Tags.MeltavexIsAnonymized, (value ? 1 : 0));
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_IS_ANONYMIZED, (value ? 1 : 0));
       }
     }
     /// <summary>
@@ -240,8 +240,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexPacsVersion))
-          return GetString(VrDictionary.Tags.MeltavexPacsVersion);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_PACS_VERSION))
+          return GetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_PACS_VERSION);
         else if (BaseElementList.Exists(0x50005))   // deprecated value.
         {
           // The deprecated value is cast to string; if it is empty, the setter call below throws
@@ -259,7 +259,7 @@ namespace Meltavex.Common.DicomData.Iod
         if (string.IsNullOrEmpty(value))
           throw new ArgumentNullException("pacsversion", "pacs version cannot be null");
         RemoveTag(0x50005);
-        SetString(VrDictionary.Tags.MeltavexPacsVersion, VR.CS, value);
+        SetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_PACS_VERSION, VR.CS, value);
       }
     }
     /// <summary>
@@ -269,8 +269,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexFileVersion))
-          return GetInteger(VrDictionary.Tags.MeltavexFileVersion);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_FILE_VERSION))
+          return GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_FILE_VERSION);
         else
         {
           int? val = null;
@@ -292,10 +292,10 @@ namespace Meltavex.Common.DicomData.Iod
         if (value != null)
         {
           // Written as an unsigned short, so values outside 0..65535 cannot round-trip.
-          SetUShort(VrDictionary.Tags.MeltavexFileVersion, (int)value);
+          SetUShort((VrDictionary.Tags)PrivateDictionary.Tags.NR_FILE_VERSION, (int)value);
         }
         else
-          RemoveTag((uint)VrDictionary.Tags.MeltavexFileVersion);
+          RemoveTag((uint)(VrDictionary.Tags)PrivateDictionary.Tags.NR_FILE_VERSION);
       }
     }
     /// <summary>
@@ -306,8 +306,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexSiteCode))
-          return GetString(VrDictionary.Tags.MeltavexSiteCode);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_SITE_CODE))
+          return GetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_SITE_CODE);
         else if (BaseElementList.Exists(0x251011))  // deprecated value.
         {
           // The deprecated site code sits under a different group from the other deprecated tags
@@ -321,7 +321,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x251011);
-        SetString(VrDictionary.Tags.MeltavexSiteCode, VR.LO, value);
+        SetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_SITE_CODE, VR.LO, value);
       }
     }
     /// <summary>
@@ -332,8 +332,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexZoomX))
-          return GetInteger(VrDictionary.Tags.MeltavexZoomX);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ZOOM_X))
+          return GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_ZOOM_X);
         else if (BaseElementList.Exists(0x50035))   // deprecated value.
         {
           // Deprecated zoom values are stored as text and parsed. Unparsable text becomes 0 and is
@@ -351,7 +351,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x50035);
-        SetInteger(VrDictionary.Tags.MeltavexZoomX, (int)value);
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_ZOOM_X, (int)value);
       }
     }
     /// <summary>
@@ -362,8 +362,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexZoomY))
-          return GetInteger(VrDictionary.Tags.MeltavexZoomY);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ZOOM_Y))
+          return GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_ZOOM_Y);
         else if (BaseElementList.Exists(0x50037))   // deprecated value.
         {
           Element e = (Element)BaseElementList.Get(0x50037);
@@ -378,7 +378,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x50037);
-        SetInteger(VrDictionary.Tags.MeltavexZoomY, (int)value);
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_ZOOM_Y, (int)value);
       }
     }
     /// <summary>
@@ -389,8 +389,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexZoomWidth))
-          return GetInteger(VrDictionary.Tags.MeltavexZoomWidth);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ZOOM_WIDTH))
+          return GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_ZOOM_WIDTH);
         else if (BaseElementList.Exists(0x50039))   // deprecated value.
         {
           Element e = (Element)BaseElementList.Get(0x50039);
@@ -405,7 +405,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x50039);
-        SetInteger(VrDictionary.Tags.MeltavexZoomWidth, (int)value);
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_ZOOM_WIDTH, (int)value);
       }
     }
     /// <summary>
@@ -416,8 +416,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexZoomHeight))
-          return GetInteger(VrDictionary.Tags.MeltavexZoomHeight);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ZOOM_HEIGHT))
+          return GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_ZOOM_HEIGHT);
         else if (BaseElementList.Exists(0x50041))   // deprecated value.
         {
           Element e = (Element)BaseElementList.Get(0x50041);
@@ -432,7 +432,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x50041);
-        SetInteger(VrDictionary.Tags.MeltavexZoomHeight, (int)value);
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_ZOOM_HEIGHT, (int)value);
       }
     }
     /// <summary>
@@ -442,8 +442,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexWindowCenter))
-          return GetInteger(VrDictionary.Tags.MeltavexWindowCenter);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_CENTER))
+          return GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_CENTER);
         else if (BaseElementList.Exists(0x50043))   // deprecated value.
         {
           Element e = (Element)BaseElementList.Get(0x50043);
@@ -460,7 +460,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x50043);
-        SetInteger(VrDictionary.Tags.MeltavexWindowCenter, (int)value);
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_CENTER, (int)value);
       }
     }
     /// <summary>
@@ -470,8 +470,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexWindowWidth))
-          return GetInteger(VrDictionary.Tags.MeltavexWindowWidth);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_WIDTH))
+          return GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_WIDTH);
         else if (BaseElementList.Exists(0x50045))   // deprecated value.
         {
           Element e = (Element)BaseElementList.Get(0x50045);
@@ -486,7 +486,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x50045);
-        SetInteger(VrDictionary.Tags.MeltavexWindowWidth, (int)value);
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_WIDTH, (int)value);
       }
     }
     /// <summary>
@@ -498,8 +498,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexNumExtraChunks))
-          return GetInteger(VrDictionary.Tags.MeltavexNumExtraChunks);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_NUMBER_OF_EXTRA_CHUNKS))
+          return GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_NUMBER_OF_EXTRA_CHUNKS);
         else if (BaseElementList.Exists(0x50051))   // deprecated value.
         {
           Element e = (Element)BaseElementList.Get(0x50051);
@@ -515,7 +515,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x50051);
-        SetInteger(VrDictionary.Tags.MeltavexNumExtraChunks, (int)value);
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_NUMBER_OF_EXTRA_CHUNKS, (int)value);
       }
     }
     /// <summary>
@@ -529,7 +529,7 @@ namespace Meltavex.Common.DicomData.Iod
       {
         // Presence of the current tag alone means true, so a stored 0 written by the setter still
         // reads as true.
-        bool val = BaseElementList.Exists((uint)VrDictionary.Tags.MeltavexMovieFlag);
+        bool val = BaseElementList.Exists((uint)(VrDictionary.Tags)PrivateDictionary.Tags.NR_MOVIE_FLAG);
         if (!val)
         {
           val = BaseElementList.Exists(0x50053);
@@ -542,7 +542,7 @@ namespace Meltavex.Common.DicomData.Iod
         // to disk as a dummy value only even if writing DICOM anyway.
       {
         RemoveTag(0x50053);
-        SetInteger(VrDictionary.Tags.MeltavexMovieFlag, (value ? 1 : 0));
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_MOVIE_FLAG, (value ? 1 : 0));
       }
     }
     /// <summary>
@@ -556,9 +556,9 @@ namespace Meltavex.Common.DicomData.Iod
       {
         // (-1, -1) is returned when no spacing is stored or the deprecated value is not a pair.
         PointF val = new PointF(-1, -1);
-        if (BaseElementList.Exists(VrDictionary.Tags.MeltavexPixelSpacing))
+        if (BaseElementList.Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_PIXEL_SPACING))
         {
-          float[] mm = GetFloats(VrDictionary.Tags.MeltavexPixelSpacing);
+          float[] mm = GetFloats((VrDictionary.Tags)PrivateDictionary.Tags.NR_PIXEL_SPACING);
           // The current tag must hold exactly two values, row and column, e.g. {0.5, 0.5}; any
           // other count throws.
           if (mm.Length != 2)
@@ -584,7 +584,7 @@ namespace Meltavex.Common.DicomData.Iod
       {
         RemoveTag(0x50055);
         // Stored as a two-value decimal-string element in X, Y order.
-        SetTag((uint)VrDictionary.Tags.MeltavexPixelSpacing, VR.DS, new object[] { value.X, value.Y });
+        SetTag((uint)(VrDictionary.Tags)PrivateDictionary.Tags.NR_PIXEL_SPACING, VR.DS, new object[] { value.X, value.Y });
       }
     }
     /// <summary>
@@ -594,8 +594,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexOriginalStudyUID))
-          return GetString(VrDictionary.Tags.MeltavexOriginalStudyUID);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_STUDY_UID))
+          return GetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_STUDY_UID);
         else if (BaseElementList.Exists(0x50058))   // deprecated value.
         {
           string val = (string)BaseElementList.Get(0x50058).GetValue(0);
@@ -607,7 +607,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x50058);
-        SetString(VrDictionary.Tags.MeltavexOriginalStudyUID, VR.CS, value);
+        SetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_STUDY_UID, VR.CS, value);
       }
     }
     /// <summary>
@@ -617,8 +617,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexOriginalSeriesUID))
-          return GetString(VrDictionary.Tags.MeltavexOriginalSeriesUID);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SERIES_UID))
+          return GetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SERIES_UID);
         else if (BaseElementList.Exists(0x50057))   // deprecated value.
         {
           string val = (string)BaseElementList.Get(0x50057).GetValue(0);
@@ -630,7 +630,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x50057);
-        SetString(VrDictionary.Tags.MeltavexOriginalSeriesUID, VR.CS, value);
+        SetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SERIES_UID, VR.CS, value);
       }
     }
 
@@ -641,9 +641,9 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexOriginalModality))
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_MODALITY))
         {
-          return GetString(VrDictionary.Tags.MeltavexOriginalModality);
+          return GetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_MODALITY);
         }
 
         return "";
@@ -651,7 +651,7 @@ namespace Meltavex.Common.DicomData.Iod
 
       set
       {
-        SetString(VrDictionary.Tags.MeltavexOriginalModality, VR.CS, value);
+        SetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_MODALITY, VR.CS, value);
       }
     }
 
@@ -662,8 +662,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexOriginalImageNumber))
-          return GetInteger(VrDictionary.Tags.MeltavexOriginalImageNumber);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_IMAGE_NUMBER))
+          return GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_IMAGE_NUMBER);
         else if (BaseElementList.Exists(0x50061))   // deprecated value.
         {
           Element e = BaseElementList.Get(0x50061);
@@ -682,9 +682,9 @@ namespace Meltavex.Common.DicomData.Iod
       {
         RemoveTag(0x50061);
         if (value != null)
-          SetInteger(VrDictionary.Tags.MeltavexOriginalImageNumber, (int)value);
+          SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_IMAGE_NUMBER, (int)value);
         else
-          RemoveTag((uint)VrDictionary.Tags.MeltavexOriginalImageNumber);
+          RemoveTag((uint)(VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_IMAGE_NUMBER);
       }
     }
     /// <summary>
@@ -694,8 +694,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexOriginalSOPInstanceUID))
-          return GetString(VrDictionary.Tags.MeltavexOriginalSOPInstanceUID);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID))
+          return GetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID);
         else if (BaseElementList.Exists(0x50062))   // deprecated value.
         {
           string val = (string)BaseElementList.Get(0x50062).GetValue(0);
@@ -707,7 +707,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x50062);
-        SetString(VrDictionary.Tags.MeltavexOriginalSOPInstanceUID, VR.CS, value);
+        SetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID, VR.CS, value);
       }
     }
     /// <summary>
@@ -717,8 +717,8 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexOriginalImageCount))
-          return GetInteger(VrDictionary.Tags.MeltavexOriginalImageCount);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_NUMBER_OF_FRAMES))
+          return GetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_NUMBER_OF_FRAMES);
         else if (BaseElementList.Exists(0x50063))   // deprecated value.
         {
           Element e = BaseElementList.Get(0x50063);
@@ -733,7 +733,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x50063);
-        SetInteger(VrDictionary.Tags.MeltavexOriginalImageCount, (int)value);
+        SetInteger((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_NUMBER_OF_FRAMES, (int)value);
       }
     }
     /// <summary>
@@ -746,8 +746,8 @@ namespace Meltavex.Common.DicomData.Iod
       // The deprecated patient group is in the same group as the deprecated site code.
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexPatientGroup))
-          return GetString(VrDictionary.Tags.MeltavexPatientGroup);
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_PATIENT_GROUP))
+          return GetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_PATIENT_GROUP);
         else if (BaseElementList.Exists(0x25102F))   // deprecated value.
         {
           string val = (string)BaseElementList.Get(0x25102F).GetValue(0);
@@ -759,7 +759,7 @@ namespace Meltavex.Common.DicomData.Iod
       set
       {
         RemoveTag(0x25102F);
-        SetString(VrDictionary.Tags.MeltavexPatientGroup, VR.LO, value);
+        SetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_PATIENT_GROUP, VR.LO, value);
       }
     }
     /// <summary>
@@ -770,14 +770,14 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexOriginalPatient))
-          return GetPersonName(VrDictionary.Tags.MeltavexOriginalPatient).GivenName;
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME))
+          return GetPersonName((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME).GivenName;
         else if (BaseElementList.Exists(0x50059))
         {
           // The deprecated person-name element is converted once: copied to the current tag, then
           // removed. Later reads of any name part use the current tag.
           PersonName pn = new PersonName(BaseElementList.Get(0x50059));
-          BacklogCopy(VrDictionary.Tags.MeltavexOriginalPatient, pn);
+          BacklogCopy((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME, pn);
           RemoveTag(0x50059);
           return pn.GivenName;
         }
@@ -791,7 +791,7 @@ namespace Meltavex.Common.DicomData.Iod
         RemoveTag(0x50059);
         // GetPersonName returns an object whose part assignments write back to the element, as the
         // getter and BacklogCopy also assume.
-        GetPersonName(VrDictionary.Tags.MeltavexOriginalPatient).GivenName = value;
+        GetPersonName((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME).GivenName = value;
       }
     }
     /// <summary>
@@ -802,12 +802,12 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexOriginalPatient))
-          return GetPersonName(VrDictionary.Tags.MeltavexOriginalPatient).FamilyName;
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME))
+          return GetPersonName((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME).FamilyName;
         else if (BaseElementList.Exists(0x50059))
         {
           PersonName pn = new PersonName(BaseElementList.Get(0x50059));
-          BacklogCopy(VrDictionary.Tags.MeltavexOriginalPatient, pn);
+          BacklogCopy((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME, pn);
           RemoveTag(0x50059);
           return pn.FamilyName;
         }
@@ -817,7 +817,7 @@ namespace Meltavex.Common.DicomData.Iod
       {
         string tmp = OriginalPatientLastName;
         RemoveTag(0x50059);
-        GetPersonName(VrDictionary.Tags.MeltavexOriginalPatient).FamilyName = value;
+        GetPersonName((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME).FamilyName = value;
       }
     }
     /// <summary>
@@ -828,12 +828,12 @@ namespace Meltavex.Common.DicomData.Iod
     {
       get
       {
-        if (Exists(VrDictionary.Tags.MeltavexOriginalPatient))
-          return GetPersonName(VrDictionary.Tags.MeltavexOriginalPatient).MiddleName;
+        if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME))
+          return GetPersonName((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME).MiddleName;
         else if (BaseElementList.Exists(0x50059))
         {
           PersonName pn = new PersonName(BaseElementList.Get(0x50059));
-          BacklogCopy(VrDictionary.Tags.MeltavexOriginalPatient, pn);
+          BacklogCopy((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME, pn);
           RemoveTag(0x50059);
           return pn.MiddleName;
         }
@@ -843,7 +843,7 @@ namespace Meltavex.Common.DicomData.Iod
       {
         string tmp = OriginalPatientMiddleName;
         RemoveTag(0x50059);
-        GetPersonName(VrDictionary.Tags.MeltavexOriginalPatient).MiddleName = value;
+        GetPersonName((VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME).MiddleName = value;
       }
     }
 
@@ -856,7 +856,7 @@ namespace Meltavex.Common.DicomData.Iod
       {
         // True only for an exact, case-sensitive match with the identifier; any other text,
         // including empty, is false.
-        if (string.Compare(GetString(VrDictionary.Tags.MeltavexIsReport), meltavexReportIdentifier, StringComparison.InvariantCulture) == 0)
+        if (string.Compare(GetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_IS_REPORT), meltavexReportIdentifier, StringComparison.InvariantCulture) == 0)
           return true;
         return false;
       }
@@ -865,7 +865,7 @@ namespace Meltavex.Common.DicomData.Iod
         string val = "";
         // Setting false writes an empty string rather than removing the tag.
         if (value) val = meltavexReportIdentifier;
-        SetString(VrDictionary.Tags.MeltavexIsReport, VR.LO, val);
+        SetString((VrDictionary.Tags)PrivateDictionary.Tags.NR_IS_REPORT, VR.LO, val);
       }
     }
 

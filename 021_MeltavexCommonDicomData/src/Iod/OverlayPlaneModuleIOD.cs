@@ -1,5 +1,4 @@
 using System;
-using Meltavex.Common.Text;
 
 namespace Meltavex.Common.DicomData.Iod
 {

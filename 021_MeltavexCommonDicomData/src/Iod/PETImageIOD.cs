@@ -1,5 +1,4 @@
 using Meltavex.Common.ComponentModel;
-using Meltavex.Common.Instrumentation;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Meltavex.Common.ComponentModel;
-using Meltavex.Common.Instrumentation;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 

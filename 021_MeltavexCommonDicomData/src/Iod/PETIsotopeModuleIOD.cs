@@ -1,6 +1,5 @@
 using System;
 using Meltavex.Common.ComponentModel;
-using Meltavex.Common.Instrumentation;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 

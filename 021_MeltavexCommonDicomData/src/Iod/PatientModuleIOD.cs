@@ -1,5 +1,4 @@
 using System;
-using Meltavex.Common.Text;
 
 namespace Meltavex.Common.DicomData.Iod
 {
@@ -245,7 +244,7 @@ namespace Meltavex.Common.DicomData.Iod
 			}
 		}
 
-		public Meltavex.Common.Text.PersonNameList OtherPatientNames
+		public Meltavex.Common.DicomData.Iod.PersonNameList OtherPatientNames
 		{
 			get
 			{

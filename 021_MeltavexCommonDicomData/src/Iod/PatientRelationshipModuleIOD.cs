@@ -1,5 +1,3 @@
-using Meltavex.Common.DicomData.Iod.Macros;
-using Meltavex.Common.DicomData.Iod.Sequences;
 
 namespace Meltavex.Common.DicomData.Iod
 {

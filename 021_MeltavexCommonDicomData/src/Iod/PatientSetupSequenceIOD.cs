@@ -1,5 +1,4 @@
 using System;
-using Meltavex.Common.DicomData.Iod.Macros;
 
 namespace Meltavex.Common.DicomData.Iod
 {

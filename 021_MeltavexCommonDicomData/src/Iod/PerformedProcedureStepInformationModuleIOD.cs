@@ -1,6 +1,5 @@
 using System;
 using Meltavex.Common.DicomData;
-using Meltavex.Common.DicomData.Iod.Macros;
 
 namespace Meltavex.Common.DicomData.Iod
 {

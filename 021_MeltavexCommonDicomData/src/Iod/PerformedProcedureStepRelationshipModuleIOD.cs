@@ -1,7 +1,4 @@
 using System;
-using Meltavex.Common.DicomData.Iod.Macros;
-using Meltavex.Common.DicomData.Iod.Sequences;
-using Meltavex.Common.Dicom;
 
 namespace Meltavex.Common.DicomData.Iod
 {

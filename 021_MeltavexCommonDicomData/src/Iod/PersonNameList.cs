@@ -27,58 +27,58 @@ namespace Meltavex.Common.DicomData.Iod {
 		{
 			// Matching is by stored text, so two equal names are not told apart and the first
 			// index wins.
-			return this.elmnt.ValueList.IndexOf(item.ToString());
+			return this.elmnt.ValuesLocal.IndexOf(item.ToString());
 		}
 
 		public void Insert(int index, PersonName item)
 		{
-			this.elmnt.ValueList.Insert(index, item.ToString());
+			this.elmnt.ValuesLocal.Insert(index, item.ToString());
 		}
 
 		public void RemoveAt(int index)
 		{
-			this.elmnt.ValueList.RemoveAt(index);
+			this.elmnt.ValuesLocal.RemoveAt(index);
 		}
 
 		public PersonName this[int index]
 		{
 			// A new wrapper is made on each read, bound to the element and index, not cached.
 			get { return new PersonName(this.elmnt, index); }
-			set { this.elmnt.ValueList[index] = value.ToString(); }
+			set { this.elmnt.ValuesLocal[index] = value.ToString(); }
 		}
 
 		void ICollection<PersonName>.Add(PersonName item)
 		{
-			this.elmnt.ValueList.Add(item.ToString());
+			this.elmnt.ValuesLocal.Add(item.ToString());
 		}
 
 		public void Add(PersonName p)
 		{
 			if(p == null) throw new ArgumentNullException("p");
-			elmnt.ValueList.Add(p.ToString());
+			elmnt.ValuesLocal.Add(p.ToString());
 		}
 
 		public void Add(string fullname)
 		{
 			if(fullname == null) throw new ArgumentNullException("fullname");
-			elmnt.ValueList.Add(fullname);
+			elmnt.ValuesLocal.Add(fullname);
 		}
 
 		public void Clear()
 		{
-			this.elmnt.ValueList.Clear();
+			this.elmnt.ValuesLocal.Clear();
 		}
 
 		public bool Contains(PersonName item)
 		{
-			return this.elmnt.ValueList.Contains(item.ToString());
+			return this.elmnt.ValuesLocal.Contains(item.ToString());
 		}
 
 		public void CopyTo(PersonName[] array, int arrayIndex)
 		{
 			// Items are written from array slot 0 upward whatever arrayIndex is, and each wrapper
 			// refers to position i in the element.
-			IEnumerator iter = this.elmnt.ValueList.GetEnumerator(arrayIndex, array.Length);
+			IEnumerator iter = this.elmnt.ValuesLocal.GetEnumerator(arrayIndex, array.Length);
 			int i = -1;
 			while (iter.MoveNext())
 			{
@@ -90,20 +90,20 @@ namespace Meltavex.Common.DicomData.Iod {
 
 		public int Count
 		{
-			get { return this.elmnt.ValueList.Count; }
+			get { return this.elmnt.ValuesLocal.Count; }
 		}
 
 		public bool IsReadOnly
 		{
-			get { return this.elmnt.ValueList.IsReadOnly; }
+			get { return this.elmnt.ValuesLocal.IsReadOnly; }
 		}
 
 		public bool Remove(PersonName item)
 		{
 			// Removes only the first value whose text matches.
-			if (this.elmnt.ValueList.Contains(item.ToString()))
+			if (this.elmnt.ValuesLocal.Contains(item.ToString()))
 			{
-				this.elmnt.ValueList.Remove(item.ToString());
+				this.elmnt.ValuesLocal.Remove(item.ToString());
 				return true;
 			}
 			return false;

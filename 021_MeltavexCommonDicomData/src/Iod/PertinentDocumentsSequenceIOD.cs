@@ -2,7 +2,6 @@ using System;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.ComponentModel;
-using Meltavex.Common.Instrumentation;
 
 namespace Meltavex.Common.DicomData.Iod
 {
@@ -47,14 +46,14 @@ namespace Meltavex.Common.DicomData.Iod
 			{
 				// Creates an empty sequence element if absent, so reading this property changes
 				// the item.
-				if ( !elmntlist.Exists ( VrDictionary.Tags.PurposeOfReferenceCodeSequence ))
+				if ( !e.Exists ( VrDictionary.Tags.PurposeOfReferenceCodeSequence ))
 				{
 					// force the public tags into the element list so the encapsulation
 					// can be maintained
-					elmntlist.Add ( new Element ( VrDictionary.Tags.PurposeOfReferenceCodeSequence, VR.SQ ));
+					e.Add ( new Element ( VrDictionary.Tags.PurposeOfReferenceCodeSequence, VR.SQ ));
 				}
 
-				return new PurposeofReferenceCodeSequenceIOD ( elmntlist.GetSequenceElement ( VrDictionary.Tags.PurposeOfReferenceCodeSequence )); 
+				return new PurposeofReferenceCodeSequenceIOD ( e.GetSequenceElement ( VrDictionary.Tags.PurposeOfReferenceCodeSequence )); 
 			}
 		}
 

@@ -80,7 +80,6 @@ namespace Meltavex.Common.DicomData.Iod
                 && e.Tag != VrDictionary.Tags.PresentationPixelSpacing
                 && e.Tag != VrDictionary.Tags.PrinterPixelSpacing
                 && e.Tag != VrDictionary.Tags.ObjectPixelSpacingInCenterOfBeam
-                && e.Tag != VrDictionary.Tags.SegmentationRecommendedPixelSpacing
                 )
                 throw new ApplicationException("Invalid element for Pixel Spacing");
             // Not owned by default, so Dispose leaves the caller's element alone.

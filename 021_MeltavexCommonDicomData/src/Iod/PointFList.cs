@@ -46,10 +46,10 @@ namespace Meltavex.Common.DicomData.Iod
       int index = 0;
       // Point-wise linear search. An odd trailing value is never compared, since the Y read would
       // fall outside the list.
-      while ((index * 2) < myPointFElement.GetList().Count)
+      while ((index * 2) < myPointFElement.ValuesLocal.Count)
       {
-        x = myPointFElement.GetList()[index * 2];
-        y = myPointFElement.GetList()[(index * 2) + 1];
+        x = myPointFElement.ValuesLocal[index * 2];
+        y = myPointFElement.ValuesLocal[(index * 2) + 1];
         // float.Equals with a boxed object matches only when the box holds a float of the same
         // value.
         if (item.X.Equals(x) && item.Y.Equals(y))
@@ -57,7 +57,7 @@ namespace Meltavex.Common.DicomData.Iod
         index++;
       }
       // Reaching the end without a match gives -1.
-      if ((index * 2) >= myPointFElement.GetList().Count)
+      if ((index * 2) >= myPointFElement.ValuesLocal.Count)
         index = -1;
       return index;
     }
@@ -65,30 +65,30 @@ namespace Meltavex.Common.DicomData.Iod
     public void Insert(int index, PointF item)
     {
       // X goes in first so that Y lands right after it at 2*index+1.
-      myPointFElement.GetList().Insert(index * 2, item.X);
-      myPointFElement.GetList().Insert((index * 2) + 1, item.Y);
+      myPointFElement.ValuesLocal.Insert(index * 2, item.X);
+      myPointFElement.ValuesLocal.Insert((index * 2) + 1, item.Y);
     }
 
     public void RemoveAt(int index)
     {
       // Y is removed before X; removing X first would shift Y down to 2*index and the second
       // removal would take the next point's X.
-      myPointFElement.GetList().RemoveAt((index * 2) + 1);
-      myPointFElement.GetList().RemoveAt(index * 2);
+      myPointFElement.ValuesLocal.RemoveAt((index * 2) + 1);
+      myPointFElement.ValuesLocal.RemoveAt(index * 2);
     }
 
     public PointF this[int index]
     {
       get
       {
-        float x = ((float)myPointFElement.GetList()[index * 2]),
-              y = ((float)myPointFElement.GetList()[(index * 2) + 1]);
+        float x = ((float)myPointFElement.ValuesLocal[index * 2]),
+              y = ((float)myPointFElement.ValuesLocal[(index * 2) + 1]);
         return new PointF(x, y);
       }
       set
       {
-        myPointFElement.GetList()[index * 2] = value.X;
-        myPointFElement.GetList()[(index * 2) + 1] = value.Y;
+        myPointFElement.ValuesLocal[index * 2] = value.X;
+        myPointFElement.ValuesLocal[(index * 2) + 1] = value.Y;
       }
     }
     #endregion
@@ -97,13 +97,13 @@ namespace Meltavex.Common.DicomData.Iod
 
     public void Add(PointF item)
     {
-      myPointFElement.GetList().Add(item.X);
-      myPointFElement.GetList().Add(item.Y);
+      myPointFElement.ValuesLocal.Add(item.X);
+      myPointFElement.ValuesLocal.Add(item.Y);
     }
 
     public void Clear()
     {
-      myPointFElement.GetList().Clear();
+      myPointFElement.ValuesLocal.Clear();
     }
 
     public bool Contains(PointF item)
@@ -128,12 +128,12 @@ namespace Meltavex.Common.DicomData.Iod
     public int Count
     {
       // Integer division ignores an odd trailing value, e.g. 5 floats count as 2 points.
-      get { return myPointFElement.GetList().Count / 2; }
+      get { return myPointFElement.ValuesLocal.Count / 2; }
     }
 
     public bool IsReadOnly
     {
-      get { return myPointFElement.GetList().IsReadOnly; }
+      get { return myPointFElement.ValuesLocal.IsReadOnly; }
     }
 
     public bool Remove(PointF item)

@@ -1,7 +1,5 @@
-using Meltavex.ComponentModel;
 using System;
 using System.ComponentModel;
-using VrDictionary = Meltavex.Common.DicomData.Dictionary;
 
 namespace Meltavex.Common.DicomData.Iod
 {

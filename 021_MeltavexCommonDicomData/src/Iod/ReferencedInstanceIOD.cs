@@ -1,6 +1,4 @@
-using Meltavex.ComponentModel;
 using System;
-using VrDictionary = Meltavex.Common.DicomData.Dictionary;
 
 namespace Meltavex.Common.DicomData.Iod
 {

@@ -1,6 +1,5 @@
 using System;
 using Meltavex.Common.ComponentModel;
-using Meltavex.Common.Iod;
 using Meltavex.Instrumentation;
 
 namespace Meltavex.Common.DicomData.Iod

@@ -1,5 +1,4 @@
 using Meltavex.Common.DicomData;
-using Meltavex.Common.Iod;
 
 namespace Meltavex.Common.DicomData.Iod
 {

@@ -107,30 +107,30 @@ namespace Meltavex.Common.DicomData.Iod
 
         int IList<string>.IndexOf(string item)
         {
-            return fe.GetEnumerator().IndexOf(item);
+            return fe.ValuesLocal.IndexOf(item);
         }
 
         void IList<string>.Insert(int index, string item)
         {
             Validate(item);
-            fe.GetEnumerator().Insert(index, item);
+            fe.ValuesLocal.Insert(index, item);
         }
 
         void IList<string>.RemoveAt(int index)
         {
-            fe.GetEnumerator().RemoveAt(index);
+            fe.ValuesLocal.RemoveAt(index);
         }
 
         string IList<string>.this[int index]
         {
             get
             {
-                return fe.GetEnumerator()[index].ToString();
+                return fe.ValuesLocal[index].ToString();
             }
             set
             {
                 Validate(value);
-                fe.GetEnumerator()[index] = value;
+                fe.ValuesLocal[index] = value;
             }
         }
 
@@ -142,7 +142,7 @@ namespace Meltavex.Common.DicomData.Iod
         void ICollection<string>.Add(string item)
         {
             Validate(item);
-            fe.GetEnumerator().Add(item);
+            fe.ValuesLocal.Add(item);
         }
 
         void ICollection<string>.Clear()
@@ -154,30 +154,30 @@ namespace Meltavex.Common.DicomData.Iod
 
         bool ICollection<string>.Contains(string item)
         {
-            return fe.GetEnumerator().Contains(item);
+            return fe.ValuesLocal.Contains(item);
         }
 
         void ICollection<string>.CopyTo(string[] array, int arrayIndex)
         {
-            fe.GetEnumerator().CopyTo(array, arrayIndex);
+            fe.ValuesLocal.CopyTo(array, arrayIndex);
         }
 
         int ICollection<string>.Count
         {
-            get { return fe.GetEnumerator().Count; }
+            get { return fe.ValuesLocal.Count; }
         }
 
         bool ICollection<string>.IsReadOnly
         {
-            get { return fe.GetEnumerator().IsReadOnly; }
+            get { return fe.ValuesLocal.IsReadOnly; }
         }
 
         bool ICollection<string>.Remove(string item)
         {
             // Checks Contains first so the return value reports whether anything was removed.
-            if (fe.GetEnumerator().Contains(item))
+            if (fe.ValuesLocal.Contains(item))
             {
-                fe.GetEnumerator().Remove(item);
+                fe.ValuesLocal.Remove(item);
                 return true;
             }
             return false;
@@ -264,30 +264,30 @@ namespace Meltavex.Common.DicomData.Iod
 
         public int IndexOf(string item)
         {
-            return fe.GetEnumerator().IndexOf(item);
+            return fe.ValuesLocal.IndexOf(item);
         }
 
         public void Insert(int index, string item)
         {
             Validate(item);
-            fe.GetEnumerator().Insert(index, item);
+            fe.ValuesLocal.Insert(index, item);
         }
 
         public void RemoveAt(int index)
         {
-            fe.GetEnumerator().RemoveAt(index);
+            fe.ValuesLocal.RemoveAt(index);
         }
 
         public string this[int index]
         {
             get
             {
-                return fe.GetEnumerator()[index].ToString();
+                return fe.ValuesLocal[index].ToString();
             }
             set
             {
                 Validate(value);
-                fe.GetEnumerator()[index] = value;
+                fe.ValuesLocal[index] = value;
             }
         }
 
@@ -298,39 +298,39 @@ namespace Meltavex.Common.DicomData.Iod
         public void Add(string item)
         {
             Validate(item);
-            fe.GetEnumerator().Add(item);
+            fe.ValuesLocal.Add(item);
         }
 
         public void Clear()
         {
-            fe.GetEnumerator().Clear();
+            fe.ValuesLocal.Clear();
         }
 
         public bool Contains(string item)
         {
-            return fe.GetEnumerator().Contains(item);
+            return fe.ValuesLocal.Contains(item);
         }
 
         public void CopyTo(string[] array, int arrayIndex)
         {
-            fe.GetEnumerator().CopyTo(array, arrayIndex);
+            fe.ValuesLocal.CopyTo(array, arrayIndex);
         }
 
         public int Count
         {
-            get { return fe.GetEnumerator().Count; }
+            get { return fe.ValuesLocal.Count; }
         }
 
         public bool IsReadOnly
         {
-            get { return fe.GetEnumerator().IsReadOnly; }
+            get { return fe.ValuesLocal.IsReadOnly; }
         }
 
         public bool Remove(string item)
         {
-            if (fe.GetEnumerator().Contains(item))
+            if (fe.ValuesLocal.Contains(item))
             {
-                fe.GetEnumerator().Remove(item);
+                fe.ValuesLocal.Remove(item);
                 return true;
             }
             return false;

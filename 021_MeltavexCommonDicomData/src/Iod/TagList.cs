@@ -26,28 +26,28 @@ namespace Meltavex.Common.DicomData.Iod
 
         int IList<VrDictionary.Tags>.IndexOf(VrDictionary.Tags item)
         {
-            return fe.GetEnumerator().IndexOf((uint)item);
+            return fe.ValuesLocal.IndexOf((uint)item);
         }
 
         void IList<VrDictionary.Tags>.Insert(int index, VrDictionary.Tags item)
         {
-            fe.GetEnumerator().Insert(index, (uint)item);
+            fe.ValuesLocal.Insert(index, (uint)item);
         }
 
         void IList<VrDictionary.Tags>.RemoveAt(int index)
         {
-            fe.GetEnumerator().RemoveAt(index);
+            fe.ValuesLocal.RemoveAt(index);
         }
 
         VrDictionary.Tags IList<VrDictionary.Tags>.this[int index]
         {
             get
             {
-                return (VrDictionary.Tags)fe.GetEnumerator()[index];
+                return (VrDictionary.Tags)fe.ValuesLocal[index];
             }
             set
             {
-                fe.GetEnumerator()[index] = (uint)value;
+                fe.ValuesLocal[index] = (uint)value;
             }
         }
 
@@ -58,22 +58,22 @@ namespace Meltavex.Common.DicomData.Iod
 
         void ICollection<VrDictionary.Tags>.Add(VrDictionary.Tags item)
         {
-            fe.GetEnumerator().Add((uint)item);
+            fe.ValuesLocal.Add((uint)item);
         }
 
         void ICollection<VrDictionary.Tags>.Clear()
         {
-            fe.GetEnumerator().Clear();
+            fe.ValuesLocal.Clear();
         }
 
         bool ICollection<VrDictionary.Tags>.Contains(VrDictionary.Tags item)
         {
-            return fe.GetEnumerator().Contains((uint)item);
+            return fe.ValuesLocal.Contains((uint)item);
         }
 
         void ICollection<VrDictionary.Tags>.CopyTo(VrDictionary.Tags[] array, int arrayIndex)
         {
-            IEnumerator en = fe.GetEnumerator().GetEnumerator();
+            IEnumerator en = fe.ValuesLocal.GetEnumerator();
             // Starts one before arrayIndex because the index is pre-incremented; with arrayIndex
             // 2, the first tag goes to array[2].
             int index = arrayIndex - 1;
@@ -87,20 +87,20 @@ namespace Meltavex.Common.DicomData.Iod
 
         int ICollection<VrDictionary.Tags>.Count
         {
-            get { return fe.GetEnumerator().Count; }
+            get { return fe.ValuesLocal.Count; }
         }
 
         bool ICollection<VrDictionary.Tags>.IsReadOnly
         {
-            get { return fe.GetEnumerator().IsReadOnly; }
+            get { return fe.ValuesLocal.IsReadOnly; }
         }
 
         bool ICollection<VrDictionary.Tags>.Remove(VrDictionary.Tags item)
         {
             // Checks Contains first so the return value reports whether a tag was removed.
-            if (fe.GetEnumerator().Contains((uint)item))
+            if (fe.ValuesLocal.Contains((uint)item))
             {
-                fe.GetEnumerator().Remove((uint)item);
+                fe.ValuesLocal.Remove((uint)item);
                 return true;
             }
             return false;
@@ -180,28 +180,28 @@ namespace Meltavex.Common.DicomData.Iod
 
         public int IndexOf(VrDictionary.Tags item)
         {
-            return fe.GetEnumerator().IndexOf((uint)item);
+            return fe.ValuesLocal.IndexOf((uint)item);
         }
 
         public void Insert(int index, VrDictionary.Tags item)
         {
-            fe.GetEnumerator().Insert(index, (uint)item);
+            fe.ValuesLocal.Insert(index, (uint)item);
         }
 
         public void RemoveAt(int index)
         {
-            fe.GetEnumerator().RemoveAt(index);
+            fe.ValuesLocal.RemoveAt(index);
         }
 
         public VrDictionary.Tags this[int index]
         {
             get
             {
-                return (VrDictionary.Tags)fe.GetEnumerator()[index];
+                return (VrDictionary.Tags)fe.ValuesLocal[index];
             }
             set
             {
-                fe.GetEnumerator()[index] = (uint)value;
+                fe.ValuesLocal[index] = (uint)value;
             }
         }
 
@@ -211,22 +211,22 @@ namespace Meltavex.Common.DicomData.Iod
 
         public void Add(VrDictionary.Tags item)
         {
-            fe.GetEnumerator().Add((uint)item);
+            fe.ValuesLocal.Add((uint)item);
         }
 
         public void Clear()
         {
-            fe.GetEnumerator().Clear();
+            fe.ValuesLocal.Clear();
         }
 
         public bool Contains(VrDictionary.Tags item)
         {
-            return fe.GetEnumerator().Contains((uint)item);
+            return fe.ValuesLocal.Contains((uint)item);
         }
 
         public void CopyTo(VrDictionary.Tags[] array, int arrayIndex)
         {
-            IEnumerator en = fe.GetEnumerator().GetEnumerator();
+            IEnumerator en = fe.ValuesLocal.GetEnumerator();
             int index = arrayIndex - 1;
             while (en.MoveNext())
             {
@@ -236,19 +236,19 @@ namespace Meltavex.Common.DicomData.Iod
 
         public int Count
         {
-            get { return fe.GetEnumerator().Count; }
+            get { return fe.ValuesLocal.Count; }
         }
 
         public bool IsReadOnly
         {
-            get { return fe.GetEnumerator().IsReadOnly; }
+            get { return fe.ValuesLocal.IsReadOnly; }
         }
 
         public bool Remove(VrDictionary.Tags item)
         {
-            if (fe.GetEnumerator().Contains((uint)item))
+            if (fe.ValuesLocal.Contains((uint)item))
             {
-                fe.GetEnumerator().Remove((uint)item);
+                fe.ValuesLocal.Remove((uint)item);
                 return true;
             }
             return false;

@@ -100,7 +100,7 @@ namespace Meltavex.Common.DicomData.Iod
         {
             // Matching is by exact text. A stored value written in any other accepted format, for
             // example "10:30", is not found even if it is the same time, and the result is -1.
-            return m_be.GetValues().IndexOf(item.ToString("HHmmss.ffffff"));
+            return m_be.ValuesLocal.IndexOf(item.ToString("HHmmss.ffffff"));
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace Meltavex.Common.DicomData.Iod
         {
             // Only the time of day is stored, so the date part of item is lost. 10:30:05.25 is
             // stored as "103005.250000".
-            m_be.GetValues().Insert(index, item.ToString("HHmmss.ffffff"));
+            m_be.ValuesLocal.Insert(index, item.ToString("HHmmss.ffffff"));
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace Meltavex.Common.DicomData.Iod
         /// <param name="index">The index at which to remove the item.</param>
         void IList<DateTime>.RemoveAt(int index)
         {
-            m_be.GetValues().RemoveAt(index);
+            m_be.ValuesLocal.RemoveAt(index);
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace Meltavex.Common.DicomData.Iod
         /// <param name="item">The item to add.</param>
         void ICollection<DateTime>.Add(DateTime item)
         {
-            m_be.GetValues().Add(item.ToString("HHmmss.ffffff"));
+            m_be.ValuesLocal.Add(item.ToString("HHmmss.ffffff"));
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         void ICollection<DateTime>.Clear()
         {
-            m_be.GetValues().Clear();
+            m_be.ValuesLocal.Clear();
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ namespace Meltavex.Common.DicomData.Iod
         /// <returns>Whether the given DateTime is in the element.</returns>
         bool ICollection<DateTime>.Contains(DateTime item)
         {
-            return m_be.GetValues().Contains(item.ToString("HHmmss.ffffff"));
+            return m_be.ValuesLocal.Contains(item.ToString("HHmmss.ffffff"));
         }
 
         /// <summary>
@@ -219,7 +219,7 @@ namespace Meltavex.Common.DicomData.Iod
             // The enumerator is bounded by arrayIndex and array.Length, but writes always start at
             // array[0]. A null array throws NullReferenceException here, not
             // ArgumentNullException.
-            IEnumerator ie = m_be.GetValues().GetEnumerator(arrayIndex, array.Length);
+            IEnumerator ie = m_be.ValuesLocal.GetEnumerator(arrayIndex, array.Length);
             int j = -1; //-1 which will increment below where the index is used, so it will start at 0
 
             while (ie.MoveNext())
@@ -235,7 +235,7 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         int ICollection<DateTime>.Count
         {
-            get { return m_be.GetValues().Count; }
+            get { return m_be.ValuesLocal.Count; }
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         bool ICollection<DateTime>.IsReadOnly
         {
-            get { return m_be.GetValues().IsReadOnly; }
+            get { return m_be.ValuesLocal.IsReadOnly; }
         }
 
         /// <summary>
@@ -254,9 +254,9 @@ namespace Meltavex.Common.DicomData.Iod
         {
             // Contains is checked first so the return value can report whether a value was
             // removed. Matching is by exact "HHmmss.ffffff" text.
-            if (m_be.GetValues().Contains(item.ToString("HHmmss.ffffff")))
+            if (m_be.ValuesLocal.Contains(item.ToString("HHmmss.ffffff")))
             {
-                m_be.GetValues().Remove(item.ToString("HHmmss.ffffff"));
+                m_be.ValuesLocal.Remove(item.ToString("HHmmss.ffffff"));
                 return true;
             }
             else
@@ -302,7 +302,7 @@ namespace Meltavex.Common.DicomData.Iod
         {
             // Same exact-text match as the explicit IList implementation. A value stored in
             // another accepted format is not found.
-            return m_be.GetValues().IndexOf(item.ToString("HHmmss.ffffff"));
+            return m_be.ValuesLocal.IndexOf(item.ToString("HHmmss.ffffff"));
         }
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace Meltavex.Common.DicomData.Iod
         public void Insert(int index, DateTime item)
         {
             // Only the time of day is written, so the date part of item is dropped.
-            m_be.GetValues().Insert(index, item.ToString("HHmmss.ffffff"));
+            m_be.ValuesLocal.Insert(index, item.ToString("HHmmss.ffffff"));
         }
 
         /// <summary>
@@ -322,7 +322,7 @@ namespace Meltavex.Common.DicomData.Iod
         /// <param name="index">The index at which to remove the item.</param>
         public void RemoveAt(int index)
         {
-            m_be.GetValues().RemoveAt(index);
+            m_be.ValuesLocal.RemoveAt(index);
         }
 
         /// <summary>
@@ -386,7 +386,7 @@ namespace Meltavex.Common.DicomData.Iod
         public void Add(DateTime item)
         {
             // Appends the time in "HHmmss.ffffff" form. 08:00 becomes "080000.000000".
-            m_be.GetValues().Add(item.ToString("HHmmss.ffffff"));
+            m_be.ValuesLocal.Add(item.ToString("HHmmss.ffffff"));
         }
 
         /// <summary>
@@ -394,7 +394,7 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         public void Clear()
         {
-            m_be.GetValues().Clear();
+            m_be.ValuesLocal.Clear();
         }
 
         /// <summary>
@@ -404,7 +404,7 @@ namespace Meltavex.Common.DicomData.Iod
         /// <returns>Whether the given DateTime is in the element.</returns>
         public bool Contains(DateTime item)
         {
-            return m_be.GetValues().Contains(item.ToString("HHmmss.ffffff"));
+            return m_be.ValuesLocal.Contains(item.ToString("HHmmss.ffffff"));
         }
 
         /// <summary>
@@ -418,9 +418,9 @@ namespace Meltavex.Common.DicomData.Iod
             // Unlike the explicit CopyTo, this one starts at arrayIndex in the target and copies
             // every stored value. The array must have Count free slots from arrayIndex on, or
             // IndexOutOfRangeException is thrown.
-            for (int i = 0; i < m_be.GetValues().Count; i++)
+            for (int i = 0; i < m_be.ValuesLocal.Count; i++)
             {
-                string dic = m_be.GetValues()[i].ToString();
+                string dic = m_be.ValuesLocal[i].ToString();
                 // There is no all-zero check here, so an all-zero value goes to ParseExact and may
                 // throw, while the indexer returns DateTime(0) for the same value.
                 array[arrayIndex++] = DateTime.ParseExact(dic, Formats, CharacterSet.DefaultCultureInfo, System.Globalization.DateTimeStyles.NoCurrentDateDefault);
@@ -432,7 +432,7 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         public int Count
         {
-            get { return m_be.GetValues().Count; }
+            get { return m_be.ValuesLocal.Count; }
         }
 
         /// <summary>
@@ -440,7 +440,7 @@ namespace Meltavex.Common.DicomData.Iod
         /// </summary>
         public bool IsReadOnly
         {
-            get { return m_be.GetValues().IsReadOnly; }
+            get { return m_be.ValuesLocal.IsReadOnly; }
         }
 
         /// <summary>
@@ -451,9 +451,9 @@ namespace Meltavex.Common.DicomData.Iod
         {
             // Matches by exact formatted text. Only the first match is removed, as Contains/Remove
             // on a collection normally do.
-            if (m_be.GetValues().Contains(item.ToString("HHmmss.ffffff")))
+            if (m_be.ValuesLocal.Contains(item.ToString("HHmmss.ffffff")))
             {
-                m_be.GetValues().Remove(item.ToString("HHmmss.ffffff"));
+                m_be.ValuesLocal.Remove(item.ToString("HHmmss.ffffff"));
                 return true;
             }
             else

@@ -1,5 +1,4 @@
 using System;
-using Meltavex.Common.DicomData.Instrument;
 
 namespace Meltavex.Common.DicomData.Iod
 {

@@ -38,7 +38,7 @@ namespace Meltavex.Common.DicomData.Iod
             ImagePixelModule.Rows = rows;
             ImagePixelModule.Columns = cols;
             SOPCommonModule.SOPClassUID = WellKnownASNs.UltrasoundImageStorage;
-            SOPCommonModule.SOPInstanceUID = Uid.Generate(Meltavex.Common.Utilities.UidGenerator.PrefixType.Image);
+            SOPCommonModule.SOPInstanceUID = Uid.Generate(114368ul);
             // Adds the ISO-IR 100 character set, so text written later is read under that set.
             SOPCommonModule.SpecificCharacterSet.Add(CharacterSet.CharacterSets.IsoIr100);
         }

@@ -1,4 +1,3 @@
-using Meltavex.Common.Utilities;
 using System;
 using System.Collections;
 

@@ -1,5 +1,4 @@
 #pragma warning disable 1591
-using Meltavex.Instrumentation.Interfaces;
 
 namespace Meltavex.Common.DicomData.Iod
 {

@@ -1,6 +1,5 @@
 #pragma warning disable 1591
 using System;
-using Meltavex.Instrumentation.Interfaces;
 
 namespace Meltavex.Common.DicomData.Iod
 {

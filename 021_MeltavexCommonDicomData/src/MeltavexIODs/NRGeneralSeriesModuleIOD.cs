@@ -43,27 +43,27 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
             {
                 // The private tag is cast to the standard tag enum so the shared element list can
                 // look it up; this only tests presence and never reads the value.
-                return BaseElementList.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSeriesUID );
+                return BaseElementList.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SERIES_UID );
             }
         }
 
         /// <summary>
         /// Gets and Sets the original series UID.
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSeriesUID, VR.UI )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SERIES_UID, VR.UI )]
         public Uid NovardOriginalSeriesUID
         {
             get
             {
                 // Read this only after checking HasMeltavexOriginalSeriesUID, since what GetUid
                 // returns for an absent element is decided by the base class.
-                return GetUid( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSeriesUID );
+                return GetUid( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SERIES_UID );
             }
             set
             {
                 // The value is written as given, with no equality check and no null check in this
                 // setter.
-                SetUid( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSeriesUID, value );
+                SetUid( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SERIES_UID, value );
             }
         }
 

@@ -43,19 +43,19 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
             get
             {
                 // A true result means the element is present, even if it holds an empty string.
-                return BaseElementList.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexSiteCode );
+                return BaseElementList.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_SITE_CODE );
             }
         }
 
         /// <summary>
         /// Gets and Sets SiteCode
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexSiteCode, VR.LO )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_SITE_CODE, VR.LO )]
         public string SiteCode
         {
             get
             {
-                return GetString( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexSiteCode );
+                return GetString( (VrDictionary.Tags)PrivateDictionary.Tags.NR_SITE_CODE );
             }
             set
             {
@@ -63,7 +63,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
                 // the same site code again leaves the element list untouched.
                 if ( value != SiteCode )
                 {
-                    SetString( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexSiteCode, VR.LO, value );
+                    SetString( (VrDictionary.Tags)PrivateDictionary.Tags.NR_SITE_CODE, VR.LO, value );
                 }
             }
         }

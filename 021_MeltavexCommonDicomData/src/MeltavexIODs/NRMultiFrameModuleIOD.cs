@@ -44,27 +44,27 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
             {
                 // Check this before reading MeltavexOriginalNumberOfFrames, because the integer
                 // getter cannot show whether the element was present.
-                return BaseElementList.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalNumberOfFrames );
+                return BaseElementList.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_NUMBER_OF_FRAMES );
             }
         }
 
         /// <summary>
         /// Gets and Sets the original number of frames.
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalNumberOfFrames, VR.IS )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_NUMBER_OF_FRAMES, VR.IS )]
         public int MeltavexOriginalNumberOfFrames
         {
             get
             {
                 // The value is stored as an IS (integer string) element and read back through
                 // GetInteger as an int.
-                return GetInteger( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalNumberOfFrames );
+                return GetInteger( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_NUMBER_OF_FRAMES );
             }
             set
             {
                 // Every assignment is written, including one equal to the current value; this
                 // setter does not compare first.
-                SetInteger( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalNumberOfFrames, value );
+                SetInteger( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_NUMBER_OF_FRAMES, value );
             }
         }
 

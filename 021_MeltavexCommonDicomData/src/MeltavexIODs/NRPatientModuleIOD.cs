@@ -72,19 +72,19 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
             {
                 // This uses the uint tag overload, while the property below uses the enum cast;
                 // both name the same private tag.
-                return BaseElementList.Exists( (uint)MeltavexVRDictionary.Tags.MeltavexPatientGroup );
+                return BaseElementList.Exists( (uint)PrivateDictionary.Tags.NR_PATIENT_GROUP );
             }
         }
 
         /// <summary>
         /// Gets and Sets PatientGroup
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexPatientGroup, VR.LO )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_PATIENT_GROUP, VR.LO )]
         public string PatientGroup
         {
             get
             {
-                return GetString( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexPatientGroup );
+                return GetString( (VrDictionary.Tags)PrivateDictionary.Tags.NR_PATIENT_GROUP );
             }
             set
             {
@@ -92,7 +92,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
                 // current value and passed to SetString.
                 if ( value != PatientGroup )
                 {
-                    SetString( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexPatientGroup, VR.LO, value );
+                    SetString( (VrDictionary.Tags)PrivateDictionary.Tags.NR_PATIENT_GROUP, VR.LO, value );
                     // The change notification fires only after a real write, so observers always
                     // see the new value.
                     OnPropertyChanged( "PatientGroup" );
@@ -108,19 +108,19 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
             get
             {
                 // This only tests presence; the name itself is read through GetPersonName below.
-                return BaseElementList.Exists( (uint)MeltavexVRDictionary.Tags.MeltavexOriginalPatient );
+                return BaseElementList.Exists( (uint)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME );
             }
         }
 
         /// <summary>
         /// Gets and Sets the OriginalPatient
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalPatient, VR.PN )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME, VR.PN )]
         public PersonName OriginalPatient
         {
             get
             {
-                return GetPersonName( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalPatient );
+                return GetPersonName( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME );
             }
             set
             {
@@ -132,7 +132,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
                 }
                 // Only the full name string is stored, under the PN representation; the getter
                 // rebuilds a PersonName from that string on every read.
-                SetString( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalPatient, VR.PN, value.FullName );
+                SetString( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_PATIENT_NAME, VR.PN, value.FullName );
             }
         }
 

@@ -300,7 +300,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
             {
                 // The private tag is passed as a uint here, while the attribute uses the enum
                 // cast; both resolve to the same tag.
-                return BaseElementList.Exists( (uint)MeltavexVRDictionary.Tags.MeltavexPixelSpacing );
+                return BaseElementList.Exists( (uint)PrivateDictionary.Tags.NR_PIXEL_SPACING );
             }
         }
 
@@ -308,18 +308,18 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
         /// <summary>
         /// Gets or Sets MeltavexPixelSpacing
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexPixelSpacing, VR.DS )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_PIXEL_SPACING, VR.DS )]
         public PixelSpacingIOD MeltavexPixelSpacing
         {
             get
             {
                 // A read inserts an empty DS element under the private tag when it is missing.
-                if ( !BaseElementList.Exists( (uint)MeltavexVRDictionary.Tags.MeltavexPixelSpacing ) )
+                if ( !BaseElementList.Exists( (uint)PrivateDictionary.Tags.NR_PIXEL_SPACING ) )
                 {
-                    BaseElementList.Add( new Element( (uint)MeltavexVRDictionary.Tags.MeltavexPixelSpacing, VR.DS ) );
+                    BaseElementList.Add( new Element( (uint)PrivateDictionary.Tags.NR_PIXEL_SPACING, VR.DS ) );
                 }
                 // The wrapper is not owned and is created fresh on each read.
-                return new PixelSpacingIOD( BaseElementList.Get( (uint)MeltavexVRDictionary.Tags.MeltavexPixelSpacing ) ) { Owned = false };
+                return new PixelSpacingIOD( BaseElementList.Get( (uint)PrivateDictionary.Tags.NR_PIXEL_SPACING ) ) { Owned = false };
             }
         }
 

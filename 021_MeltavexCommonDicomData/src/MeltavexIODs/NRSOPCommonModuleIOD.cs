@@ -44,19 +44,19 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
             {
                 // A true result means the element is present; the getter below cannot tell a
                 // missing element apart from a stored value.
-                return BaseElementList.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexFileVersion );
+                return BaseElementList.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_FILE_VERSION );
             }
         }
 
         /// <summary>
         /// Gets and Sets MeltavexFileVersion
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexFileVersion, VR.US )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_FILE_VERSION, VR.US )]
         public int MeltavexFileVersion
         {
             get
             {
-                return GetInteger( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexFileVersion );
+                return GetInteger( (VrDictionary.Tags)PrivateDictionary.Tags.NR_FILE_VERSION );
             }
             set
             {
@@ -64,7 +64,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
                 // leaves the list untouched.
                 if ( value != MeltavexFileVersion )
                 {
-                    this.SetInteger( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexFileVersion, value );
+                    this.SetInteger( (VrDictionary.Tags)PrivateDictionary.Tags.NR_FILE_VERSION, value );
                 }
             }
         }
@@ -79,22 +79,22 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
             {
                 // The original UID and the key image original UID share one private tag, so this
                 // returns the same result as HasMeltavexKeyImageOriginalSOPInstanceUID.
-                return this.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSOPInstanceUID );
+                return this.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID );
             }
         }
 
         /// <summary>
         /// Gets and Sets MeltavexOriginalSOPInstanceUID
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSOPInstanceUID, VR.PN )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID, VR.PN )]
         public Uid MeltavexOriginalSOPInstanceUID
         {
             get
             {
                 // check for MeltavexOriginalSOPInstanceUID
-                if ( this.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSOPInstanceUID ) && ( !MeltavexKeyImageFlag ) )
+                if ( this.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID ) && ( !MeltavexKeyImageFlag ) )
                 {
-                    return GetUid( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSOPInstanceUID );
+                    return GetUid( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID );
                 }
                 // else return SOPInstanceUID if nothing else found
                 return SOPInstanceUID;
@@ -112,7 +112,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
                 // a value equal to SOPInstanceUID when no element exists writes nothing.
                 if ( value != MeltavexOriginalSOPInstanceUID )
                 {
-                    SetUid( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSOPInstanceUID, value );
+                    SetUid( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID, value );
                 }
             }
         }
@@ -127,23 +127,23 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
             {
                 // The tag tested here is the same MeltavexOriginalSOPInstanceUID tag; it is read
                 // as a key image original only when MeltavexKeyImageFlag is set.
-                return this.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSOPInstanceUID );
+                return this.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID );
             }
         }
 
         /// <summary>
         /// Gets or Sets MeltavexKeyImageOriginalSOPInstanceUID
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSOPInstanceUID, VR.UI )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID, VR.UI )]
         public Uid MeltavexKeyImageOriginalSOPInstanceUID
         {
             get
             {
                 // This returns null for any image that is not a key image, even when the shared
                 // tag holds a value.
-                if ( MeltavexKeyImageFlag && this.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSOPInstanceUID ) )
+                if ( MeltavexKeyImageFlag && this.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID ) )
                 {
-                    return GetUid( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSOPInstanceUID );
+                    return GetUid( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID );
                 }
                 return null;
             }
@@ -160,7 +160,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
                 // to SOPInstanceUID is not written.
                 if ( value != MeltavexOriginalSOPInstanceUID )
                 {
-                    SetUid( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexOriginalSOPInstanceUID, value );
+                    SetUid( (VrDictionary.Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID, value );
                 }
             }
         }
@@ -173,7 +173,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
         {
             get
             {
-                return this.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexKeyImageFlag );
+                return this.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_KEY_IMAGE_FLAG );
             }
         }
 
@@ -181,14 +181,14 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
         /// <summary>
         /// Gets or Sets MeltavexKeyImageFlag
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexKeyImageFlag, VR.IS )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_KEY_IMAGE_FLAG, VR.IS )]
         public bool MeltavexKeyImageFlag
         {
             get
             {
                 // Only a stored integer of exactly 1 reads as true; a missing element, 0, or any
                 // other number reads as false.
-                return ( HasMeltavexKeyImageFlag && ( GetInteger( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexKeyImageFlag ) == 1 ) );
+                return ( HasMeltavexKeyImageFlag && ( GetInteger( (VrDictionary.Tags)PrivateDictionary.Tags.NR_KEY_IMAGE_FLAG ) == 1 ) );
             }
             set
             {
@@ -196,7 +196,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
                 {
                     // Stored as 1 or 0. Setting false on an image with no flag writes nothing,
                     // because the getter already returns false, so no element is created.
-                    SetInteger( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexKeyImageFlag, value ? 1 : 0 );
+                    SetInteger( (VrDictionary.Tags)PrivateDictionary.Tags.NR_KEY_IMAGE_FLAG, value ? 1 : 0 );
                 }
             }
         }
@@ -209,7 +209,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
         {
             get
             {
-                return this.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexTeachingFileFlag );
+                return this.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_TEACHING_FILE_FLAG );
             }
         }
 
@@ -217,14 +217,14 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
         /// <summary>
         /// Gets or Sets TeachingFileFlag
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexTeachingFileFlag, VR.IS )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_TEACHING_FILE_FLAG, VR.IS )]
         public bool TeachingFileFlag
         {
             get
             {
                 // Only a stored 1 counts as true; a missing element or any other value counts as
                 // false.
-                return ( HasTeachingFileFlag && ( GetInteger( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexTeachingFileFlag ) == 1 ) );
+                return ( HasTeachingFileFlag && ( GetInteger( (VrDictionary.Tags)PrivateDictionary.Tags.NR_TEACHING_FILE_FLAG ) == 1 ) );
             }
             set
             {
@@ -232,7 +232,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
                 {
                     // Stored as 1 or 0; setting false while the element is absent creates no
                     // element.
-                    SetInteger( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexTeachingFileFlag, value ? 1 : 0 );
+                    SetInteger( (VrDictionary.Tags)PrivateDictionary.Tags.NR_TEACHING_FILE_FLAG, value ? 1 : 0 );
                 }
             }
         }
@@ -245,7 +245,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
         {
             get
             {
-                return this.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexStudyOfInterestFlag );
+                return this.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_IS_STUDY_OF_INTEREST_DEPRECATED );
             }
         }
 
@@ -253,14 +253,14 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
         /// <summary>
         /// Gets or Sets StudyOfInterestFlag
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexStudyOfInterestFlag, VR.IS )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_IS_STUDY_OF_INTEREST_DEPRECATED, VR.IS )]
         public bool StudyOfInterestFlag
         {
             get
             {
                 // Only a stored 1 counts as true; a missing element or any other value counts as
                 // false.
-                return ( HasStudyOfInterestFlag && ( GetInteger( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexStudyOfInterestFlag ) == 1 ) );
+                return ( HasStudyOfInterestFlag && ( GetInteger( (VrDictionary.Tags)PrivateDictionary.Tags.NR_IS_STUDY_OF_INTEREST_DEPRECATED ) == 1 ) );
             }
             set
             {
@@ -268,7 +268,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
                 {
                     // Stored as 1 or 0; setting false while the element is absent creates no
                     // element.
-                    SetInteger( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexStudyOfInterestFlag, value ? 1 : 0 );
+                    SetInteger( (VrDictionary.Tags)PrivateDictionary.Tags.NR_IS_STUDY_OF_INTEREST_DEPRECATED, value ? 1 : 0 );
                 }
             }
         }

@@ -44,26 +44,26 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
             {
                 // Use this for a presence test, because the MeltavexWindowCenter getter adds the
                 // element if it is missing.
-                return BaseElementList.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexWindowCenter );
+                return BaseElementList.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_CENTER );
             }
         }
 
         /// <summary>
         /// Gets the WindowCenter
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexWindowCenter, VR.DS )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_CENTER, VR.DS )]
         public DecimalList MeltavexWindowCenter
         {
             get
             {
                 // A read inserts an empty DS element when the element is absent, so
                 // HasMeltavexWindowCenter is true afterwards.
-                if ( !elist.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexWindowCenter ) )
+                if ( !elist.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_CENTER ) )
                 {
-                    elist.Add( new Element( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexWindowCenter, VR.DS ) );
+                    elist.Add( new Element( (VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_CENTER, VR.DS ) );
                 }
 
-                Element e = elist.Get( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexWindowCenter );
+                Element e = elist.Get( (VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_CENTER );
                 // A new DecimalList is made over the element on every call; edits made through it
                 // change the element itself.
                 DecimalList rval = new DecimalList( e );
@@ -81,24 +81,24 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
             {
                 // Use this for a presence test, because the MeltavexWindowWidth getter adds the
                 // element if it is missing.
-                return BaseElementList.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexWindowWidth );
+                return BaseElementList.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_WIDTH );
             }
         }
 
         /// <summary>
         /// Gets the WindowWidth
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexWindowWidth, VR.DS )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_WIDTH, VR.DS )]
         public DecimalList MeltavexWindowWidth
         {
             get
             {
                 // A read inserts an empty DS element when the element is absent.
-                if ( !elist.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexWindowWidth ) )
+                if ( !elist.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_WIDTH ) )
                 {
-                    elist.Add( new Element( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexWindowWidth, VR.DS ) );
+                    elist.Add( new Element( (VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_WIDTH, VR.DS ) );
                 }
-                Element e = elist.Get( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexWindowWidth );
+                Element e = elist.Get( (VrDictionary.Tags)PrivateDictionary.Tags.NR_WINDOW_WIDTH );
 
                 // A new DecimalList is made over the element on every call; edits go straight into
                 // the element.
@@ -115,7 +115,7 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
         {
             get
             {
-                return BaseElementList.Exists( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexColorMapName );
+                return BaseElementList.Exists( (VrDictionary.Tags)PrivateDictionary.Tags.NR_COLOR_MAP_NAME );
             }
         }
 
@@ -123,12 +123,12 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
         /// <summary>
         /// Gets and Sets MeltavexColorMapName
         /// </summary>
-        [VRAttribute( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexColorMapName, VR.ST )]
+        [VRAttribute( (VrDictionary.Tags)PrivateDictionary.Tags.NR_COLOR_MAP_NAME, VR.ST )]
         public string MeltavexColorMapName
         {
             get
             {
-                return GetString( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexColorMapName );
+                return GetString( (VrDictionary.Tags)PrivateDictionary.Tags.NR_COLOR_MAP_NAME );
             }
             set
             {
@@ -136,12 +136,12 @@ namespace Meltavex.Common.DicomData.MeltavexIODs
                 // blank value, so HasMeltavexColorMapName then returns false.
                 if ( string.IsNullOrWhiteSpace( value ) )
                 {
-                    BaseElementList.Remove( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexColorMapName );
+                    BaseElementList.Remove( (VrDictionary.Tags)PrivateDictionary.Tags.NR_COLOR_MAP_NAME );
                 }
                 else
                 {
                     // Any other value is stored as ST text exactly as given, with no trimming.
-                    SetString( (VrDictionary.Tags)MeltavexVRDictionary.Tags.MeltavexColorMapName, VR.ST, value );
+                    SetString( (VrDictionary.Tags)PrivateDictionary.Tags.NR_COLOR_MAP_NAME, VR.ST, value );
                 }
             }
         }
