@@ -1,7 +1,6 @@
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomImaging.Imaging;
-using Meltavex.Common.Compression;
 
 namespace Meltavex.Common.DicomImaging
 {

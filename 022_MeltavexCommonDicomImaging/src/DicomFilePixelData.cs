@@ -5,7 +5,7 @@ using System.Diagnostics;
 
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 using Meltavex.Common.DicomImaging.Imaging;
 using Meltavex.Common.DicomImaging.Imaging.Filters;
 using Meltavex.Common.DicomImaging.Interfaces;

@@ -158,8 +158,8 @@ namespace Meltavex.Common.DicomImaging
         public void StorePointGraphic(PointF point)
         {
             GraphicObjectIOD iod = new GraphicObjectIOD();
-            iod.TypeOfGraphic = GraphicType.POINT;
-            iod.GraphicAnnotationUnits = AnnotationUnits.PIXEL;
+            iod.TypeOfGraphic = GraphicType.Point;
+            iod.GraphicAnnotationUnits = AnnotationUnits.Pixel;
             iod.NumberOfGraphicPoints = 1;
             // Stored coordinates are shifted by +1 per axis. Getters undo it, so values round-trip
             // unchanged.
@@ -172,8 +172,8 @@ namespace Meltavex.Common.DicomImaging
         public void StorePolylineGraphic(SimplePolyLine shape)
         {
             GraphicObjectIOD iod = new GraphicObjectIOD();
-            iod.TypeOfGraphic = GraphicType.POLYLINE;
-            iod.GraphicAnnotationUnits = AnnotationUnits.PIXEL;
+            iod.TypeOfGraphic = GraphicType.Polyline;
+            iod.GraphicAnnotationUnits = AnnotationUnits.Pixel;
             iod.NumberOfGraphicPoints = shape.Points.Length;
             foreach (var pt in shape.Points)
             {
@@ -188,8 +188,8 @@ namespace Meltavex.Common.DicomImaging
         public void StoreCircleGraphic(SimpleCircle circle)
         {
             GraphicObjectIOD iod = new GraphicObjectIOD();
-            iod.TypeOfGraphic = GraphicType.CIRCLE;
-            iod.GraphicAnnotationUnits = AnnotationUnits.PIXEL;
+            iod.TypeOfGraphic = GraphicType.Circle;
+            iod.GraphicAnnotationUnits = AnnotationUnits.Pixel;
             // A circle is stored as two points: the centre, then one point on its edge.
             // GetCircleGraphics reads them back in that order.
             iod.NumberOfGraphicPoints = 2;
@@ -203,8 +203,8 @@ namespace Meltavex.Common.DicomImaging
         public void StoreEllipseGraphic(SimpleEllipse ellipse)
         {
             GraphicObjectIOD iod = new GraphicObjectIOD();
-            iod.TypeOfGraphic = GraphicType.ELLIPSE;
-            iod.GraphicAnnotationUnits = AnnotationUnits.PIXEL;
+            iod.TypeOfGraphic = GraphicType.Ellipse;
+            iod.GraphicAnnotationUnits = AnnotationUnits.Pixel;
             // Point order is major-axis ends, then minor-axis ends; GetEllipseGraphics relies on
             // this index order.
             iod.NumberOfGraphicPoints = 4;
@@ -270,7 +270,7 @@ namespace Meltavex.Common.DicomImaging
         public void StoreText(SimpleText text)
         {
             TextObjectIOD iod = new TextObjectIOD();
-            iod.AnchorPointAnnotationUnits = AnnotationUnits.PIXEL;
+            iod.AnchorPointAnnotationUnits = AnnotationUnits.Pixel;
             iod.AnchorPointVisible = text.LinkAnchorPointAndText;
             iod.UnformattedText = text.Text;
             iod.AnchorPoint.Add(ToOriginIndexedFormat(text.AnchorPoint));
@@ -287,12 +287,12 @@ namespace Meltavex.Common.DicomImaging
         {
             // Each point graphic is expected to hold at least one coordinate; an empty GraphicData
             // throws here.
-            return GraphicObjectSequence.Where(x => x.TypeOfGraphic == GraphicType.POINT).Select(x => FromOriginIndexedFormat(x.GraphicData[0]));
+            return GraphicObjectSequence.Where(x => x.TypeOfGraphic == GraphicType.Point).Select(x => FromOriginIndexedFormat(x.GraphicData[0]));
         }
 
         public IEnumerable<SimplePolyLine> GetPolylineGraphics()
         {
-            return GraphicObjectSequence.Where(x => x.TypeOfGraphic == GraphicType.POLYLINE).Select(x => new SimplePolyLine 
+            return GraphicObjectSequence.Where(x => x.TypeOfGraphic == GraphicType.Polyline).Select(x => new SimplePolyLine 
             {
                 Points = x.GraphicData.Select(y => FromOriginIndexedFormat(y)).ToArray(),
                 Filled = x.GraphicFilled
@@ -302,7 +302,7 @@ namespace Meltavex.Common.DicomImaging
 
         public IEnumerable<SimpleCircle> GetCircleGraphics()
         {
-            return GraphicObjectSequence.Where(x => x.TypeOfGraphic == GraphicType.CIRCLE).Select(x => new SimpleCircle
+            return GraphicObjectSequence.Where(x => x.TypeOfGraphic == GraphicType.Circle).Select(x => new SimpleCircle
             {
                 Center = FromOriginIndexedFormat(x.GraphicData[0]),
                 PointOnCircumference = FromOriginIndexedFormat(x.GraphicData[1]),
@@ -313,7 +313,7 @@ namespace Meltavex.Common.DicomImaging
 
         public IEnumerable<SimpleEllipse> GetEllipseGraphics()
         {
-            return GraphicObjectSequence.Where(x => x.TypeOfGraphic == GraphicType.ELLIPSE).Select(x => new SimpleEllipse
+            return GraphicObjectSequence.Where(x => x.TypeOfGraphic == GraphicType.Ellipse).Select(x => new SimpleEllipse
             {
                 MajorAxisA = FromOriginIndexedFormat(x.GraphicData[0]),
                 MajorAxisB = FromOriginIndexedFormat(x.GraphicData[1]),

@@ -36,16 +36,16 @@ namespace Meltavex.Common.DicomImaging
             get
             {
                 // Returns null instead of failing when no annotation element is present.
-                if (Exists(VrDictionary.Tags.Annotations))
+                if (Exists((VrDictionary.Tags)PrivateDictionary.Tags.NR_ANNOTATION_DATA))
                 {
-                    return GetStream(VrDictionary.Tags.Annotations);
+                    return GetStream((VrDictionary.Tags)PrivateDictionary.Tags.NR_ANNOTATION_DATA);
                 }
 
                 return null;
             }
             set
             {
-                SetStream((VrDictionary.Tags.Annotations), value);
+                SetStream(((VrDictionary.Tags)PrivateDictionary.Tags.NR_ANNOTATION_DATA), value);
             }
         }
     }

@@ -1,5 +1,5 @@
 using Meltavex.Common.DicomImaging.Interfaces;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 
 namespace Meltavex.Common.DicomImaging.Codecs
 {

@@ -2,8 +2,7 @@ using System;
 using System.IO;
 using Meltavex.Common.DicomImaging.Interfaces;
 using Meltavex.Common.DicomData;
-using Meltavex.Common.DicomData.VrDictionary;
-using Meltavex.Common.Compression;
+using static Meltavex.Common.DicomData.VrDictionary;
 
 namespace Meltavex.Common.DicomImaging.Codecs
 {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 using Meltavex.Common.DicomImaging.Imaging;
 using Meltavex.Common.DicomImaging.Interfaces;
 
@@ -76,7 +76,7 @@ namespace Meltavex.Common.DicomImaging.Codecs
             // thrown when it is missing or empty.
             bool rawBufferValid = false;
             Stream pixelDataStream = null;
-            if (pixelModule.Exists(Tags.PIXELDATA))
+            if (pixelModule.Exists(Tags.PixelData))
             {
 				// FrameNumber is cast to Int32, so a value outside the Int32 range wraps or fails
 				// before the lookup.
@@ -153,70 +153,70 @@ namespace Meltavex.Common.DicomImaging.Codecs
             dst.Rows = src.Rows;
             dst.SamplesPerPixel = src.SamplesPerPixel;
             dst.SmallestImagePixelValue = src.SmallestImagePixelValue;
-            if (src.BaseElementList.Exists(Tags.BLUEPALETTECOLORLOOKUPTABLEDATA))
+            if (src.BaseElementList.Exists(Tags.BluePaletteColorLookupTableData))
             {
-                if (dst.BaseElementList.Exists(Tags.BLUEPALETTECOLORLOOKUPTABLEDATA))
+                if (dst.BaseElementList.Exists(Tags.BluePaletteColorLookupTableData))
                 {
-                    dst.BaseElementList.Remove(Tags.BLUEPALETTECOLORLOOKUPTABLEDATA);
+                    dst.BaseElementList.Remove(Tags.BluePaletteColorLookupTableData);
                 }
                 // Clone gives dst its own element instead of one shared with src.
-                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.BLUEPALETTECOLORLOOKUPTABLEDATA).Clone());
+                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.BluePaletteColorLookupTableData).Clone());
             }
-            if (src.BaseElementList.Exists(Tags.BLUEPALETTECOLORLOOKUPTABLEDESCRIPTOR))
+            if (src.BaseElementList.Exists(Tags.BluePaletteColorLookupTableDescriptor))
             {
-                if (dst.BaseElementList.Exists(Tags.BLUEPALETTECOLORLOOKUPTABLEDESCRIPTOR))
+                if (dst.BaseElementList.Exists(Tags.BluePaletteColorLookupTableDescriptor))
                 {
-                    dst.BaseElementList.Remove(Tags.BLUEPALETTECOLORLOOKUPTABLEDESCRIPTOR);
+                    dst.BaseElementList.Remove(Tags.BluePaletteColorLookupTableDescriptor);
                 }
-                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.BLUEPALETTECOLORLOOKUPTABLEDESCRIPTOR).Clone());
+                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.BluePaletteColorLookupTableDescriptor).Clone());
             }
-            if (src.BaseElementList.Exists(Tags.GREENPALETTECOLORLOOKUPTABLEDATA))
+            if (src.BaseElementList.Exists(Tags.GreenPaletteColorLookupTableData))
             {
-                if (dst.BaseElementList.Exists(Tags.GREENPALETTECOLORLOOKUPTABLEDATA))
+                if (dst.BaseElementList.Exists(Tags.GreenPaletteColorLookupTableData))
                 {
-                    dst.BaseElementList.Remove(Tags.GREENPALETTECOLORLOOKUPTABLEDATA);
+                    dst.BaseElementList.Remove(Tags.GreenPaletteColorLookupTableData);
                 }
-                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.GREENPALETTECOLORLOOKUPTABLEDATA).Clone());
+                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.GreenPaletteColorLookupTableData).Clone());
             }
-            if (src.BaseElementList.Exists(Tags.GREENPALETTECOLORLOOKUPTABLEDESCRIPTOR))
+            if (src.BaseElementList.Exists(Tags.GreenPaletteColorLookupTableDescriptor))
             {
-                if (dst.BaseElementList.Exists(Tags.GREENPALETTECOLORLOOKUPTABLEDESCRIPTOR))
+                if (dst.BaseElementList.Exists(Tags.GreenPaletteColorLookupTableDescriptor))
                 {
-                    dst.BaseElementList.Remove(Tags.GREENPALETTECOLORLOOKUPTABLEDESCRIPTOR);
+                    dst.BaseElementList.Remove(Tags.GreenPaletteColorLookupTableDescriptor);
                 }
-                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.GREENPALETTECOLORLOOKUPTABLEDESCRIPTOR).Clone());
+                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.GreenPaletteColorLookupTableDescriptor).Clone());
             }
-            if (src.BaseElementList.Exists(Tags.REDPALETTECOLORLOOKUPTABLEDATA))
+            if (src.BaseElementList.Exists(Tags.RedPaletteColorLookupTableData))
             {
-                if (dst.BaseElementList.Exists(Tags.REDPALETTECOLORLOOKUPTABLEDATA))
+                if (dst.BaseElementList.Exists(Tags.RedPaletteColorLookupTableData))
                 {
-                    dst.BaseElementList.Remove(Tags.REDPALETTECOLORLOOKUPTABLEDATA);
+                    dst.BaseElementList.Remove(Tags.RedPaletteColorLookupTableData);
                 }
-                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.REDPALETTECOLORLOOKUPTABLEDATA).Clone());
+                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.RedPaletteColorLookupTableData).Clone());
             }
-            if (src.BaseElementList.Exists(Tags.REDPALETTECOLORLOOKUPTABLEDESCRIPTOR))
+            if (src.BaseElementList.Exists(Tags.RedPaletteColorLookupTableDescriptor))
             {
-                if (dst.BaseElementList.Exists(Tags.REDPALETTECOLORLOOKUPTABLEDESCRIPTOR))
+                if (dst.BaseElementList.Exists(Tags.RedPaletteColorLookupTableDescriptor))
                 {
-                    dst.BaseElementList.Remove(Tags.REDPALETTECOLORLOOKUPTABLEDESCRIPTOR);
+                    dst.BaseElementList.Remove(Tags.RedPaletteColorLookupTableDescriptor);
                 }
-                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.REDPALETTECOLORLOOKUPTABLEDESCRIPTOR).Clone());
+                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.RedPaletteColorLookupTableDescriptor).Clone());
             }
-            if (src.BaseElementList.Exists(Tags.ICCPROFILE))
+            if (src.BaseElementList.Exists(Tags.ICCProfile))
             {
-                if (dst.BaseElementList.Exists(Tags.ICCPROFILE))
+                if (dst.BaseElementList.Exists(Tags.ICCProfile))
                 {
-                    dst.BaseElementList.Remove(Tags.ICCPROFILE);
+                    dst.BaseElementList.Remove(Tags.ICCProfile);
                 }
-                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.ICCPROFILE).Clone());
+                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.ICCProfile).Clone());
             }
-            if (src.BaseElementList.Exists(Tags.PIXELASPECTRATIO))
+            if (src.BaseElementList.Exists(Tags.PixelAspectRatio))
             {
-                if (dst.BaseElementList.Exists(Tags.PIXELASPECTRATIO))
+                if (dst.BaseElementList.Exists(Tags.PixelAspectRatio))
                 {
-                    dst.BaseElementList.Remove(Tags.PIXELASPECTRATIO);
+                    dst.BaseElementList.Remove(Tags.PixelAspectRatio);
                 }
-                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.PIXELASPECTRATIO).Clone());
+                dst.BaseElementList.Add(src.BaseElementList.Get(Tags.PixelAspectRatio).Clone());
             }
         }
 

@@ -5,7 +5,7 @@ using System.Linq;
 namespace Meltavex.Common.DicomImaging.Imaging {
     using Meltavex.Common.DicomData;
     using Meltavex.Common.DicomData.Iod;
-    using Meltavex.Common.DicomData.VrDictionary;
+    using static Meltavex.Common.DicomData.VrDictionary;
 
     /// <summary>
     /// Describes how pixel data is laid out (size, bit depth, signedness, planar order, palette

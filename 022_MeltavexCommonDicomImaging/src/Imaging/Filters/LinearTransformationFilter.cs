@@ -3,7 +3,7 @@ namespace Meltavex.Common.DicomImaging.Imaging.Filters
   using System;
   using Meltavex.Common.DicomData;
   using Meltavex.Common.DicomData.Iod;
-  using Meltavex.Common.DicomData.VrDictionary;
+  using static Meltavex.Common.DicomData.VrDictionary;
 
   /// <summary>
   /// A linear transformation describes a function of the form:

@@ -3,7 +3,7 @@ namespace Meltavex.Common.DicomImaging.Imaging.Filters
   using System;
   using Meltavex.Common.DicomData;
   using Meltavex.Common.DicomData.Iod;
-  using Meltavex.Common.DicomData.VrDictionary;
+  using static Meltavex.Common.DicomData.VrDictionary;
 
   /// <summary>
   /// A filter that represents a modality look-up table as defined in the DICOM standard.
@@ -186,9 +186,9 @@ namespace Meltavex.Common.DicomImaging.Imaging.Filters
               this.lutDepth = (ushort)modalityLutModule.LUTDescriptor[ModalityLutFilter.LutBitsAllocated];
             }
 
-            if (modalityLutModule.Exists(Tags.LUTData))
+            if (modalityLutModule.Exists(Tags.LutData))
             {
-              this.lutData = this.ReadLutData(modalityLutModule, dataset.MetaData.Tsn, Tags.LUTData, Tags.LUTDescriptor);
+              this.lutData = this.ReadLutData(modalityLutModule, dataset.MetaData.Tsn, Tags.LutData, Tags.LutDescriptor);
               this.doStuff = true;
             }
 
@@ -213,7 +213,7 @@ namespace Meltavex.Common.DicomImaging.Imaging.Filters
     {
       Element lutDescriptor = modalityLut.BaseElementList.Get(descriptorTag);
       ushort numberOfEntries = 0;
-      if (lutDescriptor.VR == VR.USVR)
+      if (lutDescriptor.VR == VR.US)
       {
         numberOfEntries = (ushort)lutDescriptor.GetValue(ModalityLutFilter.NumberOfPaletteEntries);
       }
@@ -230,7 +230,7 @@ namespace Meltavex.Common.DicomImaging.Imaging.Filters
       ushort[] lutData = new ushort[numberOfEntries];
 
       Element lutaData = modalityLut.BaseElementList.Get(dataTag);
-      if (lutaData.VR == VR.USVR)
+      if (lutaData.VR == VR.US)
       {
         int i = -1;
         int j = 0;

@@ -3,7 +3,7 @@ namespace Meltavex.Common.DicomImaging.Imaging.Filters
   using System;
   using Meltavex.Common.DicomData;
   using Meltavex.Common.DicomData.Iod;
-  using Meltavex.Common.DicomData.VrDictionary;
+  using static Meltavex.Common.DicomData.VrDictionary;
 
   /// <summary>
   /// A filter that expands the mono-chromatic values in the range 0x0000 thru 0x000F
