@@ -119,7 +119,7 @@ namespace Meltavex.Common.DicomCommunications
             {
                 // A character set element changes the set used for every later element in this
                 // list. Elements before it keep the set they were given.
-                if ((m_ListEnumerator.Current as Element).Tag == VrDictionary.Tags.SpecificCharacterSet || (m_ListEnumerator.Current as Element).Tag == VrDictionary.Tags.SpecificCharacterSetRetired)
+                if ((m_ListEnumerator.Current as Element).Tag == VrDictionary.Tags.SpecificCharacterSet || (m_ListEnumerator.Current as Element).Tag == VrDictionary.Tags.SpecificCharacterSet)
                 {
                     CharacterSet = new CharacterSet(m_ListEnumerator.Current as Element);
                 }

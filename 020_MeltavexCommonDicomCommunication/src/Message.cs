@@ -45,6 +45,15 @@ namespace Meltavex.Common.DicomCommunications {
 		}
 
 		/// <summary>
+		/// Values of the command's Data Set Type (0000,0800): 0101H means no data set follows; any
+		/// other value means one does.
+		/// </summary>
+		public enum DataSetId : ushort {
+			Present = 0x0102,
+			NotPresent = 0x0101
+		}
+
+		/// <summary>
 		/// When true, the command set and data set are never placed in the same PDU.
 		/// </summary>
 		public static bool ForceOnePDVPerPDU = false;
@@ -450,11 +459,11 @@ namespace Meltavex.Common.DicomCommunications {
 						// VR, so the deflate check below still matches on the UID.
 						TransferSyntax tmpTSN = tsn;
 						if (toggleVR) {
-							if (tsn.Vr == TransferSyntax.TVR.Implict) {
+							if (tsn.Vr == TransferSyntax.TVR.Implicit) {
 								tmpTSN = new TransferSyntax((string)(Uid)tsn, tsn.ToString() + " RVR", tsn.Endian, tsn.Compressed, TransferSyntax.TVR.Explicit);
 							}
 							else {
-								tmpTSN = new TransferSyntax((string)(Uid)tsn, tsn.ToString() + " RVR", tsn.Endian, tsn.Compressed, TransferSyntax.TVR.Implict);
+								tmpTSN = new TransferSyntax((string)(Uid)tsn, tsn.ToString() + " RVR", tsn.Endian, tsn.Compressed, TransferSyntax.TVR.Implicit);
 							}
 						}
 						// The deflated syntax is compared by UID, so the full buffer is inflated
@@ -476,11 +485,11 @@ namespace Meltavex.Common.DicomCommunications {
 						}
 						catch (DicomData.StreamReader.DicomReaderFailure) {
 							if (!VRToggle) {
-								if (tsn.Vr == TransferSyntax.TVR.Implict) {
+								if (tsn.Vr == TransferSyntax.TVR.Implicit) {
 									tmpTSN = new TransferSyntax((string)(Uid)tsn, tsn.ToString() + " RVR", tsn.Endian, tsn.Compressed, TransferSyntax.TVR.Explicit);
 								}
 								else {
-									tmpTSN = new TransferSyntax((string)(Uid)tsn, tsn.ToString() + " RVR", tsn.Endian, tsn.Compressed, TransferSyntax.TVR.Implict);
+									tmpTSN = new TransferSyntax((string)(Uid)tsn, tsn.ToString() + " RVR", tsn.Endian, tsn.Compressed, TransferSyntax.TVR.Implicit);
 								}
 								reader.Tsn = tmpTSN;
 								reader.BaseStream.Position = 0;
@@ -505,11 +514,11 @@ namespace Meltavex.Common.DicomCommunications {
 						StreamReader reader = null;
 						TransferSyntax tmpTSN = tsn;
 						if (toggleVR) {
-							if (tsn.Vr == TransferSyntax.TVR.Implict) {
+							if (tsn.Vr == TransferSyntax.TVR.Implicit) {
 								tmpTSN = new TransferSyntax((string)(Uid)tsn, tsn.ToString() + " RVR", tsn.Endian, tsn.Compressed, TransferSyntax.TVR.Explicit);
 							}
 							else {
-								tmpTSN = new TransferSyntax((string)(Uid)tsn, tsn.ToString() + " RVR", tsn.Endian, tsn.Compressed, TransferSyntax.TVR.Implict);
+								tmpTSN = new TransferSyntax((string)(Uid)tsn, tsn.ToString() + " RVR", tsn.Endian, tsn.Compressed, TransferSyntax.TVR.Implicit);
 							}
 						}
 						if ((Uid)tmpTSN == WellKnownTSNs.DeflatedExplicitVRLittleEndian) {
@@ -527,11 +536,11 @@ namespace Meltavex.Common.DicomCommunications {
 						catch (DicomData.StreamReader.DicomReaderFailure) {
 							// Unlike the buffered path, this retry leaves VRToggle unchanged.
 							if (!VRToggle) {
-								if (tsn.Vr == TransferSyntax.TVR.Implict) {
+								if (tsn.Vr == TransferSyntax.TVR.Implicit) {
 									tmpTSN = new TransferSyntax((string)(Uid)tsn, tsn.ToString() + " RVR", tsn.Endian, tsn.Compressed, TransferSyntax.TVR.Explicit);
 								}
 								else {
-									tmpTSN = new TransferSyntax((string)(Uid)tsn, tsn.ToString() + " RVR", tsn.Endian, tsn.Compressed, TransferSyntax.TVR.Implict);
+									tmpTSN = new TransferSyntax((string)(Uid)tsn, tsn.ToString() + " RVR", tsn.Endian, tsn.Compressed, TransferSyntax.TVR.Implicit);
 								}
 								reader.Tsn = tmpTSN;
 								reader.BaseStream.Position = 0;

@@ -50,11 +50,11 @@ namespace Meltavex.Common.DicomCommunications
       {
         // The affected instance UID is optional here; with null it is omitted from the command
         // set.
-        req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+        req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
       }
       // The group length is computed after all other command elements are added and before
       // sorting; adding any element after this line leaves the length stale.
-      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
       // The sort places the group length, which was added last, at the front of group 0000.
       req.CommandSet.Sort();
       acse.Post(this, req);
@@ -96,8 +96,8 @@ namespace Meltavex.Common.DicomCommunications
 
       Message rsp = new Message(Message.CommandId.CreateResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
       rsp.CommandSet.Sort();
       acse.Post(this, rsp);
     }
@@ -134,9 +134,9 @@ namespace Meltavex.Common.DicomCommunications
 
       Message req = new Message(Message.CommandId.GetRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       // A null affectedSopClassUID is not checked here.
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUID, VR.UI, (string)(Uid)affectedSopClassUID));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUid, VR.UI, (string)(Uid)affectedSopClassUID));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
       req.CommandSet.Sort();
       acse.Post(this, req);
       return msgID;
@@ -177,8 +177,8 @@ namespace Meltavex.Common.DicomCommunications
 
       Message rsp = new Message(Message.CommandId.GetResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
       rsp.CommandSet.Sort();
       acse.Post(this, rsp);
     }
@@ -213,9 +213,9 @@ namespace Meltavex.Common.DicomCommunications
       }
 
       Message req = new Message(Message.CommandId.SetRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUID, VR.UI, (string)(Uid)affectedSopClassUID));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUid, VR.UI, (string)(Uid)affectedSopClassUID));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
       req.CommandSet.Sort();
       acse.Post(this, req);
       return msgID;
@@ -256,8 +256,8 @@ namespace Meltavex.Common.DicomCommunications
 
       Message rsp = new Message(Message.CommandId.SetResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
       rsp.CommandSet.Sort();
       acse.Post(this, rsp);
     }
@@ -293,9 +293,9 @@ namespace Meltavex.Common.DicomCommunications
       }
 
       Message req = new Message(Message.CommandId.EventReportRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
-      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
       req.CommandSet.Add(new Element(VrDictionary.Tags.EventTypeId, VR.US, eventType));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
       req.CommandSet.Sort();
       acse.Post(this, req);
       return msgID;
@@ -319,8 +319,8 @@ namespace Meltavex.Common.DicomCommunications
       Message rsp = new Message(Message.CommandId.EventReportResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.EventTypeId, VR.US, eventType));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
       rsp.CommandSet.Sort();
       acse.Post(this, rsp);
     }
@@ -339,10 +339,10 @@ namespace Meltavex.Common.DicomCommunications
       ushort msgID = NextMessageID();
 
       Message req = new Message(Message.CommandId.DeleteRequest, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
-      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUID, VR.UI, (string)(Uid)affectedSopClassUID));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUid, VR.UI, (string)(Uid)affectedSopClassUID));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
       req.CommandSet.Sort();
       acse.Post(this, req);
       return msgID;
@@ -365,8 +365,8 @@ namespace Meltavex.Common.DicomCommunications
 
       Message rsp = new Message(Message.CommandId.DeleteResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
       rsp.CommandSet.Sort();
       acse.Post(this, rsp);
     }
@@ -402,10 +402,10 @@ namespace Meltavex.Common.DicomCommunications
 
       Message req = new Message(Message.CommandId.ActionRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       req.CommandSet.Add(new Element(VrDictionary.Tags.ActionTypeId, VR.US, actionType));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUID, VR.UI, (string)(Uid)affectedSopClassUID));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUid, VR.UI, (string)(Uid)affectedSopClassUID));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
       req.CommandSet.Sort();
       acse.Post(this, req);
       return msgID;
@@ -429,8 +429,8 @@ namespace Meltavex.Common.DicomCommunications
       Message rsp = new Message(Message.CommandId.ActionResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.ActionTypeId, VR.US, actionType));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
       rsp.CommandSet.Sort();
       acse.Post(this, rsp);
     }

@@ -108,7 +108,7 @@ namespace Meltavex.Common.DicomCommunications
         {
           length = DicomEncodingHelper.CalculateExplicitSequenceItemLength(EL, writer.Tsn, writer.EmitExplicitSequenceLength, writer.EmitExplicitSequenceItemLength, writer.EmitPixelDataOffsetTable, CS);
         }
-        writer.WritePreface(VrDictionary.Tags.ItemTag, length, VR.SQ);
+        writer.WritePreface(VrDictionary.Tags.ItemDelimitationTag, length, VR.SQ);
         WroteHeader = true;
       }
       return tooBig;
@@ -128,7 +128,7 @@ namespace Meltavex.Common.DicomCommunications
       }
       else
       {
-        writer.WritePreface(VrDictionary.Tags.SequenceItemDelimitationItem, 0, VR.SQ);
+        writer.WritePreface(VrDictionary.Tags.ItemDelimitationItem, 0, VR.SQ);
         WroteDelimitationTag = true;
       }
       return tooBig;

@@ -91,13 +91,13 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </summary>
 		public string OwnerID {
 			get {
-				return GetString(VrDictionary.Tags.OwnerID);
+				return GetString(VrDictionary.Tags.OwnerId);
 			}
 			set {
 				if(null == value) {
 					throw new ArgumentNullException("value");
 				}
-				SetString(VrDictionary.Tags.OwnerID, VR.SH, value);
+				SetString(VrDictionary.Tags.OwnerId, VR.SH, value);
 			}
 		} // OwnerID
 	} // BasicFilmSessionPresentationModule

@@ -23,10 +23,10 @@ namespace Meltavex.Common.DicomCommunications.Print {
 			get {
 				// Reading the property adds an empty SQ element when it is absent, so a getter
 				// call changes the list.
-				if (!elist.Exists(VrDictionary.Tags.ProposedStudySequence)) {
-					elist.Add(new Element(VrDictionary.Tags.ProposedStudySequence, VR.SQ));
+				if (!elist.Exists(VrDictionary.Tags.ProposedStudySequenceRetired)) {
+					elist.Add(new Element(VrDictionary.Tags.ProposedStudySequenceRetired, VR.SQ));
 				}
-				return (new ProposedStudySequenceIOD(elist.Get(VrDictionary.Tags.ProposedStudySequence)));
+				return (new ProposedStudySequenceIOD(elist.Get(VrDictionary.Tags.ProposedStudySequenceRetired)));
 			}
 		}
 	}

@@ -1,6 +1,6 @@
 using System;
 
-using DicomService;
+using static Meltavex.Common.DicomCommunications.DicomService;
 using Meltavex.Common.DicomData;
 
 namespace Meltavex.Common.DicomCommunications.Print
@@ -402,7 +402,7 @@ namespace Meltavex.Common.DicomCommunications.Print
             // command-only message such as N-Delete or N-Action with no data set would never be
             // dispatched.
             if (((pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast) ||
-                 ((pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast) && (curMessage.DataSetType == Message.CommandDataSetType.NotPresent))))
+                 ((pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast) && (curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent))))
             {
                 // The affected SOP class picks which event is raised. A SOP class this service
                 // does not handle for a known command falls through every branch, so no event is

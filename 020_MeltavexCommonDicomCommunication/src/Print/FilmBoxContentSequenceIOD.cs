@@ -1,6 +1,6 @@
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 
 namespace Meltavex.Common.DicomCommunications.Print {
 	/// <summary>
@@ -36,7 +36,7 @@ namespace Meltavex.Common.DicomCommunications.Print {
                 // Reading this property adds the sequence on first access, so a plain read changes
                 // the element set.
                 if ( ! e.Exists( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE ) ) {
-                    // The new element is created with VR.LT rather than VR.SEQ, unlike the other
+                    // The new element is created with VR.LT rather than VR.SQ, unlike the other
                     // sequences this file set creates.
                     e.Add( new Element( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE, VR.LT ) );
                 }
@@ -55,14 +55,14 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </exception>
 		public string AnnotationDisplayFormatID {
 			get {
-				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.ANNOTATION_DISPLAY_FORMAT_ID );
+				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.AnnotationDisplayFormatId );
 			}
 			set {
 				if( value == null ) {
 					throw new System.ArgumentNullException("value");
 				}
 
-				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.ANNOTATION_DISPLAY_FORMAT_ID, VR.CS, value );
+				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.AnnotationDisplayFormatId, VR.CS, value );
 			}
 		}
 
@@ -75,7 +75,7 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </exception>
 		public string FilmOrientation {
 			get {
-				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.FILM_ORIENTATION );
+				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.FilmOrientation );
 			}
 			set {
 				if( value == null ) {
@@ -84,7 +84,7 @@ namespace Meltavex.Common.DicomCommunications.Print {
 
 				// value is already a string here, so ToString() returns it unchanged; no check
 				// against PORTRAIT or LANDSCAPE is made.
-				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.FILM_ORIENTATION, VR.CS, value.ToString() );
+				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.FilmOrientation, VR.CS, value.ToString() );
 			}
 		}
 
@@ -97,13 +97,13 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </exception>
 		public string FilmSizeID {
 			get {
-				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.FILM_SIZE_ID );
+				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.FilmSizeId );
 			}
 			set {
 				if( value == null ) {
 					throw new System.ArgumentNullException("value");
 				}
-				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.FILM_SIZE_ID, VR.CS, value);
+				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.FilmSizeId, VR.CS, value);
 			}
 		}
 
@@ -116,14 +116,14 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </exception>
 		public string MagnificationType {
 			get {
-				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.MAGNIFICATION_TYPE );
+				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.MagnificationType );
 			}
 			set {
 				if( value == null ) {
 					throw new System.ArgumentNullException("value");
 				}
 
-				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.MAGNIFICATION_TYPE, VR.CS, value);
+				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.MagnificationType, VR.CS, value);
 			}
 
 		}
@@ -137,14 +137,14 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </exception>
 		public string SmoothingType {
 			get {
-				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.SMOOTHING_TYPE );
+				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.SmoothingType );
 			}
 			set {
 				if( value == null ) {
 					throw new System.ArgumentNullException("value");
 				}
 
-				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.SMOOTHING_TYPE, VR.CS, value);
+				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.SmoothingType, VR.CS, value);
 			}
 
 		}
@@ -158,14 +158,14 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </exception>
 		public string BorderDensity {
 			get {
-				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.BORDER_DENSITY );
+				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.BorderDensity );
 			}
 			set {
 				if( value == null ) {
 					throw new System.ArgumentNullException("value");
 				}
 
-				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.BORDER_DENSITY, VR.CS, value);
+				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.BorderDensity, VR.CS, value);
 			}
 
 		}
@@ -179,14 +179,14 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </exception>
 		public string EmptyImageDensity {
 			get {
-				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.EMPTY_IMAGE_DENSITY );
+				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.EmptyImageDensity );
 			}
 			set {
 				if( value == null ) {
 					throw new System.ArgumentNullException("value");
 				}
 
-				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.EMPTY_IMAGE_DENSITY, VR.CS, value);
+				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.EmptyImageDensity, VR.CS, value);
 			}
 
 		}
@@ -199,10 +199,10 @@ namespace Meltavex.Common.DicomCommunications.Print {
 			get {
 				// The attribute is stored as an unsigned short while the property is an int, so
 				// only 0 to 65535 fits the stored type.
-				return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MIN_DENSITY );
+				return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MinDensity );
 			}
 			set {
-                SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MIN_DENSITY, value );
+                SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MinDensity, value );
 			}
 		}
 
@@ -212,10 +212,10 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </summary>
 		public int MaxDensity {
 			get {
-                return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MAX_DENSITY );
+                return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MaxDensity );
 			}
 			set {
-                SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MAX_DENSITY, value );
+                SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MaxDensity, value );
 			}
 		}
 
@@ -225,7 +225,7 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </summary>
 		public bool Trim {
 			get {
-                string s = GetString( Meltavex.Common.DicomData.VrDictionary.Tags.TRIM );
+                string s = GetString( Meltavex.Common.DicomData.VrDictionary.Tags.Trim );
                 // Match ignores case and surrounding spaces: " yes " reads as true, and anything
                 // else, including "Y", reads as false.
                 if( s.Trim().ToUpper() == "YES" ) {
@@ -239,7 +239,7 @@ namespace Meltavex.Common.DicomCommunications.Print {
 				string s = value ? "YES" : "NO";				
                 // Unlike the string setters, this adds a new Element directly instead of going
                 // through SetString; what happens to an existing Trim element is up to Add.
-                e.Add( new Element( Meltavex.Common.DicomData.VrDictionary.Tags.TRIM, VR.CS, s ) );
+                e.Add( new Element( Meltavex.Common.DicomData.VrDictionary.Tags.Trim, VR.CS, s ) );
 			}
 		}
 
@@ -249,13 +249,13 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </summary>
 		public string ConfigurationInformation {
 			get {
-				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.CONFIGURATION_INFORMATION );
+				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.ConfigurationInformation );
 			}
 			set {
 				if( value == null ) {
 					throw new System.ArgumentNullException( "value" );
 				}
-				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.CONFIGURATION_INFORMATION, VR.LT, value );
+				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.ConfigurationInformation, VR.LT, value );
 			}
 		}
 
@@ -265,10 +265,10 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </summary>
 		public int Illumination {
 			get {
-				return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.ILLUMINATION );
+				return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.Illumination );
 			}
 			set {
-				SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.ILLUMINATION, value );
+				SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.Illumination, value );
 			}
 		}
 
@@ -278,10 +278,10 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </summary>
 		public int ReflectedAmbientLight {
 			get {
-				return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.REFLECTED_AMBIENT_LIGHT );
+				return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.ReflectedAmbientLight );
 			}
 			set {
-				SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.REFLECTED_AMBIENT_LIGHT, value );
+				SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.ReflectedAmbientLight, value );
 			}
 		}
 
@@ -294,14 +294,14 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </exception>
 		public string RequestedResolutionID {
 			get {
-				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.REQUESTED_RESOLUTION_ID);
+				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.RequestedResolutionId);
 			}
 			set {
 				if( value == null ) {
 					throw new System.ArgumentNullException( "value" );
 				}
 
-				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.REQUESTED_RESOLUTION_ID, VR.CS, value );
+				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.RequestedResolutionId, VR.CS, value );
 			}
 		}
 
@@ -313,7 +313,7 @@ namespace Meltavex.Common.DicomCommunications.Print {
             get {
                 // GetReferencedInstanceIOD is used here, while the film box file builds its
                 // sequences inline; whether it creates a missing sequence depends on that helper.
-                return GetReferencedInstanceIOD( Tags.PRESENTATION_LUT_SEQUENCE );
+                return GetReferencedInstanceIOD( Tags.PresentationLutSequence );
             }
         }
 

@@ -1,6 +1,6 @@
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 
 namespace Meltavex.Common.DicomCommunications.Print {
     /// <summary>
@@ -49,26 +49,26 @@ namespace Meltavex.Common.DicomCommunications.Print {
         /// </exception>
         public string AnnotationDisplayFormatID {
             get {
-                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.ANNOTATION_DISPLAY_FORMAT_ID );
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.AnnotationDisplayFormatId );
             }
             set {
                 if( value == null ) {
                     throw new System.ArgumentNullException("value");
                 }
-                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.ANNOTATION_DISPLAY_FORMAT_ID, VR.CS, value);
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.AnnotationDisplayFormatId, VR.CS, value);
             }
         }
 
         public string FilmOrientation {
             get {
-                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.FILM_ORIENTATION );
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.FilmOrientation );
             }
             set {
                 if( value == null ) {
                     throw new System.ArgumentNullException("value");
                 }
 
-                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.FILM_ORIENTATION, VR.CS, value.ToString() );
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.FilmOrientation, VR.CS, value.ToString() );
             }
         }
 
@@ -80,13 +80,13 @@ namespace Meltavex.Common.DicomCommunications.Print {
         /// </exception>
         public string FilmSizeID {
             get {
-                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.FILM_SIZE_ID );
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.FilmSizeId );
             }
             set {
                 if( value == null ) {
                     throw new System.ArgumentNullException("value");
                 }
-                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.FILM_SIZE_ID, VR.CS, value );
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.FilmSizeId, VR.CS, value );
             }
         }
 
@@ -98,14 +98,14 @@ namespace Meltavex.Common.DicomCommunications.Print {
         /// </exception>
         public string MagnificationType {
             get {
-                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.MAGNIFICATION_TYPE );
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.MagnificationType );
             }
             set {
                 if( value == null ) {
                     throw new System.ArgumentNullException("value");
                 }
 
-                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.MAGNIFICATION_TYPE, VR.CS, value);
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.MagnificationType, VR.CS, value);
             }
         }
 
@@ -117,14 +117,14 @@ namespace Meltavex.Common.DicomCommunications.Print {
         /// </exception>
         public string SmoothingType {
             get {
-                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.SMOOTHING_TYPE );
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.SmoothingType );
             }
             set {
                 if( value == null ) {
                     throw new System.ArgumentNullException("value");
                 }
 
-                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.SMOOTHING_TYPE, VR.CS, value);
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.SmoothingType, VR.CS, value);
             }
         }
 
@@ -136,14 +136,14 @@ namespace Meltavex.Common.DicomCommunications.Print {
         /// </exception>
         public string BorderDensity {
             get {
-                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.BORDER_DENSITY );
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.BorderDensity );
             }
             set {
                 if( value == null ) {
                     throw new System.ArgumentNullException("value");
                 }
 
-                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.BORDER_DENSITY, VR.CS, value);
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.BorderDensity, VR.CS, value);
             }
         }
 
@@ -155,14 +155,14 @@ namespace Meltavex.Common.DicomCommunications.Print {
         /// </exception>
         public string EmptyImageDensity {
             get {
-                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.EMPTY_IMAGE_DENSITY );
+                return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.EmptyImageDensity );
             }
             set {
                 if( value == null ) {
                     throw new System.ArgumentNullException("value");
                 }
 
-                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.EMPTY_IMAGE_DENSITY, VR.CS, value);
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.EmptyImageDensity, VR.CS, value);
             }
 
         }
@@ -172,10 +172,10 @@ namespace Meltavex.Common.DicomCommunications.Print {
         /// </summary>
         public int MinDensity {
             get {
-                return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MIN_DENSITY );
+                return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MinDensity );
             }
             set {
-                SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MIN_DENSITY, value );
+                SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MinDensity, value );
             }
         }
 
@@ -184,10 +184,10 @@ namespace Meltavex.Common.DicomCommunications.Print {
         /// </summary>
         public int MaxDensity {
             get {
-                return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MAX_DENSITY );
+                return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MaxDensity );
             }
             set {
-                SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MAX_DENSITY, value );
+                SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.MaxDensity, value );
             }
         }
 
@@ -197,7 +197,7 @@ namespace Meltavex.Common.DicomCommunications.Print {
         /// </summary>
         public bool Trim {
             get {
-                string s = GetString( Meltavex.Common.DicomData.VrDictionary.Tags.TRIM );
+                string s = GetString( Meltavex.Common.DicomData.VrDictionary.Tags.Trim );
                 // Case and padding are ignored; any value other than YES, once trimmed and
                 // upper-cased, reads as false.
                 if( s.Trim().ToUpper() == "YES" ) {
@@ -212,57 +212,57 @@ namespace Meltavex.Common.DicomCommunications.Print {
 
                 // Writes through elist.Add directly, skipping SetString; the result for an
                 // existing Trim element depends on Add.
-                elist.Add( new Element( Meltavex.Common.DicomData.VrDictionary.Tags.TRIM, VR.CS, s ) );
+                elist.Add( new Element( Meltavex.Common.DicomData.VrDictionary.Tags.Trim, VR.CS, s ) );
             }
         }
 
 		public string ConfigurationInformation {
 			get {
-				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.CONFIGURATION_INFORMATION );
+				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.ConfigurationInformation );
 			}
 			set {
 				if( value == null ) {
 						throw new System.ArgumentNullException( "value" );
 				}
-				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.CONFIGURATION_INFORMATION, VR.LT, value );
+				SetString( Meltavex.Common.DicomData.VrDictionary.Tags.ConfigurationInformation, VR.LT, value );
 			}
 		}
 
 		public int Illumination {
 			get {
-				return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.ILLUMINATION );
+				return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.Illumination );
 			}
 			set {
-				SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.ILLUMINATION, value );
+				SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.Illumination, value );
 			}
 		}
 		
 		public int ReflectedAmbientLight {
 			get {
-				return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.REFLECTED_AMBIENT_LIGHT );
+				return GetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.ReflectedAmbientLight );
 			}
 			set {
-				SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.REFLECTED_AMBIENT_LIGHT, value );
+				SetUShort( Meltavex.Common.DicomData.VrDictionary.Tags.ReflectedAmbientLight, value );
 			}
 		}
 
 		public string RequestedResolutionID {
 			get {
-				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.REQUESTED_RESOLUTION_ID);
+				return GetString( Meltavex.Common.DicomData.VrDictionary.Tags.RequestedResolutionId);
 			}
 			set {
 				if( value == null ) {
 					throw new System.ArgumentNullException( "value" );
 				}
 
-                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.REQUESTED_RESOLUTION_ID, VR.CS, value );
+                SetString( Meltavex.Common.DicomData.VrDictionary.Tags.RequestedResolutionId, VR.CS, value );
 			}
 		}
 
         public ReferencedInstanceIOD ReferencedFilmSessionSequence
         {
             get {
-                return GetReferencedInstanceIOD( Tags.REFERENCED_FILM_SESSION_SEQUENCE );
+                return GetReferencedInstanceIOD( Tags.ReferencedFilmSessionSequence );
             }
         }
 
@@ -271,10 +271,10 @@ namespace Meltavex.Common.DicomCommunications.Print {
             get {
                 // Creating the sequence on read lets callers append referenced image boxes without
                 // checking for its presence first.
-                if ( ! elist.Exists( Tags.REFERENCED_IMAGE_BOX_SEQUENCE ) ) {
-                    elist.Add( new Element( Tags.REFERENCED_IMAGE_BOX_SEQUENCE, VR.SEQ ) );
+                if ( ! elist.Exists( Tags.ReferencedImageBoxSequence ) ) {
+                    elist.Add( new Element( Tags.ReferencedImageBoxSequence, VR.SQ ) );
                 }
-                return new ReferencedMultiInstanceIOD( elist.Get( Tags.REFERENCED_IMAGE_BOX_SEQUENCE ) );
+                return new ReferencedMultiInstanceIOD( elist.Get( Tags.ReferencedImageBoxSequence ) );
             }
         }
         public ReferencedMultiInstanceIOD ReferencedBasicAnnotationBoxSequence
@@ -282,15 +282,15 @@ namespace Meltavex.Common.DicomCommunications.Print {
             get {
                 // Same create-on-read rule as the image box references, so a read alone adds an
                 // empty sequence.
-                if ( ! elist.Exists( Tags.REFERENCED_BASIC_ANNOTATION_BOX_SEQUENCE ) ) {
-                    elist.Add( new Element( Tags.REFERENCED_BASIC_ANNOTATION_BOX_SEQUENCE, VR.SEQ ) );
+                if ( ! elist.Exists( Tags.ReferencedBasicAnnotationBoxSequence ) ) {
+                    elist.Add( new Element( Tags.ReferencedBasicAnnotationBoxSequence, VR.SQ ) );
                 }
-                return new ReferencedMultiInstanceIOD( elist.Get( Tags.REFERENCED_BASIC_ANNOTATION_BOX_SEQUENCE ) );
+                return new ReferencedMultiInstanceIOD( elist.Get( Tags.ReferencedBasicAnnotationBoxSequence ) );
             }
         }
         public ReferencedInstanceIOD ReferencedPresentationLUTSequence {
             get {
-                return GetReferencedInstanceIOD( Tags.PRESENTATION_LUT_SEQUENCE );
+                return GetReferencedInstanceIOD( Tags.PresentationLutSequence );
             }
         }
     }

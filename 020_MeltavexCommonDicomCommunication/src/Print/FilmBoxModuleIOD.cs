@@ -1,6 +1,6 @@
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 
 namespace Meltavex.Common.DicomCommunications.Print 
 {
@@ -11,8 +11,8 @@ namespace Meltavex.Common.DicomCommunications.Print
     {
         public FilmBoxModuleIOD(ElementList el) : base(el) {}
         public int InstanceNumber {
-            get {return GetInteger(Tags.INSTANCE_NUMBER);}
-            set {SetInteger(Tags.INSTANCE_NUMBER, value);}
+            get {return GetInteger(Tags.InstanceNumber);}
+            set {SetInteger(Tags.InstanceNumber, value);}
         }
 
         /// <summary>
@@ -23,7 +23,7 @@ namespace Meltavex.Common.DicomCommunications.Print
                 // A read adds an empty content sequence if none exists, so the returned wrapper
                 // always has an element to write into.
                 if (!elist.Exists(Tags.FILM_BOX_CONTENT_SEQUENCE)) {
-                    elist.Add(new Element(Tags.FILM_BOX_CONTENT_SEQUENCE, VR.SEQ));
+                    elist.Add(new Element(Tags.FILM_BOX_CONTENT_SEQUENCE, VR.SQ));
                 }
                 return new FilmBoxContentSequenceIOD(elist.Get(Tags.FILM_BOX_CONTENT_SEQUENCE));
             }

@@ -1,6 +1,6 @@
 using System;
 using Meltavex.Common.DicomData;
-using DicomService;
+using static Meltavex.Common.DicomCommunications.DicomService;
 
 namespace Meltavex.Common.DicomCommunications.Print
 {

@@ -1,6 +1,6 @@
 using System;
 using Meltavex.Common.DicomData;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 
 namespace Meltavex.Common.DicomCommunications.Print
 {	
@@ -60,7 +60,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 		public FilmOrientationIOD( OrientationType type ) {
 			// The enum name becomes the stored text, so EMPTY here stores the word "EMPTY" rather
 			// than an empty value.
-			m_element = new Meltavex.Common.DicomData.Element( Meltavex.Common.DicomData.VrDictionary.Tags.FILM_ORIENTATION, Meltavex.Common.DicomData.VR.CS, type.ToString() );
+			m_element = new Meltavex.Common.DicomData.Element( Meltavex.Common.DicomData.VrDictionary.Tags.FilmOrientation, Meltavex.Common.DicomData.VR.CS, type.ToString() );
 			m_owned = true;
 		}
 		
@@ -78,8 +78,8 @@ namespace Meltavex.Common.DicomCommunications.Print
 			if( e == null ) {
 				throw new System.ArgumentNullException("e");
 			}
-			if( e.Tag != Tags.FILM_ORIENTATION ) {
-				throw new ApplicationException("Invalid Element for " + Tags.FILM_ORIENTATION.ToString() );
+			if( e.Tag != Tags.FilmOrientation ) {
+				throw new ApplicationException("Invalid Element for " + Tags.FilmOrientation.ToString() );
 			}
 
 			// m_owned stays false on this path, since the element belongs to the caller's data

@@ -1,4 +1,4 @@
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData;
 
@@ -14,9 +14,9 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		public FilmSessionIOD() {
 			// The constructor fills only the SOP class and instance UIDs; mandatory module
 			// attributes are left for the caller.
-			SetString( Tags.SOP_CLASS_UID, VR.UI, (string)(Uid)WellKnownASNs.BasicFilmSessionSOPClass);
+			SetString( Tags.SopClassUid, VR.UI, (string)(Uid)WellKnownASNs.BasicFilmSessionSOPClass);
 			// A new instance UID is made for each constructed session.
-			SetString( Tags.SOP_INSTANCE_UID, VR.UI, Uid.Generate(0x1BEC0).ToString() );
+			SetString( Tags.SopInstanceUid, VR.UI, Uid.Generate(0x1BEC0).ToString() );
 		}
 
 		/// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Meltavex.Common.DicomData;
-using DicomService;
+using static Meltavex.Common.DicomCommunications.DicomService;
 
 namespace Meltavex.Common.DicomCommunications.Print
 {

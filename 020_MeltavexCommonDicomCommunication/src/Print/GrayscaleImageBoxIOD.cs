@@ -1,7 +1,7 @@
 using System;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 
 namespace Meltavex.Common.DicomCommunications.Print 
 {
@@ -13,10 +13,10 @@ namespace Meltavex.Common.DicomCommunications.Print
 
         public int ImagePosition {
             get {
-                return GetUShort(Tags.IMAGE_POSITION);
+                return GetUShort(Tags.ImagePosition);
             }
             set {
-                SetUShort(Tags.IMAGE_POSITION, value);
+                SetUShort(Tags.ImagePosition, value);
             }
         }
 
@@ -24,10 +24,10 @@ namespace Meltavex.Common.DicomCommunications.Print
             get {
                 // An existing sequence is reused; otherwise one is created and added before
                 // wrapping, so reads always succeed.
-                if (elist.Exists(Tags.BASIC_GRAYSCALE_IMAGE_SEQUENCE)) {
-                    return new GrayscaleImageSequenceIOD(elist.Get(Tags.BASIC_GRAYSCALE_IMAGE_SEQUENCE));
+                if (elist.Exists(Tags.BasicGrayscaleImageSequence)) {
+                    return new GrayscaleImageSequenceIOD(elist.Get(Tags.BasicGrayscaleImageSequence));
                 }
-                Element e = new Element(Tags.BASIC_GRAYSCALE_IMAGE_SEQUENCE, VR.SEQ);
+                Element e = new Element(Tags.BasicGrayscaleImageSequence, VR.SQ);
                 elist.Add(e);
                 return new GrayscaleImageSequenceIOD(e);
             }
@@ -35,8 +35,8 @@ namespace Meltavex.Common.DicomCommunications.Print
                 if (value == null) {
                     throw new ArgumentNullException( "value" );
                 }
-                if (elist.Exists(Tags.BASIC_GRAYSCALE_IMAGE_SEQUENCE)) {
-                    elist.Remove(Tags.BASIC_GRAYSCALE_IMAGE_SEQUENCE);
+                if (elist.Exists(Tags.BasicGrayscaleImageSequence)) {
+                    elist.Remove(Tags.BasicGrayscaleImageSequence);
                 }
                 // The passed element itself is stored, not a clone, and Owned is cleared to mark
                 // that this list now holds it.
@@ -47,13 +47,13 @@ namespace Meltavex.Common.DicomCommunications.Print
 
         public string Polarity {
             get {
-                return GetString(Tags.POLARITY);
+                return GetString(Tags.Polarity);
             }
             set {
                 if (value == null) {
                     throw new ArgumentNullException( "value");
                 }
-                SetString(Tags.POLARITY, VR.CS, value);
+                SetString(Tags.Polarity, VR.CS, value);
             }
         }
 
@@ -66,7 +66,7 @@ namespace Meltavex.Common.DicomCommunications.Print
                 // Uses the base Exists while the other sequences here call elist.Exists; both test
                 // the same list.
                 if (!Exists(Tags.REFERENCED_IMAGE_OVERLAY_BOX_SEQUENCE)) {
-                    elist.Add(new Element(Tags.REFERENCED_IMAGE_OVERLAY_BOX_SEQUENCE, VR.SEQ));
+                    elist.Add(new Element(Tags.REFERENCED_IMAGE_OVERLAY_BOX_SEQUENCE, VR.SQ));
                 }
                 return new ReferencedImageOverlayBoxSequenceIOD(elist.Get(Tags.REFERENCED_IMAGE_OVERLAY_BOX_SEQUENCE));
             }
@@ -74,75 +74,75 @@ namespace Meltavex.Common.DicomCommunications.Print
 
         public string MagnificationType {
             get {
-                return GetString(Tags.MAGNIFICATION_TYPE);
+                return GetString(Tags.MagnificationType);
             }
             set {
                 if (value == null) {
                     throw new ArgumentNullException("value");
                 }
-                SetString(Tags.MAGNIFICATION_TYPE, VR.CS, value);
+                SetString(Tags.MagnificationType, VR.CS, value);
             }		
         }
 
         public string SmoothingType {
             get {
-                return GetString(Tags.SMOOTHING_TYPE);
+                return GetString(Tags.SmoothingType);
             }
             set {
                 if (value == null) {
                     throw new ArgumentNullException("value");
                 }
-                SetString(Tags.SMOOTHING_TYPE, VR.CS, value);
+                SetString(Tags.SmoothingType, VR.CS, value);
             }		
         }
 
         public int MinDensity {
             get {
-                return GetUShort(Tags.MIN_DENSITY);
+                return GetUShort(Tags.MinDensity);
             }
             set {
-                SetUShort(Tags.MIN_DENSITY, value);
+                SetUShort(Tags.MinDensity, value);
             }		
         }
 
         public int MaxDensity {
             get {
-                return GetUShort(Tags.MAX_DENSITY);
+                return GetUShort(Tags.MaxDensity);
             }
             set {
-                SetUShort(Tags.MAX_DENSITY, value);
+                SetUShort(Tags.MaxDensity, value);
             }		
         }
 
         public string ConfigurationInformation {
             get {
-                return GetString(Tags.CONFIGURATION_INFORMATION);
+                return GetString(Tags.ConfigurationInformation);
             }
             set {
                 if( value == null ) {
                     throw new System.ArgumentNullException( "value" );
                 }
-                SetString( Tags.CONFIGURATION_INFORMATION, VR.LT, value );
+                SetString( Tags.ConfigurationInformation, VR.LT, value );
             }
         }
         public decimal RequestedImageSize {
             get{ 
-                return GetDecimal(Tags.REQUESTED_IMAGE_SIZE);
+                return GetDecimal(Tags.RequestedImageSize);
             }
             set {
-                SetDecimal(Tags.REQUESTED_IMAGE_SIZE, value);
+                SetDecimal(Tags.RequestedImageSize, value);
             }
         }
 
         public string RequestedDecimateCropBehavior {
             get {
-                return GetString(Tags.REQUESTED_DECIMATE_CROP_BEHAVIOR);
+                return GetString(Tags.RequestedDecimateCropBehavior);
             }
             set {
                 if( value == null ) {
                     throw new System.ArgumentNullException( "value" );
                 }
-                SetString( Tags.REQUESTED_DECIMATE_CROP_BEHAVIOR, VR.CS, value );
+                SetString( Tags.RequestedDecimateCropBehavior, VR.CS, value );
             }
         }
 
@@ -154,10 +154,10 @@ namespace Meltavex.Common.DicomCommunications.Print
             get {
                 // A read adds an empty Presentation LUT sequence if missing, so callers can fill
                 // it at once.
-                if( !elist.Exists( Tags.PRESENTATION_LUT_SEQUENCE ) ) {
-                    elist.Add( new Element( Tags.PRESENTATION_LUT_SEQUENCE, VR.SEQ ) );
+                if( !elist.Exists( Tags.PresentationLutSequence ) ) {
+                    elist.Add( new Element( Tags.PresentationLutSequence, VR.SQ ) );
                 }
-                return new ReferencedInstanceIOD( elist.Get( Tags.PRESENTATION_LUT_SEQUENCE ) );
+                return new ReferencedInstanceIOD( elist.Get( Tags.PresentationLutSequence ) );
             }
         }
 

@@ -1,11 +1,11 @@
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData;
 using System;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 
 namespace Meltavex.Common.DicomCommunications.Print {
 	public sealed class GrayscaleImageSequenceIOD : SQIOD {
-		public GrayscaleImageSequenceIOD() : base( Meltavex.Common.DicomData.VrDictionary.Tags.BASIC_GRAYSCALE_IMAGE_SEQUENCE ) {}
+		public GrayscaleImageSequenceIOD() : base( Meltavex.Common.DicomData.VrDictionary.Tags.BasicGrayscaleImageSequence ) {}
 
 		public GrayscaleImageSequenceIOD(Element e) : base(e) 
 		{
@@ -14,47 +14,47 @@ namespace Meltavex.Common.DicomCommunications.Print {
 			}
 			// As in the content sequence class, the base constructor has already taken e before
 			// this check.
-			if( e.Tag != Tags.BASIC_GRAYSCALE_IMAGE_SEQUENCE ) {
-				throw new ApplicationException("Invalid Sequence Element for " + Tags.BASIC_GRAYSCALE_IMAGE_SEQUENCE.ToString() );
+			if( e.Tag != Tags.BasicGrayscaleImageSequence ) {
+				throw new ApplicationException("Invalid Sequence Element for " + Tags.BasicGrayscaleImageSequence.ToString() );
 			}
 		}
 
 		public int SamplesPerPixel {
 			get {
-				return GetUShort(Tags.SAMPLES_PER_PIXEL);
+				return GetUShort(Tags.SamplesPerPixel);
 			}
 			set {
-				SetUShort(Tags.SAMPLES_PER_PIXEL, value);
+				SetUShort(Tags.SamplesPerPixel, value);
 			}
 		}
 
 		public string PhotometricInterpretation {
 			get {
-				return GetString(Tags.PHOTOMETRIC_INTERPRETATION);
+				return GetString(Tags.PhotometricInterpretation);
 			}
 			set {
 				if( value == null ) {
 					throw new System.ArgumentNullException( "value" );
 				}
-				SetString( Tags.PHOTOMETRIC_INTERPRETATION, VR.CS, value );
+				SetString( Tags.PhotometricInterpretation, VR.CS, value );
 			}
 		}
 
 		public int Rows {
 			get {
-				return GetUShort(Tags.ROWS);
+				return GetUShort(Tags.Rows);
 			}
 			set {
-				SetUShort(Tags.ROWS, value);
+				SetUShort(Tags.Rows, value);
 			}
 		}
 
 		public int Columns {
 			get {
-				return GetUShort(Tags.COLUMNS);
+				return GetUShort(Tags.Columns);
 			}
 			set {
-				SetUShort(Tags.COLUMNS, value);
+				SetUShort(Tags.Columns, value);
 			}
 		}
 
@@ -66,10 +66,10 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// </summary>
 		public PixelAspectRatioIOD PixelAspectRatio {
 			get {
-				if( Exists( Meltavex.Common.DicomData.VrDictionary.Tags.PIXEL_ASPECT_RATIO ) ) {
+				if( Exists( Meltavex.Common.DicomData.VrDictionary.Tags.PixelAspectRatio ) ) {
 					// Both branches work on the sequence item e from the base class, not on a
 					// top-level list.
-					return new PixelAspectRatioIOD( e.GetSequenceElement( Meltavex.Common.DicomData.VrDictionary.Tags.PIXEL_ASPECT_RATIO ) );
+					return new PixelAspectRatioIOD( e.GetSequenceElement( Meltavex.Common.DicomData.VrDictionary.Tags.PixelAspectRatio ) );
 				}
 				else {
 					PixelAspectRatioIOD p = new PixelAspectRatioIOD();
@@ -85,8 +85,8 @@ namespace Meltavex.Common.DicomCommunications.Print {
 					throw new System.ArgumentNullException("value");
 				}
 				// Removal before Add keeps a single Pixel Aspect Ratio element in the item.
-				if ( Exists ( Meltavex.Common.DicomData.VrDictionary.Tags.PIXEL_ASPECT_RATIO ) ) {
-					e.RemoveSequenceElement( Meltavex.Common.DicomData.VrDictionary.Tags.PIXEL_ASPECT_RATIO );
+				if ( Exists ( Meltavex.Common.DicomData.VrDictionary.Tags.PixelAspectRatio ) ) {
+					e.RemoveSequenceElement( Meltavex.Common.DicomData.VrDictionary.Tags.PixelAspectRatio );
 				}
 				e.Add( value.BaseElement );
 				value.Owned = false;
@@ -95,7 +95,7 @@ namespace Meltavex.Common.DicomCommunications.Print {
 
 		public int BitsAllocated {
 			get {
-				return GetUShort(Tags.BITS_ALLOCATED);
+				return GetUShort(Tags.BitsAllocated);
 			}
 			set {
 				// Only 8, 16 or 32 are accepted, and the pixel data VR is updated after each
@@ -104,7 +104,7 @@ namespace Meltavex.Common.DicomCommunications.Print {
 					case 8 :
 					case 16 :
 					case 32 : 
-						SetUShort(Tags.BITS_ALLOCATED, value);
+						SetUShort(Tags.BitsAllocated, value);
 						UpdatePixelDataVr();
 						break;
 					default :
@@ -115,35 +115,35 @@ namespace Meltavex.Common.DicomCommunications.Print {
 
 		public int BitsStored {
 			get {
-				return GetUShort(Tags.BITS_STORED);
+				return GetUShort(Tags.BitsStored);
 			}
 			set {
-				SetUShort(Tags.BITS_STORED, value);
+				SetUShort(Tags.BitsStored, value);
 			}
 		}
 
 		public int HighBit {
 			get {
-				return GetUShort(Tags.HIGH_BIT);
+				return GetUShort(Tags.HighBit);
 			}
 			set {
-				SetUShort(Tags.HIGH_BIT, value);
+				SetUShort(Tags.HighBit, value);
 			}
 		}
 
 		public int PixelRepresentation {
 			get {
-				return GetUShort(Tags.PIXEL_REPRESENTATION);
+				return GetUShort(Tags.PixelRepresentation);
 			}
 			set {
-				SetUShort(Tags.PIXEL_REPRESENTATION, value);
+				SetUShort(Tags.PixelRepresentation, value);
 			}
 		}
 
 		public System.IO.Stream PixelData {
 			get {
-				if( e.Exists( Tags.PIXEL_DATA ) ) {
-					Element el = e.GetSequenceElement( Tags.PIXEL_DATA );
+				if( e.Exists( Tags.PixelData ) ) {
+					Element el = e.GetSequenceElement( Tags.PixelData );
 					if( el.VM > 0 ) {
 						// A value that is not a Stream gives null, and the stream is rewound so
 						// each read starts at offset 0.
@@ -157,14 +157,14 @@ namespace Meltavex.Common.DicomCommunications.Print {
 				return null;
 			}
 			set {
-				if( ! e.Exists( Tags.PIXEL_DATA ) ) {
+				if( ! e.Exists( Tags.PixelData ) ) {
 					// New pixel data is added as OW and then brought in line with Bits Allocated
 					// by UpdatePixelDataVr.
-					e.Add( new Element( Tags.PIXEL_DATA, VR.OW, value ) );
+					e.Add( new Element( Tags.PixelData, VR.OW, value ) );
 					UpdatePixelDataVr();
 					return;
 				}
-				Element el = e.GetSequenceElement( Tags.PIXEL_DATA );
+				Element el = e.GetSequenceElement( Tags.PixelData );
 				// The existing element's VR is not updated on this path, only on first creation.
 				if( el.VM > 0 ) {
 					el.SetValue(0, value );

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DicomService;
+using static Meltavex.Common.DicomCommunications.DicomService;
 using Meltavex.Common.DicomData;
 
 namespace Meltavex.Common.DicomCommunications.Print

@@ -45,7 +45,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 				if (value==null) {
 					throw new ArgumentNullException("value");
 				}
-				SetString(VrDictionary.Tags.PhotometricInterpretation,VR.CodeString,value);
+				SetString(VrDictionary.Tags.PhotometricInterpretation,VR.CS,value);
 			}
 		}
 		public int	Rows
@@ -75,7 +75,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 		{
 			get{
 				if (!Exists(VrDictionary.Tags.PixelAspectRatio)){
-					elist.Add(new Element(VrDictionary.Tags.PixelAspectRatio,VR.IntegerString));
+					elist.Add(new Element(VrDictionary.Tags.PixelAspectRatio,VR.IS));
 				}
 				return new PixelAspectRatioIOD(elist.Get(VrDictionary.Tags.PixelAspectRatio));
 			}
@@ -194,11 +194,11 @@ namespace Meltavex.Common.DicomCommunications.Print
 			set{
 				if (!elist.Exists(VrDictionary.Tags.PixelData))
 				{
-					VR vr = VR.OtherByteString	;
+					VR vr = VR.OB	;
 					// The VR is chosen from BitsAllocated here, and that getter throws if the
 					// stored value is not 8 or 16.
 					if (BitsAllocated == 16){
-						vr = VR.OtherWordString;
+						vr = VR.OW;
 					}
 					elist.Add(new Element(VrDictionary.Tags.PixelData,vr));
 					// Only gets created if it doesn't exist because we don't want to clobber

@@ -86,7 +86,7 @@ public sealed class HardcopyColorImageIOD : HardcopyIOD{
 				if (value==null) {
 					throw new ArgumentNullException("value");
 				}
-				SetString(VrDictionary.Tags.PhotometricInterpretation,VR.CodeString,value);
+				SetString(VrDictionary.Tags.PhotometricInterpretation,VR.CS,value);
 			}
 		}
 
@@ -132,7 +132,7 @@ public sealed class HardcopyColorImageIOD : HardcopyIOD{
 		{
 			get{
 				if (!Exists(VrDictionary.Tags.PixelAspectRatio)){
-					elist.Add(new Element(VrDictionary.Tags.PixelAspectRatio,VR.IntegerString));
+					elist.Add(new Element(VrDictionary.Tags.PixelAspectRatio,VR.IS));
 				}
 				return new PixelAspectRatioIOD(elist.Get(VrDictionary.Tags.PixelAspectRatio));
 			}
@@ -209,7 +209,7 @@ public sealed class HardcopyColorImageIOD : HardcopyIOD{
 			{
 				if (!elist.Exists(VrDictionary.Tags.PixelData))
 				{
-					elist.Add(new Element(VrDictionary.Tags.PixelData,VR.OtherByteString));
+					elist.Add(new Element(VrDictionary.Tags.PixelData,VR.OB));
 					// Only gets created if it doesn't exist because we don't want to clobber
 					// the BitsAllocated passed into us originally
 					UpdatePixelDataVr();

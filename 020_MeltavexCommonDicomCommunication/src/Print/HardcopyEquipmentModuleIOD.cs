@@ -34,21 +34,21 @@ namespace Meltavex.Common.DicomCommunications.Print
 				if (value != "HC"){
 					throw new ApplicationException("Invalid Modality for Hardcopy Equipment");
 				}
-				SetString(VrDictionary.Tags.Modality,VR.CodeString,value);
+				SetString(VrDictionary.Tags.Modality,VR.CS,value);
 			}
 		}
 		public string HardcopyCreationDeviceID
 		{
 			get
 			{
-				return GetString(VrDictionary.Tags.HardcopyCreationDeviceID);
+				return GetString(VrDictionary.Tags.HardcopyCreationDeviceId);
 			}
 			set
 			{
 				if (value==null) {
 					throw new ArgumentNullException("value");
 				}
-				SetString(VrDictionary.Tags.HardcopyCreationDeviceID,VR.LongString,value);
+				SetString(VrDictionary.Tags.HardcopyCreationDeviceId,VR.LO,value);
 			}
 		}
 		public string HardcopyDeviceManufacturer
@@ -62,7 +62,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 				if (value==null) {
 					throw new ArgumentNullException("value");
 				}
-				SetString(VrDictionary.Tags.HardcopyDeviceManufacturer,VR.LongString,value);
+				SetString(VrDictionary.Tags.HardcopyDeviceManufacturer,VR.LO,value);
 			}
 		}
 		/// <summary>
@@ -72,7 +72,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 		public StringList HardcopyDeviceSoftwareVersions{
 			get{
 				if (!elist.Exists(VrDictionary.Tags.HardcopyDeviceSoftwareVersions)){
-					elist.Add(new Element(VrDictionary.Tags.HardcopyDeviceSoftwareVersions, VR.LongString));
+					elist.Add(new Element(VrDictionary.Tags.HardcopyDeviceSoftwareVersions, VR.LO));
 				}
 				return new StringList(elist.Get(VrDictionary.Tags.HardcopyDeviceSoftwareVersions));
 			}
@@ -81,14 +81,14 @@ namespace Meltavex.Common.DicomCommunications.Print
 		{
 			get
 			{
-				return GetString(VrDictionary.Tags.HardcopyDeviceManufacturerModelName);
+				return GetString(VrDictionary.Tags.HardcopyDeviceManufacturersModelName);
 			}
 			set
 			{
 				if (value==null) {
 					throw new ArgumentNullException("value");
 				}
-				SetString(VrDictionary.Tags.HardcopyDeviceManufacturerModelName,VR.LongString,value);
+				SetString(VrDictionary.Tags.HardcopyDeviceManufacturersModelName,VR.LO,value);
 			}
 		}
 	}

@@ -41,9 +41,9 @@ public sealed class HardcopyGrayscaleImageIOD : HardcopyIOD
 		// argument rather than from the stored element.
 		if (bitsAllocated <= 8)
 		{
-			elist.Add(new Element(VrDictionary.Tags.PixelData,VR.OtherByteString,stream));
+			elist.Add(new Element(VrDictionary.Tags.PixelData,VR.OB,stream));
 		}else{
-			elist.Add(new Element(VrDictionary.Tags.PixelData,VR.OtherWordString,stream));
+			elist.Add(new Element(VrDictionary.Tags.PixelData,VR.OW,stream));
 		}	// In this case, we've got a Stream, so we know whether to use OB or OW
 	}
 

@@ -28,11 +28,11 @@ namespace Meltavex.Common.DicomCommunications.Print
 
 		public Uid SOPInstanceUID(int miIndex)
 		{
-			return GetUid(VrDictionary.Tags.SOPInstanceUID,miIndex);
+			return GetUid(VrDictionary.Tags.SopInstanceUid,miIndex);
 		}
 		public void SOPInstanceUID(Uid uid, int miIndex)
 		{
-			SetUid(VrDictionary.Tags.SOPInstanceUID, uid, miIndex);
+			SetUid(VrDictionary.Tags.SopInstanceUid, uid, miIndex);
 		}
 
 		public int ImagePosition(int miIndex){
@@ -52,7 +52,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 				throw new ArgumentNullException("value");
 			}
 			// The VR is given explicitly, so the element is created with CS if it is missing.
-			SetString(VrDictionary.Tags.Polarity,miIndex,VR.CodeString,val);
+			SetString(VrDictionary.Tags.Polarity,miIndex,VR.CS,val);
 		}
 	
 		public string MagnificationType(int miIndex){
@@ -62,7 +62,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 			if (val==null) {
 				throw new ArgumentNullException("value");
 			}
-			SetString(VrDictionary.Tags.MagnificationType,miIndex,VR.CodeString,val);
+			SetString(VrDictionary.Tags.MagnificationType,miIndex,VR.CS,val);
 		}
 	
 		public string ConfigurationInformation(int miIndex){	    
@@ -73,7 +73,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 				throw new ArgumentNullException("value");
 			}
 			// Configuration information uses ST rather than CS, which allows free text.
-			SetString(VrDictionary.Tags.ConfigurationInformation,miIndex,VR.ShortText,val);
+			SetString(VrDictionary.Tags.ConfigurationInformation,miIndex,VR.ST,val);
 		}
 
 		public string SmoothingType(int miIndex){
@@ -83,7 +83,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 			if (val==null) {
 				throw new ArgumentNullException("value");
 			}
-			SetString(VrDictionary.Tags.SmoothingType,miIndex,VR.CodeString,val);
+			SetString(VrDictionary.Tags.SmoothingType,miIndex,VR.CS,val);
 		}
 
 		public decimal RequestedImageSize(int miIndex){
@@ -100,7 +100,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 			if (val==null) {
 				throw new ArgumentNullException("value");
 			}
-			SetString(VrDictionary.Tags.RequestedDecimateCropBehavior,miIndex,VR.CodeString,val);
+			SetString(VrDictionary.Tags.RequestedDecimateCropBehavior,miIndex,VR.CS,val);
 		}
 
 		/// <summary>
@@ -110,7 +110,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 		public ReferencedImageSequenceIOD ReferencedImageSequence(int miIndex){
 			if (!Exists(VrDictionary.Tags.ReferencedImageSequence,miIndex))
 			{
-				e.Add(new Element(VrDictionary.Tags.ReferencedImageSequence,miIndex,VR.Sequence));
+				e.Add(new Element(VrDictionary.Tags.ReferencedImageSequence,miIndex,VR.SQ));
 			}
 			return new ReferencedImageSequenceIOD(e.GetSequenceItemElement(VrDictionary.Tags.ReferencedImageSequence,miIndex));
 		}
@@ -122,7 +122,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 		public ReferencedImageOverlayBoxSequenceIOD ReferencedImageOverlayBoxSequence(int miIndex){
 			if (!Exists(VrDictionary.Tags.ReferencedImageOverlayBoxSequence,miIndex))
 			{
-				e.Add(new Element(VrDictionary.Tags.ReferencedImageOverlayBoxSequence,miIndex,VR.Sequence));
+				e.Add(new Element(VrDictionary.Tags.ReferencedImageOverlayBoxSequence,miIndex,VR.SQ));
 			}
 			return new ReferencedImageOverlayBoxSequenceIOD(e.GetSequenceItemElement(VrDictionary.Tags.ReferencedImageOverlayBoxSequence,miIndex));
 		}
@@ -131,11 +131,11 @@ namespace Meltavex.Common.DicomCommunications.Print
 		/// The lookup is the same again: the nested sequence is created on first access.
 		/// </summary>
 		public ReferencedPresentationLUTSequenceIOD ReferencedPresentationLUTSequence(int miIndex){
-			if (!Exists(VrDictionary.Tags.ReferencedPresentationLUTSequence,miIndex))
+			if (!Exists(VrDictionary.Tags.ReferencedPresentationLutSequence,miIndex))
 			{
-				e.Add(new Element(VrDictionary.Tags.ReferencedPresentationLUTSequence,miIndex,VR.Sequence));
+				e.Add(new Element(VrDictionary.Tags.ReferencedPresentationLutSequence,miIndex,VR.SQ));
 			}
-			return new ReferencedPresentationLUTSequenceIOD(e.GetSequenceItemElement(VrDictionary.Tags.ReferencedPresentationLUTSequence,miIndex));
+			return new ReferencedPresentationLUTSequenceIOD(e.GetSequenceItemElement(VrDictionary.Tags.ReferencedPresentationLutSequence,miIndex));
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 				// element carries the first tag.
 				if (!elist.Exists(VrDictionary.Tags.IMAGE_BOX_CONTENT_SEQUENCE))
 				{
-					elist.Add(new Element(VrDictionary.Tags.ImageBoxContentSequence,VR.Sequence));
+					elist.Add(new Element(VrDictionary.Tags.ImageBoxContentSequence,VR.SQ));
 				}
 				return new ImageBoxContentSequenceIOD(elist.Get(VrDictionary.Tags.ImageBoxContentSequence));
 		    }

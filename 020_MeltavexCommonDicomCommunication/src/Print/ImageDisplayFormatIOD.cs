@@ -39,7 +39,7 @@ public sealed class ImageDisplayFormatIOD{
 
 	public ImageDisplayFormatIOD(string type, string format)
 	{
-		element    =   new Element(VrDictionary.Tags.ImageDisplayFormat,VR.ShortText,type);
+		element    =   new Element(VrDictionary.Tags.ImageDisplayFormat,VR.ST,type);
 		element.Add(format);
 		owned = true;
 	}

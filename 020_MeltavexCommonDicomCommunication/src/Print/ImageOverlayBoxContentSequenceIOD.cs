@@ -25,11 +25,11 @@ namespace Meltavex.Common.DicomCommunications.Print
 
 		public Uid SOPInstanceUID(int miIndex)
 		{
-			return GetUid(VrDictionary.Tags.SOPInstanceUID,miIndex);
+			return GetUid(VrDictionary.Tags.SopInstanceUid,miIndex);
 		}
 		public void SOPInstanceUID(Uid val, int miIndex)
 		{
-			SetUid(VrDictionary.Tags.SOPInstanceUID, val, miIndex);
+			SetUid(VrDictionary.Tags.SopInstanceUid, val, miIndex);
 		}
 
 		/// <summary>
@@ -40,7 +40,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 		    get {
 				if (!e.Exists(VrDictionary.Tags.OverlayPixelDataSequence))
 				{
-					e.Add(new Element(VrDictionary.Tags.OverlayPixelDataSequence,VR.Sequence));
+					e.Add(new Element(VrDictionary.Tags.OverlayPixelDataSequence,VR.SQ));
 				}
 				return new OverlayPixelDataSequenceIOD(e.GetSequenceElement(VrDictionary.Tags.OverlayPixelDataSequence));
 		    }
@@ -53,7 +53,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 			if (val==null) {
 				throw new ArgumentNullException("value");
 			}
-			SetString(VrDictionary.Tags.OverlayOrImageMagnification,miIndex, VR.CodeString,val);
+			SetString(VrDictionary.Tags.OverlayOrImageMagnification,miIndex, VR.CS,val);
 		}
 	    
 		public int MagnifyToNumberOfColumns(int miIndex){
@@ -73,7 +73,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 			if (val==null) {
 				throw new ArgumentNullException("value");
 			}
-			SetString(VrDictionary.Tags.OverlayMagnificationType,miIndex, VR.CodeString,val);
+			SetString(VrDictionary.Tags.OverlayMagnificationType,miIndex, VR.CS,val);
 		}
 	    
 		public string OverlaySmoothingType(int miIndex){
@@ -83,7 +83,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 			if (val==null) {
 				throw new ArgumentNullException("value");
 			}
-			SetString(VrDictionary.Tags.OverlaySmoothingType,miIndex, VR.CodeString,val);
+			SetString(VrDictionary.Tags.OverlaySmoothingType,miIndex, VR.CS,val);
 		}
 
 		public string OverlayForegroundDensity(int miIndex){
@@ -97,7 +97,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 			if (val==null) {
 				throw new ArgumentNullException("value");
 			}
-			SetString(VrDictionary.Tags.OverlayForegroundDensity,miIndex, VR.CodeString,val);
+			SetString(VrDictionary.Tags.OverlayForegroundDensity,miIndex, VR.CS,val);
 		}
 
 		public string OverlayBackgroundDensity(int miIndex){
@@ -107,7 +107,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 			if (val==null) {
 				throw new ArgumentNullException("value");
 			}
-			SetString(VrDictionary.Tags.OverlayBackgroundDensity,miIndex, VR.CodeString,val);
+			SetString(VrDictionary.Tags.OverlayBackgroundDensity,miIndex, VR.CS,val);
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 				// element's tag differs from the first.
 				if (!elist.Exists(VrDictionary.Tags.IMAGE_OVERLAY_BOX_CONTENT_SEQUENCE))
 				{
-					elist.Add(new Element(VrDictionary.Tags.ImageOverlayBoxContentSequence,VR.Sequence));
+					elist.Add(new Element(VrDictionary.Tags.ImageOverlayBoxContentSequence,VR.SQ));
 				}
 				return new ImageOverlayBoxContentSequenceIOD(elist.Get(VrDictionary.Tags.ImageOverlayBoxContentSequence));
 		    }

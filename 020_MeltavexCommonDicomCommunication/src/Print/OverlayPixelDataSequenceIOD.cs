@@ -60,7 +60,7 @@ namespace Meltavex.Common.DicomCommunications.Print
             get
             {
                 if (!e.Exists(VrDictionary.Tags.OverlayOrigin))
-                    e.Add(new Element(VrDictionary.Tags.OverlayOrigin, VR.SignedShort));
+                    e.Add(new Element(VrDictionary.Tags.OverlayOrigin, VR.SS));
                 return new StringList(e.GetSequenceElement(VrDictionary.Tags.OverlayOrigin));
             }
         }
@@ -125,9 +125,9 @@ namespace Meltavex.Common.DicomCommunications.Print
                     // Bits allocated must be set before the first write; when it is 8 or less, or
                     // unset, the data is stored as OB, otherwise as OW.
                     if (OverlayBitsAllocated > 8)
-                        e.Add(new Element(VrDictionary.Tags.OverlayData, VR.OtherWord, value));
+                        e.Add(new Element(VrDictionary.Tags.OverlayData, VR.OW, value));
                     else
-                        e.Add(new Element(VrDictionary.Tags.OverlayData, VR.OtherByte, value));
+                        e.Add(new Element(VrDictionary.Tags.OverlayData, VR.OB, value));
                 }
             }
         }

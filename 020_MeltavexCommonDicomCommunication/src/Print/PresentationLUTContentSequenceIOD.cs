@@ -37,8 +37,8 @@ namespace Meltavex.Common.DicomCommunications.Print
         /// </summary>
         public int LUTDescriptor
         {
-            get { return GetUShort(VrDictionary.Tags.LUTDescriptor); }
-            set { SetUShort(VrDictionary.Tags.LUTDescriptor, value); }
+            get { return GetUShort(VrDictionary.Tags.LutDescriptor); }
+            set { SetUShort(VrDictionary.Tags.LutDescriptor, value); }
         }
         #endregion
 
@@ -49,12 +49,12 @@ namespace Meltavex.Common.DicomCommunications.Print
         /// <remarks>Type 3 attribute</remarks>
         public string LUTExplanation
         {
-            get { return GetString(VrDictionary.Tags.LUTExplanation); }
+            get { return GetString(VrDictionary.Tags.LutExplanation); }
             set
             {
                 // Null is rejected; an empty string is passed on to SetString.
                 if (value == null) throw new ArgumentNullException("value");
-                SetString(VrDictionary.Tags.LUTExplanation, VR.AsciiLongText, value);
+                SetString(VrDictionary.Tags.LutExplanation, VR.LT, value);
             }
         }
         #endregion
@@ -69,9 +69,9 @@ namespace Meltavex.Common.DicomCommunications.Print
             {
                 // Returns null when the element is absent, has no values, or its first value is
                 // not a Stream.
-                if (e.Exists(VrDictionary.Tags.LUTData))
+                if (e.Exists(VrDictionary.Tags.LutData))
                 {
-                    Element el = e.GetSequenceElement(VrDictionary.Tags.LUTData);
+                    Element el = e.GetSequenceElement(VrDictionary.Tags.LutData);
                     if (el.VM > 0)
                     {
                         return (el.GetValue(0) as Stream);
@@ -83,9 +83,9 @@ namespace Meltavex.Common.DicomCommunications.Print
             set
             {
                 // An existing element keeps its VR; a new one is always created as OW.
-                if (e.Exists(VrDictionary.Tags.LUTData))
+                if (e.Exists(VrDictionary.Tags.LutData))
                 {
-                    Element el = e.GetSequenceElement(VrDictionary.Tags.LUTData);
+                    Element el = e.GetSequenceElement(VrDictionary.Tags.LutData);
                     if (el.VM > 0)
                     {
                         el.SetValue(0, value);
@@ -97,7 +97,7 @@ namespace Meltavex.Common.DicomCommunications.Print
                 }
                 else
                 {
-                    e.Add(new Element(VrDictionary.Tags.LUTData, VR.OtherWord, value));
+                    e.Add(new Element(VrDictionary.Tags.LutData, VR.OW, value));
                 }
             }
         }
@@ -110,13 +110,13 @@ namespace Meltavex.Common.DicomCommunications.Print
         /// </summary>
         public string PresentationLUTShape
         {
-            get { return GetString(VrDictionary.Tags.PresentationLUTShape); }
+            get { return GetString(VrDictionary.Tags.PresentationLutShape); }
             set
             {
                 // The setter does not check for INVERSE or IDENTITY; any non-null text is written
                 // as a code string.
                 if (value == null) throw new ArgumentNullException("value");
-                SetString(VrDictionary.Tags.PresentationLUTShape, VR.AsciiCodeString, value);
+                SetString(VrDictionary.Tags.PresentationLutShape, VR.CS, value);
             }
         }
         #endregion

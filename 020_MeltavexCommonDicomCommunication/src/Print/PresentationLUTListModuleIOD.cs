@@ -28,7 +28,7 @@ namespace Meltavex.Common.DicomCommunications.Print
             // Reading the property adds an empty sequence element when none exists, so a read
             // changes the list.
             if (!elist.Exists(VrDictionary.Tags.PresentationLUTContentSequence))
-               elist.Add(new Element(VrDictionary.Tags.PresentationLUTContentSequence, VR.Sequence));
+               elist.Add(new Element(VrDictionary.Tags.PresentationLUTContentSequence, VR.SQ));
             return new PresentationLUTContentSequenceIOD(elist.Get(VrDictionary.Tags.PresentationLUTContentSequence));
          }
       }

@@ -162,7 +162,7 @@ namespace Meltavex.Common.DicomCommunications.Print
           case Message.CommandId.NEventReportRequest:
             // The first value of the event type ID in the command set selects the handler; e.g. 3
             // raises OnDoneIndication.
-            PrintJobEventType eventType = (PrintJobEventType)curMessage.CommandSet.Get(VrDictionary.Tags.EVENT_TYPE_ID).GetValue(0);
+            PrintJobEventType eventType = (PrintJobEventType)curMessage.CommandSet.Get(VrDictionary.Tags.EventTypeId).GetValue(0);
             switch (eventType)
             {
               case PrintJobEventType.Pending: OnPendingIndica(this, new DicomService.MessageEventArgs(curMessage)); break;
@@ -175,7 +175,7 @@ namespace Meltavex.Common.DicomCommunications.Print
             }
             break;
           case Message.CommandId.NEventReportResponse:
-            switch ((PrintJobEventType)curMessage.CommandSet.Get(VrDictionary.Tags.EVENT_TYPE_ID).GetValue(0))
+            switch ((PrintJobEventType)curMessage.CommandSet.Get(VrDictionary.Tags.EventTypeId).GetValue(0))
             {
               case PrintJobEventType.Pending: OnPendingConfirm(this, new DicomService.MessageEventArgs(curMessage)); break;
               case PrintJobEventType.Printing: OnPrintingConfirm(this, new DicomService.MessageEventArgs(curMessage)); break;

@@ -23,7 +23,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 
     public Meltavex.Common.DicomData.Iod.UidArray ReferencedSOPClassUIDs
     {
-      get { return new Meltavex.Common.DicomData.Iod.UidArray(e, VrDictionary.Tags.REFERENCED_SOP_CLASS_UID); }
+      get { return new Meltavex.Common.DicomData.Iod.UidArray(e, VrDictionary.Tags.ReferencedSopClassUid); }
     }
   }
 }

@@ -15,59 +15,59 @@ namespace Meltavex.Common.DicomCommunications.Print
     // Number of Copies (2000,0010) 
     public int NumberOfCopies
     {
-      get { return this.GetInteger(VrDictionary.Tags.NUMBER_OF_COPIES); }
-      set { this.SetInteger(VrDictionary.Tags.NUMBER_OF_COPIES, value); }
+      get { return this.GetInteger(VrDictionary.Tags.NumberOfCopies); }
+      set { this.SetInteger(VrDictionary.Tags.NumberOfCopies, value); }
     }
 
     //Print Priority (2000,0020) 
     public string PrintPriority
     {
-      get { return GetString(VrDictionary.Tags.PRINT_PRIORITY); }
+      get { return GetString(VrDictionary.Tags.PrintPriority); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.PRINT_PRIORITY, VR.CS, value);
+        SetString(VrDictionary.Tags.PrintPriority, VR.CS, value);
       }
     }
 
     //Medium Type (2000,0030)
     public string MediumType
     {
-      get { return GetString(VrDictionary.Tags.MEDIUM_TYPE); }
+      get { return GetString(VrDictionary.Tags.MediumType); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.MEDIUM_TYPE, VR.CS, value);
+        SetString(VrDictionary.Tags.MediumType, VR.CS, value);
       }
     }
 
     // Film Destination (2000,0040) 
     public string FilmDestination
     {
-      get { return GetString(VrDictionary.Tags.FILM_DESTINATION); }
+      get { return GetString(VrDictionary.Tags.FilmDestination); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.FILM_DESTINATION, VR.CS, value.ToString());
+        SetString(VrDictionary.Tags.FilmDestination, VR.CS, value.ToString());
       }
     }
 
     // Film Session Label (2000,0050) 
     public string FilmSessionLabel
     {
-      get { return GetString(VrDictionary.Tags.FILM_SESSION_LABEL); }
+      get { return GetString(VrDictionary.Tags.FilmSessionLabel); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.FILM_SESSION_LABEL, VR.LO, value.ToString());
+        SetString(VrDictionary.Tags.FilmSessionLabel, VR.LO, value.ToString());
       }
     }
 
     // Memory Allocation (2000,0060) 
     public int MemoryAllocation
     {
-      get { return this.GetInteger(VrDictionary.Tags.MEMORY_ALLOCATION); }
-      set { this.SetInteger(VrDictionary.Tags.MEMORY_ALLOCATION, value); }
+      get { return this.GetInteger(VrDictionary.Tags.MemoryAllocation); }
+      set { this.SetInteger(VrDictionary.Tags.MemoryAllocation, value); }
     }
 
     // Color Printing Flag (2000,0062) 
@@ -145,36 +145,36 @@ namespace Meltavex.Common.DicomCommunications.Print
 
     public string ConfigurationInformation
     {
-      get { return GetString(VrDictionary.Tags.CONFIGURATION_INFORMATION); }
+      get { return GetString(VrDictionary.Tags.ConfigurationInformation); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.CONFIGURATION_INFORMATION, VR.ST, value);
+        SetString(VrDictionary.Tags.ConfigurationInformation, VR.ST, value);
       }
     }
 
     // Illumination (2010,015E) 
     public int Illumination
     {
-      get { return this.GetUShort(VrDictionary.Tags.ILLUMINATION); }
-      set { this.SetUShort(VrDictionary.Tags.ILLUMINATION, value); }
+      get { return this.GetUShort(VrDictionary.Tags.Illumination); }
+      set { this.SetUShort(VrDictionary.Tags.Illumination, value); }
     }
 
     // Reflected Ambient Light (2010,0160) 
     public int ReflectedAmbientLight
     {
-      get { return this.GetUShort(VrDictionary.Tags.REFLECTED_AMBIENT_LIGHT); }
-      set { this.SetUShort(VrDictionary.Tags.REFLECTED_AMBIENT_LIGHT, value); }
+      get { return this.GetUShort(VrDictionary.Tags.ReflectedAmbientLight); }
+      set { this.SetUShort(VrDictionary.Tags.ReflectedAmbientLight, value); }
     }
 
     // Owner ID (2100,0160) 
     public string OwnerID
     {
-      get { return GetString(VrDictionary.Tags.OWNER_ID); }
+      get { return GetString(VrDictionary.Tags.OwnerId); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.OWNER_ID, VR.SH, value);
+        SetString(VrDictionary.Tags.OwnerId, VR.SH, value);
       }
     }
 
@@ -186,12 +186,12 @@ namespace Meltavex.Common.DicomCommunications.Print
     {
       get
       {
-        if (!elist.Exists(VrDictionary.Tags.REFERENCED_STORED_PRINT_SEQUENCE))
+        if (!elist.Exists(VrDictionary.Tags.ReferencedStoredPrintSequence))
         {
-          elist.Add(new Element(VrDictionary.Tags.REFERENCED_STORED_PRINT_SEQUENCE, VR.SQ));
+          elist.Add(new Element(VrDictionary.Tags.ReferencedStoredPrintSequence, VR.SQ));
         }
 
-        ReferencedStoredPrintSequenceIOD list = new ReferencedStoredPrintSequenceIOD(elist.Get(VrDictionary.Tags.REFERENCED_STORED_PRINT_SEQUENCE));
+        ReferencedStoredPrintSequenceIOD list = new ReferencedStoredPrintSequenceIOD(elist.Get(VrDictionary.Tags.ReferencedStoredPrintSequence));
         return list;
       }
     }

@@ -100,27 +100,27 @@ public sealed class PrinterCharacteristicsSequenceIOD : SQIOD {
 		get {
 			// The getter creates an empty LO element when missing, so reading the list adds the
 			// tag to the item.
-			if (!this.e.Exists(VrDictionary.Tags.SoftwareVersion))
-				this.e.Add(new Element(VrDictionary.Tags.SoftwareVersion, VR.LO));
-			return new StringList(this.e.GetSequenceElement(VrDictionary.Tags.SoftwareVersion));
+			if (!this.e.Exists(VrDictionary.Tags.SoftwareVersions))
+				this.e.Add(new Element(VrDictionary.Tags.SoftwareVersions, VR.LO));
+			return new StringList(this.e.GetSequenceElement(VrDictionary.Tags.SoftwareVersions));
 		}
 	}
 
 	public DateList DateOfLastCalibration {
 		get {
 			// Like SoftwareVersion, this creates an empty DA element on first access.
-			if (!this.e.Exists(VrDictionary.Tags.DateofLastCalibration))
-				this.e.Add(new Element(VrDictionary.Tags.DateofLastCalibration, VR.DA));
-			return new DateList(this.e.GetSequenceElement(VrDictionary.Tags.DateofLastCalibration));
+			if (!this.e.Exists(VrDictionary.Tags.DateOfLastCalibration))
+				this.e.Add(new Element(VrDictionary.Tags.DateOfLastCalibration, VR.DA));
+			return new DateList(this.e.GetSequenceElement(VrDictionary.Tags.DateOfLastCalibration));
 		}
 	}
 
 	public TimeList TimeOfLastCalibration {
 		get {
 			// Creates an empty TM element on first access.
-			if (!this.e.Exists(VrDictionary.Tags.TimeofLastCalibration))
-				this.e.Add(new Element(VrDictionary.Tags.TimeofLastCalibration, VR.TM));
-			return new TimeList(this.e.GetSequenceElement(VrDictionary.Tags.TimeofLastCalibration));
+			if (!this.e.Exists(VrDictionary.Tags.TimeOfLastCalibration))
+				this.e.Add(new Element(VrDictionary.Tags.TimeOfLastCalibration, VR.TM));
+			return new TimeList(this.e.GetSequenceElement(VrDictionary.Tags.TimeOfLastCalibration));
 		}
 	}
 }

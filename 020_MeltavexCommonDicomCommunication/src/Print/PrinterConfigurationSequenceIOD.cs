@@ -17,7 +17,7 @@ public class PrinterConfigurationSequenceIOD : SQIOD {
 	/// element.
 	/// </summary>
 	public UidArray SOPClassesSupported {
-		get { return new UidArray(this.e, VrDictionary.Tags.SOPClassesSupported); }
+		get { return new UidArray(this.e, VrDictionary.Tags.SopClassesSupported); }
 	}
 
 	public int MaximumMemoryAllocation {

@@ -19,61 +19,61 @@ namespace Meltavex.Common.DicomCommunications.Print
 
     public string PrinterStatus
     {
-      get { return GetString(VrDictionary.Tags.PRINTER_STATUS); }
+      get { return GetString(VrDictionary.Tags.PrinterStatus); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.PRINTER_STATUS, VR.CS, value);
+        SetString(VrDictionary.Tags.PrinterStatus, VR.CS, value);
       }
     }
 
     public string PrinterStatusInfo
     {
-      get { return GetString(VrDictionary.Tags.PRINTER_STATUS_INFO); }
+      get { return GetString(VrDictionary.Tags.PrinterStatusInfo); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.PRINTER_STATUS_INFO, VR.CS, value);
+        SetString(VrDictionary.Tags.PrinterStatusInfo, VR.CS, value);
       }
     }
 
     public string PrinterName
     {
-      get { return GetString(VrDictionary.Tags.PRINTER_NAME); }
+      get { return GetString(VrDictionary.Tags.PrinterName); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.PRINTER_NAME, VR.LO, value);
+        SetString(VrDictionary.Tags.PrinterName, VR.LO, value);
       }
     }
 
     public string Manufacturer
     {
-      get { return GetString(VrDictionary.Tags.MANUFACTURER); }
+      get { return GetString(VrDictionary.Tags.Manufacturer); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.MANUFACTURER, VR.LO, value);
+        SetString(VrDictionary.Tags.Manufacturer, VR.LO, value);
       }
     }
 
     public string ManufacturerModelName
     {
-      get { return GetString(VrDictionary.Tags.MANUFACTURER_MODEL_NAME); }
+      get { return GetString(VrDictionary.Tags.ManufacturersModelName); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.MANUFACTURER_MODEL_NAME, VR.LO, value);
+        SetString(VrDictionary.Tags.ManufacturersModelName, VR.LO, value);
       }
     }
 
     public string DeviceSerialNumber
     {
-      get { return GetString(VrDictionary.Tags.DEVICE_SERIAL_NUMBER); }
+      get { return GetString(VrDictionary.Tags.DeviceSerialNumber); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.DEVICE_SERIAL_NUMBER, VR.LO, value);
+        SetString(VrDictionary.Tags.DeviceSerialNumber, VR.LO, value);
       }
     }
 
@@ -85,12 +85,12 @@ namespace Meltavex.Common.DicomCommunications.Print
     {
       get
       {
-        if (!elist.Exists(VrDictionary.Tags.SOFTWARE_VERSIONS))
+        if (!elist.Exists(VrDictionary.Tags.SoftwareVersions))
         {
-          elist.Add(new Element(VrDictionary.Tags.SOFTWARE_VERSIONS, VR.LO));
+          elist.Add(new Element(VrDictionary.Tags.SoftwareVersions, VR.LO));
         }
 
-        StringList list = new StringList(elist.Get(VrDictionary.Tags.SOFTWARE_VERSIONS));
+        StringList list = new StringList(elist.Get(VrDictionary.Tags.SoftwareVersions));
         return list;
       }
     }
@@ -102,11 +102,11 @@ namespace Meltavex.Common.DicomCommunications.Print
     public DateList DateLastCalibration
     {
       get { 
-        if(!elist.Exists(VrDictionary.Tags.DATE_OF_LAST_CALIBRATION) ) {
-          elist.Add(new Element(VrDictionary.Tags.DATE_OF_LAST_CALIBRATION, VR.DA));
+        if(!elist.Exists(VrDictionary.Tags.DateOfLastCalibration) ) {
+          elist.Add(new Element(VrDictionary.Tags.DateOfLastCalibration, VR.DA));
         }
 
-        DateList list = new DateList(elist.Get(VrDictionary.Tags.DATE_OF_LAST_CALIBRATION));
+        DateList list = new DateList(elist.Get(VrDictionary.Tags.DateOfLastCalibration));
         return list;
       }
     }
@@ -118,22 +118,22 @@ namespace Meltavex.Common.DicomCommunications.Print
     public TimeList TimeOfLastCalibration
     {
       get { 
-        if(!elist.Exists(VrDictionary.Tags.TIME_OF_LAST_CALIBRATION) ) {
-          elist.Add(new Element(VrDictionary.Tags.TIME_OF_LAST_CALIBRATION, VR.TM));
+        if(!elist.Exists(VrDictionary.Tags.TimeOfLastCalibration) ) {
+          elist.Add(new Element(VrDictionary.Tags.TimeOfLastCalibration, VR.TM));
         }
 
-        TimeList list = new TimeList(elist.Get(VrDictionary.Tags.TIME_OF_LAST_CALIBRATION));
+        TimeList list = new TimeList(elist.Get(VrDictionary.Tags.TimeOfLastCalibration));
         return list;
       }
     }
 
     public string FilmDestination
     {
-      get { return GetString(VrDictionary.Tags.FILM_DESTINATION); }
+      get { return GetString(VrDictionary.Tags.FilmDestination); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.FILM_DESTINATION, VR.CS, value);
+        SetString(VrDictionary.Tags.FilmDestination, VR.CS, value);
       }
     }
   }

@@ -145,7 +145,7 @@ public class PrinterService : NormalizedService {
 					// set; a value outside 1 to 3 falls to the default branch and throws.
 					PrinterEventType eventType =
 						(PrinterEventType)curMessage.CommandSet.Get(
-						VrDictionary.Tags.EventTypeID).GetValue(0);
+						VrDictionary.Tags.EventTypeId).GetValue(0);
 					switch (eventType) {
 						case PrinterEventType.Normal:
 							OnNormalIndication_(this, new MessageEventArgs(curMessage));
@@ -163,7 +163,7 @@ public class PrinterService : NormalizedService {
 				case Message.CommandId.NEventReportResponse:
 					PrinterEventType responseType =
 						(PrinterEventType)curMessage.CommandSet.Get(
-						VrDictionary.Tags.EventTypeID).GetValue(0);
+						VrDictionary.Tags.EventTypeId).GetValue(0);
 					switch (responseType) {
 						case PrinterEventType.Normal:
 							OnNormalConfirmation_(this, new MessageEventArgs(curMessage));

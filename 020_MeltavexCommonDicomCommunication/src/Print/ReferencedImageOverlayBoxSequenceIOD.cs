@@ -40,8 +40,8 @@ namespace Meltavex.Common.DicomCommunications.Print
         public Uid ReferencedSOPInstanceUID
         {
             // Always item 0; further items in the sequence are not reached through this property.
-            get { return GetUid(VrDictionary.Tags.REFERENCED_SOP_INSTANCE_UID, 0); }
-            set { SetUid(VrDictionary.Tags.REFERENCED_SOP_INSTANCE_UID, value, 0); }
+            get { return GetUid(VrDictionary.Tags.ReferencedSopInstanceUid, 0); }
+            set { SetUid(VrDictionary.Tags.ReferencedSopInstanceUid, value, 0); }
         }
         #endregion
     }

@@ -12,7 +12,7 @@ namespace Meltavex.Common.DicomCommunications.Print
         /// <summary>
         /// Constructor creates element list for use in interface.
         /// </summary>
-        public ReferencedPresentationLUTSequenceIOD() : base(VrDictionary.Tags.REFERENCED_PRESENTATION_LUT_SEQUENCE) { }
+        public ReferencedPresentationLUTSequenceIOD() : base(VrDictionary.Tags.ReferencedPresentationLutSequence) { }
         /// <summary>
         /// Constructor to wrap an element.
         /// </summary>
@@ -29,7 +29,7 @@ namespace Meltavex.Common.DicomCommunications.Print
         {
             if (e == null) throw new ArgumentNullException("e");
             // Only an element with this sequence's tag can be wrapped; any other tag throws.
-            if (e.Tag != VrDictionary.Tags.REFERENCED_PRESENTATION_LUT_SEQUENCE) throw new ApplicationException("Invalid element for REFERENCED_PRESENTATION_LUT_SEQUENCE");
+            if (e.Tag != VrDictionary.Tags.ReferencedPresentationLutSequence) throw new ApplicationException("Invalid element for REFERENCED_PRESENTATION_LUT_SEQUENCE");
         }
 
         #region ReferencedPresentationLUT Sequence Properties
@@ -40,8 +40,8 @@ namespace Meltavex.Common.DicomCommunications.Print
         public Uid ReferencedSOPInstanceUID
         {
             // Always item 0; further items in the sequence are not reached through this property.
-            get { return GetUid(VrDictionary.Tags.REFERENCED_SOP_INSTANCE_UID, 0); }
-            set { SetUid(VrDictionary.Tags.REFERENCED_SOP_INSTANCE_UID, value, 0); }
+            get { return GetUid(VrDictionary.Tags.ReferencedSopInstanceUid, 0); }
+            set { SetUid(VrDictionary.Tags.ReferencedSopInstanceUid, value, 0); }
         }
         #endregion
     }

@@ -41,22 +41,22 @@ namespace Meltavex.Common.DicomCommunications.Print
         /// </summary>
         public AbstractSyntax ReferencedSOPClassUID
         {
-            get { return GetASN(VrDictionary.Tags.REFERENCED_SOP_CLASS_UID, 0); }
-            set { SetUid(VrDictionary.Tags.REFERENCED_SOP_CLASS_UID, value, 0); }
+            get { return GetASN(VrDictionary.Tags.ReferencedSopClassUid, 0); }
+            set { SetUid(VrDictionary.Tags.ReferencedSopClassUid, value, 0); }
         }
         public Uid ReferencedSOPInstanceUID
         {
-            get { return GetUid(VrDictionary.Tags.REFERENCED_SOP_INSTANCE_UID, 0); }
-            set { SetUid(VrDictionary.Tags.REFERENCED_SOP_INSTANCE_UID, value, 0); }
+            get { return GetUid(VrDictionary.Tags.ReferencedSopInstanceUid, 0); }
+            set { SetUid(VrDictionary.Tags.ReferencedSopInstanceUid, value, 0); }
         }
         public string PrintJobID
         {
-            get { return GetString(VrDictionary.Tags.PRINT_JOB_ID); }
+            get { return GetString(VrDictionary.Tags.PrintJobId); }
             set
             {
                 // A null job ID is refused rather than written; an empty string is allowed.
                 if (value == null) throw new ArgumentNullException("value");
-                SetString(VrDictionary.Tags.PRINT_JOB_ID, VR.SH, value);
+                SetString(VrDictionary.Tags.PrintJobId, VR.SH, value);
             }
         }
         #endregion

@@ -13,7 +13,7 @@ namespace Meltavex.Common.DicomCommunications.Print
         /// <summary>
         /// Constructor creates element list for use in interface.
         /// </summary>
-        public ReferencedStoredPrintSequenceIOD() : base(VrDictionary.Tags.REFERENCED_STORED_PRINT_SEQUENCE) { }
+        public ReferencedStoredPrintSequenceIOD() : base(VrDictionary.Tags.ReferencedStoredPrintSequence) { }
         /// <summary>
         /// Constructor to wrap an element.
         /// </summary>
@@ -30,7 +30,7 @@ namespace Meltavex.Common.DicomCommunications.Print
         {
             if (e == null) throw new ArgumentNullException("e");
             // Only an element with this sequence's tag can be wrapped; any other tag throws.
-            if (e.Tag != VrDictionary.Tags.REFERENCED_STORED_PRINT_SEQUENCE) throw new ApplicationException("Invalid Element for Referenced Stored Print Sequence");
+            if (e.Tag != VrDictionary.Tags.ReferencedStoredPrintSequence) throw new ApplicationException("Invalid Element for Referenced Stored Print Sequence");
         }
 
         #region Referenced Stored Print Sequence Properties
@@ -40,55 +40,55 @@ namespace Meltavex.Common.DicomCommunications.Print
         /// </summary>
         public string RetrieveAETitle(int miIndex)
         {
-            return GetString(VrDictionary.Tags.RETRIEVE_AE_TITLE, miIndex);
+            return GetString(VrDictionary.Tags.RetrieveAETitle, miIndex);
         }
         public void RetrieveAETitle(string aeTitle, int miIndex)
         {
             // A null title is refused, yet the exception names the parameter "value".
             if (aeTitle == null) throw new ArgumentNullException("value");
-            SetString(VrDictionary.Tags.RETRIEVE_AE_TITLE, miIndex, VR.AE, aeTitle);
+            SetString(VrDictionary.Tags.RetrieveAETitle, miIndex, VR.AE, aeTitle);
         }
         public AbstractSyntax ReferencedSOPClassUID(int miIndex)
         {
-            return GetASN(VrDictionary.Tags.REFERENCED_SOP_CLASS_UID, miIndex);
+            return GetASN(VrDictionary.Tags.ReferencedSopClassUid, miIndex);
         }
         public void ReferencedSOPClassUID(AbstractSyntax asn, int miIndex)
         {
-            SetUid(VrDictionary.Tags.REFERENCED_SOP_CLASS_UID, asn, miIndex);
+            SetUid(VrDictionary.Tags.ReferencedSopClassUid, asn, miIndex);
         }
         public Uid ReferencedSOPInstanceUID(int miIndex)
         {
-            return GetUid(VrDictionary.Tags.REFERENCED_SOP_INSTANCE_UID, miIndex);
+            return GetUid(VrDictionary.Tags.ReferencedSopInstanceUid, miIndex);
         }
         public void ReferencedSOPInstanceUID(Uid uid, int miIndex)
         {
-            SetUid(VrDictionary.Tags.REFERENCED_SOP_INSTANCE_UID, uid, miIndex);
+            SetUid(VrDictionary.Tags.ReferencedSopInstanceUid, uid, miIndex);
         }
         public Uid StudyInstanceUID(int miIndex)
         {
-            return GetUid(VrDictionary.Tags.STUDY_INSTANCE_UID, miIndex);
+            return GetUid(VrDictionary.Tags.StudyInstanceUid, miIndex);
         }
         public void StudyInstanceUID(Uid uid, int miIndex)
         {
-            SetUid(VrDictionary.Tags.STUDY_INSTANCE_UID, uid, miIndex);
+            SetUid(VrDictionary.Tags.StudyInstanceUid, uid, miIndex);
         }
         public Uid SeriesInstanceUID(int miIndex)
         {
-            return GetUid(VrDictionary.Tags.SERIES_INSTANCE_UID, miIndex);
+            return GetUid(VrDictionary.Tags.SeriesInstanceUid, miIndex);
         }
         public void SeriesInstanceUID(Uid uid, int miIndex)
         {
-            SetUid(VrDictionary.Tags.SERIES_INSTANCE_UID, uid, miIndex);
+            SetUid(VrDictionary.Tags.SeriesInstanceUid, uid, miIndex);
         }
         public string PatientID(int miIndex)
         {
-            return GetString(VrDictionary.Tags.PATIENT_ID, miIndex);
+            return GetString(VrDictionary.Tags.PatientId, miIndex);
         }
         public void PatientID(string pid, int miIndex)
         {
             // A null patient ID is refused, yet the exception names the parameter "value".
             if (pid == null) throw new ArgumentNullException("value");
-            SetString(VrDictionary.Tags.PATIENT_ID, miIndex, VR.LO, pid);
+            SetString(VrDictionary.Tags.PatientId, miIndex, VR.LO, pid);
         }
         #endregion
     }

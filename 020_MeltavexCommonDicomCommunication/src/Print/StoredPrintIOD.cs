@@ -45,33 +45,33 @@ namespace Meltavex.Common.DicomCommunications.Print
             }
 
             // Patient module
-            SetString(VrDictionary.Tags.PATIENT_NAME, VR.PN, string.Empty);
+            SetString(VrDictionary.Tags.PatientsName, VR.PN, string.Empty);
             // The patient, study, series and equipment attributes are written empty so that they
             // exist in the record before real values are set.
-            SetString(VrDictionary.Tags.PATIENT_ID, VR.LO, string.Empty);
-            SetString(VrDictionary.Tags.PATIENT_BIRTH_DATE, VR.DA, string.Empty);
-            SetString(VrDictionary.Tags.PATIENT_SEX, VR.CS, string.Empty);
+            SetString(VrDictionary.Tags.PatientId, VR.LO, string.Empty);
+            SetString(VrDictionary.Tags.PatientsBirthDate, VR.DA, string.Empty);
+            SetString(VrDictionary.Tags.PatientsSex, VR.CS, string.Empty);
 
             // General study module
-            SetString(VrDictionary.Tags.STUDY_INSTANCE_UID, VR.UI, studyInstanceUID.ToString());
-            SetString(VrDictionary.Tags.STUDY_DATE, VR.DA, string.Empty);
-            SetString(VrDictionary.Tags.STUDY_TIME, VR.TM, string.Empty);
-            SetString(VrDictionary.Tags.REFERRING_PHYSICIAN_S_NAME, VR.PN, string.Empty);
-            SetString(VrDictionary.Tags.STUDY_ID, VR.SH, string.Empty);
-            SetString(VrDictionary.Tags.ACCESSION_NUMBER, VR.SH, string.Empty);
+            SetString(VrDictionary.Tags.StudyInstanceUid, VR.UI, studyInstanceUID.ToString());
+            SetString(VrDictionary.Tags.StudyDate, VR.DA, string.Empty);
+            SetString(VrDictionary.Tags.StudyTime, VR.TM, string.Empty);
+            SetString(VrDictionary.Tags.ReferringPhysiciansName, VR.PN, string.Empty);
+            SetString(VrDictionary.Tags.StudyId, VR.SH, string.Empty);
+            SetString(VrDictionary.Tags.AccessionNumber, VR.SH, string.Empty);
 
             // General series module
-            SetString(VrDictionary.Tags.MODALITY, VR.CS, modality);
-            SetString(VrDictionary.Tags.SERIES_INSTANCE_UID, VR.UI, seriesInstanceUID.ToString());
-            SetString(VrDictionary.Tags.SERIES_NUMBER, VR.IS, string.Empty);
+            SetString(VrDictionary.Tags.Modality, VR.CS, modality);
+            SetString(VrDictionary.Tags.SeriesInstanceUid, VR.UI, seriesInstanceUID.ToString());
+            SetString(VrDictionary.Tags.SeriesNumber, VR.IS, string.Empty);
 
             // General equipment module
-            SetString(VrDictionary.Tags.MANUFACTURER, VR.LO, string.Empty);
+            SetString(VrDictionary.Tags.Manufacturer, VR.LO, string.Empty);
 
             // Stored Print module
-            SetString(VrDictionary.Tags.SOP_CLASS_UID, VR.UI, (string)(Uid)WellKnownASNs.StoredPrintStorageRETIRED);
+            SetString(VrDictionary.Tags.SopClassUid, VR.UI, (string)(Uid)WellKnownASNs.StoredPrintStorageRETIRED);
             // Each new record gets a freshly generated instance UID.
-            SetString(VrDictionary.Tags.SOP_INSTANCE_UID, VR.UI, Uid.Generate(114368ul).ToString());
+            SetString(VrDictionary.Tags.SopInstanceUid, VR.UI, Uid.Generate(114368ul).ToString());
 
         }
 

@@ -1,7 +1,6 @@
 using System;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Common.DicomData.Dictionary;
 
 namespace Meltavex.Common.DicomCommunications.Print
 {
@@ -70,7 +69,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 		public Uid SOPInstanceUID(int miIndex)
 		{
 			// miIndex picks the item in the sequence to read from.
-			return GetUid(VrDictionary.Tags.SOP_INSTANCE_UID, miIndex);
+			return GetUid(VrDictionary.Tags.SopInstanceUid, miIndex);
 		}
         /// <summary>
         /// Get/set SOP Instance UID at any index  
@@ -79,7 +78,7 @@ namespace Meltavex.Common.DicomCommunications.Print
         /// <param name="miIndex">index to set</param>
         public void SOPInstanceUID(Uid val, int miIndex)
         {
-            SetUid(VrDictionary.Tags.SOP_INSTANCE_UID, val, miIndex);
+            SetUid(VrDictionary.Tags.SopInstanceUid, val, miIndex);
         }
 
 		/// <summary>
@@ -88,7 +87,7 @@ namespace Meltavex.Common.DicomCommunications.Print
         /// <param name="miIndex">index to set</param>
 		public int AnnotationPosition(int miIndex)
 		{
-			return GetUShort(VrDictionary.Tags.ANNOTATION_POSITION, miIndex);
+			return GetUShort(VrDictionary.Tags.AnnotationPosition, miIndex);
 		}
         /// <summary>
         /// Get/set Annotation Position at any index  
@@ -99,7 +98,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 		{
 			// SetUShort takes the index before the value, the reverse of this method's parameter
 			// order.
-			SetUShort(VrDictionary.Tags.ANNOTATION_POSITION, miIndex, val);
+			SetUShort(VrDictionary.Tags.AnnotationPosition, miIndex, val);
 		}
 
 		/// <summary>
@@ -108,7 +107,7 @@ namespace Meltavex.Common.DicomCommunications.Print
         /// <param name="miIndex">index to set</param>
 		public string TextString(int miIndex)
 		{
-			return GetString(VrDictionary.Tags.TEXT_STRING, miIndex);
+			return GetString(VrDictionary.Tags.TextString, miIndex);
 		}
         /// <summary>
         /// Get/set Text String at any index  
@@ -124,7 +123,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 			}
 
 			// Text is written as VR LO to the item at miIndex.
-			SetString(VrDictionary.Tags.TEXT_STRING, miIndex, 
+			SetString(VrDictionary.Tags.TextString, miIndex, 
 					  VR.LO, val);
 		}
 
@@ -446,7 +445,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 			// fragment when the command says there is no data set.
 			if (pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast ||
 				(pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast 
-				&& curMessage.DataSetType == Message.DataSetTypeNoData))
+				&& curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent))
 			{
 				switch (curMessage.Command)
 				{

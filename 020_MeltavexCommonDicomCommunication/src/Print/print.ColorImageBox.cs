@@ -1,7 +1,6 @@
 using System;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Common.DicomData.Dictionary;
 
 namespace Meltavex.Common.DicomCommunications.Print
 {
@@ -276,7 +275,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 			// when there is no data set.
 			if (pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast ||
 				(pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast 
-				&& curMessage.DataSetType == Message.DataSetTypeNoData))
+				&& curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent))
 			{
 				switch (curMessage.Command)
 				{

@@ -32,16 +32,16 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             BaseElementList.Add(new Element(VrDictionary.Tags.InstanceNumber, VR.IS));
 
             //  Image Instance UIDs 
-            BaseElementList.Add(new Element(VrDictionary.Tags.SOPInstanceUID, VR.UI));
+            BaseElementList.Add(new Element(VrDictionary.Tags.SopInstanceUid, VR.UI));
             // Together with SOPInstanceUID this is needed to identify and retrieve each returned
             // image.
-            BaseElementList.Add(new Element(VrDictionary.Tags.SOPClassUID, VR.UI));
+            BaseElementList.Add(new Element(VrDictionary.Tags.SopClassUid, VR.UI));
 
             //  Series Specific
-            BaseElementList.Add(new Element(VrDictionary.Tags.StudyInstanceUID, VR.UI));
+            BaseElementList.Add(new Element(VrDictionary.Tags.StudyInstanceUid, VR.UI));
             // Study and series UIDs are included so each result can be placed in its series and
             // study.
-            BaseElementList.Add(new Element(VrDictionary.Tags.SeriesInstanceUID, VR.UI));
+            BaseElementList.Add(new Element(VrDictionary.Tags.SeriesInstanceUid, VR.UI));
 
             // Sorted once so the identifier is encoded in tag order.
             BaseElementList.Sort();
@@ -69,8 +69,8 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         {
             // Reads from the wrapped element list; the value depends on what the remote side
             // returned.
-            get { return base.GetUid(VrDictionary.Tags.StudyInstanceUID); }
-            set { base.SetUid(VrDictionary.Tags.StudyInstanceUID, value); }
+            get { return base.GetUid(VrDictionary.Tags.StudyInstanceUid); }
+            set { base.SetUid(VrDictionary.Tags.StudyInstanceUid, value); }
         }
 
         // ---------------------------------------------
@@ -79,8 +79,8 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 
         public Uid SeriesInstanceUID
         {
-            get { return base.GetUid(VrDictionary.Tags.SeriesInstanceUID); }
-            set { base.SetUid(VrDictionary.Tags.SeriesInstanceUID, value); }
+            get { return base.GetUid(VrDictionary.Tags.SeriesInstanceUid); }
+            set { base.SetUid(VrDictionary.Tags.SeriesInstanceUid, value); }
         }
         #endregion
 
@@ -90,14 +90,14 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 
         public Uid SOPInstanceUID
         {
-            get { return base.GetUid(VrDictionary.Tags.SOPInstanceUID); }
-            set { base.SetUid(VrDictionary.Tags.SOPInstanceUID, value); }
+            get { return base.GetUid(VrDictionary.Tags.SopInstanceUid); }
+            set { base.SetUid(VrDictionary.Tags.SopInstanceUid, value); }
         }
 
         public Uid SOPClassUID
         {
-            get { return base.GetUid(VrDictionary.Tags.SOPClassUID); }
-            set { base.SetUid(VrDictionary.Tags.SOPClassUID, value); }
+            get { return base.GetUid(VrDictionary.Tags.SopClassUid); }
+            set { base.SetUid(VrDictionary.Tags.SopClassUid, value); }
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
                                                         (UInt16)priority));
             // The group length is computed after Priority is added so that Priority is counted;
             // adding command elements after this line would make the length stale.
-            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength,
+            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength,
                                                         VR.UL,
                                                         StreamWriter.CalculateGroupLength(retrieveMessage.CommandSet, this.AcceptedTsn, false, false)));
             // Sorting after the group-length element is appended places it in tag order with the

@@ -104,7 +104,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
                 // Status elements go into the command set before the group length is computed so
                 // that they are counted.
                 recieveMessage.CommandSet.AddRange(status);
-                recieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength,
+                recieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength,
                                                             VR.UL,
                                                             StreamWriter.CalculateGroupLength(recieveMessage.CommandSet, this.AcceptedTsn, false, false)));
                 recieveMessage.CommandSet.Sort();
@@ -124,7 +124,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
                                                      this.AcceptedTsn);
 
                 recieveMessage.CommandSet.AddRange(status);
-                recieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength,
+                recieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength,
                                                             VR.UL,
                                                             StreamWriter.CalculateGroupLength(recieveMessage.CommandSet, this.AcceptedTsn, false, false)));
                 recieveMessage.CommandSet.Sort();

@@ -65,7 +65,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
                                                         (UInt16)priority));
             // Priority must be added before the group length is computed, or its bytes are not
             // counted.
-            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength,
+            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength,
                                                         VR.UL,
                                                         StreamWriter.CalculateGroupLength(retrieveMessage.CommandSet, this.AcceptedTsn, false, false)));
             // Sorting places the group-length element in tag order with the rest of the command

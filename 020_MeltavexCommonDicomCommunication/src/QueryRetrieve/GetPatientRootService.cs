@@ -60,7 +60,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
                                                         VR.US,
                                                         (UInt16)priority));
             // Computed after Priority so the length covers the whole command set.
-            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength,
+            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength,
                                                         VR.UL,
                                                         StreamWriter.CalculateGroupLength(retrieveMessage.CommandSet, this.AcceptedTsn, false, false)));
             retrieveMessage.CommandSet.Sort();

@@ -77,7 +77,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             // Status elements must precede the group-length computation so they are included in
             // it.
             retrieveMessage.CommandSet.AddRange(status);
-            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength,
+            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength,
                                                         VR.UL,
                                                         StreamWriter.CalculateGroupLength(retrieveMessage.CommandSet, this.AcceptedTsn, false, false)));
             retrieveMessage.CommandSet.Sort();
@@ -106,7 +106,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 
             // Status is added before the group length so the length covers it.
             retrieveMessage.CommandSet.AddRange(status);
-            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength,
+            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength,
                                                         VR.UL,
                                                         StreamWriter.CalculateGroupLength(retrieveMessage.CommandSet, this.AcceptedTsn, false, false)));
             retrieveMessage.CommandSet.Sort();

@@ -64,7 +64,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
                                                         (UInt16)priority));
             // Priority is already in the command set, so the length includes it; later additions
             // would make it stale.
-            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength,
+            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength,
                                                         VR.UL,
                                                         StreamWriter.CalculateGroupLength(retrieveMessage.CommandSet, this.AcceptedTsn, false, false)));
             // Places the group-length element in tag order with the other command elements.

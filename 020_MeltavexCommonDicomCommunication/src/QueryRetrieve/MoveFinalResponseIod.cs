@@ -98,11 +98,11 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         {
             get
             {
-                return this.GetUShort(VrDictionary.Tags.NumberOfRemainingSuboperations);
+                return this.GetUShort(VrDictionary.Tags.NumberOfRemainingSubOperations);
             }
             set
             {
-                this.SetUShort(VrDictionary.Tags.NumberOfRemainingSuboperations, value);
+                this.SetUShort(VrDictionary.Tags.NumberOfRemainingSubOperations, value);
             }
         }
 
@@ -110,11 +110,11 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         {
             get
             {
-                return this.GetUShort(VrDictionary.Tags.NumberOfCompletedSuboperations);
+                return this.GetUShort(VrDictionary.Tags.NumberOfCompletedSubOperations);
             }
             set
             {
-                this.SetUShort(VrDictionary.Tags.NumberOfCompletedSuboperations, value);
+                this.SetUShort(VrDictionary.Tags.NumberOfCompletedSubOperations, value);
             }
         }
 
@@ -122,11 +122,11 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         {
             get
             {
-                return this.GetUShort(VrDictionary.Tags.NumberOfFailedSuboperations);
+                return this.GetUShort(VrDictionary.Tags.NumberOfFailedSubOperations);
             }
             set
             {
-                this.SetUShort(VrDictionary.Tags.NumberOfFailedSuboperations, value);
+                this.SetUShort(VrDictionary.Tags.NumberOfFailedSubOperations, value);
             }
         }
 
@@ -134,11 +134,11 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         {
             get
             {
-                return this.GetUShort(VrDictionary.Tags.NumberOfWarningSuboperations);
+                return this.GetUShort(VrDictionary.Tags.NumberOfWarningSubOperations);
             }
             set
             {
-                this.SetUShort(VrDictionary.Tags.NumberOfWarningSuboperations, value);
+                this.SetUShort(VrDictionary.Tags.NumberOfWarningSubOperations, value);
             }
         }
         #endregion

@@ -52,7 +52,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             criteria.Sort();
 
             ushort msgID = NextMessageID();
-            Message msg = new Message(Message.CommandId.CMoveRequest, msgID, pci, criteria, Message.DATASET_PRESENT, Asn, AcceptedTsn);
+            Message msg = new Message(Message.CommandId.CMoveRequest, msgID, pci, criteria, (ushort)Message.DataSetId.Present, Asn, AcceptedTsn);
             // The command set may already carry Move Destination, so it is overwritten rather than
             // added twice.
             if (msg.CommandSet.Exists(VrDictionary.Tags.MoveDestination) == true)
@@ -73,7 +73,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             }
             // Group length must be added only after every other command element, since it is
             // computed over the whole command set.
-            msg.CommandSet.Add(new Element(VrDictionary.Tags.GroupLength0, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
+            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
 
             // Sorting after the group length is added puts it first in the command group, where it
             // belongs by tag order.

@@ -31,10 +31,10 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         {
             elist.Add(new Element(VrDictionary.Tags.Status, VR.US, PendingStatus));
 
-            elist.Add(new Element(VrDictionary.Tags.NumberOfRemainingSuboperations, VR.US, remaining));
-            elist.Add(new Element(VrDictionary.Tags.NumberOfCompletedSuboperations, VR.US, completed));
-            elist.Add(new Element(VrDictionary.Tags.NumberOfFailedSuboperations, VR.US, failed));
-            elist.Add(new Element(VrDictionary.Tags.NumberOfWarningSuboperations, VR.US, warning));
+            elist.Add(new Element(VrDictionary.Tags.NumberOfRemainingSubOperations, VR.US, remaining));
+            elist.Add(new Element(VrDictionary.Tags.NumberOfCompletedSubOperations, VR.US, completed));
+            elist.Add(new Element(VrDictionary.Tags.NumberOfFailedSubOperations, VR.US, failed));
+            elist.Add(new Element(VrDictionary.Tags.NumberOfWarningSubOperations, VR.US, warning));
 
             // Sorts once after the bulk adds, before AutoSort is switched on.
             elist.Sort();
@@ -65,11 +65,11 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         {
             get
             {
-                return this.GetUShort(VrDictionary.Tags.NumberOfRemainingSuboperations);
+                return this.GetUShort(VrDictionary.Tags.NumberOfRemainingSubOperations);
             }
             set
             {
-                this.SetUShort(VrDictionary.Tags.NumberOfRemainingSuboperations, value);
+                this.SetUShort(VrDictionary.Tags.NumberOfRemainingSubOperations, value);
             }
         }
 
@@ -77,11 +77,11 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         {
             get
             {
-                return this.GetUShort(VrDictionary.Tags.NumberOfCompletedSuboperations);
+                return this.GetUShort(VrDictionary.Tags.NumberOfCompletedSubOperations);
             }
             set
             {
-                this.SetUShort(VrDictionary.Tags.NumberOfCompletedSuboperations, value);
+                this.SetUShort(VrDictionary.Tags.NumberOfCompletedSubOperations, value);
             }
         }
 
@@ -89,11 +89,11 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         {
             get
             {
-                return this.GetUShort(VrDictionary.Tags.NumberOfFailedSuboperations);
+                return this.GetUShort(VrDictionary.Tags.NumberOfFailedSubOperations);
             }
             set
             {
-                this.SetUShort(VrDictionary.Tags.NumberOfFailedSuboperations, value);
+                this.SetUShort(VrDictionary.Tags.NumberOfFailedSubOperations, value);
             }
         }
 
@@ -101,11 +101,11 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         {
             get
             {
-                return this.GetUShort(VrDictionary.Tags.NumberOfWarningSuboperations);
+                return this.GetUShort(VrDictionary.Tags.NumberOfWarningSubOperations);
             }
             set
             {
-                this.SetUShort(VrDictionary.Tags.NumberOfWarningSuboperations, value);
+                this.SetUShort(VrDictionary.Tags.NumberOfWarningSubOperations, value);
             }
         }
 

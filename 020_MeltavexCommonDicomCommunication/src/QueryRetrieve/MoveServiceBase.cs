@@ -29,12 +29,12 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         }
 
         #region Client Calls
-        public virtual ushort MoveRequest(ElementList criteria, Priority priority, Enums.LevelType level, string destination)
+        public virtual ushort MoveRequest(ElementList criteria, Priority priority, Meltavex.Common.DicomData.Enums.LevelType level, string destination)
         {
             throw new NotSupportedException();
         }
 
-        public virtual ushort MoveRequest(ElementList criteria, Enums.LevelType level, string destination)
+        public virtual ushort MoveRequest(ElementList criteria, Meltavex.Common.DicomData.Enums.LevelType level, string destination)
         {
             throw new NotSupportedException();
         }
@@ -47,13 +47,13 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         public void MoveResponse(ushort messageID, ElementList status)
         {
             Message msg = null;
-            msg = new Message(Message.CommandId.CMoveResponse, messageID, pci, null, Message.DATASET_NOT_PRESENT, Asn, AcceptedTsn);
+            msg = new Message(Message.CommandId.CMoveResponse, messageID, pci, null, (ushort)Message.DataSetId.NotPresent, Asn, AcceptedTsn);
 
             // Status elements go into the command set, not a dataset.
             msg.CommandSet.AddRange(status);
 
             // Group length is computed after the status elements are added so it covers them.
-            msg.CommandSet.Add(new Element(VrDictionary.Tags.GroupLength0, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
+            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
             msg.CommandSet.Sort();
 
             acse.Post(this, msg);
@@ -67,11 +67,11 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             Message msg = null;
             ElementList optional = new ElementList();
             optional.Add(failedUidList);
-            msg = new Message(Message.CommandId.CMoveResponse, messageID, pci, optional, Message.DATASET_PRESENT, Asn, AcceptedTsn);
+            msg = new Message(Message.CommandId.CMoveResponse, messageID, pci, optional, (ushort)Message.DataSetId.Present, Asn, AcceptedTsn);
 
             msg.CommandSet.AddRange(status);
 
-            msg.CommandSet.Add(new Element(VrDictionary.Tags.GroupLength0, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
+            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
             msg.CommandSet.Sort();
 
             acse.Post(this, msg);
@@ -190,7 +190,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             // waits for the last dataset fragment.
             if (pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast)
             {
-                if (curMessage.DataSetType == Message.DATASET_NOT_PRESENT)
+                if (curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent)
                 {
                     if (curMessage.Command == Message.CommandId.CMoveResponse)
                     {

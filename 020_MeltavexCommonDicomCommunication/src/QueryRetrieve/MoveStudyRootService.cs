@@ -57,7 +57,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             criteria.Sort();
 
             ushort msgID = NextMessageID();
-            Message msg = new Message(Message.CommandId.CMoveRequest, msgID, pci, criteria, Message.DATASET_PRESENT, Asn, AcceptedTsn);
+            Message msg = new Message(Message.CommandId.CMoveRequest, msgID, pci, criteria, (ushort)Message.DataSetId.Present, Asn, AcceptedTsn);
             // Overwrite when present so the command set holds a single Move Destination.
             if (msg.CommandSet.Exists(VrDictionary.Tags.MoveDestination) == true)
             {
@@ -78,7 +78,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 
 
             // Added last so the length covers destination and priority.
-            msg.CommandSet.Add(new Element(VrDictionary.Tags.GroupLength0, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
+            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
 
             msg.CommandSet.Sort();
 

@@ -13,7 +13,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             // Empty elements ask the remote node to return these values.
             BaseElementList.Add(new Element(VrDictionary.Tags.QueryRetrieveLevel, VR.CS, "PATIENT"));
             BaseElementList.Add(new Element(VrDictionary.Tags.PatientsName, VR.PN));
-            BaseElementList.Add(new Element(VrDictionary.Tags.PatientID, VR.LO));
+            BaseElementList.Add(new Element(VrDictionary.Tags.PatientId, VR.LO));
             BaseElementList.Add(new Element(VrDictionary.Tags.PatientsBirthDate, VR.DA));
             BaseElementList.Add(new Element(VrDictionary.Tags.PatientsBirthTime, VR.TM));
             BaseElementList.Add(new Element(VrDictionary.Tags.PatientsSex, VR.CS));

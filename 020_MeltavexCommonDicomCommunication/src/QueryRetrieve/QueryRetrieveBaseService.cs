@@ -28,7 +28,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         /// </summary>
         /// <param name="level">Level to test.</param>
         /// <returns>If true, then the level is supported.  If false, the level is not supported.</returns>
-        public virtual bool SupportsLevel(Enums.LevelType level)
+        public virtual bool SupportsLevel(Meltavex.Common.DicomData.Enums.LevelType level)
         {
             return true;
         }
@@ -55,10 +55,10 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         public ushort CancelRequest(ushort msgID)
         {
             ushort tempMsgID = NextMessageID();
-            Message msg = new Message(Message.CommandId.CCancelRequest, tempMsgID, pci, null, Message.DATASET_NOT_PRESENT, Asn, AcceptedTsn);
+            Message msg = new Message(Message.CommandId.CCancelRequest, tempMsgID, pci, null, (ushort)Message.DataSetId.NotPresent, Asn, AcceptedTsn);
             msg.CommandSet.Add(new Element(VrDictionary.Tags.MessageIdBeingRespondedTo, VR.US, msgID));
 
-            msg.CommandSet.Add(new Element(VrDictionary.Tags.GroupLength0, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
+            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
 
             msg.CommandSet.Sort();
 

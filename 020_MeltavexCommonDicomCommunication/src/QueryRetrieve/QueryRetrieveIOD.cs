@@ -36,7 +36,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 
         #region Properties
 
-        public Enums.LevelType QueryRetrieveLevel
+        public Meltavex.Common.DicomData.Enums.LevelType QueryRetrieveLevel
         {
             get
             {
@@ -44,30 +44,30 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
                 string strLevelType = GetString(VrDictionary.Tags.QueryRetrieveLevel);
                 if( string.IsNullOrWhiteSpace(strLevelType)==true)
                 {
-                    return Enums.LevelType.Unknown;
+                    return Meltavex.Common.DicomData.Enums.LevelType.Unknown;
                 }
                 // Trim and upper-case so padded or lower-case values such as "study " still match
                 // the enum names.
                 strLevelType = strLevelType.Trim();
                 strLevelType = strLevelType.ToUpper();
-                if (strLevelType == Enums.LevelType.Image.ToString())
+                if (strLevelType == Meltavex.Common.DicomData.Enums.LevelType.Image.ToString())
                 {
-                    return Enums.LevelType.Image;
+                    return Meltavex.Common.DicomData.Enums.LevelType.Image;
                 }
-                else if (strLevelType == Enums.LevelType.Patient.ToString())
+                else if (strLevelType == Meltavex.Common.DicomData.Enums.LevelType.Patient.ToString())
                 {
-                    return Enums.LevelType.Patient;
+                    return Meltavex.Common.DicomData.Enums.LevelType.Patient;
                 }
-                else if (strLevelType == Enums.LevelType.Series.ToString())
+                else if (strLevelType == Meltavex.Common.DicomData.Enums.LevelType.Series.ToString())
                 {
-                    return Enums.LevelType.Series;
+                    return Meltavex.Common.DicomData.Enums.LevelType.Series;
                 }
-                else if (strLevelType == Enums.LevelType.Study.ToString())
+                else if (strLevelType == Meltavex.Common.DicomData.Enums.LevelType.Study.ToString())
                 {
-                    return Enums.LevelType.Study;
+                    return Meltavex.Common.DicomData.Enums.LevelType.Study;
                 }
                 // Any text not matching a known level, for example "FRAME", becomes Unknown.
-                return Enums.LevelType.Unknown;
+                return Meltavex.Common.DicomData.Enums.LevelType.Unknown;
             }
             set
             {
@@ -107,7 +107,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         {
             get
             {
-                return GetString(VrDictionary.Tags.RetrieveAeTitle);
+                return GetString(VrDictionary.Tags.RetrieveAETitle);
             }
             set
             {
@@ -117,7 +117,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
                     throw new ArgumentNullException("value");
                 }
 
-                SetString(VrDictionary.Tags.RetrieveAeTitle,VR.AE, value);
+                SetString(VrDictionary.Tags.RetrieveAETitle,VR.AE, value);
             }
         }
 

@@ -18,16 +18,16 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 			// The default constructor seeds the query keys a series-level query returns, with the
 			// level fixed to "SERIES" and the other keys left empty so the peer fills them in.
 			BaseElementList.Add(new Element(
-				VrDictionary.Tags.QUERY_RETRIEVE_LEVEL, VR.CS,
+				VrDictionary.Tags.QueryRetrieveLevel, VR.CS,
 				"SERIES"));
 			BaseElementList.Add(new Element(
-				VrDictionary.Tags.MODALITY, VR.CS));
+				VrDictionary.Tags.Modality, VR.CS));
 			BaseElementList.Add(new Element(
-				VrDictionary.Tags.SERIES_NUMBER, VR.IS));
+				VrDictionary.Tags.SeriesNumber, VR.IS));
 			BaseElementList.Add(new Element(
-				VrDictionary.Tags.SERIES_INSTANCE_UID, VR.UI));
+				VrDictionary.Tags.SeriesInstanceUid, VR.UI));
 			BaseElementList.Add(new Element(
-				VrDictionary.Tags.SERIES_DESCRIPTION, VR.LO));
+				VrDictionary.Tags.SeriesDescription, VR.LO));
 			// Sort after the adds so the list ends up in tag order whatever order the elements
 			// were added in.
 			BaseElementList.Sort();
@@ -46,7 +46,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 		/// </summary>
 		public string Modality 
 		{
-			get { return GetString(VrDictionary.Tags.MODALITY); }
+			get { return GetString(VrDictionary.Tags.Modality); }
 			set 
 			{
 				// Null is rejected here, so clearing the value means passing an empty string.
@@ -55,7 +55,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 					throw new ArgumentNullException("value");
 				}
 				// Written with VR CS, the same VR the constructor uses for this key.
-				SetString(VrDictionary.Tags.MODALITY, VR.CS, value);
+				SetString(VrDictionary.Tags.Modality, VR.CS, value);
 			}
 		}
 		
@@ -64,8 +64,8 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 		/// </summary>
 		public int SeriesNumber
 		{
-			get { return this.GetInteger(VrDictionary.Tags.SERIES_NUMBER); }
-			set { this.SetInteger(VrDictionary.Tags.SERIES_NUMBER, value); }
+			get { return this.GetInteger(VrDictionary.Tags.SeriesNumber); }
+			set { this.SetInteger(VrDictionary.Tags.SeriesNumber, value); }
 		}
 
 		/// <summary>
@@ -73,7 +73,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 		/// </summary>
 		public string SeriesDescription 
 		{
-			get { return GetString(VrDictionary.Tags.SERIES_DESCRIPTION); }
+			get { return GetString(VrDictionary.Tags.SeriesDescription); }
 			set 
 			{
 				if (value == null)
@@ -81,7 +81,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 					throw new ArgumentNullException("value");
 				}
 				// Written with VR LO, matching the element the constructor adds.
-				SetString(VrDictionary.Tags.SERIES_DESCRIPTION, VR.LO, value);
+				SetString(VrDictionary.Tags.SeriesDescription, VR.LO, value);
 			}
 		}
 
@@ -90,10 +90,10 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 		/// </summary>
 		public Uid StudyInstanceUID
 		{
-			get { return GetUid(VrDictionary.Tags.STUDY_INSTANCE_UID);}
+			get { return GetUid(VrDictionary.Tags.StudyInstanceUid);}
 			// STUDY_INSTANCE_UID is not among the constructor's keys, so this setter is the only
 			// place a series query gets it.
-			set { SetUid(VrDictionary.Tags.STUDY_INSTANCE_UID, value); }
+			set { SetUid(VrDictionary.Tags.StudyInstanceUid, value); }
 		}
 
 		/// <summary>
@@ -101,8 +101,8 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 		/// </summary>
 		public Uid SeriesInstanceUID
 		{
-			get { return GetUid(VrDictionary.Tags.SERIES_INSTANCE_UID);}
-			set { SetUid(VrDictionary.Tags.SERIES_INSTANCE_UID, value); }
+			get { return GetUid(VrDictionary.Tags.SeriesInstanceUid);}
+			set { SetUid(VrDictionary.Tags.SeriesInstanceUid, value); }
 		}
 
 		/// <summary>
@@ -113,11 +113,11 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 			get 
 			{
 				return this.GetInteger(
-					VrDictionary.Tags.NUMBER_OF_SERIES_RELATED_INSTANCES);
+					VrDictionary.Tags.NumberOfSeriesRelatedInstances);
 			}
 			set 
 			{ this.SetInteger(
-				  VrDictionary.Tags.NUMBER_OF_SERIES_RELATED_INSTANCES,
+				  VrDictionary.Tags.NumberOfSeriesRelatedInstances,
 				  value);
 			}
 		}

@@ -20,18 +20,18 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 			// The default constructor seeds the study-level keys with the level fixed to "STUDY"
 			// and the rest empty for the peer to fill in.
 			BaseElementList.Add(new Element(
-				VrDictionary.Tags.QUERY_RETRIEVE_LEVEL, 
+				VrDictionary.Tags.QueryRetrieveLevel, 
 				VR.CS, "STUDY"));
 			BaseElementList.Add(new Element(
-				VrDictionary.Tags.STUDY_DATE, VR.DA));
+				VrDictionary.Tags.StudyDate, VR.DA));
 			BaseElementList.Add(new Element(
-				VrDictionary.Tags.STUDY_TIME,VR.TM));
+				VrDictionary.Tags.StudyTime,VR.TM));
 			BaseElementList.Add(new Element(
-				VrDictionary.Tags.ACCESSION_NUMBER,VR.SH));
+				VrDictionary.Tags.AccessionNumber,VR.SH));
 			BaseElementList.Add(new Element(
-				VrDictionary.Tags.STUDY_ID,VR.SH));
+				VrDictionary.Tags.StudyId,VR.SH));
 			BaseElementList.Add(new Element(
-				VrDictionary.Tags.STUDY_INSTANCE_UID,VR.UI));
+				VrDictionary.Tags.StudyInstanceUid,VR.UI));
 			// Sort after the adds so the list ends up in tag order.
 			BaseElementList.Sort();
 		}
@@ -65,38 +65,38 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 		/// <summary>
 		/// Get/set ModalitiesInStudy in this element list.
 		/// </summary>
-		public Iod.StringList ModalitiesInStudy
+		public Meltavex.Common.DicomData.Iod.StringList ModalitiesInStudy
 		{
 			get 
 			{ 
 				// The getter adds an empty MODALITIES_IN_STUDY element when it is missing, so
 				// reading this property changes the list and puts the key into the query.
-				if (!elist.Exists(VrDictionary.Tags.MODALITIES_IN_STUDY))
+				if (!elist.Exists(VrDictionary.Tags.ModalitiesInStudy))
 				{
-					elist.Add(new Element(VrDictionary.Tags.MODALITIES_IN_STUDY, VR.CS));
+					elist.Add(new Element(VrDictionary.Tags.ModalitiesInStudy, VR.CS));
 				}
 
-				return new Iod.StringList(
-					elist.Get(VrDictionary.Tags.MODALITIES_IN_STUDY));
+				return new Meltavex.Common.DicomData.Iod.StringList(
+					elist.Get(VrDictionary.Tags.ModalitiesInStudy));
 			}
 		}
 
 		/// <summary>
 		/// Get/set OtherStudyNumbers in this element list.
 		/// </summary>
-		public Iod.IntegerList OtherStudyNumbers
+		public Meltavex.Common.DicomData.Iod.IntegerList OtherStudyNumbers
 		{
 			get 
 			{ 
 				// As with ModalitiesInStudy, reading this property adds an empty
 				// OTHER_STUDY_NUMBERS element when it is missing.
-				if (!elist.Exists(VrDictionary.Tags.OTHER_STUDY_NUMBERS))
+				if (!elist.Exists(VrDictionary.Tags.OtherStudyNumbersRetired))
 				{
-					elist.Add(new Element(VrDictionary.Tags.OTHER_STUDY_NUMBERS, VR.IS));
+					elist.Add(new Element(VrDictionary.Tags.OtherStudyNumbersRetired, VR.IS));
 				}
 
-				return new Iod.IntegerList(
-					elist.Get(VrDictionary.Tags.OTHER_STUDY_NUMBERS));
+				return new Meltavex.Common.DicomData.Iod.IntegerList(
+					elist.Get(VrDictionary.Tags.OtherStudyNumbersRetired));
 			}
 		}
 
@@ -108,11 +108,11 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 		{
 			get 
 			{
-				return this.GetInteger(VrDictionary.Tags.NUMBER_OF_STUDY_RELATED_SERIES);
+				return this.GetInteger(VrDictionary.Tags.NumberOfStudyRelatedSeries);
 			}
 			set 
 			{ this.SetInteger(
-				  VrDictionary.Tags.NUMBER_OF_STUDY_RELATED_SERIES,
+				  VrDictionary.Tags.NumberOfStudyRelatedSeries,
 				  value);
 			}
 		}
@@ -125,11 +125,11 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 			get 
 			{
 				return this.GetInteger(
-					VrDictionary.Tags.NUMBER_OF_STUDY_RELATED_INSTANCES);
+					VrDictionary.Tags.NumberOfStudyRelatedInstances);
 			}
 			set 
 			{ this.SetInteger(
-				  VrDictionary.Tags.NUMBER_OF_STUDY_RELATED_INSTANCES,
+				  VrDictionary.Tags.NumberOfStudyRelatedInstances,
 				  value);
 			}
 		}
@@ -157,7 +157,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 		/// </summary>
 		public PersonName PatientName 
 		{
-			get { return this.GetPersonName(VrDictionary.Tags.PATIENT_NAME); }
+			get { return this.GetPersonName(VrDictionary.Tags.PatientsName); }
 			set { 
 				if (value == null)
 				{
@@ -165,7 +165,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 				}
 				// Patient name is set here directly with VR PN from FullName.
 				SetString(
-					VrDictionary.Tags.PATIENT_NAME, VR.PN, value.FullName);
+					VrDictionary.Tags.PatientsName, VR.PN, value.FullName);
 			}
 		}
 
@@ -174,14 +174,14 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 		/// </summary>
 		public string PatientID 
 		{
-			get { return this.GetString(VrDictionary.Tags.PATIENT_ID); }
+			get { return this.GetString(VrDictionary.Tags.PatientId); }
 			set { 
 				if (value == null)
 				{
 					throw new ArgumentNullException("value");
 				}
 				SetString(
-					VrDictionary.Tags.PATIENT_ID, VR.LO, value);
+					VrDictionary.Tags.PatientId, VR.LO, value);
 			}
 		}
 

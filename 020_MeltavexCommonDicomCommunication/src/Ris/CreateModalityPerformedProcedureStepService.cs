@@ -1,7 +1,7 @@
 namespace Meltavex.Common.DicomCommunications.Ris
 {
     using DicomData;
-    using DicomService;
+    using static Meltavex.Common.DicomCommunications.DicomService;
     using System;
     using System.Collections.Generic;
 
@@ -135,7 +135,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			// A message is complete only on the last fragment of its data set, or on the last
 			// fragment of its command set when the command says no data set follows. Every other
 			// fragment only adds to curMessage and raises no event.
-			if ((pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast) || ((pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast) && (curMessage.DataSetType == Message.DataSetTypeId.Absent)))
+			if ((pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast) || ((pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast) && (curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent)))
 			{
                 switch (curMessage.Command)
                 {

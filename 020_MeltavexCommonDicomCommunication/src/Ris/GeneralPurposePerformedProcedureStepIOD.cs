@@ -116,11 +116,11 @@ namespace Meltavex.Common.DicomCommunications.Ris
                 }
 
                 // Only FullName is stored; the name is written as a single PN string.
-                SetString(VrDictionary.Tags.PatientName, VR.PN, value.FullName);
+                SetString(VrDictionary.Tags.PatientsName, VR.PN, value.FullName);
             }
             get
             {
-                return GetPersonName(VrDictionary.Tags.PatientName);
+                return GetPersonName(VrDictionary.Tags.PatientsName);
             }
         }
 
@@ -138,12 +138,12 @@ namespace Meltavex.Common.DicomCommunications.Ris
                     throw new ArgumentNullException("value");
                 }
 
-                SetString(VrDictionary.Tags.PatientIdField, VR.LO, value);
+                SetString(VrDictionary.Tags.PatientId, VR.LO, value);
             }
 
             get
             {
-                return GetString(VrDictionary.Tags.PatientIdField);
+                return GetString(VrDictionary.Tags.PatientId);
             }
         }
 
@@ -160,12 +160,12 @@ namespace Meltavex.Common.DicomCommunications.Ris
                     throw new ArgumentNullException("value");
                 }
 
-                SetString(VrDictionary.Tags.IssuerOfPatientIDField, VR.LO, value);
+                SetString(VrDictionary.Tags.IssuerOfPatientId, VR.LO, value);
             }
 
             get
             {
-                return GetString(VrDictionary.Tags.IssuerOfPatientIDField);
+                return GetString(VrDictionary.Tags.IssuerOfPatientId);
             }
         }
 
@@ -252,12 +252,12 @@ namespace Meltavex.Common.DicomCommunications.Ris
                     throw new ArgumentNullException("value");
                 }
 
-                SetString(VrDictionary.Tags.AdmissionID, VR.LO, value);
+                SetString(VrDictionary.Tags.AdmissionId, VR.LO, value);
             }
 
             get
             {
-                return GetString(VrDictionary.Tags.AdmissionID);
+                return GetString(VrDictionary.Tags.AdmissionId);
             }
         }
 
@@ -274,12 +274,12 @@ namespace Meltavex.Common.DicomCommunications.Ris
                     throw new ArgumentNullException("value");
                 }
 
-                SetString(VrDictionary.Tags.IssuerOfAdmissionID, VR.LO, value);
+                SetString(VrDictionary.Tags.IssuerOfAdmissionId, VR.LO, value);
             }
 
             get
             {
-                return GetString(VrDictionary.Tags.IssuerOfAdmissionID);
+                return GetString(VrDictionary.Tags.IssuerOfAdmissionId);
             }
         }
         //}}}
@@ -313,7 +313,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get 
             {
-                return base.GetString(VrDictionary.Tags.PerformedProcedureStepID);
+                return base.GetString(VrDictionary.Tags.PerformedProcedureStepId);
             }
             set 
             {
@@ -323,7 +323,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
                 {
                     throw new ArgumentNullException("value");
                 }
-                base.SetString(VrDictionary.Tags.PerformedProcedureStepID, Meltavex.Common.DicomData.VR.SH, value);
+                base.SetString(VrDictionary.Tags.PerformedProcedureStepId, Meltavex.Common.DicomData.VR.SH, value);
             }
         }
 
@@ -648,12 +648,12 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get
             {
-                if (!elist.Exists(VrDictionary.Tags.NonDICOMOutputCodeSequence))
+                if (!elist.Exists(VrDictionary.Tags.NonDicomOutputCodeSequence))
                 {
-                    elist.Add(new Element(VrDictionary.Tags.NonDICOMOutputCodeSequence, VR.SQ));
+                    elist.Add(new Element(VrDictionary.Tags.NonDicomOutputCodeSequence, VR.SQ));
                 }
 
-                return new CodeSequenceMacroIOD(elist.Get(VrDictionary.Tags.NonDICOMOutputCodeSequence));
+                return new CodeSequenceMacroIOD(elist.Get(VrDictionary.Tags.NonDicomOutputCodeSequence));
             }
         }
         // }}}

@@ -1,7 +1,7 @@
 namespace Meltavex.Common.DicomCommunications.Ris
 {
     using DicomData;
-    using DicomService;
+    using static Meltavex.Common.DicomCommunications.DicomService;
     using System;
     using System.Collections.Generic;
 
@@ -180,7 +180,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			// A message is complete only on the last data set fragment, or on the last command
 			// fragment when no data set follows. Only then is an event raised and the buffer
 			// released.
-			if ((pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast) || ((pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast) && (curMessage.DataSetType == Message.DataSetTypeId.Absent)))
+			if ((pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast) || ((pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast) && (curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent)))
 			{
                 switch (curMessage.Command)
                 {

@@ -2,7 +2,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 {
 	using Meltavex.Common.DicomData;
 	using Meltavex.Common.DicomData.Iod;
-	using Meltavex.Common.DicomData.VrDictionary;
+	using static Meltavex.Common.DicomData.VrDictionary;
 	using System;
 	using System.Text;
 
@@ -124,7 +124,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				// read alone changes the element list.
 				if (!elist.Exists(Tags.CharacterSet1))
 				{
-					elist.Add(new Element(Tags.CharacterSet1, VR.CodeString));
+					elist.Add(new Element(Tags.CharacterSet1, VR.CS));
 				}
 				return new CharacterSet(elist.Get(Tags.CharacterSet1));
 			}
@@ -302,7 +302,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				// changes the element list.
 				if (!elist.Exists(Tags.CodingSchemeIdentificationSequence))
 				{
-					elist.Add(new Element(Tags.CodingSchemeIdentificationSequence, VR.Sequence));
+					elist.Add(new Element(Tags.CodingSchemeIdentificationSequence, VR.SQ));
 				}
 				return new CodingSchemeIdentificationSequenceIOD(elist.Get(Tags.CodingSchemeIdentificationSequence));
 			}
@@ -324,7 +324,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		/// </Notes>
 		public string TimezoneOffsetFromUTC
 		{
-			get { return GetString(Tags.TimezoneOffsetFromUtc); }
+			get { return GetString(Tags.TimeZoneOffsetFromUtc); }
 			set
 			{
 				// A null is rejected outright instead of clearing the element; to store an empty
@@ -333,7 +333,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				{
 					throw new ArgumentNullException("value");
 				}
-				SetString(Tags.TimezoneOffsetFromUtc, VR.ShortString, value);
+				SetString(Tags.TimeZoneOffsetFromUtc, VR.SH, value);
 			}
 		}
 
@@ -358,7 +358,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
 				if (!elist.Exists(Tags.ContributingEquipmentSequence))
 				{
-					elist.Add(new Element(Tags.ContributingEquipmentSequence, VR.Sequence));
+					elist.Add(new Element(Tags.ContributingEquipmentSequence, VR.SQ));
 				}
 				return new ContributingEquipmentSequenceIOD(elist.Get(Tags.ContributingEquipmentSequence));
 			}
@@ -438,7 +438,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				// The setter stores the enum member name from ToString, such as "NonSpecific", not
 				// the two-letter code the getter matches, so a value written here will not read
 				// back through the getter.
-				SetString(Tags.SopInstanceStatus, VR.CodeString, value.ToString());
+				SetString(Tags.SopInstanceStatus, VR.CS, value.ToString());
 			}
 		}
 
@@ -488,7 +488,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				{
 					throw new ArgumentNullException("value");
 				}
-				SetString(Tags.SopAuthorizationComment, VR.LongText, value);
+				SetString(Tags.SopAuthorizationComment, VR.LT, value);
 			}
 		}
 
@@ -508,14 +508,14 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		/// </Note>
 		public string AuthorizationEquipmentCertificationNumber
 		{
-			get { return GetString(Tags.AuthorizationEquipCertNumber); }
+			get { return GetString(Tags.AuthorizationEquipmentCertificationNumber); }
 			set
 			{
 				if (value == null)
 				{
 					throw new ArgumentNullException("value");
 				}
-				SetString(Tags.AuthorizationEquipCertNumber, VR.LongString, value);
+				SetString(Tags.AuthorizationEquipmentCertificationNumber, VR.LO, value);
 			}
 		}
 
@@ -540,7 +540,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
 				if (!elist.Exists(Tags.EncryptedAttributesSequence))
 				{
-					elist.Add(new Element(Tags.EncryptedAttributesSequence, VR.Sequence));
+					elist.Add(new Element(Tags.EncryptedAttributesSequence, VR.SQ));
 				}
 				return new EncryptedAttributesSequenceIOD(elist.Get(Tags.EncryptedAttributesSequence));
 			}
@@ -567,7 +567,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
 				if (!elist.Exists(Tags.OriginalAttributesSequence))
 				{
-					elist.Add(new Element(Tags.OriginalAttributesSequence, VR.Sequence));
+					elist.Add(new Element(Tags.OriginalAttributesSequence, VR.SQ));
 				}
 				return new ReferencedInstanceIOD(elist.Get(Tags.OriginalAttributesSequence));
 			}
@@ -592,11 +592,11 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		{
 			get
 			{
-				if (!elist.Exists(Tags.Hl7StructuredDocumentRefSequence))
+				if (!elist.Exists(Tags.HL7StructuredDocumentReferenceSequence))
 				{
-					elist.Add(new Element(Tags.Hl7StructuredDocumentRefSequence, VR.Sequence));
+					elist.Add(new Element(Tags.HL7StructuredDocumentReferenceSequence, VR.SQ));
 				}
-				return new HL7StructuredDocumentReferenceSequenceIOD(elist.Get(Tags.Hl7StructuredDocumentRefSequence));
+				return new HL7StructuredDocumentReferenceSequenceIOD(elist.Get(Tags.HL7StructuredDocumentReferenceSequence));
 			}
 		}
 
@@ -656,14 +656,14 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		/// </Notes>
 		public string HL7InstanceIdentifier
 		{
-			get { return GetString(Tags.Hl7InstanceIdentifier); }
+			get { return GetString(Tags.HL7InstanceIdentifier); }
 			set
 			{
 				if (value == null)
 				{
 					throw new ArgumentNullException("value");
 				}
-				SetString(Tags.Hl7InstanceIdentifier, VR.ShortText, value);
+				SetString(Tags.HL7InstanceIdentifier, VR.ST, value);
 			}
 		}
 
@@ -683,14 +683,14 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		/// </Notes>
 		public string RetrieveURI
 		{
-			get { return GetString(Tags.RetrieveUri); }
+			get { return GetString(Tags.RetrieveURI); }
 			set
 			{
 				if (value == null)
 				{
 					throw new ArgumentNullException("value");
 				}
-				SetString(Tags.RetrieveUri, VR.UniversalResourceIdentifier, value);
+				SetString(Tags.RetrieveURI, VR.UniversalResourceIdentifier, value);
 			}
 		}
 
@@ -720,7 +720,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
                 // Only the FullName text of the PersonName is stored. The getter builds a new
                 // PersonName from that string, so any other state on the object passed in is not
                 // kept.
-                SetString(Tags.PatientsName, VR.PersonName, value.FullName);
+                SetString(Tags.PatientsName, VR.PN, value.FullName);
             }
 		}
 
@@ -740,14 +740,14 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		/// </Notes>
 		public string PatientID
 		{
-			get { return GetString(Tags.PatientsId); }
+			get { return GetString(Tags.PatientId); }
 			set
 			{
 				if (value == null)
 				{
 					throw new ArgumentNullException("value");
 				}
-				SetString(Tags.PatientsId, VR.LongString, value);
+				SetString(Tags.PatientId, VR.LO, value);
 			}
 		}
 
@@ -774,7 +774,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				{
 					throw new ArgumentNullException("value");
 				}
-				SetString(Tags.IssuerOfIdentifier, VR.LongString, value);
+				SetString(Tags.IssuerOfIdentifier, VR.LO, value);
 			}
 		}
 
@@ -794,10 +794,10 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		/// </Notes>
 		public DateTime PatientBirthDate
 		{
-			get { return GetDate(Tags.PatientsBirthdate); }
+			get { return GetDate(Tags.PatientsBirthDate); }
 			set 
 			{
-				SetDate(Tags.PatientsBirthdate, value);
+				SetDate(Tags.PatientsBirthDate, value);
 			}
 		}
 
@@ -827,7 +827,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 					throw new ArgumentNullException("value");
 				}
 
-				SetString(Tags.PatientsSex, VR.CodeString, value.ToString());
+				SetString(Tags.PatientsSex, VR.CS, value.ToString());
 			}
 		}
 
@@ -852,7 +852,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
 				if (!elist.Exists(Tags.ReferencedRequestSequence))
 				{
-					elist.Add(new Element(Tags.ReferencedRequestSequence, VR.Sequence));
+					elist.Add(new Element(Tags.ReferencedRequestSequence, VR.SQ));
 				}
 				return new ReferencedRequestSequenceIOD(elist.Get(Tags.ReferencedRequestSequence));
 			}
@@ -881,7 +881,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				{
 					throw new ArgumentNullException("value");
 				}
-				SetString(Tags.GeneralPurposeScheduledProcedureStepStatus, VR.CodeString, value);
+				SetString(Tags.GeneralPurposeScheduledProcedureStepStatus, VR.CS, value);
 			}
 		}
 
@@ -908,7 +908,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				{
 					throw new ArgumentNullException("value");
 				}
-                SetString(Tags.GeneralPurposeScheduledProcedureStepPriority, VR.CodeString, value);
+                SetString(Tags.GeneralPurposeScheduledProcedureStepPriority, VR.CS, value);
 			}
 		}
 
@@ -935,7 +935,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				{
 					throw new ArgumentNullException("value");
 				}
-                SetString(Tags.ScheduledProcedureStepId, VR.ShortString, value);
+                SetString(Tags.ScheduledProcedureStepId, VR.SH, value);
 			}
 		}
 
@@ -955,10 +955,10 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		/// </Notes>
 		public System.DateTime ScheduledProcedureStepModificationDateandTime
 		{
-			get { return GetDateTime(Tags.ScheduledProcedureStepModificationDatetime); }
+			get { return GetDateTime(Tags.ScheduledProcedureStepModificationDateTime); }
 			set
 			{
-				SetDateTime(Tags.ScheduledProcedureStepModificationDatetime, value);
+				SetDateTime(Tags.ScheduledProcedureStepModificationDateTime, value);
 			}
 		}
 
@@ -983,7 +983,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
                 if (!elist.Exists(Tags.ScheduledProcessingApplicationsCodeSequence))
 				{
-                    elist.Add(new Element(Tags.ScheduledProcessingApplicationsCodeSequence, VR.Sequence));
+                    elist.Add(new Element(Tags.ScheduledProcessingApplicationsCodeSequence, VR.SQ));
 				}
                 return new CodeSequenceMacroIOD(elist.Get(Tags.ScheduledProcessingApplicationsCodeSequence));
 			}
@@ -1010,7 +1010,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
                 if (!elist.Exists(Tags.ScheduledStationNameCodeSequence))
 				{
-					elist.Add(new Element(Tags.ScheduledStationNameCodeSequence, VR.Sequence));
+					elist.Add(new Element(Tags.ScheduledStationNameCodeSequence, VR.SQ));
 				}
                 return new CodeSequenceMacroIOD(elist.Get(Tags.ScheduledStationNameCodeSequence));
 			}
@@ -1037,7 +1037,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
                 if (!elist.Exists(Tags.ScheduledStationClassCodeSequence))
 				{
-					elist.Add(new Element(Tags.ScheduledStationClassCodeSequence, VR.Sequence));
+					elist.Add(new Element(Tags.ScheduledStationClassCodeSequence, VR.SQ));
 				}
                 return new CodeSequenceMacroIOD(elist.Get(Tags.ScheduledStationClassCodeSequence));
 			}
@@ -1064,7 +1064,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
 				if (!elist.Exists(Tags.ScheduledStationGeographicLocationCodeSequence))
 				{
-					elist.Add(new Element(Tags.ScheduledStationGeographicLocationCodeSequence, VR.Sequence));
+					elist.Add(new Element(Tags.ScheduledStationGeographicLocationCodeSequence, VR.SQ));
 				}
 				return new CodeSequenceMacroIOD(elist.Get(Tags.ScheduledStationGeographicLocationCodeSequence));
 			}
@@ -1091,7 +1091,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
 				if (!elist.Exists(Tags.ScheduledHumanPerformersSequence))
 				{
-					elist.Add(new Element(Tags.ScheduledHumanPerformersSequence, VR.Sequence));
+					elist.Add(new Element(Tags.ScheduledHumanPerformersSequence, VR.SQ));
 				}
 				return new ScheduledHumanPerformersSequenceIOD(elist.Get(Tags.ScheduledHumanPerformersSequence));
 			}
@@ -1136,10 +1136,10 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		/// </Notes>
 		public System.DateTime ExpectedCompletionDateandTime
 		{
-			get { return GetDateTime(Tags.ExpectedCompletionDatetime); }
+			get { return GetDateTime(Tags.ExpectedCompletionDateTime); }
 			set
 			{
-				SetDateTime(Tags.ExpectedCompletionDatetime, value);
+				SetDateTime(Tags.ExpectedCompletionDateTime, value);
 			}
 		}
 
@@ -1164,7 +1164,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
 				if (!elist.Exists(Tags.ScheduledWorkitemCodeSequence))
 				{
-					elist.Add(new Element(Tags.ScheduledWorkitemCodeSequence, VR.Sequence));
+					elist.Add(new Element(Tags.ScheduledWorkitemCodeSequence, VR.SQ));
 				}
 				return new CodeSequenceMacroIOD(elist.Get(Tags.ScheduledWorkitemCodeSequence));
 			}
@@ -1186,14 +1186,14 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		/// </Notes>
 		public string CommentsOnTheScheduledProcedureStep
 		{
-			get { return GetString(Tags.CommentsOnScheduledProcedureStep); }
+			get { return GetString(Tags.CommentsOnTheScheduledProcedureStep); }
 			set
 			{
 				if (value == null)
 				{
 					throw new ArgumentNullException("value");
 				}
-				SetString(Tags.CommentsOnScheduledProcedureStep, VR.LongText, value);
+				SetString(Tags.CommentsOnTheScheduledProcedureStep, VR.LT, value);
 			}
 		}
 
@@ -1216,11 +1216,11 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		{
 			get
 			{
-				if (!elist.Exists(Tags.ReferencedPerfProcedureStepSequence))
+				if (!elist.Exists(Tags.ReferencedPerformedProcedureStepSequence))
 				{
-					elist.Add(new Element(Tags.ReferencedPerfProcedureStepSequence, VR.Sequence));
+					elist.Add(new Element(Tags.ReferencedPerformedProcedureStepSequence, VR.SQ));
 				}
-				return new ReferencedInstanceIOD(elist.Get(Tags.ReferencedPerfProcedureStepSequence));
+				return new ReferencedInstanceIOD(elist.Get(Tags.ReferencedPerformedProcedureStepSequence));
 			}
 		}
 
@@ -1256,7 +1256,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				// This setter calls elist.Add directly instead of a Set helper, so what happens
 				// when the flag already exists depends on how ElementList.Add treats an existing
 				// tag.
-				elist.Add(new Element(Tags.InputAvailabilityFlag, VR.CodeString, strBool));
+				elist.Add(new Element(Tags.InputAvailabilityFlag, VR.CS, strBool));
 			}
 		}
 
@@ -1281,7 +1281,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
 				if (!elist.Exists(Tags.InputInformationSequence))
 				{
-					elist.Add(new Element(Tags.InputInformationSequence, VR.Sequence));
+					elist.Add(new Element(Tags.InputInformationSequence, VR.SQ));
 				}
 				return new InputInformationSequenceIOD(elist.Get(Tags.InputInformationSequence));
 			}
@@ -1308,7 +1308,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
 				if (!elist.Exists(Tags.RelevantInformationSequence))
 				{
-					elist.Add(new Element(Tags.RelevantInformationSequence, VR.Sequence));
+					elist.Add(new Element(Tags.RelevantInformationSequence, VR.SQ));
 				}
 				return new InputInformationSequenceIOD(elist.Get(Tags.RelevantInformationSequence));
 			}
@@ -1342,7 +1342,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				}
 				// The Uid is stored through its ToString form with the UniqueIdentifier VR, unlike
 				// the other Uid properties, which go through SetUid.
-				SetString(Tags.StudyInstanceUid, VR.UniqueIdentifier, value.ToString());
+				SetString(Tags.StudyInstanceUid, VR.UI, value.ToString());
 			}
 		}
 
@@ -1460,7 +1460,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				string strBool = value ? "YES" : "NO";
                 // Like InputAvailabilityFlag, this writes through elist.Add directly, so an
                 // existing flag is handled however ElementList.Add handles an existing tag.
-                elist.Add(new Element(Tags.MultipleCopiesFlag, VR.CodeString, strBool));
+                elist.Add(new Element(Tags.MultipleCopiesFlag, VR.CS, strBool));
 			}
 		}
 
@@ -1483,11 +1483,11 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		{
 			get
 			{
-				if (!elist.Exists(Tags.ResultingGeneralPurposePerformedProcedureStepSequence))
+				if (!elist.Exists(Tags.ResultingGeneralPurposePerformedProcedureStepsSequence))
 				{
-					elist.Add(new Element(Tags.ResultingGeneralPurposePerformedProcedureStepSequence, VR.Sequence));
+					elist.Add(new Element(Tags.ResultingGeneralPurposePerformedProcedureStepsSequence, VR.SQ));
 				}
-				return new ReferencedInstanceIOD(elist.Get(Tags.ResultingGeneralPurposePerformedProcedureStepSequence));
+				return new ReferencedInstanceIOD(elist.Get(Tags.ResultingGeneralPurposePerformedProcedureStepsSequence));
 			}
 		}
 
@@ -1512,7 +1512,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
 				if (!elist.Exists(Tags.ActualHumanPerformersSequence))
 				{
-					elist.Add(new Element(Tags.ActualHumanPerformersSequence, VR.Sequence));
+					elist.Add(new Element(Tags.ActualHumanPerformersSequence, VR.SQ));
 				}
 				return new ScheduledHumanPerformersSequenceIOD(elist.Get(Tags.ActualHumanPerformersSequence));
 			}

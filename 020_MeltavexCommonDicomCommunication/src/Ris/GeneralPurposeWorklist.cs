@@ -27,19 +27,19 @@ namespace Meltavex.Common.DicomCommunications.Ris {
 			// The getter reads the tag as an abstract syntax while the setter casts the value to
 			// Uid before storing it, so only values that convert to Uid can be assigned.
 			get {
-				return GetASN(VrDictionary.Tags.SOPClassUID);
+				return GetASN(VrDictionary.Tags.SopClassUid);
 			}
 			set {
-				SetUid(VrDictionary.Tags.SOPClassUID, (Uid)value);
+				SetUid(VrDictionary.Tags.SopClassUid, (Uid)value);
 			}
 		}
 
 		public Uid SOPInstanceUID {
 			get {
-				return GetUid(VrDictionary.Tags.SOPInstanceUID);
+				return GetUid(VrDictionary.Tags.SopInstanceUid);
 			}
 			set {
-				SetUid(VrDictionary.Tags.SOPInstanceUID, value);
+				SetUid(VrDictionary.Tags.SopInstanceUid, value);
 			}
 		}
 
@@ -88,13 +88,13 @@ namespace Meltavex.Common.DicomCommunications.Ris {
 
 		public string ScheduledProcedureStepID {
 			get {
-				return GetString(VrDictionary.Tags.ScheduledProcedureStepID);
+				return GetString(VrDictionary.Tags.ScheduledProcedureStepId);
 			}
 			set {
 				if(value == null)
 					throw new ArgumentNullException("value");
 
-				SetString(VrDictionary.Tags.ScheduledProcedureStepID, VR.SH, value);
+				SetString(VrDictionary.Tags.ScheduledProcedureStepId, VR.SH, value);
 			}
 		}
 
@@ -103,10 +103,10 @@ namespace Meltavex.Common.DicomCommunications.Ris {
 		/// </summary>
 		public DateTime ScheduledProcedureStepModificationDateandTime {
 			get {
-				return GetDateTime(VrDictionary.Tags.ScheduledProcedureStepModificationDateandTime);
+				return GetDateTime(VrDictionary.Tags.ScheduledProcedureStepModificationDateTime);
 			}
 			set {
-				SetDateTime(VrDictionary.Tags.ScheduledProcedureStepModificationDateandTime, value);
+				SetDateTime(VrDictionary.Tags.ScheduledProcedureStepModificationDateTime, value);
 			}
 		}
 
@@ -146,19 +146,19 @@ namespace Meltavex.Common.DicomCommunications.Ris {
 
 		public DateTime ScheduledProcedureStepStartDateandTime {
 			get {
-				return GetDateTime(VrDictionary.Tags.ScheduledProcedureStepStartDateandTime);
+				return GetDateTime(VrDictionary.Tags.ScheduledProcedureStepStartDateTime);
 			}
 			set {
-				SetDateTime(VrDictionary.Tags.ScheduledProcedureStepStartDateandTime, value);
+				SetDateTime(VrDictionary.Tags.ScheduledProcedureStepStartDateTime, value);
 			}
 		}
 
 		public DateTime ExpectedCompletionDateandTime {
 			get {
-				return GetDateTime(VrDictionary.Tags.ExpectedCompletionDateandTime);
+				return GetDateTime(VrDictionary.Tags.ExpectedCompletionDateTime);
 			}
 			set {
-				SetDateTime(VrDictionary.Tags.ExpectedCompletionDateandTime, value);
+				SetDateTime(VrDictionary.Tags.ExpectedCompletionDateTime, value);
 			}
 		}
 
@@ -195,7 +195,7 @@ namespace Meltavex.Common.DicomCommunications.Ris {
 
 		public ReferencedInstanceIOD ResultingGeneralPurposePerformedProcedureStepSequence {
 			get {
-				return GetReferencedSequence(VrDictionary.Tags.ResultingGeneralPurposePerformedProcedureStepSequence);
+				return GetReferencedSequence(VrDictionary.Tags.ResultingGeneralPurposePerformedProcedureStepsSequence);
 			}
 		}
 
@@ -214,14 +214,14 @@ namespace Meltavex.Common.DicomCommunications.Ris {
 			get {
 				// The stored string is wrapped as given, so an absent attribute yields a Uid built
 				// from whatever GetString returns for it.
-				return new Uid(GetString(VrDictionary.Tags.StudyInstanceUID));
+				return new Uid(GetString(VrDictionary.Tags.StudyInstanceUid));
 			}
 			set {
 				if(value == null)
 					throw new ArgumentNullException("value");
 
 				// The UID is stored as its string form with VR UI.
-				SetString(VrDictionary.Tags.StudyInstanceUID, VR.UI, value.ToString());
+				SetString(VrDictionary.Tags.StudyInstanceUid, VR.UI, value.ToString());
 			}
 		}
 
@@ -295,7 +295,7 @@ namespace Meltavex.Common.DicomCommunications.Ris {
 
 		public PersonName PatientName {
 			get {
-				return GetPersonName(VrDictionary.Tags.PatientName);
+				return GetPersonName(VrDictionary.Tags.PatientsName);
 			}
 			set {
 				// The cast to object makes this a reference check that skips any equality operator
@@ -304,52 +304,52 @@ namespace Meltavex.Common.DicomCommunications.Ris {
 					throw new ArgumentNullException("value");
 
 				// Only the full name string is stored; the PersonName object itself is not kept.
-				SetString(VrDictionary.Tags.PatientName, VR.PN, value.FullName);
+				SetString(VrDictionary.Tags.PatientsName, VR.PN, value.FullName);
 			}
 		}
 
 		public string PatientID {
 			get {
-				return GetString(VrDictionary.Tags.PatientID);
+				return GetString(VrDictionary.Tags.PatientId);
 			}
 			set {
 				if(value == null)
 					throw new ArgumentNullException("value");
 
-				SetString(VrDictionary.Tags.PatientID, VR.LO, value);
+				SetString(VrDictionary.Tags.PatientId, VR.LO, value);
 			}
 		}
 
 		public string IssuerOfPatientID {
 			get {
-				return GetString(VrDictionary.Tags.IssuerOfPatientID);
+				return GetString(VrDictionary.Tags.IssuerOfPatientId);
 			}
 			set {
 				if(value == null)
 					throw new ArgumentNullException("value");
 
-				SetString(VrDictionary.Tags.IssuerOfPatientID, VR.LO, value);
+				SetString(VrDictionary.Tags.IssuerOfPatientId, VR.LO, value);
 			}
 		}
 
 		public DateTime PatientBirthDate {
 			get {
-				return GetDate(VrDictionary.Tags.PatientBirthDate);
+				return GetDate(VrDictionary.Tags.PatientsBirthDate);
 			}
 			set {
-				SetDate(VrDictionary.Tags.PatientBirthDate, value);
+				SetDate(VrDictionary.Tags.PatientsBirthDate, value);
 			}
 		}
 
 		public DateTime PatientBirthDateTime {
 			get {
-				return GetCombinedDateTime(VrDictionary.Tags.PatientBirthDate, VrDictionary.Tags.PatientBirthTime);
+				return GetCombinedDateTime(VrDictionary.Tags.PatientsBirthDate, VrDictionary.Tags.PatientsBirthTime);
 			}
 			set {
 				// As with StudyDateTime, one value writes both the birth date and the birth time
 				// tags.
-				SetDate(VrDictionary.Tags.PatientBirthDate, value);
-				SetTime(VrDictionary.Tags.PatientBirthTime, value);
+				SetDate(VrDictionary.Tags.PatientsBirthDate, value);
+				SetTime(VrDictionary.Tags.PatientsBirthTime, value);
 			}
 		}
 
@@ -357,13 +357,13 @@ namespace Meltavex.Common.DicomCommunications.Ris {
 			get {
 				// The getter normalises to trimmed upper case, while the setter stores the value
 				// exactly as given.
-				return GetString(VrDictionary.Tags.PatientSex).Trim().ToUpper();
+				return GetString(VrDictionary.Tags.PatientsSex).Trim().ToUpper();
 			}
 			set {
 				if(value == null)
 					throw new ArgumentNullException("value");
 
-				SetString(VrDictionary.Tags.PatientSex, VR.CS, value);
+				SetString(VrDictionary.Tags.PatientsSex, VR.CS, value);
 			}
 		}
 
@@ -378,10 +378,10 @@ namespace Meltavex.Common.DicomCommunications.Ris {
 
 		public DateTime PatientBirthTime {
 			get {
-				return GetTime(VrDictionary.Tags.PatientBirthTime);
+				return GetTime(VrDictionary.Tags.PatientsBirthTime);
 			}
 			set {
-				SetTime(VrDictionary.Tags.PatientBirthTime, value);
+				SetTime(VrDictionary.Tags.PatientsBirthTime, value);
 			}
 		}
 
@@ -389,7 +389,7 @@ namespace Meltavex.Common.DicomCommunications.Ris {
 			get {
 				// The list wraps the element in place, creating an empty LO element first if none
 				// exists, so edits land directly in the data.
-				return new StringList(GetOrCreate(VrDictionary.Tags.OtherPatientIDs, VR.LO));
+				return new StringList(GetOrCreate(VrDictionary.Tags.OtherPatientIds, VR.LO));
 			}
 		}
 
@@ -425,19 +425,19 @@ namespace Meltavex.Common.DicomCommunications.Ris {
 
 		public string PatientSpeciesDescription {
 			get {
-				return GetString(VrDictionary.Tags.PatientSpeciesDescription);
+				return GetString(VrDictionary.Tags.PatientsSpeciesDescription);
 			}
 			set {
 				if(value == null)
 					throw new ArgumentNullException("value");
 
-				SetString(VrDictionary.Tags.PatientSpeciesDescription, VR.LO, value);
+				SetString(VrDictionary.Tags.PatientsSpeciesDescription, VR.LO, value);
 			}
 		}
 
 		public CodeSequenceMacroIOD PatientSpeciesCodeSequence {
 			get {
-				return GetCodeSequence(VrDictionary.Tags.PatientSpeciesCodeSequence);
+				return GetCodeSequence(VrDictionary.Tags.PatientsSpeciesCodeSequence);
 			}
 		}
 

@@ -38,12 +38,12 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			// Sorting puts the query elements in tag order before the message is built.
 			iod.Sort();
 			ushort id = DicomService.NextMessageID();
-			Message req = new Message(Message.CommandId.CFindRequest,id,pci,iod,(ushort)Message.DataSetTypeId.ExistsUnknown,Asn,AcceptedTsn);
+			Message req = new Message(Message.CommandId.CFindRequest,id,pci,iod,(ushort)(ushort)Message.DataSetId.Present,Asn,AcceptedTsn);
 			// Priority travels as a US command element; the shorter overload sends Medium.
 			req.CommandSet.Add(new Element(VrDictionary.Tags.CFindRequestPriority,VR.US,(ushort)priority));
 			// The group length is computed over the command set as built so far, so it must be
 			// added after every other command element; the sort then places it first.
-			req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength,VR.UL,StreamWriter.CalculateGroupLength(req.CommandSet,AcceptedTsn,false,false)));
+			req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength,VR.UL,StreamWriter.CalculateGroupLength(req.CommandSet,AcceptedTsn,false,false)));
 			req.CommandSet.Sort();
 			acse.Post(this,req);
 			return id;
@@ -67,19 +67,19 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				match.Sort();
 				// A match means more results follow, so a data set is attached; with no match the
 				// final status goes out with the data set marked absent.
-				Message rsp = new Message(Message.CommandId.CFindResponse,messageID,pci,match,(ushort)Message.DataSetTypeId.Exists,Asn,AcceptedTsn);
+				Message rsp = new Message(Message.CommandId.CFindResponse,messageID,pci,match,(ushort)(ushort)Message.DataSetId.Present,Asn,AcceptedTsn);
 				// The caller's status elements are merged into the command set, so they must hold
 				// only command group elements.
 				rsp.CommandSet.AddRange(status);
-				rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength,VR.UL,StreamWriter.CalculateGroupLength(rsp.CommandSet,AcceptedTsn,false,false)));
+				rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength,VR.UL,StreamWriter.CalculateGroupLength(rsp.CommandSet,AcceptedTsn,false,false)));
 				rsp.CommandSet.Sort();
 				acse.Post(this,rsp);
 			}
 			else
 			{
-				Message rsp = new Message(Message.CommandId.CFindResponse,messageID,pci,match,(ushort)Message.DataSetTypeId.NotExists,Asn,AcceptedTsn);
+				Message rsp = new Message(Message.CommandId.CFindResponse,messageID,pci,match,(ushort)(ushort)Message.DataSetId.NotPresent,Asn,AcceptedTsn);
 				rsp.CommandSet.AddRange(status);
-				rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength,VR.UL,StreamWriter.CalculateGroupLength(rsp.CommandSet,AcceptedTsn,false,false)));
+				rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength,VR.UL,StreamWriter.CalculateGroupLength(rsp.CommandSet,AcceptedTsn,false,false)));
 				rsp.CommandSet.Sort();
 				acse.Post(this,rsp);
 			}
@@ -105,7 +105,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			curMessage.OnRecieve(pdv);
 			// A command with no data set is complete at its last command fragment; otherwise
 			// completion waits for the last data set fragment below.
-			if(pdv.ControlHeader==Pdv.ControlHeaderId.CommandSetLast && curMessage.DataSetType==(ushort)Message.DataSetTypeId.NotExists)
+			if(pdv.ControlHeader==Pdv.ControlHeaderId.CommandSetLast && curMessage.DataSetType==(ushort)(ushort)Message.DataSetId.NotPresent)
 			{
 				if(curMessage.Command==Message.CommandId.CFindResponse)
 				{

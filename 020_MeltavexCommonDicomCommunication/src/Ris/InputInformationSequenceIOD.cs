@@ -46,10 +46,10 @@ namespace Meltavex.Common.DicomCommunications.Ris {
 
 				// The study UID is written into this sequence item, not into the enclosing data
 				// set.
-				SetString(VrDictionary.Tags.StudyInstanceUID, VR.UI, ( value ).ToString());
+				SetString(VrDictionary.Tags.StudyInstanceUid, VR.UI, ( value ).ToString());
 			}
 			get {
-				return new Uid(GetString(VrDictionary.Tags.StudyInstanceUID));
+				return new Uid(GetString(VrDictionary.Tags.StudyInstanceUid));
 			}
 		}
 

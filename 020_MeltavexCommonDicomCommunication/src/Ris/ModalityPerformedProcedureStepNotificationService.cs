@@ -182,7 +182,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
             // dispatched. The && binds tighter than ||, so the data-set check applies only to the
             // command-set branch.
             if (pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast ||
-                pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast && curMessage.DataSetType == Message.DataSetFlag.None)
+                pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast && curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent)
             {
                 switch (curMessage.Command)
                 {

@@ -2,9 +2,8 @@ using System;
 using System.Text;
 
 using Meltavex.Common.DicomData;
-using Meltavex.Common.DicomData.VrDictionary;
-using Meltavex.Common.DicomData.VrStorage;
-using Meltavex.Common.DicomData.TransferSyntax;
+using static Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.TransferSyntax;
 using Meltavex.Common.DicomData.Iod;
 
 
@@ -102,7 +101,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get
             {
-                return this.GetString(Tags.RequestedProcedureID);
+                return this.GetString(Tags.RequestedProcedureId);
             }
 
             set
@@ -114,7 +113,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
                     throw new ArgumentNullException("value");
 
 
-                this.SetString(Tags.RequestedProcedureID,VR.SH,value);
+                this.SetString(Tags.RequestedProcedureId,VR.SH,value);
             }
         }
 
@@ -151,9 +150,9 @@ namespace Meltavex.Common.DicomCommunications.Ris
             get
             {
                 // The empty SQ element is added on first read, as with the other sequence getters.
-                if(!elist.Exists(Tags.IntendedRecipientsofResultIdentificationSequence))
-                    elist.Add(new Element(Tags.IntendedRecipientsofResultIdentificationSequence,VR.SQ));
-                return new PhysiciansIdentificationSequenceIOD(elist.Get(Tags.IntendedRecipientsofResultIdentificationSequence));			
+                if(!elist.Exists(Tags.IntendedRecipientsOfResultsIdentificationSequence))
+                    elist.Add(new Element(Tags.IntendedRecipientsOfResultsIdentificationSequence,VR.SQ));
+                return new PhysiciansIdentificationSequenceIOD(elist.Get(Tags.IntendedRecipientsOfResultsIdentificationSequence));			
             }
         }
 
@@ -240,14 +239,14 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get
             {
-                return this.GetUid(Tags.StudyInstanceUID);
+                return this.GetUid(Tags.StudyInstanceUid);
             }
 
             // Unlike the string setters, there is no null check here before handing the value to
             // `SetUid`.
             set
             {
-                this.SetUid(Tags.StudyInstanceUID, value);
+                this.SetUid(Tags.StudyInstanceUid, value);
             }
         }
 
@@ -386,7 +385,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get
             {
-                return this.GetString(Tags.ReasonForTheImagingServiceRequest);
+                return this.GetString(Tags.ReasonForTheImagingServiceRequestRetired);
             }
 
             set
@@ -394,7 +393,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
                 if(value == null)
                     throw new ArgumentNullException("value");
 
-                this.SetString(Tags.ReasonForTheImagingServiceRequest,VR.LO,value);
+                this.SetString(Tags.ReasonForTheImagingServiceRequestRetired,VR.LO,value);
             }
         }
 
@@ -688,7 +687,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get 
             { 
-                return this.GetString(Tags.AdmissionID);
+                return this.GetString(Tags.AdmissionId);
             }
 
             set
@@ -696,7 +695,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
                 if(value == null)
                     throw new ArgumentNullException("value");
 
-                this.SetString(Tags.AdmissionID,VR.LO,value);
+                this.SetString(Tags.AdmissionId,VR.LO,value);
             }
         }
 
@@ -704,7 +703,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get 
             { 
-                return this.GetString(Tags.IssuerOfAdmissionID);
+                return this.GetString(Tags.IssuerOfAdmissionId);
             }
 
             set
@@ -712,7 +711,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
                 if(value == null)
                     throw new ArgumentNullException("value");
 
-                this.SetString(Tags.IssuerOfAdmissionID,VR.LO,value);
+                this.SetString(Tags.IssuerOfAdmissionId,VR.LO,value);
             }
         }
 
@@ -720,14 +719,14 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get
             {
-                return GetString(Tags.VisitStatusID);
+                return GetString(Tags.VisitStatusId);
             }
             set
             {
                 if(value == null)
                     throw new ArgumentNullException("value");
                 // Stored as CS, so the standard limit of 16 characters applies.
-                SetString(Tags.VisitStatusID,VR.CS,value);
+                SetString(Tags.VisitStatusId,VR.CS,value);
             }
         }
         public string CurrentPatientLocation
@@ -819,9 +818,9 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get
             {
-                if(!elist.Exists(Tags.AdmittingDiagnosesCodeSequence))
-                    elist.Add(new Element(Tags.AdmittingDiagnosesCodeSequence,VR.SQ));
-                return new CodingSchemeIdentificationSequenceIOD(elist.Get(Tags.AdmittingDiagnosesCodeSequence));		
+                if(!elist.Exists(Tags.AdmittingDiagnosisCodeSequence))
+                    elist.Add(new Element(Tags.AdmittingDiagnosisCodeSequence,VR.SQ));
+                return new CodingSchemeIdentificationSequenceIOD(elist.Get(Tags.AdmittingDiagnosisCodeSequence));		
             }
 
         }
@@ -903,7 +902,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get
             {
-                return this.GetPersonName(Tags.PatientName);
+                return this.GetPersonName(Tags.PatientsName);
             }
 
             set
@@ -913,7 +912,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 
                 // The name is stored as its `FullName` text with VR PN. Null is rejected because
                 // this attribute is required.
-                this.SetString(Tags.PatientName,VR.PN,value.FullName);
+                this.SetString(Tags.PatientsName,VR.PN,value.FullName);
             }
         }
 
@@ -925,7 +924,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get
             {
-                return this.GetString(Tags.PatientID);
+                return this.GetString(Tags.PatientId);
             }
 
             set
@@ -933,7 +932,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
                 if(value == null)
                     throw new ArgumentNullException("value");
 
-                this.SetString(Tags.PatientID,VR.LO,value);
+                this.SetString(Tags.PatientId,VR.LO,value);
             }
         }
 
@@ -946,7 +945,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get
             {
-                return this.GetString(Tags.IssuerOfPatientID);
+                return this.GetString(Tags.IssuerOfPatientId);
             }
 
             set
@@ -954,7 +953,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
                 if(value == null)
                     throw new ArgumentNullException("value");
 
-                this.SetString(Tags.IssuerOfPatientID,VR.LO,value);
+                this.SetString(Tags.IssuerOfPatientId,VR.LO,value);
             }
         }
 
@@ -1170,9 +1169,9 @@ namespace Meltavex.Common.DicomCommunications.Ris
             {
                 // The element is created as LO, so each alternate ID in the list is limited to 64
                 // characters.
-                if(!elist.Exists(Tags.OtherPatientIDs))
-                    elist.Add(new Element(Tags.OtherPatientIDs,VR.LO));
-                return new StringList(elist.Get(Tags.OtherPatientIDs));
+                if(!elist.Exists(Tags.OtherPatientIds))
+                    elist.Add(new Element(Tags.OtherPatientIds,VR.LO));
+                return new StringList(elist.Get(Tags.OtherPatientIds));
             }
         }
 
@@ -1326,7 +1325,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get
             {
-                return this.GetString(Tags.ConfidentialityConstraintOnPatientData);
+                return this.GetString(Tags.ConfidentialityConstraintOnPatientDataDescription);
             }
 
             set
@@ -1334,7 +1333,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
                 if(value == null)
                     throw new ArgumentNullException("value");
 
-                this.SetString(Tags.ConfidentialityConstraintOnPatientData,VR.LO,value);
+                this.SetString(Tags.ConfidentialityConstraintOnPatientDataDescription,VR.LO,value);
             }
         }
 

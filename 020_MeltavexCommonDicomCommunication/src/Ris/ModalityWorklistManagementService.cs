@@ -39,11 +39,11 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			// 0x0102 marks that a data set follows the command set; the query keys travel as that
 			// data set.
 			var req = new Message(Message.CommandId.CFindRequest, id, pci, iod, (ushort)0x0102, Asn, AcceptedTsn);
-			req.CommandSet.Add(new Element(VrDictionary.Tags.Priority, VR.Us, (ushort)priority));
+			req.CommandSet.Add(new Element(VrDictionary.Tags.Priority, VR.US, (ushort)priority));
 
 			// Group length is computed only after every other command element is in, so any
 			// element added after this line leaves it stale.
-			req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.Ul, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+			req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
 			req.CommandSet.Sort();
 
 			acse.Post(this, req);
@@ -72,7 +72,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				match.Sort();
 				var rsp = new Message(Message.CommandId.CFindResponse, messageID, pci, match, (ushort)0x0001, Asn, AcceptedTsn);
 				rsp.CommandSet.AddRange(status);
-				rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.Ul, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+				rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
 				rsp.CommandSet.Sort();
 				acse.Post(this, rsp, post);
 			}
@@ -80,7 +80,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
 				var rsp = new Message(Message.CommandId.CFindResponse, messageID, pci, (ElementList)null, (ushort)0x0101, Asn, AcceptedTsn);
 				rsp.CommandSet.AddRange(status);
-				rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.Ul, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+				rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
 				rsp.CommandSet.Sort();
 				acse.Post(this, rsp, true);
 			}

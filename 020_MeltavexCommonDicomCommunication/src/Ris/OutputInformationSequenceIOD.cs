@@ -10,7 +10,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 	public sealed class OutputInformationSequenceIOD : SQIOD
 	{
 		public OutputInformationSequenceIOD()
-			: base(VrDictionary.Tags.OutputInformation)
+			: base(VrDictionary.Tags.OutputInformationSequence)
 		{
 		}
 
@@ -20,7 +20,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			if (e == null) throw new ArgumentNullException("e");
 			// Checked after base(e) has already run, so the base constructor sees a null or wrong
 			// element first.
-			if (e.Tag != VrDictionary.Tags.OutputInformation) throw new ApplicationException("Invalid Element for output_Information_Sequence");
+			if (e.Tag != VrDictionary.Tags.OutputInformationSequence) throw new ApplicationException("Invalid Element for output_Information_Sequence");
 		}
 
 		public Uid StudyInstanceUID
@@ -29,7 +29,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			set
 			{
 				if (value == null) throw new ArgumentNullException("value");
-				SetString(VrDictionary.Tags.StudyInstanceUid, VR.Ui, value.ToString());
+				SetString(VrDictionary.Tags.StudyInstanceUid, VR.UI, value.ToString());
 			}
 		}
 
@@ -41,7 +41,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				// call changes the data set.
 				if (!e.Exists(VrDictionary.Tags.ReferencedSeriesSequence))
 				{
-					e.Add(new Element(VrDictionary.Tags.ReferencedSeriesSequence, VR.Sq));
+					e.Add(new Element(VrDictionary.Tags.ReferencedSeriesSequence, VR.SQ));
 				}
 				return new ReferencedSeriesSequenceIOD(e.GetSequenceElement(VrDictionary.Tags.ReferencedSeriesSequence));
 			}

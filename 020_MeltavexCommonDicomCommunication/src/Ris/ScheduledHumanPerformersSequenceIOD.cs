@@ -30,7 +30,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				// call changes the data set.
 				if (!e.Exists(VrDictionary.Tags.HumanPerformerCodeSequence))
 				{
-					e.Add(new Element(VrDictionary.Tags.HumanPerformerCodeSequence, VR.Sq));
+					e.Add(new Element(VrDictionary.Tags.HumanPerformerCodeSequence, VR.SQ));
 				}
 				return new CodeSequenceMacroIOD(e.GetSequenceElement(VrDictionary.Tags.HumanPerformerCodeSequence));
 			}
@@ -44,7 +44,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				if (value == null) throw new ArgumentNullException("value");
 				// Only FullName is stored; any other parts of the PersonName object are not
 				// written.
-				SetString(VrDictionary.Tags.HumanPerformersName, VR.Pn, value.FullName);
+				SetString(VrDictionary.Tags.HumanPerformersName, VR.PN, value.FullName);
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				// Null is rejected rather than clearing the element; write an empty string to
 				// blank it.
 				if (value == null) throw new ArgumentNullException("value");
-				SetString(VrDictionary.Tags.HumanPerformersOrganization, VR.Lo, value);
+				SetString(VrDictionary.Tags.HumanPerformersOrganization, VR.LO, value);
 			}
 		}
 	}

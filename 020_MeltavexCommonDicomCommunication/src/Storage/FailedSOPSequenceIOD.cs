@@ -7,7 +7,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
     public class FailedSOPSequenceIOD : SQIOD
     {
         public FailedSOPSequenceIOD()
-            : base(VrDictionary.Tags.FailedSOPSequence)
+            : base(VrDictionary.Tags.FailedSopSequence)
         {
         }
 
@@ -22,7 +22,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
             }
             // Only the failed SOP sequence tag is accepted, so a wrong element cannot be wrapped
             // by mistake.
-            if (e.Tag != VrDictionary.Tags.FailedSOPSequence)
+            if (e.Tag != VrDictionary.Tags.FailedSopSequence)
             {
                 throw new System.ApplicationException("Invalid element for failed sop sequence");
             }
@@ -38,22 +38,22 @@ namespace Meltavex.Common.DicomCommunications.Storage
         /*referenced sop class uid items*/
         public AbstractSyntax ReferencedSOPClassUID(int miIndex)
         {
-            return GetASN(VrDictionary.Tags.ReferencedSOPClassUID, miIndex);
+            return GetASN(VrDictionary.Tags.ReferencedSopClassUid, miIndex);
         }
 
         public void ReferencedSOPClassUID(int miIndex, AbstractSyntax asn)
         {
-            SetUid(VrDictionary.Tags.ReferencedSOPClassUID, asn, miIndex);
+            SetUid(VrDictionary.Tags.ReferencedSopClassUid, asn, miIndex);
         }
 
         public Uid ReferencedSOPInstanceUID(int miIndex)
         {
-            return GetUid(VrDictionary.Tags.ReferencedSOPInstanceUID, miIndex);
+            return GetUid(VrDictionary.Tags.ReferencedSopInstanceUid, miIndex);
         }
 
         public void ReferencedSOPInstanceUID(int miIndex, Uid uid)
         {
-            SetUid(VrDictionary.Tags.ReferencedSOPInstanceUID, uid, miIndex);
+            SetUid(VrDictionary.Tags.ReferencedSopInstanceUid, uid, miIndex);
         }
 
         /*failure reason items*/

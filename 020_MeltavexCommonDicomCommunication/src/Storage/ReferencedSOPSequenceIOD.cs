@@ -17,7 +17,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
                 throw new ArgumentNullException("e");
             }
             // Rejects any element whose tag is not the referenced SOP sequence.
-            if (e.Tag != VrDictionary.Tags.ReferencedSOPSequence)
+            if (e.Tag != VrDictionary.Tags.ReferencedSopSequence)
             {
                 throw new ApplicationException(
                     "Invalid element for referenced sop instance");
@@ -39,7 +39,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
 
         public AbstractSyntax ReferencedSOPClassUID(int miIndex)
         {
-            return GetASN(VrDictionary.Tags.ReferencedSOPClassUID, miIndex);
+            return GetASN(VrDictionary.Tags.ReferencedSopClassUid, miIndex);
         }
 
         /// <summary>
@@ -48,17 +48,17 @@ namespace Meltavex.Common.DicomCommunications.Storage
         /// </summary>
         public void ReferencedSOPClassUID(AbstractSyntax asn, int miIndex)
         {
-            SetUid(VrDictionary.Tags.ReferencedSOPClassUID, asn, miIndex);
+            SetUid(VrDictionary.Tags.ReferencedSopClassUid, asn, miIndex);
         }
 
         public Uid ReferencedSOPInstanceUID(int miIndex)
         {
-            return GetUid(VrDictionary.Tags.ReferencedSOPInstanceUID, miIndex);
+            return GetUid(VrDictionary.Tags.ReferencedSopInstanceUid, miIndex);
         }
 
         public void ReferencedSOPInstanceUID(Uid val, int miIndex)
         {
-            SetUid(VrDictionary.Tags.ReferencedSOPInstanceUID, val, miIndex);
+            SetUid(VrDictionary.Tags.ReferencedSopInstanceUid, val, miIndex);
         }
 
         /*retrieve ae title items*/
@@ -87,23 +87,23 @@ namespace Meltavex.Common.DicomCommunications.Storage
                 throw new ArgumentNullException("value");
             }
             // Stored with the SH (short string) value representation.
-            SetString(VrDictionary.Tags.StorageMediaFileSetID, miIndex, VR.SH, val);
+            SetString(VrDictionary.Tags.StorageMediaFileSetId, miIndex, VR.SH, val);
         }
 
         public string StorageMediaFileSetID(int miIndex)
         {
-            return GetString(VrDictionary.Tags.StorageMediaFileSetID, miIndex);
+            return GetString(VrDictionary.Tags.StorageMediaFileSetId, miIndex);
         }
 
         /*storage media file SOP class uid items*/
         public void StorageMediaFileSetUID(Uid val, int miIndex)
         {
-            SetUid(VrDictionary.Tags.StorageMediaFileSetUID, val, miIndex);
+            SetUid(VrDictionary.Tags.StorageMediaFileSetUid, val, miIndex);
         }
 
         public Uid StorageMediaFileSetUID(int miIndex)
         {
-            return GetUid(VrDictionary.Tags.StorageMediaFileSetUID, miIndex);
+            return GetUid(VrDictionary.Tags.StorageMediaFileSetUid, miIndex);
         }
     }
 }

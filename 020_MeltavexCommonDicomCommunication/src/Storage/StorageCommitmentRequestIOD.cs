@@ -34,11 +34,11 @@ namespace Meltavex.Common.DicomCommunications.Storage
         {
             get
             {
-                return GetUid(VrDictionary.Tags.TransactionUID);
+                return GetUid(VrDictionary.Tags.TransactionUid);
             }
             set
             {
-                SetUid(VrDictionary.Tags.TransactionUID, value);
+                SetUid(VrDictionary.Tags.TransactionUid, value);
             }
         }
 
@@ -47,7 +47,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
         {
             get
             {
-                return GetString(VrDictionary.Tags.StorageMediaFileSetID);
+                return GetString(VrDictionary.Tags.StorageMediaFileSetId);
             }
             set
             {
@@ -56,7 +56,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
                     // A null value throws, so this setter cannot be used to remove the element.
                     throw new System.ArgumentNullException("value");
                 }
-                SetString(VrDictionary.Tags.StorageMediaFileSetID,
+                SetString(VrDictionary.Tags.StorageMediaFileSetId,
                                 VR.SH, value);
             }
         }
@@ -66,11 +66,11 @@ namespace Meltavex.Common.DicomCommunications.Storage
         {
             get
             {
-                return GetUid(VrDictionary.Tags.StorageMediaFileSetUID);
+                return GetUid(VrDictionary.Tags.StorageMediaFileSetUid);
             }
             set
             {
-                SetUid(VrDictionary.Tags.StorageMediaFileSetUID, value);
+                SetUid(VrDictionary.Tags.StorageMediaFileSetUid, value);
             }
         }
 
@@ -81,12 +81,12 @@ namespace Meltavex.Common.DicomCommunications.Storage
             {
                 // The getter adds an empty SQ element when none exists, so reading it changes the
                 // list. Each call returns a new wrapper over the same element.
-                if (!elist.Exists(VrDictionary.Tags.ReferencedSOPSequence))
+                if (!elist.Exists(VrDictionary.Tags.ReferencedSopSequence))
                 {
-                    elist.Add(new Element( VrDictionary.Tags.ReferencedSOPSequence,VR.SQ));
+                    elist.Add(new Element( VrDictionary.Tags.ReferencedSopSequence,VR.SQ));
                 }
                 return new ReferencedSOPSequenceIOD(
-                    elist.Get(VrDictionary.Tags.ReferencedSOPSequence));
+                    elist.Get(VrDictionary.Tags.ReferencedSopSequence));
             }
         }
     }

@@ -22,11 +22,11 @@ namespace Meltavex.Common.DicomCommunications.Storage
         {
             get
             {
-                return GetUid(VrDictionary.Tags.TransactionUID);
+                return GetUid(VrDictionary.Tags.TransactionUid);
             }
             set
             {
-                SetUid(VrDictionary.Tags.TransactionUID, value);
+                SetUid(VrDictionary.Tags.TransactionUid, value);
             }
         }
 
@@ -52,7 +52,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
         {
             get
             {
-                return GetString(VrDictionary.Tags.StorageMediaFileSetID);
+                return GetString(VrDictionary.Tags.StorageMediaFileSetId);
             }
             set
             {
@@ -60,7 +60,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
                 {
                     throw new System.ArgumentNullException("value");
                 }
-                SetString(VrDictionary.Tags.StorageMediaFileSetID, VR.SH, value);
+                SetString(VrDictionary.Tags.StorageMediaFileSetId, VR.SH, value);
             }
         }
 
@@ -69,11 +69,11 @@ namespace Meltavex.Common.DicomCommunications.Storage
         {
             get
             {
-                return GetUid(VrDictionary.Tags.StorageMediaFileSetUID);
+                return GetUid(VrDictionary.Tags.StorageMediaFileSetUid);
             }
             set
             {
-                SetUid(VrDictionary.Tags.StorageMediaFileSetUID, value);
+                SetUid(VrDictionary.Tags.StorageMediaFileSetUid, value);
             }
         }
 
@@ -85,13 +85,13 @@ namespace Meltavex.Common.DicomCommunications.Storage
                 // As in the request IOD, reading this property inserts an empty sequence if it is
                 // missing. This means an empty referenced sequence appears even when every object
                 // failed.
-                if (!elist.Exists(VrDictionary.Tags.ReferencedSOPSequence))
+                if (!elist.Exists(VrDictionary.Tags.ReferencedSopSequence))
                 {
                     elist.Add(new Element(
-                                      VrDictionary.Tags.ReferencedSOPSequence,VR.SQ));
+                                      VrDictionary.Tags.ReferencedSopSequence,VR.SQ));
                 }
                 return new ReferencedSOPSequenceIOD(elist.Get(
-                                  VrDictionary.Tags.ReferencedSOPSequence));
+                                  VrDictionary.Tags.ReferencedSopSequence));
             }
         }
 
@@ -102,13 +102,13 @@ namespace Meltavex.Common.DicomCommunications.Storage
             {
                 // Reading this property always leaves a FailedSOPSequence element, possibly empty,
                 // so check Count instead of checking whether the element exists.
-                if (!elist.Exists(VrDictionary.Tags.FailedSOPSequence))
+                if (!elist.Exists(VrDictionary.Tags.FailedSopSequence))
                 {
                     elist.Add(new Element(
-                                      VrDictionary.Tags.FailedSOPSequence,VR.SQ));
+                                      VrDictionary.Tags.FailedSopSequence,VR.SQ));
                 }
                 return new FailedSOPSequenceIOD(elist.Get(
-                                  VrDictionary.Tags.FailedSOPSequence));
+                                  VrDictionary.Tags.FailedSopSequence));
             }
         }
     }

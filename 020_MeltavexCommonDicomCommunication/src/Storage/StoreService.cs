@@ -98,7 +98,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
 			ushort messageID = NextMessageID();
 
 			Message message = new Message(Message.CommandId.CStoreRequest, messageID, pci, dataSet,
-				(ushort)Message.DataSetValue.Present, Asn, AcceptedTsn);
+				(ushort)(ushort)Message.DataSetId.Present, Asn, AcceptedTsn);
 			message.CommandSet.Add(new Element(Tag.Priority, VR.US, (ushort)priority));
 			// The data set must carry a SOP Instance UID, because its first value becomes the
 			// affected SOP instance of the command.
@@ -126,7 +126,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
 			ushort messageID = NextMessageID();
 
 			Message message = new Message(Message.CommandId.CStoreRequest, messageID, pci, dataSet,
-				(ushort)Message.DataSetValue.Present, Asn, AcceptedTsn);
+				(ushort)(ushort)Message.DataSetId.Present, Asn, AcceptedTsn);
 			message.CommandSet.Add(new Element(Tag.Priority, VR.US, (ushort)priority));
 			message.CommandSet.Add(new Element(Tag.AffectedSOPInstanceUID, VR.UI, (string)dataSet.Get(Tag.SOPInstanceUID).GetValue(0)));
 
@@ -325,7 +325,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
 			public StoreResponseMessage(ushort msgID, byte pci,
 					AbstractSyntax asn, TransferSyntax tsn, Uid affectedSOPInstance, Status status)
 				: base(Message.CommandId.CStoreResponse, msgID, pci,
-				null, (ushort)Message.DataSetValue.NotPresent, asn, tsn)
+				null, (ushort)(ushort)Message.DataSetId.NotPresent, asn, tsn)
 			{
 				this.Status = status;
 				AffectedSopInstanceUID = affectedSOPInstance;

@@ -40,7 +40,7 @@ namespace Meltavex.Common.DicomCommunications.Verification
             Message msg = new Message((Message.CommandId) Message.CommandId.CEchoRequest, id, pci, null, (ushort)Message.DataSetPresent.NOT_PRESENT, Asn, AcceptedTsn);
             // The group length is computed from the command set as it is at this point, so it must
             // be added last; Sort then moves it to the front.
-            msg.CommandSet.Add(new Element(VrDictionary.Tags.COMMAND_GROUP_LENGTH, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn, false, false)));
+            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn, false, false)));
             msg.CommandSet.Sort();
             acse.Post(this, msg);
 
@@ -55,10 +55,10 @@ namespace Meltavex.Common.DicomCommunications.Verification
         {
             // Create message and post to ACSE service for write
             Message msg = new Message((Message.CommandId) Message.CommandId.CEchoResponse, messageID, pci, null, (ushort)Message.DataSetPresent.NOT_PRESENT, Asn, AcceptedTsn);
-            msg.CommandSet.Add(new Element(VrDictionary.Tags.STATUS, VR.US, Status.Success));
+            msg.CommandSet.Add(new Element(VrDictionary.Tags.Status, VR.US, Status.Success));
             // Added after STATUS so the length counts it; Sort puts the group length element
             // first.
-            msg.CommandSet.Add(new Element(VrDictionary.Tags.COMMAND_GROUP_LENGTH, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn, false, false)));
+            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn, false, false)));
             msg.CommandSet.Sort();
             acse.Post(this, msg);
         }

@@ -106,11 +106,11 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve.Retired
 
 			// A QUERY_RETRIEVE_LEVEL already in criteria is kept as it is, even if it differs from
 			// level; otherwise level.ToString() is added.
-			if (!criteria.Exists(VrDictionary.Tags.QUERY_RETRIEVE_LEVEL))
+			if (!criteria.Exists(VrDictionary.Tags.QueryRetrieveLevel))
 			{
 				// This changes the caller's criteria list, so the caller sees the added element.
 				criteria.Add(new Element(
-								 VrDictionary.Tags.QUERY_RETRIEVE_LEVEL, VR.CS,
+								 VrDictionary.Tags.QueryRetrieveLevel, VR.CS,
 								 level.ToString()));
 			}
 
@@ -125,13 +125,13 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve.Retired
 				0x0102, Asn, AcceptedTsn);
 
 			m.CommandSet.Add( new Element(
-								  VrDictionary.Tags.PRIORITY, VR.US,
+								  VrDictionary.Tags.Priority, VR.US,
 								  (ushort)priority));
 
 			// The group length is worked out from the command set as it stands here, after
 			// PRIORITY is added, so any element added after this line would make it wrong.
 			m.CommandSet.Add(new Element(
-				VrDictionary.Tags.COMMAND_GROUP_LENGTH, VR.UL,
+				VrDictionary.Tags.CommandSetGroupLength, VR.UL,
 				StreamWriter.CalculateGroupLength(
 					m.CommandSet, AcceptedTsn, false, false)));
 
@@ -279,10 +279,10 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve.Retired
 
 			// An existing level in criteria wins over the level argument, and the caller's list is
 			// changed in place.
-			if (!criteria.Exists(VrDictionary.Tags.QUERY_RETRIEVE_LEVEL))
+			if (!criteria.Exists(VrDictionary.Tags.QueryRetrieveLevel))
 			{
 				criteria.Add(new Element(
-								 VrDictionary.Tags.QUERY_RETRIEVE_LEVEL, VR.CS,
+								 VrDictionary.Tags.QueryRetrieveLevel, VR.CS,
 								 level.ToString()));
 			}
 
@@ -295,31 +295,31 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve.Retired
 
 			// The Message constructor may already put MOVE_DESTINATION or PRIORITY in the command
 			// set, so each is updated if it is there; adding it again would make a duplicate.
-			if (m.CommandSet.Exists(VrDictionary.Tags.MOVE_DESTINATION))
+			if (m.CommandSet.Exists(VrDictionary.Tags.MoveDestination))
 			{
-				m.CommandSet.Get(VrDictionary.Tags.MOVE_DESTINATION).SetValue(0, destination);
+				m.CommandSet.Get(VrDictionary.Tags.MoveDestination).SetValue(0, destination);
 			}
 			else
 			{
 				m.CommandSet.Add(new Element(
-					VrDictionary.Tags.MOVE_DESTINATION, VR.AE, destination));					
+					VrDictionary.Tags.MoveDestination, VR.AE, destination));					
 			}
 
 			// Priority uses the same update-or-add pattern so it is never added twice.
-			if (m.CommandSet.Exists(VrDictionary.Tags.PRIORITY))
+			if (m.CommandSet.Exists(VrDictionary.Tags.Priority))
 			{
-				m.CommandSet.Get(VrDictionary.Tags.PRIORITY).SetValue(0,(ushort)priority);
+				m.CommandSet.Get(VrDictionary.Tags.Priority).SetValue(0,(ushort)priority);
 			}
 			else
 			{
 				m.CommandSet.Add( new Element(
-					VrDictionary.Tags.PRIORITY, VR.US, (ushort)priority));
+					VrDictionary.Tags.Priority, VR.US, (ushort)priority));
 			}
 
 			// The group length has to be worked out last, once MOVE_DESTINATION and PRIORITY are
 			// in place, because it covers the whole command set.
 			m.CommandSet.Add(new Element(
-				VrDictionary.Tags.COMMAND_GROUP_LENGTH, VR.UL,
+				VrDictionary.Tags.CommandSetGroupLength, VR.UL,
 				StreamWriter.CalculateGroupLength(
 				m.CommandSet, AcceptedTsn, false, false)));
 
@@ -450,10 +450,10 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve.Retired
 
 
             // A level already in criteria is left as it is.
-            if (!criteria.Exists(VrDictionary.Tags.QUERY_RETRIEVE_LEVEL))
+            if (!criteria.Exists(VrDictionary.Tags.QueryRetrieveLevel))
             {
                 criteria.Add(new Element(
-                                 VrDictionary.Tags.QUERY_RETRIEVE_LEVEL, VR.CS,
+                                 VrDictionary.Tags.QueryRetrieveLevel, VR.CS,
                                  level.ToString()));
             }
 
@@ -466,13 +466,13 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve.Retired
 
             // PRIORITY goes in before the group length is worked out so that it is counted.
             m.CommandSet.Add(new Element(
-                                  VrDictionary.Tags.PRIORITY, VR.US,
+                                  VrDictionary.Tags.Priority, VR.US,
                                   (ushort)priority));
 
             // The group length comes from the finished command set; keep this step last before the
             // sort.
             m.CommandSet.Add(new Element(
-                VrDictionary.Tags.COMMAND_GROUP_LENGTH, VR.UL,
+                VrDictionary.Tags.CommandSetGroupLength, VR.UL,
                 StreamWriter.CalculateGroupLength(
                     m.CommandSet, AcceptedTsn, false, false)));
 

@@ -164,7 +164,7 @@ namespace Meltavex.Common.DicomCommunications.Ris.Retired
             // the last command fragment when the command says no data set follows. Until then,
             // fragments keep accumulating in curMessage.
             if (pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast
-                || (pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast && curMessage.DataSetType == Message.CommandSetMatching.Absent))
+                || (pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast && curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent))
             {
                 switch (curMessage.Command)
                 {

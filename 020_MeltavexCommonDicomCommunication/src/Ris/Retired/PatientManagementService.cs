@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Meltavex.Common.DicomCommunications.ImageManagement;
-using DicomService;
+using static Meltavex.Common.DicomCommunications.DicomService;
 using Meltavex.Common.DicomData;
 
 namespace Meltavex.Common.DicomCommunications.Ris.Retired

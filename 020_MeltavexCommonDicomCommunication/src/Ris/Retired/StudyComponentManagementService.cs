@@ -167,7 +167,7 @@ namespace Meltavex.Common.DicomCommunications.Ris.Retired
             if (pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast
                 ||
                 (pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast
-                 && curMessage.DataSetType == (ushort) Message.SetTypeId.NoDataSet))
+                 && curMessage.DataSetType == (ushort) (ushort)Message.DataSetId.NotPresent))
             {
                 switch (curMessage.Command)
                 {

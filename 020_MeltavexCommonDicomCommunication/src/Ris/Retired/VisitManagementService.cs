@@ -597,7 +597,7 @@ namespace Meltavex.Common.DicomCommunications.Ris.Retired
       // event is raised for it.
       if(pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast 
         || (pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast 
-        && curMessage.DataSetType == Message.DataSetTypeId.None))
+        && curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent))
       {
         switch(curMessage.Command)
         {

@@ -38,8 +38,8 @@ namespace Meltavex.Common.DicomCommunications.Storage.Retired
 			// The IOD is posted as the data set of the request, and the returned ID identifies the
 			// matching response.
 			Message message = new Message(Message.CommandId.CStoreRequest, msgID, pci, iod,
-				(ushort)Message.DataSetValue.Present, Asn, AcceptedTsn);
-			message.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL,
+				(ushort)(ushort)Message.DataSetId.Present, Asn, AcceptedTsn);
+			message.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL,
 				StreamWriter.CalculateGroupLength(message.CommandSet, AcceptedTsn, false, false)));
 			message.CommandSet.Sort();
 			acse.Post(this, message);
@@ -48,11 +48,11 @@ namespace Meltavex.Common.DicomCommunications.Storage.Retired
 		public void NotifyResponse(ushort messageID, ElementList status)
 		{
 			Message message = new Message(Message.CommandId.CStoreResponse, messageID, pci, null,
-				(ushort)Message.DataSetValue.NotPresent, Asn, AcceptedTsn);
+				(ushort)(ushort)Message.DataSetId.NotPresent, Asn, AcceptedTsn);
 			// The caller's status elements are merged into the command set before the group length
 			// is computed, so the length includes them.
 			message.CommandSet.AddRange(status);
-			message.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL,
+			message.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL,
 				StreamWriter.CalculateGroupLength(message.CommandSet, AcceptedTsn, false, false)));
 			message.CommandSet.Sort();
 			acse.Post(this, message);
