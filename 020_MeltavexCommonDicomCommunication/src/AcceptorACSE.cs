@@ -24,8 +24,8 @@ namespace Meltavex.Common.DicomCommunications
             // Enforce the AE Title.
             if (acse.EnforceAETitle && request.CalledAETitle.Trim() != yourNegotiables.AETitle.Trim())
             {
-                acse.OnAssociationRejected(RejectResult.Permanent, RejectSource.ServiceUser, (byte)ServiceUserRejectReason.CalledAETitleNotRecognized);
-                return new AssociateRejectPDU(RejectResult.Permanent, ServiceUserRejectReason.CalledAETitleNotRecognized);
+                acse.OnAssociationRejected(RejectResult.Permanent, RejectSource.ServiceUser, (byte)ServiceUserRejectReason.CalledAeTitleNotRecognized);
+                return new AssociateRejectPDU(RejectResult.Permanent, ServiceUserRejectReason.CalledAeTitleNotRecognized);
             }
             // The titles are echoed back padded to 16 characters, while the association stores the
             // trimmed form, so comparisons elsewhere should use trimmed values.
@@ -107,7 +107,7 @@ namespace Meltavex.Common.DicomCommunications
                     if (!WellKnownTSNs.Exists(tsn))
                     {
                         // It is unknown to us.
-                        newts = new Meltavex.Common.DicomData.TransferSyntax(tsn, "Unknown TSN");
+                        newts = new Meltavex.Common.DicomData.TransferSyntax(tsn, "Unknown TSN", Meltavex.Common.DicomData.TransferSyntax.ByteOrder.LittleEndian, true, Meltavex.Common.DicomData.TransferSyntax.TVR.Explicit);
                     }
                     else
                     {
@@ -168,14 +168,14 @@ namespace Meltavex.Common.DicomCommunications
                     if (!WellKnownTSNs.Exists(tsn))
                     {
                         // It is unknown to us.
-                        newts = new Meltavex.Common.DicomData.TransferSyntax(tsn, "Unknown TSN");
+                        newts = new Meltavex.Common.DicomData.TransferSyntax(tsn, "Unknown TSN", Meltavex.Common.DicomData.TransferSyntax.ByteOrder.LittleEndian, true, Meltavex.Common.DicomData.TransferSyntax.TVR.Explicit);
                     }
                     else
                     {
                         newts = WellKnownTSNs.Get(tsn);
                     }
                     AssociateAccept.NegotiatedPresentationContextItem pc_accept;
-                    pc_accept = new AssociateAccept.NegotiatedPresentationContextItem(req_item.pci, AssociateAccept.ResultReason.TransferSyntaxesNotSupported, newts);
+                    pc_accept = new AssociateAccept.NegotiatedPresentationContextItem(req_item.pci, AssociateAccept.ResultReason.TransferSyntaxNotSupported, newts);
                     accept.acceptedItems.Add(pc_accept);
                     continue;    // process next presentation syntax
                 }
@@ -206,7 +206,7 @@ namespace Meltavex.Common.DicomCommunications
                         if (!WellKnownTSNs.Exists(tsn))
                         {
                             // It is unknown to us.
-                            newts = new Meltavex.Common.DicomData.TransferSyntax(tsn, "Unknown TSN");
+                            newts = new Meltavex.Common.DicomData.TransferSyntax(tsn, "Unknown TSN", Meltavex.Common.DicomData.TransferSyntax.ByteOrder.LittleEndian, true, Meltavex.Common.DicomData.TransferSyntax.TVR.Explicit);
                         }
                         else
                         {
@@ -283,7 +283,7 @@ namespace Meltavex.Common.DicomCommunications
                                 if (!WellKnownTSNs.Exists(tsn))
                                 {
                                     // It is unknown to us.
-                                    newts = new Meltavex.Common.DicomData.TransferSyntax(tsn, "Unknown TSN");
+                                    newts = new Meltavex.Common.DicomData.TransferSyntax(tsn, "Unknown TSN", Meltavex.Common.DicomData.TransferSyntax.ByteOrder.LittleEndian, true, Meltavex.Common.DicomData.TransferSyntax.TVR.Explicit);
                                 }
                                 else
                                 {

@@ -52,7 +52,7 @@ namespace Meltavex.Common.DicomCommunications
                 {
                     if (m_Element.VR == VR.SQ)
                     {
-                        m_Encoder = new SequenceElementEncoder(m_Element, m_CharacterSet);
+                        m_Encoder = new SequenceEncoder(m_Element, m_CharacterSet);
                     }
                     else
                     {

@@ -77,7 +77,7 @@ namespace Meltavex.Common.DicomCommunications
         {
             // Each new service starts with the shared dictionary; a caller can replace it later
             // through PrivateDictionary.
-            privateDictionary = Dicom.NRDictionary;
+            privateDictionary = Meltavex.Common.DicomData.Dicom.NRDictionary;
 
             if (asn == null)
                 throw new ApplicationException("A DICOM service must have an ASN");
@@ -99,7 +99,7 @@ namespace Meltavex.Common.DicomCommunications
         /// <param name="tsnList"></param>
         public DicomService(AbstractSyntax asn, Role role, List<TransferSyntax> tsnList)
         {
-            privateDictionary = Dicom.NRDictionary;
+            privateDictionary = Meltavex.Common.DicomData.Dicom.NRDictionary;
 
             if (asn == null)
                 throw new ApplicationException("A DICOM service must have an ASN");

@@ -69,7 +69,7 @@ namespace Meltavex.Common.DicomCommunications {
 
 
 		public Message(TransferSyntax tsn, byte pci) {
-			PrivateDictionary = Dicom.NRDictionary;
+			PrivateDictionary = Meltavex.Common.DicomData.Dicom.NRDictionary;
 			this.tsn = tsn;
 			this.pci = pci;
 			this.type = MessageType.Unknown;
@@ -81,7 +81,7 @@ namespace Meltavex.Common.DicomCommunications {
 			AbstractSyntax affectedSopClassUID,
 			TransferSyntax tsn) {
 
-			this.PrivateDictionary = Dicom.NRDictionary;
+			this.PrivateDictionary = Meltavex.Common.DicomData.Dicom.NRDictionary;
 			this.affectedSopClassUID = affectedSopClassUID;
 			this.commandSet = new ElementList();
 			this.tsn = tsn;

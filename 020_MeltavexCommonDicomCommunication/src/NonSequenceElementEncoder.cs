@@ -207,7 +207,7 @@ namespace Meltavex.Common.DicomCommunications
             {
                 // One 4-byte offset per fragment. Three fragments give a 12-byte table.
                 uint valueLength = (uint)(emitOffsetTable ? m_Element.VM * 4 : 0);
-                writer.WritePreface(VrDictionary.Tags.PixelDataFragment, valueLength, m_Element.VR);
+                writer.WritePreface(VrDictionary.Tags.ItemDelimitationTag, valueLength, m_Element.VR);
                 if (emitOffsetTable)
                 {
                     uint length = 0;
@@ -244,7 +244,7 @@ namespace Meltavex.Common.DicomCommunications
                 System.Text.Encoding encoder = null;
                 // With no first set defined, the last set in the list is used, or code page 1252
                 // when the list is empty.
-                if (characterSet[0] == Meltavex.Common.DicomData.CharacterSet.CharacterSets.None)
+                if (characterSet[0] == Meltavex.Common.DicomData.CharacterSet.CharacterSets.Empty)
                 {
                     if (m_CharacterSet.Count > 0)
                     {
@@ -575,7 +575,7 @@ namespace Meltavex.Common.DicomCommunications
                     {
                         ++length;
                     }
-                    writer.WritePreface(VrDictionary.Tags.PixelDataFragment, length, element.VR);
+                    writer.WritePreface(VrDictionary.Tags.ItemDelimitationTag, length, element.VR);
                     m_ItemByItem = true;
                     m_ValueLength += 8;
                 }

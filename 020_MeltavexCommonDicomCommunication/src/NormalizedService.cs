@@ -45,7 +45,7 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message req = new Message(Message.CommandId.CreateRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message req = new Message(Message.CommandId.NCreateRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       if (instanceUID != null)
       {
         // The affected instance UID is optional here; with null it is omitted from the command
@@ -94,7 +94,7 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message rsp = new Message(Message.CommandId.CreateResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message rsp = new Message(Message.CommandId.NCreateResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
@@ -132,7 +132,7 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message req = new Message(Message.CommandId.GetRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message req = new Message(Message.CommandId.NGetRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       // A null affectedSopClassUID is not checked here.
       req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUid, VR.UI, (string)(Uid)affectedSopClassUID));
       req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
@@ -175,7 +175,7 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message rsp = new Message(Message.CommandId.GetResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message rsp = new Message(Message.CommandId.NGetResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
@@ -212,7 +212,7 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message req = new Message(Message.CommandId.SetRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message req = new Message(Message.CommandId.NSetRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUid, VR.UI, (string)(Uid)affectedSopClassUID));
       req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
       req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
@@ -254,7 +254,7 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message rsp = new Message(Message.CommandId.SetResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message rsp = new Message(Message.CommandId.NSetResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
@@ -292,7 +292,7 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message req = new Message(Message.CommandId.EventReportRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message req = new Message(Message.CommandId.NEventReportRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
       req.CommandSet.Add(new Element(VrDictionary.Tags.EventTypeId, VR.US, eventType));
       req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
@@ -316,7 +316,7 @@ namespace Meltavex.Common.DicomCommunications
         throw new ArgumentNullException("status");
       }
 
-      Message rsp = new Message(Message.CommandId.EventReportResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
+      Message rsp = new Message(Message.CommandId.NEventReportResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.EventTypeId, VR.US, eventType));
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
@@ -338,7 +338,7 @@ namespace Meltavex.Common.DicomCommunications
 
       ushort msgID = NextMessageID();
 
-      Message req = new Message(Message.CommandId.DeleteRequest, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
+      Message req = new Message(Message.CommandId.NDeleteRequest, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
       req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
       req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUid, VR.UI, (string)(Uid)affectedSopClassUID));
       req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
@@ -363,7 +363,7 @@ namespace Meltavex.Common.DicomCommunications
         throw new ArgumentNullException("status");
       }
 
-      Message rsp = new Message(Message.CommandId.DeleteResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
+      Message rsp = new Message(Message.CommandId.NDeleteResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
@@ -400,7 +400,7 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message req = new Message(Message.CommandId.ActionRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message req = new Message(Message.CommandId.NActionRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       req.CommandSet.Add(new Element(VrDictionary.Tags.ActionTypeId, VR.US, actionType));
       req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUid, VR.UI, (string)(Uid)affectedSopClassUID));
       req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
@@ -426,7 +426,7 @@ namespace Meltavex.Common.DicomCommunications
         throw new ArgumentNullException("status");
       }
 
-      Message rsp = new Message(Message.CommandId.ActionResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
+      Message rsp = new Message(Message.CommandId.NActionResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.ActionTypeId, VR.US, actionType));
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));

@@ -9,6 +9,7 @@ namespace Meltavex.Common.DicomCommunications
     {
         public enum PduType : byte
         {
+            Null = 0x00,
             AssociateRequest = 0x01,
             AssociateAccept = 0x02,
             AssociateReject = 0x03,

@@ -45,7 +45,7 @@ namespace Meltavex.Common.DicomCommunications
       {
         cs = new CharacterSet();
       }
-      CS = cs;
+      CharacterSet = cs;
     }
 
     /// <summary>
@@ -106,7 +106,7 @@ namespace Meltavex.Common.DicomCommunications
         uint length = uint.MaxValue;
         if (writer.EmitExplicitSequenceItemLength)
         {
-          length = DicomEncodingHelper.CalculateExplicitSequenceItemLength(EL, writer.Tsn, writer.EmitExplicitSequenceLength, writer.EmitExplicitSequenceItemLength, writer.EmitPixelDataOffsetTable, CS);
+          length = DicomEncodingHelper.CalculateExplicitSequenceItemLength(ElementList, writer.Tsn, writer.EmitExplicitSequenceLength, writer.EmitExplicitSequenceItemLength, writer.EmitPixelDataOffsetTable, CharacterSet);
         }
         writer.WritePreface(VrDictionary.Tags.ItemDelimitationTag, length, VR.SQ);
         WroteHeader = true;

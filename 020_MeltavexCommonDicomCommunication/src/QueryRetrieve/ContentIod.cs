@@ -117,8 +117,8 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         {
             // The default constructor never adds this tag; it has a value only if the wrapped list
             // already carries it.
-            get { return base.GetInteger(VrDictionary.Tags.OverlayNumber); }
-            set { base.SetInteger(VrDictionary.Tags.OverlayNumber, value); }
+            get { return base.GetInteger(VrDictionary.Tags.OverlayNumberRetired); }
+            set { base.SetInteger(VrDictionary.Tags.OverlayNumberRetired, value); }
         }
 
         // ---------------------------------------------
@@ -128,8 +128,8 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         public int CurveNumber
         {
             // Not prefilled by the default constructor; valid only on lists that carry the tag.
-            get { return base.GetInteger(VrDictionary.Tags.CurveNumber); }
-            set { base.SetInteger(VrDictionary.Tags.CurveNumber, value); }
+            get { return base.GetInteger(VrDictionary.Tags.CurveNumberRetired); }
+            set { base.SetInteger(VrDictionary.Tags.CurveNumberRetired, value); }
         }
 
         // ---------------------------------------------
@@ -139,8 +139,8 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
         public int LutNumber
         {
             // Not prefilled by the default constructor; valid only on lists that carry the tag.
-            get { return base.GetInteger(VrDictionary.Tags.LUTNumber); }
-            set { base.SetInteger(VrDictionary.Tags.LUTNumber, value); }
+            get { return base.GetInteger(VrDictionary.Tags.LookupTableNumberRetired); }
+            set { base.SetInteger(VrDictionary.Tags.LookupTableNumberRetired, value); }
         }
     }
 }

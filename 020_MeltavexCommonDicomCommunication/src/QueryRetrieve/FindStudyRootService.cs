@@ -7,7 +7,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
     using DicomData.Enums;
 
     /// <summary>
-    /// Study-root C-FIND service; unlike patient root it rejects LevelType.Null.
+    /// Study-root C-FIND service; unlike patient root it rejects LevelType.UNKNOWN.
     /// </summary>
     public class FindStudyRootService : FindServiceBase
     {
@@ -36,8 +36,8 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             }
 
             // This check runs even when the criteria already hold a level element, so
-            // LevelType.Null is rejected in that case too.
-            if (level == LevelType.Null)
+            // LevelType.UNKNOWN is rejected in that case too.
+            if (level == LevelType.UNKNOWN)
             {
                 throw new System.ApplicationException("Invalid Level for Study Root:" + level.ToString());
             }

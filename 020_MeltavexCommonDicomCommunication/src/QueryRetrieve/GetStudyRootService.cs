@@ -7,7 +7,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
     using DicomData.Enums;
 
     /// <summary>
-    /// Study-root C-GET service; rejects LevelType.Null before touching the criteria.
+    /// Study-root C-GET service; rejects LevelType.UNKNOWN before touching the criteria.
     /// </summary>
     public class GetStudyRootService : GetServiceBase
     {
@@ -36,7 +36,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             }
 
             // Checked even if the criteria already carry a level element.
-            if (level == LevelType.Null)
+            if (level == LevelType.UNKNOWN)
             {
                 throw new System.ApplicationException("Invalid Level for Study Root:" + level.ToString());
             }

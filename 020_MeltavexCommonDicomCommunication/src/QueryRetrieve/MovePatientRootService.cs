@@ -73,7 +73,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             }
             // Group length must be added only after every other command element, since it is
             // computed over the whole command set.
-            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
+            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn, false, false)));
 
             // Sorting after the group length is added puts it first in the command group, where it
             // belongs by tag order.

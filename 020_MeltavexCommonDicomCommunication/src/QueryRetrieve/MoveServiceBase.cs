@@ -53,7 +53,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             msg.CommandSet.AddRange(status);
 
             // Group length is computed after the status elements are added so it covers them.
-            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
+            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn, false, false)));
             msg.CommandSet.Sort();
 
             acse.Post(this, msg);
@@ -71,7 +71,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 
             msg.CommandSet.AddRange(status);
 
-            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
+            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn, false, false)));
             msg.CommandSet.Sort();
 
             acse.Post(this, msg);

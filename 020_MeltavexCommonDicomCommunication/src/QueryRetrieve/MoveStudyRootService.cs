@@ -42,7 +42,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             }
             // Checked before the criteria are touched, so a refused call leaves the caller's list
             // as it was.
-            if (level == LevelType.Patient)
+            if (level == LevelType.PATIENT)
             {
                 throw new ApplicationException("Invalid Level for Study Root:" + level.ToString());
             }
@@ -78,7 +78,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 
 
             // Added last so the length covers destination and priority.
-            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
+            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn, false, false)));
 
             msg.CommandSet.Sort();
 

@@ -58,7 +58,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             Message msg = new Message(Message.CommandId.CCancelRequest, tempMsgID, pci, null, (ushort)Message.DataSetId.NotPresent, Asn, AcceptedTsn);
             msg.CommandSet.Add(new Element(VrDictionary.Tags.MessageIdBeingRespondedTo, VR.US, msgID));
 
-            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn)));
+            msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn, false, false)));
 
             msg.CommandSet.Sort();
 

@@ -44,30 +44,30 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
                 string strLevelType = GetString(VrDictionary.Tags.QueryRetrieveLevel);
                 if( string.IsNullOrWhiteSpace(strLevelType)==true)
                 {
-                    return Meltavex.Common.DicomData.Enums.LevelType.Unknown;
+                    return Meltavex.Common.DicomData.Enums.LevelType.UNKNOWN;
                 }
                 // Trim and upper-case so padded or lower-case values such as "study " still match
                 // the enum names.
                 strLevelType = strLevelType.Trim();
                 strLevelType = strLevelType.ToUpper();
-                if (strLevelType == Meltavex.Common.DicomData.Enums.LevelType.Image.ToString())
+                if (strLevelType == Meltavex.Common.DicomData.Enums.LevelType.IMAGE.ToString())
                 {
-                    return Meltavex.Common.DicomData.Enums.LevelType.Image;
+                    return Meltavex.Common.DicomData.Enums.LevelType.IMAGE;
                 }
-                else if (strLevelType == Meltavex.Common.DicomData.Enums.LevelType.Patient.ToString())
+                else if (strLevelType == Meltavex.Common.DicomData.Enums.LevelType.PATIENT.ToString())
                 {
-                    return Meltavex.Common.DicomData.Enums.LevelType.Patient;
+                    return Meltavex.Common.DicomData.Enums.LevelType.PATIENT;
                 }
-                else if (strLevelType == Meltavex.Common.DicomData.Enums.LevelType.Series.ToString())
+                else if (strLevelType == Meltavex.Common.DicomData.Enums.LevelType.SERIES.ToString())
                 {
-                    return Meltavex.Common.DicomData.Enums.LevelType.Series;
+                    return Meltavex.Common.DicomData.Enums.LevelType.SERIES;
                 }
-                else if (strLevelType == Meltavex.Common.DicomData.Enums.LevelType.Study.ToString())
+                else if (strLevelType == Meltavex.Common.DicomData.Enums.LevelType.STUDY.ToString())
                 {
-                    return Meltavex.Common.DicomData.Enums.LevelType.Study;
+                    return Meltavex.Common.DicomData.Enums.LevelType.STUDY;
                 }
                 // Any text not matching a known level, for example "FRAME", becomes Unknown.
-                return Meltavex.Common.DicomData.Enums.LevelType.Unknown;
+                return Meltavex.Common.DicomData.Enums.LevelType.UNKNOWN;
             }
             set
             {

@@ -140,7 +140,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 		/// </summary>
 		public PersonName InterpretationAuthor 
 		{
-			get { return this.GetPersonName(VrDictionary.Tags.INTERPRETATION_AUTHOR); }
+			get { return this.GetPersonName(VrDictionary.Tags.InterpretationAuthorRetired); }
 			set { 
 				if (value == null)
 				{
@@ -148,7 +148,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
 				}
 				// Only FullName is stored, written as VR PN.
 				SetString(
-					VrDictionary.Tags.INTERPRETATION_AUTHOR, VR.PN, value.FullName);
+					VrDictionary.Tags.InterpretationAuthorRetired, VR.PN, value.FullName);
 			}
 		}
 

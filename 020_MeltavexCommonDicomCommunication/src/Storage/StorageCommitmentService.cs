@@ -148,7 +148,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
             // when no data set follows. Dispatching earlier would hand over a partial message.
             if (pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast ||
                 (pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast &&
-                curMessage.DataSetType == Message.DatasetType.NO_DATASET))
+                curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent))
             {
                 switch (curMessage.Command)
                 {

@@ -99,16 +99,16 @@ namespace Meltavex.Common.DicomCommunications.Storage
 
 			Message message = new Message(Message.CommandId.CStoreRequest, messageID, pci, dataSet,
 				(ushort)(ushort)Message.DataSetId.Present, Asn, AcceptedTsn);
-			message.CommandSet.Add(new Element(Tag.Priority, VR.US, (ushort)priority));
+			message.CommandSet.Add(new Element(VrDictionary.Tags.Priority, VR.US, (ushort)priority));
 			// The data set must carry a SOP Instance UID, because its first value becomes the
 			// affected SOP instance of the command.
-			message.CommandSet.Add(new Element(Tag.AffectedSOPInstanceUID, VR.UI, (string)dataSet.Get(Tag.SOPInstanceUID).GetValue(0)));
-			message.CommandSet.Add(new Element(Tag.MoveOriginatorAETitle, VR.AE, moveOriginatorAETitle));
-			message.CommandSet.Add(new Element(Tag.MoveOriginatorMessageID, VR.US, moveOriginatorMessageID));
+			message.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, (string)dataSet.Get(VrDictionary.Tags.SopInstanceUid).GetValue(0)));
+			message.CommandSet.Add(new Element(VrDictionary.Tags.MoveOriginatorApplicationEntityTitle, VR.AE, moveOriginatorAETitle));
+			message.CommandSet.Add(new Element(VrDictionary.Tags.MoveOriginatorMessageId, VR.US, moveOriginatorMessageID));
 
 			// The group length covers the encoded command elements, so it is added only after all
 			// the others. The sort that follows moves it to the front of the command set.
-			message.CommandSet.Add(new Element(Tag.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(message.CommandSet, AcceptedTsn, false, false)));
+			message.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(message.CommandSet, AcceptedTsn, false, false)));
 			message.CommandSet.Sort();
 			acse.Post(this, message);
 			return messageID;
@@ -127,12 +127,12 @@ namespace Meltavex.Common.DicomCommunications.Storage
 
 			Message message = new Message(Message.CommandId.CStoreRequest, messageID, pci, dataSet,
 				(ushort)(ushort)Message.DataSetId.Present, Asn, AcceptedTsn);
-			message.CommandSet.Add(new Element(Tag.Priority, VR.US, (ushort)priority));
-			message.CommandSet.Add(new Element(Tag.AffectedSOPInstanceUID, VR.UI, (string)dataSet.Get(Tag.SOPInstanceUID).GetValue(0)));
+			message.CommandSet.Add(new Element(VrDictionary.Tags.Priority, VR.US, (ushort)priority));
+			message.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, (string)dataSet.Get(VrDictionary.Tags.SopInstanceUid).GetValue(0)));
 
 			// As above, the group length is added last because it measures every command element
 			// before it.
-			message.CommandSet.Add(new Element(Tag.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(message.CommandSet, AcceptedTsn, false, false)));
+			message.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(message.CommandSet, AcceptedTsn, false, false)));
 			message.CommandSet.Sort();
 			acse.Post(this, message);
 			return messageID;
@@ -331,7 +331,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
 				AffectedSopInstanceUID = affectedSOPInstance;
 				// The group length is computed after Status and the affected SOP instance are set,
 				// so that it covers them.
-				commandSet.Add(new Element(Tag.CommandGroupLength, VR.UL,
+				commandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL,
 					StreamWriter.CalculateGroupLength(commandSet, tsn, false, false)));
 				commandSet.Sort();
 			}
@@ -344,19 +344,19 @@ namespace Meltavex.Common.DicomCommunications.Storage
 				{
 					// This assumes a Status element exists. The response constructor always sets
 					// one.
-					return (Status)commandSet.Get(Tag.Status).GetValue(0);
+					return (Status)commandSet.Get(VrDictionary.Tags.Status).GetValue(0);
 				}
 				set
 				{
 					// Setting the status replaces the first value of an existing Status element,
 					// so the command set never holds two.
-					if (commandSet.Exists(Tag.Status))
+					if (commandSet.Exists(VrDictionary.Tags.Status))
 					{
-						commandSet.Get(Tag.Status).SetValue(0, (ushort)value);
+						commandSet.Get(VrDictionary.Tags.Status).SetValue(0, (ushort)value);
 					}
 					else
 					{
-						commandSet.Add(new Element(Tag.Status, VR.US, (ushort)value));
+						commandSet.Add(new Element(VrDictionary.Tags.Status, VR.US, (ushort)value));
 					}
 				}
 			}
@@ -365,10 +365,10 @@ namespace Meltavex.Common.DicomCommunications.Storage
 				get
 				{
 					// A missing or empty offending element reads as 0.
-					if (!commandSet.Exists(Tag.OffendingElement))
+					if (!commandSet.Exists(VrDictionary.Tags.OffendingElement))
 						return 0;
 
-					Element e = commandSet.Get(Tag.OffendingElement);
+					Element e = commandSet.Get(VrDictionary.Tags.OffendingElement);
 
 					if (e.VM == 0)
 						return 0;
@@ -377,12 +377,12 @@ namespace Meltavex.Common.DicomCommunications.Storage
 				}
 				set
 				{
-					if (!commandSet.Exists(Tag.OffendingElement))
+					if (!commandSet.Exists(VrDictionary.Tags.OffendingElement))
 					{
-						commandSet.Add(new Element(Tag.OffendingElement, VR.AT, value));
+						commandSet.Add(new Element(VrDictionary.Tags.OffendingElement, VR.AT, value));
 						return;
 					}
-					commandSet.Get(Tag.OffendingElement).SetValue(0, value);
+					commandSet.Get(VrDictionary.Tags.OffendingElement).SetValue(0, value);
 				}
 			}
 			public string ErrorComment
@@ -390,10 +390,10 @@ namespace Meltavex.Common.DicomCommunications.Storage
 				get
 				{
 					// A missing or empty error comment reads as null.
-					if (!commandSet.Exists(Tag.ErrorComment))
+					if (!commandSet.Exists(VrDictionary.Tags.ErrorComment))
 						return null;
 
-					Element e = commandSet.Get(Tag.ErrorComment);
+					Element e = commandSet.Get(VrDictionary.Tags.ErrorComment);
 
 					if (e.VM == 0)
 						return null;
@@ -402,12 +402,12 @@ namespace Meltavex.Common.DicomCommunications.Storage
 				}
 				set
 				{
-					if (!commandSet.Exists(Tag.ErrorComment))
+					if (!commandSet.Exists(VrDictionary.Tags.ErrorComment))
 					{
-						commandSet.Add(new Element(Tag.ErrorComment, VR.LO, value));
+						commandSet.Add(new Element(VrDictionary.Tags.ErrorComment, VR.LO, value));
 						return;
 					}
-					commandSet.Get(Tag.ErrorComment).SetValue(0, value);
+					commandSet.Get(VrDictionary.Tags.ErrorComment).SetValue(0, value);
 				}
 			}
 			#endregion

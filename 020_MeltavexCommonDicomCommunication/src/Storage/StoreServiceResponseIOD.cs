@@ -17,7 +17,7 @@ namespace Meltavex.Common.DicomCommunications.Storage
 		public ushort MsgId
 		{
 			// This is the ID of the request this response answers, as returned by StoreRequest.
-			get { return GetUShort(Tag.MessageIDBeingRespondedTo); }
+			get { return GetUShort(VrDictionary.Tags.MessageIdBeingRespondedTo); }
 		}
 
 		public ushort Status

@@ -37,7 +37,7 @@ namespace Meltavex.Common.DicomCommunications.Verification
             ushort id = NextMessageID();
 
             // Create message and post to ACSE service for write
-            Message msg = new Message((Message.CommandId) Message.CommandId.CEchoRequest, id, pci, null, (ushort)Message.DataSetPresent.NOT_PRESENT, Asn, AcceptedTsn);
+            Message msg = new Message((Message.CommandId) Message.CommandId.CEchoRequest, id, pci, null, (ushort)Message.DataSetId.NotPresent, Asn, AcceptedTsn);
             // The group length is computed from the command set as it is at this point, so it must
             // be added last; Sort then moves it to the front.
             msg.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(msg.CommandSet, AcceptedTsn, false, false)));
@@ -54,7 +54,7 @@ namespace Meltavex.Common.DicomCommunications.Verification
         public void VerifyResponse(ushort messageID)
         {
             // Create message and post to ACSE service for write
-            Message msg = new Message((Message.CommandId) Message.CommandId.CEchoResponse, messageID, pci, null, (ushort)Message.DataSetPresent.NOT_PRESENT, Asn, AcceptedTsn);
+            Message msg = new Message((Message.CommandId) Message.CommandId.CEchoResponse, messageID, pci, null, (ushort)Message.DataSetId.NotPresent, Asn, AcceptedTsn);
             msg.CommandSet.Add(new Element(VrDictionary.Tags.Status, VR.US, Status.Success));
             // Added after STATUS so the length counts it; Sort puts the group length element
             // first.
