@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Meltavex.Common.DicomCommunications.Storage;
 using Meltavex.Common.DicomCommunications;
 using Meltavex.Common.DicomData;
-using Meltavex.Libraries.Dicom.DicomSCPManager;
+using static Meltavex.Libraries.Dicom.DicomSCPManager;
 
 /// <summary>
 /// Storage commitment provider that hands each commit request to a caller-supplied handler and

@@ -6,7 +6,7 @@ namespace Meltavex.Libraries.Dicom
     using System;
     using Meltavex.Common.DicomCommunications;
     using Meltavex.Common.DicomData;
-    using Meltavex.Libraries.Dicom.DicomSCPManager;
+    using static Meltavex.Libraries.Dicom.DicomSCPManager;
     using Meltavex.Common.DicomCommunications.Storage;
     #endregion // using statements
 
