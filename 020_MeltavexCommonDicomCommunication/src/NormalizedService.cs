@@ -45,16 +45,16 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message req = new Message(Message.CommandId.CreateRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message req = new Message(Message.CommandId.NCreateRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       if (instanceUID != null)
       {
         // The affected instance UID is optional here; with null it is omitted from the command
         // set.
-        req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+        req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
       }
       // The group length is computed after all other command elements are added and before
       // sorting; adding any element after this line leaves the length stale.
-      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
       // The sort places the group length, which was added last, at the front of group 0000.
       req.CommandSet.Sort();
       acse.Post(this, req);
@@ -94,10 +94,10 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message rsp = new Message(Message.CommandId.CreateResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message rsp = new Message(Message.CommandId.NCreateResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
       rsp.CommandSet.Sort();
       acse.Post(this, rsp);
     }
@@ -132,11 +132,11 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message req = new Message(Message.CommandId.GetRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message req = new Message(Message.CommandId.NGetRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       // A null affectedSopClassUID is not checked here.
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUID, VR.UI, (string)(Uid)affectedSopClassUID));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUid, VR.UI, (string)(Uid)affectedSopClassUID));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
       req.CommandSet.Sort();
       acse.Post(this, req);
       return msgID;
@@ -175,10 +175,10 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message rsp = new Message(Message.CommandId.GetResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message rsp = new Message(Message.CommandId.NGetResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
       rsp.CommandSet.Sort();
       acse.Post(this, rsp);
     }
@@ -212,10 +212,10 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message req = new Message(Message.CommandId.SetRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUID, VR.UI, (string)(Uid)affectedSopClassUID));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      Message req = new Message(Message.CommandId.NSetRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUid, VR.UI, (string)(Uid)affectedSopClassUID));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
       req.CommandSet.Sort();
       acse.Post(this, req);
       return msgID;
@@ -254,10 +254,10 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message rsp = new Message(Message.CommandId.SetResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message rsp = new Message(Message.CommandId.NSetResponse, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
       rsp.CommandSet.Sort();
       acse.Post(this, rsp);
     }
@@ -292,10 +292,10 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message req = new Message(Message.CommandId.EventReportRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
-      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
+      Message req = new Message(Message.CommandId.NEventReportRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
       req.CommandSet.Add(new Element(VrDictionary.Tags.EventTypeId, VR.US, eventType));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
       req.CommandSet.Sort();
       acse.Post(this, req);
       return msgID;
@@ -316,11 +316,11 @@ namespace Meltavex.Common.DicomCommunications
         throw new ArgumentNullException("status");
       }
 
-      Message rsp = new Message(Message.CommandId.EventReportResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
+      Message rsp = new Message(Message.CommandId.NEventReportResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.EventTypeId, VR.US, eventType));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
       rsp.CommandSet.Sort();
       acse.Post(this, rsp);
     }
@@ -338,11 +338,11 @@ namespace Meltavex.Common.DicomCommunications
 
       ushort msgID = NextMessageID();
 
-      Message req = new Message(Message.CommandId.DeleteRequest, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
-      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUID, VR.UI, (string)(Uid)affectedSopClassUID));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      Message req = new Message(Message.CommandId.NDeleteRequest, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
+      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUid, VR.UI, (string)(Uid)affectedSopClassUID));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
       req.CommandSet.Sort();
       acse.Post(this, req);
       return msgID;
@@ -363,10 +363,10 @@ namespace Meltavex.Common.DicomCommunications
         throw new ArgumentNullException("status");
       }
 
-      Message rsp = new Message(Message.CommandId.DeleteResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
+      Message rsp = new Message(Message.CommandId.NDeleteResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
       rsp.CommandSet.Sort();
       acse.Post(this, rsp);
     }
@@ -400,12 +400,12 @@ namespace Meltavex.Common.DicomCommunications
         hasDataset = 0x0101;
       }
 
-      Message req = new Message(Message.CommandId.ActionRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
+      Message req = new Message(Message.CommandId.NActionRequest, msgID, pci, iod, hasDataset, affectedSopClassUID, AcceptedTsn);
       req.CommandSet.Add(new Element(VrDictionary.Tags.ActionTypeId, VR.US, actionType));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUID, VR.UI, (string)(Uid)affectedSopClassUID));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopClassUid, VR.UI, (string)(Uid)affectedSopClassUID));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.RequestedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(req.CommandSet, AcceptedTsn, false, false)));
       req.CommandSet.Sort();
       acse.Post(this, req);
       return msgID;
@@ -426,11 +426,11 @@ namespace Meltavex.Common.DicomCommunications
         throw new ArgumentNullException("status");
       }
 
-      Message rsp = new Message(Message.CommandId.ActionResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
+      Message rsp = new Message(Message.CommandId.NActionResponse, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
       rsp.CommandSet.AddRange(status.Clone());
       rsp.CommandSet.Add(new Element(VrDictionary.Tags.ActionTypeId, VR.US, actionType));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUID, VR.UI, ((Uid)instanceUID).ToString()));
-      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
+      rsp.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength, VR.UL, StreamWriter.CalculateGroupLength(rsp.CommandSet, AcceptedTsn, false, false)));
       rsp.CommandSet.Sort();
       acse.Post(this, rsp);
     }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Meltavex.ComponentModel.ExtensionMethods;
 
 namespace Meltavex.Common.DicomData
 {

@@ -7,7 +7,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
     using DicomData.Enums;
 
     /// <summary>
-    /// Study-root C-FIND service; unlike patient root it rejects LevelType.Null.
+    /// Study-root C-FIND service; unlike patient root it rejects LevelType.UNKNOWN.
     /// </summary>
     public class FindStudyRootService : FindServiceBase
     {
@@ -36,8 +36,8 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
             }
 
             // This check runs even when the criteria already hold a level element, so
-            // LevelType.Null is rejected in that case too.
-            if (level == LevelType.Null)
+            // LevelType.UNKNOWN is rejected in that case too.
+            if (level == LevelType.UNKNOWN)
             {
                 throw new System.ApplicationException("Invalid Level for Study Root:" + level.ToString());
             }
@@ -65,7 +65,7 @@ namespace Meltavex.Common.DicomCommunications.QueryRetrieve
                                                         (UInt16)priority));
             // Priority must be added before the group length is computed, or its bytes are not
             // counted.
-            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandGroupLength,
+            retrieveMessage.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength,
                                                         VR.UL,
                                                         StreamWriter.CalculateGroupLength(retrieveMessage.CommandSet, this.AcceptedTsn, false, false)));
             // Sorting places the group-length element in tag order with the rest of the command
