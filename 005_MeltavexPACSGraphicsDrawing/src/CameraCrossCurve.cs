@@ -122,13 +122,13 @@ namespace Meltavex.PACS.Graphics.Drawing
 			// Both markers load the same bitmap into separate textures, each tracked so it is
 			// disposed with this model.
 			var ps = PixelStream.FromBitmap(Bitmaps.GetBitmap("eye1616.png"));
-			_bookmarkImage = renderer.GraphicsProvider.CreateSingleTexture2D(new PixelRegion(ps.PixelRegion.Width, ps.PixelRegion.Height, PixelType.RGBA32F), 1);
+			_bookmarkImage = renderer.GraphicsProvider.CreateSingleTexture2D(new PixelRegion(ps.PixelRegion.Width, ps.PixelRegion.Height, PixelType.ABGR32F), 1);
 			ps.Fill(_bookmarkImage.LockForWriting());
 			_bookmarkImage.UnlockAll();
 			TrackDisposable(_bookmarkImage);
 
 			ps = PixelStream.FromBitmap(Bitmaps.GetBitmap("eye1616.png"));
-			_positionImage = renderer.GraphicsProvider.CreateSingleTexture2D(new PixelRegion(ps.PixelRegion.Width, ps.PixelRegion.Height, PixelType.RGBA32F), 1);
+			_positionImage = renderer.GraphicsProvider.CreateSingleTexture2D(new PixelRegion(ps.PixelRegion.Width, ps.PixelRegion.Height, PixelType.ABGR32F), 1);
 			ps.Fill(_positionImage.LockForWriting());
 			_positionImage.UnlockAll();
 			TrackDisposable(_positionImage);

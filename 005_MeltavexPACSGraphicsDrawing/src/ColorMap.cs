@@ -59,9 +59,9 @@ namespace Meltavex.PACS.Graphics.Drawing {
 
             LoadValues(graphicsProvider.GraphicsCaps.MaxWidth);
 
-            ITexture2D texture2D = graphicsProvider.CreateSingleTexture2D(new PixelRegion(Width, Height, PixelType.PixelTypeByte4), 1);
+            ITexture2D texture2D = graphicsProvider.CreateSingleTexture2D(new PixelRegion(Width, Height, PixelType.ARGB), 1);
 
-            PixelStream colorStream = new PixelStream(new MemoryStream(_values), Width, Height, PixelType.PixelTypeByte4);
+            PixelStream colorStream = new PixelStream(new MemoryStream(_values), Width, Height, PixelType.ARGB);
             colorStream.Fill(texture2D.LockForWriting());
             texture2D.UnlockAll();
 

@@ -47,7 +47,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
                 ColorMapGradient temp = ColorMapGradient.FromResource("fmri", "Meltavex.PACS.Graphics.Drawing.Resources.fmri.lut4", Assembly.GetExecutingAssembly());
                 colormap._height = 256;
                 byte[] cm_data = new byte[256 * 4 * colormap._height];
-                PixelStream ps = new PixelStream(new System.IO.MemoryStream(cm_data), 256, 256, PixelType.PixelTypeByte4);
+                PixelStream ps = new PixelStream(new System.IO.MemoryStream(cm_data), 256, 256, PixelType.ARGB);
 
                 for (int i = 0; i < colormap._height; i++)
                 {

@@ -229,7 +229,7 @@ namespace Meltavex.PACS.Graphics.Drawing
         private void LoadTextures(ImageDrawingArgs e)
         {
             PixelStream posImagePS = PixelStream.FromBitmap(Resources.Bitmaps.GetBitmap("eye1616.png"));
-            var targetRegion = new PixelRegion(posImagePS.PixelRegion.Width, posImagePS.PixelRegion.Height, PixelType.A8R8G8B8_UNorm);
+            var targetRegion = new PixelRegion(posImagePS.PixelRegion.Width, posImagePS.PixelRegion.Height, PixelType.ARGB);
 
             _positionImage = GraphicsProvider.CreateSingleTexture2D(targetRegion, 1);
             posImagePS.Fill(_positionImage.LockForWriting());

@@ -266,7 +266,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             var stream = PixelStream.FromBitmap(Bitmaps.GetBitmap("rotate-cw.png"));
             // The texture is created on first draw because it needs the renderer's graphics
             // provider.
-            _icon = renderer.GraphicsProvider.CreateSingleTexture2D(new PixelRegion(stream.PixelRegion.Width, stream.PixelRegion.Height, PixelType.Bgra4), 1);
+            _icon = renderer.GraphicsProvider.CreateSingleTexture2D(new PixelRegion(stream.PixelRegion.Width, stream.PixelRegion.Height, PixelType.ARGB), 1);
             stream.Fill(_icon.LockForWriting());
             _icon.UnlockAll();
 

@@ -1115,7 +1115,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 						bw.Write((ushort)(history[i] * FmriResult.Slope + FmriResult.Intercept));
 					}
 
-					TexFile4D.Write(path, rw, rh, rd, n, transform, data, PixelType.Unsigned_Short);
+					TexFile4D.Write(path, rw, rh, rd, n, transform, data, PixelType.UnsignedShort);
 				}
 			}
 		}
@@ -1501,7 +1501,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 		/// data into 0..1.
 		/// </summary>
 		public static unsafe double[] ConvertDataToFloatingPoint(byte[] data, PixelType pixType) {
-			if (pixType != PixelType.Unsigned_Short)
+			if (pixType != PixelType.UnsignedShort)
 				throw new ArgumentException(Strings.PixeltypeMustBeOfTypeUnsignedshort);
 
 			int bytesPerPix = Meltavex.PACS.Graphics.Drawing.Util.PixelSize(pixType);
@@ -1522,7 +1522,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 		/// saturate, so results outside 0..65535 wrap.
 		/// </summary>
 		private unsafe byte[] ShiftData(byte[] data, double shiftAmt) {
-			if (FmriPars.PixelType != PixelType.Unsigned_Short)
+			if (FmriPars.PixelType != PixelType.UnsignedShort)
 				throw new ArgumentException(Strings.PixeltypeMustBeOfTypeUnsignedshort);
 
 			byte[] shifted = null;
@@ -1603,7 +1603,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 		/// of the writes does not change the result.
 		/// </summary>
 		private unsafe void CalculateMask( byte[] imageVols, int seriesCt, double[] means ) {
-			if( FmriPars.PixelType != PixelType.Unsigned_Short )
+			if( FmriPars.PixelType != PixelType.UnsignedShort )
 				throw new ArgumentException( Strings.PixeltypeMustBeOfTypeUnsignedshort );
 
 			double[] thresholds = new double[seriesCt];
@@ -1637,7 +1637,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 				1,
 				FmriPars.BaseTx,
 				_thresholdVolMask,
-				PixelType.Unsigned_Char );
+				PixelType.UnsignedByte );
 			
 			double[] thresholdVolMask = new double[_thresholdVolMask.Length];
 			fixed (byte* pThresh = _thresholdVolMask) {
@@ -1675,7 +1675,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 			double backgroundSum = 0;
 
 			double mean;
-			if( FmriPars.PixelType == PixelType.Unsigned_Short ) {
+			if( FmriPars.PixelType == PixelType.UnsignedShort ) {
 				ushort* pImagePtr = (ushort*)pImageVol;
 				for( int i = 0; i < len / 2; i++ ) {
 					sum += pImagePtr[ i ];
@@ -1750,7 +1750,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 				byte[] sliceData = new byte[sliceByteCt];
 				Buffer.BlockCopy(data, i * sliceByteCt, sliceData, 0, sliceByteCt);
 				using(MemoryStream m = new MemoryStream(sliceData)) {
-					PixelRegion reg = new PixelRegion(0, 0, 0, width, height, 1, new PixelInfo(PixelType.Unsigned_Short));
+					PixelRegion reg = new PixelRegion(0, 0, 0, width, height, 1, new PixelInfo(PixelType.UnsignedShort));
 					PixelStream imgStream = new PixelStream(m, reg);
 					PixelOrientation newOrientation = orientation.Clone();
 					newOrientation.ImagePosition = Vector3.TransformCoordinate(new Vector3(0, 0, i), rcsTx);
@@ -2892,7 +2892,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 						for( int i = 0; i < dataCt; i++ ) {
 							bw.Write( (ushort)( actMean[ i ] * FmriResult.Slope + FmriResult.Intercept ) );
 						}
-						TexFile4D.Write(FmriPars.HistoryMeanFilePath, width, height, depth, imageCt, FmriResult.MNI_T2_Transform, data, PixelType.Unsigned_Short);
+						TexFile4D.Write(FmriPars.HistoryMeanFilePath, width, height, depth, imageCt, FmriResult.MNI_T2_Transform, data, PixelType.UnsignedShort);
 					}
 				}
 			}

@@ -85,7 +85,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 var stream = PixelStream.FromBitmap(bmp);
 
                 var region = new PixelRegion(stream.PixelRegion.Width,
-                    stream.PixelRegion.Height, PixelType.Rgba);
+                    stream.PixelRegion.Height, PixelType.ARGB);
 
                 _dragTexture = GraphicsProvider.CreateSingleTexture2D(
                     region, 1);

@@ -671,7 +671,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 			{
 				// Swap clip textures.
 				_highlightTexture = GraphicsProvider.CreateSingleTexture3D(new PixelRegion(PixelRegion.X1, PixelRegion.Y1, PixelRegion.Z1,
-					Width, Height, Depth, new PixelInfo(PixelType.U8Unsigned)), 1);
+					Width, Height, Depth, new PixelInfo(PixelType.UnsignedByte)), 1);
 
 				TrackDisposable(_highlightTexture);
 

@@ -53,16 +53,16 @@ namespace Meltavex.PACS.Graphics.Drawing
             _gfx = gfx;
 
             // Image is to be reference 3D texture
-            _refImgTexture = _gfx.CreateSingleSurfaceTexture3D(width, height, depth, 1, PixelType.R16, null);
+            _refImgTexture = _gfx.CreateSingleSurfaceTexture3D(width, height, depth, 1, PixelType.UnsignedShort, null);
 
             // Image is to be rendered by its  3D texture
-            _movImgTexture = _gfx.CreateSingleSurfaceTexture3D(width, height, depth, 1, PixelType.R16, null);
+            _movImgTexture = _gfx.CreateSingleSurfaceTexture3D(width, height, depth, 1, PixelType.UnsignedShort, null);
 
             // Surface for rendering calcs
-            _surface = _gfx.CreateRenderSurface2D(width, height, PixelType.R64);
+            _surface = _gfx.CreateRenderSurface2D(width, height, PixelType.Float);
 
             // Surface for rendering temporary operations
-            _tempSurface = _gfx.CreateRenderSurface2D(width, height, PixelType.R64);
+            _tempSurface = _gfx.CreateRenderSurface2D(width, height, PixelType.Float);
 
             // Setupp the rendering module
             SetupRenderModule(width, height, depth);
@@ -93,16 +93,16 @@ namespace Meltavex.PACS.Graphics.Drawing
             _tempSurface.Dispose();
 
             // Image is to be reference 3D texture
-            _refImgTexture = _gfx.CreateSingleSurfaceTexture3D(width, height, depth, 1, PixelType.R16, null);
+            _refImgTexture = _gfx.CreateSingleSurfaceTexture3D(width, height, depth, 1, PixelType.UnsignedShort, null);
 
             // Image is to be rendered by its  3D texture
-            _movImgTexture = _gfx.CreateSingleSurfaceTexture3D(width, height, depth, 1, PixelType.R16, null);
+            _movImgTexture = _gfx.CreateSingleSurfaceTexture3D(width, height, depth, 1, PixelType.UnsignedShort, null);
 
             // Surface for rendering calcs
-            _surface = _gfx.CreateRenderSurface2D(width, height, PixelType.R64);
+            _surface = _gfx.CreateRenderSurface2D(width, height, PixelType.Float);
 
             // Surface for rendering temporary operations
-            _tempSurface = _gfx.CreateRenderSurface2D(width, height, PixelType.R64);
+            _tempSurface = _gfx.CreateRenderSurface2D(width, height, PixelType.Float);
 
             SetupVertices(new Vector3(), new Vector3(width, height, depth), depth);
         }

@@ -101,7 +101,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                         System.Threading.Thread.Sleep(100);
                     }
                 }
-                _surface = _gfx.CreateSingleTexture2D(new PixelRegion(_width, _height, PixelType.GL_FLOAT), 1);
+                _surface = _gfx.CreateSingleTexture2D(new PixelRegion(_width, _height, PixelType.Float), 1);
                 SetupVertices(0);
             }
         }
@@ -214,7 +214,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             {
                 if (_histogram == null)
                 {
-                    _histogram = new Histogram(PixelType.GL_FLOAT, String.Empty);
+                    _histogram = new Histogram(PixelType.Float, String.Empty);
                 }
                 else
                 {

@@ -112,7 +112,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 
             mp.UseTextureCoords = true;
 
-            var sum = new Summation(PixelType.R64);
+            var sum = new Summation(PixelType.Float);
             RenderToSurface(mp, sum, 0);
             // The mean is taken over the pixels of the surface, which already hold sums over the
             // planes.

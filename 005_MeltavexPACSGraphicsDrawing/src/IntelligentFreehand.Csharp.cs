@@ -383,7 +383,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             // The marker texture is tracked for disposal with the model.
             _markerImage = Resources.Bitmaps.GetBitmap("circle-2424.png");
 
-            _markerImgTexture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(_markerImage.Width, _markerImage.Height, PixelType.red8g8b8),1);
+            _markerImgTexture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(_markerImage.Width, _markerImage.Height, PixelType.RGB),1);
             PixelStream.FromBitmap(_markerImage).Fill(_markerImgTexture.LockForWriting());
             _markerImgTexture.UnlockAll();
             TrackDisposable(_markerImgTexture);

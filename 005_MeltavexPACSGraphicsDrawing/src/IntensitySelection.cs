@@ -270,8 +270,8 @@ namespace Meltavex.PACS.Graphics.Drawing
             if(_texture != null) _texture.Dispose();
 
             int w = _intensityArray.Length;
-            _texture = _gfxProvider.CreateSingleTexture2D(new PixelRegion(w, 1, PixelType.Unsigned), 1);
-            var stream = new PixelStream(new MemoryStream(_intensityArray), w, 1, PixelType.Unsigned);
+            _texture = _gfxProvider.CreateSingleTexture2D(new PixelRegion(w, 1, PixelType.UnsignedByte), 1);
+            var stream = new PixelStream(new MemoryStream(_intensityArray), w, 1, PixelType.UnsignedByte);
             stream.Fill(_texture.LockForWriting());
             _texture.UnlockAll();
             // The bool argument is passed to the change signal as the rapid flag. The public

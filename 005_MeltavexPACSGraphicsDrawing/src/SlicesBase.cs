@@ -125,7 +125,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             Tex3Params.ClipHighlightTexture = _image3d.ClipTexture;
 
             #region Pixel Shift Argb
-            if (_image3d.PixelRegion.PixelType == PixelType.RGBA)
+            if (_image3d.PixelRegion.PixelType == PixelType.ARGB)
             {
                // For RGBA pixels the first factor is 1/256, so a byte shift of 8 bits becomes a
                // multiply (256 * 0.00390625 = 1).
@@ -138,7 +138,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             {
                 Tex3Params.Lighting.LightingTechnique = container.ViewSettings.LightingTechnique;
                 Tex3Params.Lighting.LightingDirection = container.ViewSettings.LightingDirection;
-                if (Tex3Params.Lighting.LightingDirection == LightingDir.LookingForward)
+                if (Tex3Params.Lighting.LightingDirection == LightingDir.Camera)
                 {
                     // The camera position is moved into cube space, so light and half vector both
                     // point from the camera for head-light shading.

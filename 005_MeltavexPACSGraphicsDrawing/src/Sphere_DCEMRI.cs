@@ -120,7 +120,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             }
             // Only a sphere that the view's drawing plane cuts through is visible; a plane that
             // merely touches it or misses it hides it.
-            return Plane.Intersects(container.DefaultDrawingPlane, WorldBoundingSphere) == PlaneIntersectionType.Intersects;
+            return Plane.Intersects(container.DefaultDrawingPlane, WorldBoundingSphere) == PlaneIntersectionType.Intersecting;
         }
 
         public override Vector3 MouseToWorld(Vector2 mousePoint, IDrawingContainer container)

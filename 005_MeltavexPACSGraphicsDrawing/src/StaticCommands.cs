@@ -930,7 +930,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     {
                         rval |= CommandAppearance.Hidden;
                     }
-                    if (vs.LightingTechnique == LightingTechnique.Sample3_NoLighting)
+                    if (vs.LightingTechnique == LightingTechnique.Sample3)
                     {
                         rval |= CommandAppearance.Checked;
                     }
@@ -938,7 +938,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 },
                 Execute = (DrawingContainer3D drawingContainer) =>
                 {
-                    drawingContainer.ViewSettings.LightingTechnique = LightingTechnique.Sample3_NoLighting;
+                    drawingContainer.ViewSettings.LightingTechnique = LightingTechnique.Sample3;
                     drawingContainer.RenderingTimeOK();
                     drawingContainer.Scene.ChangeSignal.Fire(drawingContainer, false, DrawStage.Stage2_Image, DrawType.Image);
                 }
@@ -955,7 +955,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     {
                         rval |= CommandAppearance.Hidden;
                     }
-                    if (vs.LightingTechnique == LightingTechnique.Sample6_Directional)
+                    if (vs.LightingTechnique == LightingTechnique.Sample6)
                     {
                         rval |= CommandAppearance.Checked;
                     }
@@ -963,7 +963,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 },
                 Execute = (DrawingContainer3D drawingContainer) =>
                 {
-                    drawingContainer.ViewSettings.LightingTechnique = LightingTechnique.Sample6_Directional;
+                    drawingContainer.ViewSettings.LightingTechnique = LightingTechnique.Sample6;
                     drawingContainer.RenderingTimeOK();
                     drawingContainer.Scene.ChangeSignal.Fire(drawingContainer, false, DrawStage.Stage2_Image, DrawType.Image);
                 }
@@ -980,7 +980,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     {
                         rval |= CommandAppearance.Hidden;
                     }
-                    if (vs.LightingTechnique == LightingTechnique.Sample24_Highlighting)
+                    if (vs.LightingTechnique == LightingTechnique.Sample24)
                     {
                         rval |= CommandAppearance.Checked;
                     }
@@ -988,7 +988,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 },
                 Execute = (DrawingContainer3D drawingContainer) =>
                 {
-                    drawingContainer.ViewSettings.LightingTechnique = LightingTechnique.Sample24_Highlighting;
+                    drawingContainer.ViewSettings.LightingTechnique = LightingTechnique.Sample24;
                     drawingContainer.RenderingTimeOK();
                     drawingContainer.Scene.ChangeSignal.Fire(drawingContainer, false, DrawStage.Stage2_Image, DrawType.Image);
                 }

@@ -214,8 +214,8 @@ namespace Meltavex.PACS.Graphics.Drawing
         {
             // A new 256x256 texture is made on every draw. TrackDisposable hands its disposal to
             // dotParams.
-            ITexture2D point = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(256, 256, PixelType.rgba8), 0);
-            ((CirclePattern)new CirclePattern(new PixelRegion(256, 256, PixelType.rgba8))).Fill(point.LockForWriting());
+            ITexture2D point = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(256, 256, PixelType.ARGB), 0);
+            ((CirclePattern)new CirclePattern(new PixelRegion(256, 256, PixelType.ARGB))).Fill(point.LockForWriting());
             point.UnlockAll();
             
             IDotParams dotParams = e.Renderer.NewDotParams();

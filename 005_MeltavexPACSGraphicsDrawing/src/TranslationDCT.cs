@@ -66,7 +66,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             // directly.
             if (min == Vector3.Zero && max == Vector3.AllOne && dim.X == _gridDim && dim.Y == _gridDim && dim.Z == _gridDim && _gridDim == _textureDim)
                 return CreateTranslationTexture01();
-            ITexture3D tex = GraphicsProvider.CreateSingleTexture3D(new PixelRegion(dim.X, dim.Y, dim.Z, PixelType.FloatR), 1);
+            ITexture3D tex = GraphicsProvider.CreateSingleTexture3D(new PixelRegion(dim.X, dim.Y, dim.Z, PixelType.Float), 1);
             IPixelDestination dest = tex.LockForWriting();
 
             Vector3[] result = new Vector3[dim.X * dim.Y * dim.Z];
@@ -102,7 +102,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 
         protected ITexture3D CreateTranslationTexture01()
         {
-            ITexture3D tex = GraphicsProvider.CreateSingleTexture3D(new PixelRegion(_gridDim, _gridDim, _gridDim, PixelType.FloatR), 1);
+            ITexture3D tex = GraphicsProvider.CreateSingleTexture3D(new PixelRegion(_gridDim, _gridDim, _gridDim, PixelType.Float), 1);
             IPixelDestination dest = tex.LockForWriting();
 
             CreateForwardIfNeeded();

@@ -186,7 +186,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 
         protected virtual ITexture3D CreateTranslationTexture(Vector3 min, Vector3 max, Vector3i dim)
         {
-            ITexture3D tex = GraphicsProvider.CreateSingleTexture3D(new PixelRegion(dim.X, dim.Y, dim.Z, PixelType.FloatR), 1);
+            ITexture3D tex = GraphicsProvider.CreateSingleTexture3D(new PixelRegion(dim.X, dim.Y, dim.Z, PixelType.Float), 1);
             IPixelDestination dest = tex.LockForWriting();
 
             if (_texturePointsOverride != null)

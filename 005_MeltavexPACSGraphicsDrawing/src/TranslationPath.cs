@@ -89,7 +89,7 @@ public class TranslationPath : SplineModel {
         int mapWidth = _mapWidth;
 
         // A 1 x 1 x 64 volume: one offset per Z slice.
-        PixelRegion region = new PixelRegion(1, 1, mapWidth, PixelType.RG_Float);
+        PixelRegion region = new PixelRegion(1, 1, mapWidth, PixelType.ABGR32F);
         _translationMap = GraphicsProvider.CreateSingleTexture3D(region, 1);
         IPixelDestination container = _translationMap.LockForWriting();
 

@@ -189,15 +189,15 @@ namespace Meltavex.PACS.Graphics.Drawing
             }
             switch (i.PixelType)
             {
-                case PixelType.Byte:
-                case PixelType.Byte_sRGB:
+                case PixelType.UnsignedByte:
+                case PixelType.RGB:
                     d *= 255;
                     break;
-                case PixelType.Word10:
+                case PixelType.ABGR10:
                     d *= 1024;
                     break;
-                case PixelType.Word:
-                case PixelType.Word_sRGB:
+                case PixelType.UnsignedShort:
+                case PixelType.ABGR16:
                     d *= 65535;
                     break;
             }

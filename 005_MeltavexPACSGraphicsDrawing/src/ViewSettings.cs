@@ -83,7 +83,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             viewSettings.ProjectionType = ProjectionType.Perspective;
             viewSettings.Near = 1;
             viewSettings.Far = 100;
-            viewSettings.LightingDirection = LightingDir.FromCamera;
+            viewSettings.LightingDirection = LightingDir.Camera;
         }
         #region Panorama stuff
         /// <summary>
@@ -111,7 +111,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             viewSettings.ProjectionType = ProjectionType.Panorama;
             viewSettings.Near = 1;
             viewSettings.Far = 100;
-            viewSettings.LightingDirection = LightingDir.FromCamera;
+            viewSettings.LightingDirection = LightingDir.Camera;
             viewSettings.SphericalCoord = true;
             viewSettings.PanoramaOverlap = (float)Math.PI / 12f;
             viewSettings.EndoscopicLookAhead = 0;

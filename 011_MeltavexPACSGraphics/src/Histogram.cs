@@ -448,6 +448,23 @@ namespace Meltavex.PACS.Graphics
             AddPixelValue(v);
         }
 
+        /// <summary>
+        /// Decodes the raw run pixel by pixel in the histogram's pixel type and counts each one.
+        /// </summary>
+        public void Write(byte[] buffer, int offset, int bytes)
+        {
+            int count = bytes / Util.PixelSize(_pixelInfo.PixelType);
+            using (var s = new System.IO.MemoryStream(buffer, offset, bytes))
+            {
+                PixelValue pv;
+                for (int i = 0; i < count; i++)
+                {
+                    PixelValue.FromStream(_pixelInfo.PixelType, s, out pv);
+                    AddPixelValue(pv);
+                }
+            }
+        }
+
         private void OnPixelsDone(object sender, EventArgs e)
         {
             // Computes both stats eagerly once all pixels have arrived, then notifies listeners.

@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Runtime.CompilerServices;
 using System.Collections.Concurrent;
+using Meltavex.PACS.Collections;
 
 namespace Meltavex.PACS.Graphics
 {

@@ -1,4 +1,5 @@
 using System;
+using Meltavex.Dicom;
 
 namespace Meltavex.PACS.Graphics
 {
@@ -113,25 +114,17 @@ namespace Meltavex.PACS.Graphics
             // decubitus-right to -X. Any other value falls back to the image row direction.
             switch (PatientPosition)
             {
-                case PatientPosition.HFS:
-                case PatientPosition.FFS:
-                case PatientPosition.HLS:
-                case PatientPosition.FLS:
+                case PatientPosition.HeadFirstSupine:
+                case PatientPosition.FeetFirstSupine:
                     return new Vector3(0, 1, 0);
-                case PatientPosition.HFP:
-                case PatientPosition.FFP:
-                case PatientPosition.HLP:
-                case PatientPosition.FLP:
+                case PatientPosition.HeadFirstProne:
+                case PatientPosition.FeetFirstProne:
                     return new Vector3(0, -1, 0);
-                case PatientPosition.HFDL:
-                case PatientPosition.FFDL:
-                case PatientPosition.HLDL:
-                case PatientPosition.FLDL:
+                case PatientPosition.HeadFirstDecubitusLeft:
+                case PatientPosition.FeetFirstDecubitusLeft:
                     return new Vector3(1, 0, 0);
-                case PatientPosition.HFDR:
-                case PatientPosition.FFDR:
-                case PatientPosition.HLDR:
-                case PatientPosition.FLDR:
+                case PatientPosition.HeadFirstDecubitusRight:
+                case PatientPosition.FeetFirstDecubitusRight:
                     return new Vector3(-1, 0, 0);
                 default:
                     return Vector3.Normalize(ImageOrientationY);

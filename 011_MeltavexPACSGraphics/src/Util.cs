@@ -82,6 +82,7 @@ namespace Meltavex.PACS.Graphics
 				case PixelType.ABGR16: return 4 * 2; // 16bits for each
 				case PixelType.ABGR16F: return 4 * 2; // 16bits for each
 				case PixelType.ABGR32F: return 4 * 4; // 32bits for each
+				case PixelType.Float: return 4;
 			}
 		}
 
@@ -92,6 +93,7 @@ namespace Meltavex.PACS.Graphics
 				case PixelType.UnsignedByte: 
 				case PixelType.UnsignedShort:
 				case PixelType.SignedShort:
+				case PixelType.Float:
 					return 1;
 				case PixelType.RGB:
 					return 3;

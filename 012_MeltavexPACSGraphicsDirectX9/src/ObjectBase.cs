@@ -28,18 +28,18 @@ namespace Meltavex.PACS.Graphics.DirectX9
 			{
 				// RGBA and ARGB both map to A8R8G8B8, so RGBA data is treated as having ARGB byte
 				// order.
-				case PixelType.RGBA:
+				case PixelType.ARGB:
 				case PixelType.ARGB: return SlimDX.Direct3D9.Format.A8R8G8B8;
-				case PixelType.P8I: return SlimDX.Direct3D9.Format.L8;
+				case PixelType.UnsignedByte: return SlimDX.Direct3D9.Format.L8;
 				// Signed and unsigned 16-bit data both use L16. Any sign handling has to happen
 				// elsewhere.
-				case PixelType.P16I:
-				case PixelType.P16U: return SlimDX.Direct3D9.Format.L16;
-				case PixelType.RGB10A2: return SlimDX.Direct3D9.Format.A2B10G10R10;
-				case PixelType.RGBA16: return SlimDX.Direct3D9.Format.A16B16G16R16;
-				case PixelType.RGBA16F: return SlimDX.Direct3D9.Format.A16B16G16R16F;
-				case PixelType.RGBA32F: return SlimDX.Direct3D9.Format.A32B32G32R32F;
-				case PixelType.P8A8: return SlimDX.Direct3D9.Format.A8L8;
+				case PixelType.SignedShort:
+				case PixelType.UnsignedShort: return SlimDX.Direct3D9.Format.L16;
+				case PixelType.ABGR10: return SlimDX.Direct3D9.Format.A2B10G10R10;
+				case PixelType.ABGR16: return SlimDX.Direct3D9.Format.A16B16G16R16;
+				case PixelType.ABGR16F: return SlimDX.Direct3D9.Format.A16B16G16R16F;
+				case PixelType.ABGR32F: return SlimDX.Direct3D9.Format.A32B32G32R32F;
+				case PixelType.A8L8: return SlimDX.Direct3D9.Format.A8L8;
 				// Any pixel type without a Direct3D 9 format fails here.
 				default: throw new Exception("Unable to create pixel type " + type.ToString());
 			}

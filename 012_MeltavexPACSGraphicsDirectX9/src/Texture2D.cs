@@ -53,7 +53,7 @@ namespace Meltavex.PACS.Graphics.DirectX9
 
          // Transparent alpha images are rendered into, so they are created as render targets right
          // away; other types wait until first use.
-         if (pixReg2D.PixelType == PixelType.TransparentAlpha)
+         if (pixReg2D.PixelType == PixelType.Unknown)
          {
             CreateAsRenderTarget();
          }
@@ -338,16 +338,16 @@ namespace Meltavex.PACS.Graphics.DirectX9
       internal static PixelType GetPreferredPixelType(Device device, PixelType requestedType)
       {
          // Used when no candidate passes the checks.
-         var pixelType  = PixelType.BlueUint16GreenUint16RedUint16;
+         var pixelType  = PixelType.ABGR16;
 
          var candidateTypes = new[] { 
-            PixelType.FloatABGR16, 
-            PixelType.FloatARGB32, 
-            PixelType.FloatABGR32, 
-            PixelType.FloatRGB128, 
-            PixelType.BlueUint16GreenUint16RedUint16, 
-            PixelType.BlueIntensityUint8GreenIntensityUint8RedIntensityUint8, 
-            PixelType.BlueUint8GreenUint8RedUint8 
+            PixelType.ABGR16F, 
+            PixelType.ABGR32F, 
+            PixelType.ABGR32F, 
+            PixelType.ABGR32F, 
+            PixelType.ABGR16, 
+            PixelType.RGB, 
+            PixelType.RGB 
          };
 
          bool testForNext = false;
@@ -356,7 +356,7 @@ namespace Meltavex.PACS.Graphics.DirectX9
          {
             // For a given type the search starts at that type in the list and may fall back to
             // later entries; transparent alpha tries every entry from the top.
-            if (requestedType != PixelType.TransparentAlpha)
+            if (requestedType != PixelType.Unknown)
             {
                if (candidateType == requestedType)
                {

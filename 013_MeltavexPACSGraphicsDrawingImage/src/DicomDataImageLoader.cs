@@ -1136,13 +1136,13 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
             PixelDataStream ds;
             switch (pType)
             {
-                case PixelType.Gray8:
+                case PixelType.UnsignedByte:
                     ds = new PixelDataStream(pRows, pCols, PixelDataFormat.Gray8);
                     break;
-                case PixelType.Gray16:
+                case PixelType.UnsignedShort:
                     ds = new PixelDataStream(pRows, pCols, PixelDataFormat.Gray16);
                     break;
-                case PixelType.Bgr24:
+                case PixelType.RGB:
                     ds = new PixelDataStream(pRows, pCols, PixelDataFormat.Bgr24);
                     // Bgr24 is written with pixels interleaved and converted to planar after all
                     // rows are written.
@@ -1167,7 +1167,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
             // This is by choice. We could choose to grab all of the attributes,
             // but there are A LOT of them, and we really don't need them anyway.
             ds.PixelDataInfo.Signed = false;
-            if (stream.PixelRegion.PixelType == PixelType.Bgr24)
+            if (stream.PixelRegion.PixelType == PixelType.RGB)
             {
                 ds = DicomPixelDataConverter.TransformPixelStream(ds, PixelDataFormat.BgrPlanar24);
             }

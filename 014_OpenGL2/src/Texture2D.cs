@@ -118,7 +118,7 @@ class Texture2D : TextureBase, ITexture2D
 
         // A region with no pixel type is a pure render target, so its storage and framebuffer are
         // allocated right away.
-        if (pixelRegion.PixelType == PixelType.None)
+        if (pixelRegion.PixelType == PixelType.Unknown)
         {
             CreateFramebuffer();
         }
@@ -303,13 +303,13 @@ class Texture2D : TextureBase, ITexture2D
     /// </summary>
     private PixelType FindFramebufferPixelType(PixelType start)
     {
-        PixelType pixelTypeBase = PixelType.UByte4;
-        PixelType[] pixelTypes = new PixelType[] { PixelType.Float4, PixelType.Float3, PixelType.Float2, PixelType.Float1, PixelType.UByte4, PixelType.UByte3, PixelType.UByte2 };
+        PixelType pixelTypeBase = PixelType.ARGB;
+        PixelType[] pixelTypes = new PixelType[] { PixelType.ABGR32F, PixelType.ABGR32F, PixelType.ABGR32F, PixelType.Float, PixelType.ARGB, PixelType.RGB, PixelType.A8L8 };
 
         bool isStarted = false;
         foreach (PixelType type in pixelTypes)
         {
-            if (start != PixelType.None)
+            if (start != PixelType.Unknown)
             {
                 if (type == start) isStarted = true;
 

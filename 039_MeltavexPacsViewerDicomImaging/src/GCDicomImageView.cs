@@ -216,18 +216,18 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 {
                     DisposeTexture();
                 }
-                _format = PixelType.SingleChannel32;
+                _format = PixelType.Float;
                 if (DicomImage.IsColorImage)
                 {
-                    _format = PixelType.ARGB32;
+                    _format = PixelType.ARGB;
                 }
                 else if( this.DicomImage.Model.GetIOD<ImagePixelModuleIOD>().BitsAllocated > 8 )
                 {
-                    _format = PixelType.SingleChannel32;
+                    _format = PixelType.Float;
                 }
                 else
                 {
-                    _format = PixelType.Luminous8;
+                    _format = PixelType.UnsignedByte;
                 }
                 // When bitmap manipulation is off, no textures are created, yet dataChanged is
                 // still set. PreloadDisplayData skips the fill while _displayTexture is null.
@@ -334,22 +334,22 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                         // is Luminous8, and wider data is 32-bit when PixelRepresentation is 0 and
                         // 16-bit otherwise. This must stay consistent with the texture format
                         // chosen in AllocateResources.
-                        PixelType sourceType = PixelType.SingleChannel8;
+                        PixelType sourceType = PixelType.UnsignedByte;
                         if (DicomImage.IsColorImage)
                         {
-                            sourceType = PixelType.BGRA32;
+                            sourceType = PixelType.ARGB;
                         }
                         else if (DicomImage.Model.GetIOD<ImagePixelModuleIOD>().BitsAllocated == 8)
                         {
-                            sourceType = PixelType.Luminous8;
+                            sourceType = PixelType.UnsignedByte;
                         }
                         else if (PixelRepresentation == 0)
                         {
-                            sourceType = PixelType.SingleChannel32;
+                            sourceType = PixelType.Float;
                         }
                         else
                         {
-                            sourceType = PixelType.SingleChannel16;
+                            sourceType = PixelType.UnsignedShort;
                         }
                         PixelStream sourceData = new PixelStream(stream, imageDisplayData.DataRect.Width, imageDisplayData.DataRect.Height, sourceType);
                         foreach (ITexture2D textureLevel in texture)

@@ -416,7 +416,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 // The lookup texture is 256 x 1 RGBA float.
                 const int colorization = 256;
                 Colorize = true;
-                ColorizeTexture = _renderer.GraphicsProvider.CreateSingleTexture2D(new PixelRegion(colorization, 1, PixelType.RGBA32F), 0);
+                ColorizeTexture = _renderer.GraphicsProvider.CreateSingleTexture2D(new PixelRegion(colorization, 1, PixelType.ABGR32F), 0);
 
                 var rectTextureColor = ColorizeTexture.LockForWriting();
                 var pixel = new PixelValue();
@@ -506,7 +506,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                     {
                         _magTexture.Dispose();
                     }
-                    _magTexture = _renderer.GraphicsProvider.CreateSingleTexture2D(new PixelRegion(magRect.Width, magRect.Height, PixelType.RGBA32F), 1);
+                    _magTexture = _renderer.GraphicsProvider.CreateSingleTexture2D(new PixelRegion(magRect.Width, magRect.Height, PixelType.ABGR32F), 1);
                 }
 
                 var deflatedRect = magRect;

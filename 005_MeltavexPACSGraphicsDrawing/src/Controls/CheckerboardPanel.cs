@@ -60,7 +60,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
           _textureCheckers.Dispose();
         }
 
-        PixelRegion region = new PixelRegion(Width, Height, PixelType.Uint8_Gray);
+        PixelRegion region = new PixelRegion(Width, Height, PixelType.UnsignedByte);
         TestPatterns.CheckerboardPattern checkers = new TestPatterns.CheckerboardPattern(region, PixelValue.White, PixelValue.Black, _checkSize);
         _textureCheckers = GraphicsProvider.CreateSingleTexture2D(region, 1);
         checkers.Fill(_textureCheckers.LockForWriting());

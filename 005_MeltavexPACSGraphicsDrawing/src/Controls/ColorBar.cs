@@ -190,7 +190,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 			IPixelSource textureSource = null;
 			IPixelSource volumeSource = null;
 
-			var textureRegion = new PixelRegion(Width, Height, PixelType.Unsigned8Bit);
+			var textureRegion = new PixelRegion(Width, Height, PixelType.UnsignedByte);
 			PixelRegion volumeRegion = null;
 
 			if (OrientHorizontal)
@@ -201,7 +201,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 					if (_volumeTex != null)
 						_volumeTex.Dispose();
 
-					volumeRegion = new PixelRegion(Width, 1, 1, PixelType.FloatingPoint);
+					volumeRegion = new PixelRegion(Width, 1, 1, PixelType.Float);
 					PixelRegion region = volumeRegion;
 					Vector3 p1 = new Vector3(0, 0, 0);
 					Vector3 p2 = new Vector3(Width, 0, 0);
@@ -218,7 +218,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 					if (_volumeTex != null)
 						_volumeTex.Dispose();
 
-					volumeRegion = new PixelRegion(1, Height, 1, PixelType.FloatingPoint);
+					volumeRegion = new PixelRegion(1, Height, 1, PixelType.Float);
 					PixelRegion region = volumeRegion;
 					// Vertically, RangeStart sits at the bottom (y = Height) and RangeEnd at the
 					// top.

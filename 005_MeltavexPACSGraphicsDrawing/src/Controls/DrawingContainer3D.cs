@@ -1012,13 +1012,13 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
 		
 			if(vs.BlendingTechnique == BlendingTechnique.Blend) {
 				switch(this.ViewSettings.LightingTechnique) {
-					case LightingTechnique.Basic:
+					case LightingTechnique.Sample3:
 						flags |= EffectTechnique3D.LightInside;
 						break;
-					case LightingTechnique.Simple:
+					case LightingTechnique.Sample6:
 						flags |= EffectTechnique3D.LightInsideWithGradientShading;
 						break;
-					case LightingTechnique.Full:
+					case LightingTechnique.Sample24:
 						flags |= EffectTechnique3D.LightWithGradientShading;
 						break;
 				}
@@ -1241,7 +1241,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
 					this.ViewSettings.FilteringTechnique = FilteringTechnique.Linear;
 				}
 				else if((flags & (EffectTechnique3D.Lighting)) != 0) {
-					this.ViewSettings.LightingTechnique = LightingTechnique.Basic;
+					this.ViewSettings.LightingTechnique = LightingTechnique.Sample3;
 					this.Scene.GetCurrentVolumeSettings(this.FixedView).BlendingTechnique = BlendingTechnique.Simple;
 				}
 				tooSlow = true;

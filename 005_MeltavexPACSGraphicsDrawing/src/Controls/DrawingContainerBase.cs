@@ -654,7 +654,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 
         public override Bitmap RenderToBitmap(DrawType drawTypes)
         {
-            using (var renderTexture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(Width, Height, new PixelInfo(PixelType.Pixel24bppBGRA)), 1))
+            using (var renderTexture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(Width, Height, new PixelInfo(PixelType.ARGB)), 1))
             {
                 var r = GraphicsProvider.GetRenderer(renderTexture);
 
@@ -687,7 +687,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
         /// </summary>
         public virtual byte[] RenderToByte(DrawType drawTypes)
         {
-            using (var renderTexture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(Width, Height, new PixelInfo(PixelType.Pixel24bppBGRA)), 1))
+            using (var renderTexture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(Width, Height, new PixelInfo(PixelType.ARGB)), 1))
             {
                 var r = GraphicsProvider.GetRenderer(renderTexture);
 

@@ -15,7 +15,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
         private ITexture2D _surface;
         private bool _surfaceChanged;
         private bool _hiQualitySurface;
-        private PixelType _surfaceType = PixelType.Argb8;
+        private PixelType _surfaceType = PixelType.ARGB;
         /// <summary>
         /// The 0.9 is passed as AveragingTimer's smoothing value.
         /// </summary>
@@ -260,7 +260,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 
         public virtual Bitmap RenderToBitmap(DrawType drawTypes)
         {
-            var pi = new PixelInfo(PixelType.Argb8);
+            var pi = new PixelInfo(PixelType.ARGB);
             var pr = new PixelRegion(this.Width, this.Height, pi);
             using (ITexture2D surface = GraphicsProvider.CreateSingleTexture2D(pr, 1))
             {
@@ -292,7 +292,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
         protected virtual void RenderToCachedSurface(IRenderer renderer)
         {
             // High quality caches into a half-float texture, otherwise 8 bits per channel.
-            PixelType newSurfaceType = HiQualitySurface ? PixelType.ArgbHalfFloat4 : PixelType.Argb8;
+            PixelType newSurfaceType = HiQualitySurface ? PixelType.ABGR16F : PixelType.ARGB;
             if (_surface != null)
             {
                 // A cached texture of the wrong size or pixel type is replaced; after a resize the
@@ -455,7 +455,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 
         public virtual void CaptureSingleImage(bool isSeriesCapture, bool shouldAddNewSeries, string captureDescription = "")
         {
-            var pi = new PixelInfo(PixelType.Argb8);
+            var pi = new PixelInfo(PixelType.ARGB);
             var pr = new PixelRegion(this.Width, this.Height, pi);
             using (ITexture2D surface = GraphicsProvider.CreateSingleTexture2D(pr, 1))
             {

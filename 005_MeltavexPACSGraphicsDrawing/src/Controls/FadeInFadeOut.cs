@@ -157,7 +157,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
             if (_texture == null) {
                 // The texture is built once from Image in BGRA layout, so later changes to Image
                 // are not drawn.
-                _texture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(Image.Width, Image.Height, PixelType.B8G8R8A8_Normalized_UByte), 1);                
+                _texture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(Image.Width, Image.Height, PixelType.ARGB), 1);                
                 PixelStream.FromBitmap(Image).Fill(_texture.LockForWriting());
                 _texture.UnlockAll();
 

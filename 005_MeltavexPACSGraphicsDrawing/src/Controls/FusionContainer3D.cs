@@ -51,7 +51,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
                 // One surface is reused for every layer within a frame and is recreated only when
                 // the control size changes.
                 if (_fusionSurface == null)
-                    _fusionSurface = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(Width, Height, PixelType.ARGB_32), 1);
+                    _fusionSurface = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(Width, Height, PixelType.ARGB), 1);
 
                 renderer.SetRenderTarget(_fusionSurface);
                 base.OnRenderScene(renderer);

@@ -103,7 +103,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 		private void LoadResources()
 		{
 			IPixelSource textureSource = null;
-			var textureRegion = new PixelRegion(Width, Height, PixelType.Unsigned8Bit);
+			var textureRegion = new PixelRegion(Width, Height, PixelType.UnsignedByte);
 
 			if (_orientHorizontal)
 			{

@@ -151,7 +151,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 						_volume.Dispose();
 					// The horizontal texture always has 512 texels spanning RangeStart to
 					// RangeEnd, whatever the control width.
-					PixelRegion pr = new PixelRegion(512, 1, 1, PixelType.R8);
+					PixelRegion pr = new PixelRegion(512, 1, 1, PixelType.UnsignedByte);
 					TestPatterns.GradientPattern3D gp = new TestPatterns.GradientPattern3D(pr, new Vector3(0, 0, 0), PixelValue.FromFloat(_rangeStart), new Vector3(512, 0, 0), PixelValue.FromFloat(_rangeEnd));
 					_volume = GraphicsProvider.CreateSingleTexture3D(pr, 1);
 					gp.Fill(_volume.LockForWriting());
@@ -165,7 +165,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 					if (_volume != null)
 						_volume.Dispose();
 					// The vertical texture has one texel per pixel of the current height.
-					PixelRegion pr = new PixelRegion(1, Height, 1, PixelType.R8);
+					PixelRegion pr = new PixelRegion(1, Height, 1, PixelType.UnsignedByte);
 					TestPatterns.GradientPattern3D gp = new TestPatterns.GradientPattern3D(pr, new Vector3(0, 0, 0), PixelValue.FromFloat(_rangeStart), new Vector3(0, Height, 0), PixelValue.FromFloat(_rangeEnd));
 					_volume = GraphicsProvider.CreateSingleTexture3D(pr, 1);
 					gp.Fill(_volume.LockForWriting());

@@ -490,7 +490,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
                 newGuid = pInfo.PresentationId;
             }
 
-            var newPixelInfo = new PixelInfo(PixelType.RGBA8)
+            var newPixelInfo = new PixelInfo(PixelType.ARGB)
             {
                 PresentationId = newGuid,
                 TriggerTime = pInfo.TriggerTime,

@@ -322,7 +322,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
             fs.Write(regMap, 0, regMap.Length);
           }
         }
-        var gridPixels = new PixelStream(new MemoryStream(regMap), res, res, PixelType.UInt16);
+        var gridPixels = new PixelStream(new MemoryStream(regMap), res, res, PixelType.UnsignedShort);
         var gridImage = new PixelDistributer();
         gridImage.PixelRegion = gridPixels.PixelRegion;
         _textureRegistrationMaps.Add(new Image2DGrid(gridImage, Guid.NewGuid().ToString()));
@@ -362,7 +362,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
     /// into the on-screen view.
     /// </summary>
     protected float DoTest(Vector4 v, int image, int subtracted) {
-      using (var tex = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(512, 512, PixelType.Scv), 0)) {
+      using (var tex = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(512, 512, PixelType.Float), 0)) {
         var current = _current;
         _current = image;
         var subtractedOld = _subtracted;
@@ -375,7 +375,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
         OnRenderScene(renderer);
         renderer.EndScene();
         var ps = tex.LockForReading(2);
-        var hg = new Histogram(PixelType.Scv, Guid.Empty.ToString());
+        var hg = new Histogram(PixelType.Float, Guid.Empty.ToString());
         ps.Fill(hg);
         tex.UnlockAll();
         renderer.RestoreRenderTarget();

@@ -43,7 +43,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
         {
             // Cube side is 2^levels, e.g. 6 levels gives 64.
             int size = 1 << levels;
-            PixelRegion region = new PixelRegion(size, size, size, PixelType.UShort);
+            PixelRegion region = new PixelRegion(size, size, size, PixelType.UnsignedShort);
             IPixelSource ps = TestPatternFactory.GetLodTest3DSources(levels);
             PatternLoader pat = new PatternLoader();
             pat._stacks.Add(new PatternStack(region, ps));
@@ -57,7 +57,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
             // The ushort cast wraps when this passes 65535.
             var highVal = (ushort)(offset + 3 * size);
             // Create drawing region
-            PixelRegion region = new PixelRegion(size, size, size, PixelType.UShort);
+            PixelRegion region = new PixelRegion(size, size, size, PixelType.UnsignedShort);
             IPixelSource ps = new GradientPattern3D(region, Vector3.Zero, PixelValue.FromUShort(lowVal),
                 new Vector3(size, size, size), PixelValue.FromUShort(highVal));
 
@@ -70,7 +70,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
         {
             var lowVal = (ushort)offset;
             // Create drawing region
-            PixelRegion region = new PixelRegion(sizex, sizey, sizez, PixelType.UShort);
+            PixelRegion region = new PixelRegion(sizex, sizey, sizez, PixelType.UnsignedShort);
             // The top value is raised by the diagonal length of the box, truncated, so the slope
             // is about one unit per voxel along the diagonal.
             ushort val = (ushort)(new Vector3(sizex, sizey, sizez).Length);
@@ -87,7 +87,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
             var lowVal = (ushort)offset;
             var highVal = (ushort)(offset + 3 * size);
             // Create drawing region
-            PixelRegion region = new PixelRegion(size, size, size/3, PixelType.UShort);
+            PixelRegion region = new PixelRegion(size, size, size/3, PixelType.UnsignedShort);
 			PixelOrientation orientation = new PixelOrientation();
 			orientation.SliceSpacing = 3;
 			IPixelSource ps = new GradientPattern3D(region, Vector3.Zero, PixelValue.FromUShort(lowVal),
@@ -106,7 +106,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
         public static PatternLoader Uniform(PixelValue color, int size)
         {
             // Create drawing region
-            PixelRegion region = new PixelRegion(size, size, size, PixelType.UShort);
+            PixelRegion region = new PixelRegion(size, size, size, PixelType.UnsignedShort);
             IPixelSource ps = new UniformPattern(region, color);
 
             var patLoader = new PatternLoader();
@@ -124,7 +124,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
         public static PatternLoader Sphere(int diameter, float power)
         {
             // Create drawing region
-            PixelRegion region = new PixelRegion(diameter, diameter, diameter, PixelType.UShort);
+            PixelRegion region = new PixelRegion(diameter, diameter, diameter, PixelType.UnsignedShort);
             IPixelSource ps = new SpherePattern3D(region, power);
 
             var patLoader = new PatternLoader();

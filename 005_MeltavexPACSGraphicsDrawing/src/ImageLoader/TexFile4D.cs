@@ -352,7 +352,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
             using (var bw = new BinaryWriter(fs))
             {
 
-                WriteHeader(fs, xdim, ydim, zdim, tdim, transform, PixelType.UInt16, System.Guid.NewGuid().ToString());
+                WriteHeader(fs, xdim, ydim, zdim, tdim, transform, PixelType.UnsignedShort, System.Guid.NewGuid().ToString());
 
                 // Values are written one by one through BinaryWriter, in little-endian order,
                 // after the header written straight to the stream.

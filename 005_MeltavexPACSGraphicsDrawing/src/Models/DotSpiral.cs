@@ -46,9 +46,9 @@ namespace Meltavex.PACS.Graphics.Drawing.Models
             {
                 // The texture is built once on first draw and kept until Dispose, so the provider
                 // must be set before the first draw.
-                _circle = _graphicsProvider.CreateSingleTexture2D(new PixelRegion(256, 256, PixelType.Argb8),
+                _circle = _graphicsProvider.CreateSingleTexture2D(new PixelRegion(256, 256, PixelType.ARGB),
                                                                   GraphicsFlags.None);
-                new CirclePattern(new PixelRegion(256,256,PixelType.Argb8)).Fill(_circle.LockForWriting());
+                new CirclePattern(new PixelRegion(256,256,PixelType.ARGB)).Fill(_circle.LockForWriting());
                 _circle.UnlockAll();
             }
 

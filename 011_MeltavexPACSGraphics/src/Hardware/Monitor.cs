@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Meltavex.PACS.Graphics.Win32;
+using Meltavex.PACS.Graphics.Drawing.Settings;
 using Registry = Microsoft.Win32.Registry;
 using RegistryKey = Microsoft.Win32.RegistryKey;
 using Screen = System.Windows.Forms.Screen;

@@ -153,15 +153,15 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 			// default of 0.
 			if (_container.GetVolumeSettings(_container.Scene.CurrentSeriesID).BlendingTechnique == BlendingTechnique.DVR)
 			{
-				if (_container.ViewSettings.LightingTechnique == LightingTechnique.TissueLight)
+				if (_container.ViewSettings.LightingTechnique == LightingTechnique.Sample3)
 				{
 					Lighting = 1;
 				}
-				else if (_container.ViewSettings.LightingTechnique == LightingTechnique.HighlightBrush)
+				else if (_container.ViewSettings.LightingTechnique == LightingTechnique.Sample6)
 				{
 					Lighting = 2;
 				}
-				else if (_container.ViewSettings.LightingTechnique == LightingTechnique.FullBrush)
+				else if (_container.ViewSettings.LightingTechnique == LightingTechnique.Sample24)
 				{
 					Lighting = 3;
 				}
@@ -837,19 +837,19 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 						case 1:
 							{
 								settings.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.DVR;
-								_container.ViewSettings.LightingTechnique = LightingTechnique.TissueLight;
+								_container.ViewSettings.LightingTechnique = LightingTechnique.Sample3;
 							}
 							break;
 						case 2:
 							{
 								settings.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.DVR;
-								_container.ViewSettings.LightingTechnique = LightingTechnique.HighlightBrush;
+								_container.ViewSettings.LightingTechnique = LightingTechnique.Sample6;
 							}
 							break;
 						case 3:
 							{
 								settings.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.DVR;
-								_container.ViewSettings.LightingTechnique = LightingTechnique.FullBrush;
+								_container.ViewSettings.LightingTechnique = LightingTechnique.Sample24;
 							}
 							break;
 					}

@@ -141,28 +141,28 @@ internal abstract class TextureBase
     {
         switch (format)
         {
-            case PixelType.Grey8:
+            case PixelType.UnsignedByte:
                 return new PixelFormatInfo(
                     TextureFormat.GL_LUMINANCE,
                     TextureType.GL_UNSIGNED_BYTE,
                     TextureInternalFormat.GL_LUMINANCE8
                     );
 
-            case PixelType.Grey16:
+            case PixelType.UnsignedShort:
                 return new PixelFormatInfo(
                     TextureFormat.GL_LUMINANCE,
                     TextureType.GL_UNSIGNED_SHORT,
                     TextureInternalFormat.GL_LUMINANCE16
                     );
 
-            case PixelType.Grey32i:
+            case PixelType.Float:
                 return new PixelFormatInfo(
                     TextureFormat.GL_LUMINANCE,
                     TextureType.GL_SHORT,
                     TextureInternalFormat.GL_LUMINANCE16
                     );
 
-            case PixelType.RGB8:
+            case PixelType.RGB:
                 return new PixelFormatInfo(
                     TextureFormat.GL_RGB,
                     TextureType.GL_UNSIGNED_BYTE,
@@ -170,7 +170,7 @@ internal abstract class TextureBase
                     );
 
             // RGBA8 data is given in BGRA order, so memory is read as blue, green, red, alpha.
-            case PixelType.RGBA8:
+            case PixelType.ARGB:
                 return new PixelFormatInfo(
                     TextureFormat.GL_BGRA,
                     TextureType.GL_UNSIGNED_BYTE,
@@ -179,35 +179,35 @@ internal abstract class TextureBase
 
             // Four components are packed into one 32-bit word, so Util.PixelSize must give 4 bytes
             // for this type.
-            case PixelType.RGBA10:
+            case PixelType.ABGR10:
                 return new PixelFormatInfo(
                     TextureFormat.GL_RGBA,
                     TextureType.GL_UNSIGNED_INT_2_10_10_10_REV,
                     TextureInternalFormat.GL_RGB10_A2
                     );
 
-            case PixelType.RGBA16:
+            case PixelType.ABGR16:
                 return new PixelFormatInfo(
                     TextureFormat.GL_RGBA,
                     TextureType.GL_UNSIGNED_SHORT,
                     TextureInternalFormat.GL_RGB16
                     );
 
-            case PixelType.RGBA16f:
+            case PixelType.ABGR16F:
                 return new PixelFormatInfo(
                     TextureFormat.GL_RGBA,
                     TextureType.GL_HALF_FLOAT,
                     TextureInternalFormat.GL_RGBA16F_ARB
                     );
 
-            case PixelType.RGBA32f:
+            case PixelType.ABGR32F:
                 return new PixelFormatInfo(
                     TextureFormat.GL_RGBA,
                     TextureType.GL_FLOAT,
                     TextureInternalFormat.GL_RGBA32F_ARB
                     );
 
-            case PixelType.GreyAlpha8:
+            case PixelType.A8L8:
                 return new PixelFormatInfo(
                     TextureFormat.GL_LUMINANCE_ALPHA,
                     TextureType.GL_UNSIGNED_BYTE,

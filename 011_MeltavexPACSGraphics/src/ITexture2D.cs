@@ -1,0 +1,4 @@
+namespace Meltavex.PACS.Graphics {
+	public interface ITexture2D : ITexture {
+	}
+}

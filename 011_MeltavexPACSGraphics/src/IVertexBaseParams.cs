@@ -1,0 +1,5 @@
+namespace Meltavex.PACS.Graphics {
+	public interface IVertexBaseParams {
+		void PrepareForDrawing(IGraphicsProvider graphics);
+	}
+}

@@ -1,0 +1,13 @@
+namespace Meltavex.PACS.Graphics
+{
+    /// <summary>
+    /// What range of a <see cref="Line"/> holds points.
+    /// </summary>
+    public enum LineType
+    {
+        Empty,
+        Line,
+        Ray,
+        Segment,
+    }
+}
