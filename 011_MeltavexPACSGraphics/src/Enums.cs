@@ -128,6 +128,12 @@ namespace Meltavex.PACS.Graphics {
 		ARGBDecode = (int)EffectFlag.ARGBDecode,
 		CameraLighting = (int)EffectFlag.CameraLighting,
 
+		/// <summary>
+		/// Blend takes the bit EffectFlag leaves free (32); no technique sets it, so it only
+		/// widens a mask it is ORed into.
+		/// </summary>
+		Blend = 32,
+
 		PanoramaView = (int)EffectFlag.PanoramaView,
 		SphericalCoord = (int)EffectFlag.SphericalCoord,
 		BSplineFilter = (int)EffectFlag.BSplineFilter,

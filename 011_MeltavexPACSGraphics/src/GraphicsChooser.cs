@@ -297,11 +297,11 @@ namespace Meltavex.PACS.Graphics
                 if (gp != null)
                 {
                     var fillRateTest = new Benchmark.Test2DFillrate();
-                    fillRateTest.Setup(gp, IntPtr.Zero, new Benchmark.BenchmarkProgressTracker());
+                    fillRateTest.Initialize(gp, IntPtr.Zero, new Benchmark.BenchmarkProgressTracker());
                     fillRateTest.Run(summary, somestage);
 
                     var precisionTest = new Benchmark.TestPrecision();
-                    precisionTest.Setup(gp, IntPtr.Zero, new Benchmark.BenchmarkProgressTracker());
+                    precisionTest.Initialize(gp, IntPtr.Zero, new Benchmark.BenchmarkProgressTracker());
                     precisionTest.Run(summary, somestage);
                 }
 

@@ -95,7 +95,7 @@ namespace Meltavex.PACS.Graphics
 			
 			var tracker = new BenchmarkProgressTracker();
 			tracker.ProgressChanged += tracker_ProgressChanged;
-			stage.Create(gfxProvider, IntPtr.Zero, tracker);
+			stage.Initialize(gfxProvider, IntPtr.Zero, tracker);
 			
 			sw.Start();
 			stage.Run(null, run);

@@ -109,7 +109,7 @@ namespace Meltavex.PACS.Graphics.Benchmark
                                             run.RendererName = renderer.Name;
                                             if (stage is TestBase)
                                             {
-                                                (stage as TestBase).InitializeForRenderer(graphicsProvider, handle, _progressTracker);
+                                                (stage as TestBase).Initialize(graphicsProvider, handle, _progressTracker);
                                             }
 
                                             stage.Run(summary, run);

@@ -41,7 +41,7 @@ namespace Meltavex.PACS.Graphics.Benchmark
         /// <summary>
         /// this() is needed before auto-property setters can be used in a struct constructor.
         /// </summary>
-        public RawDataPoint(EffectTechnique3D flags, int x, int y, int z, float fillRate, string errors)
+        public RawDataPoint(EffectTechnique3D flags, int x, int y, int z, float fillRate, string errors = null)
             : this()
         {
             this.Flags = flags;
@@ -81,7 +81,7 @@ namespace Meltavex.PACS.Graphics.Benchmark
             }
         }
 
-        public RawDataPoint2D(EffectTechnique2D flags, int x, int y, float fillRate, string errors)
+        public RawDataPoint2D(EffectTechnique2D flags, int x, int y, float fillRate, string errors = null)
             : this()
         {
             this.Flags = flags;

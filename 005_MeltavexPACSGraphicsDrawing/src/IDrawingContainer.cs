@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Meltavex.PACS.Graphics.Drawing
 {
-	public interface IDrawingContainer2D : IDrawingContainer0
+	public interface IDrawingContainer : IDrawingContainer0
 	{
 		/// <summary>
 		/// Returns a list because one layer frame can be made of several grids.
