@@ -93,7 +93,7 @@ namespace Meltavex.PACS.Graphics
             float lengthSquared = direction.LengthSquared;
             if (lengthSquared < 1e-12f)
                 return Empty;
-            Vector3 point = Vector3.Cross(b.Normal * a.D - a.Normal * b.D, direction) / lengthSquared;
+            Vector3 point = Vector3.Cross(a.Normal * b.D - b.Normal * a.D, direction) / lengthSquared;
             return NewLine(point, direction);
         }
 
