@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Meltavex.PACS.Graphics.Core;
+using Meltavex.PACS.Graphics;
 
 namespace Meltavex.PACS.Graphics.Drawing
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using Meltavex.PACS.Graphics.Core;
+using Meltavex.PACS.Graphics;
 using WFMouseButtons = System.Windows.Forms.MouseButtons;
 using WFCursors = System.Windows.Forms.Cursors;
 using WFCursor = System.Windows.Forms.Cursor;

@@ -1,6 +1,6 @@
 namespace Meltavex.PACS.Graphics.Drawing
 {
-    using Meltavex.PACS.Graphics.Core;
+    using Meltavex.PACS.Graphics;
     using Meltavex.PACS.Graphics.Drawing.Controls;
     // =========================================================================
     //  F A C T O R Y

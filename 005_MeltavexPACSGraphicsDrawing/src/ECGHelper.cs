@@ -1,4 +1,4 @@
-using Meltavex.PACS.Graphics.Core;
+using Meltavex.PACS.Graphics;
 
 namespace Meltavex.PACS.Graphics.Drawing
 {

@@ -1,6 +1,6 @@
 namespace Meltavex.PACS.Graphics.Drawing
 {
-    using Meltavex.PACS.Graphics.Core;
+    using Meltavex.PACS.Graphics;
     using System;
     using System.Collections.Generic;
     using System.Linq;

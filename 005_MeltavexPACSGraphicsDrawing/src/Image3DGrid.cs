@@ -3,7 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Meltavex.PACS.Graphics.Core;
+using Meltavex.PACS.Graphics;
 
 #endregion
 

@@ -7,7 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Meltavex.PACS.Diagnostics;
 using Meltavex.PACS.Graphics.Animation3D;
-using Meltavex.PACS.Graphics.Core;
+using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Caching;
 using Meltavex.PACS.Graphics.Message;
 using Meltavex.PACS.Utilities;

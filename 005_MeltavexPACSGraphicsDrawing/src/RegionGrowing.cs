@@ -6,7 +6,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
 
-using Meltavex.PACS.Graphics.Core;
+using Meltavex.PACS.Graphics;
 
 using SharpDX;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 
-using Meltavex.PACS.Graphics.Core;
+using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Controls;
 
 using SharpDX;

@@ -16,7 +16,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
     /// to world points and back, and routes mouse input to the annotation under the cursor. Derived
     /// classes supply frame, layer, view settings and pixel-size data.
     /// </summary>
-    public abstract class DrawingContainerBase : DrawingControl, IDrawingContainer, IDrawingContainer0
+    public abstract class DrawingContainerBase : DrawingControl, IDrawingContainer
     {
         private enum DragState
         {
@@ -1366,9 +1366,9 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 
         /// <summary>
         /// Explicit interface member that exposes the control collection through
-        /// IDrawingContainer0.
+        /// IDrawingContainer.
         /// </summary>
-        Control.ControlCollection IDrawingContainer0.Controls
+        Control.ControlCollection IDrawingContainer.Controls
         {
             get { return Controls; }
         }

@@ -4,8 +4,8 @@ using System.Windows.Forms;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using Meltavex.PACS.Graphics.Drawing.Utilities;
-using Meltavex.PACS.Graphics.Core.Utilities;
-using Meltavex.PACS.Graphics.Core.Extensions;
+using Meltavex.PACS.Graphics;
+using Meltavex.PACS.Graphics;
 using System.ComponentModel;
 using FWAlgLib;
 

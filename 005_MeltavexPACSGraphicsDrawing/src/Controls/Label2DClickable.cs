@@ -1,11 +1,11 @@
 using System;
 using System.Windows.Forms;
 using Meltavex.PACS.Graphics.Drawing.DialogProviders;
-using CalbeTro.Graphics.Core.FusionInterfaces;
-using CalbeTro.Graphics.Core.Resources.DataContracts.UserPreferences;
-using CalbeTro.Graphics.Drawing;
-using CalbeTro.Graphics.Drawing.Controllers.DrawingTools;
-using CalbeTro.Graphics.Drawing.Controllers;
+using Meltavex.PACS.Graphics;
+using Meltavex.PACS.Graphics;
+using Meltavex.PACS.Graphics.Drawing;
+using Meltavex.PACS.Graphics.Drawing;
+using Meltavex.PACS.Graphics.Drawing;
 
 
 namespace Meltavex.PACS.Graphics.Drawing.Controls

@@ -1,4 +1,4 @@
-using Meltavex.PACS.Graphics.Core;
+using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing;
 using System;
 using System.Collections.Generic;

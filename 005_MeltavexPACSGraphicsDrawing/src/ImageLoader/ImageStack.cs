@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
 using Meltavex.PACS.Graphics.Drawing.Diagnostics;
-using Meltavex.PACS.Graphics.Core.Proxy;
+using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Controls;
-using Meltavex.PACS.Graphics.Core.Extensions;
+using Meltavex.PACS.Graphics;
 
 namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
 {

@@ -3,7 +3,7 @@ using Meltavex.PACS.Graphics.Drawing.Properties;
 using System.Collections.Generic;
 namespace Meltavex.PACS.Graphics.Drawing.RegionGrowing
 {
-  using Meltavex.PACS.Graphics.Core;
+  using Meltavex.PACS.Graphics;
   using System;
   using System.ComponentModel;
   using System.Windows;

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Media;
-using Meltavex.PACS.Graphics.Core.General;
+using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure;
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure.Interfaces;
 using Meltavex.PACS.Graphics.Drawing.Modules.Atlas;

@@ -4,9 +4,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
 
-using Meltavex.PACS.Graphics.Core;
-using Meltavex.PACS.Graphics.Core.Drawing.Images;
-using Meltavex.PACS.Graphics.Core.Drawing.Images.Renderers;
+using Meltavex.PACS.Graphics;
+using Meltavex.PACS.Graphics;
+using Meltavex.PACS.Graphics;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Atlas
 {

@@ -117,7 +117,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.FMRI
             // it.
             win.Owner = this;
             win.DataContext = vm;
-            ((IDrawingContainer0)FmriHelper.DefaultInstance.Container).TrackDialog(win, DialogPositioning.None);
+            ((IDrawingContainer)FmriHelper.DefaultInstance.Container).TrackDialog(win, DialogPositioning.None);
             win.Show();
         }
 

@@ -1,4 +1,4 @@
-using Meltavex.PACS.Graphics.Core.LowLevelData.BitStreams;
+using Meltavex.PACS.Graphics;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Highlighting {
 	/// <summary>

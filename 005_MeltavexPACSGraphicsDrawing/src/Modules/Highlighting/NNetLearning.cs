@@ -1,7 +1,7 @@
 using System.IO.Compression;
 using System.Collections.Generic;
 using Microsoft.Win32;
-using Meltavex.PACS.Graphics.Core;
+using Meltavex.PACS.Graphics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

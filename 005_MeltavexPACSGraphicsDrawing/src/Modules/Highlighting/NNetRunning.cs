@@ -1,6 +1,6 @@
 using System.IO.Compression;
 using Microsoft.Win32;
-using Meltavex.PACS.Graphics.Core;
+using Meltavex.PACS.Graphics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

@@ -4,7 +4,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
-using CalbeTro.Undo;
+using Meltavex.PACS.Graphics;
 using System.Collections.Generic;
 using Meltavex.PACS.Graphics.Drawing.Properties;
 using System.Windows.Threading;

@@ -1,9 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using CalbeTro.Undo;
+using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Properties;
 using Meltavex.PACS.Graphics.Drawing.ImageLoader;
-using CalbeTro.Graphics.Core;
+using Meltavex.PACS.Graphics;
 
 namespace Meltavex.PACS.Graphics.Drawing.RegionGrowing.Views
 {

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using System.Windows.Media;
-using CalbeTro.Undo;
+using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Properties;
 using Meltavex.PACS.Graphics.Drawing.ImageLoader;
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Meltavex.PACS.Graphics.Core;
+using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Infrastructure.Images;
 using Meltavex.PACS.Graphics.Drawing.Infrastructure.Registration;
 using Meltavex.PACS.Graphics.Drawing.Models.Fusion;

@@ -9,7 +9,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
     using Meltavex.Applications.PacsViewer.Dialogs;
     using Meltavex.Instrumentation;
     using Meltavex.Pacs.Documents;
-    using Meltavex.PACS.Graphics.Core;
+    using Meltavex.PACS.Graphics;
     using Meltavex.PACS.Graphics.Drawing;
     using Meltavex.PACS.Graphics.Drawing.ImageLoader;
     using Meltavex.Pacs.WPFImageBoxViews;
