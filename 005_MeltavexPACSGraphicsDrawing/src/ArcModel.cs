@@ -183,7 +183,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     plist.Add(r * vec + new Vector3(c, 0));
                 }
                 var color = IsAnnotationSelected ? PixelValue.Yellow : PixelValue.Green;
-                e.Renderer.DrawSimple(DrawingType.Line, plist, color, ToWorldTransform);
+                e.Renderer.DrawSimple(DrawingType.LineStrip, plist, color, ToWorldTransform);
             }
         }
         #endregion

@@ -92,7 +92,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             {
                 var parms = e.Renderer.NewSimpleParams();
                 parms.Color = Color;
-                parms.SetVertices3D(_arrowVectors, DrawingType.Lines);
+                parms.SetVertices3D(_arrowVectors, DrawingType.LineList);
                 if (e.Container.FixedView == FixedView.Panorama)
                 {
                     float angle = (float)Math.Atan2(_tailScreenOffset.Y, _tailScreenOffset.X);

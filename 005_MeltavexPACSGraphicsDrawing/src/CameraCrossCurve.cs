@@ -155,7 +155,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 				{
 					metric = SplineCurve.VesselPerimeter.FindMetricAtLocation(loc);
 
-					e.Renderer.DrawSimple(DrawingType.LineLoop, metric.Perimeter, PixelValue.Blue);
+					e.Renderer.DrawSimple(DrawingType.LineStrip, metric.Perimeter, PixelValue.Blue);
 					return;
 				}
 

@@ -160,7 +160,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             // longitudes while their number comes from latitudes.
             double azdelta = 2 * Math.PI / longatudes;
 
-            IVertexList3D vertices = GraphicsProvider.CreateVertexList3D(DrawingType.Triangles);
+            IVertexList3D vertices = GraphicsProvider.CreateVertexList3D(DrawingType.TriangleList);
             float radius = ViewSettings.Far;
 
             while (radius > ViewSettings.Near)
@@ -206,7 +206,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             int longatudes = ViewSettings.EndoscopicLongatudes;
             int latitudes = ViewSettings.EndoscopicLatitudes;
 
-            IVertexList3D vertices = GraphicsProvider.CreateVertexList3D(DrawingType.Triangles);
+            IVertexList3D vertices = GraphicsProvider.CreateVertexList3D(DrawingType.TriangleList);
             
             // Unit-sphere grid with one extra row and column so the seam and pole quads can index
             // i+1 and j+1.

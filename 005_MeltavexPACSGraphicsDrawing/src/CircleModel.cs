@@ -82,7 +82,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     Vector3 norm = new Vector3((float)Math.Cos(pi), (float)Math.Sin(pi), 0);
                     points.Add(Radius * norm + new Vector3(Center, 0));
                 }
-                e.Renderer.DrawSimple(DrawingType.LineLoop, points, IsAnnotationSelected ? PixelValue.Yellow : Color, ToWorldTransform);
+                e.Renderer.DrawSimple(DrawingType.LineStrip, points, IsAnnotationSelected ? PixelValue.Yellow : Color, ToWorldTransform);
             }
         }
 

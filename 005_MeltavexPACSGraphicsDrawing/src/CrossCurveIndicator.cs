@@ -214,7 +214,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                         * Matrix.Scaling(1, 1, 0);
                 PixelValue color = _compare ? PixelValue.Red : PixelValue.Blue;
                 
-                e.Renderer.DrawSimple(DrawingType.LinePath, metric.Perimeter, color, transform);
+                e.Renderer.DrawSimple(DrawingType.LineStrip, metric.Perimeter, color, transform);
             }
             else
             {

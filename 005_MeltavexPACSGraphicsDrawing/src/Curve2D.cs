@@ -394,13 +394,13 @@ namespace Meltavex.PACS.Graphics.Drawing
             }
             var width = 2f;
 
-            var strip = ThickLine.CreateThickLine(points.Select(p => new Vector3(p.X, p.Y, 0f)).ToArray(), width, DrawingType.Line, ThickLineCaps.None, ThickLineCaps.None, Vector3.UnitZ);
+            var strip = ThickLine.CreateThickLine(points.Select(p => new Vector3(p.X, p.Y, 0f)).ToArray(), width, DrawingType.LineStrip, ThickLineCaps.None, ThickLineCaps.None, Vector3.UnitZ);
             var solidTris = e.Renderer.NewSimpleParams();
             solidTris.Renderer.WorldTransform = Matrix.Identity;
             solidTris.Renderer.ProjectionTransform = Matrix.Identity;
             solidTris.Renderer.ViewTransform = Matrix.OrthoOffCenterLH(0, this.Width, Height, 0f, 0, 100);
             solidTris.Color = PixelValue.FromArgb(pen.Color.ToArgb());
-            ((IVertex3DParams)solidTris).SetVertices3D(strip.Triangles, DrawingType.Triangles);
+            ((IVertex3DParams)solidTris).SetVertices3D(strip.Triangles, DrawingType.TriangleList);
             e.Renderer.Draw(solidTris);
         }
         /// <summary>

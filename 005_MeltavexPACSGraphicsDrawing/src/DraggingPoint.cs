@@ -76,7 +76,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 
             if(_points.Count > 1)
             {
-                e.Renderer.DrawSimple(DrawingType.Surface, _points, Color, ToWorldTransform);
+                e.Renderer.DrawSimple(DrawingType.LineStrip, _points, Color, ToWorldTransform);
             }
 
             if(SnapTo.HasValue)

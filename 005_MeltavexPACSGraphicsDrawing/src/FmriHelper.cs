@@ -2499,7 +2499,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 			if (containers != null) {
 				foreach (Meltavex.PACS.Graphics.Drawing.Controls.DrawingContainer3D dc in containers) {
 					if (dc.ActiveLayer == this.Container.ActiveLayer)
-						dc.ViewSettings.FilteringTechnique = FilteringTechnique.Trilinear;
+						dc.ViewSettings.FilteringTechnique = FilteringTechnique.Linear;
 				}	
 			}			
 		}

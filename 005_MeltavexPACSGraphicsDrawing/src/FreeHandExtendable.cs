@@ -108,7 +108,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             if(_dragPts != null && _dragPts.Count > 0)
             {
                 // Path points
-                e.Renderer.DrawSimple(DrawingType.Surface, _dragPts, Color, ToWorldTransform);
+                e.Renderer.DrawSimple(DrawingType.LineStrip, _dragPts, Color, ToWorldTransform);
             }
         }
 

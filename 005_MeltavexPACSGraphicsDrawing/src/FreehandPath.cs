@@ -57,7 +57,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 else
                 {
                     // draw points only
-                    e.Renderer.DrawSimple(DrawingType.PointList, _drawnPoints, Color, ToWorldTransform);
+                    e.Renderer.DrawSimple(DrawingType.Dots, _drawnPoints, Color, ToWorldTransform);
                 }
             }
         }

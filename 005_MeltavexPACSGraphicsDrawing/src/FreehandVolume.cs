@@ -271,7 +271,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     return;
                 }
             }
-            e.Renderer.DrawSimple(DrawingType.Mesh, _interpolatedVertices3D, Color, sortedFreehands[0].ToWorldTransform);
+            e.Renderer.DrawSimple(DrawingType.TriangleList, _interpolatedVertices3D, Color, sortedFreehands[0].ToWorldTransform);
         }
 
         private void DrawInMPR(ImageDrawingArgs e)

@@ -263,7 +263,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 Vector2 tempPoint = new Vector2((float)Math.Cos(radian) * Aaxis, (float)Math.Sin(radian) * Baxis) + Center;
                 points.Add((Vector3)tempPoint);
             }
-            e.Renderer.DrawSimple(DrawingType.Line, points, IsAnnotationSelected ? PixelValue.Yellow : PixelValue.Green, ToWorldTransform);
+            e.Renderer.DrawSimple(DrawingType.LineStrip, points, IsAnnotationSelected ? PixelValue.Yellow : PixelValue.Green, ToWorldTransform);
         }
 
         public override bool DoesIntersectInPlane(Vector2 modelPoint, IDrawingContainer container)

@@ -158,7 +158,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             }
 
             _verticesLevel = level;
-            _vertices = _gfx.CreateVertexList6D(DrawingType.Quad);
+            _vertices = _gfx.CreateVertexList6D(DrawingType.TriangleStrip);
             var e = _settings.ignoreEdge;
             var ll = e;
             var ur = 1 - e;
@@ -237,7 +237,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 t2.Image.Texture = _surface;
                 t2.Image.TextureTransform = Matrix.Identity;
                 t2.Vertices3D = _gfx.UnitRectangle;
-                t2.Image.MagFilter = FilteringTechnique.LINEAR;
+                t2.Image.MagFilter = FilteringTechnique.Linear;
                 r.Draw(t2);
                 r.EndScene();
                 _gfx.Present(_splash.Handle);

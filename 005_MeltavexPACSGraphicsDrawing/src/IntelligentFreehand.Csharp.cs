@@ -60,7 +60,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 if (SplineIsValid)
                     base.Draw(e);
                 else
-                    e.Renderer.DrawSimple(DrawingType.LineSegments, DrawnPoints, Color, ToWorldTransform);
+                    e.Renderer.DrawSimple(DrawingType.LineList, DrawnPoints, Color, ToWorldTransform);
             }
 
             // The seed marker is drawn only in MPR containers and only while the outline is still

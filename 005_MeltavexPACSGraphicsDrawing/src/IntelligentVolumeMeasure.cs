@@ -230,7 +230,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     return;
                 }
             }
-            e.Renderer.DrawSimple(DrawingType.Lines, this._interpolatedVertices3D, this.Color, freehands[0].ToWorldTransform);
+            e.Renderer.DrawSimple(DrawingType.LineList, this._interpolatedVertices3D, this.Color, freehands[0].ToWorldTransform);
         }
         
         // 2D interpolation
@@ -302,7 +302,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     Vector2 eachMorph = prev + (1 - percentDifference) * src2D[i] + percentDifference * dst2D[i];
                     morphedCachedPoints.Add(eachMorph);
                     // Each point after the first is added twice so the list forms segment pairs
-                    // for DrawingType.Lines; GetEnclosedRegion also reads the list in pairs, k and
+                    // for DrawingType.LineList; GetEnclosedRegion also reads the list in pairs, k and
                     // k+1.
                     if (morphedCachedPoints.Count > 1)
                         morphedCachedPoints.Add(morphedCachedPoints[morphedCachedPoints.Count - 1]);

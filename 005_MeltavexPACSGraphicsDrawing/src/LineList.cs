@@ -123,7 +123,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     lines.Add(l.Point2);
                 }
             }
-            e.Renderer.DrawSimple(DrawingType.Lines, lines, Color, this.ToWorldTransform);
+            e.Renderer.DrawSimple(DrawingType.LineList, lines, Color, this.ToWorldTransform);
         }
         #endregion
     }

@@ -127,7 +127,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                         ModelToScreenPoint(e.Container, _startPt.Value),
                         ModelToScreenPoint(e.Container, _endPt.Value)
                     };
-                    ((IVertex3DParams)p).SetVertices3D(coords, DrawingType.Lines);
+                    ((IVertex3DParams)p).SetVertices3D(coords, DrawingType.LineList);
                     e.Renderer.Draw(p);
                 }
                 else
@@ -137,7 +137,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                         StartPoint,
                         EndPoint
                     };
-                    e.Renderer.DrawSimple(DrawingType.Lines, coords, Color, ToWorldTransform);
+                    e.Renderer.DrawSimple(DrawingType.LineList, coords, Color, ToWorldTransform);
                 }
                 // Runs on every draw of a valid line, so the label is created, refreshed or
                 // removed lazily as DisplayLength changes.

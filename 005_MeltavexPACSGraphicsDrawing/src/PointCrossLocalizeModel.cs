@@ -48,7 +48,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 // Identity view plus the viewport's from-window projection maps the window-space
                 // vertices straight to the screen.
                 param.Renderer.ProjectionTransform = e.Container.Viewport.FromWindowTransform;
-                (param as IVertex3DParams).SetVertices3D(_vertices, DrawingType.Lines);
+                (param as IVertex3DParams).SetVertices3D(_vertices, DrawingType.LineList);
                 e.Renderer.Draw(param);
             }
         }

@@ -235,7 +235,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     ptList.Add(new Vector3(_mouseLocation, 0));
                 }
 
-                e.Renderer.DrawSimple(DrawingType.Line, ptList, IsAnnotationSelected ? PixelValue.Yellow : PixelValue.Green, ToWorldTransform);
+                e.Renderer.DrawSimple(DrawingType.LineStrip, ptList, IsAnnotationSelected ? PixelValue.Yellow : PixelValue.Green, ToWorldTransform);
 
             }
             else
@@ -258,7 +258,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 
                 PixelValue color = IsAnnotationSelected ? PixelValue.Yellow : PixelValue.Green;
                 var convertedList = movingPixels.Select(v => new Vector3(v, 0));
-                e.Renderer.DrawSimple(DrawingType.Line, convertedList, color, this.ToWorldTransform);
+                e.Renderer.DrawSimple(DrawingType.LineStrip, convertedList, color, this.ToWorldTransform);
                 if (!ModelFinished)
                 {
                     ptList.RemoveAt(ptList.Count - 1);

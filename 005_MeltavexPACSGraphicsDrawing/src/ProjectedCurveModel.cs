@@ -266,7 +266,7 @@ namespace Meltavex.PACS.Graphics.Drawing
         {
             if (this._drawing == null)
                 return;
-            e.Renderer.DrawSimple(DrawingType.AntialiasedMitered, (IEnumerable<Vector3>)this._drawing, PixelValue.Red, new Matrix?(this.ToWorldTransform));
+            e.Renderer.DrawSimple(DrawingType.LineStrip, (IEnumerable<Vector3>)this._drawing, PixelValue.Red, new Matrix?(this.ToWorldTransform));
         }
         public override bool DoesIntersect(Vector2 mousePoint, IDrawingContainer container)
         {

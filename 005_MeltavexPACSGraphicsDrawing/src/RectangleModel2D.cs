@@ -123,7 +123,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             pts.Add(new Vector3(_endPt.Value.X, _endPt.Value.Y, 0));
             pts.Add(new Vector3(_startPt.Value.X, _endPt.Value.Y, 0));
             pts.Add(new Vector3(_startPt.Value.X, _startPt.Value.Y, 0));
-            e.Renderer.DrawSimple(DrawingType.Line, pts, color, this.ToWorldTransform);
+            e.Renderer.DrawSimple(DrawingType.LineStrip, pts, color, this.ToWorldTransform);
             
         }
 

@@ -1355,7 +1355,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
                         points.Add(node.Parent.Data);
                     }
                 }
-                e.Renderer.DrawSimple(DrawingType.Line, points, color, Sampler.ToWorldTransform);
+                e.Renderer.DrawSimple(DrawingType.LineStrip, points, color, Sampler.ToWorldTransform);
             }
         }
         protected void DrawLineStrip(IEnumerable<Vector3s> points, ImageDrawingArgs e, PixelValue color) {

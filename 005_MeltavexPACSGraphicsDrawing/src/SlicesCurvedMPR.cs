@@ -56,7 +56,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 				    else
 					    Tex3Params.Renderer.WorldTransform = Matrix.Identity;
 
-				    Tex3Params.SetVertices3D(forIdmpr, DrawingType.TrianglesPos);
+				    Tex3Params.SetVertices3D(forIdmpr, DrawingType.TriangleList);
 				    e.Renderer.Draw(Tex3Params);
                 }
             }

@@ -33,7 +33,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 			{
 				var Tex3Params = SetupEffect(e.Renderer, container);
 				Tex3Params.Renderer.WorldTransform = _image3d.Cube.ToWorldTransform;
-				Tex3Params.SetVertices3D(resultList, DrawingType.TrianglesPos);
+				Tex3Params.SetVertices3D(resultList, DrawingType.TriangleList);
 				e.Renderer.Draw(Tex3Params);
             }
         }

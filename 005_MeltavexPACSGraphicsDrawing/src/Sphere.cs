@@ -157,7 +157,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
         public override void Draw(ImageDrawingArgs e) {
             if (ModelValid) {
                 if (e.Container.FixedView != FixedView.Panorama) {
-                    e.Renderer.DrawSimple(DrawingType.LinesLoop, GetModelVertices(e.Container), Color, ToWorldTransform);
+                    e.Renderer.DrawSimple(DrawingType.LineStrip, GetModelVertices(e.Container), Color, ToWorldTransform);
                 }
                 else {
                     var scenePointParameters = e.Renderer.NewSimpleParams();
@@ -165,7 +165,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
                     scenePointParameters.Renderer.ViewTransform = Matrix.Identity;
                     scenePointParameters.Renderer.ProjectionTransform = e.Container.Viewport.FromWindowTransform;
                     scenePointParameters.Color = Color;
-                    scenePointParameters.SetVertices3D(GetModelVertices(e.Container).Select(v => ModelToScreenPoint(e.Container, v)), DrawingType.LinesLoop);
+                    scenePointParameters.SetVertices3D(GetModelVertices(e.Container).Select(v => ModelToScreenPoint(e.Container, v)), DrawingType.LineStrip);
                     e.Renderer.Draw(scenePointParameters);
                 }
                 // The label is created or removed during Draw, since DisplayVOI can change without

@@ -225,7 +225,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 Vector3 xy = (float)Math.Cos(angle) * x + (float)Math.Sin(angle) * y;
                 pts.Add(modelradiusincontainer * xy + Center);
             }
-            e.Renderer.DrawSimple(DrawingType.LineLoop, pts, Color, ToWorldTransform);
+            e.Renderer.DrawSimple(DrawingType.LineStrip, pts, Color, ToWorldTransform);
         }
 
         /// <summary>

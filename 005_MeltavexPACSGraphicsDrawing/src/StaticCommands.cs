@@ -1016,11 +1016,11 @@ namespace Meltavex.PACS.Graphics.Drawing
                 Quality = CodeQuality.Disabled,
                 GetAppearance = (DrawingContainer3D drawingContainer) =>
                 {
-                    return drawingContainer.ViewSettings.FilteringTechnique == FilteringTechnique.LinearInterpolation ? CommandAppearance.Checked : CommandAppearance.None;
+                    return drawingContainer.ViewSettings.FilteringTechnique == FilteringTechnique.Linear ? CommandAppearance.Checked : CommandAppearance.None;
                 },
                 Execute = (DrawingContainer3D drawingContainer) =>
                 {
-                    drawingContainer.ViewSettings.FilteringTechnique = FilteringTechnique.LinearInterpolation;
+                    drawingContainer.ViewSettings.FilteringTechnique = FilteringTechnique.Linear;
                     drawingContainer.RenderingTimeOK();
                     drawingContainer.Scene.ChangeSignal.Fire(drawingContainer, false, DrawStage.Stage2_Image, DrawType.Image);
                 }

@@ -175,7 +175,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     else
                     {
                         Vector3[] arrow = new Vector3[] {Perimeter.SplineModel.GetWorldPosition(CurvedLine.Start), Perimeter.SplineModel.GetWorldPosition(CurvedLine.End)};
-                        e.Renderer.DrawSimple(DrawingType.Line, arrow, Color);
+                        e.Renderer.DrawSimple(DrawingType.LineStrip, arrow, Color);
                     }
                 }
             }

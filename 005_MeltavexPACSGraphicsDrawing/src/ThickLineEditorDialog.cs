@@ -12,7 +12,7 @@ namespace Meltavex.PACS.Graphics.Drawing
         private float _dropShadowHorizOffset = 1.0f;
         private float _dropShadowVertOffset = 1.0f;
         private int _dropShadowTransparency = 255;
-        private DrawingType _lineType = DrawingType.PolyLine;
+        private DrawingType _lineType = DrawingType.LineStrip;
         private ThickLineCaps _endCap;
         private ThickLineCaps _midCap;
         ThickLineModel ThickLine;
@@ -82,7 +82,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                         _lineType = DrawingType.LineStrip;
                         break;
                     case 1:
-                        _lineType = DrawingType.PolyLine;
+                        _lineType = DrawingType.LineStrip;
                         break;
                 }
             };

@@ -207,7 +207,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 
         private void DrawLines(ImageDrawingArgs e, LineParts lineParts)
         {
-            e.Renderer.DrawSimple(DrawingType.Polygon, lineParts.Triangles, IsAnnotationSelected ? PixelValue.Yellow : Color, ToWorldTransform);
+            e.Renderer.DrawSimple(DrawingType.TriangleList, lineParts.Triangles, IsAnnotationSelected ? PixelValue.Yellow : Color, ToWorldTransform);
         }
 
         private void DrawPoints(ImageDrawingArgs e)

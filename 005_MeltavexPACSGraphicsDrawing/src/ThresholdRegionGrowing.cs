@@ -123,7 +123,7 @@ namespace Meltavex.PACS.Graphics.Drawing
         public override void Draw(ImageDrawingArgs e)
         {
             if (_drawing != null)
-                e.Renderer.DrawSimple(DrawingType.Line, _drawing, PixelValue.Red, ToWorldTransform);
+                e.Renderer.DrawSimple(DrawingType.LineStrip, _drawing, PixelValue.Red, ToWorldTransform);
         }
         public override AnnotationMouseMode MouseMode
         {

@@ -201,7 +201,7 @@ namespace Meltavex.PACS.Graphics.Drawing
         public static decimal LineWidth = 2.0m;
 
         public bool MultiSampling = false;
-        public FilteringTechnique FilteringTechnique = FilteringTechnique.TexelU888;
+        public FilteringTechnique FilteringTechnique = FilteringTechnique.Linear;
 
 		#region MPRFiltering
         public float ParameterizedFilter_B = 2.7f;

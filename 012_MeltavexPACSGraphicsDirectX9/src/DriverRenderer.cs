@@ -225,22 +225,22 @@ namespace Meltavex.PACS.Graphics.DirectX9
                case BlendingTechnique.None:
                   _device.SetRenderState(RenderState.AlphaBlendEnable, false);
                   break;
-               case BlendingTechnique.MaximumIntensity:
+               case BlendingTechnique.Max:
                   _device.SetRenderState(RenderState.BlendOperation, BlendOperation.Maximum);
                   break;
-               case BlendingTechnique.MinimumIntensity:
+               case BlendingTechnique.Min:
                   _device.SetRenderState(RenderState.BlendOperation, BlendOperation.Minimum);
                   break;
-               case BlendingTechnique.AlphaBlending:
+               case BlendingTechnique.Add:
                   _device.SetRenderState(RenderState.BlendOperation, BlendOperation.Add);
                   _device.SetRenderState(RenderState.SourceBlend, Blend.One);    // 2
                   _device.SetRenderState(RenderState.DestinationBlend, Blend.One); // 2
                   break;
-               case BlendingTechnique.PremultipliedAlpha:
-               // All three premultiplied names share one setting: source times alpha plus
+               case BlendingTechnique.Average:
+               // Average, VR and Text share one setting: source times alpha plus
                // destination times one minus alpha.
-               case BlendingTechnique.PermultipliedAlpha2:
-               case BlendingTechnique.PermultipliedAlpha3:
+               case BlendingTechnique.VR:
+               case BlendingTechnique.Text:
                   _device.SetRenderState(RenderState.BlendOperation, BlendOperation.Add);
                   _device.SetRenderState(RenderState.SourceBlend, Blend.SourceAlpha);    // 5
                   _device.SetRenderState(RenderState.DestinationBlend, Blend.InverseSourceAlpha); // 6

@@ -99,13 +99,13 @@ namespace Meltavex.PACS.Graphics.DirectX9
 		}
 		
 		/// <summary>
-		/// None maps to point sampling; every other technique becomes linear.
+		/// Nearest maps to point sampling; every other technique becomes linear.
 		/// </summary>
 		protected static TextureFilter ConvertFilter( FilteringTechnique filter )
 		{
 			switch( filter )
 			{
-				case FilteringTechnique.None:
+				case FilteringTechnique.Nearest:
 					return TextureFilter.Point;
 				default:
 					return TextureFilter.Linear;
@@ -183,7 +183,7 @@ namespace Meltavex.PACS.Graphics.DirectX9
 		void IParamSetter.SetBlending( BlendingTechnique technique, float factor )
 		{
 			_renderer.BlendingTechnique = technique;
-			if( technique == BlendingTechnique.Factor )
+			if( technique == BlendingTechnique.BlendFactor )
 			    _renderer.BlendFactor = factor;
 		}
 

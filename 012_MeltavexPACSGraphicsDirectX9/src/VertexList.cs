@@ -28,7 +28,7 @@ namespace Meltavex.PACS.Graphics.DirectX9
 
         public VertexList()
         {
-            _drawingType = DrawingType.Undefined;
+            _drawingType = DrawingType.None;
             _vertices = new List<T>();
             _vertexCounts = new List<int>();
             // The adders always write to the last count, so one list must exist before any vertex
@@ -159,12 +159,12 @@ namespace Meltavex.PACS.Graphics.DirectX9
 
             switch (_drawingType)
             {
-                case DrawingType.Lines: return numVertices / 2;
+                case DrawingType.LineList: return numVertices / 2;
                 case DrawingType.LineStrip: return numVertices - 1;
-                case DrawingType.Triangles: return numVertices / 3;
+                case DrawingType.TriangleList: return numVertices / 3;
                 case DrawingType.TriangleStrip: return numVertices - 2;
                 case DrawingType.TriangleFan: return numVertices - 2;
-                case DrawingType.Points: return numVertices;
+                case DrawingType.Dots: return numVertices;
                 default: throw new Exception("DrawingType is unknown: " + _drawingType.ToString());
             }
         }
@@ -173,12 +173,12 @@ namespace Meltavex.PACS.Graphics.DirectX9
         {
             switch (_drawingType)
             {
-                case DrawingType.Lines: return PrimitiveType.LineList;
+                case DrawingType.LineList: return PrimitiveType.LineList;
                 case DrawingType.LineStrip: return PrimitiveType.LineStrip;
-                case DrawingType.Triangles: return PrimitiveType.TriangleList;
+                case DrawingType.TriangleList: return PrimitiveType.TriangleList;
                 case DrawingType.TriangleStrip: return PrimitiveType.TriangleStrip;
                 case DrawingType.TriangleFan: return PrimitiveType.TriangleFan;
-                case DrawingType.Points: return PrimitiveType.PointList;
+                case DrawingType.Dots: return PrimitiveType.PointList;
                 default: throw new Exception("GenericPrimitiveType is unknown: " + _drawingType.ToString());
             }
         }

@@ -434,7 +434,7 @@ internal class OpenGlRenderer : GraphicsObject, IDriverRenderer
 
         switch (value)
         {
-            case BlendingTechnique.NoBlend:
+            case BlendingTechnique.None:
                 Gl.glDisable(Gl.GL_BLEND);
                 break;
             case BlendingTechnique.Min:
@@ -447,17 +447,18 @@ internal class OpenGlRenderer : GraphicsObject, IDriverRenderer
                 Gl.glBlendEquation(Gl.GL_FUNC_ADD);
                 Gl.glBlendFunc(Gl.GL_ONE, Gl.GL_ONE);
                 break;
-            case BlendingTechnique.Alpha:
+            case BlendingTechnique.Text:
                 Gl.glBlendEquation(Gl.GL_FUNC_ADD);
                 Gl.glBlendFunc(Gl.GL_SRC_ALPHA, Gl.GL_ONE_MINUS_SRC_ALPHA);
                 break;
-            case BlendingTechnique.Normal:
+            case BlendingTechnique.Average:
+            case BlendingTechnique.VR:
                 Gl.glBlendEquation(Gl.GL_FUNC_ADD);
                 Gl.glBlendFunc(Gl.GL_SRC_ALPHA, Gl.GL_ONE_MINUS_SRC_ALPHA);
-                // Normal also resets the current vertex color to opaque white, unlike Alpha.
+                // Average and VR also reset the current vertex color to opaque white, unlike Text.
                 Gl.glColor4f(1, 1, 1, 1);
                 break;
-            case BlendingTechnique.Constant:
+            case BlendingTechnique.BlendFactor:
                 break;
         }
     }
@@ -678,7 +679,7 @@ internal class OpenGlRenderer : GraphicsObject, IDriverRenderer
 
     internal void ApplyBlending(IBlendingParams value)
     {
-        if (value.BlendingTechnique == BlendingTechnique.Constant)
+        if (value.BlendingTechnique == BlendingTechnique.BlendFactor)
         {
             SetBlendFactor(value.BlendFactor);
         }

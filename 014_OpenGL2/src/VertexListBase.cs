@@ -48,12 +48,12 @@ internal abstract class VertexListBase<T>
     {
         switch (drawingType)
         {
-            case DrawingType.Lines:         return numVertices / 2;
+            case DrawingType.LineList:         return numVertices / 2;
             case DrawingType.LineStrip:     return numVertices - 1;
-            case DrawingType.Triangles:     return numVertices / 3;
+            case DrawingType.TriangleList:     return numVertices / 3;
             case DrawingType.TriangleStrip: return numVertices - 2;
             case DrawingType.TriangleFan:   return numVertices - 2;
-            case DrawingType.Points:        return numVertices;
+            case DrawingType.Dots:        return numVertices;
             default:
                 throw new Exception("DrawingType is unknown: " + drawingType.ToString());
         }
@@ -63,12 +63,12 @@ internal abstract class VertexListBase<T>
     {
         switch (drawingType)
         {
-            case DrawingType.Lines:         return Gl.GL_LINES;
+            case DrawingType.LineList:         return Gl.GL_LINES;
             case DrawingType.LineStrip:     return Gl.GL_LINE_STRIP;
-            case DrawingType.Triangles:     return Gl.GL_TRIANGLES;
+            case DrawingType.TriangleList:     return Gl.GL_TRIANGLES;
             case DrawingType.TriangleStrip: return Gl.GL_TRIANGLE_STRIP;
             case DrawingType.TriangleFan:   return Gl.GL_TRIANGLE_FAN;
-            case DrawingType.Points:        return Gl.GL_POINTS;
+            case DrawingType.Dots:        return Gl.GL_POINTS;
             default:
                 throw new Exception("DrawingType is unknown: " + drawingType.ToString());
         }

@@ -811,7 +811,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             if (pen.Width == 1)
             {
                 var linePoints = Array.ConvertAll(points, point => new Vector3(point.X, point.Y, 0));
-                _renderer.DrawSimple(DrawingType.Lines, linePoints, pixel);
+                _renderer.DrawSimple(DrawingType.LineList, linePoints, pixel);
             }
             else
             {
@@ -943,7 +943,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 var lines = _renderer.NewSimpleParams();
                 var lLoop = new List<Vector3>(polyPoints);
                 lLoop.Add(polyPoints[0]);
-                lines.SetVertices3D(lLoop, DrawingType.Lines);
+                lines.SetVertices3D(lLoop, DrawingType.LineList);
                 lines.DropShadow.DropShadow = false;
                 lines.Color =
                 PixelValue.FromArgb(borderPen.Color.ToArgb());

@@ -221,7 +221,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             // well.
             Vector3[] vertices = { new Vector3(start.X, start.Y, 0), new Vector3(end.X + 1, end.Y, 0) };
 
-            renderer.DrawSimple(DrawingType.Line, vertices,
+            renderer.DrawSimple(DrawingType.LineStrip, vertices,
                                 color);
 
 

@@ -77,7 +77,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
       p.Image.Slope = 1;
       p.Image.Texture = _textureCheckers;
       // Point sampling keeps check edges hard when the texture is scaled.
-      p.Image.MagFilter = FilteringTechnique.Point;
+      p.Image.MagFilter = FilteringTechnique.Nearest;
       p.Vertices3D = GraphicsProvider.UnitRectangle;
       renderer.Draw(p);
     }

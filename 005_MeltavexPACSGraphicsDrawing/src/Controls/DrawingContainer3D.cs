@@ -1025,10 +1025,10 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
 			}
 		
 			switch(this.ViewSettings.FilteringTechnique) {
-				case FilteringTechnique.Anistropic8:
+				case FilteringTechnique.Linear:
 					flags |= EffectTechnique3D.Anistropic8Filtering;
 					break;
-				case FilteringTechnique.Anistropic4:
+				case FilteringTechnique.Linear:
 					flags |= EffectTechnique3D.Anistropic4Filtering;
 					break;
 				case FilteringTechnique.Linear:

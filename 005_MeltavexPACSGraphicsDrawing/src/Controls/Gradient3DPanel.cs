@@ -225,7 +225,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 				sim.Renderer.ViewTransform = p3d.Renderer.ViewTransform;
 				sim.Renderer.ProjectionTransform = p3d.Renderer.ProjectionTransform;
 				sim.Color = PixelValue.FromArgb(Color.Gray.ToArgb());
-				sim.SetVertices3D(verts, DrawingType.Lines);
+				sim.SetVertices3D(verts, DrawingType.LineList);
 				renderer.Draw(sim);
 			}
 		}

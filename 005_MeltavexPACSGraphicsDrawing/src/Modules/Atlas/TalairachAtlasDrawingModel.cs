@@ -470,22 +470,22 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Atlas
                 if (lastStep == 1)
                 {
                     var pts = new Vector3[] { _state.ACPoint };
-                    e.Renderer.DrawSimple(DrawingType.Points, pts, color, ToWorldTransform);
+                    e.Renderer.DrawSimple(DrawingType.Dots, pts, color, ToWorldTransform);
                 }
                 if (lastStep > 1)
                 {
                     var pts = new Vector3[] { _state.ACPoint, _state.PCPoint };
-                    e.Renderer.DrawSimple(DrawingType.Lines, pts, color, ToWorldTransform);
+                    e.Renderer.DrawSimple(DrawingType.LineList, pts, color, ToWorldTransform);
                 }
                 if (lastStep == 3)
                 {
                     var pts = new Vector3[] { _state.MidSagittalSuperiorPoint };
-                    e.Renderer.DrawSimple(DrawingType.Points, pts, color, ToWorldTransform);
+                    e.Renderer.DrawSimple(DrawingType.Dots, pts, color, ToWorldTransform);
                 }
                 if (lastStep > 3)
                 {
                     var pts = new Vector3[] { _state.MidSagittalSuperiorPoint, _state.MidSagittalInferiorPoint };
-                    e.Renderer.DrawSimple(DrawingType.Lines, pts, color, ToWorldTransform);
+                    e.Renderer.DrawSimple(DrawingType.LineList, pts, color, ToWorldTransform);
                 }
             }
         }
