@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using Matrix = System.Drawing.Drawing2D.Matrix;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;

@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
+using Matrix = System.Drawing.Drawing2D.Matrix;
 
 using Meltavex.PacsServices.Interfaces;
 using Meltavex.DicomImaging;

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
+using Matrix = System.Drawing.Drawing2D.Matrix;
 using System.Runtime.InteropServices;
 using Meltavex.Pacs.Documents;
 using Meltavex.PACS.Graphics;
