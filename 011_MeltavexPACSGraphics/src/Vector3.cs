@@ -236,6 +236,22 @@ namespace Meltavex.PACS.Graphics
         public static bool operator ==(Vector3 a, Vector3 b) { return a.X == b.X && a.Y == b.Y && a.Z == b.Z; }
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 
+        /// <summary>
+        /// Drops Z.
+        /// </summary>
+        public static explicit operator Vector2(Vector3 v)
+        {
+            return new Vector2(v.X, v.Y);
+        }
+
+        /// <summary>
+        /// A point of the XY plane (Z = 0).
+        /// </summary>
+        public static explicit operator Vector3(Vector2 v)
+        {
+            return new Vector3(v.X, v.Y, 0);
+        }
+
         public bool Equals(Vector3 other)
         {
             return this == other;
