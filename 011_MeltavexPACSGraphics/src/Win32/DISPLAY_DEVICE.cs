@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace Meltavex.PACS.Graphics
+namespace Meltavex.PACS.Graphics.Win32
 {
     /// <summary>
     /// The user32 DISPLAY_DEVICE record that EnumDisplayDevices fills.

@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace Meltavex.PACS.Graphics
+namespace Meltavex.PACS.Graphics.Win32
 {
     /// <summary>
     /// The kernel32 MEMORYSTATUSEX record that GlobalMemoryStatusEx fills.

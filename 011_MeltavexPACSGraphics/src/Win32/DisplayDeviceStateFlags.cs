@@ -1,6 +1,6 @@
 using System;
 
-namespace Meltavex.PACS.Graphics
+namespace Meltavex.PACS.Graphics.Win32
 {
     /// <summary>
     /// The StateFlags bits of DISPLAY_DEVICE.

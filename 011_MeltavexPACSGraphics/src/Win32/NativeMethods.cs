@@ -1,10 +1,11 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace Meltavex.PACS.Graphics
+namespace Meltavex.PACS.Graphics.Win32
 {
     /// <summary>
-    /// The user32 and kernel32 calls the hardware inventory and the splash window make.
+    /// The user32 and kernel32 calls the hardware inventory, the splash window and the DirectX 9
+    /// back end's screen lookup make.
     /// </summary>
     internal static class NativeMethods
     {
@@ -64,6 +65,9 @@ namespace Meltavex.PACS.Graphics
 
         [DllImport("user32.dll")]
         public static extern bool SetLayeredWindowAttributes(IntPtr hwnd, uint crKey, byte bAlpha, uint dwFlags);
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        public static extern bool GetMonitorInfo(IntPtr hMonitor, ref MONITORINFO lpmi);
 
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern bool IsWow64Process(IntPtr hProcess, out bool wow64Process);
