@@ -429,12 +429,12 @@ namespace Meltavex.PACS.Graphics.DirectX9
 
       public IEffectSimple GetEffectSimple()
       {
-         return GetEffect<EffectSimple, EffectTechniqueNone>(EffectTechniqueNone.Default);
+         return GetEffect<EffectSimple, EffectTechniqueNone>(EffectTechniqueNone.None);
       }
 
       public IEffectDots GetEffectDots()
       {
-         return GetEffect<EffectDots, EffectTechniqueNone>(EffectTechniqueNone.Default);
+         return GetEffect<EffectDots, EffectTechniqueNone>(EffectTechniqueNone.None);
       }
 
       public IEffect3D GetEffect3D(EffectTechnique3D technique)

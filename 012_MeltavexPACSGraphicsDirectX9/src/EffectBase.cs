@@ -141,24 +141,24 @@ namespace Meltavex.PACS.Graphics.DirectX9
 			SetTexture( name, texture );
 		}
 
-		void IParamSetter.SetValue( string name, SlimDX.Matrix value )
+		void IParamSetter.SetValue( string name, Matrix value )
 		{
-			SetValue( name, value );
+			SetValue( name, Convert( value ) );
 		}
 
-		void IParamSetter.SetValue( string name, SlimDX.Vector2 value )
+		void IParamSetter.SetValue( string name, Vector2 value )
 		{
-			SetValue( name, value );
+			SetValue( name, Convert( value ) );
 		}
 
-		void IParamSetter.SetValue( string name, SlimDX.Vector3 value )
+		void IParamSetter.SetValue( string name, Vector3 value )
 		{
-			SetValue( name, value );
+			SetValue( name, Convert( value ) );
 		}
 
-		void IParamSetter.SetValue( string name, SlimDX.Vector4 value )
+		void IParamSetter.SetValue( string name, Vector4 value )
 		{
-			SetValue( name, value );
+			SetValue( name, Convert( value ) );
 		}
 
 		void IParamSetter.SetValue( string name, PixelValue value )

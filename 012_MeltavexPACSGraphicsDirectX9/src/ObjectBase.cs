@@ -26,9 +26,6 @@ namespace Meltavex.PACS.Graphics.DirectX9
 		{
 			switch (type)
 			{
-				// RGBA and ARGB both map to A8R8G8B8, so RGBA data is treated as having ARGB byte
-				// order.
-				case PixelType.ARGB:
 				case PixelType.ARGB: return SlimDX.Direct3D9.Format.A8R8G8B8;
 				case PixelType.UnsignedByte: return SlimDX.Direct3D9.Format.L8;
 				// Signed and unsigned 16-bit data both use L16. Any sign handling has to happen
