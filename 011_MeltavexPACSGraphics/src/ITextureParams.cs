@@ -6,8 +6,18 @@ namespace Meltavex.PACS.Graphics {
 
 		float Slope { get; set; }
 
+		Matrix TextureTransform { get; set; }
+
+		float ParameterizedFilter_B { get; set; }
+
+		float ParameterizedFilter_C { get; set; }
+
 		FilteringTechnique MagFilter { get; set; }
 
 		bool HasPixelPadding { get; set; }
+
+		float PixelPaddingMin { get; set; }
+
+		float PixelPaddingMax { get; set; }
 	}
 }

@@ -42,7 +42,7 @@ namespace Meltavex.PACS.Graphics
         public static Vector3i operator +(Vector3i a, Vector3i b) { return new Vector3i(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
         public static Vector3i operator -(Vector3i a, Vector3i b) { return new Vector3i(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
 
-        public static explicit operator Vector3(Vector3i v)
+        public static implicit operator Vector3(Vector3i v)
         {
             return new Vector3(v.X, v.Y, v.Z);
         }

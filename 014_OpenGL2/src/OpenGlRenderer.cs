@@ -401,7 +401,7 @@ internal class OpenGlRenderer : GraphicsObject, IDriverRenderer
         {
             projectionTransform = value;
             Gl.glMatrixMode(Gl.GL_PROJECTION);
-            base.CheckError();
+            base.CheckGlError();
             LoadMatrix(projectionTransform);
         }
     }

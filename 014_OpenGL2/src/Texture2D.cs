@@ -165,7 +165,7 @@ class Texture2D : TextureBase, ITexture2D
         {
             Gl.glActiveTexture(Gl.GL_TEXTURE0 + sampler);
             Gl.glBindTexture(Gl.GL_TEXTURE_2D, textureId);
-            CheckError();
+            CheckGlError();
             if (fixedPipeline)
                 Gl.glEnable(Gl.GL_TEXTURE_2D);
             else

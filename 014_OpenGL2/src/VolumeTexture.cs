@@ -129,7 +129,7 @@ internal class VolumeTexture
         byte[] pixels = new byte[levelWidth * levelHeight * levelDepth * bytesPerPixel];
 
         PixelFormatInfo desc = GetPixelFormat(region.PixelType);
-        Gl.glGetTexImage(Gl.GL_TEXTURE_3D, level, desc.Format, desc.Type, pixels);
+        Gl.glGetTexImage(Gl.GL_TEXTURE_3D, level, desc.GetFormat(), desc.GetDataType(), pixels);
 
         MemoryStream stream = new MemoryStream(pixels);
 
@@ -178,10 +178,10 @@ internal class VolumeTexture
             Gl.glTexImage3D(
                 Gl.GL_TEXTURE_3D,
                 0,
-                desc.InternalFormat,
+                desc.GetInternalFormat(),
                 width, height, depth,
                 0,
-                desc.Format, desc.Type,
+                desc.GetFormat(), desc.GetDataType(),
                 pixelBuffer.GetBuffer());
 
             // Mipmaps are built only after a write lock, and the flag is cleared so the lock state

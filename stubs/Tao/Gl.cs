@@ -9,7 +9,7 @@ namespace Tao.OpenGl
 {
     public static class Gl
     {
-        public const int GL_FALSE = 0, GL_TRUE = 1;
+        public const int GL_FALSE = 0, GL_TRUE = 1, GL_NO_ERROR = 0;
         public const int GL_POINTS = 0x0000, GL_LINES = 0x0001, GL_LINE_STRIP = 0x0003, GL_TRIANGLES = 0x0004, GL_TRIANGLE_STRIP = 0x0005, GL_TRIANGLE_FAN = 0x0006;
         public const int GL_ONE = 1, GL_SRC_ALPHA = 0x0302, GL_ONE_MINUS_SRC_ALPHA = 0x0303, GL_CONSTANT_COLOR = 0x8001;
         public const int GL_FUNC_ADD = 0x8006, GL_MIN = 0x8007, GL_MAX = 0x8008;
@@ -131,6 +131,8 @@ namespace Tao.OpenGl
         public static void glGetProgramInfoLog(int program, int bufSize, out int length, StringBuilder infoLog) { length = 0; }
         public static void glValidateProgram(int program) { }
         public static void glUseProgram(int program) { }
+        public static void glDeleteProgram(int program) { }
+        public static int glGetError() { return GL_NO_ERROR; }
         public static int glGetUniformLocation(int program, string name) { return -1; }
         public static void glUniform1f(int location, float v0) { }
         public static void glUniform1i(int location, int v0) { }
