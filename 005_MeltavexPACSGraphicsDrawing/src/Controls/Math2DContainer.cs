@@ -199,10 +199,10 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
       using (var verts = CreateTrianglesToDraw(GraphicsProvider)) {
         var etm = EffectTechniqueMath2D.None;
         if (_technique == Technique.Stdev) {
-          etm |= EffectTechniqueMath2D.DoSum | EffectTechniqueMath2D.DoSquare;
+          etm |= EffectTechniqueMath2D.Sum | EffectTechniqueMath2D.Squared;
         }
         if (_technique == Technique.Subtract) {
-          etm |= EffectTechniqueMath2D.DoSum;
+          etm |= EffectTechniqueMath2D.Sum;
         }
         if(_technique == Technique.SubtractColor) {
           etm |= EffectTechniqueMath2D.DoDifference;
@@ -216,9 +216,9 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
         var slope = Vsettings.GetSlope(null);
         var offset = Vsettings.GetIntercept(null);
         pp.Image.Slope = slope;
-        // Only pure Subtract (DoSum alone) adds 0.5. This places a zero difference at mid-grey so
+        // Only pure Subtract (Sum alone) adds 0.5. This places a zero difference at mid-grey so
         // that negative and positive differences both stay visible.
-        pp.Image.Intercept = offset + (etm == EffectTechniqueMath2D.DoSum ? 0.5f : 0.0f); 
+        pp.Image.Intercept = offset + (etm == EffectTechniqueMath2D.Sum ? 0.5f : 0.0f); 
         
         var im1lift = _transforms[_current] * Matrix.InvertY(0.0f, 1.0f);
         pp.Image.TextureTransform = im1lift;
