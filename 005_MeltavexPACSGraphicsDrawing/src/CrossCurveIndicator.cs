@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using Meltavex.PACS.Graphics.Core;
+using Meltavex.PACS.Graphics;
 using WFMouseButtons = System.Windows.Forms.MouseButtons;
 using WFCursors = System.Windows.Forms.Cursors;
 using WFCursor = System.Windows.Forms.Cursor;
@@ -214,7 +214,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                         * Matrix.Scaling(1, 1, 0);
                 PixelValue color = _compare ? PixelValue.Red : PixelValue.Blue;
                 
-                e.Renderer.DrawSimple(DrawingType.LinePath, metric.Perimeter, color, transform);
+                e.Renderer.DrawSimple(DrawingType.LineStrip, metric.Perimeter, color, transform);
             }
             else
             {
@@ -229,7 +229,7 @@ namespace Meltavex.PACS.Graphics.Drawing
         private void LoadTextures(ImageDrawingArgs e)
         {
             PixelStream posImagePS = PixelStream.FromBitmap(Resources.Bitmaps.GetBitmap("eye1616.png"));
-            var targetRegion = new PixelRegion(posImagePS.PixelRegion.Width, posImagePS.PixelRegion.Height, PixelType.A8R8G8B8_UNorm);
+            var targetRegion = new PixelRegion(posImagePS.PixelRegion.Width, posImagePS.PixelRegion.Height, PixelType.ARGB);
 
             _positionImage = GraphicsProvider.CreateSingleTexture2D(targetRegion, 1);
             posImagePS.Fill(_positionImage.LockForWriting());

@@ -85,7 +85,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 var stream = PixelStream.FromBitmap(bmp);
 
                 var region = new PixelRegion(stream.PixelRegion.Width,
-                    stream.PixelRegion.Height, PixelType.Rgba);
+                    stream.PixelRegion.Height, PixelType.ARGB);
 
                 _dragTexture = GraphicsProvider.CreateSingleTexture2D(
                     region, 1);
@@ -108,7 +108,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             if(_dragPts != null && _dragPts.Count > 0)
             {
                 // Path points
-                e.Renderer.DrawSimple(DrawingType.Surface, _dragPts, Color, ToWorldTransform);
+                e.Renderer.DrawSimple(DrawingType.LineStrip, _dragPts, Color, ToWorldTransform);
             }
         }
 

@@ -7,7 +7,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Meltavex.PACS.Diagnostics;
 using Meltavex.PACS.Graphics.Animation3D;
-using Meltavex.PACS.Graphics.Core;
+using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Caching;
 using Meltavex.PACS.Graphics.Message;
 using Meltavex.PACS.Utilities;
@@ -671,7 +671,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 			{
 				// Swap clip textures.
 				_highlightTexture = GraphicsProvider.CreateSingleTexture3D(new PixelRegion(PixelRegion.X1, PixelRegion.Y1, PixelRegion.Z1,
-					Width, Height, Depth, new PixelInfo(PixelType.U8Unsigned)), 1);
+					Width, Height, Depth, new PixelInfo(PixelType.UnsignedByte)), 1);
 
 				TrackDisposable(_highlightTexture);
 

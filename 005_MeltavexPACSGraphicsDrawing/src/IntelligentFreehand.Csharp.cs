@@ -60,7 +60,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 if (SplineIsValid)
                     base.Draw(e);
                 else
-                    e.Renderer.DrawSimple(DrawingType.LineSegments, DrawnPoints, Color, ToWorldTransform);
+                    e.Renderer.DrawSimple(DrawingType.LineList, DrawnPoints, Color, ToWorldTransform);
             }
 
             // The seed marker is drawn only in MPR containers and only while the outline is still
@@ -383,7 +383,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             // The marker texture is tracked for disposal with the model.
             _markerImage = Resources.Bitmaps.GetBitmap("circle-2424.png");
 
-            _markerImgTexture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(_markerImage.Width, _markerImage.Height, PixelType.red8g8b8),1);
+            _markerImgTexture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(_markerImage.Width, _markerImage.Height, PixelType.RGB),1);
             PixelStream.FromBitmap(_markerImage).Fill(_markerImgTexture.LockForWriting());
             _markerImgTexture.UnlockAll();
             TrackDisposable(_markerImgTexture);

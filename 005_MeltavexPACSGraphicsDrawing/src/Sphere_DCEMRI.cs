@@ -120,7 +120,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             }
             // Only a sphere that the view's drawing plane cuts through is visible; a plane that
             // merely touches it or misses it hides it.
-            return Plane.Intersects(container.DefaultDrawingPlane, WorldBoundingSphere) == PlaneIntersectionType.Intersects;
+            return Plane.Intersects(container.DefaultDrawingPlane, WorldBoundingSphere) == PlaneIntersectionType.Intersecting;
         }
 
         public override Vector3 MouseToWorld(Vector2 mousePoint, IDrawingContainer container)
@@ -225,7 +225,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 Vector3 xy = (float)Math.Cos(angle) * x + (float)Math.Sin(angle) * y;
                 pts.Add(modelradiusincontainer * xy + Center);
             }
-            e.Renderer.DrawSimple(DrawingType.LineLoop, pts, Color, ToWorldTransform);
+            e.Renderer.DrawSimple(DrawingType.LineStrip, pts, Color, ToWorldTransform);
         }
 
         /// <summary>

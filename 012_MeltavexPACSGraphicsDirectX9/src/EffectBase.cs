@@ -99,13 +99,13 @@ namespace Meltavex.PACS.Graphics.DirectX9
 		}
 		
 		/// <summary>
-		/// None maps to point sampling; every other technique becomes linear.
+		/// Nearest maps to point sampling; every other technique becomes linear.
 		/// </summary>
 		protected static TextureFilter ConvertFilter( FilteringTechnique filter )
 		{
 			switch( filter )
 			{
-				case FilteringTechnique.None:
+				case FilteringTechnique.Nearest:
 					return TextureFilter.Point;
 				default:
 					return TextureFilter.Linear;
@@ -141,24 +141,24 @@ namespace Meltavex.PACS.Graphics.DirectX9
 			SetTexture( name, texture );
 		}
 
-		void IParamSetter.SetValue( string name, SlimDX.Matrix value )
+		void IParamSetter.SetValue( string name, Matrix value )
 		{
-			SetValue( name, value );
+			SetValue( name, Convert( value ) );
 		}
 
-		void IParamSetter.SetValue( string name, SlimDX.Vector2 value )
+		void IParamSetter.SetValue( string name, Vector2 value )
 		{
-			SetValue( name, value );
+			SetValue( name, Convert( value ) );
 		}
 
-		void IParamSetter.SetValue( string name, SlimDX.Vector3 value )
+		void IParamSetter.SetValue( string name, Vector3 value )
 		{
-			SetValue( name, value );
+			SetValue( name, Convert( value ) );
 		}
 
-		void IParamSetter.SetValue( string name, SlimDX.Vector4 value )
+		void IParamSetter.SetValue( string name, Vector4 value )
 		{
-			SetValue( name, value );
+			SetValue( name, Convert( value ) );
 		}
 
 		void IParamSetter.SetValue( string name, PixelValue value )
@@ -183,7 +183,7 @@ namespace Meltavex.PACS.Graphics.DirectX9
 		void IParamSetter.SetBlending( BlendingTechnique technique, float factor )
 		{
 			_renderer.BlendingTechnique = technique;
-			if( technique == BlendingTechnique.Factor )
+			if( technique == BlendingTechnique.BlendFactor )
 			    _renderer.BlendFactor = factor;
 		}
 

@@ -60,7 +60,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
           _textureCheckers.Dispose();
         }
 
-        PixelRegion region = new PixelRegion(Width, Height, PixelType.Uint8_Gray);
+        PixelRegion region = new PixelRegion(Width, Height, PixelType.UnsignedByte);
         TestPatterns.CheckerboardPattern checkers = new TestPatterns.CheckerboardPattern(region, PixelValue.White, PixelValue.Black, _checkSize);
         _textureCheckers = GraphicsProvider.CreateSingleTexture2D(region, 1);
         checkers.Fill(_textureCheckers.LockForWriting());
@@ -77,7 +77,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
       p.Image.Slope = 1;
       p.Image.Texture = _textureCheckers;
       // Point sampling keeps check edges hard when the texture is scaled.
-      p.Image.MagFilter = FilteringTechnique.Point;
+      p.Image.MagFilter = FilteringTechnique.Nearest;
       p.Vertices3D = GraphicsProvider.UnitRectangle;
       renderer.Draw(p);
     }

@@ -16,7 +16,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
     /// to world points and back, and routes mouse input to the annotation under the cursor. Derived
     /// classes supply frame, layer, view settings and pixel-size data.
     /// </summary>
-    public abstract class DrawingContainerBase : DrawingControl, IDrawingContainer, IDrawingContainer0
+    public abstract class DrawingContainerBase : DrawingControl, IDrawingContainer
     {
         private enum DragState
         {
@@ -654,7 +654,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 
         public override Bitmap RenderToBitmap(DrawType drawTypes)
         {
-            using (var renderTexture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(Width, Height, new PixelInfo(PixelType.Pixel24bppBGRA)), 1))
+            using (var renderTexture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(Width, Height, new PixelInfo(PixelType.ARGB)), 1))
             {
                 var r = GraphicsProvider.GetRenderer(renderTexture);
 
@@ -687,7 +687,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
         /// </summary>
         public virtual byte[] RenderToByte(DrawType drawTypes)
         {
-            using (var renderTexture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(Width, Height, new PixelInfo(PixelType.Pixel24bppBGRA)), 1))
+            using (var renderTexture = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(Width, Height, new PixelInfo(PixelType.ARGB)), 1))
             {
                 var r = GraphicsProvider.GetRenderer(renderTexture);
 
@@ -1366,9 +1366,9 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 
         /// <summary>
         /// Explicit interface member that exposes the control collection through
-        /// IDrawingContainer0.
+        /// IDrawingContainer.
         /// </summary>
-        Control.ControlCollection IDrawingContainer0.Controls
+        Control.ControlCollection IDrawingContainer.Controls
         {
             get { return Controls; }
         }

@@ -199,10 +199,10 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
       using (var verts = CreateTrianglesToDraw(GraphicsProvider)) {
         var etm = EffectTechniqueMath2D.None;
         if (_technique == Technique.Stdev) {
-          etm |= EffectTechniqueMath2D.DoSum | EffectTechniqueMath2D.DoSquare;
+          etm |= EffectTechniqueMath2D.Sum | EffectTechniqueMath2D.Squared;
         }
         if (_technique == Technique.Subtract) {
-          etm |= EffectTechniqueMath2D.DoSum;
+          etm |= EffectTechniqueMath2D.Sum;
         }
         if(_technique == Technique.SubtractColor) {
           etm |= EffectTechniqueMath2D.DoDifference;
@@ -216,9 +216,9 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
         var slope = Vsettings.GetSlope(null);
         var offset = Vsettings.GetIntercept(null);
         pp.Image.Slope = slope;
-        // Only pure Subtract (DoSum alone) adds 0.5. This places a zero difference at mid-grey so
+        // Only pure Subtract (Sum alone) adds 0.5. This places a zero difference at mid-grey so
         // that negative and positive differences both stay visible.
-        pp.Image.Intercept = offset + (etm == EffectTechniqueMath2D.DoSum ? 0.5f : 0.0f); 
+        pp.Image.Intercept = offset + (etm == EffectTechniqueMath2D.Sum ? 0.5f : 0.0f); 
         
         var im1lift = _transforms[_current] * Matrix.InvertY(0.0f, 1.0f);
         pp.Image.TextureTransform = im1lift;
@@ -322,7 +322,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
             fs.Write(regMap, 0, regMap.Length);
           }
         }
-        var gridPixels = new PixelStream(new MemoryStream(regMap), res, res, PixelType.UInt16);
+        var gridPixels = new PixelStream(new MemoryStream(regMap), res, res, PixelType.UnsignedShort);
         var gridImage = new PixelDistributer();
         gridImage.PixelRegion = gridPixels.PixelRegion;
         _textureRegistrationMaps.Add(new Image2DGrid(gridImage, Guid.NewGuid().ToString()));
@@ -362,7 +362,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
     /// into the on-screen view.
     /// </summary>
     protected float DoTest(Vector4 v, int image, int subtracted) {
-      using (var tex = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(512, 512, PixelType.Scv), 0)) {
+      using (var tex = GraphicsProvider.CreateSingleTexture2D(new PixelRegion(512, 512, PixelType.Float), 0)) {
         var current = _current;
         _current = image;
         var subtractedOld = _subtracted;
@@ -375,7 +375,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
         OnRenderScene(renderer);
         renderer.EndScene();
         var ps = tex.LockForReading(2);
-        var hg = new Histogram(PixelType.Scv, Guid.Empty.ToString());
+        var hg = new Histogram(PixelType.Float, Guid.Empty.ToString());
         ps.Fill(hg);
         tex.UnlockAll();
         renderer.RestoreRenderTarget();

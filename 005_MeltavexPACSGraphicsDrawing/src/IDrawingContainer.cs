@@ -10,7 +10,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 	/// The base view container that every model draws into. It supplies the camera, transforms,
 	/// frames, window/level, timers and dialog tracking.
 	/// </summary>
-	public interface IDrawingContainer0
+	public interface IDrawingContainer
 	{
 		IntPtr Handle { get; }
 		System.Windows.Forms.Control.ControlCollection Controls { get; }

@@ -1,0 +1,4 @@
+namespace Meltavex.PACS.Graphics {
+	public interface IVertexList3D : IVertexList<Vector3> {
+	}
+}

@@ -1,0 +1,4 @@
+namespace Meltavex.PACS.Graphics {
+	public interface IVertexList4D : IVertexList<Vector4> {
+	}
+}

@@ -1,0 +1,4 @@
+namespace Meltavex.PACS.Graphics {
+	public interface IVertexList6D : IVertexList<Vertex6> {
+	}
+}
