@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using Anonymizer.DataInterfaces;
-using Anonymizer.Interfaces;
-using Meltavex.PACS.Services.DICOM;
 using Meltavex.PACS.Services.DTOs;
 
 namespace Meltavex.PACS.Services

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Timers;
-using Meltavex.PACS.Services.DICOM;
 using Meltavex.PACS.Services.DTOs;
 
 namespace Meltavex.PACS.Services

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Meltavex.Integration.Interfaces;
 
 namespace Meltavex.PACS.Services
 {

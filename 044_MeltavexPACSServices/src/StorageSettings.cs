@@ -338,7 +338,7 @@ namespace Meltavex.PACS.Services
         /// Builds storage info from the dataset's storage row and identifier. SiteCode and the
         /// compression fields are not set here.
         /// </summary>
-        public static StorageDataInfo ConvertFrom(Meltavex.PACS.Data.DatasetsSeriesStorageInfo storageInfo, Meltavex.PACS.Data.Lib.DicomDatasetIdentifier datasetIdentifier)
+        public static StorageDataInfo ConvertFrom(DatasetsSeriesStorageInfo storageInfo, DicomDatasetIdentifier datasetIdentifier)
         {
             return new StorageDataInfo
             {
@@ -473,15 +473,15 @@ namespace Meltavex.PACS.Services
             // default.
             switch ((Meltavex.Storage.StorageTypes)type.Type)
             {
-                case Meltavex.Storage.StorageTypes.NovaDati3Gen1: //none
+                case Meltavex.Storage.StorageTypes.MeltavexFile: //none
                     return null;
-                case Meltavex.Storage.StorageTypes.DellPowerVault:
+                case Meltavex.Storage.StorageTypes.Dell:
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(Meltavex.PACS.Services.DellStorageSettings));
                         return ((Meltavex.PACS.Services.DellStorageSettings)serializer.Deserialize(
                             new StringReader(type.Context)));
                     }
-                case Meltavex.Storage.StorageTypes.DICOM:
+                case Meltavex.Storage.StorageTypes.Dicom:
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(Meltavex.PACS.Services.DicomStorageSettings));
                         return ((Meltavex.PACS.Services.DicomStorageSettings)serializer.Deserialize(
@@ -493,15 +493,15 @@ namespace Meltavex.PACS.Services
                         return ((Meltavex.PACS.Services.MeltavexHighSpeedStorageSettings)serializer.Deserialize(
                             new StringReader(type.Context)));
                     }
-                case Meltavex.Storage.StorageTypes.NovaPACS_NovaPACS:
+                case Meltavex.Storage.StorageTypes.DicomPassThrough:
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(Meltavex.PACS.Services.DicomPassthroughStorageSettings));
                         return ((Meltavex.PACS.Services.DicomPassthroughStorageSettings)serializer.Deserialize(
                             new StringReader(type.Context)));
                     }
-                // Files_DICOM maps to NovaObjectStorageSettings. That class holds no fields, so
+                // ObjectStore maps to NovaObjectStorageSettings. That class holds no fields, so
                 // whatever is in Context is dropped.
-                case Meltavex.Storage.StorageTypes.Files_DICOM:
+                case Meltavex.Storage.StorageTypes.ObjectStore:
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(Meltavex.PACS.Services.NovaObjectStorageSettings));
                         return ((Meltavex.PACS.Services.NovaObjectStorageSettings)serializer.Deserialize(

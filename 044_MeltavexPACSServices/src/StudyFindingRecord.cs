@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using Meltavex.Utilities;
-using Meltavex.Remoting;
+using Meltavex.Common.Remoting;
 
 namespace Meltavex.PACS.Services
 {

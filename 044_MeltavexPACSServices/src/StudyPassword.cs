@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using Meltavex.Remoting;
+using Meltavex.Common.Remoting;
 
 namespace Meltavex.PACS.Services
 {

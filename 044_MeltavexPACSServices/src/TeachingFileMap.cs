@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using Meltavex.HealthInformation;
 using Meltavex.Utilities;
-using Meltavex.Remoting;
+using Meltavex.Common.Remoting;
 
 namespace Meltavex.PACS.Services
 {

@@ -1,5 +1,5 @@
 using System;
-using Meltavex.Remoting;
+using Meltavex.Common.Remoting;
 using Meltavex.HealthInformation;
 using System.Runtime.Serialization;
 using Meltavex.Utilities;
