@@ -1,0 +1,58 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Meltavex.HealthInformation;
+using Xunit;
+
+namespace Meltavex.Tests.HealthInformation
+{
+    public class ProcedureCodeImporterManagerTests
+    {
+        private class FailingImporter : ProcedureCodeImporterBase
+        {
+            public override string Name
+            {
+                get { return "Failing"; }
+            }
+
+            public override void Import(IProcedureCodeImport procedureCodeImport)
+            {
+                base.Import(procedureCodeImport);
+                OnException("Import of codes failed", new InvalidDataException("bad row 7"));
+            }
+        }
+
+        private static string CaptureTrace(Action write)
+        {
+            var output = new StringWriter();
+            var listener = new TextWriterTraceListener(output);
+            Trace.Listeners.Add(listener);
+            try
+            {
+                write();
+                Trace.Flush();
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
+            return output.ToString();
+        }
+
+        [Fact]
+        public void ImporterFailureIsLoggedOnlyWhileTheImporterIsManaged()
+        {
+            var importer = new FailingImporter();
+            var manager = new ProcedureCodeImporterManager(false);
+            manager.Add(importer);
+
+            string whileAdded = CaptureTrace(() => importer.Import(null));
+            manager.Remove(importer);
+            string afterRemoval = CaptureTrace(() => importer.Import(null));
+
+            Assert.Contains("Import of codes failed", whileAdded);
+            Assert.Contains("bad row 7", whileAdded);
+            Assert.DoesNotContain("Import of codes failed", afterRemoval);
+        }
+    }
+}
