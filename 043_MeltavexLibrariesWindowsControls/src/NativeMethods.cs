@@ -5,6 +5,8 @@ using NativeLibs = Meltavex.Libraries.WindowsControls.Win32;
 using ndw = System.Drawing;
 using nw = System.Windows.Forms;
 
+namespace Meltavex.Libraries.WindowsControls;
+
 /// <summary>
 /// This class defines the entry points into Win32 libraries.
 /// </summary>

@@ -6,6 +6,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Windows.Forms;
 using Meltavex.Common.DicomData;
 using Meltavex.Libraries.WindowsControls;
+using StreamWriter = System.IO.StreamWriter;
 
 namespace DicomViewer {
     /// <summary>
