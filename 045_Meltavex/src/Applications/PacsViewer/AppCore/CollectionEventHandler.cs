@@ -6,7 +6,8 @@ namespace Meltavex.Applications.PacsViewer.AppCore
     public delegate void CollectionClearEventHandler();
 
     /// <summary>
-    /// The index is unsigned, so a negative position cannot be passed.
+    /// The index is the position the item had in the list when the change happened; it is
+    /// unsigned, so a negative position cannot be passed.
     /// </summary>
     public delegate void CollectionEventHandler(object item, uint index);
 }

@@ -2,12 +2,6 @@ using System.Collections.ObjectModel;
 
 namespace Meltavex.Applications.PacsViewer.AppCore
 {
-    /// <summary>
-    /// The index is the position the item had in the list when the change happened.
-    /// </summary>
-    public delegate void CollectionEventHandler(object item, uint index);
-    public delegate void CollectionClearEventHandler();
-
 	/// <summary>
 	/// This is like "ObservableCollection" except that the event handlers provide the index at which an object was inserted
 	/// </summary>

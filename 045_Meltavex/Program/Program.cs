@@ -1,0 +1,97 @@
+using System;
+using System.Deployment.Application;
+using System.IO;
+using System.Security.Principal;
+using System.Windows.Forms;
+using Meltavex.Applications.PacsViewer;
+using Meltavex.Applications.PacsViewer.AppCore;
+using Meltavex.Common.Configuration;
+using Meltavex.Pacs.PacsViewer.Services.AnalysisService;
+using Meltavex.Pacs.StudyBrowserView.ViewModels.SplashScreen;
+using Meltavex.Pacs.StudyBrowserView.Views.MainWindow;
+using Meltavex.Utilities;
+
+namespace Meltavex.Pacs.PacsViewer
+{
+    /// <summary>
+    /// The PacsViewer start: one instance per session, the licence checked by the Bootstrapper
+    /// before anything else is built, then the data sources, the main window and the message loop.
+    /// </summary>
+    internal static class Program
+    {
+        private const string ApplicationName = "MeltavexPacsViewerInstance";
+
+        // Port of the single-instance hand-over on localhost (SingleInstance adds the session id).
+        private const ushort SingleInstancePort = 28423;
+
+        [STAThread]
+        private static void Main(string[] args)
+        {
+            // A ClickOnce start passes its arguments in the activation query.
+            if (ApplicationDeployment.IsNetworkDeployed && ApplicationDeployment.CurrentDeployment.ActivationUri != null)
+            {
+                App.CommandLine = new Arguments(ApplicationDeployment.CurrentDeployment.ActivationUri.Query);
+            }
+            else
+            {
+                App.CommandLine = new Arguments(args);
+            }
+            AppDomain.CurrentDomain.SetPrincipalPolicy(PrincipalPolicy.WindowsPrincipal);
+
+            // A second start hands its arguments to the running viewer and ends.
+            if (!SingleInstance.IsSingleInstance(ApplicationName, App.ActivateSingleInstance, SingleInstancePort, args))
+            {
+                return;
+            }
+
+            try
+            {
+                Application.EnableVisualStyles();
+                App app = App.Instance;
+
+                // The Bootstrapper checks the licence in its constructor; without a valid one it
+                // throws and the viewer stops here.
+                using (var bootstrapper = new Bootstrapper(App.CommandLine))
+                {
+                    bootstrapper.Run();
+                    app.ServiceProvider = bootstrapper.Container;
+
+                    app.IsRunningAsClickOnce = ApplicationDeployment.IsNetworkDeployed;
+                    // CD mode: the viewer runs from the patient CD it was burnt on.
+                    app.IsCdMode = new DriveInfo(Path.GetPathRoot(AppDomain.CurrentDomain.BaseDirectory)).DriveType == DriveType.CDRom;
+                    app.IsRunningLimitedUseMode = App.CommandLine.ContainsKey(IntegrationParameters.RunWithoutAuthenticationUserLimitedUseToken.ToString());
+
+                    app.SplashScreen = new SplashScreenViewModel();
+                    app.StudyBrowser = new StudyBrowserViewWindow(app.SupportsPreliminaryReports, app.IsCdMode);
+                    app.StudyBrowser.Show();
+                    SplashScreenAuthentication.RegisterForMessages();
+
+                    app.AnalysisService = AnalysisServiceFactory.Create();
+                    app.AnalysisServiceMonitor = new AnalysisServiceMonitor(app.AnalysisService);
+
+                    app.DataSources = new DataSources();
+                    new UserAuthentication(app.DataSources);
+                    app.MainForm = new MainForm();
+                    app.MainForm.InitializeInstance();
+
+                    app.DataSources.Load();
+                    app.DataSourceTester = new DataSourceTester(app.DataSources);
+                    app.DataSourceTester.Start();
+
+                    PluginManager.Instance.LoadPlugins();
+
+                    app.MainForm.Load += (sender, e) =>
+                    {
+                        app.MainForm.SetFinishedLoading();
+                        app.MainForm.OpenInitialStudies();
+                    };
+                    Application.Run(app.MainForm);
+                }
+            }
+            finally
+            {
+                SingleInstance.SignalInstanceExit();
+            }
+        }
+    }
+}
