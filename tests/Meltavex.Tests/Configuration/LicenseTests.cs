@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Meltavex.Tests.Configuration
 {
+    [Collection("License.LicenseName")]
     public class LicenseTests
     {
         [Fact]

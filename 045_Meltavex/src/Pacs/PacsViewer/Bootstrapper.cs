@@ -82,7 +82,7 @@ namespace Meltavex.Pacs.PacsViewer
             get
             {
                 string home = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-                string appName = Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location);
+                string appName = Common.Configuration.ApplicationSettings.ApplicationName;
                 var moduleFolder = Path.Combine(home, "Meltavex", appName, "Logs");
                 if (!Directory.Exists(moduleFolder)) { Directory.CreateDirectory(moduleFolder); }
                 return moduleFolder;

@@ -47,7 +47,7 @@ namespace Meltavex.Pacs.PacsViewer.Services
         {
             // Set the licenseName up to our application name, which will use the app.config
             // to locate the license signature file.
-            License.LicenseName = Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location);
+            License.LicenseName = ApplicationSettings.ApplicationName;
 
             // The command-line license must be applied first, because if not
             // the we might load a stale license without the appropriate modules.

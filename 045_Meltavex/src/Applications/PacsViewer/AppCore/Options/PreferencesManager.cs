@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Xml;
 using System.Xml.Serialization;
 using Meltavex.Applications.PacsViewer.Interfaces;
+using Meltavex.Common.Configuration;
 using Meltavex.Instrumentation;
 using Meltavex.Pacs.PacsViewer;
 #pragma warning disable 1591
@@ -74,8 +74,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
                 {
                     return AppDomain.CurrentDomain.BaseDirectory;
                 }
-                string appName = Path.GetFileNameWithoutExtension((Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location);
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Meltavex", appName);
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Meltavex", ApplicationSettings.ApplicationName);
             }
         }
 
