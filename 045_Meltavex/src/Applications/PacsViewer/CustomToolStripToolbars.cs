@@ -7,7 +7,6 @@ using Meltavex.Instrumentation;
 using Meltavex.Applications.PacsViewer.Resources;
 using Meltavex.Applications.PacsViewer.AppCore;
 using System.Drawing;
-using Meltavex.Windows.Support.Helpers;
 
 namespace Meltavex.Applications.PacsViewer
 {

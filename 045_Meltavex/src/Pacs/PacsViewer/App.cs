@@ -226,18 +226,27 @@ namespace Meltavex.Pacs.PacsViewer
             return IsBetaEnabled || ShowAutoSearchInBeta;
         }
 
-        public void ShowMessage(string message)
+        public DialogResult ShowMessage(string message, MessageBoxButtons buttons = MessageBoxButtons.OK, MessageBoxIcon icon = MessageBoxIcon.None)
         {
-            UIDispatch(new Func<DialogResult>(() => MessageBox.Show(BrowserParentWindow, message, Application.ProductName)));
+            return UIDispatch(new Func<DialogResult>(() => MessageBox.Show(BrowserParentWindow, message, Application.ProductName, buttons, icon)));
         }
 
-        public void ShowError(DataSource dataSource, string message, Logging.Context context, Exception ex)
+        /// <summary>
+        /// Logs the error (in the data source's log when there is one) and shows it; while it is
+        /// shown the windows do not hide (ErrorRequiresAttention).
+        /// </summary>
+        public DialogResult ShowError(DataSource dataSource, string message, Logging.Context context = null, Exception exceptionToRethrow = null, MessageBoxButtons buttons = MessageBoxButtons.OK)
         {
-            Logging.Default.Error(message, ex);
+            Logging log = dataSource != null ? dataSource.Logging : Logging.Default;
+            log.Error(message, exceptionToRethrow, context);
             ErrorRequiresAttention = true;
             try
             {
-                UIDispatch(new Func<DialogResult>(() => ErrorBox.Show(BrowserParentWindow, message, ex, Application.ProductName)));
+                if (exceptionToRethrow != null && buttons == MessageBoxButtons.OK)
+                {
+                    return UIDispatch(new Func<DialogResult>(() => ErrorBox.Show(BrowserParentWindow, message, exceptionToRethrow, Strings.Error)));
+                }
+                return UIDispatch(new Func<DialogResult>(() => MessageBox.Show(BrowserParentWindow, message, Strings.Error, buttons, MessageBoxIcon.Error)));
             }
             finally
             {
@@ -245,15 +254,16 @@ namespace Meltavex.Pacs.PacsViewer
             }
         }
 
-        public DialogResult ShowWarning(DataSource dataSource, string message, Logging.Context context, Exception ex, MessageBoxButtons buttons)
+        public DialogResult ShowError(DataSource dataSource, string message, Exception ex)
         {
-            Logging.Default.Warning(message, ex);
-            return UIDispatch(new Func<DialogResult>(() => MessageBox.Show(BrowserParentWindow, message, Application.ProductName, buttons, MessageBoxIcon.Warning)));
+            return ShowError(dataSource, message, null, ex);
         }
 
-        public void ShowWarning(DataSource dataSource, string message, Logging.Context context)
+        public DialogResult ShowWarning(DataSource dataSource, string message, Logging.Context context, Exception ex = null, MessageBoxButtons buttons = MessageBoxButtons.OK)
         {
-            ShowWarning(dataSource, message, context, null, MessageBoxButtons.OK);
+            Logging log = dataSource != null ? dataSource.Logging : Logging.Default;
+            log.Warning(message, ex, context);
+            return UIDispatch(new Func<DialogResult>(() => MessageBox.Show(BrowserParentWindow, message, Application.ProductName, buttons, MessageBoxIcon.Warning)));
         }
 
         public void HideAllWindows()
@@ -371,7 +381,7 @@ namespace Meltavex.Pacs.PacsViewer
             }
             using (Process process = Process.GetCurrentProcess())
             {
-                Logging.Default.Info(string.Format("Memory snapshot: managed {0}, working set {1}, private {2}",
+                Logging.Default.Notify(string.Format("Memory snapshot: managed {0}, working set {1}, private {2}",
                     GC.GetTotalMemory(false), process.WorkingSet64, process.PrivateMemorySize64));
             }
         }
