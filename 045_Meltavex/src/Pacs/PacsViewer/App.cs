@@ -334,12 +334,11 @@ namespace Meltavex.Pacs.PacsViewer
         }
 
         /// <summary>
-        /// Reads the overlay label definitions from the primary data source.
+        /// Reads the overlay label definitions from the primary archive.
         /// </summary>
         public void LoadDicomLabels()
         {
-            var labelsData = DataSources.PrimaryArchive.GetMeltavexServiceInterface<IDicomLabelsData>();
-            _dicomLabels = labelsData.ReadDicomLabels();
+            _dicomLabels = LabelPreferences.GetDicomLabels();
         }
 
         public void SaveDicomLabelsToDir(string directory)

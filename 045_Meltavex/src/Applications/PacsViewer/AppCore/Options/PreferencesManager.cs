@@ -51,13 +51,13 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
 
         public GeneralPreferences General { get { return All.GeneralPrefs; } }
         public HangingProtocolPreferences HangingProtocol { get { return All.HPPrefs; } }
-        public MousePreferences Mouse { get { return All.MousePrefs; } }
+        public MousePreferences Mouse { get { return All.MousePrefs; } set { All.MousePrefs = value; } }
         public MprPreferences Mpr { get { return All.MprPrefs; } }
-        public KeyboardPreferences Keyboard { get { return All.KeyboardPrefs; } }
+        public KeyboardPreferences Keyboard { get { return All.KeyboardPrefs; } set { All.KeyboardPrefs = value; } }
         public ToolPreferences Tool { get { return All.ToolPrefs; } }
-        public OrbitalMenuPreferences OrbitalMenuPrefs { get { return All.OrbitalMenuPrefs; } }
+        public OrbitalMenuPreferences OrbitalMenuPrefs { get { return All.OrbitalMenuPrefs; } set { All.OrbitalMenuPrefs = value; } }
         public WinLevelPreferences WinLevel { get { return All.WinLevelPrefs; } }
-        public LabelPreferences Label { get { return All.LabelPrefs; } }
+        public LabelPreferences Label { get { return All.LabelPrefs; } set { All.LabelPrefs = value; } }
         public LexiconPreferences Lexicon { get { return All.LexiconPrefs; } }
         public DataSourcePreferences DataSource { get { return All.DataSourcePrefs; } }
         public StudyPresenterPreferences StudyPresenter { get { return All.StudyPresenterPrefs; } }
