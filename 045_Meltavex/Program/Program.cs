@@ -5,9 +5,9 @@ using System.Security.Principal;
 using System.Windows.Forms;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.AppCore;
+using Meltavex.Applications.PacsViewer.ThirdPartyIntegration;
 using Meltavex.Common.Configuration;
 using Meltavex.Pacs.PacsViewer.Services.AnalysisService;
-using Meltavex.Pacs.StudyBrowserView.ViewModels.SplashScreen;
 using Meltavex.Pacs.StudyBrowserView.Views.MainWindow;
 using Meltavex.Utilities;
 
@@ -61,7 +61,6 @@ namespace Meltavex.Pacs.PacsViewer
                     app.IsCdMode = new DriveInfo(Path.GetPathRoot(AppDomain.CurrentDomain.BaseDirectory)).DriveType == DriveType.CDRom;
                     app.IsRunningLimitedUseMode = App.CommandLine.ContainsKey(IntegrationParameters.RunWithoutAuthenticationUserLimitedUseToken.ToString());
 
-                    app.SplashScreen = new SplashScreenViewModel();
                     app.StudyBrowser = new StudyBrowserViewWindow(app.SupportsPreliminaryReports, app.IsCdMode);
                     app.StudyBrowser.Show();
                     SplashScreenAuthentication.RegisterForMessages();
@@ -80,7 +79,9 @@ namespace Meltavex.Pacs.PacsViewer
 
                     PluginManager.Instance.LoadPlugins();
 
-                    app.MainForm.Load += (sender, e) =>
+                    // Once the main window is up (MainForm.OnLoad has set up the providers and the
+                    // default light box), the studies named at the start are opened.
+                    app.MainForm.Shown += (sender, e) =>
                     {
                         app.MainForm.SetFinishedLoading();
                         app.MainForm.OpenInitialStudies();

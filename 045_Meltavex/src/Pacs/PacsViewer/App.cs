@@ -13,19 +13,19 @@ using System.Xml.Serialization;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.AppCore;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
+using Meltavex.Applications.PacsViewer.StudyBrowser.Util;
 using Meltavex.Instrumentation;
 using Meltavex.Instrumentation.AnalysisService;
-using Meltavex.Libraries.WindowsControls;
 using Meltavex.Pacs.AutomationHost;
 using Meltavex.Pacs.PacsViewer.StudyBrowser;
-using Meltavex.Pacs.StudyBrowserView.ViewModels.SplashScreen;
+using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Views.MainWindow;
 using Meltavex.Pacs.ComponentModel;
-using Meltavex.PACS;
-using Meltavex.PACS.Data;
-using Meltavex.PACS.Services;
 using Meltavex.Utilities;
 using Microsoft.Practices.Unity;
+using DataSource = Meltavex.PACS.Data.DataSource;
+using DicomLabelInfo = Meltavex.PACS.Services.DicomLabelInfo;
+using ErrorBox = Meltavex.Libraries.WindowsControls.ErrorBox;
 
 namespace Meltavex.Pacs.PacsViewer
 {
@@ -87,8 +87,6 @@ namespace Meltavex.Pacs.PacsViewer
         public MainForm MainForm { get; set; }
 
         public StudyBrowserViewWindow StudyBrowser { get; set; }
-
-        public SplashScreenViewModel SplashScreen { get; set; }
 
         public Meltavex.Pacs.OrbitalMenu.Views.OrbitalMenu OrbitalMenu { get; set; }
 
@@ -169,17 +167,20 @@ namespace Meltavex.Pacs.PacsViewer
             return (T)Instance.UIDispatcher.Invoke(function);
         }
 
+        /// <summary>
+        /// Shows the start-up step on the splash screen.
+        /// </summary>
         public static void UpdateSplashScreenStatus(string status)
         {
-            if (Instance.SplashScreen != null)
-            {
-                Instance.SplashScreen.Status = status;
-            }
+            StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.StatusProgressUpdate, status);
         }
 
+        /// <summary>
+        /// The splash screen shows until the study browser window has loaded.
+        /// </summary>
         public bool IsSplashScreenVisible()
         {
-            return SplashScreen != null && StudyBrowser != null && !StudyBrowser.StudyBrowserWindowLoaded;
+            return StudyBrowser != null && !StudyBrowser.StudyBrowserWindowLoaded;
         }
 
         /// <summary>
