@@ -135,9 +135,11 @@ namespace Meltavex.Tests.DicomViewer
                 form.Size = new System.Drawing.Size(640, 480);
                 form.Close();
             }
-            var settings = global::DicomViewer.Properties.Settings.Default;
+            // Properties.Settings is internal to the program: reach its Default instance by name.
+            var settings = (System.Configuration.ApplicationSettingsBase)typeof(global::DicomViewer.MainForm).Assembly
+                .GetType("DicomViewer.Properties.Settings").GetProperty("Default").GetValue(null);
             settings.Reload();
-            Assert.Equal(new System.Drawing.Size(640, 480), settings.WindowPreferences.Size);
+            Assert.Equal(new System.Drawing.Size(640, 480), ((global::DicomViewer.WindowPreferences)settings["WindowPreferences"]).Size);
         }
 
         [Fact]
