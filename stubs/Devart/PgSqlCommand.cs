@@ -1,6 +1,7 @@
 // Stand-in for Devart's PgSqlCommand (Devart.Data.PostgreSql). Each run hands the command to a
 // fresh Npgsql command. As in Devart, a StoredProcedure command names a PostgreSQL function: it is
 // called with its input parameters by name, and its result is put into the ReturnValue parameter.
+using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
@@ -78,7 +79,16 @@ namespace Devart.Data.PostgreSql
 			try
 			{
 				if (ReturnValueParameter == null)
-					return command.ExecuteNonQuery();
+				{
+					int affected = command.ExecuteNonQuery();
+					if (CommandText.IndexOf("CREATE EXTENSION", StringComparison.OrdinalIgnoreCase) >= 0)
+					{
+						// New types (e.g. citext): this connection and the pooled ones must learn them.
+						command.Connection.ReloadTypes();
+						NpgsqlConnection.ClearPool(command.Connection);
+					}
+					return affected;
+				}
 
 				using (var reader = new PgSqlDataReader(command.ExecuteReader()))
 				{
