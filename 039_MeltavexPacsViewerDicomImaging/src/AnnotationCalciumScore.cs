@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using Meltavex.Common.DicomImaging.Interfaces;
 using System.Xml.Serialization;
-using Meltavex.Pacs.ClientData;
 
 namespace Meltavex.Pacs.ViewerDicomImaging
 {

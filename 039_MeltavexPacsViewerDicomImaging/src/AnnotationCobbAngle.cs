@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Xml.Serialization;
 using Meltavex.Common.DicomImaging.Interfaces;
 using System.Linq;
-using Meltavex.Pacs.ClientData;
 
 namespace Meltavex.Pacs.ViewerDicomImaging {
 	/// <summary>

@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Xml.Serialization;
 using Meltavex.Common.DicomImaging.Interfaces;
-using Meltavex.Configuration;
 using Meltavex.Pacs.Documents;
 
 namespace Meltavex.Pacs.ViewerDicomImaging {

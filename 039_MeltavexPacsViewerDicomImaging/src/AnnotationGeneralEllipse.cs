@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using Meltavex.Common.DicomImaging.Interfaces;
-using Meltavex.Pacs.ViewerDicomImaging.Annotations;
 
 namespace Meltavex.Pacs.ViewerDicomImaging
 {

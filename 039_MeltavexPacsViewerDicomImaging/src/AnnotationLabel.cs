@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using Meltavex.Common.DicomImaging.Interfaces;
-using Meltavex.Pacs.ViewerDicomImaging.Annotations;
 
 namespace Meltavex.Pacs.ViewerDicomImaging
 {

@@ -1,7 +1,6 @@
 #region
 
 using System;
-using Meltavex.Common.Instrumentation.Interfaces;
 using Meltavex.Common.DicomData.Iod;
 using System.Windows.Forms;
 

@@ -7,9 +7,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
     using System.Linq;
     using System.Text;
     using System.Xml.Serialization;
-    using Meltavex.Common.DicomImaging.Core;
     using Meltavex.Common.DicomImaging.Interfaces;
-    using Meltavex.Common.Utility;
 
     /// <summary>
     /// Saved annotations are read back under this XML type name, so renaming it breaks loading of

@@ -7,7 +7,6 @@ namespace Meltavex.Pacs.ViewerDicomImaging
     using System.Text;
     using System.Xml.Serialization;
     using Meltavex.Common.DicomImaging.Interfaces;
-    using Meltavex.Common.Utility;
 
     [XmlType("SerializedAnnotationMeasurePath")]
     public class AnnotationMeasurePath : AnnotationPen, IAnnotationText

@@ -6,7 +6,6 @@ namespace Meltavex.Pacs.ViewerDicomImaging
     using System.Text;
     using System.Xml.Serialization;
     using Meltavex.Common.DicomImaging.Interfaces;
-    using Meltavex.Common.Utility;
 
     [XmlType("SerializedAnnotationMeasurePoint")]
     public class AnnotationMeasurePoint : AnnotationPoint, IAnnotationText

@@ -3,7 +3,6 @@ using System.Drawing.Drawing2D;
 using System.Xml;
 using System.Xml.Serialization;
 using Meltavex.Common.DicomImaging.Interfaces;
-using Meltavex.Net.Dicom;
 
 namespace Meltavex.Pacs.ViewerDicomImaging
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Meltavex.Common.DicomImaging.Format;
 namespace Meltavex.Pacs.ViewerDicomImaging
 {
     /// <summary>

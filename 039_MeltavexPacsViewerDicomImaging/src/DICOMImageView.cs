@@ -2,9 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using Meltavex.Dicom;
-using Meltavex.Common.DCM;
 using Meltavex.Common.DicomData;
-using Meltavex.Common.DicomData.Annotations;
 using System.Windows.Forms;
 
 namespace Meltavex.Pacs.ViewerDicomImaging

@@ -1,4 +1,3 @@
-using Meltavex.ComponentModel;
 using System;
 
 namespace Meltavex.Pacs.ViewerDicomImaging

@@ -5,7 +5,7 @@ using System.Threading;
 using Meltavex.Common.DicomCommunications;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 using Meltavex.Libraries.Dicom;
 
 namespace Meltavex.Pacs.ViewerDicomImaging

@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 
 using Meltavex.Applications.PacsViewer.Resources;
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Compression;
 using Meltavex.PACS.Graphics;
 using System.Linq;
 using Meltavex.Pacs.Documents;

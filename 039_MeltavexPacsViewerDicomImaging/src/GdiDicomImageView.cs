@@ -9,8 +9,6 @@ using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using Matrix = System.Drawing.Drawing2D.Matrix;
 
-using Meltavex.PacsServices.Interfaces;
-using Meltavex.DicomImaging;
 using Meltavex.PACS.Graphics;
 using Meltavex.Pacs.Documents;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Meltavex.DicomImaging;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using Meltavex.Instrumentation;

@@ -6,9 +6,7 @@ using Matrix = System.Drawing.Drawing2D.Matrix;
 using System.Runtime.InteropServices;
 using Meltavex.Pacs.Documents;
 using Meltavex.PACS.Graphics;
-using Meltavex.DicomImaging;
 using System.IO;
-using Meltavex.Compression;
 
 namespace Meltavex.Pacs.ViewerDicomImaging
 {

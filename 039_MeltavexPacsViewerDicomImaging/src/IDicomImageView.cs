@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using Meltavex.Dicom;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Common.DCM.Internal;
 using System.Windows.Forms;
 
 namespace Meltavex.Pacs.ViewerDicomImaging

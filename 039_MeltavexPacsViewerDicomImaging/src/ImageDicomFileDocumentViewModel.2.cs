@@ -3,22 +3,15 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Runtime.InteropServices;
-using Meltavex.Common.Compression;
 using Meltavex.Common.ComponentModel;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData.MeltavexIODs;
 using Meltavex.Common.DicomImaging;
-using Meltavex.Common.DicomPrivateCreators;
 using Meltavex.Dicom;
-using Meltavex.DicomData;
 using Meltavex.Instrumentation;
 using Meltavex.Pacs.Documents;
 using Meltavex.PACS.Graphics;
-using Meltavex.Pacs.Interfaces;
-using Meltavex.Pacs.Resources;
-using Meltavex.Server;
-using Meltavex.Pacs.ClientData;
 
 namespace Meltavex.Pacs.ViewerDicomImaging {
     public partial class ImageDicomFileDocumentViewModel : ViewModel<ImageDicomFileDocument> {

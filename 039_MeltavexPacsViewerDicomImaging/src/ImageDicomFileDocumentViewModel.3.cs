@@ -9,19 +9,11 @@ using System.Diagnostics;
 
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Common.DicomData.Iod.Macros.Functional;
 using Meltavex.Common.DicomData.MeltavexIODs;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 using Meltavex.Common.DicomImaging;
-using Meltavex.Common.DicomImaging.CalibrationObjects;
-using Meltavex.Common.DicomImaging.WaveformObjects;
-using Meltavex.Common.Instrumentation;
-using Meltavex.Extensions.Compression;
 using Meltavex.Common.DicomCommunications;
 using Meltavex.Common.Configuration;
-using Meltavex.Common.Configuration.Models;
-using Meltavex.Common.DicomData.MeltavexIODs.Macros.Multiframe_Synchronization;
-using Meltavex.Common.DicomData.Iod.Macros.Specialized;
 
 namespace Meltavex.Pacs.ViewerDicomImaging
 {

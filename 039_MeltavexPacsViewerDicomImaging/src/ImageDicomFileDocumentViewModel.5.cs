@@ -10,18 +10,10 @@ using Meltavex.Common.ComponentModel;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData.MeltavexIODs;
-using Meltavex.Common.DicomData.VrDictionary;
-using Meltavex.Common.LogMessaging.Interface;
-using Meltavex.Compression;
+using static Meltavex.Common.DicomData.VrDictionary;
 using Meltavex.Libraries.Dicom;
-using Meltavex.Pacs.Configuration;
 using Meltavex.Pacs.Documents;
-using Meltavex.Pacs.Globals;
-using Meltavex.Pacs.PacsServices.Interfaces;
-using Meltavex.Pacs.Viewer.ClientData;
 
-using Meltavex.Pacs.DicomImaging;
-using Meltavex.Pacs.ViewerGraphics;
 
 namespace Meltavex.Pacs.ViewerDicomImaging
 {

@@ -10,7 +10,7 @@ using Meltavex.Common.Configuration;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData.MeltavexIODs;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 using Meltavex.Pacs.Documents;
 
 namespace Meltavex.Pacs.ViewerDicomImaging

@@ -2,7 +2,6 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 {
     using System;
     using Meltavex.Common;
-    using Meltavex.Common.DictionaryTools;
     using Meltavex.Common.DicomData;
     using Meltavex.Common.DicomData.Iod;
     using Meltavex.PACS.Graphics;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Drawing;
 using Meltavex.Pacs.Documents;
-using Meltavex.DicomImaging;
 using System.Drawing.Drawing2D;
 
 namespace Meltavex.Pacs.ViewerDicomImaging

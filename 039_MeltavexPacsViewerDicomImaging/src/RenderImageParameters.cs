@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using Meltavex.Pacs.Instrumentation.Common;
 
 namespace Meltavex.Pacs.ViewerDicomImaging
 {

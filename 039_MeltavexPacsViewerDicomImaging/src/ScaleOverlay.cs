@@ -1,9 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Meltavex.Common.ComponentModel.Interfaces;
 using Meltavex.Common.DicomImaging.Interfaces;
-using Meltavex.Common.Instrumentation.Interfaces;
 using System.Drawing.Imaging;
 using Meltavex.Common.DicomData.Iod;
 

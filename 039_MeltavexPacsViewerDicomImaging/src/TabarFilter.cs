@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
-using Meltavex.PACS.Application;
 using Meltavex.PACS.Graphics;
-using Meltavex.PACS.GraphicsCore;
-using Meltavex.Pacs.Viewer.Resources;
 using System.Collections.ObjectModel;
 using Matrix = System.Drawing.Drawing2D.Matrix;
 

@@ -1,17 +1,7 @@
 using System.Linq;
-using Meltavex.PACS.Dicom.Application;
-using Meltavex.PACS.Dicom.Dictionary;
-using Meltavex.PACS.Dicom.StorageFile;
-using Meltavex.PACS.Dicom.ValueRepresentation;
 using Meltavex.PACS.Graphics;
-using Meltavex.PACS.Imaging;
-using Meltavex.PACS.Imaging32.Extensions;
-using Meltavex.PACS.ValueRepresentation;
 using System.Xml.Serialization;
 using System.Xml.Schema;
-using Meltavex.Pacs.Viewer.Common;
-using Meltavex.PACS.Server.Dicom.Common;
-using Meltavex.PACS.Application;
 
 namespace Meltavex.Pacs.ViewerDicomImaging
 {

@@ -1,12 +1,5 @@
 using System;
-using Meltavex.PACS.Dicom.Application;
-using Meltavex.PACS.Dicom.Dictionary;
-using Meltavex.PACS.Dicom.StorageFile;
-using Meltavex.PACS.Dicom.ValueRepresentation;
 using Meltavex.PACS.Graphics;
-using Meltavex.PACS.Imaging;
-using Meltavex.PACS.Imaging32.Extensions;
-using Meltavex.PACS.ValueRepresentation;
 
 namespace Meltavex.Pacs.ViewerDicomImaging
 {
