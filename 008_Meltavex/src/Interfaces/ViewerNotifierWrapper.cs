@@ -1,6 +1,5 @@
 #region Using Directives
 using System;
-using Meltavex.Shared.Logging;
 using Meltavex.Common;
 
 

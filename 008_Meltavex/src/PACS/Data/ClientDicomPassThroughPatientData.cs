@@ -7,10 +7,6 @@ using System.Runtime.Remoting.Messaging;
 
 using Meltavex.Common.Remoting;
 using Meltavex.Common.Interfaces;
-using Meltavex.Common.Interfaces.Anonymizer;
-using Meltavex.Common.Interfaces.Integration;
-using Meltavex.Common.Interfaces.PACS;
-using Meltavex.Common.Interfaces.Storage;
 using Meltavex.Libraries;
 using Meltavex.Libraries.Dicom;
 using Meltavex.Libraries.Configuration;

@@ -10,7 +10,6 @@ using System.Xml.Serialization;
 using Meltavex.Common.Configuration;
 using Meltavex.Common.Interfaces;
 using Meltavex.Common.Remoting;
-using Meltavex.Configuration;
 using Meltavex.Instrumentation;
 using Meltavex.PACS.Data.UnitTestHelpers;
 using Meltavex.PACS.Services;

@@ -1,7 +1,4 @@
 using System;
-using Meltavex.Diagnostics.Logging.Models;
-using Meltavex.Messaging;
-using Meltavex.PACS.Persistence;
 
 namespace Meltavex.PACS.Data
 {

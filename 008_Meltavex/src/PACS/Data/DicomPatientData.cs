@@ -13,8 +13,6 @@ using Meltavex.Dicom;
 using Meltavex.PACS.Services;
 using Meltavex.Instrumentation;
 using Meltavex.Utilities;
-using Meltavex.Libraries.Dicom.DicomData;
-using Meltavex.Libraries.Dicom.DicomDataset;
 using System.IO;
 using System.Drawing;
 using Meltavex.PACS.Services.DTOs;

@@ -603,6 +603,78 @@ namespace Meltavex.PACS.Data
                 DataSource.SourceType.NovaPacs.ToString() ) );
         }
 
+        public override void AssignFilterOverrideToMedicalGroups( int filterOverrideId, int[] medicalGroupIds )
+        {
+            throw new NotSupportedException( string.Format( Strings.FunctionalityOnlySupportedByXSources,
+                DataSource.SourceType.NovaPacs.ToString() ) );
+        }
+
+        public override PACS.Services.DTOs.PreliminaryImpressionGroup FindPreliminaryReports( string studyUID, string patientGroup, string patientID )
+        {
+            throw new NotSupportedException( string.Format( Strings.FunctionalityOnlySupportedByXSources,
+                DataSource.SourceType.NovaPacs.ToString() ) );
+        }
+
+        public override PACS.Services.DTOs.SearchFilterOverrideInfo[] GetAllFilterOverrides()
+        {
+            throw new NotSupportedException( string.Format( Strings.FunctionalityOnlySupportedByXSources,
+                DataSource.SourceType.NovaPacs.ToString() ) );
+        }
+
+        public override string GetCustomPreliminaryResults()
+        {
+            throw new NotSupportedException( string.Format( Strings.FunctionalityOnlySupportedByXSources,
+                DataSource.SourceType.NovaPacs.ToString() ) );
+        }
+
+        public override PACS.Services.DTOs.SearchFilterOverrideInfo[] GetFilterOverridesForMedicalGroup( int medicalGroupId )
+        {
+            throw new NotSupportedException( string.Format( Strings.FunctionalityOnlySupportedByXSources,
+                DataSource.SourceType.NovaPacs.ToString() ) );
+        }
+
+        public override PACS.Services.DTOs.SearchFilterOverrideInfo[] GetFilterOverridesForUser( int userId )
+        {
+            throw new NotSupportedException( string.Format( Strings.FunctionalityOnlySupportedByXSources,
+                DataSource.SourceType.NovaPacs.ToString() ) );
+        }
+
+        public override void InsertOrUpdateSearchFilterOverride( PACS.Services.DTOs.SearchFilterOverrideInfo filterOverrideInfo )
+        {
+            throw new NotSupportedException( string.Format( Strings.FunctionalityOnlySupportedByXSources,
+                DataSource.SourceType.NovaPacs.ToString() ) );
+        }
+
+        public override void InsertPreliminaryReport( PACS.Services.DTOs.PreliminaryReportInfo prelimInfo )
+        {
+            throw new NotSupportedException( string.Format( Strings.FunctionalityOnlySupportedByXSources,
+                DataSource.SourceType.NovaPacs.ToString() ) );
+        }
+
+        public override void RemoveFilterOverrideFromMedicalGroups( int filterOverrideId, int[] medicalGroupIds )
+        {
+            throw new NotSupportedException( string.Format( Strings.FunctionalityOnlySupportedByXSources,
+                DataSource.SourceType.NovaPacs.ToString() ) );
+        }
+
+        public override void RemoveSearchFilterOverride( int filterOverrideId )
+        {
+            throw new NotSupportedException( string.Format( Strings.FunctionalityOnlySupportedByXSources,
+                DataSource.SourceType.NovaPacs.ToString() ) );
+        }
+
+        public override void SaveReport( PatientStudyInfo patientStudyInfo, byte[] report, ReportType reportType )
+        {
+            throw new NotSupportedException( string.Format( Strings.FunctionalityOnlySupportedByXSources,
+                DataSource.SourceType.NovaPacs.ToString() ) );
+        }
+
+        public override void SaveReport( PatientStudyInfo patientStudyInfo, string report, ReportType reportType )
+        {
+            throw new NotSupportedException( string.Format( Strings.FunctionalityOnlySupportedByXSources,
+                DataSource.SourceType.NovaPacs.ToString() ) );
+        }
+
         public override ReportData GetReport(ReportIdentifier reportIdentifier)
         {
             return _datasetProvider.GetReport( reportIdentifier );

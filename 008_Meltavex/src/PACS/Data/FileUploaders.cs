@@ -9,7 +9,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using Meltavex.Common.Remoting;
 using Meltavex.Dicom;
-using Meltavex.FileSystem;
 using Meltavex.Instrumentation;
 using Meltavex.Integration.RIS;
 using Meltavex.Libraries.Configuration;
@@ -18,7 +17,6 @@ using Meltavex.PACS.Common;
 using Meltavex.PACS.Services;
 using Meltavex.Security;
 using Meltavex.Utilities;
-using NErrorHandlingHelper = Meltavex.Dicom.ErrorHandlingHelper;
 
 #endregion
 

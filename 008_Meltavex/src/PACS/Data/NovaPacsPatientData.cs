@@ -6,7 +6,6 @@ using System.Runtime.Remoting;
 using System.Xml.Serialization;
 
 using Meltavex.Common.Remoting;
-using Meltavex.Configuration;
 using Meltavex.Dicom;
 using Meltavex.Instrumentation;
 using Meltavex.Libraries;
@@ -16,7 +15,6 @@ using Meltavex.PACS.Services;
 using Meltavex.PACS.Services.DTOs;
 using Meltavex.Security.Interfaces;
 using Meltavex.Utilities;
-using Meltavex.Windows.Controls;
 
 using DicomFile = Meltavex.Libraries.Dicom.DicomFile;
 
@@ -821,6 +819,41 @@ namespace Meltavex.PACS.Data
         public override void RemoveFilterOverrideFromMedicalGroups(int filterOverrideId, int[] medicalGroupIds)
         {
             _userFilterOverrides.RemoveFilterOverrideFromMedicalGroups(filterOverrideId, medicalGroupIds);
+        }
+
+        public override SearchFilterOverrideInfo[] GetFilterOverridesForMedicalGroup(int medicalGroupId)
+        {
+            return _userFilterOverrides.GetFilterOverridesForMedicalGroup(medicalGroupId);
+        }
+
+        public override System.Drawing.Image GetDatasetThumbnail(string sopInstanceUID, System.Drawing.Size size = default(System.Drawing.Size))
+        {
+            var graphicProvider = RemoteServices.GetGraphicProvider(_source.IPAddress, (int)_source.Port);
+            return ThumbnailFromBytes(graphicProvider.CreateDicomFileGraphic(sopInstanceUID, ThumbnailOptions(size)));
+        }
+
+        public override System.Drawing.Image GetSeriesThumbnail(string seriesInstanceUID, System.Drawing.Size size = default(System.Drawing.Size))
+        {
+            var graphicProvider = RemoteServices.GetGraphicProvider(_source.IPAddress, (int)_source.Port);
+            return ThumbnailFromBytes(graphicProvider.CreateSeriesGraphic(seriesInstanceUID, ThumbnailOptions(size)));
+        }
+
+        /// <summary>
+        /// PNG thumbnail options; an empty size leaves the size to the server.
+        /// </summary>
+        private static DatasetGraphicOptions ThumbnailOptions(System.Drawing.Size size)
+        {
+            return new DatasetGraphicOptions { Format = DatasetGraphicFormat.NsgdPng, Width = size.Width, Height = size.Height };
+        }
+
+        private static System.Drawing.Image ThumbnailFromBytes(byte[] graphic)
+        {
+            if (graphic == null || graphic.Length == 0)
+                return null;
+            using (var stream = new MemoryStream(graphic))
+            {
+                return new System.Drawing.Bitmap(stream);
+            }
         }
 
         public override SearchFilterOverrideInfo[] GetFilterOverridesForUser(int userId)

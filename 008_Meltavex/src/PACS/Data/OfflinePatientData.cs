@@ -6,7 +6,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using Meltavex.PACS.Services;
 using Meltavex.Libraries;
-using Meltavex.Utilities.Extensions.Linq;
 using System.Collections.Generic;
 using Meltavex.Libraries.Dicom;
 

@@ -2,7 +2,6 @@
 
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Security;
-using Meltavex.Libraries.Messaging;
 #endregion Using Directives
 
 namespace Meltavex.Applications.PacsViewer.AppCore

@@ -1,11 +1,9 @@
 using Meltavex.Libraries;
 using Meltavex.Libraries.Dicom;
 using Meltavex.PACS.Data;
-using Meltavex.PACS.Data.DataSource;
 using Meltavex.PACS.Services;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Utilities.Extensions.Linq;
 using Meltavex.PACS.Services.DTOs;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Meltavex.Common.Instrumentation;
 using Meltavex.Interfaces;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 using Meltavex.PACS.Services;
