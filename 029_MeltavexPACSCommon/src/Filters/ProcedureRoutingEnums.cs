@@ -16,7 +16,7 @@ namespace Meltavex.PACS.Common.Filters
 	    public static Services.StudyStatus FromResourceString(this Services.StudyStatus studyStatus, string fromText)
         {
             if(fromText.Equals(CommonStrings.StudyStatus_Checked_Out, StringComparison.CurrentCultureIgnoreCase))
-                return Meltavex.PACS.Services.StudyStatus.CheckedOut;
+                return Meltavex.PACS.Services.StudyStatus.Checked_Out;
 	
 	        if(fromText.Equals(CommonStrings.StudyStatus_New, StringComparison.CurrentCultureIgnoreCase))
 		        return Meltavex.PACS.Services.StudyStatus.New;
@@ -57,7 +57,7 @@ namespace Meltavex.PACS.Common.Filters
 		        return Meltavex.PACS.Services.ProcedureStatus.Report_Transcribed;
 		
 	        if (fromText.Equals(CommonStrings.ProcedureStatus_Report_NeedsCorrection, StringComparison.CurrentCultureIgnoreCase))
-		        return Meltavex.PACS.Services.ProcedureStatus.Report_NeedsCorrection;
+		        return Meltavex.PACS.Services.ProcedureStatus.Report_Needs_Correction;
 		
 	        if(fromText.Equals(CommonStrings.ProcedureStatus_Report_Signed, StringComparison.CurrentCultureIgnoreCase))
 		        return Meltavex.PACS.Services.ProcedureStatus.Report_Signed;

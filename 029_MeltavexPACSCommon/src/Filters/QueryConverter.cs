@@ -41,18 +41,18 @@ namespace Meltavex.PACS.Common.Filters
             // Empty means no study-date filter. It stays empty when the filter is missing, hidden,
             // blank or "(All)".
             newFilter.StudyDateValue = string.Empty;
-            if (HasFilterDisplayingAll(StudyFilterType.StudyDate))
+            if (HasFilterDisplayingAll(StudyFilterType.TimeFrames))
             {
-                newFilter.StudyDateValue = filter[StudyFilterType.StudyDate].FilterValue;
+                newFilter.StudyDateValue = filter[StudyFilterType.TimeFrames].FilterValue;
 
                 // Drops a custom range left over from an earlier Custom choice, so only the chosen
                 // preset applies.
-                if (filter[StudyFilterType.StudyDate].FilterValue != CommonStrings.Custom)
+                if (filter[StudyFilterType.TimeFrames].FilterValue != CommonStrings.Custom)
                 {
-                    filter[StudyFilterType.StudyDate].SetCustomFilterData(null);
+                    filter[StudyFilterType.TimeFrames].SetCustomFilterData(null);
                 }
 
-                ICustomFilterData customData = filter[StudyFilterType.StudyDate].GetCustomFilterData();
+                ICustomFilterData customData = filter[StudyFilterType.TimeFrames].GetCustomFilterData();
                 if (customData is CustomTimeSpan)
                 {
                     CustomTimeSpan cts = customData as CustomTimeSpan;
@@ -62,7 +62,7 @@ namespace Meltavex.PACS.Common.Filters
                     // Stored as the fixed text "Custom", not the localized label.
                     newFilter.StudyDateValue = "Custom";
                 }
-                else if (filter[StudyFilterType.StudyDate].FilterValue == CommonStrings.ResourceManager.GetString(TimeSpanEnum.Yesterday.ToString()))
+                else if (filter[StudyFilterType.TimeFrames].FilterValue == CommonStrings.ResourceManager.GetString(TimeSpanEnum.Yesterday.ToString()))
                 {
                     // Yesterday is matched against its localized label. It is the only preset that
                     // also sets an end bound.
@@ -73,7 +73,7 @@ namespace Meltavex.PACS.Common.Filters
                 {
                     // Other presets give only a start. The end is cleared, which leaves the range
                     // open.
-                    newFilter.StudyDateRangeStart = TimeSpanMap.ToDateTimeFromResource(filter[StudyFilterType.StudyDate].FilterValue);
+                    newFilter.StudyDateRangeStart = TimeSpanMap.ToDateTimeFromResource(filter[StudyFilterType.TimeFrames].FilterValue);
                     newFilter.StudyDateRangeEnd = null;
                 }
             }
@@ -131,11 +131,11 @@ namespace Meltavex.PACS.Common.Filters
 
         private void FillCheckBoxes(PatientStudiesFilter newFilter)
         {
-            if (HasFilterDisplayingAll(StudyFilterType.IsKeyImage))
+            if (HasFilterDisplayingAll(StudyFilterType.HasKeyImages))
             {
                 // Matches the literal "Yes", not the localized YesText. The property is left
                 // unchanged when the filter is absent, hidden or "(All)".
-                newFilter.HasKeyImages = filter[StudyFilterType.IsKeyImage].FilterValue.Contains("Yes");
+                newFilter.HasKeyImages = filter[StudyFilterType.HasKeyImages].FilterValue.Contains("Yes");
             }
 
             // Always assigned, unlike the other flags.
@@ -156,29 +156,29 @@ namespace Meltavex.PACS.Common.Filters
                 newFilter.HasNotes = filter[StudyFilterType.HasNotes].FilterValue.Contains("Yes");
             }
 
-            if (HasFilterDisplayingAll(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.IsAssignedTo))
+            if (HasFilterDisplayingAll(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.IsAssigned))
             {
-                newFilter.IsAssignedTo = filter[StudyFilterType.IsAssignedTo].FilterValue.Contains("Yes");
+                newFilter.IsAssignedTo = filter[StudyFilterType.IsAssigned].FilterValue.Contains("Yes");
             }
         }
 
         private void FillTextBoxes(PatientStudiesFilter newFilter)
         {
-            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.PatientID))
+            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.PatientId))
             {
                 // The value is trimmed and given a trailing "*" for a starts-with match, e.g. "
                 // Smi " becomes "Smi*". A value of only spaces passes HasFilter and becomes "*".
-                newFilter.PatientID = filter[StudyFilterType.PatientID].FilterValue.Trim() + "*";
+                newFilter.PatientID = filter[StudyFilterType.PatientId].FilterValue.Trim() + "*";
             }
 
-            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.PatientLastName))
+            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.LastName))
             {
-                newFilter.PatientLastName = filter[StudyFilterType.PatientLastName].FilterValue.Trim() + "*";
+                newFilter.PatientLastName = filter[StudyFilterType.LastName].FilterValue.Trim() + "*";
             }
 
-            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.PatientFirstName))
+            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.FirstName))
             {
-                newFilter.PatientFirstName = filter[StudyFilterType.PatientFirstName].FilterValue.Trim() + "*";
+                newFilter.PatientFirstName = filter[StudyFilterType.FirstName].FilterValue.Trim() + "*";
             }
 
             if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.StudyID))
@@ -186,9 +186,9 @@ namespace Meltavex.PACS.Common.Filters
                 newFilter.StudyID = filter[StudyFilterType.StudyID].FilterValue.Trim() + "*";
             }
 
-            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.Accession))
+            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.AccessionNumber))
             {
-                newFilter.Accession = filter[StudyFilterType.Accession].FilterValue.Trim() + "*";
+                newFilter.Accession = filter[StudyFilterType.AccessionNumber].FilterValue.Trim() + "*";
             }
 
             if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.Institution))
@@ -202,19 +202,19 @@ namespace Meltavex.PACS.Common.Filters
                 newFilter.StudyAnatomicalArea = "*" + filter[StudyFilterType.AnatomicalArea].FilterValue.Trim() + "*";
             }
 
-            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.StudyRadiologist))
+            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.Radiologist))
             {
-                newFilter.StudyRadiologistLastNameOrUserName = filter[StudyFilterType.StudyRadiologist].FilterValue.Trim() + "*";
+                newFilter.StudyRadiologistLastNameOrUserName = filter[StudyFilterType.Radiologist].FilterValue.Trim() + "*";
             }
 
-            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.StudyPhysician))
+            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.Physician))
             {
-                newFilter.StudyPhysicianLastNameOrUserName = filter[StudyFilterType.StudyPhysician].FilterValue.Trim() + "*";
+                newFilter.StudyPhysicianLastNameOrUserName = filter[StudyFilterType.Physician].FilterValue.Trim() + "*";
             }
 
-            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.PathologicStudy))
+            if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.PathologicEntity))
             {
-                newFilter.PathologicEntity = filter[StudyFilterType.PathologicStudy].FilterValue.Trim() + "*";
+                newFilter.PathologicEntity = filter[StudyFilterType.PathologicEntity].FilterValue.Trim() + "*";
             }
 
             if (HasFilter(Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.StudyFilterType.AssignedTo))
@@ -236,6 +236,37 @@ namespace Meltavex.PACS.Common.Filters
             {
                 newFilter.Custom3 = filter[StudyFilterType.Custom3].FilterValue.Trim() + "*";
             }
+        }
+
+        private void FillComboBoxes(PatientStudiesFilter newFilter)
+        {
+            // Each multi-choice filter gives its checked values; hidden or absent ones are skipped.
+            if (HasFilter(StudyFilterType.Modalities))
+                newFilter.StudyModalities = GetCheckedValues(filter[StudyFilterType.Modalities]);
+            if (HasFilter(StudyFilterType.PatientGroup))
+                newFilter.PatientGroup = GetCheckedValues(filter[StudyFilterType.PatientGroup]);
+            if (HasFilter(StudyFilterType.Facilities))
+                newFilter.FacilityID = GetCheckedValues(filter[StudyFilterType.Facilities]);
+            if (HasFilter(StudyFilterType.OrganSystem))
+                newFilter.OrganSystems = GetCheckedValues(filter[StudyFilterType.OrganSystem]);
+            if (HasFilter(StudyFilterType.AnatomicLocation))
+                newFilter.AnatomicLocations = GetCheckedValues(filter[StudyFilterType.AnatomicLocation]);
+            if (HasFilter(StudyFilterType.PathologicCategory))
+                newFilter.PathologicCategories = GetCheckedValues(filter[StudyFilterType.PathologicCategory]);
+            if (HasFilter(StudyFilterType.Quality))
+                newFilter.Qualities = GetCheckedValues(filter[StudyFilterType.Quality]);
+            if (HasFilter(StudyFilterType.Difficulty))
+                newFilter.Difficulties = GetCheckedValues(filter[StudyFilterType.Difficulty]);
+            if (HasFilter(StudyFilterType.PreliminaryReadResult))
+                newFilter.PreliminaryResults = GetCheckedValues(filter[StudyFilterType.PreliminaryReadResult]);
+
+            // Status and priority labels are shown localized and mapped back to the service enums.
+            if (HasFilter(StudyFilterType.Statuses))
+                newFilter.StudyStatus = Array.ConvertAll(GetCheckedValues(filter[StudyFilterType.Statuses]), text => default(StudyStatus).FromResourceString(text));
+            if (HasFilter(StudyFilterType.ProcedureStatus))
+                newFilter.ProcedureStatus = Array.ConvertAll(GetCheckedValues(filter[StudyFilterType.ProcedureStatus]), text => default(ProcedureStatus).FromResourceString(text));
+            if (HasFilter(StudyFilterType.Priority))
+                newFilter.StudyPriority = Array.ConvertAll(GetCheckedValues(filter[StudyFilterType.Priority]), text => default(StudyPriority).FromResourceString(text));
         }
 
         /// <summary>

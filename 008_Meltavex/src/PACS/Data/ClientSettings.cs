@@ -15,7 +15,7 @@ namespace Meltavex.PACS.Data
         /// One settings store named "Viewer" shared by all properties; each property reads its
         /// value on every access rather than caching it.
         /// </summary>
-        private static readonly Settings _settings = new Settings("Viewer");
+        private static readonly Settings _settings = new ApplicationSettings("Viewer");
         #endregion Private Fields
 
         #region Public Properties
