@@ -285,7 +285,7 @@ namespace Meltavex.Common.CrashLogger
 
         public static void UninstallHandler()
         {
-            ExceptionHandlerType.GetMethod("UninstallSehFilter").Invoke(Instance.ExceptionHandlerInstance, null);
+            ExceptionHandlerType.GetMethod("UninstallHandler").Invoke(Instance.ExceptionHandlerInstance, null);
         }
 
         public static void InstallSehFilter()

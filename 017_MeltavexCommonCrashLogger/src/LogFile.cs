@@ -94,7 +94,7 @@ namespace Meltavex.Common.CrashLogger
             }
             set
             {
-                LogFileType.GetProperty("DefaultLogLevel").SetValue(LogFileInstance, value, null);
+                LogFileType.GetProperty("DefaultLogLevel").SetValue(LogFileInstance, Enum.ToObject(LogFileType.GetProperty("DefaultLogLevel").PropertyType, value), null);
             }
         }
         //
@@ -139,7 +139,7 @@ namespace Meltavex.Common.CrashLogger
             }
             set
             {
-                LogFileType.GetProperty("LogEchoMode").SetValue(LogFileInstance, value, null);
+                LogFileType.GetProperty("LogEchoMode").SetValue(LogFileInstance, Enum.ToObject(LogFileType.GetProperty("LogEchoMode").PropertyType, value), null);
             }
         }
         //
@@ -156,7 +156,7 @@ namespace Meltavex.Common.CrashLogger
             }
             set
             {
-                LogFileType.GetProperty("LogFlags").SetValue(LogFileInstance, value, null);
+                LogFileType.GetProperty("LogFlags").SetValue(LogFileInstance, Enum.ToObject(LogFileType.GetProperty("LogFlags").PropertyType, value), null);
             }
         }
         //
@@ -173,7 +173,7 @@ namespace Meltavex.Common.CrashLogger
             }
             set
             {
-                LogFileType.GetProperty("LogLevel").SetValue(LogFileInstance, value, null);
+                LogFileType.GetProperty("LogLevel").SetValue(LogFileInstance, Enum.ToObject(LogFileType.GetProperty("LogLevel").PropertyType, value), null);
             }
         }
         //
@@ -239,7 +239,7 @@ namespace Meltavex.Common.CrashLogger
             // picked. If it is missing, the type array holds null and GetMethod throws
             // ArgumentNullException.
             Type logLevelType = CrashLoggerAssembly.Assembly.GetType("IntelleSoft.BugTrap.LogLevelType");
-            LogFileType.GetMethod("Append", new Type[] { logLevelType, typeof(string) }).Invoke(LogFileInstance, new object[] { logLevel, entry });
+            LogFileType.GetMethod("Append", new Type[] { logLevelType, typeof(string) }).Invoke(LogFileInstance, new object[] { Enum.ToObject(logLevelType, logLevel), entry });
         }
         //
         // Summary:
@@ -273,7 +273,7 @@ namespace Meltavex.Common.CrashLogger
         public void Append(LogLevelType logLevel, string format, params object[] args)
         {
             Type logLevelType = CrashLoggerAssembly.Assembly.GetType("IntelleSoft.BugTrap.LogLevelType");
-            LogFileType.GetMethod("Append", new Type[] { logLevelType, typeof(string), typeof(object[]) }).Invoke(LogFileInstance, new object[] { logLevel, format, args } );
+            LogFileType.GetMethod("Append", new Type[] { logLevelType, typeof(string), typeof(object[]) }).Invoke(LogFileInstance, new object[] { Enum.ToObject(logLevelType, logLevel), format, args } );
         }
         //
         // Summary:
@@ -353,7 +353,7 @@ namespace Meltavex.Common.CrashLogger
             if (_logFormatType != LogFormatType.Stream)
             {
                 Type logLevelType = CrashLoggerAssembly.Assembly.GetType("IntelleSoft.BugTrap.LogLevelType");
-                LogFileType.GetMethod("Insert", new Type[] { logLevelType, typeof(string) }).Invoke(LogFileInstance, new object[] { logLevel, entry });
+                LogFileType.GetMethod("Insert", new Type[] { logLevelType, typeof(string) }).Invoke(LogFileInstance, new object[] { Enum.ToObject(logLevelType, logLevel), entry });
             }
         }
         //
@@ -391,7 +391,7 @@ namespace Meltavex.Common.CrashLogger
             if (_logFormatType != LogFormatType.Stream)
             {
                 Type logLevelType = CrashLoggerAssembly.Assembly.GetType("IntelleSoft.BugTrap.LogLevelType");
-                LogFileType.GetMethod("Insert", new Type[] { logLevelType, typeof(string), typeof(object[]) }).Invoke(LogFileInstance, new object[] { logLevel, format, args });
+                LogFileType.GetMethod("Insert", new Type[] { logLevelType, typeof(string), typeof(object[]) }).Invoke(LogFileInstance, new object[] { Enum.ToObject(logLevelType, logLevel), format, args });
             }
         }
         //
