@@ -1,6 +1,6 @@
 #pragma warning disable CA2213
 using Meltavex.AutomationHost;
-using Meltavex.CrashLogger;
+using Meltavex.Common.CrashLogger;
 using Meltavex.Libraries.Viewer.Extensions;
 using Meltavex.Pacs.HangingProtocolStudyPresenter.Extensions;
 using Meltavex.Applications.PacsViewer.RequestProcessor;

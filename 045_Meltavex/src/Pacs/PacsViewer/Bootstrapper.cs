@@ -241,16 +241,16 @@ namespace Meltavex.Pacs.PacsViewer
                 , DateTime.Now.Hour
                 , DateTime.Now.Minute)));
 
-            // A missing or unknown level falls back to Debug. Enum.Parse ignores case, and its
+            // A missing or unknown level falls back to Verbose. Enum.Parse ignores case, and its
             // exceptions, including those for a null value, are swallowed.
-            LogLevelType enumLogLevel = LogLevelType.Debug;
+            LogLevelType enumLogLevel = LogLevelType.Verbose;
             try
             {
                 enumLogLevel = (LogLevelType)Enum.Parse(typeof(LogLevelType), logLevel, true);
             }
             catch { }
             DebugTraceLog.LogFile.LogLevel = enumLogLevel;
-            DebugTraceLog.LogFile.LogEchoMode = LogEchoType.NoEcho | LogEchoType.File | LogEchoType.Debugger;
+            DebugTraceLog.LogFile.LogEchoMode = LogEchoType.DbgOut;
         }
 
         private void InitializeConsoleWindow()

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using NovaPacsBase;
 
 using Meltavex.Pacs.StudyBrowserView.Messages;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters;

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Meltavex.CrashLogger.CrashHandlers;
+using Meltavex.Common.CrashLogger;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Pacs.Controllers;
 using Meltavex.Pacs.DicomViewer.Interfaces;
