@@ -45,7 +45,8 @@ namespace Meltavex.Common.Multimedia
          {
             var startInfo = new ProcessStartInfo
             {
-               FileName = @"lame.exe",
+               // Without an extension Windows appends .exe (lame.exe) and Linux finds lame on the PATH.
+               FileName = @"lame",
                UseShellExecute = false,
                CreateNoWindow = true,
                RedirectStandardOutput = true,

@@ -14,12 +14,9 @@ namespace Meltavex.Common.Multimedia
     using System.Xml.Serialization;
     using Meltavex.Common;
     using Meltavex.Common.Configuration;
-    using Meltavex.Messaging;
     using Meltavex.Common.Multimedia.Messages;
-    using Meltavex.Libraries.Common;
     using Meltavex.Libraries.WindowsControls;
     using Meltavex.Integration.RIS;
-    using Meltavex.Integration.Interfaces;
 
 
     /// <summary>

@@ -1,0 +1,9 @@
+// Stand-in for the Dragon NaturallySpeaking ActiveX type library (DNSTools): a speech engine host
+// program that this machine does not have.
+namespace DNSTools
+{
+    public enum DgnDialogConstants
+    {
+        DGN_DLG_SPEAKER_NEW
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the Dragon NaturallySpeaking ActiveX type library (DNSTools): a speech engine host
+// program that this machine does not have.
+namespace DNSTools
+{
+    public enum DgnDlgStatusConstants
+    {
+        DGN_DLGSTATUS_UNAVAILABLE,
+        DGN_DLGSTATUS_AVAILABLE
+    }
+}
