@@ -10,8 +10,8 @@ namespace AxDNSTools
 {
     /// <summary>
     /// The dictation control bound to a text box. Without a recogniser no speech is ever recorded:
-    /// playback reports the whole range as having no speech, and a snapshot writes an empty index
-    /// and a WAV file that holds no samples.
+    /// playback reports the whole range as having no speech, and a snapshot writes an index with no
+    /// utterances and a WAV file that holds no samples.
     /// </summary>
     public class AxDgnDictEdit : Control, ISupportInitialize
     {
@@ -79,12 +79,12 @@ namespace AxDNSTools
         }
 
         /// <summary>
-        /// Writes the index file and the recorded audio: a 16-bit mono PCM WAV at 11025 Hz with no
-        /// samples.
+        /// Writes the index file (recognised utterances: none) and the recorded audio: a 16-bit mono
+        /// PCM WAV at 11025 Hz with no samples.
         /// </summary>
         public void SnapshotSave(string idxPath, string wavPath)
         {
-            File.WriteAllBytes(idxPath, new byte[0]);
+            File.WriteAllText(idxPath, "<BODY><RECOGNITION /></BODY>");
             using (BinaryWriter writer = new BinaryWriter(File.Create(wavPath)))
             {
                 const int sampleRate = 11025;

@@ -8,15 +8,20 @@ using DNSTools;
 namespace AxDNSTools
 {
     /// <summary>
-    /// The microphone button. A click switches the microphone on or off unless it is disabled;
+    /// The microphone button, shown as a button that names the state. A click switches the microphone on or off unless it is disabled;
     /// every change of state raises MicStateEvent.
     /// </summary>
-    public class AxDgnMicBtn : Control, ISupportInitialize
+    public class AxDgnMicBtn : Button, ISupportInitialize
     {
         private DgnMicStateConstants _micState = DgnMicStateConstants.DGN_MIC_STATE_OFF;
         private bool _registered;
 
         public event _DDgnMicBtnEvents_MicStateEventHandler MicStateEvent;
+
+        public AxDgnMicBtn()
+        {
+            Text = "Mic off";
+        }
 
         public AxHost.State OcxState { get; set; }
 
