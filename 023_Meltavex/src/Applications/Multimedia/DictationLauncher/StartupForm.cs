@@ -183,7 +183,9 @@ namespace Meltavex.Applications.Multimedia.DictationLauncher
 					return;
 				}
 
-				_audioForm = new BasicAudioForm();
+				// The viewer names the form to use (basic or speech recognition) by its type.
+				string audioFormType = GetValue(args, "AudioFormType");
+				_audioForm = string.IsNullOrEmpty(audioFormType) ? new BasicAudioForm() : (AudioForm)Activator.CreateInstance(Type.GetType(audioFormType, true));
 				_audioForm.Context = _savingContext;
 				_audioForm.CompressionParams = CompressionParams;
 				_audioForm.RestoreDictationState = RestoreDictationState;

@@ -1481,8 +1481,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 				// unknown provider passes an empty form type through to the provider.
 				switch (App.Instance.AppSettings.DictationProvider.ToUpper().Trim())
 				{
-					case "BASIC": contextData["AUDIOFORMTYPE"] = "Meltavex.Common.Multimedia.BasicAudioForm,Meltavex.Multimedia"; break;
-					case "DRAGON": contextData["AUDIOFORMTYPE"] = "Meltavex.Common.Multimedia.VoiceRecognitionForm,Meltavex.Multimedia"; break;
+					case "BASIC": contextData["AUDIOFORMTYPE"] = "Meltavex.Common.Multimedia.BasicAudioForm,Meltavex"; break;
+					case "DRAGON": contextData["AUDIOFORMTYPE"] = "Meltavex.Common.Multimedia.VoiceRecognitionForm,Meltavex"; break;
 					default: contextData["AUDIOFORMTYPE"] = ""; break;
 				}
 

@@ -359,7 +359,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
         public string BELLENODictationUrlTemplate
         {
             get { return _settings.Machine.GetString("BELLENO Dictation Url Template",
-                        "http://{0}/novaris/deploy/DictationLauncher/Meltavex.DictationLauncher.application?RemotingObject=IntegrationService&AudioFormType=Meltavex.Common.Multimedia.{1},Meltavex.Multimedia");
+                        "http://{0}/novaris/deploy/DictationLauncher/Meltavex.DictationLauncher.application?RemotingObject=IntegrationService&AudioFormType=Meltavex.Common.Multimedia.{1},Meltavex");
             }
         }
 
