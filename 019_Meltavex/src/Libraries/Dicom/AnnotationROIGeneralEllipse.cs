@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using Meltavex.Common.Model;
 
 namespace Meltavex.Libraries.Dicom {
     /// <summary>

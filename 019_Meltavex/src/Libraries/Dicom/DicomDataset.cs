@@ -13,6 +13,7 @@ using Microsoft.Win32;
 
 using Meltavex.Common.ComponentModel;
 using Meltavex.Common.DicomData;
+using StreamReader = System.IO.StreamReader;
 
 #endregion
 
@@ -498,7 +499,7 @@ namespace Meltavex.Libraries.Dicom
 
         public DicomDataset(Tag tag)
         {
-            _element = new Element((Meltavex.Common.DicomData.VrDictionary.Tags)tag, VR.VR_SQ);
+            _element = new Element((Meltavex.Common.DicomData.VrDictionary.Tags)tag, VR.SQ);
         }
 
         public DicomDataset(Meltavex.Common.DicomData.ElementList dataset)
@@ -592,42 +593,42 @@ namespace Meltavex.Libraries.Dicom
         {
             VR vr = DicomDataset.LookupVR(tag);
 
-            if (vr == VR.VR_UN) throw (new Exception("DicomDataset.SetInteger -> Unknown VR for tag " + tag.ToString("X")));
+            if (vr == VR.UN) throw (new Exception("DicomDataset.SetInteger -> Unknown VR for tag " + tag.ToString("X")));
 
             object newval = null;
             switch (vr)
             {
-                case VR.VR_AE:
-                case VR.VR_AS:
-                case VR.VR_AT:
-                case VR.VR_DA:
-                case VR.VR_DT:
-                case VR.VR_FL:
-                case VR.VR_FD:
-                case VR.VR_LO:
-                case VR.VR_LT:
-                case VR.VR_OB:
-                case VR.VR_OW:
-                case VR.VR_PN:
-                case VR.VR_SH:
-                case VR.VR_SQ:
-                case VR.VR_ST:
-                case VR.VR_TM:
-                case VR.VR_UI:
-                case VR.VR_UT:
+                case VR.AE:
+                case VR.AS:
+                case VR.AT:
+                case VR.DA:
+                case VR.DT:
+                case VR.FL:
+                case VR.FD:
+                case VR.LO:
+                case VR.LT:
+                case VR.OB:
+                case VR.OW:
+                case VR.PN:
+                case VR.SH:
+                case VR.SQ:
+                case VR.ST:
+                case VR.TM:
+                case VR.UI:
+                case VR.UT:
                     throw (new Exception("DicomDataset.SetInteger -> non-integer tag specified " + tag.ToString("X")));
 
-                case VR.VR_SL: newval = val; break;
-                case VR.VR_UL: newval = (uint)val; break;
-                case VR.VR_SS: newval = (short)val; break;
-                case VR.VR_US: newval = (ushort)val; break;
-                case VR.VR_CS:
+                case VR.SL: newval = val; break;
+                case VR.UL: newval = (uint)val; break;
+                case VR.SS: newval = (short)val; break;
+                case VR.US: newval = (ushort)val; break;
+                case VR.CS:
                     // CS values are stored without a sign. For example, -5 is written as "5".
                     val = (val < 0 ? val * -1 : val);
                     newval = val.ToString();
                     break;
-                case VR.VR_DS:
-                case VR.VR_IS:
+                case VR.DS:
+                case VR.IS:
                     newval = val.ToString();
                     break;
             }
@@ -669,26 +670,26 @@ namespace Meltavex.Libraries.Dicom
             {
                 switch (element.VR)
                 {
-                    case VR.VR_AE:
-                    case VR.VR_AS:
-                    case VR.VR_AT:
-                    case VR.VR_DA:
-                    case VR.VR_DT:
-                    case VR.VR_FL:
-                    case VR.VR_FD:
-                    case VR.VR_LO:
-                    case VR.VR_LT:
-                    case VR.VR_OW:
-                    case VR.VR_PN:
-                    case VR.VR_SH:
-                    case VR.VR_SQ:
-                    case VR.VR_ST:
-                    case VR.VR_TM:
-                    case VR.VR_UI:
-                    case VR.VR_UT:
+                    case VR.AE:
+                    case VR.AS:
+                    case VR.AT:
+                    case VR.DA:
+                    case VR.DT:
+                    case VR.FL:
+                    case VR.FD:
+                    case VR.LO:
+                    case VR.LT:
+                    case VR.OW:
+                    case VR.PN:
+                    case VR.SH:
+                    case VR.SQ:
+                    case VR.ST:
+                    case VR.TM:
+                    case VR.UI:
+                    case VR.UT:
                         throw (new Exception("DicomDataset.GetInteger -> non-integer tag requested " + tag.ToString("X")));
 
-                    case VR.VR_OB:
+                    case VR.OB:
                         try
                         {
                             Stream stream = val as Stream;
@@ -711,34 +712,34 @@ namespace Meltavex.Libraries.Dicom
 
                         break;
 
-                    case VR.VR_DS:
+                    case VR.DS:
                         // DS values are parsed as floats and truncated toward zero. For example,
                         // "3.9" gives 3 and "-3.9" gives -3.
                         float f = float.Parse((string)val);
                         retval = (int)f;
                         break;
 
-                    case VR.VR_UL:
+                    case VR.UL:
                         retval = (int)(uint)val;
                         break;
 
-                    case VR.VR_US:
+                    case VR.US:
                         retval = (ushort)val;
                         break;
 
-                    case VR.VR_SL:
+                    case VR.SL:
                         retval = (int)val;
                         break;
 
-                    case VR.VR_SS:
+                    case VR.SS:
                         retval = (short)val;
                         break;
 
-                    case VR.VR_IS:
+                    case VR.IS:
                         retval = int.Parse((string)val);
                         break;
 
-                    case VR.VR_CS:
+                    case VR.CS:
                         try
                         {
                             retval = int.Parse((string)val);
@@ -750,7 +751,7 @@ namespace Meltavex.Libraries.Dicom
 
                         break;
 
-                    case VR.VR_UN:
+                    case VR.UN:
                         try
                         {
                             Stream stream = val as Stream;
@@ -807,47 +808,47 @@ namespace Meltavex.Libraries.Dicom
         {
             VR vr = DicomDataset.LookupVR(tag);
 
-            if (vr == VR.VR_UN) throw (new Exception("DicomDataset.SetFloat -> Unknown VR for tag " + tag.ToString("X")));
+            if (vr == VR.UN) throw (new Exception("DicomDataset.SetFloat -> Unknown VR for tag " + tag.ToString("X")));
 
             object newval = null;
             switch (vr)
             {
-                case VR.VR_AE:
-                case VR.VR_AS:
-                case VR.VR_AT:
-                case VR.VR_CS:
-                case VR.VR_DA:
-                case VR.VR_DT:
-                case VR.VR_LO:
-                case VR.VR_LT:
-                case VR.VR_OB:
-                case VR.VR_OW:
-                case VR.VR_PN:
-                case VR.VR_SH:
-                case VR.VR_SL:
-                case VR.VR_SQ:
-                case VR.VR_SS:
-                case VR.VR_ST:
-                case VR.VR_TM:
-                case VR.VR_UI:
-                case VR.VR_UL:
-                case VR.VR_US:
-                case VR.VR_UT:
+                case VR.AE:
+                case VR.AS:
+                case VR.AT:
+                case VR.CS:
+                case VR.DA:
+                case VR.DT:
+                case VR.LO:
+                case VR.LT:
+                case VR.OB:
+                case VR.OW:
+                case VR.PN:
+                case VR.SH:
+                case VR.SL:
+                case VR.SQ:
+                case VR.SS:
+                case VR.ST:
+                case VR.TM:
+                case VR.UI:
+                case VR.UL:
+                case VR.US:
+                case VR.UT:
                     throw (new Exception("DicomDataset.SetFloat -> non-number tag specified " + tag.ToString("X")));
 
-                case VR.VR_FL:
+                case VR.FL:
                     newval = (float)val;
                     break;
 
-                case VR.VR_FD:
+                case VR.FD:
                     newval = (float)(double)val;
                     break;
 
-                case VR.VR_DS:
+                case VR.DS:
                     newval = val.ToString(NumberFormatInfo.InvariantInfo);
                     break;
 
-                case VR.VR_IS:
+                case VR.IS:
                     newval = ((int)val).ToString();
                     break;
             }
@@ -874,25 +875,25 @@ namespace Meltavex.Libraries.Dicom
                 retval = 0;
                 switch (element.VR)
                 {
-                    case VR.VR_AE:
-                    case VR.VR_AS:
-                    case VR.VR_AT:
-                    case VR.VR_CS:
-                    case VR.VR_DA:
-                    case VR.VR_DT:
-                    case VR.VR_LO:
-                    case VR.VR_LT:
-                    case VR.VR_OW:
-                    case VR.VR_PN:
-                    case VR.VR_SH:
-                    case VR.VR_SQ:
-                    case VR.VR_ST:
-                    case VR.VR_TM:
-                    case VR.VR_UI:
-                    case VR.VR_UT:
+                    case VR.AE:
+                    case VR.AS:
+                    case VR.AT:
+                    case VR.CS:
+                    case VR.DA:
+                    case VR.DT:
+                    case VR.LO:
+                    case VR.LT:
+                    case VR.OW:
+                    case VR.PN:
+                    case VR.SH:
+                    case VR.SQ:
+                    case VR.ST:
+                    case VR.TM:
+                    case VR.UI:
+                    case VR.UT:
                         throw (new Exception("DicomDataset.GetFloat -> non-number tag requested " + tag.ToString("X")));
 
-                    case VR.VR_OB:
+                    case VR.OB:
                         try
                         {
                             Stream stream = val as Stream;
@@ -917,35 +918,35 @@ namespace Meltavex.Libraries.Dicom
 
                         break;
 
-                    case VR.VR_FL:
+                    case VR.FL:
                         retval = (float)val;
                         break;
 
-                    case VR.VR_FD:
+                    case VR.FD:
                         retval = (float)(double)val;
                         break;
 
-                    case VR.VR_SL:
+                    case VR.SL:
                         retval = (int)val;
                         break;
-                    case VR.VR_SS:
+                    case VR.SS:
                         retval = (short)val;
                         break;
-                    case VR.VR_UL:
+                    case VR.UL:
                         retval = (uint)val;
                         break;
-                    case VR.VR_US:
+                    case VR.US:
                         retval = (ushort)val;
                         break;
 
-                    case VR.VR_DS:
-                    case VR.VR_IS:
+                    case VR.DS:
+                    case VR.IS:
                         retval = float.Parse((string)val, NumberFormatInfo.InvariantInfo);
                         break;
 
                     // An unknown VR is first tried as a boxed float, then as text parsed with the
                     // current culture.
-                    case VR.VR_UN:
+                    case VR.UN:
                         try
                         {
                             retval = (float)val;
@@ -984,10 +985,10 @@ namespace Meltavex.Libraries.Dicom
         {
             VR vr = DicomDataset.LookupVR(tag);
 
-            if (vr == VR.VR_UN) throw (new Exception("DicomDataset.SetFloatList -> Unknown VR for tag " + tag.ToString("X")));
+            if (vr == VR.UN) throw (new Exception("DicomDataset.SetFloatList -> Unknown VR for tag " + tag.ToString("X")));
             // Only DS tags accept float lists. Each value is written with the current culture's
             // ToString, while GetFloatList parses with the en-US culture.
-            if (vr != VR.VR_DS) throw (new Exception("DicomDataset.SetFloatList -> Only DS tags allowed " + tag.ToString("X")));
+            if (vr != VR.DS) throw (new Exception("DicomDataset.SetFloatList -> Only DS tags allowed " + tag.ToString("X")));
 
             object[] newvals = new object[list.Count];
             for (int i = 0; i < newvals.Length; i++)
@@ -1013,7 +1014,7 @@ namespace Meltavex.Libraries.Dicom
             list = new List<float>(6);
             VR vr = element.VR;
 
-            if (vr != VR.VR_DS) throw (new Exception("DicomDataset.GetFloatList -> non-DS tag requested " + tag.ToString("X")));
+            if (vr != VR.DS) throw (new Exception("DicomDataset.GetFloatList -> non-DS tag requested " + tag.ToString("X")));
 
             try
             {
@@ -1158,13 +1159,13 @@ namespace Meltavex.Libraries.Dicom
 
             switch (DicomDataset.LookupVR(tag))
             {
-                case VR.VR_DT:
+                case VR.DT:
                     retval = string.Format(Strings.DicomDataset0029, date.Year, date.Month, date.Day, date.Hour, date.Minute, date.Second);
                     break;
-                case VR.VR_TM:
+                case VR.TM:
                     retval = string.Format(Strings.DicomDataset0030, date.Hour, date.Minute, date.Second);
                     break;
-                case VR.VR_DA:
+                case VR.DA:
                     retval = string.Format(Strings.DicomDataset0031, date.Year, date.Month, date.Day);
                     break;
             }
@@ -1263,26 +1264,26 @@ namespace Meltavex.Libraries.Dicom
             {
                 switch (element.VR)
                 {
-                    case VR.VR_OW:
-                    case VR.VR_SQ:
+                    case VR.OW:
+                    case VR.SQ:
                         throw (new Exception("DicomDataset.GetString -> non-string tag requested " + tag.ToString("X")));
 
-                    case VR.VR_AE:
-                    case VR.VR_AS:
-                    case VR.VR_AT:
-                    case VR.VR_CS:
-                    case VR.VR_DT:
-                    case VR.VR_IS:
-                    case VR.VR_LO:
-                    case VR.VR_LT:
-                    case VR.VR_SH:
-                    case VR.VR_ST:
-                    case VR.VR_UI:
-                    case VR.VR_UT:
+                    case VR.AE:
+                    case VR.AS:
+                    case VR.AT:
+                    case VR.CS:
+                    case VR.DT:
+                    case VR.IS:
+                    case VR.LO:
+                    case VR.LT:
+                    case VR.SH:
+                    case VR.ST:
+                    case VR.UI:
+                    case VR.UT:
                         retval = (string)val;
                         break;
 
-                    case VR.VR_PN:
+                    case VR.PN:
                         if (cleanIt)
                         {
                             // The name is read again from the tag's first value, so a cleaned
@@ -1294,7 +1295,7 @@ namespace Meltavex.Libraries.Dicom
                             retval = (string)val;
                         break;
 
-                    case VR.VR_DS:
+                    case VR.DS:
                         // DS values are parsed with the current culture here, unlike GetFloatList,
                         // which uses en-US.
                         float f = float.Parse((string)val);
@@ -1304,37 +1305,37 @@ namespace Meltavex.Libraries.Dicom
                             retval = f.ToString();
                         break;
 
-                    case VR.VR_SL:
+                    case VR.SL:
                         retval = ((int)val).ToString();
                         break;
 
-                    case VR.VR_UL:
+                    case VR.UL:
                         retval = ((uint)val).ToString();
                         break;
 
-                    case VR.VR_SS:
+                    case VR.SS:
                         retval = ((short)val).ToString();
                         break;
 
-                    case VR.VR_US:
+                    case VR.US:
                         retval = ((ushort)val).ToString();
                         break;
 
-                    case VR.VR_FL:
+                    case VR.FL:
                         retval = (truncateFloatingPoints) ? ((float)val).ToString("F1") : ((float)val).ToString();
                         break;
 
-                    case VR.VR_FD:
+                    case VR.FD:
                         retval = (truncateFloatingPoints) ? ((float)((double)val)).ToString("F1") : ((float)((double)val)).ToString();
                         break;
 
-                    case VR.VR_DA:
+                    case VR.DA:
                         if (!GetDate(tag, ref dt)) return false;
 
                         retval = dt.ToShortDateString();
                         break;
 
-                    case VR.VR_TM:
+                    case VR.TM:
                         if (!GetDate(tag, ref dt)) return false;
 
                         if (DicomDataset.Use24HourTime)
@@ -1343,7 +1344,7 @@ namespace Meltavex.Libraries.Dicom
                             retval = dt.ToShortTimeString();
                         break;
 
-                    case VR.VR_OB:
+                    case VR.OB:
                         Stream stream = (Stream)val;
 
                         if (stream.Length > 0)
@@ -1373,7 +1374,7 @@ namespace Meltavex.Libraries.Dicom
 
                     // Each conversion is tried in turn: string, int, float, then the stream read
                     // as ASCII. Only when all four fail is an exception thrown.
-                    case (VR.VR_UN):
+                    case (VR.UN):
                         // In the Meltavex Private VR we do not know what the actual VR is because we read the VR from the meltavex dictionary instead of from the dicom dictionary
                         // this is necessary to read sequence data which is conflicting with some of our private tags
                         try
@@ -1411,7 +1412,7 @@ namespace Meltavex.Libraries.Dicom
 
                 // Person names are excluded here because their cleaned form was already built from
                 // the split name above.
-                if (cleanIt && (VR.VR_PN != element.VR))
+                if (cleanIt && (VR.PN != element.VR))
                 {
                     foreach (char val3 in InvalidChars)
                         retval = retval.Replace(val3, ' ');
@@ -1527,44 +1528,44 @@ namespace Meltavex.Libraries.Dicom
         {
             VR vr = DicomDataset.LookupVR(tag);
 
-            if (vr == VR.VR_UN) throw (new Exception("DicomDataset.SetString -> Unknown VR for tag " + tag.ToString("X")));
+            if (vr == VR.UN) throw (new Exception("DicomDataset.SetString -> Unknown VR for tag " + tag.ToString("X")));
 
             object newval = null;
             switch (vr)
             {
-                case VR.VR_OW:
-                case VR.VR_SQ:
+                case VR.OW:
+                case VR.SQ:
                     throw (new Exception("DicomDataset.SetString -> non-string tag specified " + tag.ToString("X")));
 
-                case VR.VR_AE:
-                case VR.VR_AS:
-                case VR.VR_AT:
-                case VR.VR_CS:
-                case VR.VR_DA:
-                case VR.VR_DS:
-                case VR.VR_DT:
-                case VR.VR_IS:
-                case VR.VR_LO:
-                case VR.VR_LT:
-                case VR.VR_PN:
-                case VR.VR_SH:
-                case VR.VR_ST:
-                case VR.VR_TM:
-                case VR.VR_UI:
-                case VR.VR_UT:
+                case VR.AE:
+                case VR.AS:
+                case VR.AT:
+                case VR.CS:
+                case VR.DA:
+                case VR.DS:
+                case VR.DT:
+                case VR.IS:
+                case VR.LO:
+                case VR.LT:
+                case VR.PN:
+                case VR.SH:
+                case VR.ST:
+                case VR.TM:
+                case VR.UI:
+                case VR.UT:
                     newval = val;
                     break;
 
-                case VR.VR_SL: newval = int.Parse(val); break;
-                case VR.VR_UL: newval = uint.Parse(val); break;
-                case VR.VR_SS: newval = short.Parse(val); break;
-                case VR.VR_US: newval = ushort.Parse(val); break;
-                case VR.VR_FL:
-                case VR.VR_FD:
+                case VR.SL: newval = int.Parse(val); break;
+                case VR.UL: newval = uint.Parse(val); break;
+                case VR.SS: newval = short.Parse(val); break;
+                case VR.US: newval = ushort.Parse(val); break;
+                case VR.FL:
+                case VR.FD:
                     newval = float.Parse(val);
                     break;
 
-                case VR.VR_OB:
+                case VR.OB:
                     // Each character is copied as 2 bytes of UTF-16, so "AB" becomes a 4-byte
                     // stream.
                     char[] chars = val.ToCharArray();
@@ -1659,7 +1660,7 @@ namespace Meltavex.Libraries.Dicom
             val = Regex.Replace(val, @"[^0-9]", "");
             switch (element.VR)
             {
-                case VR.VR_DA:
+                case VR.DA:
                     if (val.Length < 8) // won't fit the yyyymmdd format
                         return false;
 
@@ -1677,7 +1678,7 @@ namespace Meltavex.Libraries.Dicom
                         dt = new DateTime(yr, mo, dy, dt.Hour, dt.Minute, dt.Second, dt.Millisecond);
                     break;
 
-                case VR.VR_TM:
+                case VR.TM:
                     int hr = 0, mn = 0, sc = 0;
                     // Shorter times fill only the fields present. For example, "1022" gives
                     // 10:22:00 and "10" gives 10:00:00. Fewer than 2 digits returns false.
@@ -1721,7 +1722,7 @@ namespace Meltavex.Libraries.Dicom
         {
             VR vr = DicomDataset.LookupVR(tag);
 
-            if (vr == VR.VR_UN) throw (new Exception("DicomDataset.SetDate -> Unknown VR for tag " + tag.ToString("X")));
+            if (vr == VR.UN) throw (new Exception("DicomDataset.SetDate -> Unknown VR for tag " + tag.ToString("X")));
 
             SetTag(tag, vr, DicomDataset.GetDateTimeString(tag, dt));
         }
@@ -1736,7 +1737,7 @@ namespace Meltavex.Libraries.Dicom
         {
             VR vr = DicomDataset.LookupVR(tag);
 
-            if (vr == VR.VR_UN) throw (new Exception("DicomDataset.SetDate -> Unknown VR for tag " + tag.ToString("X")));
+            if (vr == VR.UN) throw (new Exception("DicomDataset.SetDate -> Unknown VR for tag " + tag.ToString("X")));
 
             // Ranges are written as start-end, for example "20100101-20101231" for a DA tag.
             SetTag(tag, vr, string.Format("{0}-{1}",
@@ -1754,7 +1755,7 @@ namespace Meltavex.Libraries.Dicom
         /// <returns></returns>
         public DicomDataset GetSequence(Tag tag)
         {
-            if (DicomDataset.LookupVR(tag) != VR.VR_SQ)
+            if (DicomDataset.LookupVR(tag) != VR.SQ)
                 throw (new Exception(string.Format(Strings.DicomDataset0027, ((uint)tag).ToString("X"))));
 
             Element element = GetElement(tag);
@@ -1771,7 +1772,7 @@ namespace Meltavex.Libraries.Dicom
         /// <param name="sequence">The tag to use.</param>
         public void SetSequence(DicomDataset sequence)
         {
-            SetTag((Tag)sequence.Element.Tag, VR.VR_SQ, sequence, 0);
+            SetTag((Tag)sequence.Element.Tag, VR.SQ, sequence, 0);
         }
 
         #endregion
@@ -1791,7 +1792,7 @@ namespace Meltavex.Libraries.Dicom
             if ((element == null) || (element.VM == 0))
                 return false;
 
-            if (element.VR != VR.VR_OB && element.VR != VR.VR_OW)
+            if (element.VR != VR.OB && element.VR != VR.OW)
                 throw (new Exception("DicomDataset.GetBinaryData -> non-OB tag specified " + tag.ToString("X")));
 
             stream = (Stream)element.GetValue(0);
@@ -1816,7 +1817,7 @@ namespace Meltavex.Libraries.Dicom
 
             if (element == null)
             {
-                AddElement(new Element((Meltavex.Common.DicomData.VrDictionary.Tags)tag, VR.VR_OB, stream));
+                AddElement(new Element((Meltavex.Common.DicomData.VrDictionary.Tags)tag, VR.OB, stream));
                 return;
             }
 
@@ -1853,7 +1854,7 @@ namespace Meltavex.Libraries.Dicom
 
             foreach (Element element in list)
             {
-                if (recognizedOnly && element.VR == VR.VR_UN)
+                if (recognizedOnly && element.VR == VR.UN)
                     continue;
 
                 DicomData.ElementsRow row = retval.Elements.NewElementsRow();
@@ -2273,7 +2274,7 @@ namespace Meltavex.Libraries.Dicom
         /// <returns></returns>
         public static VR LookupVR(Tag tag)
         {
-            VR retval = VR.VR_UN;
+            VR retval = VR.UN;
 
             Meltavex.Common.DicomData.IVrDictionary dictionary = new Meltavex.Common.DicomData.VrDictionary();
 
@@ -2282,7 +2283,7 @@ namespace Meltavex.Libraries.Dicom
 
             // The private dictionary is consulted only when the standard dictionary gives no VR or
             // reports UN.
-            if (retval == VR.VR_UN)
+            if (retval == VR.UN)
             {
                 dictionary = new MeltaVexDictionary();
                 if (dictionary.Exists((uint)tag))
@@ -2315,13 +2316,13 @@ namespace Meltavex.Libraries.Dicom
             // An existing element with a different VR is dropped only when writing index 0, so a
             // multi-value write replaces the element once and then appends to the new one.
             // Sequences are always replaced whole.
-            if (vr == VR.VR_SQ || (foundElement != null && foundElement.VR != vr && index == 0))
+            if (vr == VR.SQ || (foundElement != null && foundElement.VR != vr && index == 0))
             {
                 Remove(tag);
                 foundElement = null;
             }
 
-            if (vr == VR.VR_SQ)
+            if (vr == VR.SQ)
             {
                 // For a sequence, the value must be a DicomDataset whose Element is added as is,
                 // so the element is shared with that dataset rather than copied.

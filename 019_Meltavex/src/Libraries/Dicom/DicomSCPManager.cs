@@ -4,7 +4,6 @@ namespace Meltavex.Libraries.Dicom
   using System.Collections;
   using System.IO;
 	using System.Security.Permissions;
-  using Meltavex.Configuration;
 
   /// <summary>
   /// Server that will listen for incoming associations on the specified port number.

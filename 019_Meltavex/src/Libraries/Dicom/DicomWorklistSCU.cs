@@ -6,7 +6,6 @@ using System.Collections.Specialized;
 using System.Net.Sockets;
 
 using Meltavex.Common.DicomCommunications;
-using Meltavex.Common.DicomCommunications.UserRoles;
 using Meltavex.Common.DicomCommunications.Ris;
 using Meltavex.Common.DicomCommunications.QueryRetrieve;
 using Meltavex.Common.DicomData;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-using Meltavex.Configuration;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomImaging;
 using Meltavex.Common.DicomData.Iod;

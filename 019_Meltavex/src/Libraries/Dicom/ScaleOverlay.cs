@@ -24,6 +24,11 @@ namespace Meltavex.Libraries.Dicom
             return;
         }
 
+        protected override Annotation CreateClone()
+        {
+            return new ScaleOverlay();
+        }
+
         public override bool CanRedo()
         {
             return false;

@@ -416,6 +416,12 @@ namespace Meltavex.Libraries.Dicom
 		/// with negative and positive indices.
 		/// </summary>
 		/// <returns></returns>
+		public void GetWindowLevel(out int windowCenter, out int windowWidth)
+		{
+			windowCenter = Median;
+			windowWidth = (int)(StdDev * 2);
+		}
+
 		public IEnumerable<KeyValuePair<int, uint>> GetBins()
 		{
 		    foreach (KeyValuePair<int, int> pair in histogram)
