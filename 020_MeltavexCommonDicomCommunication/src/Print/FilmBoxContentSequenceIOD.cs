@@ -10,7 +10,7 @@ namespace Meltavex.Common.DicomCommunications.Print {
 		/// <summary>
 		/// Default Constructor.
 		/// </summary>
-		public FilmBoxContentSequenceIOD() : base( Tags.FILM_BOX_CONTENT_SEQUENCE ) { }
+		public FilmBoxContentSequenceIOD() : base( Tags.FilmBoxContentSequenceRetired ) { }
 
 		/// <summary>
 		/// Constructor that wraps around given element.
@@ -21,8 +21,8 @@ namespace Meltavex.Common.DicomCommunications.Print {
 			if( e == null ) {
 				throw new System.ArgumentNullException("e");
 			}
-			if( e.Tag != Tags.FILM_BOX_CONTENT_SEQUENCE ) {
-				throw new System.ApplicationException( "Invalid Element for " + Tags.FILM_BOX_CONTENT_SEQUENCE.ToString()  );
+			if( e.Tag != Tags.FilmBoxContentSequenceRetired ) {
+				throw new System.ApplicationException( "Invalid Element for " + Tags.FilmBoxContentSequenceRetired.ToString()  );
 			}
 		}
 
@@ -35,14 +35,14 @@ namespace Meltavex.Common.DicomCommunications.Print {
             get {
                 // Reading this property adds the sequence on first access, so a plain read changes
                 // the element set.
-                if ( ! e.Exists( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE ) ) {
+                if ( ! e.Exists( Tags.ImageDisplayFormat ) ) {
                     // The new element is created with VR.LT rather than VR.SQ, unlike the other
                     // sequences this file set creates.
-                    e.Add( new Element( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE, VR.LT ) );
+                    e.Add( new Element( Tags.ImageDisplayFormat, VR.LT ) );
                 }
                 // Every call returns a fresh wrapper over the same sequence element, so changes
                 // made through one wrapper are seen by the next.
-                return new ImageDisplayFormatIOD( e.GetSequenceElement( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE ) );
+                return new ImageDisplayFormatIOD( e.GetSequenceElement( Tags.ImageDisplayFormat ) );
             }
         }
 

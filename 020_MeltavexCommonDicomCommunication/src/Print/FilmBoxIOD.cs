@@ -21,10 +21,10 @@ namespace Meltavex.Common.DicomCommunications.Print {
 			get {
 				// A read creates the missing sequence, so merely inspecting the format adds an
 				// element to the list.
-				if( ! elist.Exists( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE ) ) {
-					elist.Add( new Element( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE, VR.LT ) );
+				if( ! elist.Exists( Tags.ImageDisplayFormat ) ) {
+					elist.Add( new Element( Tags.ImageDisplayFormat, VR.LT ) );
 				}
-				return new ImageDisplayFormatIOD(  elist.Get( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE ) );
+				return new ImageDisplayFormatIOD(  elist.Get( Tags.ImageDisplayFormat ) );
 			}
 			set {
 				if ( value == null ) {
@@ -32,8 +32,8 @@ namespace Meltavex.Common.DicomCommunications.Print {
 				}
 				// The old element is removed first so the list holds a single Image Display Format
 				// element after the Add.
-				if ( elist.Exists( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE ) ) {
-					elist.Remove( Tags.IMAGE_DISPLAY_FORMAT_SEQUENCE );
+				if ( elist.Exists( Tags.ImageDisplayFormat ) ) {
+					elist.Remove( Tags.ImageDisplayFormat );
 				}
 				// A clone is stored, so later edits through the passed wrapper do not reach this
 				// list.

@@ -22,10 +22,10 @@ namespace Meltavex.Common.DicomCommunications.Print
             get {
                 // A read adds an empty content sequence if none exists, so the returned wrapper
                 // always has an element to write into.
-                if (!elist.Exists(Tags.FILM_BOX_CONTENT_SEQUENCE)) {
-                    elist.Add(new Element(Tags.FILM_BOX_CONTENT_SEQUENCE, VR.SQ));
+                if (!elist.Exists(Tags.FilmBoxContentSequenceRetired)) {
+                    elist.Add(new Element(Tags.FilmBoxContentSequenceRetired, VR.SQ));
                 }
-                return new FilmBoxContentSequenceIOD(elist.Get(Tags.FILM_BOX_CONTENT_SEQUENCE));
+                return new FilmBoxContentSequenceIOD(elist.Get(Tags.FilmBoxContentSequenceRetired));
             }
         }
     }

@@ -19,6 +19,14 @@ namespace Meltavex.Common.DicomCommunications.Print
             new AbstractSyntax
             ("1.2.840.10008.5.1.1.2", "Basic Film Box SOP Class");
 
+        /// <summary>
+        /// N-ACTION type IDs of the SOP class (PS3.4: 1 prints the object).
+        /// </summary>
+        public enum ActionType : ushort
+        {
+            PrintSOPClass = 1
+        }
+
         public FilmBoxService(Role role, TransferSyntax tsn) :
             base(BasicFilmBoxSOPClass, role, tsn)
         {

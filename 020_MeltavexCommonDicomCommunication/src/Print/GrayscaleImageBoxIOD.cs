@@ -65,10 +65,10 @@ namespace Meltavex.Common.DicomCommunications.Print
             get {
                 // Uses the base Exists while the other sequences here call elist.Exists; both test
                 // the same list.
-                if (!Exists(Tags.REFERENCED_IMAGE_OVERLAY_BOX_SEQUENCE)) {
-                    elist.Add(new Element(Tags.REFERENCED_IMAGE_OVERLAY_BOX_SEQUENCE, VR.SQ));
+                if (!Exists(Tags.ReferencedImageOverlayBoxSequenceRetired)) {
+                    elist.Add(new Element(Tags.ReferencedImageOverlayBoxSequenceRetired, VR.SQ));
                 }
-                return new ReferencedImageOverlayBoxSequenceIOD(elist.Get(Tags.REFERENCED_IMAGE_OVERLAY_BOX_SEQUENCE));
+                return new ReferencedImageOverlayBoxSequenceIOD(elist.Get(Tags.ReferencedImageOverlayBoxSequenceRetired));
             }
         }
 

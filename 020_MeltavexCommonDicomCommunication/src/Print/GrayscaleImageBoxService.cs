@@ -152,7 +152,7 @@ namespace Meltavex.Common.DicomCommunications.Print {
 			if ((Pdv.ControlHeaderId.DataSetLast == pdv.ControlHeader)
 				||
 				((Pdv.ControlHeaderId.CommandSetLast == pdv.ControlHeader)
-					&& (((int) Message.DataSetId.Null) == curMessage.DataSetType))) {
+					&& (((int) Message.DataSetId.NotPresent) == curMessage.DataSetType))) {
 					// The delegate fields are invoked directly, so a message type with no
 					// subscriber throws a NullReferenceException here and curMessage is not
 					// cleared.

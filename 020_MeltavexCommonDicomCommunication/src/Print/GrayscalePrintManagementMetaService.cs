@@ -134,7 +134,7 @@ namespace Meltavex.Common.DicomCommunications.Print
             // command fragment when it carries no data set. Earlier fragments are only
             // accumulated, so no event fires for them and curMessage is kept.
             if (pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast ||
-                (pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast && curMessage.DataSetType == Message.DataSetId.DataSetAbsent))
+                (pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast && curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent))
             {
                 // The affected SOP class picks which event is raised. A known command with an SOP
                 // class not listed under it raises no event and is still discarded.

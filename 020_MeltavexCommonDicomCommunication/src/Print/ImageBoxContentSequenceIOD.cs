@@ -11,7 +11,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 	/// </summary>
 	public sealed class ImageBoxContentSequenceIOD : SQIOD
 	{
-		public ImageBoxContentSequenceIOD() : base(VrDictionary.Tags.IMAGE_BOX_CONTENT_SEQUENCE){}
+		public ImageBoxContentSequenceIOD() : base(VrDictionary.Tags.ImageBoxContentSequenceRetired){}
 		/// <summary>
 		/// The base constructor receives e before these checks run.
 		/// </summary>
@@ -21,7 +21,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 		    }
 		    // Rejects elements with any other tag, so the wrapper can only sit over an image box
 		    // content sequence.
-		    if (e.Tag != VrDictionary.Tags.IMAGE_BOX_CONTENT_SEQUENCE) {
+		    if (e.Tag != VrDictionary.Tags.ImageBoxContentSequenceRetired) {
 		       throw new ApplicationException("Invalid Element for IMAGE_BOX_CONTENT_SEQUENCE");
 		    }
 		}
@@ -120,11 +120,11 @@ namespace Meltavex.Common.DicomCommunications.Print
 		/// access.
 		/// </summary>
 		public ReferencedImageOverlayBoxSequenceIOD ReferencedImageOverlayBoxSequence(int miIndex){
-			if (!Exists(VrDictionary.Tags.ReferencedImageOverlayBoxSequence,miIndex))
+			if (!Exists(VrDictionary.Tags.ReferencedImageOverlayBoxSequenceRetired,miIndex))
 			{
-				e.Add(new Element(VrDictionary.Tags.ReferencedImageOverlayBoxSequence,miIndex,VR.SQ));
+				e.Add(new Element(VrDictionary.Tags.ReferencedImageOverlayBoxSequenceRetired,miIndex,VR.SQ));
 			}
-			return new ReferencedImageOverlayBoxSequenceIOD(e.GetSequenceItemElement(VrDictionary.Tags.ReferencedImageOverlayBoxSequence,miIndex));
+			return new ReferencedImageOverlayBoxSequenceIOD(e.GetSequenceItemElement(VrDictionary.Tags.ReferencedImageOverlayBoxSequenceRetired,miIndex));
 		}
 
 		/// <summary>

@@ -15,11 +15,11 @@ namespace Meltavex.Common.DicomCommunications.Print
 				// The existence check uses IMAGE_BOX_CONTENT_SEQUENCE, but the add and get calls
 				// use ImageBoxContentSequence; the wrapper constructor throws unless the fetched
 				// element carries the first tag.
-				if (!elist.Exists(VrDictionary.Tags.IMAGE_BOX_CONTENT_SEQUENCE))
+				if (!elist.Exists(VrDictionary.Tags.ImageBoxContentSequenceRetired))
 				{
-					elist.Add(new Element(VrDictionary.Tags.ImageBoxContentSequence,VR.SQ));
+					elist.Add(new Element(VrDictionary.Tags.ImageBoxContentSequenceRetired,VR.SQ));
 				}
-				return new ImageBoxContentSequenceIOD(elist.Get(VrDictionary.Tags.ImageBoxContentSequence));
+				return new ImageBoxContentSequenceIOD(elist.Get(VrDictionary.Tags.ImageBoxContentSequenceRetired));
 		    }
 		}
 	}

@@ -12,13 +12,13 @@ namespace Meltavex.Common.DicomCommunications.Print
 	/// </summary>
 	public sealed class ImageOverlayBoxContentSequenceIOD : SQIOD
 	{
-		public ImageOverlayBoxContentSequenceIOD() : base(VrDictionary.Tags.IMAGE_OVERLAY_BOX_CONTENT_SEQUENCE){}
+		public ImageOverlayBoxContentSequenceIOD() : base(VrDictionary.Tags.ImageOverlayBoxContentSequenceRetired){}
 		public ImageOverlayBoxContentSequenceIOD(Element e) : base(e){
 		    if (e == null) {
 		        throw new ArgumentNullException("e");
 		    }
 		    // Rejects any other tag.
-		    if (e.Tag != VrDictionary.Tags.IMAGE_OVERLAY_BOX_CONTENT_SEQUENCE) {
+		    if (e.Tag != VrDictionary.Tags.ImageOverlayBoxContentSequenceRetired) {
 		       throw new ApplicationException("Invalid element for IMAGE_OVERLAY_BOX_CONTENT_SEQUENCE");
 		    }
 		}
@@ -38,56 +38,56 @@ namespace Meltavex.Common.DicomCommunications.Print
 		/// </summary>
 		public OverlayPixelDataSequenceIOD OverlayPixelDataSequence{
 		    get {
-				if (!e.Exists(VrDictionary.Tags.OverlayPixelDataSequence))
+				if (!e.Exists(VrDictionary.Tags.OverlayPixelDataSequenceRetired))
 				{
-					e.Add(new Element(VrDictionary.Tags.OverlayPixelDataSequence,VR.SQ));
+					e.Add(new Element(VrDictionary.Tags.OverlayPixelDataSequenceRetired,VR.SQ));
 				}
-				return new OverlayPixelDataSequenceIOD(e.GetSequenceElement(VrDictionary.Tags.OverlayPixelDataSequence));
+				return new OverlayPixelDataSequenceIOD(e.GetSequenceElement(VrDictionary.Tags.OverlayPixelDataSequenceRetired));
 		    }
 		}
 
 		public string OverlayOrImageMagnification(int miIndex){
-			return GetString(VrDictionary.Tags.OverlayOrImageMagnification,miIndex);
+			return GetString(VrDictionary.Tags.OverlayOrImageMagnificationRetired,miIndex);
 		}
 		public void	OverlayOrImageMagnification(string val, int miIndex){
 			if (val==null) {
 				throw new ArgumentNullException("value");
 			}
-			SetString(VrDictionary.Tags.OverlayOrImageMagnification,miIndex, VR.CS,val);
+			SetString(VrDictionary.Tags.OverlayOrImageMagnificationRetired,miIndex, VR.CS,val);
 		}
 	    
 		public int MagnifyToNumberOfColumns(int miIndex){
-			return GetUShort(VrDictionary.Tags.MagnifyToNumberOfColumns,miIndex);
+			return GetUShort(VrDictionary.Tags.MagnifyToNumberOfColumnsRetired,miIndex);
 		}
 		/// <summary>
 		/// As with the other setters, the index comes before the value in the underlying call.
 		/// </summary>
 		public void	MagnifyToNumberOfColumns(int val, int miIndex){
-			SetUShort(VrDictionary.Tags.MagnifyToNumberOfColumns,miIndex, val);
+			SetUShort(VrDictionary.Tags.MagnifyToNumberOfColumnsRetired,miIndex, val);
 		}
 	    
 		public string OverlayMagnificationType(int miIndex){
-			return GetString(VrDictionary.Tags.OverlayMagnificationType,miIndex);
+			return GetString(VrDictionary.Tags.OverlayMagnificationTypeRetired,miIndex);
 		}
 		public void	OverlayMagnificationType(string val, int miIndex){
 			if (val==null) {
 				throw new ArgumentNullException("value");
 			}
-			SetString(VrDictionary.Tags.OverlayMagnificationType,miIndex, VR.CS,val);
+			SetString(VrDictionary.Tags.OverlayMagnificationTypeRetired,miIndex, VR.CS,val);
 		}
 	    
 		public string OverlaySmoothingType(int miIndex){
-			return GetString(VrDictionary.Tags.OverlaySmoothingType,miIndex);
+			return GetString(VrDictionary.Tags.OverlaySmoothingTypeRetired,miIndex);
 		}
 		public void	OverlaySmoothingType(string val, int miIndex){
 			if (val==null) {
 				throw new ArgumentNullException("value");
 			}
-			SetString(VrDictionary.Tags.OverlaySmoothingType,miIndex, VR.CS,val);
+			SetString(VrDictionary.Tags.OverlaySmoothingTypeRetired,miIndex, VR.CS,val);
 		}
 
 		public string OverlayForegroundDensity(int miIndex){
-			return GetString(VrDictionary.Tags.OverlayForegroundDensity, miIndex);
+			return GetString(VrDictionary.Tags.OverlayForegroundDensityRetired, miIndex);
 		}
 		/// <summary>
 		/// The foreground and background densities are stored as CS strings, not numbers; null is
@@ -97,17 +97,17 @@ namespace Meltavex.Common.DicomCommunications.Print
 			if (val==null) {
 				throw new ArgumentNullException("value");
 			}
-			SetString(VrDictionary.Tags.OverlayForegroundDensity,miIndex, VR.CS,val);
+			SetString(VrDictionary.Tags.OverlayForegroundDensityRetired,miIndex, VR.CS,val);
 		}
 
 		public string OverlayBackgroundDensity(int miIndex){
-			return GetString(VrDictionary.Tags.OverlayBackgroundDensity, miIndex);
+			return GetString(VrDictionary.Tags.OverlayBackgroundDensityRetired, miIndex);
 		}
 		public void OverlayBackgroundDensity(string val,  int miIndex){
 			if (val==null) {
 				throw new ArgumentNullException("value");
 			}
-			SetString(VrDictionary.Tags.OverlayBackgroundDensity,miIndex, VR.CS,val);
+			SetString(VrDictionary.Tags.OverlayBackgroundDensityRetired,miIndex, VR.CS,val);
 		}
 	}
 }

@@ -15,11 +15,11 @@ namespace Meltavex.Common.DicomCommunications.Print
 				// The existence check uses IMAGE_OVERLAY_BOX_CONTENT_SEQUENCE, while the add and
 				// get calls use ImageOverlayBoxContentSequence; the wrapper throws if the fetched
 				// element's tag differs from the first.
-				if (!elist.Exists(VrDictionary.Tags.IMAGE_OVERLAY_BOX_CONTENT_SEQUENCE))
+				if (!elist.Exists(VrDictionary.Tags.ImageOverlayBoxContentSequenceRetired))
 				{
-					elist.Add(new Element(VrDictionary.Tags.ImageOverlayBoxContentSequence,VR.SQ));
+					elist.Add(new Element(VrDictionary.Tags.ImageOverlayBoxContentSequenceRetired,VR.SQ));
 				}
-				return new ImageOverlayBoxContentSequenceIOD(elist.Get(VrDictionary.Tags.ImageOverlayBoxContentSequence));
+				return new ImageOverlayBoxContentSequenceIOD(elist.Get(VrDictionary.Tags.ImageOverlayBoxContentSequenceRetired));
 		    }
 		}
 	}

@@ -55,7 +55,7 @@ namespace Meltavex.Common.DicomCommunications.Print {
         /// of its construction may be:
         /// 
         ///	<code>
-        ///	filmBoxIOD.FindSequenceElement(VrDictionary.Tags.ReferencedImageOverlayBoxSequence).AddSequenceItem(imgOverlaySeq);
+        ///	filmBoxIOD.FindSequenceElement(VrDictionary.Tags.ReferencedImageOverlayBoxSequenceRetired).AddSequenceItem(imgOverlaySeq);
         ///	UInt16 status = myBasicPrintFilmBoxSvcPrv.Create(instanceUID, filmBoxIOD);
         ///	</code>
         ///	</param>
@@ -330,7 +330,7 @@ namespace Meltavex.Common.DicomCommunications.Print {
             if ((Pdv.ControlHeaderId.DataSetLast == pdv.ControlHeader)
                 ||
                 ((Pdv.ControlHeaderId.CommandSetLast == pdv.ControlHeader)
-                    && (((int) Message.DataSetId.Null) == curMessage.DataSetType))) {
+                    && (((int) Message.DataSetId.NotPresent) == curMessage.DataSetType))) {
                     // The delegates are called directly, so all six events need a subscriber: a
                     // missing one throws a NullReferenceException and leaves curMessage set.
                     switch (curMessage.Command) {

@@ -12,7 +12,7 @@ namespace Meltavex.Common.DicomCommunications.Print
     public sealed class OverlayPixelDataSequenceIOD : SQIOD
     {
         public OverlayPixelDataSequenceIOD()
-            : base(VrDictionary.Tags.OverlayPixelDataSequence)
+            : base(VrDictionary.Tags.OverlayPixelDataSequenceRetired)
         {
         }
 
@@ -24,7 +24,7 @@ namespace Meltavex.Common.DicomCommunications.Print
             : base(e)
         {
             if (e == null) throw new ArgumentNullException("e");
-            if (e.Tag != VrDictionary.Tags.OverlayPixelDataSequence)
+            if (e.Tag != VrDictionary.Tags.OverlayPixelDataSequenceRetired)
                 throw new ApplicationException("Invalid Element for OVERLAY_PIXEL_DATA_SEQUENCE");
         }
 

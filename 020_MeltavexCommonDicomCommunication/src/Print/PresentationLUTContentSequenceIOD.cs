@@ -12,7 +12,7 @@ namespace Meltavex.Common.DicomCommunications.Print
     public sealed class PresentationLUTContentSequenceIOD : SQIOD
     {
         public PresentationLUTContentSequenceIOD()
-            : base(VrDictionary.Tags.PresentationLUTContentSequence)
+            : base(VrDictionary.Tags.PresentationLutContentSequenceRetired)
         {
         }
 
@@ -23,7 +23,7 @@ namespace Meltavex.Common.DicomCommunications.Print
             : base(e)
         {
             if (e == null) throw new ArgumentNullException("e");
-            if (e.Tag != VrDictionary.Tags.PresentationLUTContentSequence)
+            if (e.Tag != VrDictionary.Tags.PresentationLutContentSequenceRetired)
                 throw new ApplicationException("Invalid Sequence Element for PRESENTATION_LUT_CONTENT_SEQUENCE");
         }
 

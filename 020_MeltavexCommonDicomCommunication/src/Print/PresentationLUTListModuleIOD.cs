@@ -27,9 +27,9 @@ namespace Meltavex.Common.DicomCommunications.Print
          {
             // Reading the property adds an empty sequence element when none exists, so a read
             // changes the list.
-            if (!elist.Exists(VrDictionary.Tags.PresentationLUTContentSequence))
-               elist.Add(new Element(VrDictionary.Tags.PresentationLUTContentSequence, VR.SQ));
-            return new PresentationLUTContentSequenceIOD(elist.Get(VrDictionary.Tags.PresentationLUTContentSequence));
+            if (!elist.Exists(VrDictionary.Tags.PresentationLutContentSequenceRetired))
+               elist.Add(new Element(VrDictionary.Tags.PresentationLutContentSequenceRetired, VR.SQ));
+            return new PresentationLUTContentSequenceIOD(elist.Get(VrDictionary.Tags.PresentationLutContentSequenceRetired));
          }
       }
       #endregion

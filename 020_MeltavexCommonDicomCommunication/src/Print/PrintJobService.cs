@@ -151,7 +151,7 @@ namespace Meltavex.Common.DicomCommunications.Print
       }
       curMessage.OnRecieve(pdv);
       if (pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast ||
-        (pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast && curMessage.DataSetType == Dataset.NULL))
+        (pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast && curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent))
       {
         // Handlers are invoked without a null check, so a message whose event has no subscriber
         // throws NullReferenceException here and curMessage is not reset.

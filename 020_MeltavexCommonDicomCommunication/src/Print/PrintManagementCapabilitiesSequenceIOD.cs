@@ -10,14 +10,14 @@ namespace Meltavex.Common.DicomCommunications.Print
   /// </summary>
   public sealed class PrintManagementCapabilitiesSequenceIOD : SQIOD
   {
-    public PrintManagementCapabilitiesSequenceIOD() : base(VrDictionary.Tags.PRINT_MANAGEMENT_CAPABILITIES_SEQUENCE) { }
+    public PrintManagementCapabilitiesSequenceIOD() : base(VrDictionary.Tags.PrintManagementCapabilitiesSequenceRetired) { }
 
     public PrintManagementCapabilitiesSequenceIOD(Element e) : base(e) 
     {
       if (e == null) { throw new ArgumentNullException("e"); }
       // A wrong tag is rejected so the UID array below never reads items from an unrelated
       // sequence.
-      if (e.Tag != VrDictionary.Tags.PRINT_MANAGEMENT_CAPABILITIES_SEQUENCE)
+      if (e.Tag != VrDictionary.Tags.PrintManagementCapabilitiesSequenceRetired)
         throw new ApplicationException("Invalid Element for PRINT_MANAGEMENT_CAPABILITIES_SEQUENCE");
     }
 

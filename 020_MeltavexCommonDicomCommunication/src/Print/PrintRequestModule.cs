@@ -73,11 +73,11 @@ namespace Meltavex.Common.DicomCommunications.Print
     // Color Printing Flag (2000,0062) 
     public string ColorImagePrintingFlag
     {
-      get { return GetString(VrDictionary.Tags.COLOR_IMAGE_PRINTING_FLAG); }
+      get { return GetString(VrDictionary.Tags.ColorImagePrintingFlagRetired); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.COLOR_IMAGE_PRINTING_FLAG, VR.CS, value);
+        SetString(VrDictionary.Tags.ColorImagePrintingFlagRetired, VR.CS, value);
       }
     }
 
@@ -88,58 +88,58 @@ namespace Meltavex.Common.DicomCommunications.Print
       {
         // Comparison ignores case and surrounding spaces, so " yes " reads as true; any other
         // value, empty included, reads as false.
-        return GetString(VrDictionary.Tags.COLLATION_FLAG).Trim().ToUpper() == "YES" ? true : false;
+        return GetString(VrDictionary.Tags.CollationFlagRetired).Trim().ToUpper() == "YES" ? true : false;
       }
       set
       {
         // Unlike the other setters this adds a new element instead of going through SetString,
         // with the value written as "YES" or "NO".
         string collationFlagValue = value ? "YES" : "NO";
-        this.elist.Add(new Element(VrDictionary.Tags.COLLATION_FLAG, VR.CS, collationFlagValue));
+        this.elist.Add(new Element(VrDictionary.Tags.CollationFlagRetired, VR.CS, collationFlagValue));
       }
     }
 
     // Annotation Flag (2000,0065) 
     public string AnnotationFlag
     {
-      get { return GetString(VrDictionary.Tags.ANNOTATION_FLAG); }
+      get { return GetString(VrDictionary.Tags.AnnotationFlagRetired); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.ANNOTATION_FLAG, VR.CS, value);
+        SetString(VrDictionary.Tags.AnnotationFlagRetired, VR.CS, value);
       }
     }
 
     // Image Overlay Flag (2000,0067) 
     public string ImageOverlayFlag
     {
-      get { return GetString(VrDictionary.Tags.IMAGE_OVERLAY_FLAG); }
+      get { return GetString(VrDictionary.Tags.ImageOverlayFlagRetired); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.IMAGE_OVERLAY_FLAG, VR.CS, value);
+        SetString(VrDictionary.Tags.ImageOverlayFlagRetired, VR.CS, value);
       }
     }
 
     // Presentation LUT Flag (2000,0069) 
     public string PresentationLUTFlag
     {
-      get { return GetString(VrDictionary.Tags.PRESENTATION_LU_TFLAG); }
+      get { return GetString(VrDictionary.Tags.PresentationLutFlagRetired); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.PRESENTATION_LU_TFLAG, VR.CS, value);
+        SetString(VrDictionary.Tags.PresentationLutFlagRetired, VR.CS, value);
       }
     }
 
     // Image Box Presentation LUT Flag (2000,006A) 
     public string ImageBoxPresentationLUTFlag
     {
-      get { return GetString(VrDictionary.Tags.IMAGE_BOX_PRESENTATION_LU_TFLAG); }
+      get { return GetString(VrDictionary.Tags.ImageBoxPresentationLutFlagRetired); }
       set
       {
         if (value == null) { throw new ArgumentNullException("value"); }
-        SetString(VrDictionary.Tags.IMAGE_BOX_PRESENTATION_LU_TFLAG, VR.CS, value);
+        SetString(VrDictionary.Tags.ImageBoxPresentationLutFlagRetired, VR.CS, value);
       }
     }
 

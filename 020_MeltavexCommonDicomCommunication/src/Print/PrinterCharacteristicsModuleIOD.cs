@@ -14,17 +14,17 @@ public sealed class PrinterCharacteristicsModuleIOD : IODLegacy {
 		get {
 			// Reading the property adds an empty SQ element when the tag is missing, so even a
 			// read changes the underlying list.
-			if (!elist.Exists(VrDictionary.Tags.PrintManagementCapabilities))
-				elist.Add(new Element(VrDictionary.Tags.PrintManagementCapabilities, VR.SQ));
-			return new PrintManagementCapabilitiesSequenceIOD(elist.Get(VrDictionary.Tags.PrintManagementCapabilities));
+			if (!elist.Exists(VrDictionary.Tags.PrintManagementCapabilitiesSequenceRetired))
+				elist.Add(new Element(VrDictionary.Tags.PrintManagementCapabilitiesSequenceRetired, VR.SQ));
+			return new PrintManagementCapabilitiesSequenceIOD(elist.Get(VrDictionary.Tags.PrintManagementCapabilitiesSequenceRetired));
 		}
 	}
 
 	public PrinterCharacteristicsSequenceIOD PrinterCharacteristicsSequence {
 		get {
-			if (!elist.Exists(VrDictionary.Tags.PrinterCharacteristics))
-				elist.Add(new Element(VrDictionary.Tags.PrinterCharacteristics, VR.SQ));
-			return new PrinterCharacteristicsSequenceIOD(elist.Get(VrDictionary.Tags.PrinterCharacteristics));
+			if (!elist.Exists(VrDictionary.Tags.PrinterCharacteristicsSequenceRetired))
+				elist.Add(new Element(VrDictionary.Tags.PrinterCharacteristicsSequenceRetired, VR.SQ));
+			return new PrinterCharacteristicsSequenceIOD(elist.Get(VrDictionary.Tags.PrinterCharacteristicsSequenceRetired));
 		}
 	}
 

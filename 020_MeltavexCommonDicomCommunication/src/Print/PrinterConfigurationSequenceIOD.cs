@@ -8,7 +8,7 @@ public class PrinterConfigurationSequenceIOD : SQIOD {
 	/// <summary>
 	/// A new sequence defaults to the Received Print Configuration Setting tag.
 	/// </summary>
-	public PrinterConfigurationSequenceIOD() : base(VrDictionary.Tags.RecievedPrintConfigurationSetting) {}
+	public PrinterConfigurationSequenceIOD() : base(VrDictionary.Tags.PrinterConfigurationSequence) {}
 
 	public PrinterConfigurationSequenceIOD(Element e) : base(e) {}
 

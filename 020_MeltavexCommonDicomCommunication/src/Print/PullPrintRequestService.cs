@@ -78,7 +78,7 @@ namespace Meltavex.Common.DicomCommunications.Print
             // fragment when it carries no data set.
             if ((pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast) ||
                 ((pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast) &&
-                 (curMessage.DataSetType == (ushort)Message.DataSetPresent.NOT_PRESENT)))
+                 (curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent)))
             {
                 switch (curMessage.Command)
                 {

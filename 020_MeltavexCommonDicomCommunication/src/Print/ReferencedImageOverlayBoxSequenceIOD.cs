@@ -12,7 +12,7 @@ namespace Meltavex.Common.DicomCommunications.Print
         /// <summary>
         /// Constructor creates element list for use in interface.
         /// </summary>
-        public ReferencedImageOverlayBoxSequenceIOD() : base(VrDictionary.Tags.REFERENCED_IMAGE_OVERLAY_BOX_SEQUENCE) { }
+        public ReferencedImageOverlayBoxSequenceIOD() : base(VrDictionary.Tags.ReferencedImageOverlayBoxSequenceRetired) { }
         /// <summary>
         /// Constructor to wrap an element.
         /// </summary>
@@ -29,7 +29,7 @@ namespace Meltavex.Common.DicomCommunications.Print
         {
             if (e == null) throw new ArgumentNullException("e");
             // Only an element with this sequence's tag can be wrapped; any other tag throws.
-            if (e.Tag != VrDictionary.Tags.REFERENCED_IMAGE_OVERLAY_BOX_SEQUENCE) throw new ApplicationException("Invalid Sequence Element for REFERENCED_IMAGE_OVERLAY_BOX_SEQUENCE");
+            if (e.Tag != VrDictionary.Tags.ReferencedImageOverlayBoxSequenceRetired) throw new ApplicationException("Invalid Sequence Element for REFERENCED_IMAGE_OVERLAY_BOX_SEQUENCE");
         }
 
         #region Referenced Image Overlay Box Sequence Properties

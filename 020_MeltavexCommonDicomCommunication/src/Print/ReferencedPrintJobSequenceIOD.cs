@@ -12,7 +12,7 @@ namespace Meltavex.Common.DicomCommunications.Print
         /// <summary>
         /// Constructor creates element list for use in interface.
         /// </summary>
-        public ReferencedPrintJobSequenceIOD() : base(VrDictionary.Tags.REFERENCED_PRINT_JOB_SEQUENCE) { }
+        public ReferencedPrintJobSequenceIOD() : base(VrDictionary.Tags.ReferencedPrintJobSequenceRetired) { }
         /// <summary>
         /// Constructor to wrap an element.
         /// </summary>
@@ -30,8 +30,8 @@ namespace Meltavex.Common.DicomCommunications.Print
             if (e == null) throw new ArgumentNullException("e");
             // Both the referenced print job sequence tag and the print job sequence tag are
             // accepted, so one wrapper serves both.
-            if ((e.Tag != VrDictionary.Tags.REFERENCED_PRINT_JOB_SEQUENCE) &&
-                (e.Tag != VrDictionary.Tags.PRINT_JOB_SEQUENCE)) throw new ApplicationException("Invalid element for REFERENCED_PRINT_JOB_SEQUENCE");
+            if ((e.Tag != VrDictionary.Tags.ReferencedPrintJobSequenceRetired) &&
+                (e.Tag != VrDictionary.Tags.ReferencedPrintJobSequencePullStoredPrint)) throw new ApplicationException("Invalid element for REFERENCED_PRINT_JOB_SEQUENCE");
         }
 
         #region Referenced Print Job Sequence Properties

@@ -40,7 +40,7 @@ namespace Meltavex.Common.DicomCommunications.Print
         /// <summary>
         /// Default constructor that makes a new ElementListIOD to modify
         /// </summary>        
-		public AnnotationContentSequenceIOD() : base(VrDictionary.Tags.ANNOTATION_CONTENT_SEQUENCE) {}
+		public AnnotationContentSequenceIOD() : base(VrDictionary.Tags.AnnotationContentSequenceRetired) {}
 
         /// <summary>
         /// Constructor that takes element defining the value.
@@ -55,7 +55,7 @@ namespace Meltavex.Common.DicomCommunications.Print
 				throw new ArgumentNullException("e");				
 			}
 			// Only the annotation content sequence element is accepted; any other tag is rejected.
-			if (e.Tag != VrDictionary.Tags.ANNOTATION_CONTENT_SEQUENCE)
+			if (e.Tag != VrDictionary.Tags.AnnotationContentSequenceRetired)
 			{
 				throw new ApplicationException(
 					"Invalid element for ANNOTATION_CONTENT_SEQUENCE");
@@ -152,14 +152,14 @@ namespace Meltavex.Common.DicomCommunications.Print
 			{ 
 				// Reading this property adds an empty SQ element when it is missing, so the
 				// sequence object always has an element to wrap.
-				if (!elist.Exists(VrDictionary.Tags.ANNOTATION_CONTENT_SEQUENCE))
+				if (!elist.Exists(VrDictionary.Tags.AnnotationContentSequenceRetired))
 				{
 					elist.Add(new Element(
-						VrDictionary.Tags.ANNOTATION_CONTENT_SEQUENCE, VR.SQ));
+						VrDictionary.Tags.AnnotationContentSequenceRetired, VR.SQ));
 				}
 
 				return new AnnotationContentSequenceIOD(
-					elist.Get(VrDictionary.Tags.ANNOTATION_CONTENT_SEQUENCE));
+					elist.Get(VrDictionary.Tags.AnnotationContentSequenceRetired));
 			}
 		}
 		#endregion

@@ -48,10 +48,10 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		{
 			// The property is named TransactionUID but reads and writes the
 			// ReferencedTransactionUid tag; keep the getter and setter on the same tag.
-			get { return GetUid(Tags.ReferencedTransactionUid); }
+			get { return GetUid(Tags.ReferencedGeneralPurposeScheduledProcedureStepTransactionUid); }
 			set
 			{
-				SetUid(Tags.ReferencedTransactionUid, value);
+				SetUid(Tags.ReferencedGeneralPurposeScheduledProcedureStepTransactionUid, value);
 			}
 		}
 
@@ -122,11 +122,11 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			{
 				// Reading this property adds an empty Code String element when none exists, so a
 				// read alone changes the element list.
-				if (!elist.Exists(Tags.CharacterSet1))
+				if (!elist.Exists(Tags.SpecificCharacterSet))
 				{
-					elist.Add(new Element(Tags.CharacterSet1, VR.CS));
+					elist.Add(new Element(Tags.SpecificCharacterSet, VR.CS));
 				}
-				return new CharacterSet(elist.Get(Tags.CharacterSet1));
+				return new CharacterSet(elist.Get(Tags.SpecificCharacterSet));
 			}
 		}
 
@@ -411,19 +411,19 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				status = status.Trim().ToUpper();
 				if (status == "NS")
 				{
-					return SopInstanceStatusTypes.NonSpecific;
+					return SopInstanceStatusTypes.NS;
 				}
 				else if (status == "OR")
 				{
-					return SopInstanceStatusTypes.OutOfResources;
+					return SopInstanceStatusTypes.OR;
 				}
 				else if (status == "AO")
 				{
-					return SopInstanceStatusTypes.AttrOutOfResources;
+					return SopInstanceStatusTypes.AO;
 				}
 				else if (status == "AC")
 				{
-					return SopInstanceStatusTypes.AttrConflict;
+					return SopInstanceStatusTypes.AC;
 				}
 				else
 				{
@@ -690,7 +690,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 				{
 					throw new ArgumentNullException("value");
 				}
-				SetString(Tags.RetrieveURI, VR.UniversalResourceIdentifier, value);
+				SetString(Tags.RetrieveURI, VR.UT, value);
 			}
 		}
 
@@ -767,14 +767,14 @@ namespace Meltavex.Common.DicomCommunications.Ris
 		/// </Notes>
 		public string IssuerOfPatientID
 		{
-			get { return GetString(Tags.IssuerOfIdentifier); }
+			get { return GetString(Tags.IssuerOfPatientId); }
 			set
 			{
 				if (value == null)
 				{
 					throw new ArgumentNullException("value");
 				}
-				SetString(Tags.IssuerOfIdentifier, VR.LO, value);
+				SetString(Tags.IssuerOfPatientId, VR.LO, value);
 			}
 		}
 

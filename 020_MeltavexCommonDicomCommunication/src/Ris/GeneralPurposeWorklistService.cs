@@ -40,7 +40,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
 			ushort id = DicomService.NextMessageID();
 			Message req = new Message(Message.CommandId.CFindRequest,id,pci,iod,(ushort)(ushort)Message.DataSetId.Present,Asn,AcceptedTsn);
 			// Priority travels as a US command element; the shorter overload sends Medium.
-			req.CommandSet.Add(new Element(VrDictionary.Tags.CFindRequestPriority,VR.US,(ushort)priority));
+			req.CommandSet.Add(new Element(VrDictionary.Tags.Priority,VR.US,(ushort)priority));
 			// The group length is computed over the command set as built so far, so it must be
 			// added after every other command element; the sort then places it first.
 			req.CommandSet.Add(new Element(VrDictionary.Tags.CommandSetGroupLength,VR.UL,StreamWriter.CalculateGroupLength(req.CommandSet,AcceptedTsn,false,false)));

@@ -353,7 +353,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
         {
             get
             {
-                return this.GetString(Tags.RequestedProcedureLocation);
+                return this.GetString(Tags.RequestedProcedureLocaton);
             }
 
             set
@@ -361,7 +361,7 @@ namespace Meltavex.Common.DicomCommunications.Ris
                 if(value == null)
                     throw new ArgumentNullException("value");
 
-                this.SetString(Tags.RequestedProcedureLocation,VR.LO,value);
+                this.SetString(Tags.RequestedProcedureLocaton,VR.LO,value);
             }
         }
 

@@ -188,7 +188,7 @@ namespace Meltavex.Common.DicomCommunications.Ris.Retired
                             // The event type id is read from the command set and cast to the enum
                             // without a range check. Values outside 1 to 6 match no case below and
                             // raise no event.
-                            var eventTypeId = (InterpretationEventType)curMessage.CommandSet.Get(VrDictionary.Tags.NEventTypeId).GetValue(0);
+                            var eventTypeId = (InterpretationEventType)curMessage.CommandSet.Get(VrDictionary.Tags.EventTypeId).GetValue(0);
                             switch (eventTypeId)
                             {
                                 case InterpretationEventType.Created:
@@ -217,7 +217,7 @@ namespace Meltavex.Common.DicomCommunications.Ris.Retired
                             // Responses carry the same event type id as their request, so
                             // confirmations are routed per event type in the same way indications
                             // are.
-                            var eventTypeId = (InterpretationEventType)curMessage.CommandSet.Get(VrDictionary.Tags.NEventTypeId).GetValue(0);
+                            var eventTypeId = (InterpretationEventType)curMessage.CommandSet.Get(VrDictionary.Tags.EventTypeId).GetValue(0);
                             switch (eventTypeId)
                             {
                                 case InterpretationEventType.Created:

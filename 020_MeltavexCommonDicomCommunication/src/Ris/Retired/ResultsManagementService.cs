@@ -253,7 +253,7 @@ namespace Meltavex.Common.DicomCommunications.Ris.Retired
                         ResultsEventType actionType =
                             (ResultsEventType)
                                 curMessage.CommandSet.Get(Meltavex.Common.DicomData.VrDictionary.Tags.
-                                                              EventTypeid).GetValue(0);
+                                                              EventTypeId).GetValue(0);
                         switch (actionType)
                         {
                             case ResultsEventType.Created:
@@ -279,7 +279,7 @@ namespace Meltavex.Common.DicomCommunications.Ris.Retired
                         switch (
                             (ResultsEventType)
                                 curMessage.CommandSet.Get(Meltavex.Common.DicomData.VrDictionary.Tags.
-                                                              EventTypeid).GetValue(0))
+                                                              EventTypeId).GetValue(0))
                         {
                             case ResultsEventType.Created:
                                 OnCreatedConfirmation(this, new DicomService.MessageEventArgs(curMessage));

@@ -330,7 +330,7 @@ namespace Meltavex.Common.DicomCommunications.Ris.Retired
 
             // if this is the end of the data then process it
             if (pdv.ControlHeader == Pdv.ControlHeaderId.DataSetLast ||
-                (pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast && curMessage.DataSetType == Message.DataSetId.NoDataSet))
+                (pdv.ControlHeader == Pdv.ControlHeaderId.CommandSetLast && curMessage.DataSetType == (ushort)Message.DataSetId.NotPresent))
             {
                 // Incoming requests are raised as Indication events and incoming responses as
                 // Confirmation events.
