@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Meltavex.Libraries.Dicom.DicomData;
+using static Meltavex.Libraries.Dicom.DicomData;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.ViewerDicomImaging;
 

@@ -17,6 +17,7 @@ using Meltavex.Pacs.ComponentModel;
 using Meltavex.Pacs.DicomEditor;
 using System.Runtime.Remoting.Messaging;
 using System.Drawing.Drawing2D;
+using StreamWriter = System.IO.StreamWriter;
 
 namespace DicomEditor
 {
