@@ -942,7 +942,7 @@ internal class ScpServer
 
 						VerificationService vr =
 							new VerificationService(
-								DicomService.Role.User,
+								DicomService.Role.Scp,
 								WellKnownTSNs.ImplicitVrLittleEndian);
 
 						vr.OnIndication += this.OnVerification;

@@ -21,7 +21,7 @@ internal class StoreRequestHandler : StoreService
 
     public StoreRequestHandler(string callersIP, AbstractSyntax asn, TransferSyntax tsn,
                                DicomSCPManager.StorageNotificationHandler callback)
-        : base(asn, Role.SCP, tsn)
+        : base(asn, Role.Scp, tsn)
     {
         _callingIP = callersIP;
         _callback = callback;
@@ -32,7 +32,7 @@ internal class StoreRequestHandler : StoreService
 
     public StoreRequestHandler(string callersIP, AbstractSyntax asn, List<TransferSyntax> tsns,
                                DicomSCPManager.StorageNotificationHandler callback)
-        : base(asn, Role.SCP, tsns)
+        : base(asn, Role.Scp, tsns)
     {
         _callingIP = callersIP;
         _callback = callback;

@@ -35,7 +35,7 @@ namespace Meltavex.Libraries.Dicom
             initiator.AssociationClosed += new EventHandler<EventArgs>(ProcessEvent);
             initiator.AssociationEstablished += new EventHandler<Acse.AssociationEstablishedEventArgs>(ProcessEvent);
             initiator.AssociationRejected += new EventHandler<Acse.AssociationRejectedEventArgs>(ProcessEvent);
-            VerificationService ss = new VerificationService(DicomService.Role.ServiceClass, WellKnownTSNs.ImplicitVrLittleEndian);
+            VerificationService ss = new VerificationService(DicomService.Role.Scu, WellKnownTSNs.ImplicitVrLittleEndian);
             ss.OnConfirmation += new EventHandler<DicomService.MessageEventArgs>(ProcessEvent);
             initiator.NegotiableItems.AddService(ss);
             _tcpClient = new TcpClient(ip, port);

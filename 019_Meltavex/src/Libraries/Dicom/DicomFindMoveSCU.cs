@@ -53,17 +53,17 @@ namespace Meltavex.Libraries.Dicom
 
             // Only implicit VR little endian is offered, for each service. An archive that accepts
             // none of these services leaves GetAcceptedService returning null in SendRequest.
-            Common.DicomCommunications.QueryRetrieve.FindPatientRootService findPatientRootSvc = new Common.DicomCommunications.QueryRetrieve.FindPatientRootService(Common.DicomCommunications.DicomService.Role.SCUOnly, Common.DicomData.WellKnownTSNs.ImplicitVrLittleEndian);
+            Common.DicomCommunications.QueryRetrieve.FindPatientRootService findPatientRootSvc = new Common.DicomCommunications.QueryRetrieve.FindPatientRootService(Common.DicomCommunications.DicomService.Role.Scu, Common.DicomData.WellKnownTSNs.ImplicitVrLittleEndian);
             findPatientRootSvc.OnFindConfirmation += new EventHandler<Common.DicomCommunications.DicomService.MessageEventArgs>(findPatientRootSvc_OnFindConfirmation);
             m_acse.NegotiableItems.AddService(findPatientRootSvc);
 
-            Common.DicomCommunications.QueryRetrieve.FindStudyRootService findStudyRootSvc = new Common.DicomCommunications.QueryRetrieve.FindStudyRootService(Common.DicomCommunications.DicomService.Role.SCUOnly, Common.DicomData.WellKnownTSNs.ImplicitVrLittleEndian);
+            Common.DicomCommunications.QueryRetrieve.FindStudyRootService findStudyRootSvc = new Common.DicomCommunications.QueryRetrieve.FindStudyRootService(Common.DicomCommunications.DicomService.Role.Scu, Common.DicomData.WellKnownTSNs.ImplicitVrLittleEndian);
             findStudyRootSvc.OnFindConfirmation += new EventHandler<Common.DicomCommunications.DicomService.MessageEventArgs>(findStudyRootSvc_OnFindConfirmation);
             m_acse.NegotiableItems.AddService(findStudyRootSvc);
 
             // Only study-root move is offered, so every retrieve in SendRequest uses study root
             // whatever the level.
-            Common.DicomCommunications.QueryRetrieve.MoveStudyRootService moveStudyRootSvc = new Common.DicomCommunications.QueryRetrieve.MoveStudyRootService(Common.DicomCommunications.DicomService.Role.SCUOnly, Common.DicomData.WellKnownTSNs.ImplicitVrLittleEndian);
+            Common.DicomCommunications.QueryRetrieve.MoveStudyRootService moveStudyRootSvc = new Common.DicomCommunications.QueryRetrieve.MoveStudyRootService(Common.DicomCommunications.DicomService.Role.Scu, Common.DicomData.WellKnownTSNs.ImplicitVrLittleEndian);
             moveStudyRootSvc.OnMoveConfirmation += new EventHandler<Common.DicomCommunications.DicomService.MessageEventArgs>(moveStudyRootSvc_OnMoveConfirmation);
             m_acse.NegotiableItems.AddService(moveStudyRootSvc);
 
@@ -107,7 +107,7 @@ namespace Meltavex.Libraries.Dicom
             {
                 // True only while the association is up; SendRequest releases it before returning,
                 // so this is normally false between requests.
-                return m_acse != null && m_acse.State == Common.DicomCommunications.Acse.AssociationState.Associated; 
+                return m_acse != null && m_acse.State == Common.DicomCommunications.Acse.AssociationState.AssociationEstablished; 
             }
         }
 
@@ -135,9 +135,9 @@ namespace Meltavex.Libraries.Dicom
             m_evtFindMoveWait.WaitOne();
             // Rejection also leaves an exception in m_findMoveException, but this path throws its
             // own message and leaves that field set.
-            if (m_acse.State != Common.DicomCommunications.Acse.AssociationState.Associated)
+            if (m_acse.State != Common.DicomCommunications.Acse.AssociationState.AssociationEstablished)
             {
-                m_acse.Abort(Common.DicomCommunications.Acse.AbortSource.ServiceUser, Common.DicomCommunications.Acse.AbortReason.NotSpecified);
+                m_acse.Abort(Common.DicomCommunications.Acse.AbortSource.ServiceUser, Common.DicomCommunications.Acse.AbortReason.ReasonNotSpecified);
                 throw new Exception(Strings.DicomFindMoveSCU0001);
             }
 
@@ -153,7 +153,7 @@ namespace Meltavex.Libraries.Dicom
                     Common.DicomCommunications.QueryRetrieve.FindServiceBase findSvc;
                     // Patient level uses patient root; study, series and image levels use study
                     // root.
-                    if (level == Common.DicomData.Enums.LevelType.Patient)
+                    if (level == Common.DicomData.Enums.LevelType.PATIENT)
                     {
                         findSvc = (Common.DicomCommunications.QueryRetrieve.FindServiceBase)m_acse.GetAcceptedService(Common.DicomCommunications.QueryRetrieve.FindPatientRootService.FindPatientRootSOP, Common.DicomData.WellKnownTSNs.ImplicitVrLittleEndian);
                     }
@@ -189,16 +189,16 @@ namespace Meltavex.Libraries.Dicom
                     // returned from C-FIND
                     switch (level)
                     {
-                        case Common.DicomData.Enums.LevelType.Patient:
+                        case Common.DicomData.Enums.LevelType.PATIENT:
                             responses = GetPatients();
                             break;
-                        case Common.DicomData.Enums.LevelType.Study:
+                        case Common.DicomData.Enums.LevelType.STUDY:
                             responses = GetStudies();
                             break;
-                        case Common.DicomData.Enums.LevelType.Series:
+                        case Common.DicomData.Enums.LevelType.SERIES:
                             responses = GetSeries();
                             break;
-                        case Common.DicomData.Enums.LevelType.Image:
+                        case Common.DicomData.Enums.LevelType.IMAGE:
                             responses = GetImages();
                             break;
                     }
@@ -231,7 +231,7 @@ namespace Meltavex.Libraries.Dicom
                 try
                 {
                     // Sometimes exceptions cause an implicit release
-                    if (m_acse.State == Common.DicomCommunications.Acse.AssociationState.Associated)
+                    if (m_acse.State == Common.DicomCommunications.Acse.AssociationState.AssociationEstablished)
                     {
                         m_acse.Release(); 
                     }
@@ -297,9 +297,9 @@ namespace Meltavex.Libraries.Dicom
             AddElement(list, 0x00201204, ret);
 
             // C-FIND study, series and image level
-            if (level == Common.DicomData.Enums.LevelType.Study ||
-                level == Common.DicomData.Enums.LevelType.Series ||
-                level == Common.DicomData.Enums.LevelType.Image)
+            if (level == Common.DicomData.Enums.LevelType.STUDY ||
+                level == Common.DicomData.Enums.LevelType.SERIES ||
+                level == Common.DicomData.Enums.LevelType.IMAGE)
             {
                 // Description: Returns a study instance uid
                 AddElement(list, (uint)DicomDataset.Tag.STUDY_INSTANCE_UID, ret);
@@ -338,8 +338,8 @@ namespace Meltavex.Libraries.Dicom
                 AddElement(list, (uint)DicomDataset.Tag.ADMISSION_ID, ret);
 
                 // Series keys are added only at series and image level; study level stops here.
-                if (level == Common.DicomData.Enums.LevelType.Series ||
-                    level == Common.DicomData.Enums.LevelType.Image)
+                if (level == Common.DicomData.Enums.LevelType.SERIES ||
+                    level == Common.DicomData.Enums.LevelType.IMAGE)
                 {
                     // C-FIND series and image level
 
@@ -355,7 +355,7 @@ namespace Meltavex.Libraries.Dicom
                     // Description: Returns the number of instances associated with a given series
                     AddElement(list, 0x00201209, ret);
 
-                    if (level == Common.DicomData.Enums.LevelType.Image)
+                    if (level == Common.DicomData.Enums.LevelType.IMAGE)
                     {
                         // C-FIND image level
 

@@ -124,7 +124,7 @@ namespace Meltavex.Libraries.Dicom
 				if (_job.GetPhotometricInterpretations().Contains("MONOCHROME1") ||
 					_job.GetPhotometricInterpretations().Contains("MONOCHROME2"))
 				{
-					GrayscalePrintManagementMetaService grayscalePrinting = new GrayscalePrintManagementMetaService(DicomService.Role.ServiceClass, WellKnownTSNs.ImplicitVrLittleEndian);
+					GrayscalePrintManagementMetaService grayscalePrinting = new GrayscalePrintManagementMetaService(DicomService.Role.Scu, WellKnownTSNs.ImplicitVrLittleEndian);
 					grayscalePrinting.OnFilmBoxCreateConfirmation += FilmBoxCreateConfirmation;
 					grayscalePrinting.OnFilmBoxDeleteConfirmation += FilmBoxDeleteConfirmation;
 					grayscalePrinting.OnFilmBoxPrintConfirmation += FilmBoxPrintConfirmation;
@@ -141,7 +141,7 @@ namespace Meltavex.Libraries.Dicom
 
 				if (_job.GetPhotometricInterpretations().Contains("RGB"))
 				{
-					ColorPrintManagementMetaService colorPrinting = new ColorPrintManagementMetaService(DicomService.Role.ServiceClass, WellKnownTSNs.ImplicitVrLittleEndian);
+					ColorPrintManagementMetaService colorPrinting = new ColorPrintManagementMetaService(DicomService.Role.Scu, WellKnownTSNs.ImplicitVrLittleEndian);
 					colorPrinting.OnFilmSessionCreateConfirmation += FilmSessionCreateConfirmationColor;
 					colorPrinting.OnFilmSessionDeleteConfirmation += FilmSessionDeleteConfirmationColor;
 					colorPrinting.OnFilmSessionPrintConfirmation += FilmSessionPrintConfirmationColor;
@@ -158,7 +158,7 @@ namespace Meltavex.Libraries.Dicom
 
 				// Verification is proposed along with the print services; its confirmation is only
 				// logged.
-				VerificationService verification = new VerificationService(DicomService.Role.ServiceClass, WellKnownTSNs.ImplicitVrLittleEndian);
+				VerificationService verification = new VerificationService(DicomService.Role.Scu, WellKnownTSNs.ImplicitVrLittleEndian);
 				verification.OnConfirmation +=	VerificationOnConfirmation;
 				_acse.NegotiableItems.AddService(verification);
 

@@ -21,7 +21,7 @@ namespace Meltavex.Libraries.Dicom
     private ElementList m_elements = new ElementList();
 
     private bool m_setConditionLevel = false;
-    private LevelType m_conditionLevel = LevelType.NONE;
+    private LevelType m_conditionLevel = LevelType.UNKNOWN;
 
     public DicomQuery()
     {
@@ -54,7 +54,7 @@ namespace Meltavex.Libraries.Dicom
             // Checked after the series UID so that an image UID overrides it and a retrieve names
             // a single image.
             if (CheckForTag(GetQueryElements(), SopInstanceUidTag))
-              m_conditionLevel = LevelType.EXAM;
+              m_conditionLevel = LevelType.IMAGE;
           }
           else // query
           {
@@ -65,7 +65,7 @@ namespace Meltavex.Libraries.Dicom
               // alone leaves the level unchanged.
               m_conditionLevel = LevelType.SERIES;
               if (CheckForTag(GetQueryElements(), SeriesInstanceUidTag))
-                m_conditionLevel = LevelType.EXAM;
+                m_conditionLevel = LevelType.IMAGE;
             }
           }
         }

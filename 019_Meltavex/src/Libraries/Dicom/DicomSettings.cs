@@ -10,7 +10,7 @@ namespace Meltavex.Libraries.Dicom
         {
             // Values are read from the "DICOM" section on every access, so changes apply without
             // restart.
-            _settings = new Settings("DICOM");
+            _settings = new ApplicationSettings("DICOM");
             Settings.Install(typeof(DicomSettings));
         }
 

@@ -106,7 +106,7 @@ namespace Meltavex.Libraries.Dicom {
         public bool Connected {
             get {
                 return (_acse != null &&
-                   _acse.State == Acse.AssociationState.STA06_ASSOCIATION_ESTABLISHED);
+                   _acse.State == Acse.AssociationState.AssociationEstablished);
             }
         }
 
@@ -162,7 +162,7 @@ namespace Meltavex.Libraries.Dicom {
                 // One presentation context per abstract syntax and transfer syntax pair. For
                 // example, 2 classes with 2 syntaxes make 4 contexts.
                 foreach (TransferSyntax tsn in transferSyntaxes) {
-                    StoreService service = new StoreService(newAbstractSyntax, DicomService.Role.USER, tsn);
+                    StoreService service = new StoreService(newAbstractSyntax, DicomService.Role.Scu, tsn);
                     // SCU doesn't handle incoming stores (SCP)
                     service.OnConfirmation += new EventHandler<DicomService.MessageEventArgs>(onServiceConfirmation);
                     _acse.NegotiableItems.AddService(service);
@@ -185,7 +185,7 @@ namespace Meltavex.Libraries.Dicom {
             _storeComplete.WaitOne();
             // Covers both rejection and any other non-established state. The rejection reason, if
             // any, becomes the inner exception.
-            if (_acse.State != Acse.AssociationState.STA06_ASSOCIATION_ESTABLISHED) {
+            if (_acse.State != Acse.AssociationState.AssociationEstablished) {
                 _acse.Dispose();
                 _acse = null;
                 throw new StoreAssociationException(
@@ -311,18 +311,18 @@ namespace Meltavex.Libraries.Dicom {
                     case StoreService.Status.Success: {
                             break;
                         }
-                    case StoreService.Status.Refused:
-                    case StoreService.Status.DataSetDoesNotMatchSOPClassError:
-                    case StoreService.Status.Failure: {
+                    case StoreService.Status.RefusedOutOfResources:
+                    case StoreService.Status.ErrorDataSetDoesNotMatch:
+                    case StoreService.Status.ErrorCanNotUnderstand: {
                             string msg = String.Format("Status: {0}; Offending element: {1}; Comment: {2}",
                                                            status.ToString(), response.OffendingElement, response.ErrorComment);
                             _storeException = new StoreErrorException(msg);
                             break;
                         }
 
-                    case StoreService.Status.StorageResourceLimitationWarning:
-                    case StoreService.Status.ElementsDiscardedWarning:
-                    case StoreService.Status.DataSetDoesNotMatchSOPClassWarning: {
+                    case StoreService.Status.WarningCoercionOfDataElements:
+                    case StoreService.Status.WarningElementsDiscarded:
+                    case StoreService.Status.WarningDataSetDoesNotMatch: {
                             string msg = String.Format("Status: {0}; Offending element: {1}; Comment: {2}",
                                                            status.ToString(), response.OffendingElement, response.ErrorComment);
 
@@ -413,7 +413,7 @@ namespace Meltavex.Libraries.Dicom {
         /// </summary>
         private void _SendFile(DicomFile file, int i) {
             // check connectivity
-            if (_acse == null || _acse.State != Acse.AssociationState.STA06_ASSOCIATION_ESTABLISHED) {
+            if (_acse == null || _acse.State != Acse.AssociationState.AssociationEstablished) {
                 throw new StoreErrorException(Strings.DicomStoreSCU0004);
             }
 
@@ -474,7 +474,7 @@ namespace Meltavex.Libraries.Dicom {
             // Sorts the dataset before encoding. The dataset is kept rather than disposed so the
             // file stays usable afterwards.
             file.Sort();
-            storeService.StoreRequest(StoreService.Priority.MEDIUM,
+            storeService.StoreRequest(StoreService.Priority.Medium,
                                       file.MyDicomFile.DataSet);
 
             // wait for association release or store operation completion

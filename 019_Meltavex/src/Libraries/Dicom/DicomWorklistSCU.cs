@@ -87,7 +87,7 @@ namespace Meltavex.Libraries.Dicom
 				tsn.Add(WellKnownTSNs.ImplicitVrLittleEndian);
 				tsn.Add(WellKnownTSNs.ExplicitVrLittleEndian);
 				tsn.Add(WellKnownTSNs.ExplicitVrBigEndian);
-				this.mwlms = new ModalityWorklistManagementService(DicomService.Role.SCU, tsn);
+				this.mwlms = new ModalityWorklistManagementService(DicomService.Role.Scu, tsn);
 				this.mwlms.OnFindConfirmation += new EventHandler<DicomService.MessageEventArgs>(FindConfirmation);
 			}
 
@@ -123,7 +123,7 @@ namespace Meltavex.Libraries.Dicom
 				this.worklistCompleted.WaitOne();
 
 				// Reached after a close rather than establishment, so no query is sent.
-				if (newAssociationAcse.State != Acse.AssociationState.Established)
+				if (newAssociationAcse.State != Acse.AssociationState.AssociationEstablished)
 				{
 					this.mwlms = null;
 					return null;
@@ -193,7 +193,7 @@ namespace Meltavex.Libraries.Dicom
 				this.worklistCompleted.WaitOne();
 
 				// If the association already closed during the find, there is nothing to release.
-				if (newAssociationAcse.State != Acse.AssociationState.Established)
+				if (newAssociationAcse.State != Acse.AssociationState.AssociationEstablished)
 				{
 					this.mwlms = null;
 				}
@@ -250,7 +250,7 @@ namespace Meltavex.Libraries.Dicom
 		private void FindConfirmation(object sender, DicomService.MessageEventArgs e)
 		{
 			// Status 0xFF00 or 0xFF01 (pending) carries a matching worklist item
-			UInt16 status = (UInt16)e.message.CommandSet.Get(VrDictionary.Tags.STATUS).GetValue(0);
+			UInt16 status = (UInt16)e.message.CommandSet.Get(VrDictionary.Tags.Status).GetValue(0);
 			// Any other status, success or failure alike, ends the query; failed queries simply
 			// return what was collected so far.
 			if (status == 0xFF00 || status == 0xFF01)

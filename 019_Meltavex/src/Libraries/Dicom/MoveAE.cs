@@ -90,7 +90,7 @@ namespace Meltavex.Libraries.Dicom
             service.StoreRequest(StoreService.Priority.Medium, df.DataSet);
             waitEvent.WaitOne();
 
-            if (acse.State != Acse.AssociationState.Established)
+            if (acse.State != Acse.AssociationState.AssociationEstablished)
                 return null;
 
             return response;

@@ -22,7 +22,7 @@ namespace Meltavex.Libraries.Dicom {
         DicomSCPManager.ResponseStatus responseStatus;
 
         public NRStorageCommitmentSCUService(TransferSyntax tsn, DicomSCPManager.StorageCommitResultsNotificationHandler responseHandler)
-            : base(Role.SCU, tsn) {
+            : base(Role.Scu, tsn) {
 
             // The commit confirmation only records the status and wakes Commit; the actual stored
             // and failed items come later through the result indication.
@@ -36,7 +36,7 @@ namespace Meltavex.Libraries.Dicom {
         }
 
         public NRStorageCommitmentSCUService(List<TransferSyntax> tsns, DicomSCPManager.StorageCommitResultsNotificationHandler responseHandler)
-            : base(Role.SCU, tsns) {
+            : base(Role.Scu, tsns) {
 
             this.OnCommitConfirmation += delegate(object s, DicomService.MessageEventArgs e) {
                 this.OnNCommit(e.message);
@@ -112,7 +112,7 @@ namespace Meltavex.Libraries.Dicom {
 
             // Anything other than an established SCU state, such as a rejected association, is
             // reported as failure.
-            if (acse.State != Meltavex.Common.DicomCommunications.Acse.AssociationState.EstablishedSCU) {
+            if (acse.State != Meltavex.Common.DicomCommunications.Acse.AssociationState.AssociationEstablished) {
                 acse.Dispose();
                 acse = null;
 
@@ -144,7 +144,7 @@ namespace Meltavex.Libraries.Dicom {
                     status = this.responseStatus;
 
                     // be sure never to leave an association without notifying your peer
-                    if (acse.State != Meltavex.Common.DicomCommunications.Acse.AssociationState.EstablishedSCU) {
+                    if (acse.State != Meltavex.Common.DicomCommunications.Acse.AssociationState.AssociationEstablished) {
                         // if something serious happened, then its useless
                         // to try anymore
                         acse.Dispose();

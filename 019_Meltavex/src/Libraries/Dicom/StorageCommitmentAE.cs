@@ -76,7 +76,7 @@ namespace Meltavex.Libraries.Dicom
             client.SendBufferSize = DicomSettings.SCUTCPSendBufferSize;
 
             StorageCommitmentService storageCommitmentService =
-                new StorageCommitmentService(Meltavex.Common.DicomCommunications.DicomService.Role.SCU, _implicitIlefOnly);
+                new StorageCommitmentService(Meltavex.Common.DicomCommunications.DicomService.Role.Scu, _implicitIlefOnly);
 
             // The confirmation handler stores the reply in _response and wakes the waiting sender.
             storageCommitmentService.OnResultConfirmation += OnResultConfirmation;
@@ -133,7 +133,7 @@ namespace Meltavex.Libraries.Dicom
             // is checked below before the reply is trusted.
             _activityMonitor.WaitOne();
 
-            if (_acse.State != Acse.AssociationState.Established)
+            if (_acse.State != Acse.AssociationState.AssociationEstablished)
             {
                 Trace.WriteLine("<CommitmentAE> No Association Established");
                 return null;
