@@ -167,7 +167,7 @@ namespace Meltavex.Common.Multimedia
 
       public void Seek(int newPosition)
       {
-         SendStringCommand(string.Format(Strings.AudioController0001, newPosition.ToString()));
+         SendStringCommand(string.Format(@"seek ALIAS to {0}", newPosition.ToString()));
          // Re-reads the actual position after the seek, because MCI may clamp the requested value.
          SetElapsedTime(this.Position);
       }
