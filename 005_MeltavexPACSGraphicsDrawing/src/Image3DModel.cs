@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Meltavex.PACS.Diagnostics;
 using Meltavex.PACS.Graphics.Animation3D;
 using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Caching;

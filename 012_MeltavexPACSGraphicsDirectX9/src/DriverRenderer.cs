@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SlimDX;
 using SlimDX.Direct3D9;
-using Meltavex.PACS.Diagnostics;
 
 namespace Meltavex.PACS.Graphics.DirectX9
 {

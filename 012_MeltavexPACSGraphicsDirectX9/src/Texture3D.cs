@@ -12,7 +12,7 @@ namespace Meltavex.PACS.Graphics.DirectX9
    /// </summary>
    internal class Texture3D : TextureBase, ITexture3D
    {
-      private VolumeTexture               volumeTexture;
+      private SlimDX.Direct3D9.VolumeTexture               volumeTexture;
       private int                         _width;
       private int                         _height;
       private int                         _depth;
@@ -40,7 +40,7 @@ namespace Meltavex.PACS.Graphics.DirectX9
 
          this._levelCount = levelCount;
 
-         volumeTexture = new VolumeTexture(device as Device, _width, _height, _depth, _levelCount, Usage.None, Convert(_pixelRegion.PixelType), Pool.Managed);
+         volumeTexture = new SlimDX.Direct3D9.VolumeTexture(device as Device, _width, _height, _depth, _levelCount, Usage.None, Convert(_pixelRegion.PixelType), Pool.Managed);
 
          // The product is computed in int and can overflow for large volumes before it is widened
          // to long.
@@ -50,7 +50,7 @@ namespace Meltavex.PACS.Graphics.DirectX9
          _transform = _pixelRegion.ComputeTextureTransform(_width, _height, _depth);
       }
 
-      internal VolumeTexture VolumeTexture
+      internal SlimDX.Direct3D9.VolumeTexture VolumeTexture
       {
          get
          {

@@ -1,4 +1,3 @@
-using Meltavex.PACS.Diagnostics;
 
 namespace Meltavex.PACS.Graphics.DirectX9
 {
