@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.ComponentModel;
 using System.Diagnostics;
-using Meltavex.PACS.IO;
 using System.Windows.Threading;
 using System.Windows;
 

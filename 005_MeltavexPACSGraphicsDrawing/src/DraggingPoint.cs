@@ -1,4 +1,3 @@
-using Meltavex.PACS.Graphics.Cameras;
 using OpenTK;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Meltavex.PACS.Shared.Core.Serializeables;
 using Meltavex.PACS.Graphics;
 using System.Xml.Serialization;
 using Meltavex.PACS.Graphics.Drawing.Controls;

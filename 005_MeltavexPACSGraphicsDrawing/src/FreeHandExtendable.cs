@@ -4,7 +4,6 @@ using System.Security.Permissions;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Forms;
-using Meltavex.PACS.Graphics.Cameras;
 using Meltavex.PACS.Graphics.Drawing.Controls;
 using Meltavex.PACS.Graphics.Drawing.Resources;
 using OpenTK;

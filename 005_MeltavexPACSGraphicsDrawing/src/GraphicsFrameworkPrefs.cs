@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Meltavex.PACS.Graphics.Drawing.Modules.ViewStand;
-using Meltavex.PACS.Graphics.Drawing.View.Shaders;
 using Meltavex.PACS.Graphics.Drawing.Modules.Highlighting;
 using System.Xml.Serialization;
 

@@ -5,11 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using Meltavex.PACS.Graphics.Animation3D;
 using Meltavex.PACS.Graphics;
-using Meltavex.PACS.Graphics.Caching;
-using Meltavex.PACS.Graphics.Message;
-using Meltavex.PACS.Utilities;
 
 #endregion
 

@@ -3,10 +3,7 @@ using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Controls;
 using System.Windows.Forms;
 using Meltavex.PACS.Graphics.Drawing;
-using Meltavex.PACS.Graphics.AppSpecific;
-using Meltavex.PACS.Graphics.Drawing.Annotations;
 using Math = System.Math;
-using Meltavex.PACS.Graphics.Drawing.HangingProtocol;
 
 namespace Meltavex.PACS.Graphics.Drawing
 {

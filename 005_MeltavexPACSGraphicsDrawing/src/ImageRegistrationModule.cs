@@ -8,11 +8,8 @@ using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Controls;
 using System.Windows.Forms;
 using Meltavex.PACS.Graphics.Drawing;
-using Meltavex.PACS.Graphics.AppSpecific;
-using Meltavex.PACS.Graphics.Drawing.Annotations;
 using System.IO;
 using Math = System.Math;
-using Meltavex.PACS.Graphics.Drawing.HangingProtocol;
 
 namespace Meltavex.PACS.Graphics.Drawing
 {

@@ -9,7 +9,6 @@ using System.Windows.Media.Media3D;
 using System.Xaml;
 using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Controls;
-using Meltavex.PACS.Graphics.Interfaces;
 using Meltavex.PACS.Graphics.Drawing.Models;
 using System.Drawing;
 using System.Linq;

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.ComponentModel;
 using System.Drawing;
-using Meltavex.MeltaVex.Common.PixelData;
 
 namespace Meltavex.PACS.Graphics.Drawing {
     /// <summary>

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Xml.Serialization;
-using Meltavex.MeltaVex.Common.PixelData;
 
 namespace Meltavex.PACS.Graphics.Drawing {
     /// <summary>

@@ -1,4 +1,3 @@
-using Meltavex.PACS.Shared.Core.Serializeables;
 using Meltavex.PACS.Graphics;
 using System.Drawing;
 using System.Xml.Serialization;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Forms;
 using Meltavex.PACS.Graphics;
-using Meltavex.Visualization;
 
 
 namespace Meltavex.PACS.Graphics.Drawing

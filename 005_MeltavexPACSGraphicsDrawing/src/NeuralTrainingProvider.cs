@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using System.Windows;
 using System.Xml.Serialization;
-using Meltavex.CalbeTro.Graphics;
 
 namespace Meltavex.PACS.Graphics.Drawing
 {

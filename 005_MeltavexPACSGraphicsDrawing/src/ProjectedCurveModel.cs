@@ -1,5 +1,4 @@
 using Meltavex.PACS.Graphics;
-using Meltavex.PACS.Graphics.DataModel;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

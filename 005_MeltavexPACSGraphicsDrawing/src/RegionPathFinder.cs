@@ -7,7 +7,6 @@ using System.Linq;
 using Meltavex.PACS.Graphics.Drawing;
 using Meltavex.PACS.Graphics.Drawing.Settings;
 using Meltavex.PACS.Graphics.Drawing.Resources;
-using Meltavex.PACS.Graphics.Save;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 

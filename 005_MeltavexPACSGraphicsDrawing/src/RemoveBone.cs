@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Meltavex.PACS.AI;
 using Meltavex.PACS.Graphics.Drawing.Controls;
 
 namespace Meltavex.PACS.Graphics.Drawing

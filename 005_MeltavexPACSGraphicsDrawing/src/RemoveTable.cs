@@ -5,11 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Controls;
-using Meltavex.PACS.Graphics.DrawingPrinters;
-using Meltavex.PACS.Graphics.DrawingPrinters.Prints;
-using Meltavex.PACS.Graphics.DrawingSerializers;
-using Meltavex.PACS.Graphics.DrawingVisitors;
-using Meltavex.PACS.Graphics.Resources;
 using System.Xml.Serialization;
 
 namespace Meltavex.PACS.Graphics.Drawing

@@ -5,7 +5,6 @@ using System.Configuration;//NOTE: MUST ADD .NET REFERENCE in Visual Studio to u
 using System.Linq;
 using System.Xml.Serialization;
 using Meltavex.PACS.Graphics.Drawing.Modules.Highlighting;
-using Meltavex.PACS.Graphics.Drawing.Drawing;
 
 namespace Meltavex.PACS.Graphics.Drawing
 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Xml.Serialization;
-using Meltavex.MeltaVex.Common.PixelData;
 
 namespace Meltavex.PACS.Graphics.Drawing {
     /// <summary>

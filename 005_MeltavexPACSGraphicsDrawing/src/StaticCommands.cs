@@ -6,11 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
-using Meltavex.PACS.Graphics.Drawing.Atlas;
 using Meltavex.PACS.Graphics.Drawing.Controls;
 using Meltavex.PACS.Graphics.Drawing.Controls.Dialogs;
-using Meltavex.PACS.Graphics.Drawing.ImageProcessing.ImageStatistics;
-using Meltavex.PACS.Graphics.Drawing.ImageProcessing.Segmentation.VesselFinding;
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation;
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure;
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure.Interfaces;
@@ -23,9 +20,6 @@ using Meltavex.PACS.Graphics.Drawing.Modules.Rendering;
 using Meltavex.PACS.Graphics.Drawing.Modules.Sculpting;
 using Meltavex.PACS.Graphics.Drawing.Sessions;
 using Meltavex.PACS.Graphics.Drawing.Settings;
-using Meltavex.PACS.Graphics.Drawing.Settings.Animations;
-using Meltavex.PACS.Graphics.Drawing.Settings.Transfer;
-using Meltavex.PACS.Graphics.Drawing.Settings.View;
 
 namespace Meltavex.PACS.Graphics.Drawing
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Meltavex.PACS.Graphics.Presentation;
 using System.Windows.Forms;
 using Meltavex.PACS.Graphics;
 

@@ -153,6 +153,10 @@ namespace Tao.OpenGl
         public static void glBegin(int mode) { }
         public static void glEnd() { }
         public static void glVertex3f(float x, float y, float z) { }
+        public static void glVertexAttrib1f(int index, float x) { }
+        public const int GL_MAX_TEXTURE_SIZE = 0x0D33, GL_MAX_3D_TEXTURE_SIZE = 0x8073;
+        // A GL 2.1 card: 8192 texels a side in 2D, 2048 in 3D.
+        public static void glGetIntegerv(int pname, out int value) { value = pname == GL_MAX_TEXTURE_SIZE ? 8192 : pname == GL_MAX_3D_TEXTURE_SIZE ? 2048 : 0; }
         public static void glTexCoord3f(float s, float t, float r) { }
         public static void glColor4f(float red, float green, float blue, float alpha) { }
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.ComponentModel;
-using Meltavex.PACS.Graphics.SevenD;
 using Matrix = Meltavex.PACS.Graphics.SevenD.Matrix;
 
 namespace Meltavex.PACS.Graphics.Drawing.Controls

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
-using Meltavex.PACS.Graphics.SevenD;
 using System.Windows.Forms;
 using Matrix = Meltavex.PACS.Graphics.SevenD.Matrix;
 

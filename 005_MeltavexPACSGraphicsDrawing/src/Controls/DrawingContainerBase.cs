@@ -6,7 +6,6 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows.Forms;
 using Meltavex.PACS.Graphics.Hardware;
-using Meltavex.PACS.Graphics.Models.Camera;
 using Meltavex.PACS.Graphics.Win32;
 
 namespace Meltavex.PACS.Graphics.Drawing.Controls

@@ -4,7 +4,6 @@ using System.Linq;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
-using Meltavex.PACS.Graphics.SevenD;
 
 namespace Meltavex.PACS.Graphics.Drawing.Controls
 {

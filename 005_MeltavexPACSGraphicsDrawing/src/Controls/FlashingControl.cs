@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using System.Drawing;
-using Meltavex.PACS.Graphics.SevenD;
 using System.Windows.Forms;
 namespace Meltavex.PACS.Graphics.Drawing.Controls
 {

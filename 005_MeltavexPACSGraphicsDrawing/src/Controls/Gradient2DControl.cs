@@ -3,8 +3,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
-using MeltaVex.CalbeTro.Common;
-using MeltaVex.CalbeTro.Settings;
 
 using Meltavex.PACS.Graphics.Drawing;
 using Meltavex.PACS.Graphics.TestPatterns;

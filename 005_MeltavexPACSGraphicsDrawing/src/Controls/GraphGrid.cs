@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
-using Meltavex.PACS.Graphics.Drawing.Utilities;
 using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Meltavex.PACS.Graphics.Drawing.DialogProviders;
 using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing;

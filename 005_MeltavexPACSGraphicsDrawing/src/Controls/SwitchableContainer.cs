@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Meltavex.PACS.Graphics.Drawing.Controls.DrawingDialog.DrawingModels;
-using Meltavex.PACS.Graphics.Drawing.Controls.DrawingDialog.DrawingModels.Tools;
 using Meltavex.PACS.Graphics.Drawing.RegionGrowing;
 using Meltavex.PACS.Graphics.Drawing.RegionGrowing.Views;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using Meltavex.PACS.Graphics.Drawing.Utilities;
 
 namespace Meltavex.PACS.Graphics.Drawing.Controls
 {

@@ -1,5 +1,4 @@
 using System;
-using Meltavex.PACS.Graphics.Drawing.Diagnostics;
 
 namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
 {

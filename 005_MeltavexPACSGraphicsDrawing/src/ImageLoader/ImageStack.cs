@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
-using Meltavex.PACS.Graphics.Drawing.Diagnostics;
 using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Controls;
 using Meltavex.PACS.Graphics;

@@ -2,10 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Meltavex.PACS.Commons;
 using Meltavex.PACS.Graphics.Drawing.Controls;
 using Meltavex.PACS.Graphics.Drawing.Wpf;
-using Meltavex.PACS.Graphics.Soap;
 
 namespace Meltavex.PACS.Graphics.Drawing.Sessions
 {

@@ -6,7 +6,6 @@ using System.Linq;
 
 using Meltavex.PACS.Graphics.Drawing.Controls;
 using Meltavex.PACS.Graphics.Drawing.Wpf;
-using Meltavex.PACS.Graphics.Soap;
 
 namespace Meltavex.PACS.Graphics.Drawing.Sessions
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Meltavex.PACS.Graphics.Drawing.Wpf;
-using Meltavex.PACS.Graphics.Drawing.Theming;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Input;

@@ -1,4 +1,3 @@
-using Meltavex.PACS.Graphics.Drawing.Rendering;
 using System;
 using System.Collections;
 using System.Collections.Generic;

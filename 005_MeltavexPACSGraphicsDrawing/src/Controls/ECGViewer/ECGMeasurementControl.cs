@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Meltavex.PACS.Graphics.BaseControls;
 
 namespace Meltavex.PACS.Graphics.Drawing.Controls.ECGViewer
 {

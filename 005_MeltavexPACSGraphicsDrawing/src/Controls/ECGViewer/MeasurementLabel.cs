@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-using Meltavex.PACS.Graphics.BaseControls;
 using Meltavex.PACS.Graphics.Drawing.Models.ECG;
 
 namespace Meltavex.PACS.Graphics.Drawing.Controls.ECGViewer

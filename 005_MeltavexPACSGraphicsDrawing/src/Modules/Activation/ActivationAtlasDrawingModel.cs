@@ -9,8 +9,6 @@ using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure;
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure.Interfaces;
 using Meltavex.PACS.Graphics.Drawing.Modules.Atlas;
-using Meltavex.PACS.Graphics.UI.Core;
-using Meltavex.PACS.Scene.Core;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation
 {

@@ -4,12 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Meltavex.PACS.Graphics;
-using Meltavex.PACS.Graphics.Drawing.Infrastructure.Images;
-using Meltavex.PACS.Graphics.Drawing.Infrastructure.Registration;
-using Meltavex.PACS.Graphics.Drawing.Models.Fusion;
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure.Interfaces;
 using Meltavex.PACS.Graphics.Drawing.Modules.Atlas;
-using Meltavex.PACS.Graphics.Drawing.Services;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure
 {

@@ -1,7 +1,6 @@
 using System;
 
 using Meltavex.PACS.Graphics.Drawing.Modules.Atlas;
-using Meltavex.PACS.Graphics.Drawing.Localization;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure
 {

@@ -7,9 +7,6 @@ using System.Windows.Forms;
 
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure;
 using Meltavex.PACS.Graphics.Drawing.Modules.Atlas;
-using Meltavex.PACS.Graphics.Drawing.Modules.Models;
-using Meltavex.PACS.Graphics.Drawing.Modules.Regions;
-using Meltavex.PACS.Graphics.Drawing.Localization;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure
 {

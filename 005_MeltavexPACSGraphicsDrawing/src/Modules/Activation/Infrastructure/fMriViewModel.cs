@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure.Interfaces;
-using Meltavex.PACS.Graphics.Drawing.Modules.Models;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure
 {

@@ -133,13 +133,13 @@ namespace Meltavex.PACS.Graphics.OpenGL2
             {
                 if (_Caps == null)
                 {
-                    _Caps = context.Caps;
+                    _Caps = context.GetCaps();
                 }
                 else
                 {
                     // Caps hold only what every context supports, so a resource made from them
                     // works on whichever screen it ends up on.
-                    _Caps = GraphicsCaps.Intersect(_Caps, context.Caps);
+                    _Caps = GraphicsCaps.Intersect(_Caps, context.GetCaps());
                 }
             }
 
@@ -158,7 +158,7 @@ namespace Meltavex.PACS.Graphics.OpenGL2
             // Create on the fly.
             if (!_Hdcs.ContainsKey(Hwnd))
             {
-                IntPtr tempHdc = OpenGlRenderer.GetHdc(Hwnd);
+                IntPtr tempHdc = OpenGlRenderer.GetDeviceContext(Hwnd);
 
                 // Verify the pixel format
                 GetContext(Hwnd).SetPixelFormat(tempHdc);
@@ -298,8 +298,8 @@ namespace Meltavex.PACS.Graphics.OpenGL2
             // control.
             ctx.MakeCurrent(RequestHDC(ctx.OwnerControl.Handle));
 
-            ctx.SurfaceHeight = renderTargetTex.Height;
-            ctx.Viewport = new Viewport(0, 0, renderTargetTex.Width, renderTargetTex.Height);
+            ctx.SurfaceHeight = renderTargetTex.FindBoundIndex();
+            ctx.Viewport = new Viewport(0, 0, renderTargetTex.GetMagFilter(), renderTargetTex.FindBoundIndex());
             ctx.SetRenderTarget(renderTargetTex);
 
             ctx.GraphicsProvider = this;

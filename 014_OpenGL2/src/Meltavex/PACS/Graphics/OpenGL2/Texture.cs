@@ -236,8 +236,25 @@ internal abstract class TextureBase
     }
 
     /// <summary>
-    /// This is a static cache of 8 unit slots, shared by every texture instance. Entries are only
-    /// cleared here, never filled.
+    /// Records this texture id in the first free unit slot once it has been bound, so the next
+    /// AssignToSampler finds it and resets that binding.
+    /// </summary>
+    protected void MarkUsed()
+    {
+        if (FindBoundIndex() >= 0)
+            return;
+        for (int i = 0; i < boundTextures.Length; i++)
+        {
+            if (boundTextures[i] == 0)
+            {
+                boundTextures[i] = textureId;
+                return;
+            }
+        }
+    }
+
+    /// <summary>
+    /// This is a static cache of 8 unit slots, shared by every texture instance, filled by MarkUsed.
     /// </summary>
     static protected int[] boundTextures = new int[8];
 }

@@ -1,0 +1,28 @@
+using Meltavex.PACS.Graphics;
+
+/// <summary>
+/// Lines, triangles and the like in one colour, with an optional drop shadow drawn first.
+/// </summary>
+internal class EffectSimple
+    : EffectBase, IEffectSimple
+{
+    public void Draw(ISimpleParams settings)
+    {
+        settings.PrepareForDrawing(context.GraphicsProvider);
+        VertexList3D vertexList = settings.Vertices3D as VertexList3D;
+        if (vertexList == null)
+            return;
+        context.Settings = settings.Renderer;
+        Begin();
+        if (settings.DropShadow.DropShadow)
+        {
+            SetVector4("Color", settings.DropShadow.ShadowColor.ToVector4());
+            SetVector2("Offset", settings.DropShadow.ShadowOffset);
+            vertexList.Draw(context);
+        }
+        SetVector4("Color", settings.Color.ToVector4());
+        SetVector2("Offset", Vector2.Zero);
+        vertexList.Draw(context);
+        End();
+    }
+}
