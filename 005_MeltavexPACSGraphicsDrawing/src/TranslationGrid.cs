@@ -63,7 +63,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             return screenDist < modelDist;
         }
 
-        protected override void DoMove(Meltavex.PACS.Graphics.MouseDrawingArgs e)
+        protected override void DoMove(Meltavex.PACS.Graphics.Drawing.MouseDrawingArgs e)
         {
             Ray looklast = Ray.TransformDirected(e.DrawingContainer.UnprojectRay(e.ScreenLast.X, e.ScreenLast.Y), this.FromWorldTransform);
             Plane modelPlane = Plane.Transform(e.DrawingContainer.DefaultDrawingPlane, this.FromWorldTransform);
@@ -98,7 +98,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             InitializeGrid();
         }
 
-        public override void Draw(Meltavex.PACS.Graphics.ImageDrawingArgs e)
+        public override void Draw(Meltavex.PACS.Graphics.Drawing.ImageDrawingArgs e)
         {
             if (!ModelValid)
                 return;

@@ -320,7 +320,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 
         #region IDrawable Members
 
-        public void OnDraw(Meltavex.PACS.Graphics.ImageDrawingArgs e)
+        public void OnDraw(Meltavex.PACS.Graphics.Drawing.ImageDrawingArgs e)
         {
         }
 

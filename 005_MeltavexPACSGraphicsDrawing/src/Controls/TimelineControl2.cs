@@ -33,7 +33,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
         #endregion
         public event EventHandler HitStart;
         public event EventHandler HitEnd;
-        public event Utilities.EndoViewDirChangeEventHandler CamChanged;
+        public event EndoViewDirChangeEventHandler CamChanged;
 
         #region Properties
         public EndoscopicDirection Direction

@@ -71,7 +71,7 @@ namespace Meltavex.PACS.Graphics.Drawing.RegionGrowing
             }
         }
 
-        public RegionGrowing.ColonFinderModel ColonFinder { get; set; }
+        public ColonFinderModel ColonFinder { get; set; }
 
         public bool Bounce
         {
@@ -495,14 +495,14 @@ namespace Meltavex.PACS.Graphics.Drawing.RegionGrowing
 
         public ICommandContext CommandContext { get; set; }
 
-        protected Commands.BoundCommand GetBoundCommand(string key)
+        protected BoundCommand GetBoundCommand(string key)
         {
             var cmd = Commands.StaticCommandManager.GetCommand(key);
             // Returns null without a context or for an unknown key. Each read builds a new
             // BoundCommand.
             if(CommandContext == null || cmd == null)
                 return null;
-            return new Commands.BoundCommand(cmd, this.CommandContext);
+            return new BoundCommand(cmd, this.CommandContext);
         }
 
         public ICommand AddBookmarkCommand
@@ -543,7 +543,7 @@ namespace Meltavex.PACS.Graphics.Drawing.RegionGrowing
             }
         }
 
-        private Commands.BoundCommand _ptLocalize = null;
+        private BoundCommand _ptLocalize = null;
         public bool PointCrossLocalize
         {
             get

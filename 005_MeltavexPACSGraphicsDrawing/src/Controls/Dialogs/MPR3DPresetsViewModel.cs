@@ -13,7 +13,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls.Dialogs
     /// </summary>
     internal class MPR3DPresetsViewModel : INotifyPropertyChanged
     {
-        public MPR3DPresetsViewModel(Meltavex.PACS.Graphics.Drawing.DrawingContainerBase container, GraphicsFrameworkPrefs prefs, bool openPresetsToolbarExplicitly)
+        public MPR3DPresetsViewModel(Meltavex.PACS.Graphics.Drawing.Controls.DrawingContainerBase container, GraphicsFrameworkPrefs prefs, bool openPresetsToolbarExplicitly)
         {
             _container = container;
             // Starting width; with the default expander of 35 the row takes (int)((500 - 35) /
@@ -36,7 +36,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls.Dialogs
                 PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        private Meltavex.PACS.Graphics.Drawing.DrawingContainerBase _container;
+        private Meltavex.PACS.Graphics.Drawing.Controls.DrawingContainerBase _container;
         private const int DESIRED_PRESET_SPACING = 100;
 
         private Preset _overflowSelected;

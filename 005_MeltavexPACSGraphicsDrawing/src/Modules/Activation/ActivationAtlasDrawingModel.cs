@@ -9,6 +9,7 @@ using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure;
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure.Interfaces;
 using Meltavex.PACS.Graphics.Drawing.Modules.Atlas;
+using Meltavex.Common.ComponentModel;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation
 {

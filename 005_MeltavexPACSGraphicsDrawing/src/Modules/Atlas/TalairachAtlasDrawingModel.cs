@@ -7,6 +7,7 @@ using System.Windows.Input;
 using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics;
+using Meltavex.Common.ComponentModel;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Atlas
 {

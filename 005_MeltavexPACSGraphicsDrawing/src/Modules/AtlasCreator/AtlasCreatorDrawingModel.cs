@@ -6,6 +6,7 @@ using Meltavex.PACS.Graphics.Drawing.Models.Annotations;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using Meltavex.PACS.Graphics.Drawing.Modules.Atlas;
+using Meltavex.Common.ComponentModel;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.AtlasCreator
 {

@@ -9,6 +9,7 @@ using System.Collections;
 using System.Reflection;
 using System.Linq;
 using System.Windows.Media;
+using Meltavex.Common.ComponentModel;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Highlighting
 {
