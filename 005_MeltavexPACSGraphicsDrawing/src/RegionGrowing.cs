@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 
 using Meltavex.PACS.Graphics;
 
-using SharpDX;
 
 namespace Meltavex.PACS.Graphics.Drawing
 {

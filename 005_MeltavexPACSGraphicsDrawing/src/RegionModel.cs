@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics.Drawing.Controls;
 
-using SharpDX;
 using System.Windows.Forms;
 using System.Drawing.Design;
 using System.ComponentModel;
