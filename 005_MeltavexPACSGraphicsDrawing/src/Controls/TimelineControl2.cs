@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using Meltavex.PACS.Graphics.Drawing.Utilities;
 
 namespace Meltavex.PACS.Graphics.Drawing.Controls
 {
@@ -34,7 +33,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
         #endregion
         public event EventHandler HitStart;
         public event EventHandler HitEnd;
-        public event Utilities.EndoViewDirChangeEventHandler CamChanged;
+        public event EndoViewDirChangeEventHandler CamChanged;
 
         #region Properties
         public EndoscopicDirection Direction
