@@ -117,6 +117,19 @@ namespace Meltavex.Common.ComponentModel
 		}
 
 		/// <summary>
+		/// Takes the monitor of a shared object; each call is paired with ReleaseLock in a finally.
+		/// </summary>
+		protected void AcquireLock(object lockObject)
+		{
+			System.Threading.Monitor.Enter(lockObject);
+		}
+
+		protected void ReleaseLock(object lockObject)
+		{
+			System.Threading.Monitor.Exit(lockObject);
+		}
+
+		/// <summary>
 		/// A timer whose Stop logs the description with the time taken through OnLogRequest.
 		/// </summary>
 		protected MetricTimer CreateMetricTimer(string description)

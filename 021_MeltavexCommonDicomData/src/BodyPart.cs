@@ -36,5 +36,6 @@ namespace Meltavex.Common.DicomData
         Leg,
         Arm,
         Jaw,
+        NA
     }
 }

@@ -19,5 +19,6 @@ namespace Meltavex.Common.DicomData
         /// Absent
         /// </summary>
         Absent,
+        NoValue
     }
 }

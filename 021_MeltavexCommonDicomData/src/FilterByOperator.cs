@@ -48,5 +48,6 @@ namespace Meltavex.Common.DicomData
         /// Filter operator for member of Not member of dependent on Filter By attribute presence outside in polarty
         /// </summary>
         NotMemberOf,
+        Empty
     }
 }

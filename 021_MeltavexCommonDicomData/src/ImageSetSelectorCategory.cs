@@ -14,5 +14,6 @@ namespace Meltavex.Common.DicomData
         /// If the image set selection is based on abstract priors.
         /// </summary>
         AbstractPrior,
+        NA
     }
 }

@@ -13,6 +13,7 @@ namespace Meltavex.Common.DicomData
         /// <summary>
         /// If the image sets do not match.
         /// </summary>
-        NoMatch
+        NoMatch,
+        All
     }
 }

@@ -24,6 +24,7 @@ namespace Meltavex.Common.DicomData
         /// <summary>
         /// Unpaired (median)
         /// </summary>
-        Unpaired = 4
+        Unpaired = 4,
+        NA
     }
 }

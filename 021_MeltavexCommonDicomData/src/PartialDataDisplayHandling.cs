@@ -24,5 +24,6 @@ namespace Meltavex.Common.DicomData
         /// will be added for missing data in a set.
         /// </summary>
         AdaptLayout = 2,
+        DisplayInStudyLayoutOrientation
     }
 }

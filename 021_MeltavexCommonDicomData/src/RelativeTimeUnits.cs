@@ -22,6 +22,7 @@ namespace Meltavex.Common.DicomData
 
         Months,
 
-        Years
+        Years,
+        NA
     }
 }

@@ -19,5 +19,6 @@ namespace Meltavex.Common.DicomData
         /// By the time the data was acquired
         /// </summary>
         ByAcqTime,
+        NA
     }
 }

@@ -14,5 +14,6 @@ namespace Meltavex.Common.DicomData
         /// From high to low
         /// </summary>
         Decreasing,
+        NA
     }
 }

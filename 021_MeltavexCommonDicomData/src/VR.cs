@@ -36,5 +36,6 @@ namespace Meltavex.Common.DicomData
         UN, //Unknown
         US, //Unsigned Short
         UT, //Unlimited Text
+        NA,
     }
 }

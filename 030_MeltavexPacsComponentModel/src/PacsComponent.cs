@@ -126,5 +126,13 @@ namespace Meltavex.Pacs.ComponentModel
         }
 
         #endregion
+
+        /// <summary>
+        /// Logs a verbose trace line, "method: message", through OnLogRequest.
+        /// </summary>
+        protected void Trace(string method, string message)
+        {
+            OnLogRequest(new LogRequestEventArgs(string.Format("{0}: {1}", method, message), LogLevel.Verbose, null));
+        }
     }
 }

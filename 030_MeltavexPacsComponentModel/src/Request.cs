@@ -84,5 +84,13 @@ namespace Meltavex.Pacs.ComponentModel
             DispatchEvent(Completed, e);
         }
         #endregion
+
+        /// <summary>
+        /// Logs a verbose trace line, "method: message", through OnLogRequest.
+        /// </summary>
+        protected void Trace(string method, string message)
+        {
+            OnLogRequest(new LogRequestEventArgs(string.Format("{0}: {1}", method, message), LogLevel.Verbose, null));
+        }
     }
 }

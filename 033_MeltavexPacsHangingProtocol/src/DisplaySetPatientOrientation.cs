@@ -15,8 +15,8 @@ namespace Meltavex.Pacs.HangingProtocol {
     #endregion Private Members
 
     public DisplaySetPatientOrientation() {
-      Right = AnatomicDirection.None;
-      Bottom = AnatomicDirection.None;
+      Right = AnatomicDirection.Unspecified;
+      Bottom = AnatomicDirection.Unspecified;
     }
 
     public DisplaySetPatientOrientation(AnatomicDirection right, AnatomicDirection bottom) {

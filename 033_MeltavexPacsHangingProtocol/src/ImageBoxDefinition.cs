@@ -45,7 +45,7 @@ namespace Meltavex.Pacs.HangingProtocol {
       // The rectangle appears to be in fractions of the display area, so (0,0,1,1) covers all of
       // it.
       SpatialPosition = new RectangleF(0, 0, 1, 1);
-      LayoutType = ImageBoxLayoutType.Tile;
+      LayoutType = ImageBoxLayoutType.Tiled;
 
       this.ZoomType = ZoomType.ToFit;
       ZoomLevel = 1.00F;
@@ -55,7 +55,7 @@ namespace Meltavex.Pacs.HangingProtocol {
       TileDimensions = new Size(1, 1);
       ScrollDirection = ImageBoxScrollDirection.Horizontal;
       TileHorizontalJustification = DisplaySetJustification.Center;
-      TileVerticalJustification = DisplaySetJustification.Middle;
+      TileVerticalJustification = DisplaySetJustification.Center;
       AutoStartCine = true;
       UseDicomFrameRate = true;
       RecommendedDisplayFrameRate = 30;

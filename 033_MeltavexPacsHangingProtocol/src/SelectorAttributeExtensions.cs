@@ -18,7 +18,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddATValue(this SelectorAttribute lhs, uint value)
         {
-            if (lhs.AttributeVR != VR.Attribute)
+            if (lhs.AttributeVR != VR.AT)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -27,7 +27,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertATValue(this SelectorAttribute lhs, int index, uint value)
         {
-            if (lhs.AttributeVR != VR.Attribute)
+            if (lhs.AttributeVR != VR.AT)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -38,7 +38,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveATValue(this SelectorAttribute lhs, uint value)
         {
-            if (lhs.AttributeVR != VR.Attribute)
+            if (lhs.AttributeVR != VR.AT)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -53,7 +53,7 @@ namespace Meltavex.Pacs.HangingProtocol
         /// </summary>
         public static IEnumerable<uint> AttributeATValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.Attribute)
+            if (lhs.AttributeVR == VR.AT)
             {
                 // Each element is unboxed with an exact cast, so an element stored under any boxed
                 // type other than uint throws InvalidCastException. Select is lazy, so that
@@ -70,7 +70,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddCSValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.CodeString)
+            if (lhs.AttributeVR != VR.CS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -81,7 +81,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertCSValue(this SelectorAttribute lhs, int index, string value)
         {
-            if (lhs.AttributeVR != VR.CodeString)
+            if (lhs.AttributeVR != VR.CS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -90,7 +90,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveCSValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.CodeString)
+            if (lhs.AttributeVR != VR.CS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -99,7 +99,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<string> AttributeCSValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.CodeString)
+            if (lhs.AttributeVR == VR.CS)
             {
                 // The string readers cast without converting, so a non-string element throws when
                 // the caller enumerates the result.
@@ -114,7 +114,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddISValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.IntegerString)
+            if (lhs.AttributeVR != VR.IS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -125,7 +125,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddISValue(this SelectorAttribute lhs, int value)
         {
-            if (lhs.AttributeVR != VR.IntegerString)
+            if (lhs.AttributeVR != VR.IS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -137,7 +137,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertISValue(this SelectorAttribute lhs, int index, string value)
         {
-            if (lhs.AttributeVR != VR.IntegerString)
+            if (lhs.AttributeVR != VR.IS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -146,7 +146,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertISValue(this SelectorAttribute lhs, int index, int value)
         {
-            if (lhs.AttributeVR != VR.IntegerString)
+            if (lhs.AttributeVR != VR.IS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -155,7 +155,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveISValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.IntegerString)
+            if (lhs.AttributeVR != VR.IS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -166,7 +166,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveISValue(this SelectorAttribute lhs, int value)
         {
-            if (lhs.AttributeVR != VR.IntegerString)
+            if (lhs.AttributeVR != VR.IS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -177,7 +177,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<string> AttributeISValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.IntegerString)
+            if (lhs.AttributeVR == VR.IS)
             {
                 return lhs.AttributeValues.Select((object value) => (string)value);
             }
@@ -213,7 +213,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddLOValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.LongString)
+            if (lhs.AttributeVR != VR.LO)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -224,7 +224,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertLOValue(this SelectorAttribute lhs, int index, string value)
         {
-            if (lhs.AttributeVR != VR.LongString)
+            if (lhs.AttributeVR != VR.LO)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -233,7 +233,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveLOValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.LongString)
+            if (lhs.AttributeVR != VR.LO)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -242,7 +242,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<string> AttributeLOValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.LongString)
+            if (lhs.AttributeVR == VR.LO)
             {
                 return lhs.AttributeValues.Select((object value) => (string)value);
             }
@@ -255,7 +255,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddLTValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.LongText)
+            if (lhs.AttributeVR != VR.LT)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -264,7 +264,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertLTValue(this SelectorAttribute lhs, int index, string value)
         {
-            if (lhs.AttributeVR != VR.LongText)
+            if (lhs.AttributeVR != VR.LT)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -273,7 +273,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveLTValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.LongText)
+            if (lhs.AttributeVR != VR.LT)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -282,7 +282,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<string> AttributeLTValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.LongText)
+            if (lhs.AttributeVR == VR.LT)
             {
                 return lhs.AttributeValues.Select((object value) => (string)value);
             }
@@ -295,7 +295,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddPNValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.PersonName)
+            if (lhs.AttributeVR != VR.PN)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -305,7 +305,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertPNValue(this SelectorAttribute lhs, int index, string value)
         {
-            if (lhs.AttributeVR != VR.PersonName)
+            if (lhs.AttributeVR != VR.PN)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -314,7 +314,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemovePNValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.PersonName)
+            if (lhs.AttributeVR != VR.PN)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -323,7 +323,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<string> AttributePNValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.PersonName)
+            if (lhs.AttributeVR == VR.PN)
             {
                 return lhs.AttributeValues.Select((object value) => (string)value);
             }
@@ -336,7 +336,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddSHValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.ShortString)
+            if (lhs.AttributeVR != VR.SH)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -345,7 +345,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertSHValue(this SelectorAttribute lhs, int index, string value)
         {
-            if (lhs.AttributeVR != VR.ShortString)
+            if (lhs.AttributeVR != VR.SH)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -354,7 +354,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveSHValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.ShortString)
+            if (lhs.AttributeVR != VR.SH)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -363,7 +363,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<string> AttributeSHValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.ShortString)
+            if (lhs.AttributeVR == VR.SH)
             {
                 return lhs.AttributeValues.Select((object value) => (string)value);
             }
@@ -376,7 +376,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddSTValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.ShortText)
+            if (lhs.AttributeVR != VR.ST)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -385,7 +385,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertSTValue(this SelectorAttribute lhs, int index, string value)
         {
-            if (lhs.AttributeVR != VR.ShortText)
+            if (lhs.AttributeVR != VR.ST)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -394,7 +394,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveSTValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.ShortText)
+            if (lhs.AttributeVR != VR.ST)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -403,7 +403,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<string> AttributeSTValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.ShortText)
+            if (lhs.AttributeVR == VR.ST)
             {
                 return lhs.AttributeValues.Select((object value) => (string)value);
             }
@@ -416,7 +416,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddUTValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.UnlimitedText)
+            if (lhs.AttributeVR != VR.UT)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -425,7 +425,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertUTValue(this SelectorAttribute lhs, int index, string value)
         {
-            if (lhs.AttributeVR != VR.UnlimitedText)
+            if (lhs.AttributeVR != VR.UT)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -434,7 +434,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveUTValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.UnlimitedText)
+            if (lhs.AttributeVR != VR.UT)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -443,7 +443,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<string> AttributeUTValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.UnlimitedText)
+            if (lhs.AttributeVR == VR.UT)
             {
                 return lhs.AttributeValues.Select((object value) => (string)value);
             }
@@ -456,7 +456,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddDSValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.DecimalString)
+            if (lhs.AttributeVR != VR.DS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -467,7 +467,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddDSValue(this SelectorAttribute lhs, decimal value)
         {
-            if (lhs.AttributeVR != VR.DecimalString)
+            if (lhs.AttributeVR != VR.DS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -479,7 +479,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertDSValue(this SelectorAttribute lhs, int index, string value)
         {
-            if (lhs.AttributeVR != VR.DecimalString)
+            if (lhs.AttributeVR != VR.DS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -488,7 +488,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertDSValue(this SelectorAttribute lhs, int index, decimal value)
         {
-            if (lhs.AttributeVR != VR.DecimalString)
+            if (lhs.AttributeVR != VR.DS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -497,7 +497,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveDSValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.DecimalString)
+            if (lhs.AttributeVR != VR.DS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -506,7 +506,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveDSValue(this SelectorAttribute lhs, decimal value)
         {
-            if (lhs.AttributeVR != VR.DecimalString)
+            if (lhs.AttributeVR != VR.DS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -517,7 +517,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<string> AttributeDSValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.DecimalString)
+            if (lhs.AttributeVR == VR.DS)
             {
                 return lhs.AttributeValues.Select((object value) => (string)value);
             }
@@ -550,7 +550,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddFDValue(this SelectorAttribute lhs, float value)
         {
-            if (lhs.AttributeVR != VR.FloatingPointDouble)
+            if (lhs.AttributeVR != VR.FD)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -561,7 +561,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertFDValue(this SelectorAttribute lhs, int index, float value)
         {
-            if (lhs.AttributeVR != VR.FloatingPointDouble)
+            if (lhs.AttributeVR != VR.FD)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -570,7 +570,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveFDValue(this SelectorAttribute lhs, float value)
         {
-            if (lhs.AttributeVR != VR.FloatingPointDouble)
+            if (lhs.AttributeVR != VR.FD)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -581,7 +581,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<float> AttributeFDValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.FloatingPointDouble)
+            if (lhs.AttributeVR == VR.FD)
             {
                 return lhs.AttributeValues.Select((object value) => (float)value);
             }
@@ -594,7 +594,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddFLValue(this SelectorAttribute lhs, double value)
         {
-            if (lhs.AttributeVR != VR.FloatingPointSingle)
+            if (lhs.AttributeVR != VR.FL)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -604,7 +604,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertFLValue(this SelectorAttribute lhs, int index, double value)
         {
-            if (lhs.AttributeVR != VR.FloatingPointSingle)
+            if (lhs.AttributeVR != VR.FL)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -613,7 +613,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveFLValue(this SelectorAttribute lhs, double value)
         {
-            if (lhs.AttributeVR != VR.FloatingPointSingle)
+            if (lhs.AttributeVR != VR.FL)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -622,7 +622,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<double> AttributeFLValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.FloatingPointSingle)
+            if (lhs.AttributeVR == VR.FL)
             {
                 return lhs.AttributeValues.Select((object value) => (double)value);
             }
@@ -635,7 +635,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddULValue(this SelectorAttribute lhs, ulong value)
         {
-            if (lhs.AttributeVR != VR.UnsignedLong)
+            if (lhs.AttributeVR != VR.UL)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -645,7 +645,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertULValue(this SelectorAttribute lhs, int index, ulong value)
         {
-            if (lhs.AttributeVR != VR.UnsignedLong)
+            if (lhs.AttributeVR != VR.UL)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -654,7 +654,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveULValue(this SelectorAttribute lhs, ulong value)
         {
-            if (lhs.AttributeVR != VR.UnsignedLong)
+            if (lhs.AttributeVR != VR.UL)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -663,7 +663,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<ulong> AttributeULValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.UnsignedLong)
+            if (lhs.AttributeVR == VR.UL)
             {
                 return lhs.AttributeValues.Select((object value) => (ulong)value);
             }
@@ -676,7 +676,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddUSValue(this SelectorAttribute lhs, ushort value)
         {
-            if (lhs.AttributeVR != VR.UnsignedShort)
+            if (lhs.AttributeVR != VR.US)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -686,7 +686,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertUSValue(this SelectorAttribute lhs, int index, ushort value)
         {
-            if (lhs.AttributeVR != VR.UnsignedShort)
+            if (lhs.AttributeVR != VR.US)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -695,7 +695,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveUSValue(this SelectorAttribute lhs, ushort value)
         {
-            if (lhs.AttributeVR != VR.UnsignedShort)
+            if (lhs.AttributeVR != VR.US)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -704,7 +704,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<ushort> AttributeUSValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.UnsignedShort)
+            if (lhs.AttributeVR == VR.US)
             {
                 return lhs.AttributeValues.Select((object value) => (ushort)value);
             }
@@ -717,7 +717,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddSLValue(this SelectorAttribute lhs, long value)
         {
-            if (lhs.AttributeVR != VR.SignedLong)
+            if (lhs.AttributeVR != VR.SL)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -727,7 +727,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertSLValue(this SelectorAttribute lhs, int index, long value)
         {
-            if (lhs.AttributeVR != VR.SignedLong)
+            if (lhs.AttributeVR != VR.SL)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -736,7 +736,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveSLValue(this SelectorAttribute lhs, long value)
         {
-            if (lhs.AttributeVR != VR.SignedLong)
+            if (lhs.AttributeVR != VR.SL)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -745,7 +745,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<long> AttributeSLValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.SignedLong)
+            if (lhs.AttributeVR == VR.SL)
             {
                 return lhs.AttributeValues.Select((object value) => (long)value);
             }
@@ -758,7 +758,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddSSValue(this SelectorAttribute lhs, short value)
         {
-            if (lhs.AttributeVR != VR.SignedShort)
+            if (lhs.AttributeVR != VR.SS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -768,7 +768,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertSSValue(this SelectorAttribute lhs, int index, short value)
         {
-            if (lhs.AttributeVR != VR.SignedShort)
+            if (lhs.AttributeVR != VR.SS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -777,7 +777,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveSSValue(this SelectorAttribute lhs, short value)
         {
-            if (lhs.AttributeVR != VR.SignedShort)
+            if (lhs.AttributeVR != VR.SS)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -786,7 +786,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<short> AttributeSSValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.SignedShort)
+            if (lhs.AttributeVR == VR.SS)
             {
                 return lhs.AttributeValues.Select((object value) => (short)value);
             }
@@ -799,7 +799,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddUIValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.UniqueIdentifier)
+            if (lhs.AttributeVR != VR.UI)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -808,7 +808,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void AddUIValue(this SelectorAttribute lhs, Uid value)
         {
-            if (lhs.AttributeVR != VR.UniqueIdentifier)
+            if (lhs.AttributeVR != VR.UI)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -819,7 +819,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertUIValue(this SelectorAttribute lhs, int index, string value)
         {
-            if (lhs.AttributeVR != VR.UniqueIdentifier)
+            if (lhs.AttributeVR != VR.UI)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -828,7 +828,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void InsertUIValue(this SelectorAttribute lhs, int index, Uid value)
         {
-            if (lhs.AttributeVR != VR.UniqueIdentifier)
+            if (lhs.AttributeVR != VR.UI)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -837,7 +837,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveUIValue(this SelectorAttribute lhs, string value)
         {
-            if (lhs.AttributeVR != VR.UniqueIdentifier)
+            if (lhs.AttributeVR != VR.UI)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -848,7 +848,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static void RemoveUIValue(this SelectorAttribute lhs, Uid value)
         {
-            if (lhs.AttributeVR != VR.UniqueIdentifier)
+            if (lhs.AttributeVR != VR.UI)
             {
                 throw new ArgumentException(string.Format("Invalid data type for current VR: {0}.", lhs.AttributeVR.ToString()));
             }
@@ -858,7 +858,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
         public static IEnumerable<string> AttributeUIValues(this SelectorAttribute lhs)
         {
-            if (lhs.AttributeVR == VR.UniqueIdentifier)
+            if (lhs.AttributeVR == VR.UI)
             {
                 return lhs.AttributeValues.Select((object value) => (string)value);
             }
