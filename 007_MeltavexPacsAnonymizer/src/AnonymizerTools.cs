@@ -75,15 +75,15 @@ namespace Meltavex.Pacs.Anonymizer
 
                 // These are elements known to carry PHI.
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.SOPInstanceUID);                     // (0008,0018)
+                df.DataSet.Remove(VrDictionary.Tags.SopInstanceUid);                     // (0008,0018)
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.InstitutionName);                    // (0008,0080)
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.InstitutionAddress);                 // (0008,0081)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.PatientTelephoneNumbers);            // (0010,2154)
+                df.DataSet.Remove(VrDictionary.Tags.PatientsTelephoneNumbers);            // (0010,2154)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.ReferringPhysicianName);             // (0008,0090)
+                df.DataSet.Remove(VrDictionary.Tags.ReferringPhysiciansName);             // (0008,0090)
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.RequestingPhysician);                // (0032,1032)
                 step++;
@@ -99,21 +99,21 @@ namespace Meltavex.Pacs.Anonymizer
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.SeriesDescription);                  // (0008,103E)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.PerformingPhysicianName);            // (0008,1050)
+                df.DataSet.Remove(VrDictionary.Tags.PerformingPhysiciansName);            // (0008,1050)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.ReferencedSOPInstanceUID);           // (0008,1155)
+                df.DataSet.Remove(VrDictionary.Tags.ReferencedSopInstanceUid);           // (0008,1155)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.PatientAge);                         // (0010,1010)
+                df.DataSet.Remove(VrDictionary.Tags.PatientsAge);                         // (0010,1010)
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.AdditionalPatientHistory);           // (0010,21B0)
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.DeviceSerialNumber);                 // (0018,1000)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.InstanceCreatorUID);                 // (0008,0014)
+                df.DataSet.Remove(VrDictionary.Tags.InstanceCreatorUid);                 // (0008,0014)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.ReferringPhysicianAddress);          // (0008,0092)
+                df.DataSet.Remove(VrDictionary.Tags.ReferringPhysiciansAddress);          // (0008,0092)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.ReferringPhysicianTelephoneNumbers); // (0008,0094)
+                df.DataSet.Remove(VrDictionary.Tags.ReferringPhysiciansTelephoneNumbers); // (0008,0094)
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.InstitutionalDepartmentName);        // (0008,1040)
                 step++;
@@ -123,13 +123,13 @@ namespace Meltavex.Pacs.Anonymizer
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.AdmittingDiagnosesDescription);      // (0008,1080)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.OtherPatientIDs);                    // (0010,1000)
+                df.DataSet.Remove(VrDictionary.Tags.OtherPatientIds);                    // (0010,1000)
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.DerivationDescription);              // (0008,2111)
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.OtherPatientNames);                  // (0010,1001)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.PatientSize);                        // (0010,1020)
+                df.DataSet.Remove(VrDictionary.Tags.PatientsSize);                        // (0010,1020)
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.MedicalRecordLocator);               // (0010,1090)
                 step++;
@@ -137,25 +137,25 @@ namespace Meltavex.Pacs.Anonymizer
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.Occupation);                         // (0010,2180)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.SynchronizationFrameOfReferenceUID); // (0020,0200)
+                df.DataSet.Remove(VrDictionary.Tags.SynchronizationFrameOfReferenceUid); // (0020,0200)
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.ImageComments);                      // (0020,4000)
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.RequestAttributesSequence);          // (0040,0275)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.UID);                                // (0040,A124)
+                df.DataSet.Remove(VrDictionary.Tags.Uid);                                // (0040,A124)
                 step++;
                 df.DataSet.Remove(VrDictionary.Tags.ContentSequence);                    // (0040,A730)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.StorageMediaFileSetUID);             // (0088,0140)
+                df.DataSet.Remove(VrDictionary.Tags.StorageMediaFileSetUid);             // (0088,0140)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.ReferencedFrameOfReferenceUID);      // (3006,0024)
+                df.DataSet.Remove(VrDictionary.Tags.ReferencedFrameOfReferenceUid);      // (3006,0024)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.RelatedFrameOfReferenceUID);         // (3006,00C2)
+                df.DataSet.Remove(VrDictionary.Tags.RelatedFrameOfReferenceUid);         // (3006,00C2)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.PatientName);                        // (0010,0010)
+                df.DataSet.Remove(VrDictionary.Tags.PatientsName);                        // (0010,0010)
                 step++;
-                df.DataSet.Remove(VrDictionary.Tags.StudyID);                            // (0020,0010)
+                df.DataSet.Remove(VrDictionary.Tags.StudyId);                            // (0020,0010)
                 step++;
                 df.DataSet.Remove(0x00050059u);                                          // (0005,0059)
 
