@@ -130,6 +130,11 @@ namespace Meltavex.Pacs.ComponentModel
         /// <summary>
         /// Logs a verbose trace line, "method: message", through OnLogRequest.
         /// </summary>
+        protected void Trace(string message)
+        {
+            OnLogRequest(new LogRequestEventArgs(message, LogLevel.Verbose, null));
+        }
+
         protected void Trace(string method, string message)
         {
             OnLogRequest(new LogRequestEventArgs(string.Format("{0}: {1}", method, message), LogLevel.Verbose, null));

@@ -20,14 +20,15 @@ namespace Meltavex.Pacs.ComponentModel
         private BlockingCollection<Task> _tasks;
 
         /// <summary>
-        /// Default uses BlockingCollection's own backing queue, so it behaves like Queue; Stack
-        /// runs the newest task first.
+        /// Default and Concurrent use BlockingCollection's own backing queue, so they behave like Queue;
+        /// Stack runs the newest task first.
         /// </summary>
         public enum CollectionType
         {
             Default,
             Queue,
-            Stack
+            Stack,
+            Concurrent
         }
 
         Thread[] _threads;

@@ -187,6 +187,19 @@ namespace Meltavex.Pacs.Documents
 			return string.Format("Missing required service interface: {0}.", serviceType.Name);
 		}
 
+		/// <summary>
+		/// Logs a verbose trace line through OnLogRequest; with a method name it reads "method: message".
+		/// </summary>
+		protected void Trace(string message)
+		{
+			OnLogRequest(new LogRequestEventArgs(message, LogLevel.Verbose, null));
+		}
+
+		protected void Trace(string method, string message)
+		{
+			Trace(string.Format("{0}: {1}", method, message));
+		}
+
 		static private long _instanceNumber = 0;
 		#endregion
 	}

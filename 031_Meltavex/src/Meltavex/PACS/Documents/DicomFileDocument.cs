@@ -693,11 +693,11 @@ namespace Meltavex.Pacs.Documents
             {
                 switch (e.ElementTag)
                 {
-                    case Tags.SOPInstanceUID:
+                    case Tags.SopInstanceUid:
                         this.OnSOPInstanceUIDChanged(this.GetIOD<SOPCommonModuleIOD>().SOPInstanceUID);
                         break;
 
-                    case Tags.SeriesInstanceUID:
+                    case Tags.SeriesInstanceUid:
                         this.OnSeriesInstanceUIDChanged(this.GetIOD<NRGeneralSeriesModuleIOD>().SeriesInstanceUID);
                         break;
 
@@ -716,11 +716,11 @@ namespace Meltavex.Pacs.Documents
                 {
                     switch (element.Tag)
                     {
-                        case Tags.SOPInstanceUID:
+                        case Tags.SopInstanceUid:
                             this.OnSOPInstanceUIDChanged(this.GetIOD<SOPCommonModuleIOD>().SOPInstanceUID);
                             break;
 
-                        case Tags.SeriesInstanceUID:
+                        case Tags.SeriesInstanceUid:
                             this.OnSeriesInstanceUIDChanged(this.GetIOD<NRGeneralSeriesModuleIOD>().SeriesInstanceUID);
                             break;
 

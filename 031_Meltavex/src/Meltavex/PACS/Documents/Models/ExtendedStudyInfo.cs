@@ -426,12 +426,12 @@ namespace Meltavex.Pacs.Documents.Models
         {
             if (PrimaryStudy == null)
             {
-                this.Relationship = StudyRelationship.Unrelated;
+                this.Relationship = StudyRelationship.None;
                 this.RelatedProcedureCodePriority = -1;
             }
             else if (this.GetOwnStudy() == this.PrimaryStudy)
             {
-                this.Relationship = StudyRelationship.Same;
+                this.Relationship = StudyRelationship.Self;
                 this.RelatedProcedureCodePriority = 0;
             }
             else
