@@ -17,7 +17,7 @@ class DicomFileLoadRequest : Request
 
     public Boolean Cached
     {
-        get { return m_imageRequest.Cached; }
+        get { return m_imageRequest.UseDatasourceOverride; }
     }
     /// <summary>
     /// The constructor ignores cacheDataSource, so this returns whatever ImageRequest holds by
@@ -25,23 +25,23 @@ class DicomFileLoadRequest : Request
     /// </summary>
     public DataSource CacheDatasource
     {
-        get { return m_imageRequest.CacheDatasource; }
+        get { return m_imageRequest.DatasourceOverride; }
     }
     public Int32 CurrentFileVersion
     {
-        get { return m_imageRequest.CurrentFileVersion; }
+        get { return m_imageRequest.FileVersion; }
     }
     public DataSource Datasource
     {
-        get { return m_imageRequest.Datasource; }
+        get { return m_imageRequest.DataSource; }
     }
     public Int32 InstanceNumber
     {
-        get { return m_imageRequest.InstanceNumber; }
+        get { return m_imageRequest.ImageNumber; }
     }
     public String Modality
     {
-        get { return m_imageRequest.Modality; }
+        get { return m_imageRequest.SeriesModality; }
     }
     public String PatientGroup
     {
@@ -53,15 +53,15 @@ class DicomFileLoadRequest : Request
     }
     public String SeriesInstanceUID
     {
-        get { return m_imageRequest.SeriesInstanceUID; }
+        get { return m_imageRequest.SeriesUID; }
     }
     public String SOPInstanceUID
     {
-        get { return m_imageRequest.SOPInstanceUID; }
+        get { return m_imageRequest.InstanceUID; }
     }
     public String StudyInstanceUID
     {
-        get { return m_imageRequest.StudyInstanceUID; }
+        get { return m_imageRequest.StudyUID; }
     }
 
     #endregion
@@ -107,16 +107,16 @@ class DicomFileLoadRequest : Request
         // Built in a local and assigned only once fully populated.
         CacheLoader.ImageRequest imageRequest = new CacheLoader.ImageRequest();
         // Cached is false, so the load goes to the datasource rather than the cache.
-        imageRequest.Cached = false;
-        imageRequest.CurrentFileVersion = currentFileVersion;
-        imageRequest.Datasource = dataSource;
-        imageRequest.InstanceNumber = instanceNumber;
-        imageRequest.Modality = modality;
+        imageRequest.UseDatasourceOverride = false;
+        imageRequest.FileVersion = currentFileVersion;
+        imageRequest.DataSource = dataSource;
+        imageRequest.ImageNumber = instanceNumber;
+        imageRequest.SeriesModality = modality;
         imageRequest.PatientGroup = patientGroup;
         imageRequest.PatientID = patientID;
-        imageRequest.SeriesInstanceUID = seriesInstanceUID;
-        imageRequest.SOPInstanceUID = sopInstanceUID;
-        imageRequest.StudyInstanceUID = studyInstanceUID;
+        imageRequest.SeriesUID = seriesInstanceUID;
+        imageRequest.InstanceUID = sopInstanceUID;
+        imageRequest.StudyUID = studyInstanceUID;
         m_imageRequest = imageRequest;
     }
 

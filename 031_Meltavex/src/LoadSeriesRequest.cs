@@ -16,7 +16,7 @@ class LoadSeriesRequest : Request
     {
         m_pacsRequest = new CacheLoader.SeriesArgs();
         m_pacsRequest.Datasource = dataSource;
-        m_pacsRequest.StudyInstanceUID = studyInstanceUID;
+        m_pacsRequest.StudyUID = studyInstanceUID;
     }
 
 

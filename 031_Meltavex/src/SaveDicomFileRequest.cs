@@ -13,9 +13,9 @@ class SaveDicomFileRequest : Request
     public SaveDicomFileRequest(DataSource dataSource, DicomFile df, String patientGroup)
     {
         m_args = new CacheLoader.FileCacheArgs();
-        m_args.Datasource = dataSource;
-        m_args.DicomFile = df;
-        m_args.PatientGroup = patientGroup;
+        m_args.SourceDataSource = dataSource;
+        m_args.SourceFile = df;
+        m_args.DataSourceName = patientGroup;
     }
 
 

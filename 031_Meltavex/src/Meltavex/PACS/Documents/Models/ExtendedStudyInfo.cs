@@ -210,8 +210,8 @@ namespace Meltavex.Pacs.Documents.Models
             {
                 var procedureCodeArgs = new CacheLoader.ProcedureCodeArgs
                 {
-                    Datasource = this.Study.Datasource,
-                    ProcedureCodes = this.ProcedureCodes
+                    DataSource = this.Study.Datasource,
+                    Codes = this.ProcedureCodes
                 };
                 // Runs on the default ToAsync scheduler, not the series thumbnail pool. Assigned
                 // while RefreshMappedProcedureCodes holds the lock.

@@ -581,8 +581,8 @@ namespace Meltavex.Pacs.Documents.Models
                 var thumbnailArgs = new CacheLoader.GraphicArgs
                 {
                     Datasource = this.Datasource,
-                    SeriesInstanceUID = this.SeriesInstanceUID,
-                    ThumbnailSize = sizeThumbnail
+                    SeriesUID = this.SeriesInstanceUID,
+                    Size = sizeThumbnail
                 };
                 // Runs CreateSeriesImage on the shared two-thread scheduler. The subscription is
                 // kept so Dispose or the Ended callback can release it. It is assigned while

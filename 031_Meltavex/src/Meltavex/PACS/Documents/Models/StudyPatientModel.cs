@@ -787,7 +787,7 @@ namespace Meltavex.Pacs.Documents.Models
 			if (Datasource != null && Patient != null)
 			{
 				var query = default(CacheLoader.StudyPatientArgs);
-				query.a(this);
+				query.AdvancedStudySelector = this;
 				relatedStudies = CacheLoader.GetStudyPatients(query);
 			}
 			this.ApplyRelatedStudies(relatedStudies);
@@ -815,8 +815,8 @@ namespace Meltavex.Pacs.Documents.Models
 			if (Datasource != null && StudyInstanceUID != null)
 			{
 				var query = default(CacheLoader.StudyDetailsArgs);
-				query.a(Datasource);
-				query.a(StudyInstanceUID);
+				query.DataSource = Datasource;
+				query.StudyId = StudyInstanceUID;
 				details = CacheLoader.GetStudyDetails(query);
 			}
 			this.ApplyExtendedStudyInfo(details);
@@ -922,7 +922,7 @@ namespace Meltavex.Pacs.Documents.Models
 			{
 				// Create query
 				var query = default(CacheLoader.StudyPatientArgs);
-				query.a(this);
+				query.AdvancedStudySelector = this;
 				// Performing search
 				relatedStudiesSubscription = Observable.ToAsync<object, IEnumerable<StudyPatientModel>>(CacheLoader.GetStudyPatients)(query).Subscribe(
 					this.ApplyRelatedStudies,
@@ -936,8 +936,8 @@ namespace Meltavex.Pacs.Documents.Models
 			if (Datasource != null && StudyInstanceUID != null)
 			{
 				var query = default(CacheLoader.StudyDetailsArgs);
-				query.a(Datasource);
-				query.a(StudyInstanceUID);
+				query.DataSource = Datasource;
+				query.StudyId = StudyInstanceUID;
 				// Same pattern as the related-studies load. The results, error and completion
 				// callbacks all arrive on a background thread.
 				extendedStudyInfoSubscription = Observable.ToAsync<object, StudyDicomDetails>(CacheLoader.GetStudyDetails)(query).Subscribe(

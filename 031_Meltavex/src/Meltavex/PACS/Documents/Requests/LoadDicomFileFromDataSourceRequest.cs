@@ -26,7 +26,7 @@ namespace Meltavex.Pacs.Documents.Requests
 
         public Boolean Cached
         {
-            get { return m_pacsRequest.Cached; }
+            get { return m_pacsRequest.UseDatasourceOverride; }
         }
         /// <summary>
         /// cacheDataSource is never copied into the request, so this property keeps CacheLoader's
@@ -34,23 +34,23 @@ namespace Meltavex.Pacs.Documents.Requests
         /// </summary>
         public DataSource CacheDatasource
         {
-            get { return m_pacsRequest.CacheDatasource; }
+            get { return m_pacsRequest.DatasourceOverride; }
         }
         public Int32 CurrentFileVersion
         {
-            get { return m_pacsRequest.CurrentFileVersion; }
+            get { return m_pacsRequest.FileVersion; }
         }
         public DataSource Datasource
         {
-            get { return m_pacsRequest.Datasource; }
+            get { return m_pacsRequest.DataSource; }
         }
         public Int32 InstanceNumber
         {
-            get { return m_pacsRequest.InstanceNumber; }
+            get { return m_pacsRequest.ImageNumber; }
         }
         public String Modality
         {
-            get { return m_pacsRequest.Modality; }
+            get { return m_pacsRequest.SeriesModality; }
         }
         public String PatientGroup
         {
@@ -62,15 +62,15 @@ namespace Meltavex.Pacs.Documents.Requests
         }
         public String SeriesInstanceUID
         {
-            get { return m_pacsRequest.SeriesInstanceUID; }
+            get { return m_pacsRequest.SeriesUID; }
         }
         public String SOPInstanceUID
         {
-            get { return m_pacsRequest.SOPInstanceUID; }
+            get { return m_pacsRequest.InstanceUID; }
         }
         public String StudyInstanceUID
         {
-            get { return m_pacsRequest.StudyInstanceUID; }
+            get { return m_pacsRequest.StudyUID; }
         }
 
         #endregion
@@ -131,16 +131,16 @@ namespace Meltavex.Pacs.Documents.Requests
             // The request object is filled before any property can be read, so the getters never
             // see a null request.
             m_pacsRequest = new CacheLoader.ImageRequest();
-            m_pacsRequest.Cached = false; // This will always be false for this open type, since we will cache this file!
-            m_pacsRequest.CurrentFileVersion = currentFileVersion;
-            m_pacsRequest.Datasource = dataSource;
-            m_pacsRequest.InstanceNumber = instanceNumber;
-            m_pacsRequest.Modality = modality;
+            m_pacsRequest.UseDatasourceOverride = false; // This will always be false for this open type, since we will cache this file!
+            m_pacsRequest.FileVersion = currentFileVersion;
+            m_pacsRequest.DataSource = dataSource;
+            m_pacsRequest.ImageNumber = instanceNumber;
+            m_pacsRequest.SeriesModality = modality;
             m_pacsRequest.PatientGroup = patientGroup;
             m_pacsRequest.PatientID = patientID;
-            m_pacsRequest.SeriesInstanceUID = seriesInstanceUID;
-            m_pacsRequest.SOPInstanceUID = sopInstanceUID;
-            m_pacsRequest.StudyInstanceUID = studyInstanceUID;
+            m_pacsRequest.SeriesUID = seriesInstanceUID;
+            m_pacsRequest.InstanceUID = sopInstanceUID;
+            m_pacsRequest.StudyUID = studyInstanceUID;
         }
 
         #endregion
