@@ -16,6 +16,7 @@ using Meltavex.Pacs.Documents.Resources;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
 using static Meltavex.PACS.Services.DicomDetailsForHP;
+using Strings = Meltavex.Pacs.Documents.Resources.Strings;
 
 internal static class CacheLoader
 {

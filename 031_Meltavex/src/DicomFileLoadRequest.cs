@@ -77,7 +77,7 @@ class DicomFileLoadRequest : Request
         try
         {
             DicomFile df = CacheLoader.GetDicomFile(m_imageRequest);
-            result = new RequestResult(RequestState.Success, df);
+            result = new RequestResult(RequestState.Completed, df);
         }
         catch (Exception ex)
         {

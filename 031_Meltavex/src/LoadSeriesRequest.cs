@@ -30,7 +30,7 @@ class LoadSeriesRequest : Request
         try
         {
             IEnumerable<SeriesModel> models = CacheLoader.GetSeriesModels(m_pacsRequest);
-            result = new RequestResult(RequestState.Success, models);
+            result = new RequestResult(RequestState.Completed, models);
         }
         catch (Exception ex)
         {

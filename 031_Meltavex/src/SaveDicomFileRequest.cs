@@ -27,7 +27,7 @@ class SaveDicomFileRequest : Request
         {
             // The resulting cached file path is the success payload.
             String cachedFile = CacheLoader.EnsureCachedFile(m_args);
-            result = new RequestResult(RequestState.Success, cachedFile);
+            result = new RequestResult(RequestState.Completed, cachedFile);
         }
         catch (Exception ex)
         {

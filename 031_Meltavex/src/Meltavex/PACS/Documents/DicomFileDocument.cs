@@ -464,7 +464,7 @@ namespace Meltavex.Pacs.Documents
 
         public override Logging.Context GetContext()
         {
-            InstanceContext patientContext = null;
+            Meltavex.PACS.Services.InstanceContext patientContext = null;
             if (this.LoadException == null)
             {
                 NRSOPCommonModuleIOD nrSopCommonModuleIOD = null;
@@ -479,7 +479,7 @@ namespace Meltavex.Pacs.Documents
                     nrGeneralSeriesModuleIOD = GetIOD<NRGeneralSeriesModuleIOD>();
                     nrPatientModuleIOD = GetIOD<NRPatientModuleIOD>();
 
-                    patientContext = new InstanceContext(
+                    patientContext = new Meltavex.PACS.Services.InstanceContext(
                         nrPatientModuleIOD != null ? nrPatientModuleIOD.PatientGroup : string.Empty,
                         nrPatientModuleIOD != null ? nrPatientModuleIOD.PatientID : string.Empty,
                         nrPatientModuleIOD != null ? nrPatientModuleIOD.PatientName.GivenName : string.Empty,
@@ -1029,7 +1029,7 @@ namespace Meltavex.Pacs.Documents
                 throw new InvalidOperationException("Can't reload Dicom file because it has not been loaded.");
             }
 
-            IRequest request = this.CreateLoadRequest();
+            Meltavex.Pacs.RequestProcessor.IRequest request = this.CreateLoadRequest();
             try
             {
                 request.Execute();

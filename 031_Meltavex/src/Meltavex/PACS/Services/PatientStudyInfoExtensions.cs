@@ -83,7 +83,7 @@ namespace Meltavex.PACS.Services
                             ID = patientInfo.AssignedTo ?? -1,
                             UserName = patientInfo.AssignedToUserName ?? string.Empty
                         },
-                    Patient = new Patient()
+                    Patient = new Meltavex.Pacs.Documents.Models.Patient()
                         {
                             ID = patientInfo.PatientID,
                             FirstName = patientInfo.FirstName,

@@ -10,6 +10,7 @@ using Meltavex.PACS.Services;
 using Meltavex.Pacs.Documents.Resources;
 
 using DicomCode = Meltavex.PACS.Services.DicomDetailsForHP.DicomCode;
+using Strings = Meltavex.Pacs.Documents.Resources.Strings;
 
 namespace Meltavex.Pacs.Documents.Models
 {

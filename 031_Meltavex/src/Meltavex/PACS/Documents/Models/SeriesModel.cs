@@ -20,6 +20,7 @@ using DatasetType = Meltavex.PACS.Services.DatasetType;
 using Meltavex.Pacs.RequestProcessor;
 using Meltavex.Pacs.ComponentModel;
 using System.Drawing;
+using Strings = Meltavex.Pacs.Documents.Resources.Strings;
 
 namespace Meltavex.Pacs.Documents.Models
 {
@@ -111,7 +112,7 @@ namespace Meltavex.Pacs.Documents.Models
             this.SeriesNumber = int.TryParse(browserSeriesModel.SeriesID, out seriesId) ? seriesId : 0;
             this.SeriesInstanceUID = new Uid(browserSeriesModel.SeriesUid);
             this.StudyInstanceUID = new Uid(browserSeriesModel.StudyUid);
-            this.SeriesType = browserSeriesModel.Type;
+            this.SeriesType = (Meltavex.PACS.Services.DatasetType)browserSeriesModel.Type;
 
             this.Datasource = source;
         }

@@ -13,6 +13,7 @@ using Meltavex.PACS.Services;
 using Meltavex.Pacs.RequestProcessor;
 using Meltavex.Common.DicomData;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
+using Strings = Meltavex.Pacs.Documents.Resources.Strings;
 
 namespace Meltavex.Pacs.Documents.Models
 {
