@@ -571,7 +571,7 @@ namespace Meltavex.Pacs.Documents
 
                     if (this.streamRequest != null)
                     {
-                        this.streamRequest.Cancel();
+                        this.StreamDicomFileFromDataSourceRequestProcessorService.CancelRequest(this.streamRequest);
                     }
                 }
 
@@ -590,7 +590,7 @@ namespace Meltavex.Pacs.Documents
                         // Cancel load request.
                         if (this.streamRequest != null)
                         {
-                            this.streamRequest.Cancel();
+                            this.StreamDicomFileFromDataSourceRequestProcessorService.CancelRequest(this.streamRequest);
                         }
                     }
                 }
