@@ -13,9 +13,9 @@ class SaveDicomFileRequest : Request
     public SaveDicomFileRequest(DataSource dataSource, DicomFile df, String patientGroup)
     {
         m_args = new CacheLoader.FileCacheArgs();
-        m_args.Datasource = dataSource;
-        m_args.DicomFile = df;
-        m_args.PatientGroup = patientGroup;
+        m_args.SourceDataSource = dataSource;
+        m_args.SourceFile = df;
+        m_args.DataSourceName = patientGroup;
     }
 
 
@@ -27,7 +27,7 @@ class SaveDicomFileRequest : Request
         {
             // The resulting cached file path is the success payload.
             String cachedFile = CacheLoader.EnsureCachedFile(m_args);
-            result = new RequestResult(RequestState.Success, cachedFile);
+            result = new RequestResult(RequestState.Completed, cachedFile);
         }
         catch (Exception ex)
         {

@@ -464,7 +464,7 @@ namespace Meltavex.Pacs.Documents
 
         public override Logging.Context GetContext()
         {
-            InstanceContext patientContext = null;
+            Meltavex.PACS.Services.InstanceContext patientContext = null;
             if (this.LoadException == null)
             {
                 NRSOPCommonModuleIOD nrSopCommonModuleIOD = null;
@@ -479,7 +479,7 @@ namespace Meltavex.Pacs.Documents
                     nrGeneralSeriesModuleIOD = GetIOD<NRGeneralSeriesModuleIOD>();
                     nrPatientModuleIOD = GetIOD<NRPatientModuleIOD>();
 
-                    patientContext = new InstanceContext(
+                    patientContext = new Meltavex.PACS.Services.InstanceContext(
                         nrPatientModuleIOD != null ? nrPatientModuleIOD.PatientGroup : string.Empty,
                         nrPatientModuleIOD != null ? nrPatientModuleIOD.PatientID : string.Empty,
                         nrPatientModuleIOD != null ? nrPatientModuleIOD.PatientName.GivenName : string.Empty,
@@ -571,7 +571,7 @@ namespace Meltavex.Pacs.Documents
 
                     if (this.streamRequest != null)
                     {
-                        this.streamRequest.Cancel();
+                        this.StreamDicomFileFromDataSourceRequestProcessorService.CancelRequest(this.streamRequest);
                     }
                 }
 
@@ -590,7 +590,7 @@ namespace Meltavex.Pacs.Documents
                         // Cancel load request.
                         if (this.streamRequest != null)
                         {
-                            this.streamRequest.Cancel();
+                            this.StreamDicomFileFromDataSourceRequestProcessorService.CancelRequest(this.streamRequest);
                         }
                     }
                 }
@@ -693,11 +693,11 @@ namespace Meltavex.Pacs.Documents
             {
                 switch (e.ElementTag)
                 {
-                    case Tags.SOPInstanceUID:
+                    case Tags.SopInstanceUid:
                         this.OnSOPInstanceUIDChanged(this.GetIOD<SOPCommonModuleIOD>().SOPInstanceUID);
                         break;
 
-                    case Tags.SeriesInstanceUID:
+                    case Tags.SeriesInstanceUid:
                         this.OnSeriesInstanceUIDChanged(this.GetIOD<NRGeneralSeriesModuleIOD>().SeriesInstanceUID);
                         break;
 
@@ -716,11 +716,11 @@ namespace Meltavex.Pacs.Documents
                 {
                     switch (element.Tag)
                     {
-                        case Tags.SOPInstanceUID:
+                        case Tags.SopInstanceUid:
                             this.OnSOPInstanceUIDChanged(this.GetIOD<SOPCommonModuleIOD>().SOPInstanceUID);
                             break;
 
-                        case Tags.SeriesInstanceUID:
+                        case Tags.SeriesInstanceUid:
                             this.OnSeriesInstanceUIDChanged(this.GetIOD<NRGeneralSeriesModuleIOD>().SeriesInstanceUID);
                             break;
 
@@ -1029,7 +1029,7 @@ namespace Meltavex.Pacs.Documents
                 throw new InvalidOperationException("Can't reload Dicom file because it has not been loaded.");
             }
 
-            IRequest request = this.CreateLoadRequest();
+            Meltavex.Pacs.RequestProcessor.IRequest request = this.CreateLoadRequest();
             try
             {
                 request.Execute();

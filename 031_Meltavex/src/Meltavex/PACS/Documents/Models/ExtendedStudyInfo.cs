@@ -10,6 +10,7 @@ using Meltavex.PACS.Services;
 using Meltavex.Pacs.Documents.Resources;
 
 using DicomCode = Meltavex.PACS.Services.DicomDetailsForHP.DicomCode;
+using Strings = Meltavex.Pacs.Documents.Resources.Strings;
 
 namespace Meltavex.Pacs.Documents.Models
 {
@@ -210,8 +211,8 @@ namespace Meltavex.Pacs.Documents.Models
             {
                 var procedureCodeArgs = new CacheLoader.ProcedureCodeArgs
                 {
-                    Datasource = this.Study.Datasource,
-                    ProcedureCodes = this.ProcedureCodes
+                    DataSource = this.Study.Datasource,
+                    Codes = this.ProcedureCodes
                 };
                 // Runs on the default ToAsync scheduler, not the series thumbnail pool. Assigned
                 // while RefreshMappedProcedureCodes holds the lock.
@@ -426,12 +427,12 @@ namespace Meltavex.Pacs.Documents.Models
         {
             if (PrimaryStudy == null)
             {
-                this.Relationship = StudyRelationship.Unrelated;
+                this.Relationship = StudyRelationship.None;
                 this.RelatedProcedureCodePriority = -1;
             }
             else if (this.GetOwnStudy() == this.PrimaryStudy)
             {
-                this.Relationship = StudyRelationship.Same;
+                this.Relationship = StudyRelationship.Self;
                 this.RelatedProcedureCodePriority = 0;
             }
             else
