@@ -563,7 +563,7 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
     {
         private uint _number = 1;
         private RectangleF _spatialPosition = new RectangleF(0, 0, 1, 1);
-        private ImageBoxLayoutType _layoutType = ImageBoxLayoutType.Tile;
+        private ImageBoxLayoutType _layoutType = ImageBoxLayoutType.Tiled;
         private ImageBoxScrollDirection _scrollDirection = ImageBoxScrollDirection.LeftToRightTopToBottom;
         private DisplaySetJustification _tileHorizontalJustification;
         private DisplaySetJustification _tileVerticalJustification;

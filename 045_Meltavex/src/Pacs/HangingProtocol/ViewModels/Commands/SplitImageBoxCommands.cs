@@ -81,7 +81,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
             sp.Y = sp.Bottom;
             ImageBoxDefinition ib = new ImageBoxDefinition
                                     {
-                                        LayoutType = ImageBoxLayoutType.Tile,
+                                        LayoutType = ImageBoxLayoutType.Tiled,
                                         SpatialPosition = sp,
                                         TileDimensions = ibvm.TileDimensions,
                                     };
@@ -166,7 +166,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
             sp.X = sp.Right;
             ImageBoxDefinition ib = new ImageBoxDefinition
                                     {
-                                        LayoutType = ImageBoxLayoutType.Tile,
+                                        LayoutType = ImageBoxLayoutType.Tiled,
                                         SpatialPosition = sp,
                                         TileDimensions = ibvm.TileDimensions,
                                     };
