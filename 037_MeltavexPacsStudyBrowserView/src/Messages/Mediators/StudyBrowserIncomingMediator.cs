@@ -88,7 +88,7 @@ namespace Meltavex.Pacs.StudyBrowserView.Messages.Mediators
                     List<Callback> subscribers = new List<Callback>();
 
                     // Safely get the current set of subcribers for this message
-                    lock (MessageBase.InternalListLock)
+                    lock (InternalListLock)
                     {
                         // The copy lets handlers subscribe or unsubscribe during the loop without
                         // affecting this delivery.

@@ -1,4 +1,3 @@
-using Meltavex.Shared.Utilities;
 using Meltavex.Shared.Messaging;
 
 namespace Meltavex.Pacs.StudyBrowserView.Messages.Mediators.ReportView
