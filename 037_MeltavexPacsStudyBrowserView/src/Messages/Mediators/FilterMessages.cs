@@ -37,6 +37,16 @@ namespace Meltavex.Pacs.StudyBrowserView.Messages.Mediators
         /// <summary>
         /// The payload is the tab being closed.
         /// </summary>
-        WorklistTabClosed
+        WorklistTabClosed,
+        // The host's names for messages of this view (the members they equal) and the host's own messages.
+        AddSavedFilter = SavedFilterAdded,
+        DeleteSavedFilters = SavedFiltersRemoved,
+        Apply = WorklistTabClosed + 1,
+        ApplyFilters = WorklistTabClosed + 2,
+        FilterWasUserInitiated = WorklistTabClosed + 3,
+        Refresh = WorklistTabClosed + 4,
+        UpdateStudies = WorklistTabClosed + 5,
+        UpdateStudyFlags = WorklistTabClosed + 6,
+        Updated = WorklistTabClosed + 7
     }
 }

@@ -15,6 +15,18 @@ namespace Meltavex.Pacs.StudyBrowserView.Messages.Mediators
         HpSeriesStudyCreateHpLayoutEnabledChanged,
         HpSeriesStudyRemoveHpLayoutEnabledChanged,
         HpSeriesStudyDuplicateHpLayoutEnabledChanged,
-        HpSeriesStudyEditHpLayoutEnabledChanged
+        HpSeriesStudyEditHpLayoutEnabledChanged,
+        // The host's names for messages of this view (the members they equal) and the host's own messages.
+        HpSeriesStudyAdjustCreateAllowed = HpSeriesStudyCreateHpLayoutEnabledChanged,
+        HpSeriesStudyAdjustDuplicateAllowed = HpSeriesStudyDuplicateHpLayoutEnabledChanged,
+        HpSeriesStudyAdjustEditAllowed = HpSeriesStudyEditHpLayoutEnabledChanged,
+        HpSeriesStudyAdjustRemoveAllowed = HpSeriesStudyRemoveHpLayoutEnabledChanged,
+        IsManageCommandAvailable = HpMammoManageWorkflowEnabledChanged,
+        NavigateNextCommand = HpMammoApplyNextEnabledChanged,
+        NavigatePreviousCommand = HpMammoApplyPreviousEnabledChanged,
+        SwitchToMammoPresenter = HpMammographyVisible,
+        SwitchToSeriesPresenter = HpSeriesStudyVisible,
+        AddColumnNamesHpLayouts = HpSeriesStudyEditHpLayoutEnabledChanged + 1,
+        EnableHPLayoutControls = HpSeriesStudyEditHpLayoutEnabledChanged + 2
     }
 }

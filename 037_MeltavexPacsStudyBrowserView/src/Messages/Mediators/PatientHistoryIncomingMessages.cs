@@ -19,6 +19,10 @@ namespace Meltavex.Pacs.StudyBrowserView.Messages.Mediators
         ExtendedPatientHistoryQueryResultsAvailable,
         SeriesRetrieverError,
         RelatedStudiesRetrieverError,
-        ExtendedPatientHistoryRetrieverError
+        ExtendedPatientHistoryRetrieverError,
+        // The host's names for messages of this view (the members they equal) and the host's own messages.
+        LoadPatientHistory = PatientHistoryRequested,
+        SetVisible = FormVisibilityChanged,
+        LoadStudyHistory_New = ExtendedPatientHistoryRetrieverError + 1
     }
 }

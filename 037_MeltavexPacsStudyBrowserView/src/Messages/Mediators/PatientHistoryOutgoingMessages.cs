@@ -14,6 +14,13 @@ namespace Meltavex.Pacs.StudyBrowserView.Messages.Mediators
         PatientHistoryViewPreferencesUpdated,
         UpdatePatientHistoryDialogSettings,
         PatientHistoryDialogClosed,
-        RetrieveExtendedPatientHistory
+        RetrieveExtendedPatientHistory,
+        // The host's names for messages of this view (the members they equal) and the host's own messages.
+        ClosePatientHistoryWindow = PatientHistoryDialogClosed,
+        RelatedStudiesRequest = FindRelatedStudies,
+        RequestSeriesForStudy = RetrieveSeriesInfo,
+        ThumbnailsRequested = RetriveSeriesImages,
+        SelectedPatientStudiesChanged = RetrieveExtendedPatientHistory + 1,
+        TransferSettingsBetweenLightboxes = RetrieveExtendedPatientHistory + 2
     }
 }

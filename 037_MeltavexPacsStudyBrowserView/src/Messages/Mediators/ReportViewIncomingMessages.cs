@@ -14,6 +14,10 @@ namespace Meltavex.Pacs.StudyBrowserView.Messages.Mediators
         PDFReportDataAvailable,
         ShowUnverifiedReportMessage,
         CancelReport,
-        ReportVerisionVerified
+        ReportVerisionVerified,
+        // The host's names for messages of this view (the members they equal) and the host's own messages.
+        HTMLTextArrived = ReportTextChanged,
+        ReportViewClosed = ReportVerisionVerified + 1,
+        StudySelectionArrived = ReportVerisionVerified + 2
     }
 }

@@ -6,6 +6,8 @@ namespace Meltavex.Pacs.StudyBrowserView.Messages.Mediators
     public enum ThemesMediatorMessages
     {
         ColorThemeChanged,
-        SizeChanged
+        SizeChanged,
+        // The host's names for messages of this view (the members they equal) and the host's own messages.
+        FontSizeChanged = SizeChanged
     }
 }
