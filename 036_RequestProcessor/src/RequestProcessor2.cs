@@ -239,7 +239,7 @@ internal sealed class RequestProcessor2 : Model, IRequestProcessor
     lock (RequestProcessors)
     {
       // Completed is raised only when both the pending and active sets are empty.
-      isCompleted = (Requests.PendingRequests.Count() == 0) && (Requests.ActiveRequests.Count() == 0);
+      isCompleted = (Requests.PendingRequests.Count() == 0) && (Requests.CompletedRequests.Count() == 0);
     }
 
     if (isCompleted)
@@ -306,6 +306,14 @@ internal sealed class RequestProcessor2 : Model, IRequestProcessor
   #endregion
 
   #region Private Methods
+  /// <summary>
+  /// Asks for a verbose log entry naming this processor and the calling method.
+  /// </summary>
+  private void Trace(string method, string message)
+  {
+    OnLogRequest(new LogRequestEventArgs(String.Format("{0}.{1}: {2}", Name, method, message), LogLevel.Verbose, null));
+  }
+
   /// <summary>
   /// Dispatcher loop: ends and clears the flag under the same lock SubmitRequest uses once nothing
   /// is pending.

@@ -266,7 +266,7 @@ internal sealed class RequestQueue : Model
             Prts.Remove(request);
         }
         // Update wait time
-        PerformanceCounterExtensions.FindCounter(counters, "Request Wait Time").SetValue((UInt64)execTimer.ElapsedMilliseconds);
+        PerformanceCounterExtensions.FindCounter(counters, "Request Wait Time").RecordValue((UInt64)execTimer.ElapsedMilliseconds);
 
         // Execute the request after we have finished our own book-keeping
         requestExecutionContext.ExecuteRequest(request);
@@ -460,7 +460,7 @@ internal sealed class RequestQueue : Model
     {
         // Reads the pending count without the lock, so under concurrent changes the counter can be
         // briefly out of date.
-        PerformanceCounterExtensions.FindCounter(counters, "Pending Requests").SetValue((UInt64)Pr.Count);
+        PerformanceCounterExtensions.FindCounter(counters, "Pending Requests").RecordValue((UInt64)Pr.Count);
         var args = 
             new NotifyCollectionChangedEventArgs(action, requests);
         DispatchEvent(pendingRequestsChanged, args);

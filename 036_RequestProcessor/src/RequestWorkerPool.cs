@@ -103,7 +103,7 @@ internal sealed class RequestWorkerPool : Model
 
     lock (_lockObject)
     {
-      return RequestProcessors.FirstOrDefault(p => !p.IsActive);
+      return RequestProcessors.FirstOrDefault(p => !p.IsActive());
     }
   }
   #endregion
@@ -168,7 +168,7 @@ internal sealed class RequestWorkerPool : Model
     IList<RequestExecutionContext> requestProcessorsToRemove = new List<RequestExecutionContext>();
 
     // First, take the ones that are not processing
-    foreach (var requestProcessor in RequestProcessors.Where(p => !p.IsActive))
+    foreach (var requestProcessor in RequestProcessors.Where(p => !p.IsActive()))
     {
       if (requestProcessorsToRemove.Count == numberOfThreads)
       {
@@ -212,7 +212,7 @@ internal sealed class RequestWorkerPool : Model
 
     lock (_lockObject)
     {
-      wait = RequestProcessors.Where(p => !p.IsActive).Count() > 0;
+      wait = RequestProcessors.Where(p => !p.IsActive()).Count() > 0;
     }
 
     if (wait)

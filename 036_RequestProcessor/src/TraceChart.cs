@@ -146,14 +146,14 @@ internal sealed class TraceChart : UserControl
     {
         // Both lines go on the canvas before the plotter joins the list, so the next tick never
         // updates a plotter whose visuals are not shown.
-        this.canvas.Children.Add(plotter.DataLine);
+        this.canvas.Children.Add(plotter.PrimaryPolyline);
         this.canvas.Children.Add(plotter.SecondaryPolyline);
         this.PlotterList.Add(plotter);
     }
 
     public void RemoveTrace(CounterGraphViewModel plotter)
     {
-        this.canvas.Children.Remove(plotter.DataLine);
+        this.canvas.Children.Remove(plotter.PrimaryPolyline);
         this.canvas.Children.Remove(plotter.SecondaryPolyline);
         this.PlotterList.Remove(plotter);
     }
@@ -416,7 +416,7 @@ internal sealed class TraceChart : UserControl
     {
         // recompute the X and Y axis positions in response to a axis parameter change.
 
-        foreach(Point point in plotter.DataPoints)
+        foreach(Point point in plotter.Points)
         {
             UInt32 position = (UInt32)point.X;
 
@@ -437,7 +437,7 @@ internal sealed class TraceChart : UserControl
         }
         else if (newValue > plotter.GraphScale)
         {
-            foreach (Point point in plotter.DataPoints)
+            foreach (Point point in plotter.Points)
             {
                 // A larger scale is refused if any stored point would rise above the top division
                 // at that scale.

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Diagnostics;
-using Meltavex.Pacs.Documents.DataModels;
-using Meltavex.Pacs.Documents.Messages;
-using Meltavex.Pacs.Documents.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.PatientHistoryWindow;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;

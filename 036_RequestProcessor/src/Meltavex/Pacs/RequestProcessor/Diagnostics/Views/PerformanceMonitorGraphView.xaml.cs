@@ -79,7 +79,7 @@ namespace Meltavex.Pacs.RequestProcessor.Diagnostics.Views
       if (Dispatcher.CheckAccess())
       {
         // Properly executing on the UI thread.
-        _graph.UpdateTraces(_graph.CurrentTime);
+        _graph.UpdateTraces(_graph.ScanNextPosition());
         return;
       }
 
@@ -98,8 +98,8 @@ namespace Meltavex.Pacs.RequestProcessor.Diagnostics.Views
 
       // Create the graph
       _graph = new TraceChart();
-      _graph.SetHorizontalDivisions(10u);
-      _graph.SetVerticalDivisions(60u);
+      _graph.HorizontalDivisions = 10u;
+      _graph.VerticalDivisions = 60u;
       // The graph becomes the control's only content.
       AddChild(_graph);
 
@@ -113,7 +113,7 @@ namespace Meltavex.Pacs.RequestProcessor.Diagnostics.Views
     /// </summary>
     private void AddPerformanceMonitorModelPropertyChanged(RequestProcessorPerformanceMonitorViewModel model)
     {
-      foreach (var performanceCounter in model.PerformanceCounterModels)
+      foreach (var performanceCounter in model.PerformanceCounters)
       {
         AddPerformanceMonitorCounterModelPropertyChanged(performanceCounter);
 
@@ -124,9 +124,9 @@ namespace Meltavex.Pacs.RequestProcessor.Diagnostics.Views
       }
 
       // Now add all of the execution contexts
-      foreach (var executionContext in model.ExecutionContextModels)
+      foreach (var executionContext in model.ExecutionContextPerformanceMonitors)
       {
-        foreach (var performanceCounter in executionContext.PerformanceCounterModels)
+        foreach (var performanceCounter in executionContext.PerformanceCounters)
         {
           AddPerformanceMonitorCounterModelPropertyChanged(performanceCounter);
 
@@ -140,22 +140,22 @@ namespace Meltavex.Pacs.RequestProcessor.Diagnostics.Views
 
     private void RemovePerformanceMonitorModelPropertyChanged(RequestProcessorPerformanceMonitorViewModel model)
     {
-      foreach (var performanceCounter in model.PerformanceCounterModels)
+      foreach (var performanceCounter in model.PerformanceCounters)
       {
         RemovePerformanceMonitorCounterModelPropertyChanged(performanceCounter);
       }
 
       // Now remove all of the execution contexts
-      foreach (var executionContext in model.ExecutionContextModels)
+      foreach (var executionContext in model.ExecutionContextPerformanceMonitors)
       {
-        foreach (var performanceCounter in executionContext.PerformanceCounterModels)
+        foreach (var performanceCounter in executionContext.PerformanceCounters)
         {
           RemovePerformanceMonitorCounterModelPropertyChanged(performanceCounter);
         }
       }
 
       // Remove any previous graphs
-      foreach (var graph in _graph.Traces.ToList())
+      foreach (var graph in _graph.Plotters.ToList())
       {
         _graph.RemoveTrace(graph);
       }
@@ -179,7 +179,7 @@ namespace Meltavex.Pacs.RequestProcessor.Diagnostics.Views
     private void RemoveDataSeriesModels(PerformanceMonitorCounterViewModel counter)
     {
       // Single throws unless exactly one trace belongs to this counter.
-      var graphModel = _graph.Traces.Single(m => m.Model == counter);
+      var graphModel = _graph.Plotters.Single(m => m.Model == counter);
       _graph.RemoveTrace(graphModel);
     }
     #endregion
