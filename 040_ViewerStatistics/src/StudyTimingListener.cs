@@ -25,7 +25,7 @@ internal class StudyTimingListener
     {
         StudyEventsMediator.Instance.Register(StudyEventsMessages.OpenStudy, OnStudyOpenTime);
         StudyEventsMediator.Instance.Register(StudyEventsMessages.CloseStudy, OnStudyCloseTime);
-        DicomFileMediator.Instance.Register(DicomFileMessages.DicomFilesLoaded, OnDicomFilesLoaded);
+        DicomFileMediator.Instance.Register(DicomFileMessages.DicomFileLoaded, OnDicomFilesLoaded);
     }
 
     private void OnStudyOpenTime(object data)
