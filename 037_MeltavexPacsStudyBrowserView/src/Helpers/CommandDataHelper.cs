@@ -10,7 +10,6 @@ using Meltavex.Pacs.StudyBrowserView.Commands.SelectionCommands;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Views;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
-using Meltavex.Pacs.StudyBrowserView.Models.Views;
 using Meltavex.Pacs.StudyBrowserView.ViewModels;
 using Meltavex.Pacs.WPFCommon.Helpers;
 using Meltavex.Pacs.WPFCommon.Interfaces;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Drawing;
-using Meltavex.Pacs.StudyBrowserView.Workflows.ImageSetWorkflow.TransferSyntaxes.Note;
 
 namespace Meltavex.Pacs.StudyBrowserView.Models.HPLayouts
 {

@@ -1,5 +1,4 @@
 using System.Linq.Expressions;
-using Meltavex.Pacs.PACSAccess.Interfaces;
 using Meltavex.Pacs.StudyBrowserView.Models;
 using Meltavex.Pacs.StudyBrowserView.Models.Series;
 using Meltavex.Pacs.StudyBrowserView.Views.Styles.Sizes;

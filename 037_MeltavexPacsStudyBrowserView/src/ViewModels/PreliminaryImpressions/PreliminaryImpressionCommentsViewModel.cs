@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.PreliminaryImpressions;
-using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.UserFileSettings;
 using Meltavex.Pacs.StudyBrowserView.Models;
 using Meltavex.Pacs.StudyBrowserView.Models.PreliminaryImpressions;
 using Meltavex.Pacs.StudyBrowserView.Resources;

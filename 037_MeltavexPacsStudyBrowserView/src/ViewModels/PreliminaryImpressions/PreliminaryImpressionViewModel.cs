@@ -4,7 +4,6 @@ using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Models.PreliminaryImpressions;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 using Meltavex.Pacs.StudyBrowserView.Resources;
-using Meltavex.Pacs.StudyBrowserView.Services.Preferences;
 using Meltavex.Pacs.StudyBrowserView.Views.Styles.Colors;
 using Meltavex.Pacs.StudyBrowserView.Views.Styles.Sizes;
 using Meltavex.Shared.Messaging;

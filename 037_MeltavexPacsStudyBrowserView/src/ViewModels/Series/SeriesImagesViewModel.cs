@@ -7,7 +7,6 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.Series
     using System.Windows;
 
     using Meltavex.Pacs.StudyBrowserView.Commands.ToolbarCommands;
-    using Meltavex.Pacs.StudyBrowserView.ControlSupport.Context;
     using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.SeriesImages;
     using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
     using Meltavex.Pacs.StudyBrowserView.Models.Series;

@@ -1,6 +1,5 @@
 using Meltavex.Pacs.StudyBrowserView.Commands.ToolbarCommands;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.DataGrid;
-using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Series;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.SeriesImages;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Sorting;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Studies;
@@ -9,7 +8,6 @@ using Meltavex.Pacs.StudyBrowserView.Models.DataGrids;
 using Meltavex.Pacs.StudyBrowserView.Models.Series;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 using Meltavex.Pacs.StudyBrowserView.Sorting;
-using Meltavex.Pacs.StudyBrowserView.Utilities;
 using Meltavex.Pacs.StudyBrowserView.Views.Series;
 using Meltavex.Pacs.StudyBrowserView.Views.Styles.Colors;
 using Meltavex.Pacs.StudyBrowserView.Views.Styles.Sizes;

@@ -18,8 +18,6 @@ using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Studies;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Resources;
 using Meltavex.Pacs.StudyBrowserView.Sorting;
-using Meltavex.Pacs.StudyBrowserView.UI_Tools.Datagrid;
-using Meltavex.Pacs.StudyBrowserView.UI_Tools.Datagrid.ColumnFiltering;
 using Meltavex.Pacs.StudyBrowserView.Views.Studies;
 using Meltavex.Shared.Messaging;
 using Meltavex.Pacs.StudyBrowserView.Views.Styles.Colors;

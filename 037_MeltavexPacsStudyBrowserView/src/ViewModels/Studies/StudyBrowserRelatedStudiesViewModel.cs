@@ -3,7 +3,6 @@ using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Studies;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 using Meltavex.Pacs.StudyBrowserView.ViewModels.Studies.PatientHistoryView;
-using PACSServices.Interfaces.Studies;
 
 namespace Meltavex.Pacs.StudyBrowserView.ViewModels.Studies
 {

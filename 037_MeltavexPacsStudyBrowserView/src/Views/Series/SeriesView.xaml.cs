@@ -8,7 +8,6 @@ using System.Windows.Automation;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Meltavex.Pacs.StudyBrowserView.Datagrid;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.DataGrid;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Selection;

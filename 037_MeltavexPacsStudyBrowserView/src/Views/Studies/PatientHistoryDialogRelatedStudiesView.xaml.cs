@@ -6,7 +6,6 @@ namespace Meltavex.Pacs.StudyBrowserView.Views.Studies
     using System.Windows.Controls;
     using System.Windows.Input;
     using Meltavex.PACS.Services;
-    using Meltavex.Pacs.StudyBrowserView.Datagrid;
     using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
     using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Selection;
     using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Studies;

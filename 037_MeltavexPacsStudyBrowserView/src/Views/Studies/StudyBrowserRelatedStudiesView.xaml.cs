@@ -2,7 +2,6 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using Meltavex.Pacs.StudyBrowserView.Datagrid;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Selection;
 using Meltavex.Pacs.StudyBrowserView.Models.DataGrids;

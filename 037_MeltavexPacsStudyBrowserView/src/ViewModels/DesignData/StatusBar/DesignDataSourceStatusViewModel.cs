@@ -1,5 +1,4 @@
 using Meltavex.Pacs.StudyBrowserView.Models.StatusBar;
-using Meltavex.Pacs.StudyBrowserView.Models.StudyBrowser;
 using Meltavex.Pacs.StudyBrowserView.ViewModels.StatusBar;
 using System.Collections.ObjectModel;
 

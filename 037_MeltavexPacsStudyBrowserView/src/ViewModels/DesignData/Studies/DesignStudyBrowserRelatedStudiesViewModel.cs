@@ -1,4 +1,3 @@
-using Meltavex.Pacs.StudyBrowserView.Models.StudyBrowser;
 using Meltavex.Pacs.StudyBrowserView.ViewModels.Studies;
 using Meltavex.Pacs.StudyBrowserView.Views.Studies;
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Linq.Expressions;
+using CustomFilterData = Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.CustomFilterData;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters;
 using Meltavex.Shared.Messaging;

@@ -1,7 +1,6 @@
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.ViewModels.Filters.FilterControls.FilterLists;
-using Meltavex.Pacs.StudyBrowserView.Views.HelpersAndUtilities;
 using Meltavex.Pacs.StudyBrowserView.Models.Filters;
 using Meltavex.Pacs.StudyBrowserView.Resources;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CustomFilterData = Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.CustomFilterData;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.ViewModels.Filters.FilterControls.FilterLists;

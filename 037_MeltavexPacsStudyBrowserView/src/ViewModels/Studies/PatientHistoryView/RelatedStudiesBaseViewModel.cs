@@ -12,7 +12,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using Meltavex.Pacs.StudyBrowserView.Helpers;
-using PACSServices.Interfaces.Studies;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 
 namespace Meltavex.Pacs.StudyBrowserView.ViewModels.Studies.PatientHistoryView

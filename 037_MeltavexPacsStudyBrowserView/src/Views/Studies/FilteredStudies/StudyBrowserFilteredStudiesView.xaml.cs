@@ -6,7 +6,6 @@ using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Selection;
 using Meltavex.Pacs.StudyBrowserView.Models.DataGrids;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 using Meltavex.Pacs.StudyBrowserView.ViewModels.Studies.FilteredStudies;
-using Meltavex.Pacs.StudyBrowserView.Datagrid;
 
 namespace Meltavex.Pacs.StudyBrowserView.Views.Studies.FilteredStudies
 {

@@ -1,7 +1,6 @@
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Shared.Messaging;
 using Meltavex.Pacs.StudyBrowserView.Messages;
-using Meltavex.Shared.Messaging.Commands;
 using System.Windows.Media;
 using System.Windows;
 

@@ -17,7 +17,6 @@ using Meltavex.Pacs.StudyBrowserView.ViewModels.Filters.FilterTabs;
 using Meltavex.Pacs.StudyBrowserView.Views.Styles.Sizes;
 using Meltavex.Pacs.StudyBrowserView.Views.MainWindow;
 using Meltavex.Pacs.StudyBrowserView.Views.Filters.FilterControls.FilterLists;
-using Meltavex.Messaging;
 using Meltavex.Shared.Messaging;
 
 namespace Meltavex.Pacs.StudyBrowserView.ViewModels.Filters.FilterControls.FilterLists

@@ -8,7 +8,6 @@ using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.CustomFilterData;
 using Meltavex.Pacs.StudyBrowserView.Models.Filters.FilterElements;
-using Meltavex.Pacs.StudyBrowserView.Models.PageRequests;
 using System.Windows;
 using Meltavex.Pacs.StudyBrowserView.Resources;
 
