@@ -247,7 +247,7 @@ namespace Meltavex.Pacs.OrbitalMenu.Helpers {
         /// UpdateSourceTrigger has an effect only in TwoWay or OneWayToSource modes. Every caller
         /// here uses OneWay.
         /// </summary>
-        public static void BindProperties(DependencyObject target, DependencyProperty targetProperty, object source, string path, BindingMode mode, IValueConverter converter = null, object converterParam = null)
+        public static void BindProperties(DependencyObject target, DependencyProperty targetProperty, object source, string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null, object converterParam = null)
         {
             Binding binding = new Binding
             {

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
+using Meltavex.Pacs.WPFCommon.Helpers;
 using Meltavex.Pacs.OrbitalMenu.Commands;
 using Meltavex.Pacs.OrbitalMenu.DrawElements;
 using Meltavex.Pacs.OrbitalMenu.Helpers;

@@ -7,7 +7,6 @@ using Meltavex.Pacs.OrbitalMenu.ViewModels;
 
 using Meltavex.Pacs.OrbitalMenu.Models;
 using Meltavex.Pacs.OrbitalMenu.Helpers;
-using Meltavex.Pacs.OrbitalMenu.ViewModels.MenuItems;
 
 using System.Reflection;
 using Meltavex.ViewerMessaging;
