@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Pacs.ViewerDicomImaging;
-using Meltavex.Pacs.ViewerDicomImaging.DicomImageView;
 using Meltavex.Libraries.WindowsControls;
 
 namespace Meltavex.Applications.PacsViewer

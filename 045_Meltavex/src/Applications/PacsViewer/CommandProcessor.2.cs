@@ -13,9 +13,7 @@ using Meltavex.Pacs.PacsViewer.Interfaces;
 using Meltavex.Pacs.PacsViewer.StudyBrowser;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.PACS.Data;
-using Meltavex.PACS.OrderEntry;
 using Meltavex.PACS.Services;
-using Meltavex.Pacs.ViewerStatistics.BI;
 
 namespace Meltavex.Applications.PacsViewer
 {

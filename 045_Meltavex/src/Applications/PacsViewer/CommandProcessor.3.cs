@@ -32,7 +32,6 @@ using Meltavex.Pacs.StudyBrowserView;
 using Meltavex.Pacs.ViewerDependencies;
 using Meltavex.Pacs.ViewerDependencies.Interfaces;
 using Meltavex.Pacs.ViewerDicomImaging;
-using Meltavex.PacsViewer.Dialogs;
 using Microsoft.Practices.Unity;
 using Meltavex.Pacs.Documents.Models;
 

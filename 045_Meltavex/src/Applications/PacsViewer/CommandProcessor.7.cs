@@ -16,7 +16,6 @@ using Meltavex.Pacs.ViewerDependencies;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Pacs.StudyBrowserView;
 using Meltavex.Pacs.Documents;
-using Meltavex.Pacs.Common;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.PacsViewer.StudyBrowser;
 using Meltavex.Common.Configuration;

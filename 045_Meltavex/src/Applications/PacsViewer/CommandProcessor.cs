@@ -12,13 +12,11 @@ using DicomControls.Displays;
 
 using Microsoft.Practices.Unity;
 
-using Meltavex.AutomationHost;
 using Meltavex.Common;
 using Meltavex.Common.ComponentModel;
 using static Meltavex.Instrumentation.Logging;
 using Meltavex.Libraries.Viewer.Extensions;
 using Meltavex.Libraries.WindowsControls;
-using Meltavex.Messaging;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.AutomationHost;

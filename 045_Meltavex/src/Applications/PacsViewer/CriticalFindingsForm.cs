@@ -3,7 +3,6 @@ using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
-using Meltavex.Pacs.DataSourceLayer.ConfigurationFeatures;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.ViewerDicomImaging;
 using System;
@@ -12,7 +11,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Layout = System.Windows.Forms.Layout;
-using Meltavex.Pacs.UserPreferences;
 using Meltavex.Common.DicomData.MeltavexIODs;
 using Meltavex.Common.ComponentModel;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
-using Meltavex.Applications.PacsViewer.Controls;
 using Meltavex.Common.ComponentModel;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;

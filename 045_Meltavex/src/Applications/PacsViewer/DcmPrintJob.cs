@@ -1,4 +1,3 @@
-using Meltavex.CrashLogger;
 using Meltavex.Dicom;
 using Meltavex.Libraries.Dicom;
 using Meltavex.Pacs.Documents;

@@ -1,11 +1,8 @@
 using System.Windows.Forms;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Libraries.WindowsControls;
-using Meltavex.Configuration.Data;
 using Meltavex.Dicom;
-using Meltavex.Dicom.Services;
 using Meltavex.PACS.Services;
-using Meltavex.Messaging;
 using System;
 using System.Windows.Forms;
 

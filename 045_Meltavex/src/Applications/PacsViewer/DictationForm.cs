@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.DocumentServices;
-using Meltavex.PACS.Formatting;
-using Meltavex.Pacs.Studies;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
 using Meltavex.Applications.PacsViewer.AppCore;
 

@@ -5,14 +5,10 @@ using System.IO;
 using System.Reflection;
 using System.Xml.Serialization;
 using Meltavex.Applications.PacsViewer.DicomViewer.Interfaces;
-using Meltavex.Applications.PacsViewer.DicomViewer.Measurements.Transient;
-using Meltavex.Applications.PacsViewer.Measurements.Definitions;
-using Meltavex.Applications.PacsViewer.Measurements.Experimental;
 using Meltavex.Common.DicomData;
 using Meltavex.Instrumentation;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.ViewerDicomImaging;
-using Meltavex.Pacs.ViewerDicomImaging.AnalysisFindings;
 
 namespace Meltavex.Applications.PacsViewer
 {

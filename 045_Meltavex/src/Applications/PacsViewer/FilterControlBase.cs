@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using Meltavex.Libraries.WindowsControls;
-using Meltavex.Pacs.ComponentModel.Database;
 using Meltavex.Applications.PacsViewer.Interfaces;
 
 namespace Meltavex.Applications.PacsViewer

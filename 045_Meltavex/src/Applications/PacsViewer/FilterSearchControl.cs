@@ -4,14 +4,11 @@ namespace Meltavex.Applications.PacsViewer
   using AppCore.Options;
   using static Instrumentation.Logging;
   using Messages.Mediators;
-  using Meltavex.Libraries.PACSEntitlements;
   using Meltavex.Libraries.WindowsControls;
   using Meltavex.PACS.Data;
   using Meltavex.PACS.Services;
   using Meltavex.Pacs.PacsViewer;
   using Pacs.StudyBrowserView.Messages.Mediators;
-  using Pacs.StudyBrowserView.Models.Filters.FilterElements;
-  using Pacs.StudyBrowserView.ViewModels.Filters.FilterControls.FilterSubElements;
   using System;
   using System.Collections;
   using System.Collections.Generic;

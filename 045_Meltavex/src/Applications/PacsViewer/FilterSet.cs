@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
-using Meltavex.Pacs.ComponentModel.Database;
 
 namespace Meltavex.Applications.PacsViewer
 {

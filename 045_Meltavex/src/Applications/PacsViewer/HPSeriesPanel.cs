@@ -3,10 +3,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using Meltavex.Libraries.Dicom;
 using Meltavex.Applications.PacsViewer.Interfaces;
-using Meltavex.PACS.Documents;
 using Meltavex.Pacs.HangingProtocolStudyPresenter.Obsolete;
 using Meltavex.Pacs.Documents;
-using Meltavex.Pacs.ComponentModel.Dicom;
 
 namespace Meltavex.Applications.PacsViewer
 {

@@ -1,11 +1,8 @@
 using Meltavex.Libraries.Dicom;
-using Meltavex.Pacs.Dicom;
 using Meltavex.Pacs.ViewerDicomImaging;
-using Meltavex.Libraries.DicomServices;
 using Meltavex.PACS.Services;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
 using Meltavex.Pacs.Documents;
-using Meltavex.Libraries.NovaPacs.Graphics.Core.Rendering;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Common.DicomData.Iod;
 

@@ -16,20 +16,13 @@ using Meltavex.Applications.PacsViewer.Resources;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Dicom;
-using Meltavex.Interfaces.Common;
 using Meltavex.Libraries.Dicom;
-using Meltavex.Libraries.DicomControls.DicomAccess;
-using Meltavex.Libraries.DicomTagDictionaries;
-using Meltavex.Libraries.DicomUtilities;
 using Meltavex.Libraries.WindowsControls;
-using Meltavex.NovaPacs;
 using Meltavex.Pacs.Documents;
-using Meltavex.Pacs.DocumentServices.ComponentModel;
 using Meltavex.Pacs.HangingProtocol;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.ViewerDependencies;
 using Meltavex.Pacs.ViewerDicomImaging;
-using Meltavex.Pacs.ViewerInterfaces;
 using Meltavex.PACS.Services;
 
 namespace Meltavex.Applications.PacsViewer

@@ -7,7 +7,6 @@ using Meltavex.Applications.PacsViewer.AppCore.Options;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Pacs.ComponentModel;
 using System.Linq;
-using Meltavex.Libraries.WindowsControls.Controls;
 
 namespace Meltavex.Applications.PacsViewer
 {

@@ -7,13 +7,7 @@ using System.Xml.Serialization;
 
 
 using Meltavex.Libraries.WindowsControls;
-using Meltavex.PACS.Common.Preferences;
-using Meltavex.PACS.Configuration;
-using Meltavex.PACS.Controls.ContextMenu;
 using Meltavex.PACS.Data;
-using Meltavex.PACS.Graphics.ImageControlControllers;
-using Meltavex.PACS.MainClientViewer;
-using Meltavex.PACS.Transfers;
 using Meltavex.Pacs.PacsViewer;
 
 namespace Meltavex.Applications.PacsViewer

@@ -8,10 +8,8 @@ using Meltavex.Applications.PacsViewer.AppCore.Options;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Libraries.DicomControls;
 using Meltavex.Pacs.PacsViewer;
-using Meltavex.Pacs.PacsViewer.OptionsPages;
 using Meltavex.PACS.Services;
 using Meltavex.Security;
-using Meltavex.Pacs.Options;
 
 namespace Meltavex.Applications.PacsViewer
 {

@@ -10,7 +10,6 @@ using System.Windows;
 
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.PACS.Data;
-using Meltavex.PACS.CD;
 using Meltavex.PACS.Services;
 using Meltavex.Libraries.Dicom;
 using Meltavex.Utilities;

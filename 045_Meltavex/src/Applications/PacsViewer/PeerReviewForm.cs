@@ -5,11 +5,9 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Viewer.Extensions;
 using Meltavex.PACS;
-using Meltavex.PACS.Database;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
 using static Meltavex.Instrumentation.Logging;
-using Meltavex.WindowsControls;
 
 
 namespace Meltavex.Applications.PacsViewer

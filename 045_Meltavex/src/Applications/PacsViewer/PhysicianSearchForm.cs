@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using Meltavex.Appplications.Common;
 using Meltavex.Integration.RIS;
 using Meltavex.Instrumentation;
 using Meltavex.Libraries.WindowsControls;

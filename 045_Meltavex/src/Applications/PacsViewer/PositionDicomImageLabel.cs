@@ -1,12 +1,10 @@
 using Meltavex.Libraries.Dicom;
-using Meltavex.Pacs.Dicom;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.PACS.Services;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
 using System;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using System.Collections.Generic;
-using Meltavex.Libraries.NovaPacs.Graphics.Core.Rendering;
 
 namespace Meltavex.Applications.PacsViewer
 {

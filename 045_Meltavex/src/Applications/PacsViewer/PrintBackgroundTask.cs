@@ -4,7 +4,6 @@ using System.Threading;
 
 using static Meltavex.Instrumentation.Logging;
 using Meltavex.PACS.Data;
-using Meltavex.Pacs.ImageGeneration;
 
 namespace Meltavex.Applications.PacsViewer
 {

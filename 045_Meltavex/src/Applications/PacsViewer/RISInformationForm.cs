@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Libraries.WindowsControls;
-using Meltavex.Libraries.DicomData;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
 
 namespace Meltavex.Applications.PacsViewer {

@@ -1,10 +1,8 @@
 using Meltavex.Libraries.Dicom;
-using Meltavex.Pacs.Dicom;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.PACS.Services;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
 using Meltavex.Applications.PacsViewer.DicomViewer;
-using Meltavex.Libraries.NovaPacs.Graphics.Core.Rendering;
 
 namespace Meltavex.Applications.PacsViewer
 {

@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using System;
 using Meltavex.Applications.PacsViewer.Interfaces;
-using Meltavex.ComponentModel.Unity.Interfaces.Events;
 using Meltavex.Pacs.Documents.Interfaces;
 using Meltavex.Pacs.Documents.Models;
-using Meltavex.Pacs.ComponentModel.Events;
-using Meltavex.Pacs.WorkList;
-using Meltavex.Pacs.WorkList.Interfaces;
 using Meltavex.PACS.Common;
-using Meltavex.PACS.PersistenceInterfaces;
 
 namespace Meltavex.Applications.PacsViewer
 {

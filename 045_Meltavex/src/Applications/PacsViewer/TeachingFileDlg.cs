@@ -7,14 +7,12 @@ using Meltavex.PACS.Services;
 using Meltavex.PACS.Services.DTOs;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.Documents;
-using Meltavex.Pacs.PacsViewer.Properties;
 using static Meltavex.Instrumentation.Logging;
 using System.Runtime.Remoting;
 using Meltavex.Pacs.Documents.Models;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using System.Text;
 
-using Meltavex.Pacs.Anonymizer.Properties;
 
 namespace Meltavex.Applications.PacsViewer
 {

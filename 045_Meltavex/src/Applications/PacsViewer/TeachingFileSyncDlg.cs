@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using Meltavex.WindowsControls;
 
 
 namespace Meltavex.Applications.PacsViewer

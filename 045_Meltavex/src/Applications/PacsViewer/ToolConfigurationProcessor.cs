@@ -19,7 +19,6 @@ using Meltavex.Libraries;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Security;
 using Meltavex.Common.DicomData.MeltavexIODs;
-using Meltavex.Common.Microsoft.Win32;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.VrDictionary;

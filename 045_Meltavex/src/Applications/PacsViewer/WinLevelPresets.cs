@@ -2,8 +2,6 @@ namespace Meltavex.Applications.PacsViewer
 {
 using System.Collections;
 using System.Xml.Serialization;
-using Meltavex.Libraries.ComponentModel;
-using Meltavex.Interfaces.StorageModel;
 using Meltavex.Pacs.PacsViewer;
 
 /// <summary>

@@ -4,7 +4,6 @@ using System.Threading;
 
 using XPBurn;
 
-using Meltavex.Libraries.Utilities;
 
 namespace Meltavex.Applications.PacsViewer 
 {

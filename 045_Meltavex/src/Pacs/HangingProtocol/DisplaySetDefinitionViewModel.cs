@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Common.ComponentModel;
-using Meltavex.Pacs.HangingProtocol.ComponentModel;
 using Meltavex.Pacs.HangingProtocol.ViewModels.Commands;
 
 namespace Meltavex.Pacs.HangingProtocol

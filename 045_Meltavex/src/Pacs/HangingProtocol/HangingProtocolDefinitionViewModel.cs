@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Meltavex.Applications.Pacs;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Common.ComponentModel;
 using Meltavex.Common.DicomData;
-using Meltavex.Pacs.ViewerCommon.DataClasses;
 using Meltavex.Pacs.HangingProtocol.ViewModels.Commands;
 
 namespace Meltavex.Pacs.HangingProtocol

@@ -15,14 +15,12 @@ using System.Drawing;
 using Meltavex.Common.ComponentModel;
 
 using Meltavex.Pacs.ViewerCore;
-using Meltavex.Pacs.Services.V1.Combined;
 using Meltavex.Pacs.ComponentModel;
 using Meltavex.Pacs.DicomViewer.Interfaces;
 using Meltavex.Pacs.ViewerDependencies.Interfaces;
 
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Pacs.HangingProtocol;
-using Meltavex.Pacs.HangingProtocol.Interfaces;
 using Meltavex.Pacs.HangingProtocol.Controllers;
 using Meltavex.Pacs.HangingProtocol.Managers;
 using Meltavex.Pacs.HangingProtocol.Factories;
@@ -31,45 +29,26 @@ using Meltavex.Common.DicomData;
 using Meltavex.Pacs.Documents;
 using System.Drawing.Printing;
 using Meltavex.Libraries.DicomControls;
-using Meltavex.Libraries.Miscellaneous;
 using Meltavex.Pacs.Documents.Models;
 
 using Meltavex.Pacs.ViewerDependencies;
 
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.AdvancedImaging;
-using Meltavex.Applications.PacsViewer.AdvancedImaging.Models;
 using Meltavex.Pacs.MammographyStudyPresenter.Commands;
-using Meltavex.Pacs.MammographyStudyPresenter.Controllers;
 using Meltavex.Pacs.MammographyStudyPresenter.Models;
 using Meltavex.Pacs.MammographyStudyPresenter.ViewModels;
 using Meltavex.Pacs.MammographyStudyPresenter.WinForms;
 using Meltavex.Pacs.PacsViewer.Extensions;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.DicomViewer.Interfaces;
-using Meltavex.Applications.PacsViewer.DicomViewer.TabularDisplay;
-using Meltavex.Applications.PacsViewer.DicomViewer.Controllers;
-using Meltavex.Applications.PacsViewer.DicomViewer.Managers;
 using Meltavex.Applications.PacsViewer.DicomViewer.Messages.Mediators;
-using Meltavex.Pacs.DicomData.Messages.Mediators;
-using Meltavex.Pacs.DicomViewer.Messages.Mediators;
-using Meltavex.Pacs.ViewerDependencies.Messages.Mediators;
 using Meltavex.Pacs.ViewerStatistics;
 using Meltavex.PACS.Services;
-using Meltavex.Pacs.DicomData.Commands;
 
 using Meltavex.Pacs.PacsViewer;
-using Meltavex.Pacs.PacsViewer.Commands;
-using Meltavex.Pacs.Documents.Commands;
-using Meltavex.Statistics;
-using Meltavex.Pacs.DicomViewer.Messages;
-using Meltavex.Pacs.Plugins.Extensions;
 using Meltavex.Pacs.PacsViewer.Services;
-using Meltavex.Pacs.Plugins.Messages;
 
-using Meltavex.Pacs.Documents.Sessions;
-using Meltavex.Integrations.PacsViewer.Extensions.ServiceExtensions;
-using Meltavex.Integrations.PacsViewer.Extensions.Objects;
 
 
 

@@ -5,7 +5,6 @@ using Microsoft.Practices.Unity;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Pacs.MammographyStudyPresenter.Commands;
 using Meltavex.Pacs.PacsViewer;
-using Meltavex.Pacs.PacsViewer.ViewModel.Commands;
 using Meltavex.Pacs.ViewerCore;
 using Meltavex.Pacs.ViewerDependencies;
 

@@ -1,12 +1,10 @@
 using System;
 using System.Windows;
 using Microsoft.Practices.Unity;
-using Meltavex.ComponentModel;
 using Meltavex.Pacs.HangingProtocol;
 using Meltavex.Pacs.MammographyStudyPresenter.Models;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Common.ComponentModel;
-using Meltavex.Pacs.ViewModelInfrastructure;
 
 namespace Meltavex.Pacs.MammographyStudyPresenter
 {

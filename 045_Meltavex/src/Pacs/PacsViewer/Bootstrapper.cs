@@ -15,7 +15,6 @@ using Meltavex.Pacs.PacsViewer.Interfaces;
 using Meltavex.Pacs.PacsViewer.Services;
 using Meltavex.Pacs.PacsViewer.StudyBrowser;
 using Meltavex.Pacs.RequestProcessor;
-using Meltavex.Pacs.PacsViewer.SessionManagement;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Shared.Messaging;
 using Meltavex.Pacs.Documents.Services;

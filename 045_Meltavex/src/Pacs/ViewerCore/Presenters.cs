@@ -6,27 +6,18 @@ namespace Meltavex.Pacs.ViewerCore
     using System.Linq;
     using System.Windows.Forms;
 
-    using Meltavex.Applications.PacsViewer.Common;
     using Meltavex.Applications.PacsViewer.DicomViewer;
     using Meltavex.Common.ComponentModel;
-    using Meltavex.Common.Preferences;
-    using Meltavex.Diagnostics;
     using Meltavex.Libraries.DicomControls;
     using Meltavex.Pacs.ComponentModel;
-    using Meltavex.Pacs.ComponentModel.Commands.CommandTriggers;
-    using Meltavex.Pacs.ComponentModel.Tiling;
     using Meltavex.Pacs.Documents;
     using Meltavex.Pacs.DicomViewer.Interfaces;
-    using Meltavex.Pacs.Graphics.Layout;
     using Meltavex.Pacs.HangingProtocol;
     using Meltavex.Pacs.PacsViewer;
     using Meltavex.Pacs.SeriesStudyPresenter.ViewModels;
-    using Meltavex.Pacs.ViewerDependencies.EventSources;
     using Meltavex.Pacs.ViewerDependencies.Interfaces;
 
     using Prism = Meltavex.Pacs.ComponentModel.Composite.Presentation;
-    using Meltavex.Pacs.PacsViewer.Common.Imaging;
-    using SeriesStudyPresenter.Electrophysiology;
 
     /// <summary>
     /// Defines a lightweight component which represents <see cref="StudyDocumentViewModel"/> instances and provides contextual

@@ -7,8 +7,6 @@ using System.Windows.Forms;
 using Meltavex.Applications.PacsViewer.AppCore.Options.LabelPreferences;
 using Meltavex.Libraries;
 using Meltavex.Libraries.Dicom;
-using Meltavex.Libraries.Graphics;
-using Meltavex.Libraries.Graphics.Persistence;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Pacs.PacsViewer;
 

@@ -1,6 +1,5 @@
 namespace Meltavex.Applications.PacsViewer.Dialogs
 {
-    using Meltavex.Applications.PacsViewer.Properties;
     using Meltavex.Libraries.Viewer.Extensions;
     using Meltavex.Libraries.Viewer.Extensions.AdvancedImaging;
     using System.ComponentModel;

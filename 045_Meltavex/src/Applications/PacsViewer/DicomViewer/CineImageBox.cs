@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using Meltavex.Common;
-using Meltavex.Libraries.Messaging;
-using Meltavex.Libraries.Messaging.DragDrop;
 using Meltavex.Libraries.DicomControls;
 using Meltavex.Pacs.HangingProtocol;
 using Meltavex.Pacs.Documents;

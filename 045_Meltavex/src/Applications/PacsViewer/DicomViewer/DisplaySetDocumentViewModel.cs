@@ -16,10 +16,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
     using System.Windows.Forms;
     using Microsoft.Practices.Unity;
     using Meltavex.Applications.PacsViewer.AppCore;
-    using Meltavex.Applications.PacsViewer.AppCore.WCF;
-    using Meltavex.Applications.PacsViewer.Extension;
     using Meltavex.Applications.PacsViewer.Interfaces;
-    using Meltavex.Applications.PacsViewer.Properties;
     using Meltavex.Applications.PacsViewer.DicomViewer;
     using Meltavex.Applications.PacsViewer.DicomViewer.Documents.Internal;
     using Meltavex.Common.ComponentModel;
@@ -29,10 +26,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
     using static Meltavex.Instrumentation.Logging;
     using static Meltavex.Instrumentation.MemoryMonitor;
     using Meltavex.Libraries.Dicom;
-    using Meltavex.Libraries.Dicom.DicomConstants;
     using Meltavex.Libraries.Dicom.DicomDataset;
-    using Meltavex.Libraries.Dicom.DicomFile;
-    using Meltavex.Libraries.Dicom.Imaging;
     using Meltavex.Pacs.Documents;
     using Meltavex.Pacs.Documents.Models;
     using Meltavex.Pacs.HangingProtocol;
@@ -41,12 +35,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
     using Meltavex.Pacs.ViewerDicomImaging;
     using Meltavex.PACS.Data;
     using Meltavex.PACS.Services;
-    using Meltavex.Pacs.Preferences.Groups;
     using Meltavex.Pacs.RequestProcessor;
-    using Meltavex.Pacs.Serialization;
-    using Meltavex.HealthInformation.Interfaces.Serialization;
-    using Meltavex.Applications.PacsViewer.Events;
-    using Meltavex.Applications.Unity;
 
     public class DisplaySetDocumentViewModel : SeriesDocument, IEnumerable, IImageViewSettingsProvider, ILoadDisplaySet, INotifyPropertyChanged, Meltavex.Applications.PacsViewer.DicomViewer.Interfaces.ICineable
     {

@@ -7,20 +7,13 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Collections.Specialized;
 using NovaPacs.Application;
-using Meltavex.PACS.Multimedia.MultimediaObjects;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.Documents.Models;
 using Meltavex.Pacs.HangingProtocol;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.PacsViewer;
-using Meltavex.Libraries.ComponentFramework;
-using Meltavex.Libraries.ComponentFramework.Messaging;
-using Meltavex.Libraries.ComponentFramework.Messaging.Intakes;
 using Meltavex.Libraries.WindowsControls;
-using Meltavex.PACS.Configuration;
-using Meltavex.PACS.Configuration.Interfaces;
-using Meltavex.PACS.Data.Configuration;
 using Meltavex.Instrumentation;
 using Meltavex.Pacs.AutomationHost;
 using Meltavex.Shared.Messaging;
@@ -30,9 +23,7 @@ using Meltavex.Pacs.ViewerStatistics.Mediators;
 using Meltavex.PACS.Graphics.Drawing.ImageLoader;
 using Meltavex.PACS.Graphics.Drawing.Controls.ECGViewer;
 using Meltavex.PACS.Graphics.Drawing;
-using Meltavex.Pacs.PacsViewer.DicomViewer.UI_Framework;
 using Meltavex.PACS.Graphics.Drawing.Controls;
-using Meltavex.Common.Multimedia.PDF;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using Meltavex.Common.ComponentModel;
 using Meltavex.Pacs.HangingProtocol;
 using Meltavex.Pacs.HangingProtocol.Controllers;
-using Meltavex.Pacs.HangingProtocol.Models;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.PacsViewer;
 using System.Windows.Forms;

@@ -21,7 +21,6 @@ using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.ViewerDependencies;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Applications.PacsViewer.Interfaces;
-using Meltavex.Pacs.ViewerDicomImaging.Transforms;
 using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
 using Meltavex.PACS.Services;

@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
-using Meltavex.Common.DicomData.Dictionary;
 using Meltavex.Instrumentation;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Applications.PacsViewer.DicomViewer.Interfaces;

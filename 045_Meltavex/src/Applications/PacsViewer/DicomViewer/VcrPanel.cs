@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Meltavex.Pacs.Documents.Interfaces;
-using Meltavex.Pacs.Documents.Support;
 using Meltavex.Libraries.WindowsControls;
 
 

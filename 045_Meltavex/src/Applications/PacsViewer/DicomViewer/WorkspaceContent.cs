@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Meltavex.Pacs.Documents.Models;
-using Meltavex.Libraries.ComponentFramework.Models.Collections;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {

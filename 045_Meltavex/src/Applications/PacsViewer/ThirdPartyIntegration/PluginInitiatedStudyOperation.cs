@@ -1,10 +1,7 @@
 using System.Windows;
-using Meltavex.Applications.PacsViewer.Properties;
 using Meltavex.Applications.PacsViewer.Resources;
-using Meltavex.Libraries.Drawing;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.Plugins.Interfaces;
-using Meltavex.Pacs.Plugins.Interfaces.StudyStatusChanged;
 
 namespace Meltavex.Applications.PacsViewer.ThirdPartyIntegration
 {

@@ -1,4 +1,3 @@
-using Meltavex.Applications.PacsViewer.StudyPresenters.HangingProtocols.Enum;
 using Meltavex.Applications.PacsViewer.StudyPresenters.HangingProtocols.Interfaces;
 using Meltavex.Pacs.HangingProtocol.Controllers;
 

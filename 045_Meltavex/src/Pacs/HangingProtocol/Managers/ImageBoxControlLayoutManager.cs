@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.StudyPresenters.HangingProtocols.Helpers;
 using Meltavex.Applications.PacsViewer.StudyPresenters.HangingProtocols.Interfaces;
-using Meltavex.Applications.PacsViewer.StudyPresenters.StudyPresenter.Controllers;
 using Meltavex.Common.ComponentModel;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Pacs.PacsViewer;

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using Meltavex.Applications.PacsViewer.AdvancedImaging;
 using Meltavex.Applications.PacsViewer.DicomViewer;
-using Meltavex.Applications.PacsViewer.HangingProtocol.Layout;
 using Meltavex.Common.ComponentModel;
 using Meltavex.Common.DicomData;
 using Meltavex.Pacs.ViewerCore;

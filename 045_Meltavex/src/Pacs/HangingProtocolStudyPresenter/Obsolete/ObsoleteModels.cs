@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Meltavex.ComponentModel.Commands;
-using Meltavex.Utilities.Analysis;
-using Meltavex.Pacs.HangingProtocolLayouts.Models;
 using Meltavex.Common;
 using Meltavex.Dicom;
 using Meltavex.WPFCommon;

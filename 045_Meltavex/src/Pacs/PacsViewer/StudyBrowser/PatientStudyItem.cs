@@ -7,7 +7,6 @@ using Meltavex.PACS.Services;
 using Meltavex.PACS.Data;
 using Meltavex.Applications.PacsViewer.AppCore;
 using Meltavex.PACS.Common;
-using Meltavex.PACS.Common.ServiceUtilities;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.Resources;
 using StudyBrowserContainerForm_Info = Meltavex.Applications.PacsViewer.StudyBrowserContainerForm_Info;

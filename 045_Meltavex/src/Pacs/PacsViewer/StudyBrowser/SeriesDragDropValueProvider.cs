@@ -1,7 +1,6 @@
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Pacs.Documents.Models;
 using Meltavex.Pacs.Documents.Services;
-using Meltavex.Pacs.HangingProtocol.Models;
 using Meltavex.Pacs.ViewerDependencies;
 using System;
 

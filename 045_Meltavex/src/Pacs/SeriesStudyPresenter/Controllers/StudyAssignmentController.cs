@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Meltavex.Pacs.HangingProtocol;
-using Meltavex.Common.Validation;
 using Meltavex.Pacs.Documents;
 using Meltavex.Common.ComponentModel;
 using Meltavex.Common;

@@ -1,28 +1,12 @@
 namespace Meltavex.Pacs.SeriesStudyPresenter.Interfaces
 {
-    using Meltavex.Applications.PacsViewer.Library;
     using Meltavex.Applications.PacsViewer.DicomViewer;
     using Meltavex.Common;
-    using Meltavex.Common.Utilities;
-    using Meltavex.Libraries.DicomData;
     using Meltavex.Pacs.DicomViewer.Interfaces;
-    using Meltavex.DicomLib.DicomData;
-    using Meltavex.Libraries.Imaging;
     using Meltavex.Pacs.ComponentModel;
-    using Meltavex.Pacs.ComponentModel.Measurements;
-    using Meltavex.Pacs.Graphics.Drawing;
     using Meltavex.Pacs.HangingProtocol;
-    using Meltavex.Pacs.HangingProtocol.Data;
-    using Meltavex.Pacs.Integration.Interfaces;
     using Meltavex.PACS.Services;
     using Meltavex.Pacs.SeriesStudyPresenter.Models;
-    using Meltavex.Pacs.StudyBrowserView.DataAccess;
-    using Meltavex.Pacs.StudyBrowserView.DataModels;
-    using Meltavex.Pacs.ViewerBatch.Messages;
-    using Meltavex.Pacs.ViewerBatch.Messages.MediatorModels;
-    using Meltavex.Pacs.ViewerBatch.Messages.Mediators;
-    using Meltavex.Pacs.ViewerBatch.Messages.MessageFactories;
-    using Meltavex.Pacs.WPFImageBoxModels;
     using System.Collections;
     using System.Collections.Generic;
     using System.Security.Authentication;

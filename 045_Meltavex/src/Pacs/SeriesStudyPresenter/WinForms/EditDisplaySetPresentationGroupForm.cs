@@ -9,7 +9,6 @@ using Meltavex.Applications.PacsViewer.AppCore.Options;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.DicomViewer.Messages.Mediators;
 using Meltavex.Applications.PacsViewer.Resources;
-using Meltavex.Applications.PacsViewer.StudyBrowserPresenter;
 using Meltavex.Common.ComponentModel;
 using Meltavex.Common.DicomData;
 using Meltavex.Pacs.Documents;

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 
 using Meltavex.Pacs.SeriesStudyPresenter.ViewModels;
-using Meltavex.Common.ComponentModel.ViewModels;
-using Meltavex.Pacs.SeriesStudyPresenter.WinForms.Commands;
 using Meltavex.Pacs.HangingProtocol.ViewModels.Commands;
 
 namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms

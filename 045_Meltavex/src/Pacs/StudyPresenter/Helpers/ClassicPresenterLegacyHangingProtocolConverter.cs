@@ -11,7 +11,6 @@ using Meltavex.Common.DicomData;
 using Meltavex.Dicom;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.Documents.Documents;
-using Meltavex.Pacs.Documents.Serialization.Documents;
 using Meltavex.Pacs.HangingProtocol;
 using Meltavex.Pacs.HangingProtocolStudyPresenter;
 using Meltavex.Pacs.HangingProtocolStudyPresenter.Obsolete;

@@ -12,16 +12,12 @@ using Meltavex.Pacs.ViewerStatistics;
 using Meltavex.Pacs.Plugins;
 using Meltavex.Applications.PacsViewer.ImageLabel;
 using Meltavex.Applications.PacsViewer.DicomViewer;
-using Meltavex.Applications.PacsViewer.Plugins;
 using Meltavex.Pacs.ComponentModel;
 
 using System.Windows.Forms;
 using System.Drawing.Design;
 using System.ComponentModel;
 using DicomMpps;
-using Meltavex.ComponentModel;
-using Meltavex.Applications.PacsViewer.DicomViewer.DisplaySetLayout;
-using Meltavex.Pacs.Viewer.Controls.ImageBoxLayout;
 using Meltavex.Pacs.WPFCommon;
 
 namespace Meltavex.Applications.PacsViewer.AppCore.Options

@@ -2,9 +2,6 @@ using System.Xml.Serialization;
 using Meltavex.Libraries.Viewer.Extensions.AdvancedImaging;
 using Meltavex.Libraries.Viewer.Extensions.AdvancedImaging.Preferences;
 using Meltavex.PACS.Data;
-using Meltavex.PACS.Proxies;
-using Meltavex.Common.UI.Messaging;
-using Meltavex.Common.Interop;
 
 namespace Meltavex.Applications.PacsViewer.AppCore.Options
 {

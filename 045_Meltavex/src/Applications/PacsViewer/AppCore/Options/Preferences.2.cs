@@ -5,11 +5,9 @@ using System.Collections.Generic;
 
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Libraries.DicomControls;
-using Meltavex.Applications.PacsViewer.Generated;
 using Meltavex.Pacs.PacsViewer.StudyBrowser.Controls;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 using Meltavex.Applications.PacsViewer;
-using Meltavex.Applications.PacsViewer.VoiceMessageServices;
 using ViewerDicomImaging = Meltavex.Pacs.ViewerDicomImaging; 
 using StudyBrowserViewMessage = Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Views;
 

@@ -5,18 +5,12 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using Meltavex.Applications.PacsViewer;
-using Meltavex.Client.UI.Controls;
 using Meltavex.Common.Configuration;
-using Meltavex.DicomData;
 using Meltavex.Libraries.Viewer.Extensions.AdvancedImaging.Preferences;
 using Meltavex.Pacs.ComponentModel;
 using Meltavex.Pacs.Documents;
-using Meltavex.Pacs.Documents.Imaging;
-using Meltavex.Pacs.PACSServices.Interfaces;
 using Meltavex.Pacs.PacsViewer;
-using Meltavex.Pacs.ViewerDependencies.ImageBox;
 using Meltavex.PACS.Data;
-using Meltavex.PACS.Proxies;
 
 namespace Meltavex.Applications.PacsViewer.AppCore.Options
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Meltavex.Common.CrashLogger;
 using Meltavex.Libraries.WindowsControls;
-using Meltavex.Pacs.Controllers;
 using Meltavex.Pacs.DicomViewer.Interfaces;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.Documents.Models;

@@ -7,7 +7,6 @@ using Meltavex.PACS.ClientData;
 using Meltavex.PACS.ClientData.Messages;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
-using Meltavex.PACS.StudyBrowser.Filters;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters.AnatomicLocation;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.StudyBrowserView.Messages;

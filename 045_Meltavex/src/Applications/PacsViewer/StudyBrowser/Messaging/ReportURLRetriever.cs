@@ -7,7 +7,6 @@ using Meltavex.Applications.PacsViewer.StudyBrowser.Messaging.UnitTestHelpers;
 using Meltavex.Instrumentation;
 using Meltavex.Libraries;
 using Meltavex.PACS.Data;
-using Meltavex.PACS.Pacs;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Studies;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Meltavex.PACS.Data;
-using Meltavex.PACS.Pacs;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.SeriesImages;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Meltavex.PACS.Data;
-using Meltavex.PACS.Pacs;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Studies;

@@ -1,13 +1,9 @@
 using System;
 using System.Collections;
 using Meltavex.Instrumentation;
-using Meltavex.Libraries.ViewerDicomImaging.Loading;
-using Meltavex.Pacs.AutomationData.Constants;
-using Meltavex.Pacs.Controls;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.Plugins.Interfaces;
 using Meltavex.Pacs.PacsViewer;
-using Meltavex.Pacs.LightboxView.Views;
 using Meltavex.Applications.PacsViewer.ThirdPartyIntegration.Epic;
 
 namespace Meltavex.Applications.PacsViewer.ThirdPartyIntegration.Callbacks

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using System.Windows;
 using Meltavex.Libraries.Viewer.Extensions.Dictation;
-using Meltavex.Pacs.Plugins.Dictation;
 using Meltavex.Pacs.Plugins.Interfaces;
 
 namespace Meltavex.Applications.PacsViewer.ThirdPartyIntegration.Wrappers

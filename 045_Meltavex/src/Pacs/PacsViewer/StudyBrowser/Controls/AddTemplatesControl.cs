@@ -3,7 +3,6 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser.Controls
     using System.Windows.Forms;
 
     using Meltavex.Applications.PacsViewer.AppCore.Options;
-    using Meltavex.CrashLogger;
     using Meltavex.Interfaces;
     using Meltavex.Multimedia;
 

@@ -1,11 +1,8 @@
 using System.Windows.Forms;
 using Viewer.Extensions;
-using Meltavex.Installation;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.AppCore;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
-using Meltavex.PACS.Security.Client;
-using Meltavex.Applications.PacsViewer.Common;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Pacs.ViewerStatistics;
 

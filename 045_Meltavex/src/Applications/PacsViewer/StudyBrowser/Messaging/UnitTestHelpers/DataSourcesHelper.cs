@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Meltavex.PACS.Data;
-using Meltavex.PACS.Pacs;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.PacsViewer;
 using App = Meltavex.Pacs.PacsViewer.App;

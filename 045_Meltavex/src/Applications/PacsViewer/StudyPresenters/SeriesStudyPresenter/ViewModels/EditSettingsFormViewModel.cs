@@ -1,16 +1,10 @@
 using Meltavex.Applications.PacsViewer.StudyPresenters.HangingProtocols.Helpers;
 using Meltavex.Applications.PacsViewer.StudyPresenters.HangingProtocols.Interfaces;
-using Meltavex.Applications.PacsViewer.StudyPresenters.SeriesStudyPresenter.Services;
 using Meltavex.Libraries.Viewer.Extensions;
-using Meltavex.Pacs.ClientData;
-using Meltavex.Pacs.Dicom;
 using Meltavex.Pacs.HangingProtocol;
-using Meltavex.Pacs.Messaging;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.SeriesStudyPresenter.Interfaces;
 using Meltavex.Pacs.SeriesStudyPresenter.Models;
-using Meltavex.Pacs.SeriesStudyPresenter.Widgets.WorkListView.ViewModels;
-using Meltavex.Pacs.Workflow;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -5,7 +5,6 @@ using System.Net;
 using System.Reflection;
 
 using Meltavex.Common.Configuration;
-using Meltavex.Dicom.Identifiers;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Libraries.Viewer.Extensions.Resources;
 

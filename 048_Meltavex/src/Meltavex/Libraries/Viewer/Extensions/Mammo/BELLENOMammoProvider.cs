@@ -1,4 +1,3 @@
-using Meltavex.Common.SettingsConsole;
 using Meltavex.Common.Configuration;
 using Meltavex.Libraries.Viewer.Extensions.Resources;
 

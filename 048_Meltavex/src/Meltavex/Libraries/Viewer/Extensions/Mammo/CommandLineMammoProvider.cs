@@ -1,12 +1,9 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using Meltavex.DicomData;
-using Meltavex.Libraries.Tanya;
 using Meltavex.Libraries.Viewer.Extensions.Resources;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.ViewerDicomImaging;
-using Meltavex.Pacs.Viewers;
 
 namespace Meltavex.Libraries.Viewer.Extensions.Mammo
 {

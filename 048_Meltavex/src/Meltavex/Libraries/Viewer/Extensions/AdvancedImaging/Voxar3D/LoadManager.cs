@@ -6,7 +6,6 @@ using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData.MeltavexIODs;
 using Meltavex.Libraries.Dicom;
-using Meltavex.Libraries.Multimedia;
 using Meltavex.Libraries.Viewer.Extensions.Resources;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.ViewerDicomImaging;
