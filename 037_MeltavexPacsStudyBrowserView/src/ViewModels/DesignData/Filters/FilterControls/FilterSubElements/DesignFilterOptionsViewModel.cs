@@ -1,4 +1,4 @@
-using Meltavex.Pacs.StudyBrowserView.ViewModels.Filters.FilterControls.FilterSubElements;
+using Meltavex.Pacs.StudyBrowserView.ViewModels.Filters.FilterControls;
 
 namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.Filters.FilterControls.FilterSubElements
 {
