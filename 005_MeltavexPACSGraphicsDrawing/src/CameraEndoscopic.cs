@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Meltavex.PACS.Graphics.Drawing.Controls;
+using Meltavex.PACS.Graphics.Drawing.Orientation;
 
 
 namespace Meltavex.PACS.Graphics.Drawing

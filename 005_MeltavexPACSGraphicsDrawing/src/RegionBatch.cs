@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using System.Diagnostics;
+using Meltavex.Dicom;
 
 
 namespace Meltavex.PACS.Graphics.Drawing

@@ -243,7 +243,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
             /// <summary>
             /// The color is shared with the sphere. Setting it on the label recolors the sphere.
             /// </summary>
-            public override Meltavex.MeltaVex.Common.PixelData.PixelValue Color {
+            public override PixelValue Color {
                 get {
                     return _sphere.Color;
                 }
