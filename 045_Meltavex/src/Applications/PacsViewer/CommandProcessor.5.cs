@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.DicomViewer.Interfaces;
 using Meltavex.Applications.PacsViewer.Dialogs;
-using Meltavex.Libraries.Dicom.DicomDataset;
+using static Meltavex.Libraries.Dicom.DicomDataset;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.PacsViewer.StudyBrowser;

@@ -4,11 +4,11 @@ using System.Drawing;
 using System.Windows.Forms;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Libraries.Dicom;
-using Meltavex.Libraries.Dicom.DicomDataset;
+using static Meltavex.Libraries.Dicom.DicomDataset;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.ViewerDicomImaging;
-using Meltavex.Applications.PacsViewer.AppCore.Options.LabelPreferences;
+using static Meltavex.Applications.PacsViewer.AppCore.Options.LabelPreferences;
 
 namespace Meltavex.Applications.PacsViewer
 {

@@ -1,5 +1,5 @@
 using Meltavex.Dicom;
-using Meltavex.Applications.PacsViewer.AppCore.Options.LabelPreferences;
+using static Meltavex.Applications.PacsViewer.AppCore.Options.LabelPreferences;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.ViewerDicomImaging;

@@ -7,8 +7,6 @@ namespace Meltavex.Applications.PacsViewer
 	using Meltavex.Libraries.WindowsControls;
 	using Meltavex.Libraries.DicomControls;
 
-	using AppCore = Meltavex.Applications.PacsViewer.AppCore;
-	using DicomViewer = Meltavex.Applications.PacsViewer.DicomViewer;
 
 
 	/// <summary>

@@ -21,7 +21,7 @@ using Meltavex.Security;
 using Meltavex.Common.DicomData.MeltavexIODs;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData;
-using Meltavex.Common.DicomData.VrDictionary;
+using static Meltavex.Common.DicomData.VrDictionary;
 
 namespace Meltavex.Applications.PacsViewer
 {

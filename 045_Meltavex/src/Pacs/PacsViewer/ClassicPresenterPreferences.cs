@@ -3,6 +3,7 @@ using Meltavex.Pacs.SeriesStudyPresenter.Models;
 
 namespace Meltavex.Pacs.PacsViewer
 {
+    using HangingProtocol = Meltavex.Pacs.SeriesStudyPresenter.Models.HangingProtocol;
     public sealed class ClassicPresenterPreferences
     {
         private List<HangingProtocol> _hangingProtocols;

@@ -52,6 +52,7 @@ using WinForms = System.Windows.Forms;
 
 namespace  Meltavex.Pacs.SeriesStudyPresenter
 {
+    using IHangingProtocolManagerService = Meltavex.Pacs.SeriesStudyPresenter.Interfaces.IHangingProtocolManagerService;
     /// <summary>
     /// An <see cref="IStudyPresenterAdapter"/> that uses a user-defined <see cref="HangingProtocol"/> to
     /// control the presentation layout.

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Windows.Forms;
-using Meltavex.Applications.PacsViewer.AppCore.Options.LabelPreferences;
+using static Meltavex.Applications.PacsViewer.AppCore.Options.LabelPreferences;
 using Meltavex.Libraries;
 using Meltavex.Libraries.Dicom;
 using Meltavex.Libraries.WindowsControls;

@@ -12,7 +12,7 @@ using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Instrumentation;
 using Meltavex.Libraries.DicomControls;
-using Meltavex.Libraries.DicomFileSystem;
+using static Meltavex.Libraries.DicomFileSystem;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Data.Interfaces;
 using Meltavex.PACS.Services;

@@ -11,7 +11,7 @@ using System.Collections;
 using System.Linq;
 using Microsoft.Practices.Unity;
 using Meltavex.Applications.PacsViewer.AppCore.Mediators;
-using Meltavex.Applications.PacsViewer.DicomViewer.Lightbox.StudyTab;
+using static Meltavex.Applications.PacsViewer.DicomViewer.Lightbox.StudyTab;
 using Meltavex.Pacs.Documents.Models;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.PacsViewer;
@@ -43,6 +43,7 @@ using Meltavex.Pacs.SeriesStudyPresenter.Interfaces;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {
+    using IHangingProtocolManagerService = Meltavex.Pacs.SeriesStudyPresenter.Interfaces.IHangingProtocolManagerService;
 	internal sealed class DicomViewer : IDisposable
 	{
         #region Private Members

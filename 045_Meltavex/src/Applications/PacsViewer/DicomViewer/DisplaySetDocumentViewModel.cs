@@ -26,7 +26,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
     using static Meltavex.Instrumentation.Logging;
     using static Meltavex.Instrumentation.MemoryMonitor;
     using Meltavex.Libraries.Dicom;
-    using Meltavex.Libraries.Dicom.DicomDataset;
+    using static Meltavex.Libraries.Dicom.DicomDataset;
     using Meltavex.Pacs.Documents;
     using Meltavex.Pacs.Documents.Models;
     using Meltavex.Pacs.HangingProtocol;

@@ -39,6 +39,7 @@ using Meltavex.PACS.Services;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {
+    using IHangingProtocolManagerService = Meltavex.Pacs.SeriesStudyPresenter.Interfaces.IHangingProtocolManagerService;
     internal class Workspace : IDisposable
     {
         #region Constants

@@ -8,12 +8,12 @@ using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.HangingProtocol;
 
 using FilterOperation = Meltavex.Pacs.HangingProtocol.FilterOperation;
-using HangingProtocol = Meltavex.Pacs.MammographyStudyPresenter.Models.HangingProtocol;
 using SelectorAttribute = Meltavex.Pacs.HangingProtocol.SelectorAttribute;
 using Strings = Meltavex.Applications.PacsViewer.Strings;
 
 namespace Meltavex.Pacs.MammographyStudyPresenter.Services
 {
+    using HangingProtocol = Meltavex.Pacs.MammographyStudyPresenter.Models.HangingProtocol;
     internal sealed class HangingProtocolGeneratorService : Meltavex.Common.ComponentModel.Model, IHangingProtocolGeneratorService
     {
         #region Constants

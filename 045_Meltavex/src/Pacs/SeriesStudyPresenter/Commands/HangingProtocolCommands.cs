@@ -14,6 +14,7 @@ using Meltavex.Pacs.SeriesStudyPresenter.WinForms;
 
 namespace Meltavex.Pacs.SeriesStudyPresenter.Commands
 {
+    using IHangingProtocolManagerService = Meltavex.Pacs.SeriesStudyPresenter.Interfaces.IHangingProtocolManagerService;
 	/// <summary>
 	/// A class used to select the previous presentation-group of the hanging-protocol.
 	/// </summary>

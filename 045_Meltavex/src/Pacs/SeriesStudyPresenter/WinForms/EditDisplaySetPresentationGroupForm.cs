@@ -20,6 +20,7 @@ using Meltavex.Pacs.SeriesStudyPresenter.ViewModels;
 
 namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
 {
+    using IHangingProtocolManagerService = Meltavex.Pacs.SeriesStudyPresenter.Interfaces.IHangingProtocolManagerService;
   public class EditDisplaySetPresentationGroupForm : Form
   {
     private Button _cancelBtn;

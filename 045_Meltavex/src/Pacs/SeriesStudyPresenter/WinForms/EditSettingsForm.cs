@@ -15,6 +15,7 @@ using Meltavex.Pacs.PacsViewer;
 
 namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
 {
+    using IHangingProtocolManagerService = Meltavex.Pacs.SeriesStudyPresenter.Interfaces.IHangingProtocolManagerService;
 	public class EditSettingsForm : Form
 	{
 	    private EditSettingsFormViewModel _viewModel;

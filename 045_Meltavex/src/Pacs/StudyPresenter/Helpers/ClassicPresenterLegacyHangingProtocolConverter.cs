@@ -10,7 +10,7 @@ using Meltavex.Applications.PacsViewer.AppCore.Options;
 using Meltavex.Common.DicomData;
 using Meltavex.Dicom;
 using Meltavex.Pacs.Documents;
-using Meltavex.Pacs.Documents.Documents;
+using static Meltavex.Pacs.Documents.Documents;
 using Meltavex.Pacs.HangingProtocol;
 using Meltavex.Pacs.HangingProtocolStudyPresenter;
 using Meltavex.Pacs.HangingProtocolStudyPresenter.Obsolete;

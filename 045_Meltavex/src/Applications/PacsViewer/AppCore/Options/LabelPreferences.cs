@@ -10,7 +10,7 @@ using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.ViewerStatistics;
 using Meltavex.Pacs.Plugins;
-using Meltavex.Applications.PacsViewer.ImageLabel;
+using static Meltavex.Applications.PacsViewer.ImageLabel;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Pacs.ComponentModel;
 

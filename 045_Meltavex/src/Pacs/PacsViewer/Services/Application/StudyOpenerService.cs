@@ -5,6 +5,7 @@ using Meltavex.Applications.PacsViewer.DicomViewer;
 
 namespace Meltavex.Pacs.PacsViewer.Services.Application
 {
+    using DicomViewer = Meltavex.Applications.PacsViewer.DicomViewer.DicomViewer;
     /// <summary>
     /// Passes study open requests on to the DicomViewer.
     /// </summary>

@@ -15,6 +15,7 @@ using Meltavex.Pacs.SeriesStudyPresenter.WinForms;
 
 namespace Meltavex.Pacs.SeriesStudyPresenter.ViewModels.Commands
 {
+    using IHangingProtocolManagerService = Meltavex.Pacs.SeriesStudyPresenter.Interfaces.IHangingProtocolManagerService;
   /// <summary>
   /// A command which supports the creation of a new display set presentation
   /// group.

@@ -10,6 +10,7 @@ using System.Linq;
 
 namespace Meltavex.Applications.PacsViewer.StudyPresenters.SeriesStudyPresenter.ViewModels
 {
+    using IHangingProtocolManagerService = Meltavex.Pacs.SeriesStudyPresenter.Interfaces.IHangingProtocolManagerService;
     /// <summary>
     /// ViewModel used by the HPEditForm.
     /// </summary>
