@@ -8,6 +8,12 @@ namespace Telerik.Windows.Controls
 {
     public class RadPaneGroup : TabControl
     {
+        /// <summary> The pane whose tab is selected; null when none is. </summary>
+        public RadPane SelectedPane
+        {
+            get { return SelectedItem as RadPane; }
+        }
+
         public IEnumerable<RadPane> EnumeratePanes()
         {
             return Items.OfType<RadPane>();

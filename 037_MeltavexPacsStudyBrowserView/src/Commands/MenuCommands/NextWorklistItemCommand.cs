@@ -25,12 +25,12 @@ namespace Meltavex.Pacs.StudyBrowserView.Commands.MenuCommands
             // A payload that is not a BrowserStudyModel sequence keeps the previous flag.
             if (subjectStudies != null)
             {
-                // True when at least one study is Assigned or Verified. An empty result set turns
+                // True when at least one study is CheckedOut (assigned) or Verified. An empty result set turns
                 // it off.
                 _nextWorklistItemAvailable = subjectStudies.
                     Any(
                         study =>
-                        study.StatusType == BrowserStudyModel.StatusTypes.Assigned ||
+                        study.StatusType == BrowserStudyModel.StatusTypes.CheckedOut ||
                         study.StatusType == BrowserStudyModel.StatusTypes.Verified);
             }
         }

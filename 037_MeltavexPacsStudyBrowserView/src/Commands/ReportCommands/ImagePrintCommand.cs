@@ -18,7 +18,7 @@ namespace Meltavex.Pacs.StudyBrowserView.Commands.ReportCommands
             // notice, although the command stays enabled.
             if (parameter is int)
                 ReportViewIncomingMediator.Instance.NotifyColleagues(ReportViewIncomingMessages.OnPrintImageReport,
-                                                                     (int) parameter);
+                                                                     (int) parameter, null);
         }
 
         public event EventHandler CanExecuteChanged;

@@ -89,9 +89,9 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.Filters
             var changedData = obj as FilterChangedData;
             if (changedData != null)
             {
-                // Configuration changes never trigger a query and do not reset a pending
+                // Other changes (configuration) never trigger a query and do not reset a pending
                 // countdown.
-                if (changedData.ChangeType == FilterChangedData.ChangeOriginationType.ConfigurationChange)
+                if (changedData.ChangeType == FilterChangedData.ChangeOriginationType.Other)
                 {
                     return;
                 }

@@ -23,6 +23,7 @@ using Meltavex.Shared.Messaging;
 using Meltavex.Pacs.StudyBrowserView.Views.Styles.Colors;
 using Meltavex.Pacs.StudyBrowserView.Views.Styles.Sizes;
 using Meltavex.Utilities;
+using Strings = Meltavex.Pacs.StudyBrowserView.Resources.Strings;
 
 
 namespace Meltavex.Pacs.StudyBrowserView.ViewModels.Studies

@@ -76,7 +76,7 @@ namespace Meltavex.Pacs.StudyBrowserView.Views.Studies
 		private void OnExtendedResultsAvailable(object obj)
 		{
             var vm = DataContext as StudyBrowserRelatedStudiesViewModel;
-			var results = obj as MessageDataTypes.Studies.ExtendedRelatedStudiesResults;
+			var results = obj as Messages.MessageDataTypes.Studies.ExtendedRelatedStudiesResults;
             if (results != null && vm != null)
 	        {
                 // While more results are pending, Show is called again with the same timeout and

@@ -144,7 +144,7 @@ namespace Meltavex.Pacs.StudyBrowserView.Models.Filters.FilterElements
                 }
 
                 // The mediator message goes out only for groups whose type is not None.
-                if (_parent.FilterGroupType != FilterGroupMultiSelectViewModel.FilterGroupMultiSelectViewModelType.None)
+                if (_parent.FilterGroupType != FilterGroupMultiSelectViewModel.FilterGroupTypes.None)
                 {
                     FilterMediator.Instance.NotifyColleagues(FilterMessages.ComboCheckStateChanged, this);
                 }

@@ -15,7 +15,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
         {
             // Left column: two 0.5 × 0.5 boxes. Top right: two 0.25 × 0.5 boxes. Bottom right: two
             // 0.5 × 0.25 boxes. Areas add up to 0.25 + 0.25 + 4 × 0.125 = 1.
-            var hpPanel = new HPLayoutPanelImage(1);
+            var hpPanel = new HPLayoutPanelImage(1, null);
             var seq = new List<HPLayoutImageBoxesSequence>
             {
                 new HPLayoutImageBoxesSequence
@@ -55,7 +55,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
                     TiledDimensions = new Size { Width = 1, Height = 1 }
                 }
             };
-            hpPanel.AddDisplaySetSequence(seq);
+            hpPanel.AddDisplaySetSequence(seq, null);
             Selected = true;
             HpLayoutPanelImage = hpPanel;
             // 160 matches the HpLayoutPanelHeight set in the sample layout panel.

@@ -27,7 +27,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
             // Layout 1 repeats the six-box sample from DesignHPLayoutItemViewModel: two stacked
             // halves on the left, two quarter-wide columns top right, and two quarter-high rows
             // bottom right.
-            var hpPanel = new HPLayoutPanelImage(1);
+            var hpPanel = new HPLayoutPanelImage(1, null);
             var seq = new List<HPLayoutImageBoxesSequence>
             {
                 new HPLayoutImageBoxesSequence
@@ -67,7 +67,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
                     TiledDimensions = new Size { Width = 1, Height = 1 }
                 }
             };
-            hpPanel.AddDisplaySetSequence(seq);
+            hpPanel.AddDisplaySetSequence(seq, null);
             // hpPanel and seq are reassigned for each later layout. Each item keeps the panel it
             // was given here.
             var item = new HPLayoutItemViewModel
@@ -80,7 +80,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
             // 0.5003318 rather than 0.5. Since 0.5003318 + 0.4996682 = 1 and each lower box starts
             // at Y = 0.5003318, the rows meet with no gap. Boxes are listed left half first, then
             // right half, not row by row.
-            hpPanel = new HPLayoutPanelImage(2);
+            hpPanel = new HPLayoutPanelImage(2, null);
             seq = new List<HPLayoutImageBoxesSequence>
             {
                 new HPLayoutImageBoxesSequence
@@ -132,7 +132,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
                     TiledDimensions = new Size { Width = 1, Height = 1 }
                 }
             };
-            hpPanel.AddDisplaySetSequence(seq);
+            hpPanel.AddDisplaySetSequence(seq, null);
             item = new HPLayoutItemViewModel
             {
                 HpLayoutPanelImage = hpPanel,
@@ -140,7 +140,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
             };
             HpLayoutItemViewModels.Add(item);
             // Layout 3: a 2 × 2 grid of quarter-panel boxes, listed row by row.
-            hpPanel = new HPLayoutPanelImage(3);
+            hpPanel = new HPLayoutPanelImage(3, null);
             seq = new List<HPLayoutImageBoxesSequence>
             {
                 new HPLayoutImageBoxesSequence
@@ -168,7 +168,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
                     TiledDimensions = new Size { Width = 1, Height = 1 }
                 }
             };
-            hpPanel.AddDisplaySetSequence(seq);
+            hpPanel.AddDisplaySetSequence(seq, null);
             item = new HPLayoutItemViewModel
             {
                 HpLayoutPanelImage = hpPanel,
@@ -176,7 +176,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
             };
             HpLayoutItemViewModels.Add(item);
             // Layout 4: two side-by-side half-width boxes, each at full height.
-            hpPanel = new HPLayoutPanelImage(4);
+            hpPanel = new HPLayoutPanelImage(4, null);
             seq = new List<HPLayoutImageBoxesSequence>
             {
                 new HPLayoutImageBoxesSequence
@@ -192,7 +192,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
                     TiledDimensions = new Size { Width = 1, Height = 1 }
                 }
             };
-            hpPanel.AddDisplaySetSequence(seq);
+            hpPanel.AddDisplaySetSequence(seq, null);
             item = new HPLayoutItemViewModel
             {
                 HpLayoutPanelImage = hpPanel,
@@ -201,7 +201,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
             HpLayoutItemViewModels.Add(item);
             // Layout 5: two full-width rows. The top box is tiled 3 × 1 and the bottom is a single
             // tile, so 3 + 1 = 4 tiles in all.
-            hpPanel = new HPLayoutPanelImage(5);
+            hpPanel = new HPLayoutPanelImage(5, null);
             seq = new List<HPLayoutImageBoxesSequence>
             {
                 new HPLayoutImageBoxesSequence
@@ -217,7 +217,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
                     TiledDimensions = new Size { Width = 1, Height = 1 }
                 }
             };
-            hpPanel.AddDisplaySetSequence(seq);
+            hpPanel.AddDisplaySetSequence(seq, null);
             item = new HPLayoutItemViewModel
             {
                 HpLayoutPanelImage = hpPanel,
@@ -226,7 +226,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
             HpLayoutItemViewModels.Add(item);
             // Layout 6: two full-width rows, the top tiled 2 × 2 and the bottom 1 × 3, so 4 + 3 =
             // 7 tiles.
-            hpPanel = new HPLayoutPanelImage(6);
+            hpPanel = new HPLayoutPanelImage(6, null);
             seq = new List<HPLayoutImageBoxesSequence>
             {
                 new HPLayoutImageBoxesSequence
@@ -242,7 +242,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
                     TiledDimensions = new Size { Width = 1, Height = 3 }
                 }
             };
-            hpPanel.AddDisplaySetSequence(seq);
+            hpPanel.AddDisplaySetSequence(seq, null);
             item = new HPLayoutItemViewModel
             {
                 HpLayoutPanelImage = hpPanel,
@@ -251,7 +251,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
             HpLayoutItemViewModels.Add(item);
             // Layout 7: a top row of two half-width boxes tiled 3 × 1 and 1 × 3, above one
             // full-width box, so 3 + 3 + 1 = 7 tiles.
-            hpPanel = new HPLayoutPanelImage(7);
+            hpPanel = new HPLayoutPanelImage(7, null);
             seq = new List<HPLayoutImageBoxesSequence>
             {
                 new HPLayoutImageBoxesSequence
@@ -273,7 +273,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
                     TiledDimensions = new Size { Width = 1, Height = 1 }
                 }
             };
-            hpPanel.AddDisplaySetSequence(seq);
+            hpPanel.AddDisplaySetSequence(seq, null);
             item = new HPLayoutItemViewModel
             {
                 HpLayoutPanelImage = hpPanel,
@@ -281,7 +281,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
             };
             HpLayoutItemViewModels.Add(item);
             // Layout 8: one box over the whole panel, tiled 8 × 6 = 48 tiles.
-            hpPanel = new HPLayoutPanelImage(8);
+            hpPanel = new HPLayoutPanelImage(8, null);
             seq = new List<HPLayoutImageBoxesSequence>
             {
                 new HPLayoutImageBoxesSequence
@@ -291,7 +291,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
                     TiledDimensions = new Size { Width = 8, Height = 6 }
                 }
             };
-            hpPanel.AddDisplaySetSequence(seq);
+            hpPanel.AddDisplaySetSequence(seq, null);
             item = new HPLayoutItemViewModel
             {
                 HpLayoutPanelImage = hpPanel,
@@ -303,7 +303,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
             // second row, the left third is cut into two sixths, the second of them tiled 2 × 3.
             // In the third row, the middle third has two 0.125-high sixths on top, tiled 1 × 3 and
             // 3 × 1, with one 0.125-high box below them.
-            hpPanel = new HPLayoutPanelImage(9);
+            hpPanel = new HPLayoutPanelImage(9, null);
             seq = new List<HPLayoutImageBoxesSequence>
             {
                 new HPLayoutImageBoxesSequence
@@ -393,7 +393,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.DesignData.HPLayouts
             };
             // List order does not follow position: the last two boxes sit in the second and third
             // rows, so a box's index says nothing about where it is.
-            hpPanel.AddDisplaySetSequence(seq);
+            hpPanel.AddDisplaySetSequence(seq, null);
             item = new HPLayoutItemViewModel
             {
                 HpLayoutPanelImage = hpPanel,

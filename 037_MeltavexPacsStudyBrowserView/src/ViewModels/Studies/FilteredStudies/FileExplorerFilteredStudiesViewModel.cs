@@ -55,7 +55,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.Studies.FilteredStudies
             };
 
 
-            FilterMediator.Instance.NotifyColleagues(FilterMessages.QueryingStudies);
+            FilterMediator.Instance.NotifyColleagues(FilterMessages.QueryingStudies, null);
             FileExplorerOutgoingMediator.Instance.NotifyColleagues(
                 FileExplorerOutgoingMessages.QueryStudies, studyDataRequest);
         }

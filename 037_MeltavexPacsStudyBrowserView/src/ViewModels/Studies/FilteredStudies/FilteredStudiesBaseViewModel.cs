@@ -513,7 +513,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.Studies.FilteredStudies
         }
 
         /// <summary>
-        /// A study is eligible when its status is UnverifiedFinal or Verified, it is not open, and
+        /// A study is eligible when its status is CheckedOut (unverified) or Verified, it is not open, and
         /// it is unassigned (null or -1) or assigned to the user recorded for its data source. An
         /// unknown data source gives -1, so only unassigned studies qualify.
         /// </summary>
@@ -525,7 +525,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.Studies.FilteredStudies
                 currentDataSourceUserId = _DataSourceUsers[study.Datasource];
             }
 
-            if ((study.StatusType == BrowserStudyModel.StatusTypes.UnverifiedFinal ||
+            if ((study.StatusType == BrowserStudyModel.StatusTypes.CheckedOut ||
                 study.StatusType == BrowserStudyModel.StatusTypes.Verified) && !study.OpenInViewer &&
                 (study.AssignedToID == null || study.AssignedToID.Value == -1 || study.AssignedToID.Value == currentDataSourceUserId))
             {

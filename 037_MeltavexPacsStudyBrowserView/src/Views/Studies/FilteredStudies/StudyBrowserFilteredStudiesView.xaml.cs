@@ -5,6 +5,7 @@ using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Selection;
 using Meltavex.Pacs.StudyBrowserView.Models.DataGrids;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
+using Meltavex.Pacs.StudyBrowserView.ViewModels.Studies;
 using Meltavex.Pacs.StudyBrowserView.ViewModels.Studies.FilteredStudies;
 
 namespace Meltavex.Pacs.StudyBrowserView.Views.Studies.FilteredStudies

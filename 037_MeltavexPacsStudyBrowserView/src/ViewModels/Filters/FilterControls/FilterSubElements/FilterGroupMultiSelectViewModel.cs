@@ -20,6 +20,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.Filters.FilterControls.Filte
     {
         public enum FilterGroupTypes
         {
+            None,
             DataSources,
             Modalities,
             PatientGroup,

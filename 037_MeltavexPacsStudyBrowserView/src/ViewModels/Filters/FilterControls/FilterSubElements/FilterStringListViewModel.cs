@@ -77,7 +77,7 @@ namespace Meltavex.Pacs.StudyBrowserView.ViewModels.Filters.FilterControls.Filte
                         // The saved filter change is sent out only for the browser studies tab,
                         // and not while an incoming message is being processed, so a selection
                         // pushed in from outside is not echoed back.
-                        if (StringListType == FilterListTypes.SavedFilters && ParentListView != null && ParentListView.ListTabType == StudyListTabTypes.BrowserStudies && !StudyBrowserIncomingMediator.ProcessingIncomingMessage)
+                        if (StringListType == FilterListTypes.SavedFilters && ParentListView != null && ParentListView.ListTabType == FilterTabType.SearchTab && !StudyBrowserIncomingMediator.ProcessingIncomingMessage)
                         {
                             StudyBrowserOutgoingMediator.Instance.NotifyColleagues(StudyBrowserOutgoingMessages.SelectedSavedFilterChanged, _selectedItem);
                         }

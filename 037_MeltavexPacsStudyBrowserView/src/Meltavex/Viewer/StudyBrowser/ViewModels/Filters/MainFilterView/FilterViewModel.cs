@@ -130,7 +130,7 @@ namespace Meltavex.Viewer.StudyBrowser.ViewModels.Filters.MainFilterView
                 // Only the first tab with this header is changed; an unknown header does nothing.
                 if (tab.Header == message.TabName)
                 {
-                    tab.SetCustomTimeSpanFilter(message.CustomTimeSpan);
+                    tab.SetCustomTimeSpanFilter(message.CustomTimeSpan, message.DisplaySetIndex);
                     break;
                 }
             }
@@ -148,7 +148,7 @@ namespace Meltavex.Viewer.StudyBrowser.ViewModels.Filters.MainFilterView
             {
                 if (tab.Header == message.TabName)
                 {
-                    tab.SetCustomBirthDateFilter(message.CustomTimeSpan);
+                    tab.SetCustomBirthDateFilter(message.CustomTimeSpan, message.DisplaySetIndex);
                     break;
                 }
             }
@@ -320,7 +320,7 @@ namespace Meltavex.Viewer.StudyBrowser.ViewModels.Filters.MainFilterView
 
                 if (!sentMessage)
                 {
-                    StudyBrowserOutgoingMediator.Instance.NotifyColleagues(StudyBrowserOutgoingMessages.SelectedDataSourcesChanged);
+                    StudyBrowserOutgoingMediator.Instance.NotifyColleagues(StudyBrowserOutgoingMessages.SelectedDataSourcesChanged, null);
                 }
 
                 this._cachedDataSourceChanges.Clear();
