@@ -9,6 +9,11 @@ namespace Meltavex.Libraries.Compression
     {
         RawImage Compress(RawImage image);
 
+        /// <summary>
+        /// Compresses with the given quality, 0 (smallest) to 100 (best).
+        /// </summary>
+        RawImage Compress(RawImage image, int quality);
+
         RawImage Decompress(RawImage image);
 
         /// <summary>

@@ -16,6 +16,18 @@ namespace Meltavex.Libraries.Compression
     {
         public RawImage Compress(RawImage image)
         {
+            return Compress(image, null);
+        }
+
+        public RawImage Compress(RawImage image, int quality)
+        {
+            var parameters = new EncoderParameters(1);
+            parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)quality);
+            return Compress(image, parameters);
+        }
+
+        private static RawImage Compress(RawImage image, EncoderParameters parameters)
+        {
             if (image == null)
                 throw new ArgumentNullException("image");
 
@@ -50,7 +62,10 @@ namespace Meltavex.Libraries.Compression
 
                 using (var output = new MemoryStream())
                 {
-                    bitmap.Save(output, ImageFormat.Jpeg);
+                    if (parameters == null)
+                        bitmap.Save(output, ImageFormat.Jpeg);
+                    else
+                        bitmap.Save(output, Array.Find(ImageCodecInfo.GetImageEncoders(), c => c.FormatID == ImageFormat.Jpeg.Guid), parameters);
                     return new RawImage
                     {
                         Buffer = output.ToArray(),

@@ -343,6 +343,25 @@ namespace Meltavex.Libraries.Dicom
             NR_OVERLAY_USERNAME = 0x60011002,
             NR_OVERLAY_DATE = 0x60011003,
             NR_OVERLAY_TIME = 0x60011004,
+
+            /* Private overlay tags of older files, one set in each overlay group */
+            NR_OVERLAY_PRIVATE_1 = (uint)OldMeltavexTag.NR_OVERLAY_DATA,
+            NR_OVERLAY_PRIVATE_2 = (uint)OldMeltavexTag.NR_OVERLAY_USERNAME,
+            NR_OVERLAY_PRIVATE_3 = (uint)OldMeltavexTag.NR_OVERLAY_DATE,
+            NR_OVERLAY_PRIVATE_4 = (uint)OldMeltavexTag.NR_OVERLAY_TIME,
+
+            /* Private compression tags of older files (the legacy compression fields) */
+            COMPRESSION_FACTOR = (uint)OldMeltavexTag.NR_COMPRESSION_RATIO,
+            COMPRESSION_VERSION = (uint)OldMeltavexTag.NR_5_1_COMPATIBILITY,
+            COMPRESSION_LIBRARY = (uint)OldMeltavexTag.NR_COMPRESSION_LIB_NAME,
+            COMPRESSION_LIBRARY_VERSION = (uint)OldMeltavexTag.NR_PIXEL_OFFSET,
+            COMPRESSION_DISABLED = (uint)OldMeltavexTag.NR_MOVIE_FLAG,
+
+            /* Private tags dropped from all but the last frame of a split multi-frame image */
+            PRIVATE_CREATOR_6003 = 0x60030010,
+            PRIVATE_6003_1010 = 0x60031010,
+            PRIVATE_CREATOR_7FE1 = 0x7fe10010,
+            PRIVATE_7FE1_1001 = 0x7fe11001,
         }
 
         #endregion

@@ -11,6 +11,7 @@ using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Dicom;
 using Meltavex.Libraries.Compression;
+using Meltavex.Common.ComponentModel;
 
 namespace Meltavex.Libraries.Dicom
 {
@@ -496,6 +497,14 @@ namespace Meltavex.Libraries.Dicom
         {
             this.Trace("OnDicomFilePropertyChanged", string.Format("Property name: {0}", propertyName));
         }
+
+        /// <summary>
+        /// Logs a verbose trace line, "method: message", through OnLogRequest
+        /// </summary>
+        protected void Trace(string method, string message)
+        {
+            OnLogRequest(new LogRequestEventArgs(string.Format("{0}: {1}", method, message), LogLevel.Verbose, null));
+        }
         #endregion
 
         #region File Manipulation Methods/Operators
@@ -530,7 +539,7 @@ namespace Meltavex.Libraries.Dicom
                     singleframeDicomFile.Dataset = singleframedataset;
                     singleframeDicomFile._file.MetaData.Tsn = this._file.MetaData.Tsn;
                     singleframeDicomFile.Remove(DicomDataset.Tag.NUMBER_OF_FRAMES);
-                    singleframeDicomFile.SetInteger(DicomDataset.Tag.PFS_IN_SEQ, (int)numFrames);
+                    singleframeDicomFile.SetInteger(DicomDataset.Tag.NR_ORIGINAL_NUMBER_OF_FRAMES, (int)numFrames);
                     if (frame < numFrames - 1)
                     {
                         singleframeDicomFile.Remove(DicomDataset.Tag.PRIVATE_CREATOR_6003);
@@ -560,19 +569,19 @@ namespace Meltavex.Libraries.Dicom
             string seriesinstanceuid = "";
             string sopinstanceuid = "";
 
-            this.GetInteger(DicomDataset.Tag.PFS_IN_SEQ, ref pfsInSequence);
-            this.GetInteger(DicomDataset.Tag.ORIGINAL_INSTANCE_NUMBER, ref imageNumber);
-            this.GetString(DicomDataset.Tag.ORIGINAL_SERIES_INSTANCE_UID, ref seriesinstanceuid);
-            this.GetString(DicomDataset.Tag.ORIGINAL_SOP_INSTANCE_UID, ref sopinstanceuid);
+            this.GetInteger(DicomDataset.Tag.NR_ORIGINAL_NUMBER_OF_FRAMES, ref pfsInSequence);
+            this.GetInteger(DicomDataset.Tag.NR_ORIGINAL_IMAGE_NUMBER, ref imageNumber);
+            this.GetString(DicomDataset.Tag.NR_ORIGINAL_SERIES_UID, ref seriesinstanceuid);
+            this.GetString(DicomDataset.Tag.NR_ORIGINAL_SOP_INSTANCE_UID, ref sopinstanceuid);
             if (pfsInSequence > 1)
             {
                 this.SetInteger(DicomDataset.Tag.INSTANCE_NUMBER, imageNumber);
                 this.SetString(DicomDataset.Tag.SERIES_INSTANCE_UID, seriesinstanceuid);
                 this.SetString(DicomDataset.Tag.SOP_INSTANCE_UID, sopinstanceuid.Length > 0 ? sopinstanceuid : DicomDataset.GenerateUID());
-                this.Remove(DicomDataset.Tag.PFS_IN_SEQ);
-                this.Remove(DicomDataset.Tag.ORIGINAL_INSTANCE_NUMBER);
-                this.Remove(DicomDataset.Tag.ORIGINAL_SERIES_INSTANCE_UID);
-                this.Remove(DicomDataset.Tag.ORIGINAL_SOP_INSTANCE_UID);
+                this.Remove(DicomDataset.Tag.NR_ORIGINAL_NUMBER_OF_FRAMES);
+                this.Remove(DicomDataset.Tag.NR_ORIGINAL_IMAGE_NUMBER);
+                this.Remove(DicomDataset.Tag.NR_ORIGINAL_SERIES_UID);
+                this.Remove(DicomDataset.Tag.NR_ORIGINAL_SOP_INSTANCE_UID);
             }
         }
 
@@ -592,30 +601,30 @@ namespace Meltavex.Libraries.Dicom
             for (int i = 0; i < ol.Count; i++)
             {
                 uint index = ol[i];
-                if (this.Exists(DicomDataset.Tag.NR_OVERLAY_PRIVATE_1 + (int)index))
+                if (this.Exists(DicomDataset.Tag.NR_OVERLAY_PRIVATE_1 + index))
                 {
-                    this.Remove(DicomDataset.Tag.NR_OVERLAY_PRIVATE_1 + (int)index);
-                    this.Remove(DicomDataset.Tag.NR_OVERLAY_PRIVATE_2 + (int)index);
-                    this.Remove(DicomDataset.Tag.NR_OVERLAY_PRIVATE_3 + (int)index);
-                    this.Remove(DicomDataset.Tag.NR_OVERLAY_PRIVATE_4 + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_GROUP_LENGTH + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_ROWS + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_COLUMNS + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_PLANES + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_NUMBER_OF_FRAMES + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_DESCRIPTION + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_TYPE + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_SUBTYPE + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_ORIGIN + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_FRAME_ORIGIN + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_PLANE_ORIGIN + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_BITS_ALLOCATED + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_BIT_POSITION + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_ROI_AREA + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_ROI_MEAN + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_ROI_STANDARD_DEVIATION + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_LABEL + (int)index);
-                    this.Remove(DicomDataset.Tag.OVERLAY_DATA + (int)index);
+                    this.Remove(DicomDataset.Tag.NR_OVERLAY_PRIVATE_1 + index);
+                    this.Remove(DicomDataset.Tag.NR_OVERLAY_PRIVATE_2 + index);
+                    this.Remove(DicomDataset.Tag.NR_OVERLAY_PRIVATE_3 + index);
+                    this.Remove(DicomDataset.Tag.NR_OVERLAY_PRIVATE_4 + index);
+                    this.Remove(DicomDataset.Tag.OVERLAY_GROUP_LENGTH + index);
+                    this.Remove(DicomDataset.Tag.OVERLAY_ROWS + index);
+                    this.Remove(DicomDataset.Tag.OVERLAY_COLUMNS + index);
+                    this.Remove(DicomDataset.Tag.OVERLAY_PLANES + index);
+                    this.Remove(DicomDataset.Tag.NUMBER_OF_FRAMES_IN_OVERLAY + index);
+                    this.Remove(DicomDataset.Tag.OVERLAY_DESCRIPTION + index);
+                    this.Remove(DicomDataset.Tag.OVERLAY_TYPE + index);
+                    this.Remove(DicomDataset.Tag.OVERLAY_SUBTYPE + index);
+                    this.Remove(DicomDataset.Tag.OVERLAY_ORIGIN + index);
+                    this.Remove(DicomDataset.Tag.IMAGE_FRAME_ORIGIN + index);
+                    this.Remove(DicomDataset.Tag.OVERLAY_PLANE_ORIGIN + index);
+                    this.Remove(DicomDataset.Tag.OVERLAY_BITS_ALLOCATED + index);
+                    this.Remove(DicomDataset.Tag.OVERLAY_BIT_POSITION + index);
+                    this.Remove(DicomDataset.Tag.ROI_AREA + index);
+                    this.Remove(DicomDataset.Tag.ROI_MEAN + index);
+                    this.Remove(DicomDataset.Tag.ROI_STANDARD_DEVIATION + index);
+                    this.Remove(DicomDataset.Tag.OVERLAY_LABEL + index);
+                    this.Remove(DicomDataset.Tag.OVERLAY_DATA + index);
                 }
             }
         }
@@ -1841,7 +1850,7 @@ namespace Meltavex.Libraries.Dicom
         public List<string> GetSourceImageUids()
         {
             List<string> uids = new List<string>();
-            Meltavex.Common.DicomData.Element sequence = Dataset.Get((Meltavex.Common.DicomData.VrDictionary.Tags)DicomDataset.Tag.SOURCE_IMAGE_SEQUENCE);
+            Meltavex.Common.DicomData.Element sequence = Dataset.Get((Meltavex.Common.DicomData.VrDictionary.Tags)DicomDataset.Tag.REFERENCED_IMAGE_SEQUENCE);
             if (sequence != null)
             {
                 for (int i = 0; i < sequence.SequenceItemCount; i++)
@@ -2068,16 +2077,16 @@ namespace Meltavex.Libraries.Dicom
                 foreach (uint index in regions)
                 {
                     // do we need to extract this overlay?
-                    if (this.Exists((DicomDataset.Tag.OVERLAY_DATA + (int)index)) || this.Exists((DicomDataset.Tag.NR_OVERLAY_PRIVATE_1 + (int)index))) continue;
+                    if (this.Exists((DicomDataset.Tag.OVERLAY_DATA + index)) || this.Exists((DicomDataset.Tag.NR_OVERLAY_PRIVATE_1 + index))) continue;
 
                     remapBits = true;
                     int bitPos = 0;
-                    this.GetInteger((DicomDataset.Tag.OVERLAY_BIT_POSITION + (int)index), ref bitPos);
+                    this.GetInteger((DicomDataset.Tag.OVERLAY_BIT_POSITION + index), ref bitPos);
                     BitArray overlay = new BitArray(cols * rows * NumFrames, false);
                     int numFrames = NumFrames;
-                    this.GetInteger((DicomDataset.Tag.OVERLAY_NUMBER_OF_FRAMES + (int)index), ref numFrames);
+                    this.GetInteger((DicomDataset.Tag.NUMBER_OF_FRAMES_IN_OVERLAY + index), ref numFrames);
                     int overlayFrameNum = 1;
-                    this.GetInteger((DicomDataset.Tag.OVERLAY_FRAME_ORIGIN + (int)index), ref overlayFrameNum);
+                    this.GetInteger((DicomDataset.Tag.IMAGE_FRAME_ORIGIN + index), ref overlayFrameNum);
                     overlayFrameNum--;
                     for (int frameNum = overlayFrameNum; frameNum < overlayFrameNum + numFrames; frameNum++)
                     {
@@ -2112,15 +2121,15 @@ namespace Meltavex.Libraries.Dicom
                                 overlayBytes[byteIndex] |= (byte)(1 << index2);
                         }
                     }
-                    this.SetInteger((DicomDataset.Tag.OVERLAY_BITS_ALLOCATED + (int)index), 1);
-                    this.SetInteger((DicomDataset.Tag.OVERLAY_BIT_POSITION + (int)index), 0);
-                    this.SetInteger((DicomDataset.Tag.OVERLAY_ROWS + (int)index), rows);
-                    this.SetInteger((DicomDataset.Tag.OVERLAY_COLUMNS + (int)index), cols);
-                    this.AddElement(new Meltavex.Common.DicomData.Element((Meltavex.Common.DicomData.VrDictionary.Tags)(DicomDataset.Tag.OVERLAY_DATA + (int)index), VR.OB, new MemoryStream(overlayBytes, 0, overlayBytes.Length, true, true)));
+                    this.SetInteger((DicomDataset.Tag.OVERLAY_BITS_ALLOCATED + index), 1);
+                    this.SetInteger((DicomDataset.Tag.OVERLAY_BIT_POSITION + index), 0);
+                    this.SetInteger((DicomDataset.Tag.OVERLAY_ROWS + index), rows);
+                    this.SetInteger((DicomDataset.Tag.OVERLAY_COLUMNS + index), cols);
+                    this.AddElement(new Meltavex.Common.DicomData.Element((Meltavex.Common.DicomData.VrDictionary.Tags)(DicomDataset.Tag.OVERLAY_DATA + index), VR.OB, new MemoryStream(overlayBytes, 0, overlayBytes.Length, true, true)));
                     if (NumFrames > 1)
                     {
-                        this.SetInteger((DicomDataset.Tag.OVERLAY_NUMBER_OF_FRAMES + (int)index), NumFrames);
-                        this.SetInteger((DicomDataset.Tag.OVERLAY_FRAME_ORIGIN + (int)index), 1);
+                        this.SetInteger((DicomDataset.Tag.NUMBER_OF_FRAMES_IN_OVERLAY + index), NumFrames);
+                        this.SetInteger((DicomDataset.Tag.IMAGE_FRAME_ORIGIN + index), 1);
                     }
                     this.Sort();
                 }
@@ -2570,6 +2579,79 @@ namespace Meltavex.Libraries.Dicom
                     SetPixelDataBuffer(i, buf);						// rewrite pixel data
                 }
                 SetString(DicomDataset.Tag.PHOTOMETRIC_INTERPRETATION, "RGB");
+                SetInteger(DicomDataset.Tag.PLANAR_CONFIGURATION, 0);
+            }
+        }
+
+        /// <summary>
+        /// Converts uncompressed YBR_FULL_422 pixel data (Y1 Y2 Cb Cr for each two pixels of a row) to RGB
+        /// </summary>
+        private unsafe void ConvertYBR_FULL_422ToRGB()
+        {
+            lock (this)
+            {
+                if (this.Compressed) return;
+                int NumFrames = 1;
+                int rows = 0, cols = 0;
+                this.GetInteger(DicomDataset.Tag.NUMBER_OF_FRAMES, ref NumFrames);
+                this.GetInteger(DicomDataset.Tag.ROWS, ref rows);
+                this.GetInteger(DicomDataset.Tag.COLUMNS, ref cols);
+                for (int i = 0; i < NumFrames; i++)
+                {
+                    byte[] buf = this.GetPixelDataBuffer(i, true);
+                    if (buf.Length < rows * cols * 2)
+                        throw new InvalidDicomImageException((uint)DicomDataset.Tag.PIXEL_DATA, "Invalid YBR_FULL_422 image: not enough pixel data.");
+                    byte[] rgb = new byte[rows * cols * 3];
+                    fixed (byte* pBuf = buf, pRgb = rgb)
+                    {
+                        for (int pixel = 0; pixel + 1 < rows * cols; pixel += 2)
+                        {
+                            int index = pixel * 2;
+                            YUVtoRGB(pBuf[index], pBuf[index + 2], pBuf[index + 3], out pRgb[pixel * 3], out pRgb[pixel * 3 + 1], out pRgb[pixel * 3 + 2]);
+                            YUVtoRGB(pBuf[index + 1], pBuf[index + 2], pBuf[index + 3], out pRgb[pixel * 3 + 3], out pRgb[pixel * 3 + 4], out pRgb[pixel * 3 + 5]);
+                        }
+                    }
+
+                    SetPixelDataBuffer(i, rgb);						// rewrite pixel data
+                }
+                SetString(DicomDataset.Tag.PHOTOMETRIC_INTERPRETATION, "RGB");
+                SetInteger(DicomDataset.Tag.PLANAR_CONFIGURATION, 0);
+            }
+        }
+
+        /// <summary>
+        /// Interleaves uncompressed color pixel data stored by plane (planar configuration 1)
+        /// into color-by-pixel order (planar configuration 0)
+        /// </summary>
+        private void NormalizeColorPixelData()
+        {
+            lock (this)
+            {
+                if (this.Compressed) return;
+                int planarConfiguration = 0;
+                this.GetInteger(DicomDataset.Tag.PLANAR_CONFIGURATION, ref planarConfiguration);
+                if (planarConfiguration != 1) return;
+                int NumFrames = 1;
+                int rows = 0, cols = 0;
+                this.GetInteger(DicomDataset.Tag.NUMBER_OF_FRAMES, ref NumFrames);
+                this.GetInteger(DicomDataset.Tag.ROWS, ref rows);
+                this.GetInteger(DicomDataset.Tag.COLUMNS, ref cols);
+                int planeSize = rows * cols;
+                for (int i = 0; i < NumFrames; i++)
+                {
+                    byte[] buf = this.GetPixelDataBuffer(i, true);
+                    if (buf.Length < planeSize * 3)
+                        throw new InvalidDicomImageException((uint)DicomDataset.Tag.PIXEL_DATA, "Invalid color image: not enough pixel data.");
+                    byte[] interleaved = new byte[planeSize * 3];
+                    for (int pixel = 0; pixel < planeSize; pixel++)
+                    {
+                        interleaved[pixel * 3] = buf[pixel];
+                        interleaved[pixel * 3 + 1] = buf[planeSize + pixel];
+                        interleaved[pixel * 3 + 2] = buf[2 * planeSize + pixel];
+                    }
+
+                    SetPixelDataBuffer(i, interleaved);				// rewrite pixel data
+                }
                 SetInteger(DicomDataset.Tag.PLANAR_CONFIGURATION, 0);
             }
         }
