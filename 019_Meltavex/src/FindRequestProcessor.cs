@@ -163,7 +163,7 @@ internal class FindRequestProcessor
             didataset.SetString((DicomDataset.Tag)PatientGroupTag, evr.Patient.PatientGroup);
 
         // Retrieval Level: patient
-        if (requestedAttributes.Exists(VrDictionary.Tags.PatientName))
+        if (requestedAttributes.Exists(VrDictionary.Tags.PatientsName))
             didataset.SetString(DicomDataset.Tag.PATIENT_NAME, evr.Patient.LastName + "^" + evr.Patient.FirstName);
 
         // Optional columns are written only when they are non-null and the requester asked for
@@ -274,7 +274,7 @@ internal class FindRequestProcessor
                 if (((uint)e.Tag & 0x0000FFFF) != 0x0000 &&
                     e.Tag != LengthToEndTag &&
                     e.Tag != VrDictionary.Tags.QueryRetrieveLevel &&
-                    e.Tag != VrDictionary.Tags.RetrieveAeTitle)
+                    e.Tag != VrDictionary.Tags.RetrieveAETitle)
                     didataset.Dataset.Add(new Element(e.Tag, e.VR));
             }
         }

@@ -170,7 +170,7 @@ internal class MoveEventRouter
         MoveServiceBase fsb = sender as MoveServiceBase;
         try
         {
-            string destAeTitle = (string)e.message.CommandSet.Get(VrDictionary.Tags.MoveAeTitle).GetValue(0);
+            string destAeTitle = (string)e.message.CommandSet.Get(VrDictionary.Tags.MoveDestination).GetValue(0);
             DicomSCPManager.AE destAE = new DicomSCPManager.AE(destAeTitle);
             // The lookup callback is expected to fill in the destination's address and port; the
             // move callback is then told of the move before that address is checked.
@@ -204,11 +204,11 @@ internal class MoveEventRouter
                 dataset.Add(new Element(VrDictionary.Tags.QueryRetrieveLevel, VR.CS, "IMAGE"));
             }
             // No SOP Instance UID?  Add it.
-            if (!dataset.Exists(VrDictionary.Tags.SOPInstanceUID))
+            if (!dataset.Exists(VrDictionary.Tags.SopInstanceUid))
             {
                 // An empty SOP Instance UID is added so the query returns the instance UID for
                 // each image.
-                dataset.Add(new Element(VrDictionary.Tags.SOPInstanceUID, VR.UI));
+                dataset.Add(new Element(VrDictionary.Tags.SopInstanceUid, VR.UI));
             }
             FindRequestProcessor dfc = new FindRequestProcessor(this.findProvider);
             bool queryPassed = true;
@@ -357,7 +357,7 @@ internal class MoveEventRouter
                                 try
                                 {
                                     mfea.File.PrepFileForDICOMTransfer();
-                                    DicomFile file = mfea.File.MyDicomFile;
+                                    Meltavex.Common.DicomData.DicomFile file = mfea.File.MyDicomFile;
                                     // Netroots handles its own disposal
                                     file.DatasetOwned = false;
                                     if (requestor.Supports(file.MetaData.MediaStorageSopClassUid, file.MetaData.Tsn))

@@ -638,7 +638,7 @@ internal class ScpServer
 
 				return new AssociateRejectPDU(
 					Acse.RejectResult.Permanent,
-					Acse.ServiceUserRejectReason.CallingAETitleNotRecognized);
+					Acse.ServiceUserRejectReason.CallingAeTitleNotRecognized);
 			}
 		}
 
@@ -661,8 +661,8 @@ internal class ScpServer
 			if (abort)
 			{
 				acse.Abort(
-					Acse.AbortSource.Provider,
-					Acse.AbortReason.NoReason);
+					Acse.AbortSource.ServiceProvider,
+					Acse.AbortReason.ReasonNotSpecified);
 			}
 		}
 	}
@@ -682,7 +682,7 @@ internal class ScpServer
 
 			if (null != pcState)
 			{
-				numberOfImages += pcState.StoredCount();
+				numberOfImages += pcState.StoredCount;
 			}
 		}
 

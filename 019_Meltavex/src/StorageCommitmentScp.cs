@@ -35,7 +35,7 @@ class StorageCommitmentScp : Meltavex.Common.DicomCommunications.Storage.Storage
       try
       {
          // Read from the live association, so this only works while a peer is connected.
-         string callersAET = AssociationContext.Association.PeerAETitle;
+         string callersAET = acse.Association.PeerAETitle;
          Meltavex.Common.DicomCommunications.Storage.StorageCommitmentRequestIOD request = new Meltavex.Common.DicomCommunications.Storage.StorageCommitmentRequestIOD(message.DataSet);
 
          Meltavex.Common.DicomCommunications.Storage.ReferencedSOPSequenceIOD referencedSOPs = request.ReferencedSOPSequence;
@@ -56,15 +56,15 @@ class StorageCommitmentScp : Meltavex.Common.DicomCommunications.Storage.Storage
          requestHandler(null, storageCommitmentEventArgs);
 
          ElementList dataset = new ElementList();
-         dataset.Add(new Element(Meltavex.Common.DicomData.VrDictionary.Tags.kDicomStatusType, VR.US, storageCommitmentEventArgs.Response));
+         dataset.Add(new Element(Meltavex.Common.DicomData.VrDictionary.Tags.Status, VR.US, (ushort)storageCommitmentEventArgs.Response));
          this.CommitResponse(dataset, message.MsgId);
       }
       catch (Exception ex)
       {
          ElementList dataset = new ElementList();
-         dataset.Add(new Element(Meltavex.Common.DicomData.VrDictionary.Tags.kDicomStatusType, VR.US, ResponseStatus.ProcessingFailure));
+         dataset.Add(new Element(Meltavex.Common.DicomData.VrDictionary.Tags.Status, VR.US, (ushort)ResponseStatus.ProcessingFailure));
          // The exception text is sent as the error comment with the LO value representation.
-         dataset.Add(new Element(Meltavex.Common.DicomData.VrDictionary.Tags.kErrorComment, VR.LO, ex.Message));
+         dataset.Add(new Element(Meltavex.Common.DicomData.VrDictionary.Tags.ErrorComment, VR.LO, ex.Message));
          // The reply reuses the request's message ID so the peer can match it to its request.
          this.CommitResponse(dataset, message.MsgId);
       }

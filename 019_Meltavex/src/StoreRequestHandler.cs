@@ -55,13 +55,13 @@ internal class StoreRequestHandler : StoreService
         {
             // With no callback there is no one to take the file, so the store is refused without
             // writing anything.
-            service.StoreResponse(e.message.MsgId, e.message.AffectedSopInstanceUID, Status.Refused_OutOfResources);
+            service.StoreResponse(e.message.MsgId, e.message.AffectedSopInstanceUID, Status.RefusedOutOfResources);
             return;
         }
 
         // Failure is the default, so any path that does not reach the callback's reply answers as
         // a processing failure.
-        Status responseStatus = Status.Failure_ProcessingFailure; // Assume the worst
+        Status responseStatus = Status.ProcessingFailure; // Assume the worst
         uint offendingElement = 0;
         string responseMessage = "";
 
@@ -69,10 +69,9 @@ internal class StoreRequestHandler : StoreService
         try
         {
             // Create the output directory
-            Directory.CreateDirectory(ScpServer.GetUnsecurePort());
-            // Files are grouped by day, with names like 03-15-24, under the folder returned by
-            // GetUnsecurePort.
-            string todayDir = Path.Combine(ScpServer.GetUnsecurePort(),
+            Directory.CreateDirectory(ScpServer.GetWorkingDirectory());
+            // Files are grouped by day, with names like 03-15-24, under the working directory.
+            string todayDir = Path.Combine(ScpServer.GetWorkingDirectory(),
                                            DateTime.Now.ToString("MM-dd-yy"));
             Directory.CreateDirectory(todayDir);
             // Create a new temporary file.
@@ -84,11 +83,11 @@ internal class StoreRequestHandler : StoreService
                 // From the actual store message, the source ae is from
                 // the association of the server to the client
                 MetaDataIod metadata = new MetaDataIod(
-                    Asn, AcceptedTsn, e.message.AffectedSopInstanceUID, AssociationContext.NegotiableItems.ImplementationUID);
+                    Asn, AcceptedTsn, e.message.AffectedSopInstanceUID, acse.NegotiableItems.ImplementationUID);
                 // The file meta header takes the abstract and transfer syntax accepted on this
                 // association, plus the peer AE title.
-                metadata.ImplementationVersionName = AssociationContext.NegotiableItems.ImplementationVersionName;
-                metadata.SourceApplicationEntityTitle = AssociationContext.Association.PeerAETitle;
+                metadata.ImplementationVersionName = acse.NegotiableItems.ImplementationVersionName;
+                metadata.SourceApplicationEntityTitle = acse.Association.PeerAETitle;
                 dfile.MetaData = metadata;
                 // Set the data set and prevent the file from owning it.
                 // We have complete control of it now.
@@ -102,12 +101,12 @@ internal class StoreRequestHandler : StoreService
 
             // We now have have the file, pass that and information to
             // parties who are interested in it.
-            ev = new DicomSCPManager.StorageEventArgs(fname, _callingIP, AssociationContext.Association.PeerAETitle, (string)e.message.AffectedSopInstanceUID, null);
+            ev = new DicomSCPManager.StorageEventArgs(fname, _callingIP, acse.Association.PeerAETitle, (string)e.message.AffectedSopInstanceUID, null);
             _callback(null, ev);
             // The callback's response value is cast straight to the wire status, so
             // StorageResponses must keep the same numeric values as Status.
             responseStatus = (Status)(ushort)ev.Response;
-            if (ev.Response != DicomSCPManager.StorageResponses.Success)
+            if (ev.Response != DicomSCPManager.StorageResponse.Success)
             {
                 // The offending element and message are sent only when the callback reports
                 // something other than Success.
@@ -117,22 +116,22 @@ internal class StoreRequestHandler : StoreService
         }
         catch (Meltavex.Libraries.Dicom.DicomFile.InvalidDicomImageException badimage)
         {
-            responseStatus = Status.Failure_ProcessingFailure;
+            responseStatus = Status.ProcessingFailure;
             offendingElement = badimage.OffendingElement;
             responseMessage = badimage.Offense;
 
             // On failure the callback gets a null file name and the exception, so it can log or
             // react without a stored file.
-            ev = new DicomSCPManager.StorageEventArgs(null, _callingIP, AssociationContext.Association.PeerAETitle, (string)e.message.AffectedSopInstanceUID, badimage);
+            ev = new DicomSCPManager.StorageEventArgs(null, _callingIP, acse.Association.PeerAETitle, (string)e.message.AffectedSopInstanceUID, badimage);
             _callback(null, ev);
         }
         catch (Exception ex)
         {
             //It wasn't an InvalidDicomImageexception, so this is a less-informative message from ACSE layer
-            responseStatus = Status.Failure_ProcessingFailure;
+            responseStatus = Status.ProcessingFailure;
             responseMessage = ex.Message;
 
-            ev = new DicomSCPManager.StorageEventArgs(null, _callingIP, AssociationContext.Association.PeerAETitle, (string)e.message.AffectedSopInstanceUID, ex);
+            ev = new DicomSCPManager.StorageEventArgs(null, _callingIP, acse.Association.PeerAETitle, (string)e.message.AffectedSopInstanceUID, ex);
             _callback(null, ev);
         }
 

@@ -39,7 +39,9 @@ namespace Meltavex.Common.DicomCommunications.Storage
 			/// <summary> Data elements were changed to meet compatibility specs</summary>
 			WarningCoercionOfDataElements = 0xB000,
 			/// <summary> success</summary>
-			Success = 0x0000
+			Success = 0x0000,
+			/// <summary> Processing failure</summary>
+			ProcessingFailure = 0x0110
 		}
 
 		#region Storage implementation level

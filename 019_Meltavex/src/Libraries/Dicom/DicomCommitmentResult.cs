@@ -61,7 +61,7 @@ namespace Meltavex.Libraries.Dicom
                         var commitmentRequest = new StorageCommitmentAE();
                         commitmentRequest.Associate(tcpClient, hostAeTitle, aeTitle, new Uid("1.2.840.114051.6.0"), "MeltaVex 6.0");
                         // One failed item marks the whole event as Failure.
-                        var responseElements = commitmentRequest.SendCommitmentResult(resultIod.BaseElementList, failCount > 0 ? (StorageCommitmentService.StorageEventType.Failure) : (StorageCommitmentService.StorageEventType.Success));
+                        var responseElements = commitmentRequest.SendCommitmentResult(resultIod.BaseElementList, failCount > 0 ? (StorageCommitmentService.StorageEventType.FailuresExist) : (StorageCommitmentService.StorageEventType.Successful));
 
 
                         commitmentRequest.UnAssociate();

@@ -239,6 +239,7 @@ namespace Meltavex.Libraries.Dicom
                 Columns.Add("NumImages", typeof(int));
                 Columns.Add("InstitutionalDepartmentName", typeof(string));
                 Columns.Add("AdmissionID", typeof(string));
+                Columns.Add("SiteCode", typeof(string));
             }
 
             public StudiesRow NewStudiesRow()
@@ -308,6 +309,12 @@ namespace Meltavex.Libraries.Dicom
             {
                 get { return GetValue<string>("Institution"); }
                 set { this["Institution"] = value; }
+            }
+
+            public string SiteCode
+            {
+                get { return GetValue<string>("SiteCode"); }
+                set { this["SiteCode"] = value; }
             }
 
             public DateTime StudyDate

@@ -336,7 +336,7 @@ namespace Meltavex.Libraries.Dicom
 		/// </summary>
 		public int LimitedSecurePort
 		{
-			get { return mSCPService.GetLimitedSecurePort(); }
+			get { return mSCPService.GetLimitedPort(); }
 		}
 
 		/// <summary>

@@ -80,7 +80,7 @@ namespace Meltavex.Libraries.Dicom
             }
         }
 
-        public ElementList Move(DicomFile df)
+        public ElementList Move(Meltavex.Common.DicomData.DicomFile df)
         {
             StoreService service = acse.GetAcceptedService(df.MetaData.MediaStorageSopClassUid, df.MetaData.Tsn) as StoreService;
 

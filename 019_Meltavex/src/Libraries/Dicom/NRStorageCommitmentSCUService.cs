@@ -234,7 +234,7 @@ namespace Meltavex.Libraries.Dicom {
                 ElementList response = new ElementList();
                 response.Add(new Element(VrDictionary.Tags.Status, VR.US, e.Response));
                 // The reply reuses the incoming message id so the peer can match it to its report.
-                EventResponse(response, m.MsgId, StorageEventType.StorageCommit);
+                EventResponse(response, m.MsgId, (StorageEventType)m.CommandSet.Get(VrDictionary.Tags.EventTypeId).GetValue(0));
             } catch (Exception exception) {
                 // On any exception a failure status with the message text is built but never sent.
                 ElementList response = new ElementList();
