@@ -27,6 +27,15 @@ namespace Meltavex.Security
         }
 
         /// <summary>
+        /// Throws when the set does not hold the given permission.
+        /// </summary>
+        public void Authorize<T>(T permission)
+        {
+            if (!IsAuthorized(permission))
+                throw new UnauthorizedAccessException(string.Format("Permission {0} is required.", permission));
+        }
+
+        /// <summary>
         /// Adds the permissions of another set to this one.
         /// </summary>
         public void Merge(PermissionSet other)

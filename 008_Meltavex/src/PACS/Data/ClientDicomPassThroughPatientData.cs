@@ -578,7 +578,7 @@ namespace Meltavex.PACS.Data
                 // The stream is rewound so that DicomFile parses from the first byte. Without this
                 // it would start reading at the end of the written data.
                 memStream.Position = 0;
-                using (var dicomFile = new DicomFile(memStream, Meltavex.Dicom.RequiredTags.AllTags, true))
+                using (var dicomFile = new DicomFile(memStream, Meltavex.Dicom.RequiredTags.Dataset | Meltavex.Dicom.RequiredTags.Image, true))
                 {
                     // The parsed file is written into the cache through CacheImage. The returned
                     // path is the one computed above, so the two must agree for later File.Exists

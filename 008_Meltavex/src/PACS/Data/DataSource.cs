@@ -300,7 +300,7 @@ namespace Meltavex.PACS.Data
 
             try
             {
-                this._clientPatientData = new DicomDirPatientData(dicomDirPath);
+                this._clientPatientData = new ClientServicesDLL.Data.Offline.DicomDirPatientData(dicomDirPath);
             }
             catch
             {
@@ -1644,10 +1644,10 @@ namespace Meltavex.PACS.Data
                         this._clientPatientData = new OfflinePatientData();
                         break;
                     case SourceType.DicomPassThrough:
-                        this._clientPatientData = new DicomPassThroughPatientData(this, this.StorageTypeInfo.ID);
+                        this._clientPatientData = new ClientDicomPassThroughPatientData(this, this.StorageTypeInfo.ID);
                         break;
                     case SourceType.NovaPacsLite:
-                        this._clientPatientData = new NovaPacsLitePatientData(this);
+                        this._clientPatientData = new FileServerDataSource(this);
                         break;
                     default:
                         throw new NotSupportedException(string.Format(Strings.DataSource0002, this.Type.ToString()));

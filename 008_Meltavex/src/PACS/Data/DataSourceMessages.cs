@@ -157,6 +157,8 @@ namespace Meltavex.PACS.Data
 		/// A tilda means that an element in the list has been tethered.
 		/// </summary>
 		CriticalFindings = 0x00000025,
+		DuplicateState = 0x00000026,
+		CreationDate = 0x00000027,
 		/// <summary>
 		/// All fields
 		/// </summary>
@@ -201,6 +203,8 @@ namespace Meltavex.PACS.Data
 		/// Priority of the study (Normal/Stat)
 		/// </summary>
 		Priority = 0x00000018,
+		DuplicateData = 0x00000019,
+		CreationDate = 0x0000001a,
 		/// <summary>
 		/// All is every bit set, outside the sequential range, so it is never confused with a
 		/// single filter.

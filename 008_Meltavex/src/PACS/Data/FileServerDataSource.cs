@@ -431,7 +431,7 @@ namespace Meltavex.PACS.Data
                 memoryStream.Position = 0;
 
                 // The file is now in memoryStream, save it to the filesystem.
-                using( var file = new DicomFile( memoryStream, Meltavex.Dicom.RequiredTags.Minimal, true ) )
+                using( var file = new DicomFile( memoryStream, Meltavex.Dicom.RequiredTags.None, true ) )
                 {
                     // The file is written to the cache before the path is returned, so a later
                     // call for the same identifier finds it on disk and skips the server.

@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
+using Meltavex.Applications.PacsViewer.AppCore;
 using Meltavex.Common.Remoting;
 using Meltavex.Dicom;
 using Meltavex.Instrumentation;
@@ -82,7 +83,7 @@ namespace Meltavex.PACS.Data
                             archive.IPAddress,
                             archive.Port);
 
-                    using (var df = new DicomFile(job.ImageFile, RequiredTags.DatasetHeader))
+                    using (var df = new DicomFile(job.ImageFile, RequiredTags.Dataset))
                     {
                         ProcessDicom(df, imageProcessor);
                     }
@@ -120,7 +121,7 @@ namespace Meltavex.PACS.Data
             {
                 // Compression happens before saving, so the size check and the bytes sent both
                 // apply to the compressed dataset.
-                df.Compress(DicomCompressionType.Jpeg2000);
+                df.Compress(1);
 
                 using (var mem = new MemoryStream())
                 {
@@ -148,7 +149,7 @@ namespace Meltavex.PACS.Data
                             PartialDatasetStage mode;
                             if (mem.Position == 0)
                             {
-                                mode = PartialDatasetStage.Begin;
+                                mode = PartialDatasetStage.Initial;
                             }
                             else
                             {
@@ -156,7 +157,7 @@ namespace Meltavex.PACS.Data
                                 // advances Position. A chunk is End only when it reaches the end
                                 // of the stream. Two chunks go out as Begin then End, and more go
                                 // out as Begin, Continue…, End.
-                                mode = mem.Position + length < mem.Length ? PartialDatasetStage.Continue : PartialDatasetStage.End;
+                                mode = mem.Position + length < mem.Length ? PartialDatasetStage.Intermediate : PartialDatasetStage.Final;
                             }
 
                             // A short read aborts the whole upload. Any chunks already sent under
@@ -430,9 +431,9 @@ namespace Meltavex.PACS.Data
                     }
                     var report = new ReportInfo
                     {
-                        Format = isPdfReport ? ReportFormat.Pdf : ReportFormat.Text,
+                        Format = isPdfReport ? ReportFormat.PDF : ReportFormat.AUTOTEXT,
                         ReportingUser = remote.UserID ?? 0,
-                        Type = ReportType.Final,
+                        Type = Meltavex.Integration.RIS.ReportType.TEXT,
                         State = ReportState.Signed,
                     };
 

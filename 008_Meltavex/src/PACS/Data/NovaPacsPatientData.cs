@@ -471,12 +471,12 @@ namespace Meltavex.PACS.Data
 
             if(File.Exists(folder))
             {
-                using (var cachedFile = new DicomFile(folder, RequiredTags.HeaderTags, true, true))
+                using (var cachedFile = new DicomFile(folder, RequiredTags.Dataset, true, true))
                 {
-                    // If the cached file has no CacheVersion tag, the value stays 0. Such a file
+                    // If the cached file has no file version tag, the value stays 0. Such a file
                     // is reused only when serverVersion is also 0.
                     int cacheVersion = 0;
-                    cachedFile.GetInteger(DicomTags.CacheVersion, ref cacheVersion);
+                    cachedFile.GetInteger(DicomDataset.Tag.NR_FILE_VERSION, ref cacheVersion);
                     // A cached copy is reused only when its version is at least the server's
                     // version. Otherwise it is downloaded again and recached.
                     if (cacheVersion >= serverVersion)
@@ -520,7 +520,7 @@ namespace Meltavex.PACS.Data
                 // from the end of what was written.
                 tempStream.Position = 0;
 
-                using (var file = new DicomFile(tempStream, RequiredTags.HeaderTags, true))
+                using (var file = new DicomFile(tempStream, RequiredTags.Dataset, true))
                 {
                     // The downloaded file is written into the local cache, so the path returned
                     // below refers to that cached copy.
@@ -843,7 +843,7 @@ namespace Meltavex.PACS.Data
         /// </summary>
         private static DatasetGraphicOptions ThumbnailOptions(System.Drawing.Size size)
         {
-            return new DatasetGraphicOptions { Format = DatasetGraphicFormat.NsgdPng, Width = size.Width, Height = size.Height };
+            return new DatasetGraphicOptions { Format = DatasetGraphicFormat.Png, Width = size.Width, Height = size.Height };
         }
 
         private static System.Drawing.Image ThumbnailFromBytes(byte[] graphic)

@@ -12,6 +12,7 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
+using Strings = Meltavex.PACS.Data.Strings;
 
 namespace ClientServicesDLL.Data.Offline
 {
@@ -257,27 +258,27 @@ namespace ClientServicesDLL.Data.Offline
 
 		public override List<StudyDicomDetails> ReadDicomDetailsForStudies(IEnumerable<string> studyUIDs)
 		{
-			throw new NotSupportedException(string.Format(Strings.FunctionalityOnlySupportedByXSources, SourceType.NovaPacs.ToString()));
+			throw new NotSupportedException(string.Format(Strings.FunctionalityOnlySupportedByXSources, DataSource.SourceType.NovaPacs.ToString()));
 		}
 
 		public override List<PatientStudyInfo> ReadWorklist()
 		{
-			throw new NotSupportedException(string.Format(Strings.FunctionalityOnlySupportedByXSources, SourceType.NovaPacs.ToString()));
+			throw new NotSupportedException(string.Format(Strings.FunctionalityOnlySupportedByXSources, DataSource.SourceType.NovaPacs.ToString()));
 		}
 
 		public override void AssignWorklistStudy(WorklistStudy study)
 		{
-			throw new NotSupportedException(string.Format(Strings.FunctionalityOnlySupportedByXSources, SourceType.NovaPacs.ToString()));
+			throw new NotSupportedException(string.Format(Strings.FunctionalityOnlySupportedByXSources, DataSource.SourceType.NovaPacs.ToString()));
 		}
 
 		public override void UnAssignWorklistStudy(WorklistStudy study)
 		{
-			throw new NotSupportedException(string.Format(Strings.FunctionalityOnlySupportedByXSources, SourceType.NovaPacs.ToString()));
+			throw new NotSupportedException(string.Format(Strings.FunctionalityOnlySupportedByXSources, DataSource.SourceType.NovaPacs.ToString()));
 		}
 
 		public override void ClearAssignedWorklist(int userID)
 		{
-			throw new NotSupportedException(string.Format(Strings.FunctionalityOnlySupportedByXSources, SourceType.NovaPacs.ToString()));
+			throw new NotSupportedException(string.Format(Strings.FunctionalityOnlySupportedByXSources, DataSource.SourceType.NovaPacs.ToString()));
 		}
 
 		public override StudyInfo ReadStudy(string studyUID)
@@ -639,7 +640,7 @@ namespace ClientServicesDLL.Data.Offline
 
 		public override ReportData GetReport(ReportIdentifier reportIdentifier)
 		{
-			throw new NotSupportedException(string.Format(Strings.FunctionalityOnlySupportedByXSources, SourceType.NovaPacs.ToString()));
+			throw new NotSupportedException(string.Format(Strings.FunctionalityOnlySupportedByXSources, DataSource.SourceType.NovaPacs.ToString()));
 		}
 
 		/// <summary>
@@ -659,7 +660,7 @@ namespace ClientServicesDLL.Data.Offline
 				this.fileSetId = dicomDirectory.FileSetIdentification.FileSetID;
 				if (dicomDirectory.FileSetIdentification.FileSetDescriptorFileID.Count > 0)
 				{
-					using (List<string>.Enumerator enumerator = dicomDirectory.FileSetIdentification.FileSetDescriptorFileID.GetEnumerator())
+					using (IEnumerator<string> enumerator = dicomDirectory.FileSetIdentification.FileSetDescriptorFileID.GetEnumerator())
 					{
 						while (enumerator.MoveNext())
 						{
@@ -795,7 +796,7 @@ namespace ClientServicesDLL.Data.Offline
 							DicomDataset.DatasetType type = DicomDataset.DatasetType.Image;
 							if (generalSeriesModuleIOD.Modality == Meltavex.Dicom.Modality.EPS.ToString())
 							{
-								type = DicomDataset.DatasetType.VoiceAnnotation;
+								type = DicomDataset.DatasetType.WaveForm;
 							}
 							if (generalSeriesModuleIOD.Modality == Meltavex.Dicom.Modality.SR.ToString())
 							{
