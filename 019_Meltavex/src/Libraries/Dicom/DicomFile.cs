@@ -2584,39 +2584,13 @@ namespace Meltavex.Libraries.Dicom
         }
 
         /// <summary>
-        /// Converts uncompressed YBR_FULL_422 pixel data (Y1 Y2 Cb Cr for each two pixels of a row) to RGB
+        /// Converts uncompressed YBR_FULL_422 pixel data to RGB. ValidatePixelData takes such data
+        /// shorter than three bytes a pixel for JPEG, so what gets here holds Y, Cb and Cr for every
+        /// pixel, as YBR_FULL does
         /// </summary>
-        private unsafe void ConvertYBR_FULL_422ToRGB()
+        private void ConvertYBR_FULL_422ToRGB()
         {
-            lock (this)
-            {
-                if (this.Compressed) return;
-                int NumFrames = 1;
-                int rows = 0, cols = 0;
-                this.GetInteger(DicomDataset.Tag.NUMBER_OF_FRAMES, ref NumFrames);
-                this.GetInteger(DicomDataset.Tag.ROWS, ref rows);
-                this.GetInteger(DicomDataset.Tag.COLUMNS, ref cols);
-                for (int i = 0; i < NumFrames; i++)
-                {
-                    byte[] buf = this.GetPixelDataBuffer(i, true);
-                    if (buf.Length < rows * cols * 2)
-                        throw new InvalidDicomImageException((uint)DicomDataset.Tag.PIXEL_DATA, "Invalid YBR_FULL_422 image: not enough pixel data.");
-                    byte[] rgb = new byte[rows * cols * 3];
-                    fixed (byte* pBuf = buf, pRgb = rgb)
-                    {
-                        for (int pixel = 0; pixel + 1 < rows * cols; pixel += 2)
-                        {
-                            int index = pixel * 2;
-                            YUVtoRGB(pBuf[index], pBuf[index + 2], pBuf[index + 3], out pRgb[pixel * 3], out pRgb[pixel * 3 + 1], out pRgb[pixel * 3 + 2]);
-                            YUVtoRGB(pBuf[index + 1], pBuf[index + 2], pBuf[index + 3], out pRgb[pixel * 3 + 3], out pRgb[pixel * 3 + 4], out pRgb[pixel * 3 + 5]);
-                        }
-                    }
-
-                    SetPixelDataBuffer(i, rgb);						// rewrite pixel data
-                }
-                SetString(DicomDataset.Tag.PHOTOMETRIC_INTERPRETATION, "RGB");
-                SetInteger(DicomDataset.Tag.PLANAR_CONFIGURATION, 0);
-            }
+            ConvertYBR_FULLToRGB();
         }
 
         /// <summary>
