@@ -107,7 +107,7 @@ namespace Meltavex.PACS.Data
             // listener on the same port.
             if (scManager == null)
             {
-                scManager = new DicomSCPManager(ClientSettings.AETitle, ClientSettings.Port, DicomSCPManager.Services.Storage, DicomFileSystem.Instance.CacheDirectory);
+                scManager = new DicomSCPManager(ClientSettings.AETitle, ClientSettings.Port, DicomSCPManager.Services.STORAGE, DicomFileSystem.Instance.CacheDirectory);
 
                 scManager.AssociationEstablished += new DicomSCPManager.AssociationEventHandler(scManager_AssociationEstablished);
                 scManager.AssociationClosed += new DicomSCPManager.AssociationEventHandler(scManager_AssociationClosed);
@@ -261,7 +261,7 @@ namespace Meltavex.PACS.Data
                             IsTeachingFile = false,
                             IsStudyOfInterest = false,
                             HasReport = false,
-                            Status = StudyStatus.New,
+                            Status = (int)StudyStatus.New,
                             CurrentUser = 0,
                             NumImages = response.Study == null || response.Study.IsNumImagesNull() ? 0 : response.Study.NumImages,
                             RadiologistUserName = "",
@@ -277,7 +277,7 @@ namespace Meltavex.PACS.Data
                             Custom2 = "",
                             Custom3 = "",
                             Comments = null,
-                            ProcedureStatus = (byte)ProcedureStatus.NotSet,
+                            ProcedureStatus = (byte)ProcedureStatus.Unknown,
                             Priority = (byte)StudyPriority.Routine,
                             IsValid = false,
                             PatientGroup = response.Patient == null ? "" : response.Patient.IsPatientGroupNull() ? "DICOM" : response.Patient.PatientGroup,
@@ -440,12 +440,12 @@ namespace Meltavex.PACS.Data
                 // Responses at other levels have no series row and are skipped.
                 if (response.Series != null)
                 {
-                    SeriesRow series = response.Series;
-                    // The type defaults to Image. Presentation-state series are marked Key and
-                    // radiology report series are marked Report. Anything else stays Image.
+                    Meltavex.Libraries.Dicom.DicomData.SeriesRow series = response.Series;
+                    // The type defaults to Image. Presentation-state series are marked as such and
+                    // structured report series as reports. Anything else stays Image.
                     DatasetType type = DatasetType.Image;
-                    if (series.Modality == Modality.Presentation.ToString()) type = DatasetType.Key;
-                    if (series.Modality == Modality.RadiologyReport.ToString()) type = DatasetType.Report;
+                    if (series.Modality == Meltavex.Dicom.Modality.PR.ToString()) type = DatasetType.PresentationState;
+                    if (series.Modality == Meltavex.Dicom.Modality.SR.ToString()) type = DatasetType.StructuredReport;
                     seriesList.Add(new SeriesStudyInfo()
                     {
                         SeriesUID = series.SeriesUID,
@@ -702,32 +702,32 @@ namespace Meltavex.PACS.Data
             query.RetrieveImages = false;
                       
             if (parameters.PatientId != null)
-                query.AddParameter((Tag)(DictionaryTags._PatientId), parameters.PatientId + wildcard);
+                query.AddParameter(DicomDataset.Tag.PATIENT_ID, parameters.PatientId + wildcard);
 
             // The wildcard is appended to each name part separately, so a null part becomes "*"
             // when wildcards are on. With WildcardAtEnd true it becomes an empty string.
             if (parameters.LastName != null || parameters.FirstName != null)
-                query.AddParameter((Tag)(DictionaryTags._PatientsName), DicomDataset.JoinNames(parameters.FirstName + wildcard, parameters.LastName + wildcard)); 
+                query.AddParameter(DicomDataset.Tag.PATIENT_NAME, DicomDataset.JoinNames(parameters.FirstName + wildcard, parameters.LastName + wildcard)); 
 
             // An open end of the range is filled in. A missing start becomes DateTime.MinValue and
             // a missing end becomes DateTime.MaxValue, so only a start date means "on or after".
             if (parameters.BirthDateStart.HasValue || parameters.BirthDateEnd.HasValue)
-                query.AddDateRange((Tag)(DictionaryTags._PatientsBithDate), parameters.BirthDateStart.HasValue ? parameters.BirthDateStart.Value : DateTime.MinValue, parameters.BirthDateEnd.HasValue ? parameters.BirthDateEnd.Value : DateTime.MaxValue);
+                query.AddDateRange(DicomDataset.Tag.PATIENT_BIRTH_DATE, parameters.BirthDateStart.HasValue ? parameters.BirthDateStart.Value : DateTime.MinValue, parameters.BirthDateEnd.HasValue ? parameters.BirthDateEnd.Value : DateTime.MaxValue);
 
             if (parameters.PatientGender != null)
-                query.AddParameter((Tag)(DictionaryTags._PatientsSex), parameters.PatientGender);
+                query.AddParameter(DicomDataset.Tag.PATIENT_GENDER, parameters.PatientGender);
 
             if (parameters.StudyUID != null)
-                query.AddParameter((Tag)(DictionaryTags._StudyInstanceUID), parameters.StudyUID);
+                query.AddParameter(DicomDataset.Tag.STUDY_INSTANCE_UID, parameters.StudyUID);
 
             if (parameters.StudyID != null)
-                query.AddParameter((Tag)(DictionaryTags._StudyID), parameters.StudyID + wildcard);
+                query.AddParameter(DicomDataset.Tag.STUDY_ID, parameters.StudyID + wildcard);
 
             if (parameters.Accession != null)
-                query.AddParameter((Tag)(DictionaryTags._AccessionNumber), parameters.Accession + wildcard);
+                query.AddParameter(DicomDataset.Tag.ACCESSION_NUMBER, parameters.Accession + wildcard);
 
             if (parameters.StudyDateStart.HasValue || parameters.StudyDateEnd.HasValue)
-                query.AddDateRange((Tag)(DictionaryTags._StudyDate), parameters.StudyDateStart.HasValue ? parameters.StudyDateStart.Value : DateTime.MinValue, parameters.StudyDateEnd.HasValue ? parameters.StudyDateEnd.Value : DateTime.MaxValue);
+                query.AddDateRange(DicomDataset.Tag.STUDY_DATE, parameters.StudyDateStart.HasValue ? parameters.StudyDateStart.Value : DateTime.MinValue, parameters.StudyDateEnd.HasValue ? parameters.StudyDateEnd.Value : DateTime.MaxValue);
 
             // StudyModalities is untyped. A string[] adds one ModalitiesInStudy value per entry. A
             // single string is matched against the Modality tag instead. Any other type adds no
@@ -738,30 +738,30 @@ namespace Meltavex.PACS.Data
                 {
                     foreach (string modality in (string[])parameters.StudyModalities)
                     {
-                        query.AddParameter((Tag)(DictionaryTags._ModalitiesInStudy), modality);
+                        query.AddParameter(DicomDataset.Tag.MODALITIES_IN_STUDY, modality);
                     }
                 }
                 else if (parameters.StudyModalities is string)
                 {
-                    query.AddParameter((Tag)(DictionaryTags._Modality), (string)parameters.StudyModalities);
+                    query.AddParameter(DicomDataset.Tag.MODALITY, (string)parameters.StudyModalities);
                 }
             }
 
             // The anatomical area filter is sent as a study description match.
             if (parameters.StudyAnatomicalArea != null)
-                query.AddParameter((Tag)(DictionaryTags._StudyDescription), parameters.StudyAnatomicalArea + wildcard);
+                query.AddParameter(DicomDataset.Tag.STUDY_DESCRIPTION, parameters.StudyAnatomicalArea + wildcard);
 
             if (parameters.SeriesUID != null)
-                query.AddParameter((Tag)(DictionaryTags._SeriesInstanceUID), parameters.SeriesUID);
+                query.AddParameter(DicomDataset.Tag.SERIES_INSTANCE_UID, parameters.SeriesUID);
 
             if (parameters.SeriesNumber != null)
-                query.AddParameter((Tag)(DictionaryTags._SeriesNumber), parameters.SeriesNumber + wildcard);
+                query.AddParameter(DicomDataset.Tag.SERIES_NUMBER, parameters.SeriesNumber + wildcard);
 
             if (parameters.InstanceNumber != null)
-                query.AddParameter((Tag)(DictionaryTags._InstanceNumber), parameters.InstanceNumber);
+                query.AddParameter(DicomDataset.Tag.INSTANCE_NUMBER, parameters.InstanceNumber);
 
             if (parameters.SOPInstanceUID != null)
-                query.AddParameter((Tag)(DictionaryTags._SOPInstanceUID), parameters.SOPInstanceUID);
+                query.AddParameter(DicomDataset.Tag.SOP_INSTANCE_UID, parameters.SOPInstanceUID);
 
 
             query.Level = parameters.Level;
@@ -795,7 +795,7 @@ namespace Meltavex.PACS.Data
                 query.RetrieveImages = true;
                 query.Level = LevelType.STUDY;
 
-                query.AddParameter((Tag)(DictionaryTags._StudyInstanceUID), studyUID);
+                query.AddParameter(DicomDataset.Tag.STUDY_INSTANCE_UID, studyUID);
 
                 // The study is recorded before the move request is sent. Images can start arriving
                 // while SendRequest is still running, and the storage handler matches them against
@@ -916,7 +916,7 @@ namespace Meltavex.PACS.Data
                 catch (Meltavex.Libraries.Dicom.DicomFile.InvalidDicomImageException Ex)
                 {
                     Logging.Default.Error(string.Format(Strings.DicomPatientData0019, PatientName, Modality, InstanceNumber, e.CallersAETitle, e.CallersIP), Ex);
-                    e.Response = DicomSCPManager.StorageResponse.InvalidDatasetNotSupported;
+                    e.Response = DicomSCPManager.StorageResponse.ErrorCannotUnderstand;
                     // A dataset the library rejects tells the sender which element caused the
                     // problem and why.
                     e.OffendingElement = Ex.OffendingElement;
@@ -925,7 +925,7 @@ namespace Meltavex.PACS.Data
                 catch (Exception ex)
                 {
                     Logging.Default.Error(string.Format(Strings.DicomPatientData0020, PatientName, Modality, InstanceNumber, e.CallersAETitle, e.CallersIP), ex);
-                    e.Response = DicomSCPManager.StorageResponse.InvalidDatasetNotSupported;
+                    e.Response = DicomSCPManager.StorageResponse.ErrorCannotUnderstand;
                     // For any other exception there is no specific element to report, so 0 is sent
                     // along with the exception message.
                     e.OffendingElement = 0;

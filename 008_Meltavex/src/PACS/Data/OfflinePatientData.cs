@@ -81,6 +81,15 @@ namespace Meltavex.PACS.Data
         public static readonly string FileLinkExtension = ".LINK";
 
         /// <summary>
+        /// Full path of an image in the local cache: the patient and study cache folder combined
+        /// with the file name built from modality, series and image number.
+        /// </summary>
+        private static string CreateCachedFileName(string patientGroup, string patientID, string studyUID, string modality, string seriesUID, int imageNumber)
+        {
+            return Path.Combine(DicomFileSystem.Instance.CreateCacheFolderName(patientGroup, patientID, studyUID), DicomFileSystem.Instance.CreateFileName(modality, seriesUID, imageNumber));
+        }
+
+        /// <summary>
         /// A link file next to the cache name takes priority; its first line is a path relative to
         /// the DicomFileSystem base directory.
         /// </summary>
@@ -700,47 +709,47 @@ namespace Meltavex.PACS.Data
                 // All tag values are copied into locals inside this block so the file can be
                 // closed before any shared list is locked; a read failure therefore leaves the
                 // index untouched.
-                using (var ds = new DicomFile(filename, Meltavex.Dicom.RequiredTags.SOPCommon))
+                using (var ds = new DicomFile(filename, Meltavex.Dicom.RequiredTags.Dataset))
                 {
                     ds.Close(true);
 
                     // GetName's result is indexed as first name at 0 and last name at 1.
-                    string[] patientName = ds.GetName(DicomDataset.Tag.PatientName);
+                    string[] patientName = ds.GetName(DicomDataset.Tag.PATIENT_NAME);
                     firstName = patientName[0];
                     lastName = patientName[1];
-                    string[] physicianName = ds.GetName(DicomDataset.Tag.ReferringPhysicianName);
+                    string[] physicianName = ds.GetName(DicomDataset.Tag.REFERRING_PHYSICIAN);
                     physicianFirstName = physicianName[0];
                     physicianLastName = physicianName[1];
-                    string[] radName = ds.GetName(DicomDataset.Tag.NameOfPhysiciansReadingStudy);
+                    string[] radName = ds.GetName(DicomDataset.Tag.PHYSICIAN_READING_STUDY);
                     radFirstName = radName[0];
                     radLastName = radName[1];
 
-                    ds.GetString(DicomDataset.Tag.PatientPrimaryID, ref patientID);
-                    ds.GetDate(DicomDataset.Tag.PatientBirthDate, ref birthTime);
-                    ds.GetString(DicomDataset.Tag.PatientSex, ref patientSex);
-                    ds.GetString(DicomDataset.Tag.SeriesModality, ref seriesModality);
-                    ds.GetString(DicomDataset.Tag.PatientOtherIDs, ref patientGroup);
-                    ds.GetString(DicomDataset.Tag.PatientInstitutionIdentification, ref siteCode);
-                    ds.GetString(DicomDataset.Tag.StudyID, ref studyID);
-                    ds.GetString(DicomDataset.Tag.StudyPrimaryUID, ref studyUID);
-                    ds.GetDate(DicomDataset.Tag.StudyDate, ref studyDate);
-                    ds.GetString(DicomDataset.Tag.InstitutionName, ref institution);
-                    ds.GetString(DicomDataset.Tag.AccessionPrimaryIdentifier, ref accession);
-                    ds.GetString(DicomDataset.Tag.StudyDescription, ref anatomicalArea);
+                    ds.GetString(DicomDataset.Tag.PATIENT_ID, ref patientID);
+                    ds.GetDate(DicomDataset.Tag.PATIENT_BIRTH_DATE, ref birthTime);
+                    ds.GetString(DicomDataset.Tag.PATIENT_GENDER, ref patientSex);
+                    ds.GetString(DicomDataset.Tag.MODALITY, ref seriesModality);
+                    ds.GetString((DicomDataset.Tag)Meltavex.Common.DicomData.VrDictionary.Tags.OtherPatientIds, ref patientGroup);
+                    ds.GetString(DicomDataset.Tag.NR_SITE_CODE, ref siteCode);
+                    ds.GetString(DicomDataset.Tag.STUDY_ID, ref studyID);
+                    ds.GetString(DicomDataset.Tag.STUDY_INSTANCE_UID, ref studyUID);
+                    ds.GetDate(DicomDataset.Tag.STUDY_DATE, ref studyDate);
+                    ds.GetString(DicomDataset.Tag.INSTITUTION_NAME, ref institution);
+                    ds.GetString(DicomDataset.Tag.ACCESSION_NUMBER, ref accession);
+                    ds.GetString(DicomDataset.Tag.STUDY_DESCRIPTION, ref anatomicalArea);
                     // This overwrites the date read from StudyDate with whatever GetDate yields
                     // for StudyTime, so the stored StudyDate depends on how GetDate treats a
                     // time-only value; keep this order if that combination is relied on.
-                    ds.GetDate(DicomDataset.Tag.StudyTime, ref studyDate);
-                    ds.GetString(DicomDataset.Tag.SeriesNumber, ref seriesID);
-                    ds.GetString(DicomDataset.Tag.SeriesDesc, ref seriesDescription);
-                    ds.GetString(DicomDataset.Tag.SeriesPrimaryUID, ref seriesUID);
-                    ds.GetInteger(DicomDataset.Tag.InstanceNumber, ref instanceNum);
-                    ds.GetString(DicomDataset.Tag.SOPPrimaryInstanceUID, ref instanceUID);
-                    ds.GetBool(DicomDataset.Tag.KeyImageSelectedInSeries, ref isTeachingFile);
-                    ds.GetBool(DicomDataset.Tag.KeyImageStudy, ref isStudyOfInterest);
-                    ds.GetBool(DicomDataset.Tag.KeyImageDisplay, ref hasKeyImages);
-                    ds.GetInteger(DicomDataset.Tag.NumberOfFrames, ref numFrames);
-                    ds.GetInteger(DicomDataset.Tag.EchoNumbers, ref echoNumber);
+                    ds.GetDate(DicomDataset.Tag.STUDY_TIME, ref studyDate);
+                    ds.GetString(DicomDataset.Tag.SERIES_NUMBER, ref seriesID);
+                    ds.GetString(DicomDataset.Tag.SERIES_DESCRIPTION, ref seriesDescription);
+                    ds.GetString(DicomDataset.Tag.SERIES_INSTANCE_UID, ref seriesUID);
+                    ds.GetInteger(DicomDataset.Tag.INSTANCE_NUMBER, ref instanceNum);
+                    ds.GetString(DicomDataset.Tag.SOP_INSTANCE_UID, ref instanceUID);
+                    ds.GetBool(DicomDataset.Tag.NR_TEACHING_FILE_FLAG, ref isTeachingFile);
+                    ds.GetBool((DicomDataset.Tag)DicomDataset.OldMeltavexTag.NR_STUDY_OF_INTEREST, ref isStudyOfInterest);
+                    ds.GetBool(DicomDataset.Tag.NR_KEY_IMAGE_FLAG, ref hasKeyImages);
+                    ds.GetInteger(DicomDataset.Tag.NUMBER_OF_FRAMES, ref numFrames);
+                    ds.GetInteger(DicomDataset.Tag.ECHO_NUMBERS, ref echoNumber);
                     seriesType = ds.Type;
                 }
             }
@@ -793,7 +802,7 @@ namespace Meltavex.PACS.Data
                             IsTeachingFile = isTeachingFile,
                             IsStudyOfInterest = isStudyOfInterest,
                             HasReport = false,
-                            Status = Status.Created,
+                            Status = (int)StudyStatus.New,
                             CurrentUser = 0,
                             NumImages = numFrames,
                             RadiologistUserName = null,
