@@ -40,8 +40,8 @@ internal sealed class DicomFileFromDatasourceExecutable : DicomFileFromDatasourc
     private byte[] LoadFullDicomFile(DicomFileFromDatasourceParams e)
     {
         // The cache data source is used only when Cached is set, it is present and its status is
-        // not Error; in every other case the primary data source is read.
-        var ds = (e.Cached && e.CacheDatasource != null && e.CacheDatasource.Status != DataSourceStatus.Error) ?
+        // not Unavailable; in every other case the primary data source is read.
+        var ds = (e.Cached && e.CacheDatasource != null && e.CacheDatasource.Status != DataSourceStatus.Unavailable) ?
             e.CacheDatasource : e.Datasource;
         var dsID = new DicomDatasetIdentifier
         {

@@ -46,7 +46,7 @@ namespace Meltavex.Pacs.DocumentServices
         {
             DataSource source = execParams.Datasource;
             // If we use a cache, we shouldn't connect to the datasource if we aren't online
-            if (execParams.Cached && execParams.CacheDatasource != null && execParams.CacheDatasource.Status != DataSourceStatus.Offline)
+            if (execParams.Cached && execParams.CacheDatasource != null && execParams.CacheDatasource.Status != DataSourceStatus.Unavailable)
             {
                 // Don't overwrite the referenced datasource, since we want to be able to use it.
                 source = execParams.CacheDatasource;

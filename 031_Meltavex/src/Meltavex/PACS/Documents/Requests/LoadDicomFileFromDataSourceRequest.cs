@@ -88,7 +88,7 @@ namespace Meltavex.Pacs.Documents.Requests
             {
                 DicomFile df = CacheLoader.GetDicomFile(m_pacsRequest);
                 // The loaded DicomFile is the success payload.
-                result = new RequestResult(RequestState.Success, df);
+                result = new RequestResult(RequestState.Completed, df);
             }
             catch (Exception ex)
             {
