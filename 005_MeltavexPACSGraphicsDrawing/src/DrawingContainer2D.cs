@@ -254,6 +254,17 @@ namespace Meltavex.PACS.Graphics.Drawing
                 renderer.Draw(paramsSet);
             }
         }
+        public override float GetMinImagePixelSize()
+        {
+            // The edge length of one image pixel in world units; with no image, nothing bounds it.
+            if (_images.Count == 0)
+                return Single.MaxValue;
+            var toWorld = _imageHolder.ToWorldTransform;
+            float xSize = (Vector3.TransformCoordinate(Vector3.UnitX, toWorld) - Vector3.TransformCoordinate(Vector3.Zero, toWorld)).Length;
+            float ySize = (Vector3.TransformCoordinate(Vector3.UnitY, toWorld) - Vector3.TransformCoordinate(Vector3.Zero, toWorld)).Length;
+            return Math.Min(xSize, ySize);
+        }
+
         public override BoundingBox BoundingBox
         {
             get

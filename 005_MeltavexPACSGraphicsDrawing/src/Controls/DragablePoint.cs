@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
 using System.ComponentModel;
-using Matrix = Meltavex.PACS.Graphics.SevenD.Matrix;
+using Matrix = Meltavex.PACS.Graphics.Matrix;
 
 namespace Meltavex.PACS.Graphics.Drawing.Controls
 {

@@ -1,6 +1,3 @@
-using CalbeTro.BaseData;
-using CalbeTro.CommunicationData;
-using CalbeTro.PersistentData;
 using Meltavex.PACS.Graphics.Drawing.Properties;
 
 namespace Meltavex.PACS.Graphics.Drawing.ImageLoader

@@ -1,8 +1,4 @@
 using System.Collections.Generic;
-using CalbeTro.BaseData;
-using CalbeTro.CommunicationData;
-using CalbeTro.DatabaseAccess;
-using CalbeTro.SessionData;
 using Meltavex.PACS.Graphics.Drawing.Properties;
 
 namespace Meltavex.PACS.Graphics.Drawing.ImageLoader

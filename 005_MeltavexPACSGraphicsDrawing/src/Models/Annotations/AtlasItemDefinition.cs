@@ -28,6 +28,6 @@ namespace Meltavex.PACS.Graphics.Drawing.Models.Annotations
 
         public string TertiaryStructure { get; set; }
 
-        public BitStreamSystem.BitStreamSystem Volume { get; set; }
+        public BitStreamSystem Volume { get; set; }
     }
 }

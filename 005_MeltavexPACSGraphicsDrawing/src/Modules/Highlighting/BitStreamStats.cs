@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using CalbeTro.Common;
+using Meltavex.PACS.Graphics;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Highlighting
 {

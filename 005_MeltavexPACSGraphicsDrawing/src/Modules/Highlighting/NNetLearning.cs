@@ -9,7 +9,6 @@ using System.Collections.ObjectModel;
 
 using Hl = Meltavex.PACS.Graphics.Drawing.Modules.Highlighting;
 using pdt = Meltavex.PACS.Graphics.Drawing.Wpf;
-using pdtg = Meltavex.PACS.Graphics.Drawing.Wpf.Graphics;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Highlighting
 {

@@ -55,7 +55,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure
 
 
         //toMni does not take into account True Image Space
-        public void GenerateStats(string testName, PacsNet.Matrix toMNI, double[] history, PixelRegion region, IProgressTracker progressTracker)
+        public void GenerateStats(string testName, Matrix toMNI, double[] history, PixelRegion region, IProgressTracker progressTracker)
         {
             // A null history returns before any work is added to the tracker.
             if (history == null) return;
@@ -198,7 +198,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure
         /// Float input. All slices share one set of dictionaries, and every update takes the same
         /// lock.
         /// </summary>
-        public void GenerateStats_LockingParallel(string testName, PacsNet.Matrix toMNI, float[] history, PixelRegion region, IProgressTracker progressTracker)
+        public void GenerateStats_LockingParallel(string testName, Matrix toMNI, float[] history, PixelRegion region, IProgressTracker progressTracker)
         {
             if (history == null) return;
 
@@ -303,7 +303,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure
         /// <summary>
         /// Sequential form of the same computation. Progress advances once per finished slice.
         /// </summary>
-        public void GenerateStats_NoParallel(string testName, PacsNet.Matrix toMNI, float[] history, PixelRegion region, IProgressTracker progressTracker)
+        public void GenerateStats_NoParallel(string testName, Matrix toMNI, float[] history, PixelRegion region, IProgressTracker progressTracker)
         {
             if (history == null) return;
 

@@ -1,8 +1,6 @@
 using Hl = Meltavex.PACS.Graphics.Drawing.Modules.Highlighting;
 using pdt = Meltavex.PACS.Graphics.Drawing.Wpf;
-using pdtg = Meltavex.PACS.Graphics.Drawing.Wpf.Graphics;
 using pd = Meltavex.PACS.Graphics.Drawing.Modules;
-using pdc = Meltavex.PACS.Graphics.Drawing.Core;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
