@@ -57,7 +57,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             {
                 // A licence-restricted command runs only if at least one of its feature flags is
                 // licensed.
-                if (LicenseRestrictions != LicensedFeature.NONE && (LicenseRestrictions & Licensing.LicensedFeatures) == LicensedFeature.NONE)
+                if (LicenseRestrictions != LicensedFeature.None && (LicenseRestrictions & Licensing.LicensedFeatures) == LicensedFeature.None)
                 {
                     System.Windows.Forms.MessageBox.Show(string.Format("Unable to run \"{0}\" without a license.", ((IMeltavexCommandProperties)this).Name), "Error");
                     return base.OnExecute(context);
@@ -96,7 +96,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             {
                 a |= CommandAppearance.Hidden;
             }
-            else if (LicenseRestrictions != LicensedFeature.NONE && (LicenseRestrictions & Licensing.LicensedFeatures) == LicensedFeature.NONE)
+            else if (LicenseRestrictions != LicensedFeature.None && (LicenseRestrictions & Licensing.LicensedFeatures) == LicensedFeature.None)
             {
                 a |= CommandAppearance.Hidden;
             }

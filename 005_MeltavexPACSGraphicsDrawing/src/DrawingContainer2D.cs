@@ -38,10 +38,10 @@ namespace Meltavex.PACS.Graphics.Drawing
         {
             float dragValue;
             var op = ControlSettings.InterpretMouseEvent(buttons, offset, true, out dragValue);
-            if (dragValue != 0 && op != MovingOperation.Unknown)
+            if (dragValue != 0 && op != MovingOperation.None)
                 InterpretMovingOperation(op, dragValue);
             var op2 = ControlSettings.InterpretMouseEvent(buttons, offset, false, out dragValue);
-            if (dragValue != 0 && op2 != MovingOperation.Unknown)
+            if (dragValue != 0 && op2 != MovingOperation.None)
                 InterpretMovingOperation(op2, dragValue);
         }
 
