@@ -25,6 +25,14 @@ namespace Meltavex.PACS.Graphics
             X = xyz.X; Y = xyz.Y; Z = xyz.Z; W = w;
         }
 
+        /// <summary>
+        /// X, Y and Z without W.
+        /// </summary>
+        public Vector3 AsVector3()
+        {
+            return new Vector3(X, Y, Z);
+        }
+
         public static Vector4 Zero
         {
             get { return new Vector4(); }

@@ -343,7 +343,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
 				// This reads the first stack of the first loader, so at least one loader with one
 				// stack must exist.
 				var pixelOrientation = Scene.ImageLoaders[0].Stacks[0].PixelOrientation;
-				(Camera as CameraEndoscopic).patientPosition = Orientation.PatientPositionExtensions.ToLyingPosition(pixelOrientation.PatientPosition);
+				(Camera as CameraEndoscopic).patientPosition = Meltavex.PACS.Graphics.Drawing.Orientation.PatientPositionExtensions.ToLyingPosition(pixelOrientation.PatientPosition);
 				
 				_vesselDistanceLabel = new Label2D(GraphicsProvider);
 				_vesselDistanceLabel.ForeColor = Color.Yellow;

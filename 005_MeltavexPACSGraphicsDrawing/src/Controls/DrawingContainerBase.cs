@@ -436,7 +436,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
                 // Changes to pre-image or image stages, clipping planes, or the camera set
                 // SurfaceChanged, marking the rendered image itself as stale, not only the
                 // overlay.
-                if ((args.DrawStage == DrawStage.None) && (args.Owner.DrawStage == DrawStage.Stage1_PreImage || args.Owner.DrawStage == DrawStage.Stage2_Image) || (args.Owner is ClippingPlane || args.Owner is ClippingPlaneList || args.DrawStage == DrawStage.Stage1_PreImage || args.DrawStage == DrawStage.Stage2_Image || args.Owner == Camera))
+                if ((args.DrawStage == DrawStage.Stage0_None) && (args.Owner.DrawStage == DrawStage.Stage1_PreImage || args.Owner.DrawStage == DrawStage.Stage2_Image) || (args.Owner is ClippingPlane || args.Owner is ClippingPlaneList || args.DrawStage == DrawStage.Stage1_PreImage || args.DrawStage == DrawStage.Stage2_Image || args.Owner == Camera))
                 {
                     SurfaceChanged = true;
                 }

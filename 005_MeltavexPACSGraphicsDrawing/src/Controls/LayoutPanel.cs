@@ -1578,7 +1578,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
                     // The stored value is a fraction of the splitter's axis length. For example,
                     // 0.333 on a vertical split 900 wide gives a distance of 300, and on a
                     // horizontal split 600 high gives 200.
-                    sc.SplitterDistance = (int)Math.Round((double)(zoom * (sc.Orientation == Orientation.Vertical ? sc.Width : sc.Height)));
+                    sc.SplitterDistance = (int)Math.Round((double)(zoom * (sc.Orientation == System.Windows.Forms.Orientation.Vertical ? sc.Width : sc.Height)));
                 }
             }
 
@@ -1620,7 +1620,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
                 // panel size. For example, 300 on a 900-wide vertical split stores 0.333. A
                 // zero-sized container gives NaN or infinity here, and ApplyLayoutSplits skips
                 // such values.
-                float zoom = (float)sc.SplitterDistance / (float)(sc.Orientation == Orientation.Vertical ? sc.Width : sc.Height);
+                float zoom = (float)sc.SplitterDistance / (float)(sc.Orientation == System.Windows.Forms.Orientation.Vertical ? sc.Width : sc.Height);
                 splits.Enqueue(zoom);
             }
 

@@ -51,6 +51,10 @@ namespace Meltavex.PACS.Graphics.Win32
             public uint dmPanningHeight;
         }
 
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool PeekMessage(out NativeMessage message, IntPtr handle, uint filterMin, uint filterMax, uint flags);
+
         [DllImport("user32.dll", CharSet = CharSet.Ansi)]
         public static extern bool EnumDisplayDevices(string lpDevice, uint iDevNum, ref DISPLAY_DEVICE lpDisplayDevice, uint dwFlags);
 
