@@ -80,7 +80,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             this.Fired((object)this, e);
         }
 
-        public virtual void Fire(IDrawingContainer drawingContainer, bool rapid) => this.Fire(drawingContainer, rapid, DrawStage.Stage0_None, DrawType.None);
+        public virtual void Fire(IDrawingContainer drawingContainer = null, bool rapid = false) => this.Fire(drawingContainer, rapid, DrawStage.Stage0_None, DrawType.None);
 
         public virtual void Fire(IDrawingContainer drawingContainer, bool rapid, DrawStage drawStage, DrawType drawType, PixelInfo pixelInfo = null)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,9 +7,10 @@ namespace Meltavex.PACS.Graphics.Drawing
 {
 	/// <summary>
 	/// A node of a tree of values (the vessel centre-line trees are trees of voxels). A node knows
-	/// its parent and its children; the tree can be copied, searched and re-rooted.
+	/// its parent and its children; the tree can be copied, searched and re-rooted. Enumerating a
+	/// node gives it and every node below it.
 	/// </summary>
-	public class TreeNode<T>
+	public class TreeNode<T> : IEnumerable<TreeNode<T>>
 	{
 		public TreeNode(T data)
 		{
@@ -144,6 +146,104 @@ namespace Meltavex.PACS.Graphics.Drawing
 			var path = up.TakeWhile(n => n != common).ToList();
 			path.Add(common);
 			path.AddRange(otherUp.TakeWhile(n => n != common).Reverse());
+			return path;
+		}
+
+		public IEnumerator<TreeNode<T>> GetEnumerator()
+		{
+			return GetAllDescendants().GetEnumerator();
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return GetEnumerator();
+		}
+
+		/// <summary>
+		/// Whether this node or a node below it matches.
+		/// </summary>
+		public bool Contains(Func<TreeNode<T>, bool> predicate)
+		{
+			return GetAllDescendants().Any(predicate);
+		}
+
+		/// <summary>
+		/// The parent, the grandparent and so on up to the root, without this node.
+		/// </summary>
+		public IEnumerable<TreeNode<T>> GetAllAncestors()
+		{
+			return GetSelfAndAllAncestors().Skip(1);
+		}
+
+		/// <summary>
+		/// The nodes at or below this one that have no children.
+		/// </summary>
+		public IEnumerable<TreeNode<T>> FindAllLeaves()
+		{
+			return GetAllDescendants().Where(n => n.Children.Count == 0);
+		}
+
+		/// <summary>
+		/// The number of steps from this node down to its deepest leaf.
+		/// </summary>
+		public int Height()
+		{
+			var heights = new Dictionary<TreeNode<T>, int>();
+			foreach (var node in GetAllDescendants().Reverse())
+				heights[node] = node.Children.Count == 0 ? 0 : node.Children.Max(c => heights[c]) + 1;
+			return heights[this];
+		}
+
+		/// <summary>
+		/// The longest path between two nodes at or below this one, where each node adds the length
+		/// of the edge to its parent; the path goes from one end up through the node where its two
+		/// branches meet and down to the other end.
+		/// </summary>
+		public IEnumerable<TreeNode<T>> TreeMaxDoublePath(out double maxLength, Func<TreeNode<T>, double> edgeLength)
+		{
+			// Children come before their parents in the reversed pre-order, so each node finds the
+			// deepest branch below each child already measured.
+			var depth = new Dictionary<TreeNode<T>, double>();
+			var deepestChild = new Dictionary<TreeNode<T>, TreeNode<T>>();
+			TreeNode<T> top = this;
+			TreeNode<T> first = null;
+			TreeNode<T> second = null;
+			maxLength = double.NegativeInfinity;
+			foreach (var node in GetAllDescendants().Reverse())
+			{
+				double best = 0, next = 0;
+				TreeNode<T> bestChild = null, nextChild = null;
+				foreach (var child in node.Children)
+				{
+					double d = edgeLength(child) + depth[child];
+					if (bestChild == null || d > best)
+					{
+						next = best; nextChild = bestChild;
+						best = d; bestChild = child;
+					}
+					else if (nextChild == null || d > next)
+					{
+						next = d; nextChild = child;
+					}
+				}
+				depth[node] = best;
+				deepestChild[node] = bestChild;
+				if (best + next > maxLength)
+				{
+					maxLength = best + next;
+					top = node;
+					first = bestChild;
+					second = nextChild;
+				}
+			}
+
+			var path = new List<TreeNode<T>>();
+			for (var node = first; node != null; node = deepestChild[node])
+				path.Add(node);
+			path.Reverse();
+			path.Add(top);
+			for (var node = second; node != null; node = deepestChild[node])
+				path.Add(node);
 			return path;
 		}
 	}

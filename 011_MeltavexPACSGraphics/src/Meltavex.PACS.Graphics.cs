@@ -135,7 +135,7 @@ namespace Meltavex.PACS.Graphics
             return new Vector3s((short)v.X, (short)v.Y, (short)v.Z);
         }
 
-        public static explicit operator Vector3(Vector3s v)
+        public static implicit operator Vector3(Vector3s v)
         {
             return new Vector3(v.X, v.Y, v.Z);
         }
