@@ -1,4 +1,5 @@
 namespace Meltavex.PACS.Graphics {
 	public interface ITexture3D : ITexture {
+		bool IsLocked { get; }
 	}
 }
