@@ -455,7 +455,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 			int indexOfMedian = neighbor / 2;
 
 			// Select takes an inclusive end pointer, hence neighbor - 1.
-			PixelValue.SetFloat(Algorithms.Util.Select(intensities, intensities + neighbor - 1, indexOfMedian),
+			PixelValue.SetFloat(Util.Select(intensities, intensities + neighbor - 1, indexOfMedian),
 				out pixelValue);
 		}
 
@@ -486,7 +486,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 		{
 			PixelValue pv;
 			GetPixelIntensity(x, y, z, out pv);
-			return pv;
+			return (Vector4)pv;
 		}
 
 		public void GetPixelIntensityTrilinear(Vector3 textureSpace, out PixelValue pixelValue)
@@ -525,7 +525,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 		{
 			PixelValue pv;
 			GetPixelIntensityTrilinear(textureSpace, out pv);
-			return pv;
+			return (Vector4)pv;
 		}
 
 		/// <summary>

@@ -1262,7 +1262,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     };
                     cmd.Execute = (drawingContainer) =>
                     {
-                        drawingContainer.Scene.AnnotationSettings.DrawTypes = (drawingContainer.Scene.AnnotationSettings.DrawTypes == DrawType.None) ? DrawType.All : DrawType.None;
+                        drawingContainer.Scene.AnnotationSettings.DrawTypes = (drawingContainer.Scene.AnnotationSettings.DrawTypes == DrawType.None) ? DrawType.GroupAll : DrawType.None;
                     };
                 }
                 else
@@ -1450,7 +1450,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             Group = "Window/Level",
             Quality = CodeQuality.Disabled,
             GetAppearance = (drawingContainer) => {
-                return drawingContainer.Scene.GetCurrentVolumeSettings(drawingContainer.FixedView).PreferredWLSource == Settings.Transfer.WindowLevelSource.Manual
+                return drawingContainer.Scene.GetCurrentVolumeSettings(drawingContainer.FixedView).PreferredWLSource == WindowLevelSource.Manual
                     ? CommandAppearance.Checked
                     : CommandAppearance.None;
             },

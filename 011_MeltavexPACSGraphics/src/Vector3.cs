@@ -233,6 +233,7 @@ namespace Meltavex.PACS.Graphics
         public static Vector3 operator /(Vector3 a, Vector3 b) { return new Vector3(a.X / b.X, a.Y / b.Y, a.Z / b.Z); }
         public static Vector3 operator +(Vector3 a, float s) { return new Vector3(a.X + s, a.Y + s, a.Z + s); }
         public static Vector3 operator -(Vector3 a, float s) { return new Vector3(a.X - s, a.Y - s, a.Z - s); }
+        public static Vector3 operator -(float s, Vector3 a) { return new Vector3(s - a.X, s - a.Y, s - a.Z); }
         public static bool operator ==(Vector3 a, Vector3 b) { return a.X == b.X && a.Y == b.Y && a.Z == b.Z; }
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 
