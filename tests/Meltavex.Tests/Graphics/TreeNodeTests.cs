@@ -37,5 +37,19 @@ namespace Meltavex.Tests.Graphics
             Assert.Equal(4, copy.GetHighestRoot().GetAllDescendants().Count());
             Assert.Equal(1, root.FindNode(3).GetHighestRoot().Data);
         }
+
+        [Fact]
+        public void LongestDoublePathNeedNotPassTheRoot()
+        {
+            // The colon centre line: root 1 - 2, then from 2 the branches 3 - 4 - 8 and 5 - 6. The
+            // longest path runs tip to tip through the fork 2, not up to the root.
+            var root = new TreeNode<int>(1, new TreeNode<int>(2, new TreeNode<int>(3, new TreeNode<int>(4, new TreeNode<int>(8)))));
+            root.FindNode(2).AddChild(new TreeNode<int>(5, new TreeNode<int>(6)));
+            double length;
+            var path = root.TreeMaxDoublePath(out length, n => n.HasParent ? 1.0 : 0.0);
+
+            Assert.Equal(5.0, length);
+            Assert.Equal(new[] { 8, 4, 3, 2, 5, 6 }, path.Select(n => n.Data));
+        }
     }
 }
