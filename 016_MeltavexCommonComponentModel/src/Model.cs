@@ -15,6 +15,9 @@ namespace Meltavex.Common.ComponentModel
 		private ThreadSafeEventDispatcher _dispatcher;
 		private bool _isDisposing;
 		private bool _isDisposed;
+		private bool _isDisposeValidationEnabled;
+		private bool _isTracingEnabled = true;
+		private bool _isTimingEnabled = true;
 
 		public event EventHandler Disposed;
 
@@ -43,6 +46,55 @@ namespace Meltavex.Common.ComponentModel
 			get
 			{
 				return this._isDisposed;
+			}
+		}
+
+		/// <summary>
+		/// When set, a model that the garbage collector finalizes without Dispose having been
+		/// called logs a warning naming its type, so leaked models show up in the log.
+		/// </summary>
+		protected bool IsDisposeValidationEnabled
+		{
+			get
+			{
+				return this._isDisposeValidationEnabled;
+			}
+
+			set
+			{
+				this._isDisposeValidationEnabled = value;
+			}
+		}
+
+		/// <summary>
+		/// Whether the model's verbose trace lines are logged (on unless a model turns it off).
+		/// </summary>
+		public bool IsTracingEnabled
+		{
+			get
+			{
+				return this._isTracingEnabled;
+			}
+
+			set
+			{
+				this._isTracingEnabled = value;
+			}
+		}
+
+		/// <summary>
+		/// Whether the timers from CreateMetricTimer log the time taken (on unless turned off).
+		/// </summary>
+		public bool IsTimingEnabled
+		{
+			get
+			{
+				return this._isTimingEnabled;
+			}
+
+			set
+			{
+				this._isTimingEnabled = value;
 			}
 		}
 
@@ -76,6 +128,20 @@ namespace Meltavex.Common.ComponentModel
 			{
 				this._isDisposing = false;
 				this._isDisposed = true;
+			}
+
+			GC.SuppressFinalize(this);
+		}
+
+		~Model()
+		{
+			if (this._isDisposeValidationEnabled && !this._isDisposed)
+			{
+				EventHandler<LogRequestEventArgs> handler = LogRequest;
+				if (handler != null)
+				{
+					handler(this, new LogRequestEventArgs(string.Format("{0} was not disposed before it was finalized.", this.GetType().FullName), LogLevel.Warning, null));
+				}
 			}
 		}
 
@@ -130,11 +196,20 @@ namespace Meltavex.Common.ComponentModel
 		}
 
 		/// <summary>
-		/// A timer whose Stop logs the description with the time taken through OnLogRequest.
+		/// A timer whose Stop logs the description with the time taken through OnLogRequest, while
+		/// IsTimingEnabled is on.
 		/// </summary>
 		protected MetricTimer CreateMetricTimer(string description)
 		{
-			return new MetricTimer(description, this.OnLogRequest);
+			return new MetricTimer(description, this.OnTimingLogRequest);
+		}
+
+		private void OnTimingLogRequest(LogRequestEventArgs e)
+		{
+			if (this._isTimingEnabled)
+			{
+				this.OnLogRequest(e);
+			}
 		}
 
 		public override int GetHashCode()

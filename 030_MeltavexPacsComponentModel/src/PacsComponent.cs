@@ -128,16 +128,23 @@ namespace Meltavex.Pacs.ComponentModel
         #endregion
 
         /// <summary>
-        /// Logs a verbose trace line, "method: message", through OnLogRequest.
+        /// Logs a verbose trace line, "method: message", through OnLogRequest while IsTracingEnabled
+        /// is on.
         /// </summary>
         protected void Trace(string message)
         {
-            OnLogRequest(new LogRequestEventArgs(message, LogLevel.Verbose, null));
+            if (IsTracingEnabled)
+            {
+                OnLogRequest(new LogRequestEventArgs(message, LogLevel.Verbose, null));
+            }
         }
 
         protected void Trace(string method, string message)
         {
-            OnLogRequest(new LogRequestEventArgs(string.Format("{0}: {1}", method, message), LogLevel.Verbose, null));
+            if (IsTracingEnabled)
+            {
+                OnLogRequest(new LogRequestEventArgs(string.Format("{0}: {1}", method, message), LogLevel.Verbose, null));
+            }
         }
     }
 }

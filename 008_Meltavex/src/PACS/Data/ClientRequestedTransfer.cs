@@ -59,7 +59,7 @@ namespace Meltavex.PACS.Data
             {
                 string dataSourceAE = dataSource.SourceIdentifier;
                 // Only remote, client-requested sources that have a monitor are polled.
-                if (dataSource.Monitor != null && dataSource.ClientRequested && dataSource.Type == DataSourceType.Remote)
+                if (dataSource.Monitor != null && dataSource.ClientRequested && dataSource.Type != DataSource.SourceType.Offline)
                 {
                     if (AEsMonitored.Contains(dataSourceAE))
                     {

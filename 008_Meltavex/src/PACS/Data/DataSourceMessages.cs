@@ -218,7 +218,11 @@ namespace Meltavex.PACS.Data
 		OK,
 		Unavailable,
 		NotAuthenticated,
-		Disabled
+		Disabled,
+		/// <summary>
+		/// The source's content has been flushed; an image request does not read from it.
+		/// </summary>
+		Flushed
 	}
 
 	public enum ReportType

@@ -491,9 +491,9 @@ namespace Meltavex.Pacs.DocumentServices
         /// <returns>True if we have DICOM headers</returns>
         private bool HaveDICOMHeaders(DicomFile file)
         {
-            // PixelDataChunkCounts is read before GetListOfFramesToRetrieve removes it from the
-            // dataset, so this check has to run first.
-            Element element = file.DataSet.Get(VrDictionary.Tags.PixelDataChunkCounts);
+            // The chunk counts (NR_NUMBER_OF_EXTRA_CHUNKS) are read before GetListOfFramesToRetrieve
+            // removes them from the dataset, so this check has to run first.
+            Element element = file.DataSet.Get((VrDictionary.Tags)PrivateDictionary.Tags.NR_NUMBER_OF_EXTRA_CHUNKS);
             return element != null && element.VM > 0;
         }
 
@@ -524,7 +524,7 @@ namespace Meltavex.Pacs.DocumentServices
         private IEnumerable<uint> GetListOfFramesToRetrieve(DicomFile file)
         {
             List<uint> frameNumbers = new List<uint>();
-            Element element = file.DataSet.Get(VrDictionary.Tags.PixelDataChunkCounts);
+            Element element = file.DataSet.Get((VrDictionary.Tags)PrivateDictionary.Tags.NR_NUMBER_OF_EXTRA_CHUNKS);
             if (element != null)
             {
                 for (int value = 0; value < element.VM; value++)
