@@ -40,5 +40,25 @@ namespace Meltavex.Tests.ComponentModel
             var metric = Assert.Single(received, e => e.Message.Contains("Executing: Job"));
             Assert.Equal(LogLevel.Debug, metric.LogLevel);
         }
+
+        [Fact]
+        public void AnExecutableWithTimingTurnedOffLogsNoMetric()
+        {
+            var application = new PacsApplication(new Product());
+            var received = new List<LogRequestEventArgs>();
+            EventHandler<LogRequestEventArgs> listener = (s, e) => received.Add(e);
+            PacsApplication.LogRequest += listener;
+            try
+            {
+                new Job { IsTimingEnabled = false }.Execute("p");
+            }
+            finally
+            {
+                PacsApplication.LogRequest -= listener;
+                application.Shutdown();
+            }
+
+            Assert.DoesNotContain(received, e => e.Message.Contains("Executing: Job"));
+        }
     }
 }
