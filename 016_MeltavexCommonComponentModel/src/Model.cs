@@ -50,8 +50,7 @@ namespace Meltavex.Common.ComponentModel
 		}
 
 		/// <summary>
-		/// When set, a model that the garbage collector finalizes without Dispose having been
-		/// called logs a warning naming its type, so leaked models show up in the log.
+		/// Set by models that ask for their disposal to be checked. No code in this source reads it.
 		/// </summary>
 		protected bool IsDisposeValidationEnabled
 		{
@@ -128,20 +127,6 @@ namespace Meltavex.Common.ComponentModel
 			{
 				this._isDisposing = false;
 				this._isDisposed = true;
-			}
-
-			GC.SuppressFinalize(this);
-		}
-
-		~Model()
-		{
-			if (this._isDisposeValidationEnabled && !this._isDisposed)
-			{
-				EventHandler<LogRequestEventArgs> handler = LogRequest;
-				if (handler != null)
-				{
-					handler(this, new LogRequestEventArgs(string.Format("{0} was not disposed before it was finalized.", this.GetType().FullName), LogLevel.Warning, null));
-				}
 			}
 		}
 
