@@ -74,7 +74,8 @@ namespace Meltavex.PACS.Data
             /// <summary>
             /// A NovaPACS server identified by its address and port.
             /// </summary>
-            NovaPacsLite
+            NovaPacsLite,
+            Distribution
         }
 
         #endregion // Enums

@@ -222,7 +222,11 @@ namespace Meltavex.PACS.Data
 		/// <summary>
 		/// The source's content has been flushed; an image request does not read from it.
 		/// </summary>
-		Flushed
+		Flushed,
+		Connecting,
+		AssignedDup,
+		Error,
+		NotSupported
 	}
 
 	public enum ReportType

@@ -12,7 +12,7 @@ namespace Meltavex.Applications.PacsViewer
          : base(dataSource.SourceName, dataSource)
       {
          // Any status other than Online, including unknown ones, is drawn in red.
-         ForeColor = (dataSource.Status == DataSourceStatus.Online)
+         ForeColor = (dataSource.Status == DataSourceStatus.OK)
             ? DefaultColor
             : Color.Red;
       }
@@ -30,7 +30,7 @@ namespace Meltavex.Applications.PacsViewer
          {
             return;
          }
-         if (dataSource.Status == DataSourceStatus.Online)
+         if (dataSource.Status == DataSourceStatus.OK)
          {
             ForeColor = DefaultColor;
          }

@@ -41,8 +41,7 @@ namespace Meltavex.Applications.PacsViewer
                                       new ListViewItem.ListViewSubItem(this, _source.AETitle),
                                       new ListViewItem.ListViewSubItem(this, _source.Type.ToString()),
                                       new ListViewItem.ListViewSubItem(this,
-                                                                       _source.Status == DataSourceStatus.Connected ||
-                                                                       _source.Status == DataSourceStatus.Active
+                                                                       _source.Status == DataSourceStatus.OK
                                                                            ? string.Format(
                                                                                Strings.R_OptionsPageDataSources0004,
                                                                                _source.ConnectionSpeed/1024)
@@ -55,7 +54,7 @@ namespace Meltavex.Applications.PacsViewer
 
             // ForeColor is only ever set to red here and never set back, so a row that once showed
             // a failed connection stays red after a later Refresh.
-            if (_source.Status == DataSourceStatus.Failed)
+            if (_source.Status == DataSourceStatus.Unavailable)
             {
                 ForeColor = Color.Red;
             }

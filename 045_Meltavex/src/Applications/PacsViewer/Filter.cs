@@ -372,7 +372,7 @@ namespace Meltavex.Applications.PacsViewer
                                 // A source marked as a duplicate is swapped for its preferred
                                 // duplicate. The substitution is written back through the setter,
                                 // so it persists.
-                                if (ds.Status == DataSourceStatus.Duplicate && ds.HasPreferredDuplicate)
+                                if (ds.Status == DataSourceStatus.Disabled && ds.HasPreferredDuplicate)
                                 {
                                     activeDS.Add(ds.PreferredDuplicate);
                                 }

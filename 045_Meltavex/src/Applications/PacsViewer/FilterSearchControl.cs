@@ -1210,7 +1210,7 @@ namespace Meltavex.Applications.PacsViewer
       foreach(object combItem in _dataSourceCombo.ComboBox.Items)
       {
         if(source.SourceName == combItem.ToString() &&
-           source.Status == DataSourceStatus.Online &&
+           source.Status == DataSourceStatus.OK &&
            _dataSourceCombo.ComboBox.IsChecked(itemNum) == false)
         {
           itemChange = true;

@@ -1422,7 +1422,7 @@ namespace Meltavex.Applications.PacsViewer
 			foreach (DataSource tmpSource in source)
 			{
 				// Offline datasources are skipped instead of queried.
-				if (tmpSource.Status == DataSourceStatus.Offline)
+				if (tmpSource.Status == DataSourceStatus.Unavailable)
 					continue;
 
 				var tmp = tmpSource.PatientData.FindStudies(filter);

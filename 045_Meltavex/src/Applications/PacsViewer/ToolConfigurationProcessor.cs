@@ -284,7 +284,7 @@ namespace Meltavex.Applications.PacsViewer
 
             foreach (DataSource source in App.Instance.DataSources.Sources)
             {
-                if (source.Status == Meltavex.PACS.Data.DataSourceStatus.Connected
+                if (source.Status == Meltavex.PACS.Data.DataSourceStatus.OK
                     && source.Type == DataSource.SourceType.PacsViewer )
                 {
                     _customToolManager.AddToolCollector(source);

@@ -130,7 +130,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
                     {
                         // Connected or authenticating sources are left alone, and nothing is
                         // tested during high-resource work; the flag is read without the lock.
-                        if ((source.Status != DataSourceStatus.Connected) &&
+                        if ((source.Status != DataSourceStatus.OK) &&
                             (!source.Authenticating) && (!_highResourceOperationInProgress))
                         {
                             source.Test(false);

@@ -172,7 +172,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
         public DataSource[] EnabledSources {
             get {
                 // AssignedDup and Connecting count as enabled alongside Connected.
-                return _dataSources.FindAll(ds => ds.Status == DataSourceStatus.Connected || ds.Status == DataSourceStatus.AssignedDup || ds.Status == DataSourceStatus.Connecting).ToArray(); 
+                return _dataSources.FindAll(ds => ds.Status == DataSourceStatus.OK || ds.Status == DataSourceStatus.AssignedDup || ds.Status == DataSourceStatus.Connecting).ToArray(); 
             }
         }
 
@@ -248,7 +248,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
                 if (_dataSources != null) {
                     // The offline source is excluded by name, and only sources that are both
                     // Connected and authenticated are returned.
-                    return _dataSources.FindAll(datasource => datasource.Status == DataSourceStatus.Connected && datasource.Authenticated == true && datasource.SourceName != Strings.DefaultOfflineDSName).ToArray();
+                    return _dataSources.FindAll(datasource => datasource.Status == DataSourceStatus.OK && datasource.Authenticated == true && datasource.SourceName != Strings.DefaultOfflineDSName).ToArray();
                 }
                 else {
                     return new DataSource[0];
@@ -609,7 +609,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
                 primaryDs.SourceName = dataSourceName;
                 primaryDs.IPAddress = primaryConnection.IPAddress;
                 primaryDs.Port = primaryConnection.Port;
-                primaryDs.Type = DataSourceType.Network;
+                primaryDs.Type = DataSourceType.NovaPacs;
                 primaryDs.AETitle = "";
                 primaryDs.StreamImages = false;
                 primaryDs.ClientRequested = false;
@@ -655,11 +655,11 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
                 // Compression is forced for ClickOnce only on Network sources.
                 dataSource.Type = name.IndexOf("milenex", StringComparison.InvariantCultureIgnoreCase) != -1
                     ? DataSource.SourceType.Distribution
-                    : DataSourceType.Network;
+                    : DataSourceType.NovaPacs;
                 dataSource.AETitle = "";
                 dataSource.StreamImages = false;
                 dataSource.ClientRequested = false;
-                if (Pacs.PacsViewer.App.Instance.IsRunningAsClickOnce && dataSource.Type == DataSourceType.Network) {
+                if (Pacs.PacsViewer.App.Instance.IsRunningAsClickOnce && dataSource.Type == DataSourceType.NovaPacs) {
                     dataSource.ClientRequested = true; // ALways request the images with compression
                 }
                 dataSource.RequestCompressionRatio = false;
@@ -706,7 +706,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
             }
 
             // Only a Network source becomes primary here; a Distribution host does not.
-            if (this.PrimaryArchive == null && clickOnceDs.Type == DataSourceType.Network)
+            if (this.PrimaryArchive == null && clickOnceDs.Type == DataSourceType.NovaPacs)
                 this.PrimaryArchive = clickOnceDs;
 
             // Keeps the saved duplicate assignments and image cache even though the primary
@@ -1025,7 +1025,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
                         Meltavex.Instrumentation.Logging.Default.Verbose(String.Format(Strings.DataSources0008, ds.SourceName, ds.Status.ToString()));
                     }
                 } else if (ds != App.Instance.DataSources.PrimaryArchive) {
-                    if (ds.Status == DataSourceStatus.Connected || ds.Status == DataSourceStatus.AssignedDup) {
+                    if (ds.Status == DataSourceStatus.OK || ds.Status == DataSourceStatus.AssignedDup) {
                         ds.Status = DataSourceStatus.Disabled;
 						Meltavex.Instrumentation.Logging.Default.Verbose(String.Format(Strings.DataSources0007, ds.SourceName));
                     }
@@ -1224,7 +1224,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
         /// </summary>
         private void LoadServerDataSources(IEnumerable<DataSource> existingServerDataSources) {
             // Query the primary archive for additional data sources only if it's actually connected so we don't throw up authentication dialogs willy nilly
-            if (this.PrimaryArchive != null && this.PrimaryArchive.Status == DataSourceStatus.Connected) {
+            if (this.PrimaryArchive != null && this.PrimaryArchive.Status == DataSourceStatus.OK) {
                 List<DataSource> serverDataSources = new List<DataSource>();
                 var storage = this.PrimaryArchive.GetMeltavexServiceInterface<IStorage>();
 
@@ -1247,7 +1247,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
                                             SourceName = archive.Name,
                                             IPAddress = highspeedsettings.RemoteAddress,
                                             Port = highspeedsettings.RemotePort,
-                                            Type = DataSourceType.Network,
+                                            Type = DataSourceType.NovaPacs,
                                             IsServerDataSource = true,
                                             StreamImages = false
                                         };
@@ -1265,7 +1265,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
                                         SourceName = archive.Name,
                                         IPAddress = highspeedsettings.Address,
                                         Port = highspeedsettings.Port,
-                                        Type = DataSourceType.Network,
+                                        Type = DataSourceType.NovaPacs,
                                         IsServerDataSource = true
                                     };
                                 }
@@ -1285,7 +1285,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
                                         AETitle = dicomsettings.AETitle,
                                         IPAddress = dicomsettings.Address,
                                         Port = dicomsettings.Port,
-                                        Type = DataSourceType.DicomPACS,
+                                        Type = DataSourceType.Dicom,
                                         IsServerDataSource = true
                                     };
                                 }
@@ -1305,7 +1305,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
                                             SourceName = archive.Name,
                                             IPAddress = passthroughsettings.NovaPACSRemoteAddress,
                                             Port = passthroughsettings.NovaPACSRemotePort,
-                                            Type = DataSourceType.NovaPACS,
+                                            Type = DataSourceType.NovaPacs,
                                             IsServerDataSource = true,
                                             StorageTypeInfo = archive,
                                             StreamImages = false
@@ -1324,7 +1324,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
                                         SourceName = archive.Name,
                                         IPAddress = passthroughsettings.NovaPACSAddress,
                                         Port = passthroughsettings.NovaPACSPort,
-                                        Type = DataSourceType.NovaPACS,
+                                        Type = DataSourceType.NovaPacs,
                                         IsServerDataSource = true,
                                         StorageTypeInfo = archive
                                     };

@@ -168,7 +168,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
                 {
                     _savedDataSource.UserCanceledAuthentication = true;
                 }
-                _savedDataSource.Status = DataSourceStatus.AuthenticationFailed; //PV-1445
+                _savedDataSource.Status = DataSourceStatus.NotAuthenticated; //PV-1445
                 _FinishedWithCurrentDataSource.Set();
             }
         }

@@ -734,7 +734,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
                 {
                     // A source is processed if it is neither authenticated nor disabled, or if its
                     // user agreement is still pending.
-                    if ((source.Status != DataSourceStatus.Authenticated && source.Status != DataSourceStatus.Disabled) || 
+                    if ((source.Status != DataSourceStatus.OK && source.Status != DataSourceStatus.Disabled) || 
 						(!source.HasAcceptedLicenseAgreement))
                     {
 						// We need to set our monitor even if we can't connect to allow repairs.
@@ -813,7 +813,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
                 {
                     // Only authenticated sources are told about activity. A failure on one source
                     // is logged and does not stop the others.
-                    if (source.Status == DataSourceStatus.Authenticated)
+                    if (source.Status == DataSourceStatus.OK)
                     {
                         source.ReportActivity();
                     }

@@ -349,7 +349,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 				string seriesUid = this.Parent.InstanceUID;
 				// The local cache is read only for cached datasets and only while the cache source
 				// is connected; otherwise the study's own data source is used.
-				IClientPatientData dataSource = this._cached && App.Instance.DataSources.CacheDataSource.Status != DataSourceStatus.Disconnected ? App.Instance.DataSources.CacheDataSource.PatientData : this.Parent.Parent.Model.DocumentData.Datasource.PatientData;
+				IClientPatientData dataSource = this._cached && App.Instance.DataSources.CacheDataSource.Status != DataSourceStatus.Unavailable ? App.Instance.DataSources.CacheDataSource.PatientData : this.Parent.Parent.Model.DocumentData.Datasource.PatientData;
                 bool dicomFile;
 				this.Buffer =
 					dataSource.ReadImageFile(new DicomDatasetIdentifier

@@ -398,7 +398,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
                 // The local cache is consulted only for cached studies, and only when the cache is
                 // not itself a local service.
-                if (this.Parent.Cached && Pacs.PacsViewer.App.Instance.DataSources.CacheDataSource != null && Pacs.PacsViewer.App.Instance.DataSources.CacheDataSource.Status != DataSourceStatus.LocalService)
+                if (this.Parent.Cached && Pacs.PacsViewer.App.Instance.DataSources.CacheDataSource != null && Pacs.PacsViewer.App.Instance.DataSources.CacheDataSource.Status != DataSourceStatus.Unavailable)
                 {
                     List<DatasetsSeriesInfo> datasetContents = null;
                     request = new DelegateRequest(() => Pacs.PacsViewer.App.Instance.DataSources.CacheDataSource.PatientData.ReadDatasets(this.InstanceUID));

@@ -1089,7 +1089,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 // If we have a parent cache datasource, then set the out-of-date bits on anything
                 // that is out-of-date. We have this responsibility to the application. 
                 if (Parent.Cached && App.Instance.DataSources.CacheDataSource != null &&
-                    App.Instance.DataSources.CacheDataSource.Status != DataSourceStatus.Offline)
+                    App.Instance.DataSources.CacheDataSource.Status != DataSourceStatus.Unavailable)
                 {
                     List<DatasetsSeriesInfo> cacheData = null;
                     request = new DelegateRequest(new Func<object>(()

@@ -219,7 +219,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
 
                         // Sources that are still disconnected, or still unauthenticated after the
                         // attempt, are skipped, so they add no wait handle.
-                        if (dataSource.Status != DataSourceStatus.Connected || !dataSource.Authenticated)
+                        if (dataSource.Status != DataSourceStatus.OK || !dataSource.Authenticated)
                             continue;
 
                         TaskActions.QueryDatasourceForStudiesParams queryDatasourceForStudiesParams = new TaskActions.QueryDatasourceForStudiesParams()

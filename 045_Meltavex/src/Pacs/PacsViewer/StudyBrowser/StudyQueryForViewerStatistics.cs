@@ -86,7 +86,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
                     foreach(var dataSource in CheckForUsageOfAutomatedDataSources(App.Instance.DataSources.FindDataSources(dataSources)))
                     {
                         // Offline or unauthenticated datasources are skipped without any message.
-                        if(dataSource.Status == DataSourceStatus.Online && dataSource.Authenticated)
+                        if(dataSource.Status == DataSourceStatus.OK && dataSource.Authenticated)
                         {
                             TaskActions.QueryDatasourceForStudiesParams parameters = new TaskActions.QueryDatasourceForStudiesParams()
                             {

@@ -48,7 +48,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
                 {
                     foreach (DataSource enabledSource in App.Instance.DataSources.Sources)
                     {
-                        if (enabledSource.Status == Meltavex.PACS.Data.DataSourceStatus.AuthenticationError)
+                        if (enabledSource.Status == Meltavex.PACS.Data.DataSourceStatus.NotAuthenticated)
                         {
                             enabledSource.UserCanceledAuthentication = false;
                         }
@@ -61,7 +61,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
                     foreach (var dataSourceName in dataSourceList.Split('|'))
                     {
                         var dataSource = App.Instance.DataSources.FindByName(dataSourceName);
-                        if ( (dataSource != null) && (dataSource.Status == Meltavex.PACS.Data.DataSourceStatus.AuthenticationError) )
+                        if ( (dataSource != null) && (dataSource.Status == Meltavex.PACS.Data.DataSourceStatus.NotAuthenticated) )
                         {
                             dataSource.UserCanceledAuthentication = false;
                         }

@@ -39,7 +39,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser.Actions
             var execParams = (QueryDatasourceForStudiesParams)state;
             IEnumerable<StudyPatientModel> searchResults = null;
 
-            if (execParams.Datasource.Status == DataSourceStatus.Connected && execParams.Datasource.Authenticated)
+            if (execParams.Datasource.Status == DataSourceStatus.OK && execParams.Datasource.Authenticated)
             {
                 AutomationHelper.AddMessage(string.Format("Q5:  Sending filtered study query to '{0}', {1}.", execParams.Datasource.SourceName, execParams.Filter));
                 execParams.Datasource.Logging.Verbose(string.Format("Sending filtered study query to '{0}', {1}.", execParams.Datasource.SourceName, execParams.Filter));
