@@ -22,23 +22,6 @@ namespace Meltavex.Tests.HealthInformation
             }
         }
 
-        private static string CaptureTrace(Action write)
-        {
-            var output = new StringWriter();
-            var listener = new TextWriterTraceListener(output);
-            Trace.Listeners.Add(listener);
-            try
-            {
-                write();
-                Trace.Flush();
-            }
-            finally
-            {
-                Trace.Listeners.Remove(listener);
-            }
-            return output.ToString();
-        }
-
         [Fact]
         public void ImporterFailureIsLoggedOnlyWhileTheImporterIsManaged()
         {
@@ -46,9 +29,9 @@ namespace Meltavex.Tests.HealthInformation
             var manager = new ProcedureCodeImporterManager(false);
             manager.Add(importer);
 
-            string whileAdded = CaptureTrace(() => importer.Import(null));
+            string whileAdded = Meltavex.Tests.Instrumentation.LoggingTests.CaptureTrace(() => importer.Import(null));
             manager.Remove(importer);
-            string afterRemoval = CaptureTrace(() => importer.Import(null));
+            string afterRemoval = Meltavex.Tests.Instrumentation.LoggingTests.CaptureTrace(() => importer.Import(null));
 
             Assert.Contains("Import of codes failed", whileAdded);
             Assert.Contains("bad row 7", whileAdded);

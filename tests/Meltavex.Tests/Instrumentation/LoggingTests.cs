@@ -10,7 +10,8 @@ namespace Meltavex.Tests.Instrumentation
 {
     public class LoggingTests
     {
-        private static string CaptureTrace(Action write)
+        /// <summary>What the log writes to the trace while the action runs.</summary>
+        internal static string CaptureTrace(Action write)
         {
             var output = new StringWriter();
             var listener = new TextWriterTraceListener(output);
