@@ -72,7 +72,7 @@ namespace Meltavex.Libraries.Dicom {
                     }
                 }
                 _foundPoints = foundPoints;
-                _imageCoordsBoundingRect = GetContainingRectFImageCoords(_foundPoints);
+                _imageCoordsBoundingRect = AnnotationPath.GetContainingRectFImageCoords(_foundPoints);
             }
         }
     }

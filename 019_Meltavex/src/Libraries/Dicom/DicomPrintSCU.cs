@@ -580,7 +580,7 @@ namespace Meltavex.Libraries.Dicom
 			Trace.WriteLine("PRINT - Printer Service Get Confirmation");
 			// The result of this call is not used; HandleCommonServerErrors reads the status
 			// again.
-			e.message.CommandSet.Get(DicomService.StatusTags);
+			e.message.CommandSet.Get(VrDictionary.Tags.Status);
 			if (HandleCommonServerErrors(e))
 			{
 				Error("Printer service GET error.", e);
@@ -590,13 +590,13 @@ namespace Meltavex.Libraries.Dicom
 			string statusString = "";
 			ElementList list = e.message.DataSet;
 			VrDictionary.Tags[] items = new VrDictionary.Tags[] {
-										  VrDictionary.Tags.PRINTER_STATUS,
-										  VrDictionary.Tags.PRINTER_STATUS_INFO,
-										  VrDictionary.Tags.PRINTER_NAME,
-										  VrDictionary.Tags.MANUFACTURER,
-										  VrDictionary.Tags.MANUFACTURERS_MODEL_NAME,
-										  VrDictionary.Tags.DEVICE_SERIAL_NUMBER,
-										  VrDictionary.Tags.SOFTWARE_VERSIONS
+										  VrDictionary.Tags.PrinterStatus,
+										  VrDictionary.Tags.PrinterStatusInfo,
+										  VrDictionary.Tags.PrinterName,
+										  VrDictionary.Tags.Manufacturer,
+										  VrDictionary.Tags.ManufacturersModelName,
+										  VrDictionary.Tags.DeviceSerialNumber,
+										  VrDictionary.Tags.SoftwareVersions
 									  };
 			foreach(VrDictionary.Tags tag in items)
 			{
@@ -836,7 +836,7 @@ namespace Meltavex.Libraries.Dicom
 		private bool HandleCommonServerErrors(MessageEventArgs e)
 		{
 			// A response without a status element counts as success.
-			Element commandStatusElement = e.message.CommandSet.Get(DicomService.StatusTags);
+			Element commandStatusElement = e.message.CommandSet.Get(VrDictionary.Tags.Status);
 			if (commandStatusElement == null)
 				return false;
 
@@ -898,7 +898,7 @@ namespace Meltavex.Libraries.Dicom
 		// Return status messages
 		private string LastError(MessageEventArgs errorMsg)
 		{
-			Element commandStatusElement = errorMsg.message.CommandSet.Get(DicomService.StatusTags);
+			Element commandStatusElement = errorMsg.message.CommandSet.Get(VrDictionary.Tags.Status);
 			string lastErrorString = "";
 
 			if (commandStatusElement != null)
@@ -941,9 +941,9 @@ namespace Meltavex.Libraries.Dicom
 					}
 
 					// A comment from the printer is appended when present and holding a value.
-					if (errorMsg.message.CommandSet.Exists(CommandSetElement.Tag.COMMENT))
+					if (errorMsg.message.CommandSet.Exists(VrDictionary.Tags.ErrorComment))
 					{
-						Element comment = errorMsg.message.CommandSet.Get(CommandSetElement.Tag.COMMENT);
+						Element comment = errorMsg.message.CommandSet.Get(VrDictionary.Tags.ErrorComment);
 						if (comment.VM>0)
 							lastErrorString += string.Format(" Comments: {0}", (comment.GetValue(0) as string));
 					}

@@ -52,13 +52,13 @@ namespace Meltavex.Libraries.Dicom
 		/// <param name="presentationState"></param>
 		public void AddPresentationState(DicomFile presentationState)
 		{
-			var sopCommonIOD = new SOPCommonModuleIOD(presentationState.DataSet);
+			var sopCommonIOD = new SOPCommonModuleIOD(presentationState.Dataset);
 			// Only grayscale, colour and pseudo-colour presentation states are loaded. Files of
 			// any other SOP class are ignored, but AnnotationsChanged is still raised.
 			if (sopCommonIOD.SOPClassUID.Equals(WellKnownASNs.GrayscaleSoftcopyPresentationStateStorage))
 			{
 				//make sure this PR doesn't already exist
-				var newPS = new GrayscaleSoftcopyPresentationStateIOD(presentationState.DataSet);
+				var newPS = new GrayscaleSoftcopyPresentationStateIOD(presentationState.Dataset);
 				// Duplicates are detected by SOP instance UID, so loading the same file twice does
 				// not double its annotations.
 				if (!this.presentationStates.Exists(s => newPS.SOPCommonModule.SOPInstanceUID.Equals(s.SOPCommonModule.SOPInstanceUID)))
@@ -70,7 +70,7 @@ namespace Meltavex.Libraries.Dicom
 			else if (sopCommonIOD.SOPClassUID.Equals(WellKnownASNs.ColorSoftcopyPresentationStateStorage))
 			{
                 //make sure this PR doesn't already exist
-                var newPS = new ColorSoftcopyPresentationStateIOD(presentationState.DataSet);
+                var newPS = new ColorSoftcopyPresentationStateIOD(presentationState.Dataset);
                 if (!this.colorPresentationStates.Exists(s => newPS.SOPCommonModule.SOPInstanceUID.Equals(s.SOPCommonModule.SOPInstanceUID)))
                 {
                     colorPresentationStates.Add(newPS);
@@ -80,7 +80,7 @@ namespace Meltavex.Libraries.Dicom
             else if (sopCommonIOD.SOPClassUID.Equals(WellKnownASNs.PseudoColorSoftcopyPresentationStateStorage))
             {
                 //make sure this PR doesn't already exist
-                var newPS = new PseudoColorSoftcopyPresentationStateIOD(presentationState.DataSet);
+                var newPS = new PseudoColorSoftcopyPresentationStateIOD(presentationState.Dataset);
                 if (!this.pseudoColorPresentationStates.Exists(s => newPS.SOPCommonModule.SOPInstanceUID.Equals(s.SOPCommonModule.SOPInstanceUID)))
                 {
                     pseudoColorPresentationStates.Add(newPS);
@@ -134,7 +134,7 @@ namespace Meltavex.Libraries.Dicom
 						// Each saved annotation adds its own referenced-series item, so several
 						// annotations on one series produce several entries for that series.
 						var newReferencedSeries = new PSReferencedSeriesIOD();
-						newReferencedSeries.SeriesInstanceUID = new Uid(annotation.Image.SeriesUid());
+						newReferencedSeries.SeriesInstanceUID = new Uid(annotation.Image.OriginalSeriesUID);
 						foreach (var newImageReference in graphicAnnotation.ReferencedImageSequence)
 						    newReferencedSeries.ReferencedImageSequence.Add(newImageReference);
 
@@ -390,7 +390,7 @@ namespace Meltavex.Libraries.Dicom
 				if (grayscaleFile is null && createDicomFile is not null)
 				{
 					var newFile = createDicomFile(WellKnownASNs.GrayscaleSoftcopyPresentationStateStorage);
-					grayscaleFile = new GrayscaleSoftcopyPresentationStateIOD(newFile.DataSet);
+					grayscaleFile = new GrayscaleSoftcopyPresentationStateIOD(newFile.Dataset);
 					grayscaleFile.GeneralSeriesModule.SeriesDescription = "Meltavex mark-up";
 					// This label is what CanUseState matches on, so a state written here is picked
 					// up for reuse the next time a manager loads this study.
@@ -413,7 +413,7 @@ namespace Meltavex.Libraries.Dicom
 				if (colorFile is null && createDicomFile is not null)
 				{
 					var newFile = createDicomFile(WellKnownASNs.ColorSoftcopyPresentationStateStorage);
-					colorFile = new ColorSoftcopyPresentationStateIOD(newFile.DataSet);
+					colorFile = new ColorSoftcopyPresentationStateIOD(newFile.Dataset);
 					colorFile.GeneralSeriesModule.SeriesDescription = "Meltavex mark-up";
 					colorFile.PresentationState.ContentLabel = MeltavexPRContentLabel;
 					colorFile.PresentationState.PresentationCreationDateTime = DateTime.Now;
