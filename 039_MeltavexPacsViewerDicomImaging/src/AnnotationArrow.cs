@@ -18,7 +18,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
 
 		protected override void SaveAnnotationToIOD(IAnnotationStore annotationStore) {
 			if (IsValid()) {
-				annotationStore.StorePath(GetDrawingPath());
+				annotationStore.StorePath(GetDrawingPath(), false);
 			}
 		}
 

@@ -20,7 +20,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
 		protected override void SaveAnnotationToIOD(IAnnotationStore annotationStore) {
 			if (IsFinished()) {
 				// Save the shape
-				annotationStore.StorePath(GetDrawingPath());
+				annotationStore.StorePath(GetDrawingPath(), false);
 
 				// Save any angle measurements
 				foreach (AnnotationLabel lab in GetLabels()) {

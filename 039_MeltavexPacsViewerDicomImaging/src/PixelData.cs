@@ -260,7 +260,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         /// </summary>
         /// <param name="makeCopy">Whether to make a copy.</param>
         /// <returns>The pixel data as a buffer of bytes.</returns>
-        public byte[] GetPixelDataBuffer(bool makeCopy)
+        public byte[] GetPixelDataBuffer(bool makeCopy = true)
         {
             lock (this)
             {

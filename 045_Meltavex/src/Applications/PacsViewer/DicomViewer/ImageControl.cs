@@ -1222,20 +1222,20 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 };
 
                 menuItem = new ToolStripMenuItem(Strings.Annotation_StDev);
-                menuItem.Checked = (annotation.DisplayStats & RoiStat.StdDev) != 0;      // Bitwise & intentional
+                menuItem.Checked = (annotation.DisplayStats & RoiStat.StDev) != 0;      // Bitwise & intentional
                 ctx.Items.Add(menuItem);
                 menuItem.Click += delegate(object sender, EventArgs e)
                 {
-                    annotation.DisplayStats ^= RoiStat.StdDev;
+                    annotation.DisplayStats ^= RoiStat.StDev;
                     UpdateAnnotationStatsAndRefreshDisplay(annotation);
                 };
 
                 menuItem = new ToolStripMenuItem(Strings.Annotation_Max);
-                menuItem.Checked = (annotation.DisplayStats & RoiStat.Maximum) != 0;      // Bitwise & intentional
+                menuItem.Checked = (annotation.DisplayStats & RoiStat.Max) != 0;      // Bitwise & intentional
                 ctx.Items.Add(menuItem);
                 menuItem.Click += delegate(object sender, EventArgs e)
                 {
-                    annotation.DisplayStats ^= RoiStat.Maximum;
+                    annotation.DisplayStats ^= RoiStat.Max;
                     UpdateAnnotationStatsAndRefreshDisplay(annotation);
                 };
 
@@ -1249,11 +1249,11 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 };
 
                 menuItem = new ToolStripMenuItem(Strings.Annotation_Min);
-                menuItem.Checked = (annotation.DisplayStats & RoiStat.Minimum) != 0;      // Bitwise & intentional
+                menuItem.Checked = (annotation.DisplayStats & RoiStat.Min) != 0;      // Bitwise & intentional
                 ctx.Items.Add(menuItem);
                 menuItem.Click += delegate(object sender, EventArgs e)
                 {
-                    annotation.DisplayStats ^= RoiStat.Minimum;
+                    annotation.DisplayStats ^= RoiStat.Min;
                     UpdateAnnotationStatsAndRefreshDisplay(annotation);
                 };
             }

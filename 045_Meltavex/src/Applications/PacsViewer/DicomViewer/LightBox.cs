@@ -2606,7 +2606,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 							// A spine label is placed only when no other annotation is in progress
 							// and the label form holds non-empty text. The point is converted from
 							// control to image space.
-							AnnotationSpineLabel annotation = (AnnotationSpineLabel)Annotation.CreateAnnotation(AnnotationType.SpineLabel, imageUserName, App.Instance.MainForm.ToolManager.AnnotationPen, App.Instance.MainForm.ToolManager.AnnotationBrush, App.Instance.MainForm.ToolManager.AnnotationFont);
+							AnnotationSpineLabel annotation = (AnnotationSpineLabel)Annotation.CreateAnnotation(AnnotationType.SpineLabeling, imageUserName, App.Instance.MainForm.ToolManager.AnnotationPen, App.Instance.MainForm.ToolManager.AnnotationBrush, App.Instance.MainForm.ToolManager.AnnotationFont);
 							annotation.Text = spineLabel;
 							annotation.TextAnchor = imageControl.ImageView.ConvertPointToImageSpace(e.Point);
 							imageControl.ImageView.AnnotationInProgress = annotation;

@@ -878,7 +878,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 if (manager != null && !String.IsNullOrWhiteSpace(serializedAnnotations) && uids.SopInstanceUIDs.Count > 0)
                 {
                     var annotation = (ThreeDAnnotations)Pacs.ViewerDicomImaging.Annotation.CreateAnnotation(
-                        Pacs.ViewerDicomImaging.AnnotationType.ThreeD,
+                        Pacs.ViewerDicomImaging.AnnotationType.ThreeDAnnotation,
                     uids.SopClassUID,
                     uids.SeriesInstanceUID,
                     uids.SopInstanceUIDs);

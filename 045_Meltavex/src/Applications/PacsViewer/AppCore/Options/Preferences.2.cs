@@ -376,7 +376,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options {
 		/// <summary>
 		/// Flags enum: these four statistics are shown by default, and more can be OR-ed in.
 		/// </summary>
-		public ViewerDicomImaging.RoiStat AnnotationDisplayStats = (ViewerDicomImaging.RoiStat) (ViewerDicomImaging.RoiStat.Area | ViewerDicomImaging.RoiStat.Mean | ViewerDicomImaging.RoiStat.Median | ViewerDicomImaging.RoiStat.Maximum);
+		public ViewerDicomImaging.RoiStat AnnotationDisplayStats = (ViewerDicomImaging.RoiStat) (ViewerDicomImaging.RoiStat.Area | ViewerDicomImaging.RoiStat.Average | ViewerDicomImaging.RoiStat.Median | ViewerDicomImaging.RoiStat.Max);
 		public bool DrawArrowHeadToTail;
 		
 		public bool EnableTeachingFiles = true;
