@@ -18,6 +18,7 @@ using Meltavex.Pacs.DicomEditor;
 using System.Runtime.Remoting.Messaging;
 using System.Drawing.Drawing2D;
 using StreamWriter = System.IO.StreamWriter;
+using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
 
 namespace DicomEditor
 {

@@ -1533,27 +1533,15 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         }
 
         /// <summary>
-        /// The matrix that maps sourceRect onto destRect.
-        /// </summary>
-        public static Matrix ConvertCoordinates(Rectangle sourceRect, Rectangle destRect)
-        {
-            Point[] pointArray = new Point[] {
-                new Point(destRect.Left, destRect.Top),
-                new Point(destRect.Right, destRect.Top),
-                new Point(destRect.Left, destRect.Bottom)
-            };
-            return new Matrix(sourceRect, pointArray);
-        }
-
-        /// <summary>
-        /// The matrix that maps sourceRect onto destRect, with the image first mirrored (left to
-        /// right) when flip is set and then turned clockwise by rotationDegrees (0, 90, 180 or
-        /// 270).
+        /// The matrix that maps destRect (the client rectangle an image is shown in) back onto
+        /// sourceRect (the shown part of the image in image pixels), for an image shown mirrored
+        /// left to right when flip is set and then turned clockwise by rotationDegrees (0, 90, 180
+        /// or 270).
         /// </summary>
         public static Matrix ConvertCoordinates(Rectangle sourceRect, Rectangle destRect, bool flip, int rotationDegrees)
         {
             // The corners of destRect that the top-left, top-right and bottom-left corners of the
-            // source land on.
+            // shown image land on.
             PointF topLeft = new PointF(destRect.Left, destRect.Top);
             PointF topRight = new PointF(destRect.Right, destRect.Top);
             PointF bottomLeft = new PointF(destRect.Left, destRect.Bottom);
@@ -1575,13 +1563,16 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                     corners = new PointF[] { topLeft, topRight, bottomLeft, bottomRight };
                     break;
             }
-            // corners holds where the source's top-left, top-right, bottom-left and bottom-right
+            // corners holds where the image's top-left, top-right, bottom-left and bottom-right
             // go; a mirror swaps left and right.
             if (flip)
             {
                 corners = new PointF[] { corners[1], corners[0], corners[3], corners[2] };
             }
-            return new Matrix(sourceRect, new PointF[] { corners[0], corners[1], corners[2] });
+            // Built from image to client, then inverted to map client points into the image.
+            Matrix matrix = new Matrix(sourceRect, new PointF[] { corners[0], corners[1], corners[2] });
+            matrix.Invert();
+            return matrix;
         }
 
         public static PointF TransformPoint(PointF clientPt, Matrix transformationMatrix)

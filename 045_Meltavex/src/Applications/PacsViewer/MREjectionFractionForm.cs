@@ -23,6 +23,7 @@ using Meltavex.Pacs.HangingProtocol;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.ViewerDependencies;
 using Meltavex.Pacs.ViewerDicomImaging;
+using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
 using Meltavex.PACS.Services;
 
 namespace Meltavex.Applications.PacsViewer

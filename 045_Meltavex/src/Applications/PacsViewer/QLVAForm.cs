@@ -7,6 +7,8 @@ using System.Windows.Forms;
 
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.ViewerDicomImaging;
+using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
+using AnnotationPen = Meltavex.Pacs.ViewerDicomImaging.AnnotationPen;
 using Meltavex.Pacs.Documents;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.DicomViewer.Interfaces;

@@ -13,6 +13,8 @@ using Meltavex.Pacs.Documents.Models;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.RequestProcessor;
 using Meltavex.Pacs.ViewerDicomImaging;
+using IAnnotationManager = Meltavex.Pacs.ViewerDicomImaging.IAnnotationManager;
+using PresentationStateManager = Meltavex.Pacs.ViewerDicomImaging.PresentationStateManager;
 using Meltavex.Applications.PacsViewer.Interfaces;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.PACS.Data;

@@ -7,6 +7,7 @@ using Meltavex.Dicom;
 using Meltavex.Pacs.HangingProtocol;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.ViewerDicomImaging;
+using AnnotationReferencesProvider = Meltavex.Pacs.ViewerDicomImaging.AnnotationReferencesProvider;
 using Meltavex.Pacs.ViewerDependencies;
 using Meltavex.Applications.PacsViewer.AppCore;
 using Meltavex.Applications.PacsViewer.Interfaces;

@@ -33,6 +33,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
     using Meltavex.Pacs.HangingProtocolStudyPresenter.Obsolete;
     using Meltavex.Pacs.PacsViewer;
     using Meltavex.Pacs.ViewerDicomImaging;
+    using AnnotationReferencesProvider = Meltavex.Pacs.ViewerDicomImaging.AnnotationReferencesProvider;
+    using IAnnotationReferencesProvider = Meltavex.Pacs.ViewerDicomImaging.IAnnotationReferencesProvider;
     using Meltavex.PACS.Data;
     using Meltavex.PACS.Services;
     using Meltavex.Pacs.RequestProcessor;

@@ -40,6 +40,9 @@ using Meltavex.Pacs.SeriesStudyPresenter.ViewModels;
 using Meltavex.Pacs.ViewerCore;
 using Meltavex.Pacs.ViewerDependencies.Interfaces;
 using Meltavex.Pacs.ViewerDicomImaging;
+using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
+using AnnotationSpineLabel = Meltavex.Pacs.ViewerDicomImaging.AnnotationSpineLabel;
+using AnnotationType = Meltavex.Pacs.ViewerDicomImaging.AnnotationType;
 
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.PatientHistoryWindow;

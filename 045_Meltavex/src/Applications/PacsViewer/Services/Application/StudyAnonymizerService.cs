@@ -11,6 +11,9 @@ namespace Meltavex.Applications.PacsViewer.Services.Application
     using Meltavex.Pacs.Anonymizer;
     using Meltavex.Pacs.AutomationHost;
     using Meltavex.Pacs.ViewerDicomImaging;
+    using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
+    using IAnnotationManager = Meltavex.Pacs.ViewerDicomImaging.IAnnotationManager;
+    using PresentationStateManager = Meltavex.Pacs.ViewerDicomImaging.PresentationStateManager;
 
     internal partial class StudyAnonymizerService : IStudyAnonymizer
     {
