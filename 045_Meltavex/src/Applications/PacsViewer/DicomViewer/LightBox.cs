@@ -40,6 +40,9 @@ using Meltavex.Pacs.SeriesStudyPresenter.ViewModels;
 using Meltavex.Pacs.ViewerCore;
 using Meltavex.Pacs.ViewerDependencies.Interfaces;
 using Meltavex.Pacs.ViewerDicomImaging;
+using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
+using AnnotationSpineLabel = Meltavex.Pacs.ViewerDicomImaging.AnnotationSpineLabel;
+using AnnotationType = Meltavex.Pacs.ViewerDicomImaging.AnnotationType;
 
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.PatientHistoryWindow;
@@ -2606,7 +2609,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 							// A spine label is placed only when no other annotation is in progress
 							// and the label form holds non-empty text. The point is converted from
 							// control to image space.
-							AnnotationSpineLabel annotation = (AnnotationSpineLabel)Annotation.CreateAnnotation(AnnotationType.SpineLabel, imageUserName, App.Instance.MainForm.ToolManager.AnnotationPen, App.Instance.MainForm.ToolManager.AnnotationBrush, App.Instance.MainForm.ToolManager.AnnotationFont);
+							AnnotationSpineLabel annotation = (AnnotationSpineLabel)Annotation.CreateAnnotation(AnnotationType.SpineLabeling, imageUserName, App.Instance.MainForm.ToolManager.AnnotationPen, App.Instance.MainForm.ToolManager.AnnotationBrush, App.Instance.MainForm.ToolManager.AnnotationFont);
 							annotation.Text = spineLabel;
 							annotation.TextAnchor = imageControl.ImageView.ConvertPointToImageSpace(e.Point);
 							imageControl.ImageView.AnnotationInProgress = annotation;
