@@ -15,7 +15,7 @@ using Meltavex.Utilities;
 
 
 using Meltavex.Pacs.Documents;
-using NovaPacs.Graphics.Drawing;
+using Meltavex.PACS.Graphics.Drawing;
 
 namespace Meltavex.Applications.PacsViewer
 {

@@ -4,12 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 
-using ClientData;
-
-using Configuration;
-
-using DicomControls.Displays;
-
 using Microsoft.Practices.Unity;
 
 using Meltavex.Common;
@@ -29,8 +23,6 @@ using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 using Meltavex.Pacs.ViewerDependencies;
 using Meltavex.Pacs.ViewerDicomImaging;
-
-using Viewer.Resources;
 
 using SingleMessageAutomationMediator = Meltavex.Pacs.AutomationHost.PACSViewerSingleMessageAutomationMediator;
 

@@ -3,7 +3,6 @@ namespace Meltavex.Applications.PacsViewer
   using AppCore;
   using AppCore.Options;
   using static Instrumentation.Logging;
-  using Messages.Mediators;
   using Meltavex.Libraries.WindowsControls;
   using Meltavex.PACS.Data;
   using Meltavex.PACS.Services;

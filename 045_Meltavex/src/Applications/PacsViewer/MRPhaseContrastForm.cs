@@ -1,4 +1,3 @@
-using Anonymizer.Interfaces;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.Interfaces;

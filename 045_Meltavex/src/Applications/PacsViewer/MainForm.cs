@@ -1,7 +1,6 @@
 #pragma warning disable CA2213
 using Meltavex.Common.CrashLogger;
 using Meltavex.Libraries.Viewer.Extensions;
-using Meltavex.Multimedia;
 using Meltavex.Pacs.ComponentModel;
 using Meltavex.Pacs.DocumentServices;
 using Meltavex.Pacs.Documents;
@@ -22,7 +21,6 @@ using Meltavex.Pacs.ViewerDependencies;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Pacs.ViewerDicomImaging.Extensions;
 using Meltavex.Pacs.WPFCommon;
-using Meltavex.Pacs.WPFImageBoxViews;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
 using Meltavex.Security.Interfaces;
@@ -31,6 +29,7 @@ using Meltavex.Applications.PacsViewer.AdvancedImaging;
 using Meltavex.Applications.PacsViewer.AppCore;
 using Meltavex.Applications.PacsViewer.AppCore.Mediators;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
+using Meltavex.Applications.PacsViewer.Interfaces;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.Dialogs;
 using Meltavex.Libraries.Dicom;

@@ -13,7 +13,6 @@ using Meltavex.Pacs.DocumentServices;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.PACS.Common;
 using Meltavex.Pacs.WPFCommon;
-using Meltavex.Pacs.WPFImageBoxViews;
 
 namespace Meltavex.Applications.PacsViewer
 {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
 using Meltavex.Pacs.PacsViewer;
-using ClientData;
 
 namespace Meltavex.Applications.PacsViewer
 {

@@ -23,7 +23,7 @@ namespace Meltavex.Applications.PacsViewer
         /// Flow: ensure the CD package, ask for the target, collect studies, optionally pick
         /// series, then burn asynchronously with a cancel window.
         /// </summary>
-        public static void MakePatientCD(PatientCDCreator cdCreator, StudyBrowser.PatientStudyItem[] selectedStudies)
+        public static void MakePatientCD(PatientCDCreator cdCreator, Meltavex.Pacs.PacsViewer.StudyBrowser.PatientStudyItem[] selectedStudies)
         {
             // Check to see if the CD package exists, if not, try to download it
             if (!File.Exists(Path.Combine(PatientCDCreator.cdPath, "CD.nzip")))

@@ -3,7 +3,7 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Viewer.Extensions;
+using Meltavex.Libraries.Viewer.Extensions;
 using Meltavex.PACS;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;

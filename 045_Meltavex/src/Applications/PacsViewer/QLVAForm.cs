@@ -15,7 +15,6 @@ using Meltavex.Dicom;
 using Meltavex.Common.DicomData;
 using Meltavex.Libraries.Dicom;
 using Meltavex.Common.ComponentModel;
-using Format = Meltavex.Common.Utilities.Format;
 using Meltavex.Interfaces;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
 using Meltavex.Applications.PacsViewer.Dialogs;

@@ -11,7 +11,6 @@ namespace Meltavex.Pacs.PacsViewer
     using Meltavex.Pacs.StudyBrowserView.Models;
     using Meltavex.Utilities;
 
-    using Prism = Meltavex.Pacs.ComponentModel.Composite.Presentation;
 
     internal partial class ViewerForm
     {

@@ -455,7 +455,7 @@ namespace  Meltavex.Pacs.SeriesStudyPresenter
             }
         }
 
-        public WinForms.Control PresenterViewControl
+        public System.Windows.Forms.Control PresenterViewControl
         {
             get
             {

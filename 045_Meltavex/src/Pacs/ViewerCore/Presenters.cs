@@ -17,7 +17,6 @@ namespace Meltavex.Pacs.ViewerCore
     using Meltavex.Pacs.SeriesStudyPresenter.ViewModels;
     using Meltavex.Pacs.ViewerDependencies.Interfaces;
 
-    using Prism = Meltavex.Pacs.ComponentModel.Composite.Presentation;
 
     /// <summary>
     /// Defines a lightweight component which represents <see cref="StudyDocumentViewModel"/> instances and provides contextual

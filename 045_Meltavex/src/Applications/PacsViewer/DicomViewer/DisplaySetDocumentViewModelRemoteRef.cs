@@ -30,7 +30,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     foreach (LightBox lightbox in App.Instance.MainForm.DicomViewer.ActiveWorkspace.Lightboxes)
                     {
                         tiledImageBox = lightbox.FindTiledImageBox(this._target);
-                        if (tiledImageBox != null && !tiledImageBox.DisplaySetDocumentView.RemoteReferences.Any<DisplaySetDocumentViewModelRemoteRef>())
+                        if (tiledImageBox != null && !tiledImageBox.DisplaySetDocument.RemoteReferences.Any<DisplaySetDocumentViewModelRemoteRef>())
                         {
                             this._target.CurrentImageBox = tiledImageBox;
                             break;

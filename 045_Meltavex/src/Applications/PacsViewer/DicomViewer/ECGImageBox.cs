@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Collections.Specialized;
-using NovaPacs.Application;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.Documents.Models;
 using Meltavex.Pacs.HangingProtocol;
@@ -74,12 +73,12 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
 		public override void OnStudyClosing()
 		{
-			DataSource viewDocumentDataSource = this.DisplaySetDocumentView.Parent.Model.DocumentData.Datasource;
+			DataSource viewDocumentDataSource = this.DisplaySetDocument.Parent.Model.DocumentData.Datasource;
 			// Edits are written back only for users holding both ModifyData and Impression, the
 			// same pair that grants CanSignAndSave.
 			if (viewDocumentDataSource.UserPermissions.IsAuthorized<NovaPacsPermission>(NovaPacsPermission.ModifyData) && viewDocumentDataSource.UserPermissions.IsAuthorized<NovaPacsPermission>(NovaPacsPermission.Impression))
 			{
-				SaveChanges(this.DisplaySetDocumentView, this.DisplaySetDocumentView.GetImageList());
+				SaveChanges(this.DisplaySetDocument, this.DisplaySetDocument.GetImageList());
 			}
 		}
 		
@@ -217,7 +216,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			if (images.Count() > 0)
 			{
 				images[0].IsSelected = true;
-				UserInfo user = GetUserFirstLastName(DisplaySetDocumentView.Parent.Model.DocumentData.Datasource);
+				UserInfo user = GetUserFirstLastName(DisplaySetDocument.Parent.Model.DocumentData.Datasource);
 
 				IECG ecgImage;
 

@@ -9,7 +9,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
     /// Internal form: it carries the hanging protocol picked together with the study.
     /// </summary>
     internal delegate void LightBoxSelectionChangeHandler( object sender, StudyDocumentViewModel studyDocument, HangingProtocolDefinition hangingProtocol);
-    public delegate void LightBoxStudyDocumentHandler( object sender, DicomViewer.StudyDocumentViewModel document);
+    public delegate void LightBoxStudyDocumentHandler( object sender, StudyDocumentViewModel document);
 
     /// <summary>
     /// Handlers set Cancel on args to stop the pending action. The constraint allows only

@@ -10,7 +10,6 @@ using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.HangingProtocol;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.ViewerDicomImaging;
-using Meltavex.Pacs.WPFImageBoxViews;
 
 using UMELTAVEX = Meltavex.Pacs.PacsViewer;
 using DRAWING = System.Drawing;

@@ -34,6 +34,7 @@ using System.Windows;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 using Meltavex.Pacs.ViewerStatistics.Mediators;
 using Meltavex.Pacs.PacsViewer;
+using Meltavex.Pacs.HangingProtocol;
 using Meltavex.Libraries;
 using Meltavex.Instrumentation;
 

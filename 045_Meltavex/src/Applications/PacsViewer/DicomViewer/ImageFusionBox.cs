@@ -12,7 +12,6 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
     using Meltavex.PACS.Graphics;
     using Meltavex.PACS.Graphics.Drawing;
     using Meltavex.PACS.Graphics.Drawing.ImageLoader;
-    using Meltavex.Pacs.WPFImageBoxViews;
 
     #endregion
 
@@ -321,9 +320,9 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 _dialog.Location = GetDisplayLocation(_dialog);
                 _dialog.FormClosed += OnSelectorDialogClosed;
                 _study = study;
-                if (DisplaySetDocumentView != null)
+                if (DisplaySetDocument != null)
                 {
-                    _dialog.SelectedDisplaySetDocuments = new DisplaySetDocumentViewModel[] { DisplaySetDocumentView };
+                    _dialog.SelectedDisplaySetDocuments = new DisplaySetDocumentViewModel[] { DisplaySetDocument };
                 }
             }
 

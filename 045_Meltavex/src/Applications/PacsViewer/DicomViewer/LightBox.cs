@@ -1641,7 +1641,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     TiledImageBox ctl = obj as TiledImageBox;
                     if (ctl != null)
                     {
-                        if (ctl.DisplaySetDocumentView != null && ctl.DisplaySetDocumentView.InstanceUID == displaySetDocumentView.InstanceUID)
+                        if (ctl.DisplaySetDocument != null && ctl.DisplaySetDocument.InstanceUID == displaySetDocumentView.InstanceUID)
                             return ctl;
                     }
                 }

@@ -4,7 +4,6 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
     using System.IO;
     using System.Windows.Forms;
 
-    using Meltavex.Pacs.WPFImageBoxViews;
     using Meltavex.Pacs.ViewerDependencies;
     using Meltavex.Pacs.HangingProtocol;    
     using Meltavex.Common.DicomData;

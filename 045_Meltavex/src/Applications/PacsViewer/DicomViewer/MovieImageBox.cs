@@ -14,7 +14,6 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 	using Meltavex.Pacs.HangingProtocol;
 	using Meltavex.Pacs.PacsViewer;
 	using Meltavex.Pacs.ViewerDicomImaging;
-	using Meltavex.Pacs.WPFImageBoxViews;
 	
 	using Object = System.Object;
 

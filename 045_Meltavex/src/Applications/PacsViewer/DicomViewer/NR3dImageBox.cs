@@ -238,7 +238,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         private void _3dControl_AuditCreated(object sender, AuditArgs e)
         {
             // Use higher level to get user name
-            var document = (DicomFileDocument)this.DisplaySetDocumentView[0];
+            var document = (DicomFileDocument)this.DisplaySetDocument[0];
             document.DocumentData.Datasource.Logging.Audit(e.Operation, e.Details, AnnotationUserName, ((DicomDocument)this.DataContext.Document[0]).GetContext());
         }
 
@@ -248,8 +248,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             {
                 // The 3D window preset is copied from the first 2D image. Any failure, such as an
                 // empty view, leaves the control's own window level in place.
-                var center = DisplaySetDocumentView[0].ImageView.WindowCenter;
-                var width = DisplaySetDocumentView[0].ImageView.WindowWidth;
+                var center = DisplaySetDocument[0].ImageView.WindowCenter;
+                var width = DisplaySetDocument[0].ImageView.WindowWidth;
                 if (_3dControl == null)
                     return;
                 _3dControl.WindowLevelManager.UsePresetWindowLevel = true;

@@ -21,6 +21,8 @@ using Meltavex.Common.DicomData.MeltavexIODs;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.Documents.Models;
 using Meltavex.Pacs.PacsViewer;
+using Meltavex.Pacs.PacsViewer.Interfaces;
+using Meltavex.Pacs.PacsViewer.StudyBrowser;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Pacs.AutomationHost;
 using Meltavex.Dicom;

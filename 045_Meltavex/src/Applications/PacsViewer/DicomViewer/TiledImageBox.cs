@@ -2026,9 +2026,9 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			{
 				if (components != null)
 					components.Dispose();
-				if (this.DisplaySetDocumentView != null)
+				if (this.DisplaySetDocument != null)
 				{
-					this.DisplaySetDocumentView.PropertyChanged -= OnDocumentPropertyChanged;
+					this.DisplaySetDocument.PropertyChanged -= OnDocumentPropertyChanged;
 				}
 			}
 			base.Dispose(disposing);

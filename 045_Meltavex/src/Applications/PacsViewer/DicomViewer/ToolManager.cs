@@ -26,7 +26,6 @@ using Meltavex.Pacs.ViewerDependencies;
 using Meltavex.Pacs.ViewerDependencies.Interfaces;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Pacs.ViewerStatistics.Mediators;
-using Meltavex.Pacs.WPFImageBoxViews.ViewModels;
 using Meltavex.ViewerMessaging;
 using Meltavex.Applications.PacsViewer.Interfaces;
 using Meltavex.Applications.PacsViewer.AppCore.Options;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Meltavex.Common.ComponentModel;
 using System.Collections.Specialized;
 using Meltavex.Pacs.WPFCommon;
-using Meltavex.Pacs.WPFImageBoxViews;
 using Meltavex.Pacs.ViewerCore;
 
 namespace Meltavex.Pacs.HangingProtocol.Controllers

@@ -9,7 +9,7 @@ using Meltavex.Pacs.Documents.Models;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.PACS.Services;
-using Viewer.Extensions;
+using Meltavex.Libraries.Viewer.Extensions;
 
 namespace Meltavex.Pacs.HangingProtocol.Managers
 {

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Globalization;
 using Meltavex.Common.ComponentModel;
 using Meltavex.Common.DicomData;
-using Meltavex.Multimedia;
 using Meltavex.Pacs.HangingProtocol;
 using Meltavex.Pacs.HangingProtocol.ViewModels.Commands;
 using Meltavex.Pacs.MammographyStudyPresenter.Commands;

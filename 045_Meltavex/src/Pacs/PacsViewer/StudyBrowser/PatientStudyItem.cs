@@ -9,7 +9,6 @@ using Meltavex.Applications.PacsViewer.AppCore;
 using Meltavex.PACS.Common;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.Resources;
-using StudyBrowserContainerForm_Info = Meltavex.Applications.PacsViewer.StudyBrowserContainerForm_Info;
 using Meltavex.Libraries.WindowsControls;
 
 namespace Meltavex.Pacs.PacsViewer.StudyBrowser

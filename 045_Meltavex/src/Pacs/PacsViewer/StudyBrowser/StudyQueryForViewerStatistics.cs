@@ -8,8 +8,6 @@ using Meltavex.PACS.Services;
 using Meltavex.Pacs.StudyBrowserView.Helpers;
 using Meltavex.Pacs.Documents.Models;
 using System.Linq;
-using Action = Meltavex.PACS.Common.Filters.Action;
-using Grouping = Meltavex.PACS.Common.Filters.Grouping;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters;
 using Meltavex.Pacs.PacsViewer.StudyBrowser.Actions;
 using Meltavex.Pacs.StudyBrowserView.Models.Filters;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Text;
 
-using PACS = Meltavex.PACS.Services;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.PacsViewer;
@@ -17,11 +16,12 @@ using Meltavex.Pacs.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing.Design;
 using System.ComponentModel;
-using DicomMpps;
 using Meltavex.Pacs.WPFCommon;
 
 namespace Meltavex.Applications.PacsViewer.AppCore.Options
 {
+    using PACS = Meltavex.PACS.Services;
+
     public class LabelPreferences : PreferencesBase
     {
         public enum DicomLabelFontSizes

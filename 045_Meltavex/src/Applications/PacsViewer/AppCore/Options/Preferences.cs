@@ -9,6 +9,7 @@ using Meltavex.Common.Configuration;
 using Meltavex.Libraries.Viewer.Extensions.AdvancedImaging.Preferences;
 using Meltavex.Pacs.ComponentModel;
 using Meltavex.Pacs.Documents;
+using Meltavex.Pacs.OrbitalMenu.Models;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.PACS.Data;
 

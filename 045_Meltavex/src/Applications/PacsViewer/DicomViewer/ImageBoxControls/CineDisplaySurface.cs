@@ -1,13 +1,11 @@
 using System;
 using System.Drawing;
 using Meltavex.Pacs.ViewerCore;
-using DicomGraphicsControls;
 using Meltavex.Pacs.ViewerDependencies;
 using Meltavex.Pacs.Plugins.Interfaces;
 using Meltavex.Pacs.StudyBrowserView.ViewModels;
 using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.ComponentModel;
-using DicomGraphicsControls.GraphicsObjects;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer.ImageBoxControls
 {

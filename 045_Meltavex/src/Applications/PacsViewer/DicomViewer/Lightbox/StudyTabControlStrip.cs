@@ -230,7 +230,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer.Lightbox
 		/// The object that raised the event.
 		/// </param>
 		/// <param name="args"> args</param>
-		private void OnTabClosing( object sender, Pacs.DicomViewer.Interfaces.CancelEventArgs<StudyDocumentViewModel> args )
+		private void OnTabClosing( object sender, CancelEventArgs<StudyDocumentViewModel> args )
 		{
 			if ( StudyClosing != null )
 			{

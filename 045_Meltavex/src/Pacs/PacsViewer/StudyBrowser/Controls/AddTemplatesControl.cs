@@ -4,7 +4,6 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser.Controls
 
     using Meltavex.Applications.PacsViewer.AppCore.Options;
     using Meltavex.Interfaces;
-    using Meltavex.Multimedia;
 
     internal partial class AddTemplatesControl : UserControl
     {

@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using Viewer.Extensions;
+using Meltavex.Libraries.Viewer.Extensions;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.AppCore;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
