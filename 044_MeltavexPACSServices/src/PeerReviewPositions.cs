@@ -13,6 +13,11 @@ namespace Meltavex.PACS.Services
     public enum PeerReviewPositions
     {
         /// <summary>
+        /// No position chosen yet, the default value; it is not a position to send.
+        /// </summary>
+        None = 0,
+
+        /// <summary>
         /// Keep the gaps of ten, so that discrepancy subtypes such as 25 can be added between the
         /// existing values.
         /// </summary>

@@ -38,7 +38,7 @@ namespace Meltavex.Applications.PacsViewer
         {
             if (App.IsAutomated && App.AutomationHost != null)
             {
-                AutomationHostMediator.Instance.NotifyColleagues(AutomationHostMessages.MessageAvailable, message);
+                AutomationHostMediator.Instance.NotifyColleagues(AutomationHostMessages.DebugMessage, message);
                 // Sent messages go only to the last-test log, not to _Messages, so ShowMessages
                 // does not include them.
                 AddToLastTestMessages(AddTimeInfo(message));
@@ -93,7 +93,7 @@ namespace Meltavex.Applications.PacsViewer
         {
             if (App.IsAutomated && App.AutomationHost != null)
             {
-                AutomationHostMediator.Instance.NotifyColleagues(AutomationHostMessages.ClearMessages, _Messages);
+                AutomationHostMediator.Instance.NotifyColleagues(AutomationHostMessages.DebugMessages, _Messages);
             }
             // This is reset even when no host is present, so a later AddMessage always starts a
             // fresh list.
@@ -130,7 +130,7 @@ namespace Meltavex.Applications.PacsViewer
                                LoggingFile = logFile,
                                DeletePreviousFile = deleteFile,
                            };
-            AutomationHostMediator.Instance.NotifyColleagues(AutomationHostMessages.SetLoggingOptions, logMessage);
+            AutomationHostMediator.Instance.NotifyColleagues(AutomationHostMessages.TurnOnLogging, logMessage);
         }
 
         public static string GetLatestTestDebugLog()

@@ -74,7 +74,7 @@ namespace Meltavex.Applications.PacsViewer
                 return;
             }
             
-            if(ds.Type != DataSource.SourceType.Meltavex) // checks if datasource is not Meltavex type
+            if(ds.Type != DataSource.SourceType.NovaPacs) // checks if datasource is not Meltavex type
             {
                 return;
             }

@@ -25,7 +25,7 @@ namespace Meltavex.Applications.PacsViewer
         private List<ToolStrip> _toolStripsWithHandlers;
         private List<Tuple<ToolStripItem, EventHandler>> _toolStripItemsWithClickHandlers;
         
-        private BitmapSize _currentImageSize = BitmapSize.Size16x16;
+        private BitmapSize _currentImageSize = BitmapSize.Small;
 		
         //A critical section to lock in.  
         private Object CriticalSection = new Object();
@@ -938,7 +938,7 @@ namespace Meltavex.Applications.PacsViewer
         {
             if ((new ToolStripMenuItem()).Font.Height > 36)
             {
-                _currentImageSize = BitmapSize.Size48x48;
+                _currentImageSize = BitmapSize.Large;
             }
         }
         /// <summary>

@@ -36,7 +36,7 @@ namespace Meltavex.Applications.PacsViewer
         protected bool _hasOffImage;
         bool _imageLoaded;
         bool _offImageLoaded;
-        BitmapSize _currentImageSize = BitmapSize.x16;
+        BitmapSize _currentImageSize = BitmapSize.Small;
         Image _offImage;
         Image _image;
         protected Keys _shortcutKey;

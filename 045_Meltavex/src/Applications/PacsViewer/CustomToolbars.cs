@@ -867,9 +867,9 @@ namespace Meltavex.Applications.PacsViewer
                 {
                     AutoLayout = Auto,
                     AutoSize = AutoSize,
-                    BitmapSize = this.ImageSize == Meltavex.Applications.PacsViewer.Resources.BitmapSize.Size16 ? ToolbarAppearance.BitmapSizeEnum.Size16 : ToolbarAppearance.BitmapSizeEnum.Size32,
+                    BitmapSize = this.ImageSize == Meltavex.Applications.PacsViewer.Resources.BitmapSize.Small ? ToolbarAppearance.BitmapSizeEnum.Small : ToolbarAppearance.BitmapSizeEnum.Large,
                     ElementsToDisplay = this.DisplayStyle,
-                    FontSize = FontSize <= 9 ? ToolbarAppearance.FontSizeEnum.FontSize9 : (FontSize <= 13 ? ToolbarAppearance.FontSizeEnum.FontSize12 : ToolbarAppearance.FontSizeEnum.FontSize20),
+                    FontSize = FontSize <= 9 ? ToolbarAppearance.FontSizeEnum.Small : (FontSize <= 13 ? ToolbarAppearance.FontSizeEnum.Medium : ToolbarAppearance.FontSizeEnum.Large),
                     TextDirection = this.TextOrientation,
                     TextImageRelation = this.TextImageRelation,
                 };
@@ -892,7 +892,7 @@ namespace Meltavex.Applications.PacsViewer
             public TextImageRelation TextImageRelation;
             public ToolStripTextDirection TextOrientation;
             public float FontSize;
-            public Meltavex.Applications.PacsViewer.Resources.BitmapSize ImageSize = Meltavex.Applications.PacsViewer.Resources.BitmapSize.Size16;
+            public Meltavex.Applications.PacsViewer.Resources.BitmapSize ImageSize = Meltavex.Applications.PacsViewer.Resources.BitmapSize.Small;
 
             public bool Auto;
             public bool AutoSize = true;

@@ -87,7 +87,7 @@ namespace Meltavex.Applications.PacsViewer
                 textBoxName.Text = _dataSource.SourceName;
                 textBoxIPAddress.Text = _dataSource.IPAddress;
                 
-                if(_dataSource.Type == DataSource.SourceType.Meltavex ||
+                if(_dataSource.Type == DataSource.SourceType.NovaPacs ||
                     _dataSource.Type == DataSource.SourceType.MeltavexAnonymized||
                     _dataSource.Type == DataSource.SourceType.AnonymizedDataFilter )
 				{
@@ -177,7 +177,7 @@ namespace Meltavex.Applications.PacsViewer
             get
             {
                 string name = "", ipAddress = "", aeTitle="";
-                DataSource.SourceType type = DataSource.SourceType.Meltavex;
+                DataSource.SourceType type = DataSource.SourceType.NovaPacs;
                 UInt16 port = 0;
                 // errorControl is moved ahead of each check so the catch block focuses the field
                 // that failed.
@@ -199,7 +199,7 @@ namespace Meltavex.Applications.PacsViewer
                     {
                         // The name "milenex", in any letter case, selects the anonymized
                         // Meltavex type instead of the plain one.
-                        type = string.Equals(name, "milenex", StringComparison.InvariantCultureIgnoreCase) ? DataSource.SourceType.MeltavexAnonymized : DataSource.SourceType.Meltavex;
+                        type = string.Equals(name, "milenex", StringComparison.InvariantCultureIgnoreCase) ? DataSource.SourceType.MeltavexAnonymized : DataSource.SourceType.NovaPacs;
                         errorControl = textBoxMeltavexPort;
                         // UInt16.Parse throws on empty text, non-digits or values over 65535, and
                         // the catch reports that to the user.

@@ -141,7 +141,7 @@ namespace Meltavex.Applications.PacsViewer
             public PrinterOptions.BorderDensities borderDensity = PrinterOptions.BorderDensities.Black;
             public PrinterOptions.SmoothingTypes smoothingType = PrinterOptions.SmoothingTypes.None;
             public PrinterOptions.MagnificationTypes magType = PrinterOptions.MagnificationTypes.None;
-            public PrinterOptions.MediumTypes mediumType = PrinterOptions.MediumTypes.BluFilm;
+            public PrinterOptions.MediumTypes mediumType = PrinterOptions.MediumTypes.Blue_Film;
             public PrinterOptions.FilmSizes filmSize = PrinterOptions.FilmSizes.Inch_14;
             public bool print8Bit = true;
             public uint numRows = 1;

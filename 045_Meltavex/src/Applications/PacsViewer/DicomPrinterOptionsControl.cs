@@ -653,7 +653,7 @@ namespace Meltavex.Applications.PacsViewer
 		{
 			EnumComboBoxItem<PrinterOptions.FilmOrientations> fo = (EnumComboBoxItem<PrinterOptions.FilmOrientations>)filmOrientationCombo.SelectedItem;
 			// With no selection the layout falls back to portrait.
-			if (fo == null || fo.EnumItem != PrinterOptions.FilmOrientations.LANDSCAPE)
+			if (fo == null || fo.EnumItem != PrinterOptions.FilmOrientations.Landscape)
 			{
 				formatPanel.Size = new Size(144, 168);
 				imageFormatDialog.Portrait = true;

@@ -351,7 +351,7 @@ namespace Meltavex.Applications.PacsViewer
         align.UsesDataSources = false;
         ControlItem ctrlItem = new ControlItem(prefs.SavedFilters_Names[i],
                                                new SavedFilter(align, prefs.SavedFilters_VisibleFilters[i]),
-                                               ControlItem.ItemPurpose.Value);
+                                               ControlItem.ItemPurpose.UserCustomDataItem, false);
         _savedFiltersCombo.ComboBox.Items.Add(ctrlItem);
       }
 

@@ -42,7 +42,7 @@ namespace Meltavex.Applications.PacsViewer
             DatasetArchive pa = App.Instance.DataSources.PrimaryArchive;
             // The remote user-data service is queried only when the archive supports user
             // profiles; otherwise the list stays empty and Restore cannot be enabled.
-            if (pa != null && pa.SupportsFeature(Meltavex.PACS.Services.FeatureListEnum.UserProfileSupports))
+            if (pa != null && pa.SupportsFeature(Meltavex.PACS.Services.FeatureListEnum.PreferenceBackup))
             {
                 IUserData profiles = RemotingHelper.GetRemoteObject<IUserData>(ServiceNames.UserData.ToString(), pa.IPAddress, (int)pa.Port);
                 foreach (DateTime dt in profiles.GetProfilesArchiveDates(pa.UserID))

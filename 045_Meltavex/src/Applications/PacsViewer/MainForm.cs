@@ -471,8 +471,8 @@ namespace Meltavex.Applications.PacsViewer
 
 			// Locked PACS studies are refused; the study is taken back out of the list so a later
 			// attempt is checked again.
-			if (studyDoc.Model.DocumentData.Datasource.Type == DataSource.SourceType.PACS &&
-							studyDoc.Model.DocumentData.Datasource.PatientData.ReadStudyStatus(studyDoc.Model.DocumentData.StudyInstanceUID) == StudyStatus.Locked)
+			if (studyDoc.Model.DocumentData.Datasource.Type == DataSource.SourceType.NovaPacs &&
+							studyDoc.Model.DocumentData.Datasource.PatientData.ReadStudyStatus(studyDoc.Model.DocumentData.StudyInstanceUID) == StudyStatus.LockedForEdit)
 			{
 				App.Instance.ShowMessage(string.Format(Strings.UnableToOpen_StudyLocked, studyDoc.Name), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				args.Cancel = true;
@@ -489,9 +489,9 @@ namespace Meltavex.Applications.PacsViewer
 			studyDoc.PreviousStudyStatus = studyDoc.Model.DocumentData.StudyStatus;
 			// Auto checkout only applies to PACS studies not already in use, and only when the
 			// preference is on.
-			if (studyDoc.Model.DocumentData.StudyStatus != StudyStatus.InUse &&
+			if (studyDoc.Model.DocumentData.StudyStatus != StudyStatus.Checked_Out &&
 					App.Instance.Preferences.General.AutoCheckoutOnOpen &&
-					studyDoc.Model.DocumentData.Datasource.Type == DataSource.SourceType.PACS)
+					studyDoc.Model.DocumentData.Datasource.Type == DataSource.SourceType.NovaPacs)
 			{
 				try
 				{

@@ -124,7 +124,7 @@ namespace Meltavex.Applications.PacsViewer
             // NumFields entries.
             for (int i = 0; i < (int)Modality.NumFields; i++)
             {
-                ControlItem modalitytem = new ControlItem(ModalityValues.Abbreviations[i] + " - " + ModalityValues.Descriptions[i], i, ControlItem.ItemPurpose.Free, false);
+                ControlItem modalitytem = new ControlItem(ModalityValues.Abbreviations[i] + " - " + ModalityValues.Descriptions[i], i, ControlItem.ItemPurpose.PermanentDataItem, false);
                 comboBoxModality.Items.Add(modalitytem);
             }
 

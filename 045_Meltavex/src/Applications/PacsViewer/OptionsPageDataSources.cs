@@ -240,9 +240,9 @@ namespace Meltavex.Applications.PacsViewer
 			{
 				// Include images archives only in the combo because
 				// an index archive cannot retrieve images!
-				if ( dataSource.Type == DataSource.SourceType.ImageArchive )
+				if ( dataSource.Type == DataSource.SourceType.NovaPacs )
 				{
-                    ControlItem thatArchive = new ControlItem( dataSource.SourceName, dataSource, ControlItem.ItemPurpose.Free, false );
+                    ControlItem thatArchive = new ControlItem( dataSource.SourceName, dataSource, ControlItem.ItemPurpose.PermanentDataItem, false );
 					comboBoxArchive.Items.Add( thatArchive );
 					// Both combos get the same items in the same order. The selection loop below
 					// relies on this.
@@ -253,8 +253,8 @@ namespace Meltavex.Applications.PacsViewer
 			// The "none" entry has a null contextValue and is selected by default. The loop below
 			// replaces that selection when a source matches. With no primary archive set, the null
 			// entry itself matches.
-			comboBoxArchive.SelectedIndex = comboBoxArchive.Items.Add( new ControlItem( Strings.R_OptionsPageDataSources0010, null, ControlItem.ItemPurpose.Free, false ) );
-            comboBoxCache.SelectedIndex = comboBoxCache.Items.Add(new ControlItem(Strings.R_OptionsPageDataSources0010, null, ControlItem.ItemPurpose.Free, false));
+			comboBoxArchive.SelectedIndex = comboBoxArchive.Items.Add( new ControlItem( Strings.R_OptionsPageDataSources0010, null, ControlItem.ItemPurpose.PermanentDataItem, false ) );
+            comboBoxCache.SelectedIndex = comboBoxCache.Items.Add(new ControlItem(Strings.R_OptionsPageDataSources0010, null, ControlItem.ItemPurpose.PermanentDataItem, false));
 
 			for ( int i = 0; i < comboBoxArchive.Items.Count; i++ )
 			{

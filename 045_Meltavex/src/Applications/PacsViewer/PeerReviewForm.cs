@@ -83,10 +83,10 @@ namespace Meltavex.Applications.PacsViewer
 			// add the radio position items to a dictionary
             //
 			_positions.Clear();
-			_positions.Add( radioConcur.Name,						new PeerReviewPositionItem(PeerReviewPositions.CONCUR ) );
-			_positions.Add( radioDiscrepancy_Minor.Name,			new PeerReviewPositionItem(PeerReviewPositions.DISCREPANCY_MINOR ) );
-			_positions.Add( radioDiscrepancy_Intermediate.Name,		new PeerReviewPositionItem(PeerReviewPositions.DISCREPANCY_INTERMEDIATE ) );
-			_positions.Add( radioDiscrepancy_Major.Name,			new PeerReviewPositionItem(PeerReviewPositions.DISCREPANCY_MAJOR ) );
+			_positions.Add( radioConcur.Name,						new PeerReviewPositionItem(PeerReviewPositions.Concur ) );
+			_positions.Add( radioDiscrepancy_Minor.Name,			new PeerReviewPositionItem(PeerReviewPositions.Discrepancy_Minor ) );
+			_positions.Add( radioDiscrepancy_Intermediate.Name,		new PeerReviewPositionItem(PeerReviewPositions.Discrepancy_Intermediate ) );
+			_positions.Add( radioDiscrepancy_Major.Name,			new PeerReviewPositionItem(PeerReviewPositions.Discrepancy_Major ) );
 
 			// set the text items
 			//
@@ -378,7 +378,7 @@ namespace Meltavex.Applications.PacsViewer
 
 		private void OnOK(object sender, EventArgs e)
 		{
-			if( _selectedPosition == PeerReviewPositions.NONE ) 
+			if( _selectedPosition == PeerReviewPositions.None ) 
 			{
 				MessageBox.Show(Strings.PeerReviewForm0001, Strings.PeerReviewForm0002 );
 				DialogResult = DialogResult.None;

@@ -37,7 +37,7 @@ namespace Meltavex.Applications.PacsViewer
             if (selectedDataSources.Length == 1)
             {
                 DataSource dataSource = selectedDataSources[0];
-                if (dataSource.Type == DataSource.SourceType.NovaPACS)
+                if (dataSource.Type == DataSource.SourceType.NovaPacs)
                 {
                     string rptMgrURL = GetReportMgrURL(dataSource);
                     if (!string.IsNullOrEmpty(rptMgrURL))
@@ -58,7 +58,7 @@ namespace Meltavex.Applications.PacsViewer
 
             foreach (DataSource datasource in selectedDataSources)
             {
-                if (datasource.Type == DataSource.SourceType.NovaPACS)
+                if (datasource.Type == DataSource.SourceType.NovaPacs)
                 {
                     string rptMgrURL = GetReportMgrURL(datasource);
                     ReportWorkflowMgr rptWorkflowMgr = new ReportWorkflowMgr(datasource, rptMgrURL);
@@ -105,7 +105,7 @@ namespace Meltavex.Applications.PacsViewer
         {
             StringBuilder url = new StringBuilder(currentRptWorkFlowMgr.DataSource.GetMeltavexServiceInterface<IReportsData>().ReportManagerParameterFormat);
             // The ticket is filled only for NovaPACS sources; other types get an empty string.
-            url.Replace("[TICKET]", (currentRptWorkFlowMgr.DataSource.Type == DataSource.SourceType.NovaPACS ? AuthenticationHelper.GetAuthenticationTicket(currentRptWorkFlowMgr.DataSource.AuthToken).ToString() : ""));
+            url.Replace("[TICKET]", (currentRptWorkFlowMgr.DataSource.Type == DataSource.SourceType.NovaPacs ? AuthenticationHelper.GetAuthenticationTicket(currentRptWorkFlowMgr.DataSource.AuthToken).ToString() : ""));
             url.Replace("[USER]", currentRptWorkFlowMgr.DataSource.UserName);
 
             return string.Format(Strings.R_ReportWorkflowMgrForm0002, currentRptWorkFlowMgr.ReportManagerURL, url.ToString());

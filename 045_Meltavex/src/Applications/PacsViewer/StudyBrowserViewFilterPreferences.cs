@@ -78,12 +78,12 @@ namespace Meltavex.Applications.PacsViewer
                     // filterInfo.FilterValue below also change the stored entry.
                     dictionary[filterInfo.Type] = filterInfo;
                     // If timespan was stored as number from user preferences, convert index to string
-                    if (filterInfo.Type == StudyFilterType.TimeSpan)
+                    if (filterInfo.Type == StudyFilterType.TimeFrames)
                     {
                         if (filterInfo.FilterValue == null)
                         {
                             // A TimeSpan filter with no value defaults to OneDay.
-                            filterInfo.FilterValue = TimeSpanMap.ToResourceFromEnum(TimeSpanEnum.OneDay);
+                            filterInfo.FilterValue = TimeSpanMap.ToResourceFromEnum(TimeSpanEnum.Last24Hours);
                         }
                         else
                         {
@@ -92,7 +92,7 @@ namespace Meltavex.Applications.PacsViewer
                             // that is neither, such as one already in resource form, is left
                             // unchanged.
                             if (System.Enum.TryParse(filterInfo.FilterValue, out timeSpanEnum))
-                                dictionary[StudyFilterType.TimeSpan].FilterValue = TimeSpanMap.ToResourceFromEnum(timeSpanEnum);
+                                dictionary[StudyFilterType.TimeFrames].FilterValue = TimeSpanMap.ToResourceFromEnum(timeSpanEnum);
                         }
                     }
                     // This runs after the TimeSpan step. A "~[" value is neither a name nor a
@@ -120,7 +120,7 @@ namespace Meltavex.Applications.PacsViewer
                 {
                     FilterInfo infoClone = info.Clone();
 
-                    if (info.Type == StudyFilterType.TimeSpan &&
+                    if (info.Type == StudyFilterType.TimeFrames &&
                         !string.IsNullOrEmpty(infoClone.FilterValue))
                     {
                         // Turns the resource form back into the enum name, which CopyToDictionary
@@ -187,7 +187,7 @@ namespace Meltavex.Applications.PacsViewer
                         FilterInfo filtersInfo = pair.Value.Clone();
                         // TimeSpan values already in "~[" form are left for the custom-string
                         // step.
-                        if (filtersInfo.Type == StudyFilterType.TimeSpan && !filtersInfo.FilterValue.StartsWith("~["))
+                        if (filtersInfo.Type == StudyFilterType.TimeFrames && !filtersInfo.FilterValue.StartsWith("~["))
                             filtersInfo.FilterValue = TimeSpanMap.ToEnumFromResource(filtersInfo.FilterValue).ToString();
                         if (filtersInfo.GetCustomFilterData() != null)
                             filtersInfo.FilterValue = filtersInfo.ToCustomString();
@@ -218,17 +218,17 @@ namespace Meltavex.Applications.PacsViewer
                     if (savedFilter.Type != StudyFilterType.None && filterDict != null)
                     {
                         filterDict[savedFilter.Type] = savedFilter;
-                        if (savedFilter.Type == StudyFilterType.TimeSpan)
+                        if (savedFilter.Type == StudyFilterType.TimeFrames)
                         {
                             if (savedFilter.FilterValue == null)
                             {
-                                savedFilter.FilterValue = TimeSpanMap.ToResourceFromEnum(TimeSpanEnum.OneDay);
+                                savedFilter.FilterValue = TimeSpanMap.ToResourceFromEnum(TimeSpanEnum.Last24Hours);
                             }
                             else
                             {
                                 TimeSpanEnum timeSpanEnum;
                                 if (System.Enum.TryParse(savedFilter.FilterValue, out timeSpanEnum))
-                                    filterDict[StudyFilterType.TimeSpan].FilterValue = TimeSpanMap.ToResourceFromEnum(timeSpanEnum);
+                                    filterDict[StudyFilterType.TimeFrames].FilterValue = TimeSpanMap.ToResourceFromEnum(timeSpanEnum);
                             }
                         }
                         if (savedFilter.FilterValue != null)
@@ -264,7 +264,7 @@ namespace Meltavex.Applications.PacsViewer
                             FilterInfo filtersInfo = pair.Value.Clone();
                             filtersInfo.Index = index;
                             filtersInfo.Name = nameFilterListPair.Key;
-                            if (filtersInfo.Type == StudyFilterType.TimeSpan && !filtersInfo.FilterValue.StartsWith("~["))
+                            if (filtersInfo.Type == StudyFilterType.TimeFrames && !filtersInfo.FilterValue.StartsWith("~["))
                                 filtersInfo.FilterValue = TimeSpanMap.ToEnumFromResource(filtersInfo.FilterValue).ToString();
                             if (filtersInfo.GetCustomFilterData() != null)
                                 filtersInfo.FilterValue = filtersInfo.ToCustomString();
@@ -311,17 +311,17 @@ namespace Meltavex.Applications.PacsViewer
                     if (customFilter.Type != StudyFilterType.None && filterDict != null)
                     {
                         filterDict[customFilter.Type] = customFilter;
-                        if (customFilter.Type == StudyFilterType.TimeSpan)
+                        if (customFilter.Type == StudyFilterType.TimeFrames)
                         {
                             if (customFilter.FilterValue == null)
                             {
-                                customFilter.FilterValue = TimeSpanMap.ToResourceFromEnum(TimeSpanEnum.OneDay);
+                                customFilter.FilterValue = TimeSpanMap.ToResourceFromEnum(TimeSpanEnum.Last24Hours);
                             }
                             else
                             {
                                 TimeSpanEnum timeSpanEnum;
                                 if (System.Enum.TryParse(customFilter.FilterValue, out timeSpanEnum))
-                                    filterDict[StudyFilterType.TimeSpan].FilterValue = TimeSpanMap.ToResourceFromEnum(timeSpanEnum);
+                                    filterDict[StudyFilterType.TimeFrames].FilterValue = TimeSpanMap.ToResourceFromEnum(timeSpanEnum);
                             }
                         }
                         if (customFilter.FilterValue != null)
@@ -435,9 +435,9 @@ namespace Meltavex.Applications.PacsViewer
             {
                 switch (resetMessage.TabType)
                 {
-                    case FilterTabType.All:
+                    case FilterTabType.CustomTab:
                         break;
-                    case FilterTabType.Search: // The search and Quick rollback tab is using the same filters
+                    case FilterTabType.SearchTab: // The search and Quick rollback tab is using the same filters
                         if (_searchTabFilterData != null)
                         {
                             foreach (var pair in resetMessage.Dictionary)
@@ -446,7 +446,7 @@ namespace Meltavex.Applications.PacsViewer
                             }
                         }
                         break;
-                    case FilterTabType.Worklist:
+                    case FilterTabType.AssignedWorklistTab:
                         if (_worklistTabFilterData != null)
                         {
                             foreach (var pair in resetMessage.Dictionary)
@@ -455,7 +455,7 @@ namespace Meltavex.Applications.PacsViewer
                             }
                         }
                         break;
-                    case FilterTabType.Teaching:
+                    case FilterTabType.TeachingFilesTab:
                         if (_teachingFilesTabFilterData != null)
                         {
                             foreach (var pair in resetMessage.Dictionary)
@@ -464,7 +464,7 @@ namespace Meltavex.Applications.PacsViewer
                             }
                         }
                         break;
-                    case FilterTabType.PreliminaryReport:
+                    case FilterTabType.PreliminaryResultsTab:
                         if (_preliminaryReportTabFilterData != null)
                         {
                             foreach (var pair in resetMessage.Dictionary)
@@ -489,28 +489,28 @@ namespace Meltavex.Applications.PacsViewer
 
                 switch (filterVisibilityData.TabType)
                 {
-                    case FilterTabType.All:
+                    case FilterTabType.CustomTab:
                         break;
-                    case FilterTabType.Search:
+                    case FilterTabType.SearchTab:
                         // The search and Quick rollback tab is using the same filters
                         if (_searchTabFilterData.ContainsKey(filterVisibilityData.FilterType))
                         {
                             _searchTabFilterData[filterVisibilityData.FilterType].Visible = filterVisibilityData.Visible;
                         }
                         break;
-                    case FilterTabType.Worklist:
+                    case FilterTabType.AssignedWorklistTab:
                         if (_worklistTabFilterData.ContainsKey(filterVisibilityData.FilterType))
                         {
                             _worklistTabFilterData[filterVisibilityData.FilterType].Visible = filterVisibilityData.Visible;
                         }
                         break;
-                    case FilterTabType.Teaching:
+                    case FilterTabType.TeachingFilesTab:
                         if (_teachingFilesTabFilterData.ContainsKey(filterVisibilityData.FilterType))
                         {
                             _teachingFilesTabFilterData[filterVisibilityData.FilterType].Visible = filterVisibilityData.Visible;
                         }
                         break;
-                    case FilterTabType.PreliminaryReport:
+                    case FilterTabType.PreliminaryResultsTab:
                         if (_preliminaryReportTabFilterData.ContainsKey(filterVisibilityData.FilterType))
                         {
                             _preliminaryReportTabFilterData[filterVisibilityData.FilterType].Visible = filterVisibilityData.Visible;
@@ -530,28 +530,28 @@ namespace Meltavex.Applications.PacsViewer
                 FilterWidthChangeData filterWidthChangeData = obj as FilterWidthChangeData;
                 switch (filterWidthChangeData.TabType)
                 {
-                    case FilterTabType.All:
+                    case FilterTabType.CustomTab:
                         break;
-                    case FilterTabType.Search:
+                    case FilterTabType.SearchTab:
                         // The search and Quick rollback tab is using the same filters
                         if (_searchTabFilterData.ContainsKey(filterWidthChangeData.FilterType))
                         {
                             _searchTabFilterData[filterWidthChangeData.FilterType].Width = filterWidthChangeData.Width;
                         }
                         break;
-                    case FilterTabType.Worklist:
+                    case FilterTabType.AssignedWorklistTab:
                         if (_worklistTabFilterData.ContainsKey(filterWidthChangeData.FilterType))
                         {
                             _worklistTabFilterData[filterWidthChangeData.FilterType].Width = filterWidthChangeData.Width;
                         }
                         break;
-                    case FilterTabType.Teaching:
+                    case FilterTabType.TeachingFilesTab:
                         if (_teachingFilesTabFilterData.ContainsKey(filterWidthChangeData.FilterType))
                         {
                             _teachingFilesTabFilterData[filterWidthChangeData.FilterType].Width = filterWidthChangeData.Width;
                         }
                         break;
-                    case FilterTabType.PreliminaryReport:
+                    case FilterTabType.PreliminaryResultsTab:
                         if (_preliminaryReportTabFilterData.ContainsKey(filterWidthChangeData.FilterType))
                         {
                             _preliminaryReportTabFilterData[filterWidthChangeData.FilterType].Width = filterWidthChangeData.Width;

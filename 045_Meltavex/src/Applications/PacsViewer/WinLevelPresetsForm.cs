@@ -259,7 +259,7 @@ public class WinLevelPresetsForm : NotificationForm
             // Starts at 1, so entry 0 of ModalityValues is never listed. contextValue i is later
             // cast to Modality, so it must equal the enum value.
             ControlItem item = new ControlItem( ModalityValues.Abbreviations[i] + " - " + ModalityValues.Descriptions[i], i,
-                ControlItem.ItemPurpose.Normal, false );
+                ControlItem.ItemPurpose.PermanentDataItem, false );
             comboBoxModality.Items.Add( item );
         }
 
@@ -267,7 +267,7 @@ public class WinLevelPresetsForm : NotificationForm
         for ( int i = 0; i < 12; i++ )
         {
             // contextValue is the 0-based slot index into the 12-element arrays.
-            ControlItem item = new ControlItem( "W/L Preset " + (i + 1).ToString(), i, ControlItem.ItemPurpose.Normal, false );
+            ControlItem item = new ControlItem( "W/L Preset " + (i + 1).ToString(), i, ControlItem.ItemPurpose.PermanentDataItem, false );
             comboBoxPreset.Items.Add( item );
         }
     }

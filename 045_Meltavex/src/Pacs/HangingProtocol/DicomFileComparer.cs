@@ -60,7 +60,7 @@ namespace Meltavex.Pacs.HangingProtocol
 
                     // The sign is flipped after comparing, so a descending operation turns an
                     // ascending -1 into 1.
-                    if (sortingOperation.SortDirection == Common.DicomData.SortingDirection.Descending)
+                    if (sortingOperation.SortDirection == Common.DicomData.SortingDirection.Decreasing)
                         result *= -1;
                 }
             }

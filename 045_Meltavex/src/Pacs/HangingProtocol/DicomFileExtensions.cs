@@ -27,7 +27,7 @@ namespace Meltavex.Pacs.HangingProtocol {
         /// </summary>
         public static ImagePlane GetImagePlane(this DicomFile lhs) {
             RowColumnDirection rcd = null;
-            ImagePlane plane = ImagePlane.Unspecified;
+            ImagePlane plane = ImagePlane.Unknown;
             // Get the IODs for the image plane and general image which can be used to determine the image
             // orientation.
             GeneralImageModuleIOD generalImageIod = new GeneralImageModuleIOD(lhs.DataSet);
@@ -169,15 +169,15 @@ namespace Meltavex.Pacs.HangingProtocol {
         /// Any other non-empty pair gives Unspecified.
         /// </summary>
         private static ImagePlane GetImagePlane(RowColumnDirection direction) {
-            ImagePlane plane = ImagePlane.Unspecified;
+            ImagePlane plane = ImagePlane.Unknown;
             if (String.IsNullOrEmpty(direction.RowDirection) || String.IsNullOrEmpty(direction.ColumnDirection)) {
                 plane = ImagePlane.Oblique;
             } else if (String.Equals("RL", direction.RowDirection) && String.Equals("AP", direction.ColumnDirection)) {
-                plane = ImagePlane.Axial;
+                plane = ImagePlane.Transverse;
             } else if (String.Equals("RL", direction.RowDirection) && String.Equals("HF", direction.ColumnDirection)) {
                 plane = ImagePlane.Coronal;
             } else if (String.Equals("AP", direction.RowDirection) && String.Equals("RL", direction.ColumnDirection)) {
-                plane = ImagePlane.Axial;
+                plane = ImagePlane.Transverse;
             } else if (String.Equals("AP", direction.RowDirection) && String.Equals("HF", direction.ColumnDirection)) {
                 plane = ImagePlane.Sagittal;
             } else if (String.Equals("HF", direction.RowDirection) && String.Equals("RL", direction.ColumnDirection)) {

@@ -105,7 +105,7 @@ namespace Meltavex.Pacs.HangingProtocol
                 {
                     FilterByAttributePresence = FilterByAttributePresence.Present,
                     FilterByImagePlane = false,
-                    Operator = FilterByOperator.Member,
+                    Operator = FilterByOperator.MemberOf,
                     SelectorAttribute = iss.SelectorAttribute
                 };
 
@@ -128,7 +128,7 @@ namespace Meltavex.Pacs.HangingProtocol
         private static bool DicomFileMatchesFilter(FilterOperation fo, DicomFile df)
         {
             bool isMatch = false;
-            if (fo.FilterByAttributePresence != FilterByAttributePresence.None)
+            if (fo.FilterByAttributePresence != FilterByAttributePresence.Ignore)
             {
                 isMatch = MatchesFilterByAttributePresence(fo, df);
             }
@@ -168,7 +168,7 @@ namespace Meltavex.Pacs.HangingProtocol
         {
             bool isMatch = false;
             ImagePlane ip = df.GetImagePlane();
-            if (ip != ImagePlane.NotApplicable && fo.SelectorAttribute.AttributeValues.Count > 0)
+            if (ip != ImagePlane.Unknown && fo.SelectorAttribute.AttributeValues.Count > 0)
             {
                 foreach (object attrValue in fo.SelectorAttribute.AttributeValues)
                 {
@@ -176,10 +176,10 @@ namespace Meltavex.Pacs.HangingProtocol
                     string value = (string) attrValue;
                     switch (fo.Operator)
                     {
-                        case FilterByOperator.Member:
+                        case FilterByOperator.MemberOf:
                             isMatch = fo.SelectorAttribute.AttributeValues.IsMemberOf(ip.ToString());
                             break;
-                        case FilterByOperator.NotMember:
+                        case FilterByOperator.NotMemberOf:
                             isMatch = fo.SelectorAttribute.AttributeValues.IsNotMemberOf(ip.ToString());
                             break;
                         default:
@@ -409,10 +409,10 @@ namespace Meltavex.Pacs.HangingProtocol
                 {
                     switch (fo.Operator)
                     {
-                        case FilterByOperator.Member:
+                        case FilterByOperator.MemberOf:
                             isMatch = FilterValues.IsMemberOf(de);
                             break;
-                        case FilterByOperator.NotMember:
+                        case FilterByOperator.NotMemberOf:
                             isMatch = FilterValues.IsNotMemberOf(de);
                             break;
                         default:
@@ -477,13 +477,13 @@ namespace Meltavex.Pacs.HangingProtocol
                 {
                     switch (fo.Operator)
                     {
-                        case FilterByOperator.InRange:
+                        case FilterByOperator.RangeIncl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsInRange(FilterValues[1], de);
                             else
                                 isMatch = false;
                             break;
-                        case FilterByOperator.OutsideRange:
+                        case FilterByOperator.RangeExcl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsOutsideRange(FilterValues[1], de);
                             else
@@ -492,7 +492,7 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.GreaterOrEqual:
                             isMatch = FilterValues[0].IsGreaterOrEqual(de);
                             break;
-                        case FilterByOperator.LessThanOrEqual:
+                        case FilterByOperator.LessOrEqual:
                             isMatch = FilterValues[0].IsLessOrEqual(de);
                             break;
                         case FilterByOperator.GreaterThan:
@@ -501,10 +501,10 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.LessThan:
                             isMatch = FilterValues[0].IsLessThan(de);
                             break;
-                        case FilterByOperator.Member:
+                        case FilterByOperator.MemberOf:
                             isMatch = FilterValues.IsMemberOf(de);
                             break;
-                        case FilterByOperator.NotMember:
+                        case FilterByOperator.NotMemberOf:
                             isMatch = FilterValues.IsNotMemberOf(de);
                             break;
                         default:
@@ -563,13 +563,13 @@ namespace Meltavex.Pacs.HangingProtocol
                 {
                     switch (fo.Operator)
                     {
-                        case FilterByOperator.InRange:
+                        case FilterByOperator.RangeIncl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsInRange(FilterValues[1], de);
                             else
                                 isMatch = false;
                             break;
-                        case FilterByOperator.OutsideRange:
+                        case FilterByOperator.RangeExcl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsOutsideRange(FilterValues[1], de);
                             else
@@ -578,7 +578,7 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.GreaterOrEqual:
                             isMatch = FilterValues[0].IsGreaterOrEqual(de);
                             break;
-                        case FilterByOperator.LessThanOrEqual:
+                        case FilterByOperator.LessOrEqual:
                             isMatch = FilterValues[0].IsLessOrEqual(de);
                             break;
                         case FilterByOperator.GreaterThan:
@@ -587,10 +587,10 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.LessThan:
                             isMatch = FilterValues[0].IsLessThan(de);
                             break;
-                        case FilterByOperator.Member:
+                        case FilterByOperator.MemberOf:
                             isMatch = FilterValues.IsMemberOf(de);
                             break;
-                        case FilterByOperator.NotMember:
+                        case FilterByOperator.NotMemberOf:
                             isMatch = FilterValues.IsNotMemberOf(de);
                             break;
                         default:
@@ -647,13 +647,13 @@ namespace Meltavex.Pacs.HangingProtocol
                 {
                     switch (fo.Operator)
                     {
-                        case FilterByOperator.InRange:
+                        case FilterByOperator.RangeIncl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsInRange(FilterValues[1], de);
                             else
                                 isMatch = false;
                             break;
-                        case FilterByOperator.OutsideRange:
+                        case FilterByOperator.RangeExcl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsOutsideRange(FilterValues[1], de);
                             else
@@ -662,7 +662,7 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.GreaterOrEqual:
                             isMatch = FilterValues[0].IsGreaterOrEqual(de);
                             break;
-                        case FilterByOperator.LessThanOrEqual:
+                        case FilterByOperator.LessOrEqual:
                             isMatch = FilterValues[0].IsLessOrEqual(de);
                             break;
                         case FilterByOperator.GreaterThan:
@@ -671,10 +671,10 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.LessThan:
                             isMatch = FilterValues[0].IsLessThan(de);
                             break;
-                        case FilterByOperator.Member:
+                        case FilterByOperator.MemberOf:
                             isMatch = FilterValues.IsMemberOf(de);
                             break;
-                        case FilterByOperator.NotMember:
+                        case FilterByOperator.NotMemberOf:
                             isMatch = FilterValues.IsNotMemberOf(de);
                             break;
                         default:
@@ -736,13 +736,13 @@ namespace Meltavex.Pacs.HangingProtocol
                 {
                     switch (fo.Operator)
                     {
-                        case FilterByOperator.InRange:
+                        case FilterByOperator.RangeIncl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsInRange(FilterValues[1], de);
                             else
                                 isMatch = false;
                             break;
-                        case FilterByOperator.OutsideRange:
+                        case FilterByOperator.RangeExcl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsOutsideRange(FilterValues[1], de);
                             else
@@ -751,7 +751,7 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.GreaterOrEqual:
                             isMatch = FilterValues[0].IsGreaterOrEqual(de);
                             break;
-                        case FilterByOperator.LessThanOrEqual:
+                        case FilterByOperator.LessOrEqual:
                             isMatch = FilterValues[0].IsLessOrEqual(de);
                             break;
                         case FilterByOperator.GreaterThan:
@@ -760,10 +760,10 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.LessThan:
                             isMatch = FilterValues[0].IsLessThan(de);
                             break;
-                        case FilterByOperator.Member:
+                        case FilterByOperator.MemberOf:
                             isMatch = FilterValues.IsMemberOf(de);
                             break;
-                        case FilterByOperator.NotMember:
+                        case FilterByOperator.NotMemberOf:
                             isMatch = FilterValues.IsNotMemberOf(de);
                             break;
                         default:
@@ -820,13 +820,13 @@ namespace Meltavex.Pacs.HangingProtocol
                 {
                     switch (fo.Operator)
                     {
-                        case FilterByOperator.InRange:
+                        case FilterByOperator.RangeIncl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsInRange(FilterValues[1], de);
                             else
                                 isMatch = false;
                             break;
-                        case FilterByOperator.OutsideRange:
+                        case FilterByOperator.RangeExcl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsOutsideRange(FilterValues[1], de);
                             else
@@ -835,7 +835,7 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.GreaterOrEqual:
                             isMatch = FilterValues[0].IsGreaterOrEqual(de);
                             break;
-                        case FilterByOperator.LessThanOrEqual:
+                        case FilterByOperator.LessOrEqual:
                             isMatch = FilterValues[0].IsLessOrEqual(de);
                             break;
                         case FilterByOperator.GreaterThan:
@@ -844,10 +844,10 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.LessThan:
                             isMatch = FilterValues[0].IsLessThan(de);
                             break;
-                        case FilterByOperator.Member:
+                        case FilterByOperator.MemberOf:
                             isMatch = FilterValues.IsMemberOf(de);
                             break;
-                        case FilterByOperator.NotMember:
+                        case FilterByOperator.NotMemberOf:
                             isMatch = FilterValues.IsNotMemberOf(de);
                             break;
                         default:
@@ -904,13 +904,13 @@ namespace Meltavex.Pacs.HangingProtocol
                 {
                     switch (fo.Operator)
                     {
-                        case FilterByOperator.InRange:
+                        case FilterByOperator.RangeIncl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsInRange(FilterValues[1], de);
                             else
                                 isMatch = false;
                             break;
-                        case FilterByOperator.OutsideRange:
+                        case FilterByOperator.RangeExcl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsOutsideRange(FilterValues[1], de);
                             else
@@ -919,7 +919,7 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.GreaterOrEqual:
                             isMatch = FilterValues[0].IsGreaterOrEqual(de);
                             break;
-                        case FilterByOperator.LessThanOrEqual:
+                        case FilterByOperator.LessOrEqual:
                             isMatch = FilterValues[0].IsLessOrEqual(de);
                             break;
                         case FilterByOperator.GreaterThan:
@@ -928,10 +928,10 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.LessThan:
                             isMatch = FilterValues[0].IsLessThan(de);
                             break;
-                        case FilterByOperator.Member:
+                        case FilterByOperator.MemberOf:
                             isMatch = FilterValues.IsMemberOf(de);
                             break;
-                        case FilterByOperator.NotMember:
+                        case FilterByOperator.NotMemberOf:
                             isMatch = FilterValues.IsNotMemberOf(de);
                             break;
                         default:
@@ -988,13 +988,13 @@ namespace Meltavex.Pacs.HangingProtocol
                 {
                     switch (fo.Operator)
                     {
-                        case FilterByOperator.InRange:
+                        case FilterByOperator.RangeIncl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsInRange(FilterValues[1], de);
                             else
                                 isMatch = false;
                             break;
-                        case FilterByOperator.OutsideRange:
+                        case FilterByOperator.RangeExcl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsOutsideRange(FilterValues[1], de);
                             else
@@ -1003,7 +1003,7 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.GreaterOrEqual:
                             isMatch = FilterValues[0].IsGreaterOrEqual(de);
                             break;
-                        case FilterByOperator.LessThanOrEqual:
+                        case FilterByOperator.LessOrEqual:
                             isMatch = FilterValues[0].IsLessOrEqual(de);
                             break;
                         case FilterByOperator.GreaterThan:
@@ -1012,10 +1012,10 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.LessThan:
                             isMatch = FilterValues[0].IsLessThan(de);
                             break;
-                        case FilterByOperator.Member:
+                        case FilterByOperator.MemberOf:
                             isMatch = FilterValues.IsMemberOf(de);
                             break;
-                        case FilterByOperator.NotMember:
+                        case FilterByOperator.NotMemberOf:
                             isMatch = FilterValues.IsNotMemberOf(de);
                             break;
                         default:
@@ -1072,13 +1072,13 @@ namespace Meltavex.Pacs.HangingProtocol
                 {
                     switch (fo.Operator)
                     {
-                        case FilterByOperator.InRange:
+                        case FilterByOperator.RangeIncl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsInRange(FilterValues[1], de);
                             else
                                 isMatch = false;
                             break;
-                        case FilterByOperator.OutsideRange:
+                        case FilterByOperator.RangeExcl:
                             if (FilterValues.Count >= 2)
                                 isMatch = FilterValues[0].IsOutsideRange(FilterValues[1], de);
                             else
@@ -1087,7 +1087,7 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.GreaterOrEqual:
                             isMatch = FilterValues[0].IsGreaterOrEqual(de);
                             break;
-                        case FilterByOperator.LessThanOrEqual:
+                        case FilterByOperator.LessOrEqual:
                             isMatch = FilterValues[0].IsLessOrEqual(de);
                             break;
                         case FilterByOperator.GreaterThan:
@@ -1096,10 +1096,10 @@ namespace Meltavex.Pacs.HangingProtocol
                         case FilterByOperator.LessThan:
                             isMatch = FilterValues[0].IsLessThan(de);
                             break;
-                        case FilterByOperator.Member:
+                        case FilterByOperator.MemberOf:
                             isMatch = FilterValues.IsMemberOf(de);
                             break;
-                        case FilterByOperator.NotMember:
+                        case FilterByOperator.NotMemberOf:
                             isMatch = FilterValues.IsNotMemberOf(de);
                             break;
                         default:
@@ -1251,16 +1251,16 @@ namespace Meltavex.Pacs.HangingProtocol
                 {
                     switch (fbo)
                     {
-                        case FilterByOperator.InRange:
+                        case FilterByOperator.RangeIncl:
                             if (dataset.Count() >= 2)
                                 isMatch = dataset.ElementAt(0).IsInRange(dataset.ElementAt(1), de);
                             else
                                 isMatch = false;
                             break;
-                        case FilterByOperator.Member:
+                        case FilterByOperator.MemberOf:
                             isMatch = dataset.IsMemberOf(de);
                             break;
-                        case FilterByOperator.NotMember:
+                        case FilterByOperator.NotMemberOf:
                             isMatch = dataset.IsNotMemberOf(de);
                             break;
                         default:

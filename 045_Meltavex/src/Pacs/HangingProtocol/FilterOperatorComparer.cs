@@ -15,7 +15,7 @@ namespace Meltavex.Pacs.HangingProtocol
         /// <param name="r2">The second endpoint of the range.</param>
         /// <param name="v">The value to check.</param>
         /// <returns>True if r1 <= v <= r2.</returns>
-        public static bool IsInRange(decimal r1, decimal r2, decimal v)
+        public static bool IsInRange(this decimal r1, decimal r2, decimal v)
         {
             // Both endpoints are included, and r1 is expected to be the lower one. If the
             // endpoints are reversed (r1 = 10, r2 = 5), no value is in range: v = 7 returns false.
@@ -29,7 +29,7 @@ namespace Meltavex.Pacs.HangingProtocol
         /// <param name="r2">The second endpoint of the range.</param>
         /// <param name="v">The value to check.</param>
         /// <returns>True if r1 <= v <= r2.</returns>
-        public static bool IsInRange(double r1, double r2, double v)
+        public static bool IsInRange(this double r1, double r2, double v)
         {
             // Any comparison involving NaN is false, so a NaN value or endpoint gives false here.
             return v >= r1 && v <= r2;
@@ -42,7 +42,7 @@ namespace Meltavex.Pacs.HangingProtocol
         /// <param name="r2">The second endpoint of the range.</param>
         /// <param name="v">The value to check.</param>
         /// <returns>True if r1 <= v <= r2.</returns>
-        public static bool IsInRange(float r1, float r2, float v)
+        public static bool IsInRange(this float r1, float r2, float v)
         {
             // As with double, NaN anywhere gives false.
             return v >= r1 && v <= r2;
@@ -55,7 +55,7 @@ namespace Meltavex.Pacs.HangingProtocol
         /// <param name="r2">The second endpoint of the range.</param>
         /// <param name="v">The value to check.</param>
         /// <returns>True if r1 <= v <= r2.</returns>
-        public static bool IsInRange(int r1, int r2, int v)
+        public static bool IsInRange(this int r1, int r2, int v)
         {
             return v >= r1 && v <= r2;
         }
@@ -67,7 +67,7 @@ namespace Meltavex.Pacs.HangingProtocol
         /// <param name="r2">The second endpoint of the range.</param>
         /// <param name="v">The value to check.</param>
         /// <returns>True if r1 <= v <= r2.</returns>
-        public static bool IsInRange(long r1, long r2, long v)
+        public static bool IsInRange(this long r1, long r2, long v)
         {
             return v >= r1 && v <= r2;
         }
@@ -79,7 +79,7 @@ namespace Meltavex.Pacs.HangingProtocol
         /// <param name="r2">The second endpoint of the range.</param>
         /// <param name="v">The value to check.</param>
         /// <returns>True if r1 <= v <= r2.</returns>
-        public static bool IsInRange(short r1, short r2, short v)
+        public static bool IsInRange(this short r1, short r2, short v)
         {
             return v >= r1 && v <= r2;
         }
@@ -91,7 +91,7 @@ namespace Meltavex.Pacs.HangingProtocol
         /// <param name="r2">The second endpoint of the range.</param>
         /// <param name="v">The value to check.</param>
         /// <returns>True if r1 <= v <= r2.</returns>
-        public static bool IsInRange(ulong r1, ulong r2, ulong v)
+        public static bool IsInRange(this ulong r1, ulong r2, ulong v)
         {
             return v >= r1 && v <= r2;
         }
@@ -103,7 +103,7 @@ namespace Meltavex.Pacs.HangingProtocol
         /// <param name="r2">The second endpoint of the range.</param>
         /// <param name="v">The value to check.</param>
         /// <returns>True if r1 <= v <= r2.</returns>
-        public static bool IsInRange(ushort r1, ushort r2, ushort v)
+        public static bool IsInRange(this ushort r1, ushort r2, ushort v)
         {
             return v >= r1 && v <= r2;
         }
@@ -115,7 +115,7 @@ namespace Meltavex.Pacs.HangingProtocol
         /// <param name="r2">The second endpoint of the range.</param>
         /// <param name="v">The value to check.</param>
         /// <returns>True if r1 <= v <= r2.</returns>
-        public static bool IsInRange(DateTime r1, DateTime r2, DateTime v)
+        public static bool IsInRange(this DateTime r1, DateTime r2, DateTime v)
         {
             // DateTime comparison uses ticks only and ignores Kind, so a local time and a UTC time
             // with the same ticks compare as equal.
@@ -127,43 +127,43 @@ namespace Meltavex.Pacs.HangingProtocol
         /// themselves count as inside. With reversed endpoints (r1 = 10, r2 = 5), every value is
         /// outside.
         /// </summary>
-        public static bool IsOutsideRange(decimal r1, decimal r2, decimal v)
+        public static bool IsOutsideRange(this decimal r1, decimal r2, decimal v)
         {
             return v < r1 || v > r2;
         }
 
-        public static bool IsOutsideRange(double r1, double r2, double v)
+        public static bool IsOutsideRange(this double r1, double r2, double v)
         {
             // For NaN, both comparisons are false, so NaN is neither in range nor outside it.
             return v < r1 || v > r2;
         }
 
-        public static bool IsOutsideRange(float r1, float r2, float v)
+        public static bool IsOutsideRange(this float r1, float r2, float v)
         {
             return v < r1 || v > r2;
         }
 
-        public static bool IsOutsideRange(int r1, int r2, int v)
+        public static bool IsOutsideRange(this int r1, int r2, int v)
         {
             return v < r1 || v > r2;
         }
 
-        public static bool IsOutsideRange(long r1, long r2, long v)
+        public static bool IsOutsideRange(this long r1, long r2, long v)
         {
             return v < r1 || v > r2;
         }
 
-        public static bool IsOutsideRange(short r1, short r2, short v)
+        public static bool IsOutsideRange(this short r1, short r2, short v)
         {
             return v < r1 || v > r2;
         }
 
-        public static bool IsOutsideRange(ulong r1, ulong r2, ulong v)
+        public static bool IsOutsideRange(this ulong r1, ulong r2, ulong v)
         {
             return v < r1 || v > r2;
         }
 
-        public static bool IsOutsideRange(ushort r1, ushort r2, ushort v)
+        public static bool IsOutsideRange(this ushort r1, ushort r2, ushort v)
         {
             return v < r1 || v > r2;
         }
@@ -172,43 +172,43 @@ namespace Meltavex.Pacs.HangingProtocol
         /// The threshold comes first and the value second. IsGreaterOrEqual(5, 7) asks whether 7
         /// &gt;= 5 and returns true.
         /// </summary>
-        public static bool IsGreaterOrEqual(decimal t, decimal v)
+        public static bool IsGreaterOrEqual(this decimal t, decimal v)
         {
             return v >= t;
         }
 
-        public static bool IsGreaterOrEqual(double t, double v)
+        public static bool IsGreaterOrEqual(this double t, double v)
         {
             // A NaN threshold or value returns false.
             return v >= t;
         }
 
-        public static bool IsGreaterOrEqual(float t, float v)
+        public static bool IsGreaterOrEqual(this float t, float v)
         {
             return v >= t;
         }
 
-        public static bool IsGreaterOrEqual(int t, int v)
+        public static bool IsGreaterOrEqual(this int t, int v)
         {
             return v >= t;
         }
 
-        public static bool IsGreaterOrEqual(long t, long v)
+        public static bool IsGreaterOrEqual(this long t, long v)
         {
             return v >= t;
         }
 
-        public static bool IsGreaterOrEqual(short t, short v)
+        public static bool IsGreaterOrEqual(this short t, short v)
         {
             return v >= t;
         }
 
-        public static bool IsGreaterOrEqual(ulong t, ulong v)
+        public static bool IsGreaterOrEqual(this ulong t, ulong v)
         {
             return v >= t;
         }
 
-        public static bool IsGreaterOrEqual(ushort t, ushort v)
+        public static bool IsGreaterOrEqual(this ushort t, ushort v)
         {
             return v >= t;
         }
@@ -217,42 +217,42 @@ namespace Meltavex.Pacs.HangingProtocol
         /// The argument order matches IsGreaterOrEqual: IsLessOrEqual(5, 7) asks whether 7 &lt;= 5
         /// and returns false.
         /// </summary>
-        public static bool IsLessOrEqual(decimal t, decimal v)
+        public static bool IsLessOrEqual(this decimal t, decimal v)
         {
             return v <= t;
         }
 
-        public static bool IsLessOrEqual(double t, double v)
+        public static bool IsLessOrEqual(this double t, double v)
         {
             return v <= t;
         }
 
-        public static bool IsLessOrEqual(float t, float v)
+        public static bool IsLessOrEqual(this float t, float v)
         {
             return v <= t;
         }
 
-        public static bool IsLessOrEqual(int t, int v)
+        public static bool IsLessOrEqual(this int t, int v)
         {
             return v <= t;
         }
 
-        public static bool IsLessOrEqual(long t, long v)
+        public static bool IsLessOrEqual(this long t, long v)
         {
             return v <= t;
         }
 
-        public static bool IsLessOrEqual(short t, short v)
+        public static bool IsLessOrEqual(this short t, short v)
         {
             return v <= t;
         }
 
-        public static bool IsLessOrEqual(ulong t, ulong v)
+        public static bool IsLessOrEqual(this ulong t, ulong v)
         {
             return v <= t;
         }
 
-        public static bool IsLessOrEqual(ushort t, ushort v)
+        public static bool IsLessOrEqual(this ushort t, ushort v)
         {
             return v <= t;
         }
@@ -261,42 +261,42 @@ namespace Meltavex.Pacs.HangingProtocol
         /// The comparison is strict, so a value equal to the threshold returns false:
         /// IsGreaterThan(5, 5) is false.
         /// </summary>
-        public static bool IsGreaterThan(decimal t, decimal v)
+        public static bool IsGreaterThan(this decimal t, decimal v)
         {
             return v > t;
         }
 
-        public static bool IsGreaterThan(double t, double v)
+        public static bool IsGreaterThan(this double t, double v)
         {
             return v > t;
         }
 
-        public static bool IsGreaterThan(float t, float v)
+        public static bool IsGreaterThan(this float t, float v)
         {
             return v > t;
         }
 
-        public static bool IsGreaterThan(int t, int v)
+        public static bool IsGreaterThan(this int t, int v)
         {
             return v > t;
         }
 
-        public static bool IsGreaterThan(long t, long v)
+        public static bool IsGreaterThan(this long t, long v)
         {
             return v > t;
         }
 
-        public static bool IsGreaterThan(short t, short v)
+        public static bool IsGreaterThan(this short t, short v)
         {
             return v > t;
         }
 
-        public static bool IsGreaterThan(ulong t, ulong v)
+        public static bool IsGreaterThan(this ulong t, ulong v)
         {
             return v > t;
         }
 
-        public static bool IsGreaterThan(ushort t, ushort v)
+        public static bool IsGreaterThan(this ushort t, ushort v)
         {
             return v > t;
         }
@@ -304,42 +304,42 @@ namespace Meltavex.Pacs.HangingProtocol
         /// <summary>
         /// The comparison is strict, so IsLessThan(5, 5) is false. Threshold first, value second.
         /// </summary>
-        public static bool IsLessThan(decimal t, decimal v)
+        public static bool IsLessThan(this decimal t, decimal v)
         {
             return v < t;
         }
 
-        public static bool IsLessThan(double t, double v)
+        public static bool IsLessThan(this double t, double v)
         {
             return v < t;
         }
 
-        public static bool IsLessThan(float t, float v)
+        public static bool IsLessThan(this float t, float v)
         {
             return v < t;
         }
 
-        public static bool IsLessThan(int t, int v)
+        public static bool IsLessThan(this int t, int v)
         {
             return v < t;
         }
 
-        public static bool IsLessThan(long t, long v)
+        public static bool IsLessThan(this long t, long v)
         {
             return v < t;
         }
 
-        public static bool IsLessThan(short t, short v)
+        public static bool IsLessThan(this short t, short v)
         {
             return v < t;
         }
 
-        public static bool IsLessThan(ulong t, ulong v)
+        public static bool IsLessThan(this ulong t, ulong v)
         {
             return v < t;
         }
 
-        public static bool IsLessThan(ushort t, ushort v)
+        public static bool IsLessThan(this ushort t, ushort v)
         {
             return v < t;
         }
@@ -348,7 +348,7 @@ namespace Meltavex.Pacs.HangingProtocol
         /// The match ignores surrounding whitespace and case: " ct " matches "CT". An empty dataset
         /// returns false.
         /// </summary>
-        public static bool IsMemberOf(IEnumerable<String> dataset, String v)
+        public static bool IsMemberOf(this IEnumerable<String> dataset, String v)
         {
             bool matchFound = false;
             // The probe is normalised once, before the loop, so that each element needs only its
@@ -374,7 +374,7 @@ namespace Meltavex.Pacs.HangingProtocol
         /// <summary>
         /// Decimal equality is by value, so 1.0m matches 1.00m. An empty dataset returns false.
         /// </summary>
-        public static bool IsMemberOf(IEnumerable<decimal> dataset, decimal v)
+        public static bool IsMemberOf(this IEnumerable<decimal> dataset, decimal v)
         {
             bool matchFound = false;
 
@@ -390,7 +390,7 @@ namespace Meltavex.Pacs.HangingProtocol
             return matchFound;
         }
 
-        public static bool IsMemberOf(IEnumerable<double> dataset, double v)
+        public static bool IsMemberOf(this IEnumerable<double> dataset, double v)
         {
             bool matchFound = false;
 
@@ -408,7 +408,7 @@ namespace Meltavex.Pacs.HangingProtocol
             return matchFound;
         }
 
-        public static bool IsMemberOf(IEnumerable<float> dataset, float v)
+        public static bool IsMemberOf(this IEnumerable<float> dataset, float v)
         {
             bool matchFound = false;
 
@@ -425,7 +425,7 @@ namespace Meltavex.Pacs.HangingProtocol
             return matchFound;
         }
 
-        public static bool IsMemberOf(IEnumerable<int> dataset, int v)
+        public static bool IsMemberOf(this IEnumerable<int> dataset, int v)
         {
             bool matchFound = false;
 
@@ -441,7 +441,7 @@ namespace Meltavex.Pacs.HangingProtocol
             return matchFound;
         }
 
-        public static bool IsMemberOf(IEnumerable<long> dataset, long v)
+        public static bool IsMemberOf(this IEnumerable<long> dataset, long v)
         {
             bool matchFound = false;
 
@@ -457,7 +457,7 @@ namespace Meltavex.Pacs.HangingProtocol
             return matchFound;
         }
 
-        public static bool IsMemberOf(IEnumerable<short> dataset, short v)
+        public static bool IsMemberOf(this IEnumerable<short> dataset, short v)
         {
             bool matchFound = false;
 
@@ -473,7 +473,7 @@ namespace Meltavex.Pacs.HangingProtocol
             return matchFound;
         }
 
-        public static bool IsMemberOf(IEnumerable<ulong> dataset, ulong v)
+        public static bool IsMemberOf(this IEnumerable<ulong> dataset, ulong v)
         {
             bool matchFound = false;
 
@@ -489,7 +489,7 @@ namespace Meltavex.Pacs.HangingProtocol
             return matchFound;
         }
 
-        public static bool IsMemberOf(IEnumerable<ushort> dataset, ushort v)
+        public static bool IsMemberOf(this IEnumerable<ushort> dataset, ushort v)
         {
             bool matchFound = false;
 
@@ -505,7 +505,7 @@ namespace Meltavex.Pacs.HangingProtocol
             return matchFound;
         }
 
-        public static bool IsMemberOf(IEnumerable<DateTime> dataset, DateTime v)
+        public static bool IsMemberOf(this IEnumerable<DateTime> dataset, DateTime v)
         {
             bool matchFound = false;
 
@@ -526,47 +526,47 @@ namespace Meltavex.Pacs.HangingProtocol
         /// Defined as the negation of IsMemberOf, so the same trimming and case folding apply. An
         /// empty dataset returns true.
         /// </summary>
-        public static bool IsNotMemberOf(IEnumerable<String> dataset, String v)
+        public static bool IsNotMemberOf(this IEnumerable<String> dataset, String v)
         {
             return !IsMemberOf(dataset, v);
         }
 
-        public static bool IsNotMemberOf(IEnumerable<decimal> dataset, decimal v)
+        public static bool IsNotMemberOf(this IEnumerable<decimal> dataset, decimal v)
         {
             return !IsMemberOf(dataset, v);
         }
 
-        public static bool IsNotMemberOf(IEnumerable<double> dataset, double v)
+        public static bool IsNotMemberOf(this IEnumerable<double> dataset, double v)
         {
             return !IsMemberOf(dataset, v);
         }
 
-        public static bool IsNotMemberOf(IEnumerable<float> dataset, float v)
+        public static bool IsNotMemberOf(this IEnumerable<float> dataset, float v)
         {
             return !IsMemberOf(dataset, v);
         }
 
-        public static bool IsNotMemberOf(IEnumerable<int> dataset, int v)
+        public static bool IsNotMemberOf(this IEnumerable<int> dataset, int v)
         {
             return !IsMemberOf(dataset, v);
         }
 
-        public static bool IsNotMemberOf(IEnumerable<long> dataset, long v)
+        public static bool IsNotMemberOf(this IEnumerable<long> dataset, long v)
         {
             return !IsMemberOf(dataset, v);
         }
 
-        public static bool IsNotMemberOf(IEnumerable<short> dataset, short v)
+        public static bool IsNotMemberOf(this IEnumerable<short> dataset, short v)
         {
             return !IsMemberOf(dataset, v);
         }
 
-        public static bool IsNotMemberOf(IEnumerable<ulong> dataset, ulong v)
+        public static bool IsNotMemberOf(this IEnumerable<ulong> dataset, ulong v)
         {
             return !IsMemberOf(dataset, v);
         }
 
-        public static bool IsNotMemberOf(IEnumerable<ushort> dataset, ushort v)
+        public static bool IsNotMemberOf(this IEnumerable<ushort> dataset, ushort v)
         {
             return !IsMemberOf(dataset, v);
         }
@@ -575,7 +575,7 @@ namespace Meltavex.Pacs.HangingProtocol
         /// Defined as the negation of IsMemberOf, so for every overload an empty dataset returns
         /// true.
         /// </summary>
-        public static bool IsNotMemberOf(IEnumerable<DateTime> dataset, DateTime v)
+        public static bool IsNotMemberOf(this IEnumerable<DateTime> dataset, DateTime v)
         {
             return !IsMemberOf(dataset, v);
         }

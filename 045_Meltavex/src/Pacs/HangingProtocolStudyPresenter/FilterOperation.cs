@@ -11,7 +11,7 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
         public FilterOperation()
         {
             // Defaults: match when any value is present, and ignore whether the attribute exists.
-            this.Operator = FilterByOperator.Has_one_or_more_of;
+            this.Operator = FilterByOperator.MemberOf;
             this.FilterByAttributePresence = FilterByAttributePresence.Ignore;
         }
 

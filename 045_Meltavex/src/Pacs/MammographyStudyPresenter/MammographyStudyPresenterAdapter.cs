@@ -104,7 +104,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter
                 // A completed study never reports unviewed layouts. _studyModel must be set (a
                 // Study must be assigned) before this getter is read, or a NullReferenceException
                 // follows.
-                if (_studyModel.StudyStatus == StudyStatus.Complete)
+                if (_studyModel.StudyStatus == StudyStatus.Verified)
                     return null;
 
                 // Only enabled protocols count toward completeness. AsQueryable lets each Where

@@ -6,6 +6,8 @@ namespace Meltavex.PACS.ClientData.Messages
 	public enum AuthenticationMessages
 	{
 		SingleAuthenticationComplete,
-		InitialAuthenticationComplete
+		InitialAuthenticationComplete,
+		// Sent when the filter options are left with no current filter set.
+		DoCleanup
 	}
 }

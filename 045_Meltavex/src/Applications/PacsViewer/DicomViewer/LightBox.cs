@@ -4124,7 +4124,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 				if (_currentStudyTab != null && study == _currentStudyTab.Study)
 				{
 					// Automatically show the RIS info if enabled
-					if (App.Instance.Preferences.General.ShowRISInfoWhenOpeningStudy && this.ActiveStudy.Model.DocumentData.Datasource.Type == DataSource.SourceType.PacsSource)
+					if (App.Instance.Preferences.General.ShowRISInfoWhenOpeningStudy && this.ActiveStudy.Model.DocumentData.Datasource.Type == DataSource.SourceType.NovaPacs)
 					{
 						this.ShowRISInfo(null);
 					}
@@ -4157,7 +4157,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 				study = this.ActiveStudy;
 			}
 
-			if (study.OpenedExplicitly && study.Model != null && App.Instance.AppSettings.DictateOnStudyOpen && App.Instance.IsAuthorized(NovaPacsPermission.Dictation) && study.Model.DocumentData.StudyStatus != StudyStatus.Locked)
+			if (study.OpenedExplicitly && study.Model != null && App.Instance.AppSettings.DictateOnStudyOpen && App.Instance.IsAuthorized(NovaPacsPermission.Dictation) && study.Model.DocumentData.StudyStatus != StudyStatus.LockedForEdit)
 			{
 				this.Dictate(study);
 			}
@@ -5013,7 +5013,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 		{
 			// Only a study locked by another user is refused, and the user is told who holds the
 			// lock. A study locked by the current user may still be changed.
-			if (this.ActiveStudy.Model.DocumentData.StudyStatus == StudyStatus.Locked && this.ActiveStudy.Model.DocumentData.CurrentUser.ID != this.ActiveStudy.Model.DocumentData.Datasource.UserID)
+			if (this.ActiveStudy.Model.DocumentData.StudyStatus == StudyStatus.LockedForEdit && this.ActiveStudy.Model.DocumentData.CurrentUser.ID != this.ActiveStudy.Model.DocumentData.Datasource.UserID)
 			{
 				MessageBox.Show(this, Strings.StudyForm0004 + this.ActiveStudy.Model.DocumentData.CurrentUser.ToFirstNameLastNameString() + ".", Strings.StudyForm0003);
 				return false;

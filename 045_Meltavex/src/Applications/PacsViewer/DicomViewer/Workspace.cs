@@ -1727,7 +1727,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             // Candidates are sorted by status, highest first, then by newest study date. Blank
             // studies are left out.
             var sortedStudies = from StudyDocumentViewModel st in Studies
-                                where st != null && st.Model != null && st.Model.DocumentData != null && st.Model.DocumentData.StudyStatus != Meltavex.PACS.Services.StudyStatus.Blank
+                                where st != null && st.Model != null && st.Model.DocumentData != null && st.Model.DocumentData.StudyStatus != Meltavex.PACS.Services.StudyStatus.New
                                 orderby st.Model.DocumentData.StudyStatus descending, st.Model.DocumentData.StudyDate descending
                                 select st;
             StudyDocumentViewModel studyWeWillAttemptToSwapTo = null;
@@ -1736,7 +1736,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 // An Assigned study is taken only if it belongs to the current user. Other
                 // assigned studies are passed over, but any study whose status is not Assigned
                 // ends the search.
-                if (study.Model.DocumentData.StudyStatus == StudyStatus.Assigned)
+                if (study.Model.DocumentData.StudyStatus == StudyStatus.Checked_Out)
                 {
                     //Give priority to assigned studies from current user
                     if (study.Model.DocumentData.CurrentUser.ID == study.Model.DocumentData.Datasource.UserID)

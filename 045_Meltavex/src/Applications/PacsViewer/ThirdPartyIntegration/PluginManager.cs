@@ -344,14 +344,14 @@ namespace Meltavex.Applications.PacsViewer.ThirdPartyIntegration
         {
             ThirdPartyMediator.Instance.Register(ThirdParyMediatorMessages.OnMainFormReady, RegisterForStudyEvents);
             ThirdPartyMediator.Instance.Register(ThirdParyMediatorMessages.OnPacsStudySwitch, OnStudySwitch);
-            AuthenticationMediator.Instance.Register(AuthenticationMessages.AuthenticationOccurred, OnAuthenticationOccurred);
+            AuthenticationMediator.Instance.Register(AuthenticationMessages.SingleAuthenticationComplete, OnAuthenticationOccurred);
         }
 
         internal void UnregisterForMessages()
         {
             ThirdPartyMediator.Instance.Unregister(ThirdParyMediatorMessages.OnMainFormReady, RegisterForStudyEvents);
             ThirdPartyMediator.Instance.Unregister(ThirdParyMediatorMessages.OnPacsStudySwitch, OnStudySwitch);
-            AuthenticationMediator.Instance.Unregister(AuthenticationMessages.AuthenticationOccurred, OnAuthenticationOccurred);
+            AuthenticationMediator.Instance.Unregister(AuthenticationMessages.SingleAuthenticationComplete, OnAuthenticationOccurred);
 
             // Study event handlers are only removed if the main form and viewer still exist;
             // otherwise they were either never attached or have gone with the form.

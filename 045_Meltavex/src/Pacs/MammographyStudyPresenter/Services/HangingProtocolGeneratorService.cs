@@ -453,8 +453,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             // (0008,0020) is Study Date, and a descending sort puts the most recent prior first.
             // Without this sort the prior shown would depend on the order the images arrive in.
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             // Study Date (0008,0020). Every prior display set in this class sorts on it in the
             // same direction.
@@ -490,8 +490,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet2.Label = String.Format("{0} - CC/R", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -525,8 +525,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet2.Label = String.Format("{0} - MLO/L", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -560,8 +560,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet2.Label = String.Format("{0} - CC/L", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -595,8 +595,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet2.Label = String.Format("{0} - MLO/R", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -613,8 +613,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet4.Label = String.Format("{0} - CC/R", Strings.PriorStudy);
 
             SortingOperation so1 = new SortingOperation();
-            so1.SortByCategory = SortByCategory.TimeSeries;
-            so1.SortDirection = SortingDirection.Descending;
+            so1.SortByCategory = SortByCategory.ByAcqTime;
+            so1.SortDirection = SortingDirection.Decreasing;
             so1.SelectorAttribute = new SelectorAttribute();
             so1.SelectorAttribute.Attribute = 0x00080020;
             so1.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -650,8 +650,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet2.Label = String.Format("{0} - MLO/L", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -668,8 +668,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet4.Label = String.Format("{0} - CC/L", Strings.PriorStudy);
 
             SortingOperation so1 = new SortingOperation();
-            so1.SortByCategory = SortByCategory.TimeSeries;
-            so1.SortDirection = SortingDirection.Descending;
+            so1.SortByCategory = SortByCategory.ByAcqTime;
+            so1.SortDirection = SortingDirection.Decreasing;
             so1.SelectorAttribute = new SelectorAttribute();
             so1.SelectorAttribute.Attribute = 0x00080020;
             so1.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -700,8 +700,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet1.Label = String.Format("{0} - MLO/R", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -723,8 +723,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet4.Label = String.Format("{0} - MLO/L", Strings.PriorStudy);
 
             SortingOperation so1 = new SortingOperation();
-            so1.SortByCategory = SortByCategory.TimeSeries;
-            so1.SortDirection = SortingDirection.Descending;
+            so1.SortByCategory = SortByCategory.ByAcqTime;
+            so1.SortDirection = SortingDirection.Decreasing;
             so1.SelectorAttribute = new SelectorAttribute();
             so1.SelectorAttribute.Attribute = 0x00080020;
             so1.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -755,8 +755,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet1.Label = String.Format("{0} - CC/R", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -778,8 +778,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet4.Label = String.Format("{0} - CC/L", Strings.PriorStudy);
 
             SortingOperation so1 = new SortingOperation();
-            so1.SortByCategory = SortByCategory.TimeSeries;
-            so1.SortDirection = SortingDirection.Descending;
+            so1.SortByCategory = SortByCategory.ByAcqTime;
+            so1.SortDirection = SortingDirection.Decreasing;
             so1.SelectorAttribute = new SelectorAttribute();
             so1.SelectorAttribute.Attribute = 0x00080020;
             so1.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1338,7 +1338,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet1.Label = Strings.DisplaySetLabelAllImages;
 
             FilterOperation filterOp = new FilterOperation();
-            filterOp.Operator = FilterByOperator.ExcludeValues;
+            filterOp.Operator = FilterByOperator.NotMemberOf;
             filterOp.SelectorAttribute.Attribute = 0x00080016;
             filterOp.SelectorAttribute.AttributeVR = VR.UI;
             filterOp.SelectorAttribute.AddUIValue(WellKnownASNs.BreastTomosynthesisImageStorage);
@@ -1430,8 +1430,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet.Label = String.Format("{0} - MLO/R", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1443,8 +1443,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet1.Label = String.Format("{0} - MLO/L", Strings.PriorStudy);
 
             SortingOperation so1 = new SortingOperation();
-            so1.SortByCategory = SortByCategory.TimeSeries;
-            so1.SortDirection = SortingDirection.Descending;
+            so1.SortByCategory = SortByCategory.ByAcqTime;
+            so1.SortDirection = SortingDirection.Decreasing;
             so1.SelectorAttribute = new SelectorAttribute();
             so1.SelectorAttribute.Attribute = 0x00080020;
             so1.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1456,8 +1456,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet2.Label = String.Format("{0} - CC/R", Strings.PriorStudy);
 
             SortingOperation so2 = new SortingOperation();
-            so2.SortByCategory = SortByCategory.TimeSeries;
-            so2.SortDirection = SortingDirection.Descending;
+            so2.SortByCategory = SortByCategory.ByAcqTime;
+            so2.SortDirection = SortingDirection.Decreasing;
             so2.SelectorAttribute = new SelectorAttribute();
             so2.SelectorAttribute.Attribute = 0x00080020;
             so2.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1469,8 +1469,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet3.Label = String.Format("{0} - CC/L", Strings.PriorStudy);
 
             SortingOperation so3 = new SortingOperation();
-            so3.SortByCategory = SortByCategory.TimeSeries;
-            so3.SortDirection = SortingDirection.Descending;
+            so3.SortByCategory = SortByCategory.ByAcqTime;
+            so3.SortDirection = SortingDirection.Decreasing;
             so3.SelectorAttribute = new SelectorAttribute();
             so3.SelectorAttribute.Attribute = 0x00080020;
             so3.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1525,8 +1525,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet.Label = String.Format("{0} - CC/R", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1538,8 +1538,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet1.Label = String.Format("{0} - CC/L", Strings.PriorStudy);
 
             SortingOperation so1 = new SortingOperation();
-            so1.SortByCategory = SortByCategory.TimeSeries;
-            so1.SortDirection = SortingDirection.Descending;
+            so1.SortByCategory = SortByCategory.ByAcqTime;
+            so1.SortDirection = SortingDirection.Decreasing;
             so1.SelectorAttribute = new SelectorAttribute();
             so1.SelectorAttribute.Attribute = 0x00080020;
             so1.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1551,8 +1551,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet2.Label = String.Format("{0} - MLO/R", Strings.PriorStudy);
 
             SortingOperation so2 = new SortingOperation();
-            so2.SortByCategory = SortByCategory.TimeSeries;
-            so2.SortDirection = SortingDirection.Descending;
+            so2.SortByCategory = SortByCategory.ByAcqTime;
+            so2.SortDirection = SortingDirection.Decreasing;
             so2.SelectorAttribute = new SelectorAttribute();
             so2.SelectorAttribute.Attribute = 0x00080020;
             so2.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1564,8 +1564,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet3.Label = String.Format("{0} - MLO/L", Strings.PriorStudy);
 
             SortingOperation so3 = new SortingOperation();
-            so3.SortByCategory = SortByCategory.TimeSeries;
-            so3.SortDirection = SortingDirection.Descending;
+            so3.SortByCategory = SortByCategory.ByAcqTime;
+            so3.SortDirection = SortingDirection.Decreasing;
             so3.SelectorAttribute = new SelectorAttribute();
             so3.SelectorAttribute.Attribute = 0x00080020;
             so3.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1640,8 +1640,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet4.Label = String.Format("{0} - MLO/R", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1653,8 +1653,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet5.Label = String.Format("{0} - MLO/L", Strings.PriorStudy);
 
             SortingOperation so1 = new SortingOperation();
-            so1.SortByCategory = SortByCategory.TimeSeries;
-            so1.SortDirection = SortingDirection.Descending;
+            so1.SortByCategory = SortByCategory.ByAcqTime;
+            so1.SortDirection = SortingDirection.Decreasing;
             so1.SelectorAttribute = new SelectorAttribute();
             so1.SelectorAttribute.Attribute = 0x00080020;
             so1.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1666,8 +1666,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet6.Label = String.Format("{0} - CC/R", Strings.PriorStudy);
 
             SortingOperation so2 = new SortingOperation();
-            so2.SortByCategory = SortByCategory.TimeSeries;
-            so2.SortDirection = SortingDirection.Descending;
+            so2.SortByCategory = SortByCategory.ByAcqTime;
+            so2.SortDirection = SortingDirection.Decreasing;
             so2.SelectorAttribute = new SelectorAttribute();
             so2.SelectorAttribute.Attribute = 0x00080020;
             so2.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1679,8 +1679,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet7.Label = String.Format("{0} - CC/L", Strings.PriorStudy);
 
             SortingOperation so3 = new SortingOperation();
-            so3.SortByCategory = SortByCategory.TimeSeries;
-            so3.SortDirection = SortingDirection.Descending;
+            so3.SortByCategory = SortByCategory.ByAcqTime;
+            so3.SortDirection = SortingDirection.Decreasing;
             so3.SelectorAttribute = new SelectorAttribute();
             so3.SelectorAttribute.Attribute = 0x00080020;
             so3.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1735,8 +1735,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet4.Label = String.Format("{0} - CC/R", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1748,8 +1748,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet5.Label = String.Format("{0} - CC/L", Strings.PriorStudy);
 
             SortingOperation so1 = new SortingOperation();
-            so1.SortByCategory = SortByCategory.TimeSeries;
-            so1.SortDirection = SortingDirection.Descending;
+            so1.SortByCategory = SortByCategory.ByAcqTime;
+            so1.SortDirection = SortingDirection.Decreasing;
             so1.SelectorAttribute = new SelectorAttribute();
             so1.SelectorAttribute.Attribute = 0x00080020;
             so1.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1761,8 +1761,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet6.Label = String.Format("{0} - MLO/R", Strings.PriorStudy);
 
             SortingOperation so2 = new SortingOperation();
-            so2.SortByCategory = SortByCategory.TimeSeries;
-            so2.SortDirection = SortingDirection.Descending;
+            so2.SortByCategory = SortByCategory.ByAcqTime;
+            so2.SortDirection = SortingDirection.Decreasing;
             so2.SelectorAttribute = new SelectorAttribute();
             so2.SelectorAttribute.Attribute = 0x00080020;
             so2.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1774,8 +1774,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet7.Label = String.Format("{0} - MLO/L", Strings.PriorStudy);
 
             SortingOperation so3 = new SortingOperation();
-            so3.SortByCategory = SortByCategory.TimeSeries;
-            so3.SortDirection = SortingDirection.Descending;
+            so3.SortByCategory = SortByCategory.ByAcqTime;
+            so3.SortDirection = SortingDirection.Decreasing;
             so3.SelectorAttribute = new SelectorAttribute();
             so3.SelectorAttribute.Attribute = 0x00080020;
             so3.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1820,8 +1820,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet2.Label = String.Format("{0} - MLO/R", Strings.PriorStudy);
 
             SortingOperation so2 = new SortingOperation();
-            so2.SortByCategory = SortByCategory.TimeSeries;
-            so2.SortDirection = SortingDirection.Descending;
+            so2.SortByCategory = SortByCategory.ByAcqTime;
+            so2.SortDirection = SortingDirection.Decreasing;
             so2.SelectorAttribute = new SelectorAttribute();
             so2.SelectorAttribute.Attribute = 0x00080020;
             so2.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1833,8 +1833,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet3.Label = String.Format("{0} - MLO/L", Strings.PriorStudy);
 
             SortingOperation so3 = new SortingOperation();
-            so3.SortByCategory = SortByCategory.TimeSeries;
-            so3.SortDirection = SortingDirection.Descending;
+            so3.SortByCategory = SortByCategory.ByAcqTime;
+            so3.SortDirection = SortingDirection.Decreasing;
             so3.SelectorAttribute = new SelectorAttribute();
             so3.SelectorAttribute.Attribute = 0x00080020;
             so3.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1856,8 +1856,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet6.Label = String.Format("{0} - CC/R", Strings.PriorStudy);
 
             SortingOperation so4 = new SortingOperation();
-            so4.SortByCategory = SortByCategory.TimeSeries;
-            so4.SortDirection = SortingDirection.Descending;
+            so4.SortByCategory = SortByCategory.ByAcqTime;
+            so4.SortDirection = SortingDirection.Decreasing;
             so4.SelectorAttribute = new SelectorAttribute();
             so4.SelectorAttribute.Attribute = 0x00080020;
             so4.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1869,8 +1869,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet7.Label = String.Format("{0} - CC/L", Strings.PriorStudy);
 
             SortingOperation so5 = new SortingOperation();
-            so5.SortByCategory = SortByCategory.TimeSeries;
-            so5.SortDirection = SortingDirection.Descending;
+            so5.SortByCategory = SortByCategory.ByAcqTime;
+            so5.SortDirection = SortingDirection.Decreasing;
             so5.SelectorAttribute = new SelectorAttribute();
             so5.SelectorAttribute.Attribute = 0x00080020;
             so5.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1915,8 +1915,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet2.Label = String.Format("{0} - CC/R", Strings.PriorStudy);
 
             SortingOperation so2 = new SortingOperation();
-            so2.SortByCategory = SortByCategory.TimeSeries;
-            so2.SortDirection = SortingDirection.Descending;
+            so2.SortByCategory = SortByCategory.ByAcqTime;
+            so2.SortDirection = SortingDirection.Decreasing;
             so2.SelectorAttribute = new SelectorAttribute();
             so2.SelectorAttribute.Attribute = 0x00080020;
             so2.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1928,8 +1928,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet3.Label = String.Format("{0} - CC/L", Strings.PriorStudy);
 
             SortingOperation so3 = new SortingOperation();
-            so3.SortByCategory = SortByCategory.TimeSeries;
-            so3.SortDirection = SortingDirection.Descending;
+            so3.SortByCategory = SortByCategory.ByAcqTime;
+            so3.SortDirection = SortingDirection.Decreasing;
             so3.SelectorAttribute = new SelectorAttribute();
             so3.SelectorAttribute.Attribute = 0x00080020;
             so3.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1951,8 +1951,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet6.Label = String.Format("{0} - MLO/R", Strings.PriorStudy);
 
             SortingOperation so4 = new SortingOperation();
-            so4.SortByCategory = SortByCategory.TimeSeries;
-            so4.SortDirection = SortingDirection.Descending;
+            so4.SortByCategory = SortByCategory.ByAcqTime;
+            so4.SortDirection = SortingDirection.Decreasing;
             so4.SelectorAttribute = new SelectorAttribute();
             so4.SelectorAttribute.Attribute = 0x00080020;
             so4.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -1964,8 +1964,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet7.Label = String.Format("{0} - MLO/L", Strings.PriorStudy);
 
             SortingOperation so5 = new SortingOperation();
-            so5.SortByCategory = SortByCategory.TimeSeries;
-            so5.SortDirection = SortingDirection.Descending;
+            so5.SortByCategory = SortByCategory.ByAcqTime;
+            so5.SortDirection = SortingDirection.Decreasing;
             so5.SelectorAttribute = new SelectorAttribute();
             so5.SelectorAttribute.Attribute = 0x00080020;
             so5.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2000,8 +2000,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet.Label = String.Format("{0} - MLO/R", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2023,8 +2023,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet3.Label = String.Format("{0} - MLO/L", Strings.PriorStudy);
 
             SortingOperation so2 = new SortingOperation();
-            so2.SortByCategory = SortByCategory.TimeSeries;
-            so2.SortDirection = SortingDirection.Descending;
+            so2.SortByCategory = SortByCategory.ByAcqTime;
+            so2.SortDirection = SortingDirection.Decreasing;
             so2.SelectorAttribute = new SelectorAttribute();
             so2.SelectorAttribute.Attribute = 0x00080020;
             so2.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2036,8 +2036,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet4.Label = String.Format("{0} - CC/R", Strings.PriorStudy);
 
             SortingOperation so3 = new SortingOperation();
-            so3.SortByCategory = SortByCategory.TimeSeries;
-            so3.SortDirection = SortingDirection.Descending;
+            so3.SortByCategory = SortByCategory.ByAcqTime;
+            so3.SortDirection = SortingDirection.Decreasing;
             so3.SelectorAttribute = new SelectorAttribute();
             so3.SelectorAttribute.Attribute = 0x00080020;
             so3.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2059,8 +2059,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet7.Label = String.Format("{0} - CC/L", Strings.PriorStudy);
 
             SortingOperation so4 = new SortingOperation();
-            so4.SortByCategory = SortByCategory.TimeSeries;
-            so4.SortDirection = SortingDirection.Descending;
+            so4.SortByCategory = SortByCategory.ByAcqTime;
+            so4.SortDirection = SortingDirection.Decreasing;
             so4.SelectorAttribute = new SelectorAttribute();
             so4.SelectorAttribute.Attribute = 0x00080020;
             so4.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2095,8 +2095,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet.Label = String.Format("{0} - CC/R", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2118,8 +2118,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet3.Label = String.Format("{0} - CC/L", Strings.PriorStudy);
 
             SortingOperation so2 = new SortingOperation();
-            so2.SortByCategory = SortByCategory.TimeSeries;
-            so2.SortDirection = SortingDirection.Descending;
+            so2.SortByCategory = SortByCategory.ByAcqTime;
+            so2.SortDirection = SortingDirection.Decreasing;
             so2.SelectorAttribute = new SelectorAttribute();
             so2.SelectorAttribute.Attribute = 0x00080020;
             so2.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2131,8 +2131,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet4.Label = String.Format("{0} - MLO/R", Strings.PriorStudy);
 
             SortingOperation so3 = new SortingOperation();
-            so3.SortByCategory = SortByCategory.TimeSeries;
-            so3.SortDirection = SortingDirection.Descending;
+            so3.SortByCategory = SortByCategory.ByAcqTime;
+            so3.SortDirection = SortingDirection.Decreasing;
             so3.SelectorAttribute = new SelectorAttribute();
             so3.SelectorAttribute.Attribute = 0x00080020;
             so3.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2154,8 +2154,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet7.Label = String.Format("{0} - MLO/L", Strings.PriorStudy);
 
             SortingOperation so4 = new SortingOperation();
-            so4.SortByCategory = SortByCategory.TimeSeries;
-            so4.SortDirection = SortingDirection.Descending;
+            so4.SortByCategory = SortByCategory.ByAcqTime;
+            so4.SortDirection = SortingDirection.Decreasing;
             so4.SelectorAttribute = new SelectorAttribute();
             so4.SelectorAttribute.Attribute = 0x00080020;
             so4.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2190,8 +2190,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet.Label = String.Format("{0} - MLO/R", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2203,8 +2203,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet1.Label = String.Format("{0} - MLO/L", Strings.PriorStudy);
 
             SortingOperation so2 = new SortingOperation();
-            so2.SortByCategory = SortByCategory.TimeSeries;
-            so2.SortDirection = SortingDirection.Descending;
+            so2.SortByCategory = SortByCategory.ByAcqTime;
+            so2.SortDirection = SortingDirection.Decreasing;
             so2.SelectorAttribute = new SelectorAttribute();
             so2.SelectorAttribute.Attribute = 0x00080020;
             so2.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2236,8 +2236,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet6.Label = String.Format("{0} - CC/R", Strings.PriorStudy);
 
             SortingOperation so3 = new SortingOperation();
-            so3.SortByCategory = SortByCategory.TimeSeries;
-            so3.SortDirection = SortingDirection.Descending;
+            so3.SortByCategory = SortByCategory.ByAcqTime;
+            so3.SortDirection = SortingDirection.Decreasing;
             so3.SelectorAttribute = new SelectorAttribute();
             so3.SelectorAttribute.Attribute = 0x00080020;
             so3.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2249,8 +2249,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet7.Label = String.Format("{0} - CC/L", Strings.PriorStudy);
 
             SortingOperation so4 = new SortingOperation();
-            so4.SortByCategory = SortByCategory.TimeSeries;
-            so4.SortDirection = SortingDirection.Descending;
+            so4.SortByCategory = SortByCategory.ByAcqTime;
+            so4.SortDirection = SortingDirection.Decreasing;
             so4.SelectorAttribute = new SelectorAttribute();
             so4.SelectorAttribute.Attribute = 0x00080020;
             so4.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2285,8 +2285,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet.Label = String.Format("{0} - CC/R", Strings.PriorStudy);
 
             SortingOperation so = new SortingOperation();
-            so.SortByCategory = SortByCategory.TimeSeries;
-            so.SortDirection = SortingDirection.Descending;
+            so.SortByCategory = SortByCategory.ByAcqTime;
+            so.SortDirection = SortingDirection.Decreasing;
             so.SelectorAttribute = new SelectorAttribute();
             so.SelectorAttribute.Attribute = 0x00080020;
             so.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2298,8 +2298,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet1.Label = String.Format("{0} - CC/L", Strings.PriorStudy);
 
             SortingOperation so2 = new SortingOperation();
-            so2.SortByCategory = SortByCategory.TimeSeries;
-            so2.SortDirection = SortingDirection.Descending;
+            so2.SortByCategory = SortByCategory.ByAcqTime;
+            so2.SortDirection = SortingDirection.Decreasing;
             so2.SelectorAttribute = new SelectorAttribute();
             so2.SelectorAttribute.Attribute = 0x00080020;
             so2.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2331,8 +2331,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet6.Label = String.Format("{0} - MLO/R", Strings.PriorStudy);
 
             SortingOperation so3 = new SortingOperation();
-            so3.SortByCategory = SortByCategory.TimeSeries;
-            so3.SortDirection = SortingDirection.Descending;
+            so3.SortByCategory = SortByCategory.ByAcqTime;
+            so3.SortDirection = SortingDirection.Decreasing;
             so3.SelectorAttribute = new SelectorAttribute();
             so3.SelectorAttribute.Attribute = 0x00080020;
             so3.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -2345,8 +2345,8 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet7.Label = String.Format("{0} - MLO/L", Strings.PriorStudy);
 
             SortingOperation so4 = new SortingOperation();
-            so4.SortByCategory = SortByCategory.TimeSeries;
-            so4.SortDirection = SortingDirection.Descending;
+            so4.SortByCategory = SortByCategory.ByAcqTime;
+            so4.SortDirection = SortingDirection.Decreasing;
             so4.SelectorAttribute = new SelectorAttribute();
             so4.SelectorAttribute.Attribute = 0x00080020;
             so4.SelectorAttribute.AttributeVR = VR.AllValueRepresentations;
@@ -3038,7 +3038,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             // Filter for Breast Tomosynthesis Image Storage
             SelectorAttribute sa = new SelectorAttribute() { Attribute = 0x00080016, AttributeVR = VR.UI };
             sa.AddUIValue(WellKnownASNs.BreastTomosynthesisImageStorage);
-            FilterOperation fo = new FilterOperation() { Operator = FilterByOperator.IncludeValues, SelectorAttribute = sa };
+            FilterOperation fo = new FilterOperation() { Operator = FilterByOperator.MemberOf, SelectorAttribute = sa };
 
             return fo;
         }
@@ -3063,7 +3063,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             // Item numbers here count from one, so 1 means the first item of each sequence.
             sa2.SelectorSequencePointerItems.Add(1);
             sa2.SelectorSequencePointerItems.Add(1);
-            FilterOperation fo2 = new FilterOperation() { Operator = FilterByOperator.IncludeValues, SelectorAttribute = sa2 };
+            FilterOperation fo2 = new FilterOperation() { Operator = FilterByOperator.MemberOf, SelectorAttribute = sa2 };
             return fo2;
         }
 
@@ -3095,7 +3095,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             // its coding scheme are therefore checked on the same item.
             sa1.SelectorSequencePointer.Add(0x00540220);
             sa1.SelectorSequencePointerItems.Add(1);
-            fo1 = new FilterOperation() { Operator = FilterByOperator.IncludeValues, SelectorAttribute = sa1 };
+            fo1 = new FilterOperation() { Operator = FilterByOperator.MemberOf, SelectorAttribute = sa1 };
             filterOps.Add(fo1);
 
             // Filter for the coding scheme of the view code
@@ -3104,7 +3104,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             sa1.AddCSValue("SRT");
             sa1.SelectorSequencePointer.Add(0x00540220);
             sa1.SelectorSequencePointerItems.Add(1);
-            fo1 = new FilterOperation() { Operator = FilterByOperator.IncludeValues, SelectorAttribute = sa1 };
+            fo1 = new FilterOperation() { Operator = FilterByOperator.MemberOf, SelectorAttribute = sa1 };
             filterOps.Add(fo1);
 
             return filterOps;
@@ -3233,7 +3233,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             {
                 ImageSetNumber = 1,
                 ImageSetLabel = Strings.CurrentStudy,
-                SelectorCategory = ImageSetSelectorCategory.TimeBased,
+                SelectorCategory = ImageSetSelectorCategory.RelativeTime,
                 RelativeTime = new ObjectPair<int, int>(0, 0)
             };
 
@@ -3248,7 +3248,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
                 {
                     ImageSetNumber = 2,
                     ImageSetLabel = String.Format("{0} 1 thru {1}", Strings.PriorStudy, numberOfPriors),
-                    SelectorCategory = ImageSetSelectorCategory.Priors,
+                    SelectorCategory = ImageSetSelectorCategory.AbstractPrior,
                     AbstractPriorValue = new ObjectPair<int, int>(1, ((int)numberOfPriors))
                 };
                 timeBasedDefList.Add(timeBasedDef);
@@ -3264,7 +3264,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
                 {
                     ImageSetNumber = (uint)(3 + i),
                     ImageSetLabel = String.Format("{0} #0{1}", Strings.PriorStudy, priorValue),
-                    SelectorCategory = ImageSetSelectorCategory.Priors,
+                    SelectorCategory = ImageSetSelectorCategory.AbstractPrior,
                     AbstractPriorValue = new ObjectPair<int, int>((int)priorValue, (int)priorValue)
                 };
 
@@ -3294,7 +3294,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             ImageBoxDefinition imageBoxDefinition = new ImageBoxDefinition()
             {
                 Number = 1,
-                LayoutType = ImageBoxLayoutType.TiledBox,
+                LayoutType = ImageBoxLayoutType.Tiled,
                 TileDimensions = new System.Drawing.Size(1, 1),
                 SpatialPosition = spatialPosition
             };
@@ -3320,7 +3320,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
 
             // Filter for Digital Mammography Image Storage (For Processing)
             FilterOperation filterOp = new FilterOperation();
-            filterOp.Operator = FilterByOperator.ExcludeValues;
+            filterOp.Operator = FilterByOperator.NotMemberOf;
             filterOp.SelectorAttribute.Attribute = 0x00080016;
             filterOp.SelectorAttribute.AttributeVR = VR.UI;
             filterOp.SelectorAttribute.AddUIValue(WellKnownASNs.DigitalMammographyXRayImageStorageProcessing);
@@ -3332,7 +3332,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             {
                 // Filter for laterality
                 filterOp = new FilterOperation();
-                filterOp.Operator = FilterByOperator.IncludeValues;
+                filterOp.Operator = FilterByOperator.MemberOf;
                 filterOp.SelectorAttribute.Attribute = 0x00200062;
                 filterOp.SelectorAttribute.AttributeVR = VR.CS;
                 filterOp.SelectorAttribute.AddCSValue(laterality);
@@ -3362,7 +3362,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             {
                 // Filter for View Position by Value
                 filterOp = new FilterOperation();
-                filterOp.Operator = FilterByOperator.IncludeValues;
+                filterOp.Operator = FilterByOperator.MemberOf;
                 filterOp.SelectorAttribute.Attribute = 0x00185101;
                 filterOp.SelectorAttribute.AttributeVR = VR.CS;
                 filterOp.SelectorAttribute.AddCSValue(viewPosition);
@@ -3375,7 +3375,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
                     // For CC the vertical direction depends on the side that was already chosen.
                     // Right gives Inferior and Left gives Superior. The laterality block must
                     // therefore run before this one.
-                    patOrientVert = patOrientHoriz == AnatomicDirection.Right ? AnatomicDirection.Inferior : AnatomicDirection.Superior;
+                    patOrientVert = patOrientHoriz == AnatomicDirection.Right ? AnatomicDirection.Foot : AnatomicDirection.Head;
                 }
                 else
                 {

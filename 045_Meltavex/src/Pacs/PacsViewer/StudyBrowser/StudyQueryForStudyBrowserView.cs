@@ -87,7 +87,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
         public static void RegisterForQueryRequests()
         {
             StudyBrowserOutgoingMediator.Instance.Register(StudyBrowserOutgoingMessages.LoadStudiesList, OnStudiesListUpdateRequested);
-            AuthenticationMediator.Instance.Register(AuthenticationMessages.AuthenticationCompleted, OnAuthenticationCompleted);
+            AuthenticationMediator.Instance.Register(AuthenticationMessages.SingleAuthenticationComplete, OnAuthenticationCompleted);
         }
 
 
@@ -151,7 +151,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
 
                     // We want to clear out current results if the query filter has changed since the last time we did it
                     if (_lastQueryFilter != null && queryFilter.ToString() == _lastQueryFilter.ToString())
-                        filterData.QueryOperationType = FilterQueryInfo.QueryOperation.QueryMore;
+                        filterData.QueryOperationType = FilterQueryInfo.QueryOperation.Update;
                     else
                         StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.ClearExistingStudyList);
 
@@ -165,8 +165,8 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
                     // results.
                     queryFilter.LastUpdatedDate = null;
 
-                    string datasourceList = filterDictionary.ContainsKey(StudyFilterType.DatasourceList) ?
-                        filterDictionary[StudyFilterType.DatasourceList].FilterValue : "";
+                    string datasourceList = filterDictionary.ContainsKey(StudyFilterType.DataSources) ?
+                        filterDictionary[StudyFilterType.DataSources].FilterValue : "";
 
                     // Changing the chosen archives also clears the list, even when the filter text
                     // is the same. Otherwise rows from archives no longer selected would stay.
@@ -372,13 +372,13 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
             // replacement from an append.
             switch (queryOp)
             {
-                case FilterQueryInfo.QueryOperation.NewQuery:
+                case FilterQueryInfo.QueryOperation.Refresh:
                     StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.NewQueryResultsLoaded, studies);
-                    PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.NewQueryResultsLoaded, studies);
+                    PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.QueryResultsAvailable, studies);
                     break;
-                case FilterQueryInfo.QueryOperation.QueryMore:
+                case FilterQueryInfo.QueryOperation.Update:
                     StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.NewQueryMoreResultsLoaded, studies);
-                    PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.NewQueryResultsLoaded, studies);
+                    PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.QueryResultsAvailable, studies);
                     break;
             }
         }
@@ -423,7 +423,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
                     if (group != null && group.Any() && AlwaysShowStatStudies(group.First().Datasource))
                     {
                         // only returns stat studies - still have to remove duplicates after this
-                        return group.Where(s => s.StudyPriority == StudyPriority.Stat && s.StudyStatus != StudyStatus.Complete);
+                        return group.Where(s => s.StudyPriority == StudyPriority.Stat && s.StudyStatus != StudyStatus.Verified);
                     }
                 }
             }

@@ -79,7 +79,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
                     filter.LastUpdatedDate = null;
 
                     // An empty string is passed when the filter names no source datasource.
-                    string dataSources = dictionary.ContainsKey(StudyFilterType.SourceDataSource) ? dictionary[StudyFilterType.SourceDataSource].FilterValue : "";
+                    string dataSources = dictionary.ContainsKey(StudyFilterType.DataSources) ? dictionary[StudyFilterType.DataSources].FilterValue : "";
 
                     foreach(var dataSource in CheckForUsageOfAutomatedDataSources(App.Instance.DataSources.FindDataSources(dataSources)))
                     {

@@ -153,7 +153,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.Services
                 {
                     ImageSetNumber = 1,
                     ImageSetLabel = String.Empty,
-                    SelectorCategory = ImageSetSelectorCategory.Undefined,
+                    SelectorCategory = ImageSetSelectorCategory.NA,
                     RelativeTime = new ObjectPair<int, int>(0, 0)
                 });
 
@@ -184,7 +184,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.Services
             // the generated protocol defines.
             var imageBox = new ImageBoxDefinition()
                            {
-                               LayoutType = ImageBoxLayoutType.TiledImageBox,
+                               LayoutType = ImageBoxLayoutType.Tiled,
                                SpatialPosition = new RectangleF(0, 0, 1, 1)
                            };
 
@@ -214,9 +214,9 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.Services
             // display.
             var imageBox = new ImageBoxDefinition()
                            {
-                               LayoutType = ImageBoxLayoutType.SingleImageBox,
+                               LayoutType = ImageBoxLayoutType.Single,
                                SpatialPosition = new RectangleF(0, 0, 1, 1),
-                               ReformattingOperation = ImageBoxReformattingOperation.ElectroCardiogram
+                               ReformattingOperation = ImageBoxReformattingOperation.ECG
                            };
 
             var displaySet = new DisplaySetDefinition()
@@ -246,9 +246,9 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.Services
             // display.
             var imageBox = new ImageBoxDefinition()
                            {
-                               LayoutType = ImageBoxLayoutType.SingleImageBox,
+                               LayoutType = ImageBoxLayoutType.Single,
                                SpatialPosition = new RectangleF(0, 0, 1, 1),
-                               ReformattingOperation = ImageBoxReformattingOperation.Graphic
+                               ReformattingOperation = ImageBoxReformattingOperation.Doc
                            };
 
             var displaySet = new DisplaySetDefinition()

@@ -34,7 +34,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
 
                 // Only study time and birth date get a dialog; any other filter type is ignored
                 // and no callback runs.
-                if (timeSpanMessage.FilterType == StudyBrowserMessages.Filters.StudyFilterType.StudyTime)
+                if (timeSpanMessage.FilterType == StudyBrowserMessages.Filters.StudyFilterType.TimeFrames)
                 {
                     HandleTimeSpan(timeSpanMessage, returnTimeSpanMessage);
                 }

@@ -31,7 +31,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
             StudyBrowserOutgoingMediator.Instance.Register(StudyBrowserOutgoingMessages.RequestForFilterOptionsCurrentSet, OnCurrentFilterSetChanged);
             StudyBrowserOutgoingMediator.Instance.Register(StudyBrowserOutgoingMessages.RequestForFilterOptionsActiveSet, OnActiveFilterSetChanged);
             StudyBrowserOutgoingMediator.Instance.Register(StudyBrowserOutgoingMessages.SelectedDataSourcesChanged, OnSelectedDataSourcesChanged); 
-            AuthenticationMediator.Instance.Register(AuthenticationMessages.AuthenticationComplete, OnAuthenticationCompleted);
+            AuthenticationMediator.Instance.Register(AuthenticationMessages.SingleAuthenticationComplete, OnAuthenticationCompleted);
             // The background task is created after the handlers are registered, so a message
             // arriving in between would find it null.
             _refreshFiltersTask = new RefreshFiltersBackgroundTaskForStudyBrowserView();

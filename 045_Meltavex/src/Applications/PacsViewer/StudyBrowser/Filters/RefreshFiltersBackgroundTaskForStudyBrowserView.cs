@@ -103,7 +103,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
                     if (!_initialAuthenticationComplete && _requestCount == 0)
                     {
                         _initialAuthenticationComplete = true;
-                        AuthenticationMediator.Instance.NotifyColleagues(AuthenticationMessages.FinishImageQuery, null);
+                        AuthenticationMediator.Instance.NotifyColleagues(AuthenticationMessages.InitialAuthenticationComplete, null);
                     }
                 }
             }
@@ -197,7 +197,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
 
             var matchingDataSources = from source in dataSources
                                       from dataSource in App.Instance.DataSources.Sources
-                                      where dataSource.Authenticated && dataSource.SourceName == source.SourceName && dataSource.Type != DataSource.SourceType.ImportedFile
+                                      where dataSource.Authenticated && dataSource.SourceName == source.SourceName && dataSource.Type != DataSource.SourceType.Offline
                                       select dataSource;
 
             return matchingDataSources.ToList();
@@ -223,7 +223,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
             try
             {
                 // Sources with group security return only the groups visible to the current user.
-                List<string> tempList = dataSource.SupportsFeature(FeatureListEnum.GroupSecurity)
+                List<string> tempList = dataSource.SupportsFeature(FeatureListEnum.LimitedPatientGroups)
                     ? dataSource.PatientData.ReadDistinctPatientGroupsForUser()
                     : dataSource.PatientData.ReadDistinctPatientGroups();
 
@@ -235,7 +235,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
                 SendResults(dataSource, filterList, field, comboItems);
 
                 // Meltavex specific filters
-                if (dataSource.Type == DataSource.SourceType.Meltavex)
+                if (dataSource.Type == DataSource.SourceType.NovaPacs)
                 {
                     // NotSupportedException from the service-specific calls is only logged, so the
                     // patient groups already sent stay in place. Any other exception reaches the
@@ -245,7 +245,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
                         Security.IFacilityData facilityData = dataSource.GetMeltavexServiceInterface<Security.IFacilityData>();
                         // With the Facilities feature the user overload is used. Otherwise an
                         // empty FacilityFilter is passed.
-                        Security.FacilityInfo[] facilities = dataSource.SupportsFeature(FeatureListEnum.Facilities)
+                        Security.FacilityInfo[] facilities = dataSource.SupportsFeature(FeatureListEnum.SimplifiedFacilitiesInterface)
                             ? facilityData.GetFacilitiesForUser()
                             : facilityData.GetFacilitiesForUser(new Security.FacilityFilter());
                         if (facilities != null)
@@ -254,7 +254,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
                             for (int i = 0; i < facilities.Length; i++)
                                 comboItems[i] = new Libraries.WindowsControls.ControlItem(facilities[i].Name, facilities[i].FacilityID);
 
-                            field = FilterGroupMultiSelectViewModel.FilterGroupTypes.FacilityID;
+                            field = FilterGroupMultiSelectViewModel.FilterGroupTypes.Facilities;
                             SendResults(dataSource, filterList, field, comboItems);
                         }
 
@@ -265,7 +265,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
                         for (int i = 0; i < usedModalities.Count; i++)
                             comboItems[i] = new Libraries.WindowsControls.ControlItem(usedModalities[i].Code, usedModalities[i].Code);
 
-                        field = FilterGroupMultiSelectViewModel.FilterGroupTypes.ModalityType;
+                        field = FilterGroupMultiSelectViewModel.FilterGroupTypes.Modalities;
                         SendResults(dataSource, filterList, field, comboItems);
                     }
                     catch (NotSupportedException)
@@ -293,7 +293,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
             try
             {
                 // Meltavex specific filters
-                if (dataSource.Type == DataSource.SourceType.Meltavex)
+                if (dataSource.Type == DataSource.SourceType.NovaPacs)
                 {
                     try
                     {
@@ -306,7 +306,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
                         for (int i = 0; i < userInfos.Length; i++)
                             comboItems[i] = new Libraries.WindowsControls.ControlItem(string.Format("{0}, {1}", userInfos[i].LastName, userInfos[i].FirstName), userInfos[i].UserID);
 
-                        var field = FilterGroupMultiSelectViewModel.FilterGroupTypes.PhysicianID;
+                        var field = FilterGroupMultiSelectViewModel.FilterGroupTypes.Physician;
                         SendResults(dataSource, filterList, field, comboItems);
                     }
                     catch (NotSupportedException)
@@ -326,7 +326,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
             try
             {
                 // Meltavex specific filters
-                if (dataSource.Type == DataSource.SourceType.Meltavex && dataSource.IsTeachingFileServer)
+                if (dataSource.Type == DataSource.SourceType.NovaPacs && dataSource.IsTeachingFileServer)
                 {
                     try
                     {
@@ -337,7 +337,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
                         for (int i = 0; i < pathologicCategories.Count; i++)
                             comboItems[i] = new Libraries.WindowsControls.ControlItem(pathologicCategories[i].Name, pathologicCategories[i].ID);
 
-                        FilterGroupMultiSelectViewModel.FilterGroupTypes field = FilterGroupMultiSelectViewModel.FilterGroupTypes.PathologicCategoryID;
+                        FilterGroupMultiSelectViewModel.FilterGroupTypes field = FilterGroupMultiSelectViewModel.FilterGroupTypes.PathologicCategory;
                         SendResults(dataSource, filterList, field, comboItems);
 
                         // read Organ Systems with Anatomic Locations
@@ -352,7 +352,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
                             anatomicLocations.AddRange(authPathologyData.GetAnatomicLocationByOrganSystemID(organSystems[i].ID));
                         }
 
-                        field = FilterGroupMultiSelectViewModel.FilterGroupTypes.OrganSystemID;
+                        field = FilterGroupMultiSelectViewModel.FilterGroupTypes.OrganSystem;
                         SendResults(dataSource, filterList, field, comboItems);
 
                         var anatomicNames = anatomicLocations.Select(aInfo => new AnatomicLocationInfo
@@ -380,7 +380,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
                         for (int i = 0; i < difficulties.Count; i++)
                             comboItems[i] = new Libraries.WindowsControls.ControlItem(difficulties[i].Description, difficulties[i].ID);
 
-                        field = FilterGroupMultiSelectViewModel.FilterGroupTypes.DifficultyID;
+                        field = FilterGroupMultiSelectViewModel.FilterGroupTypes.Difficulty;
                         SendResults(dataSource, filterList, field, comboItems);
 
                         var qualities = authPathologyData.ReadQualityInfos();
@@ -388,7 +388,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
                         for (int i = 0; i < qualities.Count; i++)
                             comboItems[i] = new Libraries.WindowsControls.ControlItem(qualities[i].Description, qualities[i].ID);
 
-                        field = FilterGroupMultiSelectViewModel.FilterGroupTypes.QualityID;
+                        field = FilterGroupMultiSelectViewModel.FilterGroupTypes.Quality;
                         SendResults(dataSource, filterList, field, comboItems);
                     }
                     catch (NotSupportedException)

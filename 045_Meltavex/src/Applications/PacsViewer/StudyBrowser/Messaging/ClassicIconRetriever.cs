@@ -27,8 +27,8 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Messaging
 
                 // Only a size of exactly 16 gives 16x16; any other value, such as 24 or 32, gives
                 // 48x48.
-                var iconSize = BitmapSize.BitmapHeight16x16;
-                if (iconInfo.Size != 16) iconSize = BitmapSize.BitmapHeight48x48;
+                var iconSize = BitmapSize.Small;
+                if (iconInfo.Size != 16) iconSize = BitmapSize.Large;
 
                 iconInfo.IconBitmap = Bitmaps.GetBitmap(iconInfo.Name, iconInfo.Disabled, iconSize);
             }

@@ -154,7 +154,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Messaging
 
         private static bool ServerSupportsFeature(Meltavex.PACS.Data.DataSource dataSource)
         {
-            if (!dataSource.SupportsFeature(FeatureListEnum.PreliminaryReport))
+            if (!dataSource.SupportsFeature(FeatureListEnum.PreliminaryReports))
             {
                 dataSource.Logging.Verbose("The specified datasource does not support Preliminary Reports.");
                 return false;

@@ -22,19 +22,19 @@ namespace Meltavex.Applications.PacsViewer.ThirdPartyIntegration.Callbacks
         {
             switch (type)
             {
-                case PacsLoggingTypes.VERBOSE:
+                case PacsLoggingTypes.Verbose:
                     Logging.Default.Verbose(message, exception);
                     break;
-                case PacsLoggingTypes.INFORMATION:
+                case PacsLoggingTypes.Notify:
                     Logging.Default.Notify(message);
                     break;
-                case PacsLoggingTypes.WARNING:
+                case PacsLoggingTypes.Warning:
                     Logging.Default.Warning(message, exception);
                     break;
-                case PacsLoggingTypes.ERROR:
+                case PacsLoggingTypes.Error:
                     Logging.Default.Error(message, exception);
                     break;
-                case PacsLoggingTypes.CRITICAL_ERROR:
+                case PacsLoggingTypes.Critical:
                     Logging.Default.Error(message, ErrorSeverity.Critical, exception);
                     break;
                 default:

@@ -59,7 +59,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters.FilterOptions
 				{
 					// Non-PACS sources are ignored; with no PACS source at all the three empty
 					// labels are sent.
-					if (dataSource.Type == DataSource.SourceType.PacsSource)
+					if (dataSource.Type == DataSource.SourceType.NovaPacs)
 					{
 						if (_cachedCustomLabels.ContainsKey(dataSource))
 						{
@@ -140,7 +140,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters.FilterOptions
 					var dataSourcesForActiveFilter = GetSelectedDataSources(sources);
 					foreach (var dataSource in dataSourcesForActiveFilter)
 					{
-						if (dataSource.Type == DataSource.SourceType.PacsSource)
+						if (dataSource.Type == DataSource.SourceType.NovaPacs)
 						{
 							if (_cachedCustomLabels.ContainsKey(dataSource))
 							{

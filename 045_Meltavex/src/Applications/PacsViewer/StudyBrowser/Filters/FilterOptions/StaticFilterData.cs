@@ -57,7 +57,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters.FilterOptions
             FilterStringListViewModel b = new FilterStringListViewModel(null);
 
             b.FilterOptions = new System.Collections.ObjectModel.ObservableCollection<string>();
-            b.StringListType = FilterStringListViewModel.FilterListTypes.Birthdate;
+            b.StringListType = FilterStringListViewModel.FilterListTypes.BirthDate;
             b.FilterOptions.Add(Meltavex.PACS.Common.CommonStrings.All);
             b.FilterOptions.Add("(Custom)");
 
@@ -101,7 +101,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters.FilterOptions
         static private void InitializeStatusValues()
         {
             FilterGroupMultiSelectViewModel Status = new FilterGroupMultiSelectViewModel();
-            Status.FilterGroupType = FilterGroupMultiSelectViewModel.FilterGroupTypes.Status;
+            Status.FilterGroupType = FilterGroupMultiSelectViewModel.FilterGroupTypes.Statuses;
             foreach (StudyStatus val in Enum.GetValues(typeof(StudyStatus)))
             {
                 // Option names come localized from EnumRes, not from the enum member names.
@@ -117,7 +117,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters.FilterOptions
         {
             FilterStringListViewModel Times = new FilterStringListViewModel();
             Times.FilterOptions = new System.Collections.ObjectModel.ObservableCollection<string>();
-            Times.StringListType = FilterStringListViewModel.FilterListTypes.Time;
+            Times.StringListType = FilterStringListViewModel.FilterListTypes.TimeFrameFilters;
             // The options keep this insertion order, with All first and Custom last.
             Times.FilterOptions.Add(Meltavex.PACS.Common.CommonStrings.All);
             Times.FilterOptions.Add(Meltavex.PACS.Common.CommonStrings.Yesterday);
