@@ -3,7 +3,6 @@ namespace Meltavex.Applications.PacsViewer
   using AppCore;
   using AppCore.Options;
   using static Instrumentation.Logging;
-  using Messages.Mediators;
   using Meltavex.Libraries.WindowsControls;
   using Meltavex.PACS.Data;
   using Meltavex.PACS.Services;
@@ -352,7 +351,7 @@ namespace Meltavex.Applications.PacsViewer
         align.UsesDataSources = false;
         ControlItem ctrlItem = new ControlItem(prefs.SavedFilters_Names[i],
                                                new SavedFilter(align, prefs.SavedFilters_VisibleFilters[i]),
-                                               ControlItem.ItemPurpose.Value);
+                                               ControlItem.ItemPurpose.UserCustomDataItem, false);
         _savedFiltersCombo.ComboBox.Items.Add(ctrlItem);
       }
 

@@ -1,7 +1,6 @@
 #pragma warning disable CA2213
 using Meltavex.Common.CrashLogger;
 using Meltavex.Libraries.Viewer.Extensions;
-using Meltavex.Multimedia;
 using Meltavex.Pacs.ComponentModel;
 using Meltavex.Pacs.DocumentServices;
 using Meltavex.Pacs.Documents;
@@ -22,7 +21,6 @@ using Meltavex.Pacs.ViewerDependencies;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Pacs.ViewerDicomImaging.Extensions;
 using Meltavex.Pacs.WPFCommon;
-using Meltavex.Pacs.WPFImageBoxViews;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
 using Meltavex.Security.Interfaces;
@@ -31,6 +29,7 @@ using Meltavex.Applications.PacsViewer.AdvancedImaging;
 using Meltavex.Applications.PacsViewer.AppCore;
 using Meltavex.Applications.PacsViewer.AppCore.Mediators;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
+using Meltavex.Applications.PacsViewer.Interfaces;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.Dialogs;
 using Meltavex.Libraries.Dicom;
@@ -472,8 +471,8 @@ namespace Meltavex.Applications.PacsViewer
 
 			// Locked PACS studies are refused; the study is taken back out of the list so a later
 			// attempt is checked again.
-			if (studyDoc.Model.DocumentData.Datasource.Type == DataSource.SourceType.PACS &&
-							studyDoc.Model.DocumentData.Datasource.PatientData.ReadStudyStatus(studyDoc.Model.DocumentData.StudyInstanceUID) == StudyStatus.Locked)
+			if (studyDoc.Model.DocumentData.Datasource.Type == DataSource.SourceType.NovaPacs &&
+							studyDoc.Model.DocumentData.Datasource.PatientData.ReadStudyStatus(studyDoc.Model.DocumentData.StudyInstanceUID) == StudyStatus.LockedForEdit)
 			{
 				App.Instance.ShowMessage(string.Format(Strings.UnableToOpen_StudyLocked, studyDoc.Name), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				args.Cancel = true;
@@ -490,9 +489,9 @@ namespace Meltavex.Applications.PacsViewer
 			studyDoc.PreviousStudyStatus = studyDoc.Model.DocumentData.StudyStatus;
 			// Auto checkout only applies to PACS studies not already in use, and only when the
 			// preference is on.
-			if (studyDoc.Model.DocumentData.StudyStatus != StudyStatus.InUse &&
+			if (studyDoc.Model.DocumentData.StudyStatus != StudyStatus.Checked_Out &&
 					App.Instance.Preferences.General.AutoCheckoutOnOpen &&
-					studyDoc.Model.DocumentData.Datasource.Type == DataSource.SourceType.PACS)
+					studyDoc.Model.DocumentData.Datasource.Type == DataSource.SourceType.NovaPacs)
 			{
 				try
 				{

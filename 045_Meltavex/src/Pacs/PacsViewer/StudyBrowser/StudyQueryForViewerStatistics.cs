@@ -8,8 +8,6 @@ using Meltavex.PACS.Services;
 using Meltavex.Pacs.StudyBrowserView.Helpers;
 using Meltavex.Pacs.Documents.Models;
 using System.Linq;
-using Action = Meltavex.PACS.Common.Filters.Action;
-using Grouping = Meltavex.PACS.Common.Filters.Grouping;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters;
 using Meltavex.Pacs.PacsViewer.StudyBrowser.Actions;
 using Meltavex.Pacs.StudyBrowserView.Models.Filters;
@@ -81,7 +79,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
                     filter.LastUpdatedDate = null;
 
                     // An empty string is passed when the filter names no source datasource.
-                    string dataSources = dictionary.ContainsKey(StudyFilterType.SourceDataSource) ? dictionary[StudyFilterType.SourceDataSource].FilterValue : "";
+                    string dataSources = dictionary.ContainsKey(StudyFilterType.DataSources) ? dictionary[StudyFilterType.DataSources].FilterValue : "";
 
                     foreach(var dataSource in CheckForUsageOfAutomatedDataSources(App.Instance.DataSources.FindDataSources(dataSources)))
                     {
