@@ -66,6 +66,12 @@ namespace Meltavex.Common.ComponentModel
 		}
 
 		/// <summary>
+		/// Set by models that ask for the names of their property changes to be checked, as
+		/// IsDisposeValidationEnabled a plain flag: no code in this source reads it.
+		/// </summary>
+		protected bool ThrowOnInvalidPropertyName { get; set; }
+
+		/// <summary>
 		/// Whether the model's verbose trace lines are logged (on unless a model turns it off).
 		/// </summary>
 		public bool IsTracingEnabled

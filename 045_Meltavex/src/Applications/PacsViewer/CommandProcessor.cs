@@ -169,7 +169,7 @@ namespace Meltavex.Applications.PacsViewer {
 			// close the studies, but not individual workspaces
 			App.Instance.MainForm.DicomViewer.CloseAllStudies(closeWorkspaces: false);
 			App.Instance.MainForm.ShowStudyBrowser();
-			SingleMessageAutomationMediator.Instance.NotifyColleagues(Meltavex.Pacs.AutomationHost.AutomationMessages.CloseAllStudies, null);
+			SingleMessageAutomationMediator.Instance.NotifyColleagues(Meltavex.Pacs.AutomationHost.AutomationMessages.AllStudiesClosed, null);
 
 			if (!App.IsAutomated)
 				FilterMediator.Instance.NotifyColleagues(FilterMessages.ApplyFilters, null);

@@ -521,6 +521,39 @@ namespace Meltavex.Applications.PacsViewer
         }
 
         /// <summary>
+        /// As with visibility, only existing entries of the tab take the new value, and the custom
+        /// tab is ignored.
+        /// </summary>
+        private void OnFilterValueChanged(object obj)
+        {
+            FilterChangedData filterChangedData = obj as FilterChangedData;
+            if (filterChangedData == null || filterChangedData.FilterData == null)
+                return;
+
+            FilterData filterData = null;
+            switch (filterChangedData.TabType)
+            {
+                case FilterTabType.SearchTab:
+                    filterData = _searchTabFilterData;
+                    break;
+                case FilterTabType.AssignedWorklistTab:
+                    filterData = _worklistTabFilterData;
+                    break;
+                case FilterTabType.TeachingFilesTab:
+                    filterData = _teachingFilesTabFilterData;
+                    break;
+                case FilterTabType.PreliminaryResultsTab:
+                    filterData = _preliminaryReportTabFilterData;
+                    break;
+            }
+
+            if (filterData != null && filterData.ContainsKey(filterChangedData.FilterData.Type))
+            {
+                filterData[filterChangedData.FilterData.Type].FilterValue = filterChangedData.FilterData.FilterValue;
+            }
+        }
+
+        /// <summary>
         /// As with visibility, only existing entries get the new width, and All is ignored.
         /// </summary>
         private void OnFilterWidthChanged(object obj)

@@ -40,7 +40,7 @@ namespace Meltavex.Pacs.HangingProtocol {
             // At least six values are needed, three row cosines and three column cosines. Shorter
             // values are skipped, leaving the plane Unspecified.
             if (rcd == null && imagePlaneIod.HasImageOrientationPatient &&
-                                imagePlaneIod.BaseElementList.Get(ImageOrientationPatientIOD.ImageOrientationPatient).VM > 5) {
+                                imagePlaneIod.BaseElementList.Get(VrDictionary.Tags.ImageOrientationPatient).VM > 5) {
                 // If the Patient Orientation is not available or the Image Orientation is invalid, we use the 
                 // Image Orientation Patient.  Numerical Value is based off (Table C.7.6.2-1) from DICOM PS3.3 2013
                 // (http://dicom.nema.org/dicom/2013/output/chtml/part03/sect_C.7.6.2.html#sect_C.7.6.2.1.1)

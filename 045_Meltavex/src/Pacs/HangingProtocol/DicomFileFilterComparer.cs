@@ -177,10 +177,10 @@ namespace Meltavex.Pacs.HangingProtocol
                     switch (fo.Operator)
                     {
                         case FilterByOperator.MemberOf:
-                            isMatch = fo.SelectorAttribute.AttributeValues.IsMemberOf(ip.ToString());
+                            isMatch = fo.SelectorAttribute.AttributeValues.Cast<string>().IsMemberOf(ip.ToString());
                             break;
                         case FilterByOperator.NotMemberOf:
-                            isMatch = fo.SelectorAttribute.AttributeValues.IsNotMemberOf(ip.ToString());
+                            isMatch = fo.SelectorAttribute.AttributeValues.Cast<string>().IsNotMemberOf(ip.ToString());
                             break;
                         default:
                             isMatch = false;

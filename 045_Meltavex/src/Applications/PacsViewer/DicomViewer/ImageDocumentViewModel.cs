@@ -490,7 +490,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 							PatientStudyDocumentData pdd = study.Model.DocumentData;
 							if (!study.FirstImageLoaded) {
 								study.FirstImageLoaded = true;
-								PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.FIRST_IMAGE_LOADED, study);
+								PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.StudyVisible, study);
 								StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.FIRST_IMAGE_RENDERED, new BrowserStudyModel() { Accession = pdd.AccessionNumber, StudyUID = pdd.StudyInstanceUID, Modality = pdd.Modality});
 							}
 							LightBox lb = CommandProcessor.ActiveLightBox;
@@ -500,7 +500,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 				                return;
 							if (!study.AllMappedDisplaySetsVisible && lb.AreAllMappedDisplaySetsVisible()) {
 								study.AllMappedDisplaySetsVisible = true;
-								PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.ALL_MAPPED_DISPLAY_SETS_VISIBLE, null);
+								PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.VisibleSeriesLoaded, null);
 								StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.ALL_DISPLAY_SETS_RENDERED, new BrowserStudyModel() { Accession = pdd.AccessionNumber, StudyUID = pdd.StudyInstanceUID, Modality = pdd.Modality});
 							}
 						}

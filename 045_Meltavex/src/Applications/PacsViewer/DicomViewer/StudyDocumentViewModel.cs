@@ -257,7 +257,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                         if (Model != null && Model.DocumentData != null)
                         {
                             AllImagesLoaded = true;
-                            PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.StudyLoadComplete);
+                            PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.StudyLoaded);
                             StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.StudyLoadComplete, new BrowserStudyModel
                             {
                                 Accession = Model.DocumentData.AccessionNumber,

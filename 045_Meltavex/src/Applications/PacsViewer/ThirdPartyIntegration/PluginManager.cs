@@ -217,7 +217,7 @@ namespace Meltavex.Applications.PacsViewer.ThirdPartyIntegration
                 {
                     Logging.Default.Warning(
                         string.Format("Plugin could not be created from {0} Needed dependencies are not present or not installed.", pluginDll),
-                        badP, ErrorSeverity.Severe);
+                        ErrorSeverity.Severe, badP);
                 }
                 else
                     Logging.Default.Error(

@@ -153,7 +153,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
                     if (_lastQueryFilter != null && queryFilter.ToString() == _lastQueryFilter.ToString())
                         filterData.QueryOperationType = FilterQueryInfo.QueryOperation.Update;
                     else
-                        StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.ClearExistingStudyList);
+                        StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.ClearExistingStudyList, null);
 
                     // Saving the filter here means the next request of the same text becomes a
                     // QueryMore that appends, rather than clearing the list.
@@ -171,7 +171,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
                     // Changing the chosen archives also clears the list, even when the filter text
                     // is the same. Otherwise rows from archives no longer selected would stay.
                     if (_lastDataSourceList != datasourceList)
-                        StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.ClearExistingStudyList);
+                        StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.ClearExistingStudyList, null);
 
                     _lastDataSourceList = datasourceList;
 

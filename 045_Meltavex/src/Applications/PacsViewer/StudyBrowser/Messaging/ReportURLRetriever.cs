@@ -71,15 +71,15 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Messaging
                     },
                     ShowUnverifiedReportMessage = () =>
                     {
-                        StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.UnverifiedReportAvailable);
+                        StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.UnverifiedReportAvailable, null);
                     },
                     CancelReport = () =>
                     {
-                        StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.CancelReportAvailable);
+                        StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.CancelReportAvailable, null);
                     },
                     ReportVerisionVerified = () =>
                     {
-                        StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.ReportVersionVerified);
+                        StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.ReportVersionVerified, null);
                     }
                 };
             }
