@@ -868,10 +868,10 @@ namespace Meltavex.Applications.PacsViewer
                     AutoLayout = Auto,
                     AutoSize = AutoSize,
                     BitmapSize = this.ImageSize == Meltavex.Applications.PacsViewer.Resources.BitmapSize.Small ? ToolbarAppearance.BitmapSizeEnum.Small : ToolbarAppearance.BitmapSizeEnum.Large,
-                    ElementsToDisplay = this.DisplayStyle,
+                    ElementsToDisplay = (ToolbarAppearance.ElementsToDisplayEnum)this.DisplayStyle,
                     FontSize = FontSize <= 9 ? ToolbarAppearance.FontSizeEnum.Small : (FontSize <= 13 ? ToolbarAppearance.FontSizeEnum.Medium : ToolbarAppearance.FontSizeEnum.Large),
-                    TextDirection = this.TextOrientation,
-                    TextImageRelation = this.TextImageRelation,
+                    TextDirection = (ToolbarAppearance.TextDirectionEnum)this.TextOrientation,
+                    TextImageRelation = (ToolbarAppearance.TextImageRelationEnum)this.TextImageRelation,
                 };
 
                 // Translation between these two enums is a little weird, these calculations assume the current way

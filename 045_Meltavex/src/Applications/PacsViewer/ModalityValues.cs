@@ -6,7 +6,7 @@ namespace Meltavex.Applications.PacsViewer
         /// Names come from the Modality enum through the resource manager, fetched again on every
         /// access.
         /// </summary>
-        public static string[] Abbreviations { get { return Pacs.ResourceManager.EnumRes.GetEnumLocaleNameList<Meltavex.Applications.PacsViewer.Modality>(); } }
+        public static string[] Abbreviations { get { return EnumRes.GetEnumLocaleNameList<Meltavex.Applications.PacsViewer.Modality>(); } }
 
         public static string[] Descriptions
         {

@@ -181,12 +181,12 @@ namespace Meltavex.Applications.PacsViewer
             var dlg = new EditAutoWinLevelParamDialog();
             if ( DialogResult.OK == dlg.ShowDialog( this ) )
             {
-                foreach ( ListViewItem item in filtersListView.Items )
+                foreach ( ListViewItem existingItem in filtersListView.Items )
                 {
                     // A modality may have only one entry in the filters list. The new name is
                     // trimmed and upper-cased before it is compared with the first column, so the
                     // stored text is expected to be in that same form.
-                    if ( item.Text == dlg.Modality.Trim().ToUpper() )
+                    if ( existingItem.Text == dlg.Modality.Trim().ToUpper() )
                     {
                         MessageBox.Show( this, Strings.OptionsPageAutoWinLevelParams0001,
                                          Strings.OptionsPageAutoWinLevelParams0002, MessageBoxButtons.OK, MessageBoxIcon.Hand );

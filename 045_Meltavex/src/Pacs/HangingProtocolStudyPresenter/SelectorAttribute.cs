@@ -15,7 +15,7 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
         
         public SelectorAttribute()
         {
-            AttributeVR = VR.None;
+            AttributeVR = VR.NA;
             // 0 here means no value index. SortingOperation's lazy default uses 1 instead.
             ValueNumber = 0;
         }

@@ -100,7 +100,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
 			try
 			{
 				IFindingsData findingsService = dataSource.GetMeltavexServiceInterface<IFindingsData>();
-				CriticalFinding[] criticalFindings = findingsService.ReadDefinedCriticalFindings();
+				List<CriticalFinding> criticalFindings = findingsService.ReadDefinedCriticalFindings();
 				foreach (CriticalFinding criticalFinding in criticalFindings)
 				{
 					criticalFindingsUsageDictionary.Add(criticalFinding.Name, 0);

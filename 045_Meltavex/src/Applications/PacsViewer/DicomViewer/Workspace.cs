@@ -85,7 +85,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         private bool _layoutSuspended = false;
         private int _suspendCount = 0;
 
-        private WorklistStudyList _associatedWorklist = null;
+        private Meltavex.Pacs.StudyBrowserView.Models.Filters.AdvancedWorklist _associatedWorklist = null;
         private IOpenStudiesManager _openStudiesManager = null;
 
         /// <summary>
@@ -2287,7 +2287,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             }
         }
 
-        public WorklistStudyList AssociatedWorklist
+        public Meltavex.Pacs.StudyBrowserView.Models.Filters.AdvancedWorklist AssociatedWorklist
         {
             get { return _associatedWorklist; }
             set
