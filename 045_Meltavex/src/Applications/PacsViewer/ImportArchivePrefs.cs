@@ -39,7 +39,7 @@ namespace Meltavex.Applications.PacsViewer
 
         private void populateArchiveList()
         {
-            DatasetArchive pa = App.Instance.DataSources.PrimaryArchive;
+            DataSource pa = App.Instance.DataSources.PrimaryArchive;
             // The remote user-data service is queried only when the archive supports user
             // profiles; otherwise the list stays empty and Restore cannot be enabled.
             if (pa != null && pa.SupportsFeature(Meltavex.PACS.Services.FeatureListEnum.PreferenceBackup))

@@ -111,16 +111,16 @@ namespace Meltavex.Applications.PacsViewer
             {
                 if (ComboBox.SelectedIndex == customItemIndex)
                 {
-                    DateRangeForm graphForm = null;
+                    DateTimeRangeForm graphForm = null;
                     // Prefills the dialog only when both ends have values. Most presets return a
                     // null end, so those open the dialog blank.
                     if (this.comboInitialDateRange != null && this.comboInitialDateRange.start != null && this.comboInitialDateRange.end != null)
                     {
-                        graphForm = new DateRangeForm(this.comboInitialDateRange.start.Value, this.comboInitialDateRange.end.Value);
+                        graphForm = new DateTimeRangeForm(this.comboInitialDateRange.start.Value, this.comboInitialDateRange.end.Value);
                     }
                     else
                     {
-                        graphForm = new DateRangeForm();
+                        graphForm = new DateTimeRangeForm();
                     }
 
                     if (graphForm.ShowDialog(this) == DialogResult.OK)

@@ -49,14 +49,14 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Filters
         {
             // Birth date uses a date-only form, study time a date-and-time form; both seed the
             // form from the previous custom span when there is one.
-            DateRangeForm form = null;
+            DateTimeRangeForm form = null;
             if (timeSpanMessage.CustomTimeSpan == null)
             {
-                form = new DateRangeForm();
+                form = new DateTimeRangeForm();
             }
             else
             {
-                form = new DateRangeForm(timeSpanMessage.CustomTimeSpan.StartDateTime, timeSpanMessage.CustomTimeSpan.EndDateTime);
+                form = new DateTimeRangeForm(timeSpanMessage.CustomTimeSpan.StartDateTime, timeSpanMessage.CustomTimeSpan.EndDateTime);
             }
 
             // Any result other than OK (cancel, close) runs the revert callback so the filter
