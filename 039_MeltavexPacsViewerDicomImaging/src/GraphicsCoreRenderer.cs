@@ -200,7 +200,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 
                 for (int i = 0; i < gcView.DisplayTexture.Count(); i++)
                 {
-                    DrawSubtract(gcView.DisplayTexture.ElementAt(i), gcView.SubtractReference.DisplayTexture.ElementAt(i), subMatrix, slope, intercept, BlendingTechnique.SrcAlpha, null);
+                    DrawSubtract(gcView.DisplayTexture.ElementAt(i), gcView.SubtractReference.DisplayTexture.ElementAt(i), subMatrix, slope, intercept, BlendingTechnique.Average, null);
                 }
             }
             else
@@ -279,7 +279,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         /// <param name="intercept">the intercept to apply to the image data when lowest and highest display pixel values are transformed into the 0-1 range.</param>
         /// <param name="blending">the way the mask image should blend with the underlying image.</param>
         /// <param name="colorizeTexture">An optional grayscale color map indexed texture.</param>
-        private void DrawSubtract(ITexture2D texture1, ITexture2D texture2, Matrix matrix, float slope, float intercept, BlendingTechnique blending = BlendingTechnique.SrcAlpha, ITexture2D colorizeTexture = null)
+        private void DrawSubtract(ITexture2D texture1, ITexture2D texture2, Matrix matrix, float slope, float intercept, BlendingTechnique blending = BlendingTechnique.Average, ITexture2D colorizeTexture = null)
         {
             if (texture1 == null)
             {
@@ -322,7 +322,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         /// <param name="intercept">the intercept to apply to the image data when lowest and highest display pixel values are transformed into the 0-1 range.</param>
         /// <param name="blending">the way the mask image should blend with the underlying image.</param>
         /// <param name="colorizeTexture">An optional grayscale color map indexed texture.</param>
-        private void DrawTexture(ITexture2D texture, DrawImageParameters imageInfo, float slope, float intercept, BlendingTechnique blending = BlendingTechnique.SrcAlpha, ITexture2D colorizeTexture = null)
+        private void DrawTexture(ITexture2D texture, DrawImageParameters imageInfo, float slope, float intercept, BlendingTechnique blending = BlendingTechnique.Average, ITexture2D colorizeTexture = null)
         {
             if (texture == null)
             {
@@ -373,7 +373,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         {
             using (var texture = _renderer.GraphicsProvider.CreateTextureWithBitmap(image, 3))
             {
-                DrawTexture(texture, imageInfo, 1f, 0f, BlendingTechnique.SrcAlpha, ColorizeTexture);
+                DrawTexture(texture, imageInfo, 1f, 0f, BlendingTechnique.Average, ColorizeTexture);
             }
         }
 
@@ -575,7 +575,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 // offset used by the default view transform.
                 renderTex.Renderer.ProjectionTransform = Matrix.OrthoOffCenterRH(0, renderParams.SurfaceRectangle.Width, renderParams.SurfaceRectangle.Height, 0, 0, 1);
                 renderTex.Renderer.ViewTransform = Matrix.Identity;
-                renderTex.Blending.BlendingTechnique = BlendingTechnique.SrcAlpha;
+                renderTex.Blending.BlendingTechnique = BlendingTechnique.Average;
                 // Create the texture map matrix
                 renderTex.Renderer.WorldTransform = coordTx * worldTx;
                 _renderer.Draw(renderTex);
@@ -1082,7 +1082,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             {
                 foreach (var texture in (IEnumerable<ITexture2D>)imageInfo.Image)
                 {
-                    DrawTexture(texture, imageInfo, Slope, Intercept, BlendingTechnique.SrcAlpha, ColorizeTexture);
+                    DrawTexture(texture, imageInfo, Slope, Intercept, BlendingTechnique.Average, ColorizeTexture);
                 }
             }
         }

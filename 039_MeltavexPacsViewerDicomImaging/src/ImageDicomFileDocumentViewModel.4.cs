@@ -10,7 +10,6 @@ namespace Meltavex.Pacs.ViewerDicomImaging
     using Meltavex.Common.DicomData;
     using Meltavex.Pacs.Documents;
     using Meltavex.PACS.Graphics;
-    using BasicStructures = Meltavex.DicomImaging.BasicStructures;
 
     public partial class ImageDicomFileDocumentViewModel : ViewModel<ImageDicomFileDocument>
     {
@@ -181,14 +180,14 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 this._windowWidth = 255;
                 if (this.HasNRViewSettings)
                 {   // Get the private view settings values if they're there.
-                    this.GetInteger((Tag)BasicStructures.DicomStandardTags.MELTAVEX_VIEW_CORRECTION_WW, ref this._windowWidth);
-                    this.GetInteger((Tag)BasicStructures.DicomStandardTags.MELTAVEX_VIEW_CORRECTION_WC, ref this._windowCenter);
+                    this.GetInteger(PrivateWindowWidthTag, ref this._windowWidth);
+                    this.GetInteger(PrivateWindowCenterTag, ref this._windowCenter);
                 }
             }
             else if (this.HasNRViewSettings)
             {   // In monochrome images, we override with the private view settings values if they're present.
-                this.GetInteger((Tag)BasicStructures.DicomStandardTags.MELTAVEX_VIEW_CORRECTION_WW, ref this._windowWidth);
-                this.GetInteger((Tag)BasicStructures.DicomStandardTags.MELTAVEX_VIEW_CORRECTION_WC, ref this._windowCenter);
+                this.GetInteger(PrivateWindowWidthTag, ref this._windowWidth);
+                this.GetInteger(PrivateWindowCenterTag, ref this._windowCenter);
             }
 
             int rectX = 0;
@@ -196,10 +195,10 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             int rectWidth = this.Width;
             int rectHeight = this.Height;
 
-            this.GetInteger((Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag)BasicStructures.DicomStandardTags.MELTAVEX_VIEW_CROP_X, ref rectX);
-            this.GetInteger((Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag)BasicStructures.DicomStandardTags.MELTAVEX_VIEW_CROP_Y, ref rectY);
-            this.GetInteger((Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag)BasicStructures.DicomStandardTags.MELTAVEX_VIEW_CROP_WIDTH, ref rectWidth);
-            this.GetInteger((Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag)BasicStructures.DicomStandardTags.MELTAVEX_VIEW_CROP_HEIGHT, ref rectHeight);
+            this.GetInteger(PrivateImageXTag, ref rectX);
+            this.GetInteger(PrivateImageYTag, ref rectY);
+            this.GetInteger(PrivateImageWidthTag, ref rectWidth);
+            this.GetInteger(PrivateImageHeightTag, ref rectHeight);
 
             this._rect = new Rectangle(rectX, rectY, rectWidth, rectHeight);
 
@@ -216,7 +215,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         {
             Tuple<float, float> pixelSpacing = this.GetPixelSpacing(df, frame);
             List<float> nrPixelSpacing = new List<float>();
-            if (this.GetFloatList((Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag)BasicStructures.DicomStandardTags.MELTAVEX_PIXEL_SPACING, ref nrPixelSpacing) && nrPixelSpacing.Count == 2)
+            if (this.GetFloatList(PrivatePixelSpacingTag, ref nrPixelSpacing) && nrPixelSpacing.Count == 2)
             {
                 this._nrPixelSpacingY = nrPixelSpacing[0];
                 this._nrPixelSpacingX = nrPixelSpacing[1];
@@ -795,8 +794,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             for (int i = 0; i < overlayGroups.Count; i++)
             {
                 uint curGrp = overlayGroups[i];
-                if (this.Exists((Tag)((uint)BasicStructures.DicomTags.OVERLAY_DATA | curGrp))
-                    || this.Exists((Tag)((uint)BasicStructures.DicomTags.TEMP_OVERLAY_DATA | curGrp)))
+                if (this.Exists((Tag)((uint)Tag.OVERLAY_DATA | curGrp))
+                    || this.Exists((Tag)((uint)OldMeltavexTag.NR_OVERLAY_DATA | curGrp)))
                 {
                     Overlay overlay = new Overlay(this, (curGrp >> 16));
                     _overlays.Add(overlay);

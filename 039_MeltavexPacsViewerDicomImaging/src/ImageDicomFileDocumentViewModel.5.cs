@@ -13,6 +13,7 @@ using Meltavex.Common.DicomData.MeltavexIODs;
 using static Meltavex.Common.DicomData.VrDictionary;
 using Meltavex.Libraries.Dicom;
 using Meltavex.Pacs.Documents;
+using DicomFile = Meltavex.Libraries.Dicom.DicomFile;
 
 
 namespace Meltavex.Pacs.ViewerDicomImaging

@@ -9,6 +9,7 @@ using Meltavex.Pacs.Documents;
 using Meltavex.Libraries.Dicom;
 using Meltavex.Libraries.Compression;
 using System.Diagnostics;
+using DicomData = Meltavex.Libraries.Dicom.DicomData;
 
 namespace Meltavex.Pacs.ViewerDicomImaging
 {

@@ -495,7 +495,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 
 
             private void DrawTexture(IRenderer renderer, PointF location,
-                                         ITexture2D texture, BlendingTechnique blending = BlendingTechnique.Subpixel)
+                                         ITexture2D texture, BlendingTechnique blending = BlendingTechnique.Text)
             {
                 if (texture == null)
                     return;
