@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using Matrix = System.Drawing.Drawing2D.Matrix;
+using Win32 = Meltavex.Libraries.Dicom.Win32;
 
 using Meltavex.PACS.Graphics;
 using Meltavex.Pacs.Documents;

@@ -1033,7 +1033,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             {
                 // Overlays draw with identity slope/intercept and no colour map, unlike the image
                 // itself.
-                DrawTexture(texture, imageInfo, 1, 0, BlendingTechnique.Overlay, null);
+                DrawTexture(texture, imageInfo, 1, 0, BlendingTechnique.Average, null);
             }
 
         }
@@ -1076,7 +1076,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             {
                 // A single texture is drawn opaque. Textures from a set use alpha blending, so
                 // tiles can overlap.
-                DrawTexture((ITexture2D)imageInfo.Image, imageInfo, Slope, Intercept, BlendingTechnique.Opaque, ColorizeTexture);
+                DrawTexture((ITexture2D)imageInfo.Image, imageInfo, Slope, Intercept, BlendingTechnique.None, ColorizeTexture);
             }
             else if (imageInfo.Image is IEnumerable<ITexture2D>)
             {

@@ -25,6 +25,25 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
         private const Tag PrivatePixelSpacingTag = (Tag) 0x00050055;
         private const Tag PrivateSeriesUidTag = (Tag) 0x00050057;
 
+        // Overlay elements without their group: Overlay adds the group (id << 16) of the overlay
+        // it reads or writes. The annotation container, user, date and time sit at the elements
+        // of OldMeltavexTag.NR_OVERLAY_DATA, NR_OVERLAY_USERNAME, NR_OVERLAY_DATE, NR_OVERLAY_TIME.
+        internal const Tag OVERLAY_ROWS = (Tag) 0x0010;
+        internal const Tag OVERLAY_COLUMNS = (Tag) 0x0011;
+        internal const Tag FIND_NUMBER_OF_FRAMES = (Tag) 0x0015;
+        internal const Tag OVERLAY_VALUES = (Tag) 0x0040;
+        internal const Tag OVERLAY_TYPE = (Tag) 0x0045;
+        internal const Tag OVERLAY_ORIGIN = (Tag) 0x0050;
+        internal const Tag OVERLAY_IMAGE_FRAME_ORIGIN = (Tag) 0x0051;
+        internal const Tag OVERLAY_BITS_ALLOCATED = (Tag) 0x0100;
+        internal const Tag OVERLAY_BIT_POSITION = (Tag) 0x0102;
+        internal const Tag OVERLAY_DATA = (Tag) 0x3000;
+        internal const Tag UNKNOWN = (Tag) 0x3002;
+        internal const Tag OVERLAY_COMMENTS = (Tag) 0x3003;
+        internal const Tag OVERLAY_DATE = (Tag) 0x3004;
+        internal const Tag OVERLAY_TIME = (Tag) 0x3005;
+        internal const Tag ANNOTATION_TYPE = Tag.NR_AUDIO_ANNOTATION;
+
         /// <summary>
         /// The trim tag is 1-based and this returns a 0-based index. If the tag is missing the
         /// default of 1 gives frame 0.
@@ -627,7 +646,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
             // null when no region matches.
             VerifyValidRegions();
             return _regions.Find(delegate(RegionalCalibration r) {
-                return r.Bounds.Contains(imageLocation) && r.UnitTypeX != RegionUnitsType.None && r.UnitTypeY != RegionUnitsType.None;
+                return r.Bounds.Contains(imageLocation) && r.UnitTypeX != UnitType.Unknown && r.UnitTypeY != UnitType.Unknown;
             });
         }
 
@@ -911,7 +930,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
                     }
                 }
 
-                byte[] source = _frames[frame].GetPixelDataBuffer();
+                byte[] source = _frames[frame].GetPixelDataBuffer(true);
                 // Copy scan lines
                 for (int r = 0; r < numRows; r++) {
                     Buffer.BlockCopy(source, ((r + sourceRow) * rowStride + (sourceCol * bytesPerPixel)), newData, (((r + destRow) * newRowStride) + (destCol * bytesPerPixel)), numCols * bytesPerPixel);
@@ -949,7 +968,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
             Int32 newRowStride = cropRect.Width * bytesPerPixel;
 
             for (Int32 frame = 0; frame < _numFrames; frame++) {
-                byte[] src = _frames[frame].GetPixelDataBuffer();
+                byte[] src = _frames[frame].GetPixelDataBuffer(true);
                 byte[] dst = new byte[cropRect.Width * cropRect.Height * bytesPerPixel];
 
                 fixed (byte* pDstStart = dst) {
@@ -980,7 +999,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
                 return;
 
             // Only frame 0 is changed, which is why the event names frame 0.
-            byte[] pixelBuffer = _frames[0].GetPixelDataBuffer();
+            byte[] pixelBuffer = _frames[0].GetPixelDataBuffer(true);
             Int32 sampleBytes = IsColorImage ? 3 : (BPP <= 8 ? 1 : 2);
             // The buffer must reach the last affected row before any unsafe write. If it is too
             // short the call does nothing.
@@ -1067,7 +1086,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
                     FlipAnnotations(Width, Height, true);
 
                     for (int i = 0; i < NumFrames; i++) {
-                        byte[] sourceBytes = _frames[i].GetPixelDataBuffer();
+                        byte[] sourceBytes = _frames[i].GetPixelDataBuffer(true);
                         byte[] destBytes = new byte[sourceBytes.Length];
 
                         FlipAroundHorizontalAxis(Width, Height, sourceBytes, destBytes);
@@ -1120,7 +1139,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
                     FlipAnnotations(Width, Height, false);
 
                     for (int i = 0; i < NumFrames; i++) {
-                        byte[] sourceBytes = _frames[i].GetPixelDataBuffer();
+                        byte[] sourceBytes = _frames[i].GetPixelDataBuffer(true);
                         byte[] destBytes = new byte[sourceBytes.Length];
 
                         FlipAroundVerticalAxis(Width, Height, sourceBytes, destBytes);
@@ -1182,7 +1201,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
                     RotateAnnotations(Height, Width, true);
 
                     for (int i = 0; i < NumFrames; i++) {
-                        byte[] sourceBytes = _frames[i].GetPixelDataBuffer();
+                        byte[] sourceBytes = _frames[i].GetPixelDataBuffer(true);
                         byte[] destBytes = new byte[sourceBytes.Length];
 
                         RotateRight(Width, Height, sourceBytes, destBytes);

@@ -85,20 +85,20 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             this.GetString(Tag.IMAGE_LATERALITY, ref _imageLaterality);
 
             // Read ViewPosition.
-            this.GetString(Tag.VIEW_POSITION, ref _viewPosition);
+            this.GetString((Tag)VrDictionary.Tags.ViewPosition, ref _viewPosition);
 
             // If the file has the velocity encoding value, read it.
             this.GetInteger(Tag.GE_VENC, ref _venc);
 
             // If the file has the original series UID read it
-            if (!this.GetString(Tag.PATIENT_ORIGINAL_SERIES_UID, ref _originalSeriesUID))
+            if (!this.GetString(PrivateSeriesUidTag, ref _originalSeriesUID))
             {
                 this.GetString(Tag.SERIES_INSTANCE_UID, ref _originalSeriesUID);
             }
 
             this.GetFloat(Tag.LOSSY_IMAGE_COMPRESSION_RATIO, ref _compressionRatio);
 
-            if (this.GetElement(Tag.OPERATION_HISTORY) != null && _numExtraChunks == null)
+            if (this.GetElement((Tag)PrivateDictionary.Tags.NR_ORIENTATION_SEQUENCE) != null && _numExtraChunks == null)
             {
                 _operationHistory = new List<PixelDataOperationEntry>();
             }
@@ -121,10 +121,10 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             int frameNum = 0;
             if (((DicomFileDocument)this.Model).DicomFile.DataSet.Exists(0x00050061u))
             {
-                Element element = ((DicomFileDocument)this.Model).DicomFile.DataSet.Get(VrDictionary.Tags.INSTANCE_NUMBER);
+                Element element = ((DicomFileDocument)this.Model).DicomFile.DataSet.Get(VrDictionary.Tags.InstanceNumber);
                 if (element != null && element.VM > 0)
                 {
-                    int.TryParse(element.GetValue(0), out frameNum);
+                    int.TryParse(Convert.ToString(element.GetValue(0)), out frameNum);
                     frameNum--;
                 }
 
@@ -266,7 +266,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         private Element GetMultiFrameSequenceAttribute(DicomFile df, int frame, uint sequenceAttribute)
         {
             Element attribute = null;
-            Element sharedGroups = df.DataSet.Get(VrDictionary.Tags.SHARED_FUNCTIONAL_GROUPS_SEQUENCE);
+            Element sharedGroups = df.DataSet.Get(VrDictionary.Tags.SharedFunctionalGroupsSequence);
             if (sharedGroups != null && sharedGroups.SequenceItemCount > 0)
             {
                 attribute = sharedGroups.GetSequenceItem(0).Get(sequenceAttribute);
@@ -274,7 +274,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 
             if (attribute == null)
             {
-                Element perFrameGroups = df.DataSet.Get(VrDictionary.Tags.PER_FRAME_FUNCTIONAL_GROUPS_SEQUENCE);
+                Element perFrameGroups = df.DataSet.Get(VrDictionary.Tags.PerFrameFunctionalGroupsSequence);
                 if (perFrameGroups != null && perFrameGroups.SequenceItemCount > frame)
                 {
                     attribute = perFrameGroups.GetSequenceItem(frame).Get(sequenceAttribute);
@@ -288,19 +288,19 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         {
             Tuple<float, float> pixelSpacing = null;
 
-            Element element = df.DataSet.Get(VrDictionary.Tags.PIXEL_SPACING);
+            Element element = df.DataSet.Get(VrDictionary.Tags.PixelSpacing);
             if (element == null)
             {
-                Element pixelMeasures = this.GetMultiFrameSequenceAttribute(df, frame, VrDictionary.Tags.PIXEL_MEASURES_SEQUENCE);
+                Element pixelMeasures = this.GetMultiFrameSequenceAttribute(df, frame, VrDictionary.Tags.PixelMeasuresSequence);
                 if (pixelMeasures != null && pixelMeasures.SequenceItemCount > 0)
                 {
-                    element = pixelMeasures.GetSequenceItem(0).Get(VrDictionary.Tags.PIXEL_SPACING);
+                    element = pixelMeasures.GetSequenceItem(0).Get(VrDictionary.Tags.PixelSpacing);
                 }
             }
 
             if (element == null)
             {
-                element = df.DataSet.Get(VrDictionary.Tags.IMAGER_PIXEL_SPACING);
+                element = df.DataSet.Get(VrDictionary.Tags.ImagerPixelSpacing);
             }
 
             if (element == null && this._regions != null && this._regions.Count > 0)
@@ -314,8 +314,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 float pixelSpacingRow = 0;
                 float pixelSpacingColumn = 0;
 
-                float.TryParse(element.GetValue(0), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out pixelSpacingRow);
-                float.TryParse(element.GetValue(1), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out pixelSpacingColumn);
+                float.TryParse(Convert.ToString(element.GetValue(0)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out pixelSpacingRow);
+                float.TryParse(Convert.ToString(element.GetValue(1)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out pixelSpacingColumn);
 
                 pixelSpacing = new Tuple<float, float>(pixelSpacingRow, pixelSpacingColumn);
             }
@@ -327,19 +327,19 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         {
             float sliceThickness = 0;
 
-            Element element = df.DataSet.Get(VrDictionary.Tags.SLICE_THICKNESS);
+            Element element = df.DataSet.Get(VrDictionary.Tags.SliceThickness);
             if (element == null)
             {
-                Element pixelMeasures = this.GetMultiFrameSequenceAttribute(df, frame, VrDictionary.Tags.PIXEL_MEASURES_SEQUENCE);
+                Element pixelMeasures = this.GetMultiFrameSequenceAttribute(df, frame, VrDictionary.Tags.PixelMeasuresSequence);
                 if (pixelMeasures != null && pixelMeasures.SequenceItemCount > 0)
                 {
-                    element = pixelMeasures.GetSequenceItem(0).Get(VrDictionary.Tags.SLICE_THICKNESS);
+                    element = pixelMeasures.GetSequenceItem(0).Get(VrDictionary.Tags.SliceThickness);
                 }
             }
 
             if (element != null && element.VM > 0)
             {
-                float.TryParse(element.GetValue(0), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out sliceThickness);
+                float.TryParse(Convert.ToString(element.GetValue(0)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out sliceThickness);
             }
 
             return sliceThickness;
@@ -356,22 +356,22 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         {
             Tuple<float, float> rescale = null;
 
-            Element slope = df.DataSet.Get(VrDictionary.Tags.RESCALE_SLOPE);
-            Element intercept = df.DataSet.Get(VrDictionary.Tags.RESCALE_INTERCEPT);
+            Element slope = df.DataSet.Get(VrDictionary.Tags.RescaleSlope);
+            Element intercept = df.DataSet.Get(VrDictionary.Tags.RescaleIntercept);
 
             if (slope == null || intercept == null)
             {
-                Element pixelValueTransformations = this.GetMultiFrameSequenceAttribute(df, frame, VrDictionary.Tags.PIXEL_VALUE_TRANSFORMATION_SEQUENCE);
+                Element pixelValueTransformations = this.GetMultiFrameSequenceAttribute(df, frame, VrDictionary.Tags.PixelValueTransformationSequence);
                 if (pixelValueTransformations != null && pixelValueTransformations.SequenceItemCount > 0)
                 {
                     if (slope == null)
                     {
-                        slope = pixelValueTransformations.GetSequenceItem(0).Get(VrDictionary.Tags.RESCALE_SLOPE);
+                        slope = pixelValueTransformations.GetSequenceItem(0).Get(VrDictionary.Tags.RescaleSlope);
                     }
 
                     if (intercept == null)
                     {
-                        intercept = pixelValueTransformations.GetSequenceItem(0).Get(VrDictionary.Tags.RESCALE_INTERCEPT);
+                        intercept = pixelValueTransformations.GetSequenceItem(0).Get(VrDictionary.Tags.RescaleIntercept);
                     }
                 }
             }
@@ -381,8 +381,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 float rescaleSlope = 0f;
                 float rescaleIntercept = 0f;
 
-                float.TryParse(slope.GetValue(0), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out rescaleSlope);
-                float.TryParse(intercept.GetValue(0), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out rescaleIntercept);
+                float.TryParse(Convert.ToString(slope.GetValue(0)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out rescaleSlope);
+                float.TryParse(Convert.ToString(intercept.GetValue(0)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out rescaleIntercept);
 
                 rescale = new Tuple<float, float>(rescaleSlope, rescaleIntercept);
             }
@@ -399,21 +399,21 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         public Vector3D GetImagePositionPatient(DicomFile df, int frame)
         {
             Vector3D imagePos = null;
-            Element imagePosElement = df.DataSet.Get(VrDictionary.Tags.IMAGE_POSITION_PATIENT);
+            Element imagePosElement = df.DataSet.Get(VrDictionary.Tags.ImagePositionPatient);
             if (imagePosElement == null)
             {
-                Element planePosition = this.GetMultiFrameSequenceAttribute(df, frame, VrDictionary.Tags.PLANE_POSITION_SEQUENCE);
+                Element planePosition = this.GetMultiFrameSequenceAttribute(df, frame, VrDictionary.Tags.PlanePositionSequence);
                 if (planePosition != null && planePosition.SequenceItemCount > 0)
                 {
-                    imagePosElement = planePosition.GetSequenceItem(0).Get(VrDictionary.Tags.IMAGE_POSITION_PATIENT);
+                    imagePosElement = planePosition.GetSequenceItem(0).Get(VrDictionary.Tags.ImagePositionPatient);
                 }
             }
             if (imagePosElement != null && imagePosElement.VM == 3)
             {
                 float valueX = 0f, valueY = 0f, valueZ = 0f;
-                float.TryParse(imagePosElement.GetValue(0), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueX);
-                float.TryParse(imagePosElement.GetValue(1), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueY);
-                float.TryParse(imagePosElement.GetValue(2), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueZ);
+                float.TryParse(Convert.ToString(imagePosElement.GetValue(0)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueX);
+                float.TryParse(Convert.ToString(imagePosElement.GetValue(1)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueY);
+                float.TryParse(Convert.ToString(imagePosElement.GetValue(2)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueZ);
                 imagePos = new Vector3D(valueX, valueY, valueZ);
             }
 
@@ -429,13 +429,13 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         private Tuple<Vector3D, Vector3D> GetImageOrientationPatient(DicomFile df, int frame)
         {
             Tuple<Vector3D, Vector3D> imageOrientation = null;
-            Element imageOrientationElement = df.DataSet.Get(VrDictionary.Tags.IMAGE_ORIENTATION_PATIENT);
+            Element imageOrientationElement = df.DataSet.Get(VrDictionary.Tags.ImageOrientationPatient);
             if (imageOrientationElement == null)
             {
-                Element planePosition = this.GetMultiFrameSequenceAttribute(df, frame, VrDictionary.Tags.PLANE_ORIENTATION_SEQUENCE);
+                Element planePosition = this.GetMultiFrameSequenceAttribute(df, frame, VrDictionary.Tags.PlaneOrientationSequence);
                 if (planePosition != null && planePosition.SequenceItemCount > 0)
                 {
-                    imageOrientationElement = planePosition.GetSequenceItem(0).Get(VrDictionary.Tags.IMAGE_ORIENTATION_PATIENT);
+                    imageOrientationElement = planePosition.GetSequenceItem(0).Get(VrDictionary.Tags.ImageOrientationPatient);
                 }
             }
             if (imageOrientationElement != null && imageOrientationElement.VM == 6)
@@ -443,14 +443,14 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 float valueX = 0f, valueY = 0f, valueZ = 0f;
                 Vector3D imageOrientationValuesA = null;
                 Vector3D imageOrientationValuesB = null;
-                float.TryParse(imageOrientationElement.GetValue(0), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueX);
-                float.TryParse(imageOrientationElement.GetValue(1), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueY);
-                float.TryParse(imageOrientationElement.GetValue(2), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueZ);
+                float.TryParse(Convert.ToString(imageOrientationElement.GetValue(0)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueX);
+                float.TryParse(Convert.ToString(imageOrientationElement.GetValue(1)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueY);
+                float.TryParse(Convert.ToString(imageOrientationElement.GetValue(2)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueZ);
                 imageOrientationValuesA = new Vector3D(valueX, valueY, valueZ);
 
-                float.TryParse(imageOrientationElement.GetValue(3), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueX);
-                float.TryParse(imageOrientationElement.GetValue(4), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueY);
-                float.TryParse(imageOrientationElement.GetValue(5), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueZ);
+                float.TryParse(Convert.ToString(imageOrientationElement.GetValue(3)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueX);
+                float.TryParse(Convert.ToString(imageOrientationElement.GetValue(4)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueY);
+                float.TryParse(Convert.ToString(imageOrientationElement.GetValue(5)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out valueZ);
 
                 imageOrientationValuesB = new Vector3D(valueX, valueY, valueZ);
                 imageOrientation = new Tuple<Vector3D, Vector3D>(imageOrientationValuesA, imageOrientationValuesB);
@@ -470,22 +470,22 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         {
             Tuple<float, float> centerAndWidth = null;
             
-            Element center = df.DataSet.Get(VrDictionary.Tags.WINDOW_CENTER);
-            Element width = df.DataSet.Get(VrDictionary.Tags.WINDOW_WIDTH);
+            Element center = df.DataSet.Get(VrDictionary.Tags.WindowCenter);
+            Element width = df.DataSet.Get(VrDictionary.Tags.WindowWidth);
 
             if (center == null || width == null)
             {
-                Element windowValues = this.GetMultiFrameSequenceAttribute(df, frame, VrDictionary.Tags.FRAME_VOILUT_SEQUENCE);
+                Element windowValues = this.GetMultiFrameSequenceAttribute(df, frame, VrDictionary.Tags.FrameVoiLutSequence);
                 if (windowValues != null && windowValues.SequenceItemCount > 0)
                 {
                     if (center == null)
                     {
-                        center = windowValues.GetSequenceItem(0).Get(VrDictionary.Tags.WINDOW_CENTER);
+                        center = windowValues.GetSequenceItem(0).Get(VrDictionary.Tags.WindowCenter);
                     }
 
                     if (width == null)
                     {
-                        width = windowValues.GetSequenceItem(0).Get(VrDictionary.Tags.WINDOW_WIDTH);
+                        width = windowValues.GetSequenceItem(0).Get(VrDictionary.Tags.WindowWidth);
                     }
                 }
             }
@@ -495,8 +495,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 float windowCenter = 0;
                 float windowWidth = 0;
 
-                float.TryParse(center.GetValue(0), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out windowCenter);
-                float.TryParse(width.GetValue(0), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out windowWidth);
+                float.TryParse(Convert.ToString(center.GetValue(0)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out windowCenter);
+                float.TryParse(Convert.ToString(width.GetValue(0)), System.Globalization.NumberStyles.Float, ForceEnUsCultureInfo, out windowWidth);
 
                 centerAndWidth = new Tuple<float, float>(windowCenter, windowWidth);
             }
@@ -566,10 +566,10 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 Element element = this.GetElement(Tag.SEQUENCE_OF_US_REGIONS);
                 for (int i = 0; i < element.SequenceItemCount; i++)
                 {
-                    uint minLeftBoundary = Convert.ToUInt32(element.GetSequenceItemElement(VrDictionary.Tags.REGION_LOCATION_MIN_LEFT_BOUNDARY, i).GetValue(0));
-                    uint minTopBoundary = Convert.ToUInt32(element.GetSequenceItemElement(VrDictionary.Tags.REGION_LOCATION_MIN_TOP_BOUNDARY, i).GetValue(0));
-                    uint maxRightBoundary = Convert.ToUInt32(element.GetSequenceItemElement(VrDictionary.Tags.REGION_LOCATION_MAX_RIGHT_BOUNDARY, i).GetValue(0));
-                    uint maxBottomBoundary = Convert.ToUInt32(element.GetSequenceItemElement(VrDictionary.Tags.REGION_LOCATION_MAX_BOTTOM_BOUNDARY, i).GetValue(0));
+                    uint minLeftBoundary = Convert.ToUInt32(element.GetSequenceItemElement(VrDictionary.Tags.RegionLocationMinX0, i).GetValue(0));
+                    uint minTopBoundary = Convert.ToUInt32(element.GetSequenceItemElement(VrDictionary.Tags.RegionLocationMinY0, i).GetValue(0));
+                    uint maxRightBoundary = Convert.ToUInt32(element.GetSequenceItemElement(VrDictionary.Tags.RegionLocationMaxX1, i).GetValue(0));
+                    uint maxBottomBoundary = Convert.ToUInt32(element.GetSequenceItemElement(VrDictionary.Tags.RegionLocationMaxY1, i).GetValue(0));
 
                     // sanity check the region size coordinates here so we don't have to do it when we're drawing later
                     if ((uint)minLeftBoundary > this.Width || (uint)maxRightBoundary > this.Width)
@@ -586,8 +586,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                     Point referencePoint = Point.Empty;
                     bool hasReferencePoint = false;
 
-                    Element referencePointX = element.GetSequenceItemElement(VrDictionary.Tags.REFERENCE_PIXEL_X0, i);
-                    Element referencePointY = element.GetSequenceItemElement(VrDictionary.Tags.REFERENCE_PIXEL_Y0, i);
+                    Element referencePointX = element.GetSequenceItemElement(VrDictionary.Tags.ReferencePixelX0, i);
+                    Element referencePointY = element.GetSequenceItemElement(VrDictionary.Tags.ReferencePixelY0, i);
                     if (referencePointX != null && referencePointY != null)
                     {
                         referencePoint = new Point(
@@ -599,15 +599,15 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                     RegionalCalibration rc = new RegionalCalibration
                     {
                         Bounds = new Rectangle((int)minLeftBoundary, (int)minTopBoundary, (int)(maxRightBoundary - minLeftBoundary), (int)(maxBottomBoundary - minTopBoundary)),
-                        UnitTypeX = (UnitType)Convert.ToUInt16(element.GetSequenceItemElement(VrDictionary.Tags.PHYSICAL_UNITS_X_DIR, i).GetValue(0)),
-                        UnitTypeY = (UnitType)Convert.ToUInt16(element.GetSequenceItemElement(VrDictionary.Tags.PHYSICAL_UNITS_Y_DIR, i).GetValue(0)),
-                        UnitDeltaX = (float)Convert.ToDouble(element.GetSequenceItemElement(VrDictionary.Tags.PHYSICAL_DELTA_X, i).GetValue(0)),
-                        UnitDeltaY = (float)Convert.ToDouble(element.GetSequenceItemElement(VrDictionary.Tags.PHYSICAL_DELTA_Y, i).GetValue(0)),
+                        UnitTypeX = (UnitType)Convert.ToUInt16(element.GetSequenceItemElement(VrDictionary.Tags.PhysicalUnitsXDirection, i).GetValue(0)),
+                        UnitTypeY = (UnitType)Convert.ToUInt16(element.GetSequenceItemElement(VrDictionary.Tags.PhysicalUnitsYDirection, i).GetValue(0)),
+                        UnitDeltaX = (float)Convert.ToDouble(element.GetSequenceItemElement(VrDictionary.Tags.PhysicalDeltaX, i).GetValue(0)),
+                        UnitDeltaY = (float)Convert.ToDouble(element.GetSequenceItemElement(VrDictionary.Tags.PhysicalDeltaY, i).GetValue(0)),
 
                         ReferencePoint = referencePoint,
                         HasReferencePoint = hasReferencePoint,
 
-                        RegionSpatialFormat = (RegionSpatialFormat)Convert.ToUInt16(element.GetSequenceItemElement(VrDictionary.Tags.REGION_SPATIAL_FORMAT, i).GetValue(0))
+                        RegionSpatialFormat = (RegionSpatialFormat)Convert.ToUInt16(element.GetSequenceItemElement(VrDictionary.Tags.RegionSpatialFormat, i).GetValue(0))
                     };
 
                     regions.Add(rc);
@@ -642,18 +642,18 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 {
                     RegionalCalibration rc = _regions[i];
 
-                    element.GetSequenceItemElement(VrDictionary.Tags.REGION_LOCATION_MIN_LEFT_BOUNDARY, i).SetValue(0, (uint)rc.Bounds.X);
-                    element.GetSequenceItemElement(VrDictionary.Tags.REGION_LOCATION_MIN_TOP_BOUNDARY, i).SetValue(0, (uint)rc.Bounds.Y);
-                    element.GetSequenceItemElement(VrDictionary.Tags.REGION_LOCATION_MAX_RIGHT_BOUNDARY, i).SetValue(0, (uint)(rc.Bounds.X + rc.Bounds.Width));
-                    element.GetSequenceItemElement(VrDictionary.Tags.REGION_LOCATION_MAX_BOTTOM_BOUNDARY, i).SetValue(0, (uint)(rc.Bounds.Y + rc.Bounds.Height));
-                    element.GetSequenceItemElement(VrDictionary.Tags.PHYSICAL_UNITS_X_DIR, i).SetValue(0, (ushort)rc.UnitTypeX);
-                    element.GetSequenceItemElement(VrDictionary.Tags.PHYSICAL_UNITS_Y_DIR, i).SetValue(0, (ushort)rc.UnitTypeY);
-                    element.GetSequenceItemElement(VrDictionary.Tags.PHYSICAL_DELTA_X, i).SetValue(0, (double)rc.UnitDeltaX);
-                    element.GetSequenceItemElement(VrDictionary.Tags.PHYSICAL_DELTA_Y, i).SetValue(0, (double)rc.UnitDeltaY);
+                    element.GetSequenceItemElement(VrDictionary.Tags.RegionLocationMinX0, i).SetValue(0, (uint)rc.Bounds.X);
+                    element.GetSequenceItemElement(VrDictionary.Tags.RegionLocationMinY0, i).SetValue(0, (uint)rc.Bounds.Y);
+                    element.GetSequenceItemElement(VrDictionary.Tags.RegionLocationMaxX1, i).SetValue(0, (uint)(rc.Bounds.X + rc.Bounds.Width));
+                    element.GetSequenceItemElement(VrDictionary.Tags.RegionLocationMaxY1, i).SetValue(0, (uint)(rc.Bounds.Y + rc.Bounds.Height));
+                    element.GetSequenceItemElement(VrDictionary.Tags.PhysicalUnitsXDirection, i).SetValue(0, (ushort)rc.UnitTypeX);
+                    element.GetSequenceItemElement(VrDictionary.Tags.PhysicalUnitsYDirection, i).SetValue(0, (ushort)rc.UnitTypeY);
+                    element.GetSequenceItemElement(VrDictionary.Tags.PhysicalDeltaX, i).SetValue(0, (double)rc.UnitDeltaX);
+                    element.GetSequenceItemElement(VrDictionary.Tags.PhysicalDeltaY, i).SetValue(0, (double)rc.UnitDeltaY);
                     if (rc.HasReferencePoint)
                     {
-                        element.GetSequenceElement(VrDictionary.Tags.REFERENCE_PIXEL_X0).SetValue(0, rc.ReferencePoint.X);
-                        element.GetSequenceElement(VrDictionary.Tags.REFERENCE_PIXEL_Y0).SetValue(0, rc.ReferencePoint.Y);
+                        element.GetSequenceElement(VrDictionary.Tags.ReferencePixelX0).SetValue(0, rc.ReferencePoint.X);
+                        element.GetSequenceElement(VrDictionary.Tags.ReferencePixelY0).SetValue(0, rc.ReferencePoint.Y);
                     }
 
                 }
@@ -818,16 +818,16 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             }
 
             // If any of the annotations is valid, create an overlay group of it.
-            if (!this.Exists(Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag.SEQUENCE_OF_PEN_PATHS)
-                && !this.Exists(Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag.SEQUENCE_OF_TEXT_MESSAGES)
-                && !this.Exists(Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag.SEQUENCE_OF_MEASUREMENTS))
+            if (!this.Exists((Tag)OldMeltavexTag.NR_PREV_LINE_ANNOTATION)
+                && !this.Exists((Tag)OldMeltavexTag.NR_PREV_TEXT_ANNOTATION)
+                && !this.Exists((Tag)OldMeltavexTag.NR_PREV_MEASURE_ANNOTATION))
             {
                 return;
             }
 
             DateTime dicomDate = DateTime.Now;
             string dicomString = string.Empty;
-            this.GetString(Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag.ORIG_MODIFIED_DATE_TIME, ref dicomString, false);
+            this.GetString((Tag)OldMeltavexTag.NR_PREV_ANNOTATION_DATE, ref dicomString, false);
             try
             {
                 dicomDate = DateTime.Parse(dicomString);
@@ -838,7 +838,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             }
 
             dicomString = string.Empty;
-            this.GetString(Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag.ORIG_MODIFIED_BY, ref dicomString);
+            this.GetString((Tag)OldMeltavexTag.NR_PREV_ANNOTATING_DOCTOR, ref dicomString);
 
             Overlay oOverlay = new Overlay(this, dicomString);
             oOverlay.SetTimeStamp = dicomDate;
@@ -850,7 +850,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             System.Drawing.Font textFont = new System.Drawing.Font("Arial", 8f);
 
             System.IO.Stream bPenStream = null;
-            if (this.GetBinaryData(Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag.SEQUENCE_OF_PEN_PATHS, ref bPenStream))
+            if (this.GetBinaryData((Tag)OldMeltavexTag.NR_PREV_LINE_ANNOTATION, ref bPenStream))
             {
                 // get binary pen data
                 bPenStream.Position = 0;
@@ -894,11 +894,11 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 }
 
                 // delete binary annotation
-                this.Remove(Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag.SEQUENCE_OF_PEN_PATHS);
+                this.Remove((Tag)OldMeltavexTag.NR_PREV_LINE_ANNOTATION);
             }
 
             bPenStream = null;
-            if (this.GetBinaryData(Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag.SEQUENCE_OF_TEXT_MESSAGES, ref bPenStream))
+            if (this.GetBinaryData((Tag)OldMeltavexTag.NR_PREV_TEXT_ANNOTATION, ref bPenStream))
             {
                 // get binary text data
                 bPenStream.Position = 0;
@@ -928,11 +928,11 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 }
 
                 // delete binary annotation
-                this.Remove(Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag.SEQUENCE_OF_TEXT_MESSAGES);
+                this.Remove((Tag)OldMeltavexTag.NR_PREV_TEXT_ANNOTATION);
             }
 
             bPenStream = null;
-            if (this.GetBinaryData(Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag.SEQUENCE_OF_MEASUREMENTS, ref bPenStream))
+            if (this.GetBinaryData((Tag)OldMeltavexTag.NR_PREV_MEASURE_ANNOTATION, ref bPenStream))
             {
                 // get binary measurement data
                 bPenStream.Position = 0;
@@ -962,7 +962,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 }
 
                 // delete binary annotation
-                this.Remove(Meltavex.Pacs.ViewerDicomImaging.ImageDicomFileDocumentViewModel.Tag.SEQUENCE_OF_MEASUREMENTS);
+                this.Remove((Tag)OldMeltavexTag.NR_PREV_MEASURE_ANNOTATION);
             }
 
             _overlays.Add(oOverlay);

@@ -871,7 +871,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 				string retVal = string.Empty;
 				if (Model.LoadException == null)
 				{
-					Element syntaxElement = Model.DicomFile.DataSet.Get(VrDictionary.Tags.SOP_CLASS_UID);
+					Element syntaxElement = Model.DicomFile.DataSet.Get(VrDictionary.Tags.SopClassUid);
 					if (syntaxElement != null)
 						retVal = (string)syntaxElement.GetValue(0);
 				}
@@ -912,13 +912,13 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 				// whole multiframe pixel buffer from being copied, and the finally block puts it
 				// back.
 				byte[] newPixelData = _frames[frame].GetPixelDataBuffer(true);
-				Element pixelDataElement = Model.DicomFile.DataSet.Get(VrDictionary.Tags.PIXEL_DATA);
+				Element pixelDataElement = Model.DicomFile.DataSet.Get(VrDictionary.Tags.PixelData);
 				Remove(Tag.PIXEL_DATA);
 
 				try
 				{
 					ElementList workingList = Model.DicomFile.DataSet.Clone();
-					Element element = new Element(VrDictionary.Tags.PIXEL_DATA, VR.OW, new MemoryStream(newPixelData, 0, newPixelData.Length, true, true));
+					Element element = new Element(VrDictionary.Tags.PixelData, VR.OW, new MemoryStream(newPixelData, 0, newPixelData.Length, true, true));
 					workingList.Add(element);
 					DicomFile newFile = new DicomFile();
 					newFile.Dataset = workingList;
@@ -930,7 +930,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 					// RestoreMultiframeImageFields uses it to decide whether to restore the
 					// multiframe identity.
 					newFile.Remove(DicomDataset.Tag.NUMBER_OF_FRAMES);
-					newFile.SetInteger(DicomDataset.Tag.NRORIGINAL_NUMBER_OF_FRAMES, oldFrames);
+					newFile.SetInteger(DicomDataset.Tag.NR_ORIGINAL_NUMBER_OF_FRAMES, oldFrames);
 
 					//this next bit of code ensures that we preserve the instance UIDs of the frame if it's the
 					//last frame we're copying, if not, we have to generate a new set of UIDs for this one.
@@ -939,9 +939,9 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 					if (frame < (oldFrames - 1))
 					{
 						newFile.Remove(DicomDataset.Tag.SERIES_INSTANCE_UID);
-						newFile.Remove(DicomDataset.Tag.MEDIA_SERVICES_SOP_INSTANCE_UID);
+						newFile.Remove(DicomDataset.Tag.MEDIA_STORAGE_SOP_INSTANCE_UID);
 						newFile.Remove(DicomDataset.Tag.SOP_INSTANCE_UID);
-						newFile.Remove(DicomDataset.Tag.IMAGE_UID);
+						newFile.Remove(DicomDataset.Tag.SOP_INSTANCE_UID);
 					}
 
 					return newFile;
@@ -967,10 +967,10 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 				int instanceNumber = 1;
 				string originalSeriesUID = "";
 				string originalSopInstanceUID = "";
-				GetInteger(Tag.NRORIGINAL_NUMBER_OF_FRAMES, ref numFrames);
-				GetInteger(Tag.NRORIGINAL_INSTANCE_NUMBER, ref instanceNumber);
-				GetString(Tag.NRORIGINAL_SERIES_UID, ref originalSeriesUID);
-				GetString(Tag.NRORIGINAL_SOP_INSTANCE_UID, ref originalSopInstanceUID);
+				GetInteger(Tag.NR_ORIGINAL_NUMBER_OF_FRAMES, ref numFrames);
+				GetInteger(Tag.NR_ORIGINAL_IMAGE_NUMBER, ref instanceNumber);
+				GetString(Tag.NR_ORIGINAL_SERIES_UID, ref originalSeriesUID);
+				GetString(Tag.NR_ORIGINAL_SOP_INSTANCE_UID, ref originalSopInstanceUID);
 				// Restoring only happens for images split from a multiframe source. An empty
 				// stored SOP instance UID is replaced by a fresh one instead of being written out
 				// empty.
@@ -980,10 +980,10 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 					SetString(Tag.SERIES_INSTANCE_UID, originalSeriesUID);
 					SetString(Tag.SOP_INSTANCE_UID, (originalSopInstanceUID.Length > 0) ? originalSopInstanceUID : GenerateUID());
 
-					Remove(Tag.NRORIGINAL_NUMBER_OF_FRAMES);
-					Remove(Tag.NRORIGINAL_INSTANCE_NUMBER);
-					Remove(Tag.NRORIGINAL_SERIES_UID);
-					Remove(Tag.NRORIGINAL_SOP_INSTANCE_UID);
+					Remove(Tag.NR_ORIGINAL_NUMBER_OF_FRAMES);
+					Remove(Tag.NR_ORIGINAL_IMAGE_NUMBER);
+					Remove(Tag.NR_ORIGINAL_SERIES_UID);
+					Remove(Tag.NR_ORIGINAL_SOP_INSTANCE_UID);
 				}
 			}
 		}
@@ -1017,12 +1017,12 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 					uint group = groups[i];
 					// Only overlays that carry the private description tag are treated as private,
 					// and those are removed together with all of their standard overlay elements.
-					if (this.Exists((Tag)((uint)Tag.NR_OVERLAY_DESCRIPTION | group)))
+					if (this.Exists((Tag)((uint)OldMeltavexTag.NR_OVERLAY_DATA | group)))
 					{
-						Remove((Tag)((uint)Tag.NR_OVERLAY_DESCRIPTION | group));
-						Remove((Tag)((uint)Tag.NR_OVERLAY_LABEL | group));
-						Remove((Tag)((uint)Tag.NR_OVERLAY_UNITS | group));
-						Remove((Tag)((uint)Tag.NR_OVERLAY_FOREGROUND_COLOR | group));
+						Remove((Tag)((uint)OldMeltavexTag.NR_OVERLAY_DATA | group));
+						Remove((Tag)((uint)OldMeltavexTag.NR_OVERLAY_USERNAME | group));
+						Remove((Tag)((uint)OldMeltavexTag.NR_OVERLAY_DATE | group));
+						Remove((Tag)((uint)OldMeltavexTag.NR_OVERLAY_TIME | group));
 						Remove((Tag)((uint)Tag.OVERLAY_GROUP_LENGTH | group));
 						Remove((Tag)((uint)Tag.OVERLAY_ROWS | group));
 						Remove((Tag)((uint)Tag.OVERLAY_COLUMNS | group));
@@ -1036,9 +1036,9 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 						Remove((Tag)((uint)Tag.OVERLAY_PLANE_ORIGIN | group));
 						Remove((Tag)((uint)Tag.OVERLAY_BITS_ALLOCATED | group));
 						Remove((Tag)((uint)Tag.OVERLAY_BIT_POSITION | group));
-						Remove((Tag)((uint)Tag.OVERLAY_ROI_AREA | group));
-						Remove((Tag)((uint)Tag.OVERLAY_ROI_MEAN | group));
-						Remove((Tag)((uint)Tag.OVERLAY_ROI_STANDARD_DEVIATION | group));
+						Remove((Tag)((uint)Tag.ROI_AREA | group));
+						Remove((Tag)((uint)Tag.ROI_MEAN | group));
+						Remove((Tag)((uint)Tag.ROI_STANDARD_DEVIATION | group));
 						Remove((Tag)((uint)Tag.OVERLAY_LABEL | group));
 						Remove((Tag)((uint)Tag.OVERLAY_DATA | group));
 					}

@@ -79,7 +79,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         {
             get
             {
-                return (Model.State == DocumentState.LoadError);
+                return (Model.State == DocumentState.Error);
             }
         }
 

@@ -53,13 +53,13 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 			var result = new List<string>();
 			if (this.Model != null && this.Model.LoadException == null && this.Model.DicomFile != null && this.Model.DicomFile.DataSet != null)
 			{
-				var sourceImageSequence = this.Model.DicomFile.DataSet.Get((VrDictionary.Tags)Meltavex.Dicom.Tags.SOURCE_IMAGE_SEQUENCE);
+				var sourceImageSequence = this.Model.DicomFile.DataSet.Get(VrDictionary.Tags.SourceImageSequence);
 				if (sourceImageSequence != null)
 				{
 					for (int i = 0; i < sourceImageSequence.SequenceItemCount; i++)
 					{
 						var item = sourceImageSequence.GetSequenceItem(i);
-						var referencedUid = item.Get((VrDictionary.Tags)Meltavex.Dicom.Tags.REFERENCED_SOP_INSTANCE_UID);
+						var referencedUid = item.Get((VrDictionary.Tags)Tag.REFERENCED_SOP_INSTANCE_UID);
 						if (referencedUid != null && referencedUid.VM > 0)
 						{
 							var uid = referencedUid.GetValue(0) as string;
@@ -105,11 +105,11 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 					_numFrames = 1;
 				_frames.Capacity = _numFrames;
 				// Make sure required elements are present.
-				if ((requiredTags & Meltavex.Dicom.RequiredTags.DatasetTags) == Meltavex.Dicom.RequiredTags.DatasetTags)
+				if ((requiredTags & Meltavex.Dicom.RequiredTags.Dataset) == Meltavex.Dicom.RequiredTags.Dataset)
 				{
 					this.CheckRequiredFields(_requiredDatasetTags);
 				}
-				if ((requiredTags & Meltavex.Dicom.RequiredTags.ImageTags) == Meltavex.Dicom.RequiredTags.ImageTags)
+				if ((requiredTags & Meltavex.Dicom.RequiredTags.Image) == Meltavex.Dicom.RequiredTags.Image)
 				{
 					this.CheckRequiredFields(_requiredImageTags);
 				}
@@ -315,19 +315,19 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 				this.GetInteger(Tag.ROWS, ref rows);
 				foreach (uint i in oGroups)
 				{
-					bool exists1 = this.Exists((Tag)((uint)Meltavex.Dicom.Tags.OVERLAY_DATA_00 | i));
-					bool exists2 = this.Exists((Tag)(((uint)Meltavex.Dicom.Tags.OVERLAY_DATA_00 + 2) | i));
+					bool exists1 = this.Exists((Tag)((uint)Tag.OVERLAY_DATA | i));
+					bool exists2 = this.Exists((Tag)(((uint)Tag.OVERLAY_DATA + 2) | i));
 					if (!exists1 && !exists2)
 					{
 						bFixed = true;
 						int bitPos = 0;
-						this.GetInteger((Tag)((uint)Meltavex.Dicom.Tags.OVERLAY_BIT_POSITION_00 | i), ref bitPos);
+						this.GetInteger((Tag)((uint)Tag.OVERLAY_BIT_POSITION | i), ref bitPos);
 						BitArray overlay = new BitArray(columns * rows * _numFrames, false);
 
 						int frames = _numFrames;
-						this.GetInteger((Tag)((uint)Meltavex.Dicom.Tags.NUMBER_OF_FRAMES_IN_OVERLAY_00 | i), ref frames);
+						this.GetInteger((Tag)((uint)Tag.NUMBER_OF_FRAMES_IN_OVERLAY | i), ref frames);
 						int overlayLoc = 1;
-						this.GetInteger((Tag)((uint)Meltavex.Dicom.Tags.IMAGE_FRAME_ORIGIN_00 | i), ref overlayLoc);
+						this.GetInteger((Tag)((uint)Tag.IMAGE_FRAME_ORIGIN | i), ref overlayLoc);
 						overlayLoc--;
 						for (int j = overlayLoc; j < overlayLoc + frames; j++)
 						{
@@ -364,15 +364,15 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 							}
 							l++;
 						}
-						this.SetInteger((Tag)((uint)Meltavex.Dicom.Tags.OVERLAY_BITS_ALLOCATED_00 | i), 1);
-						this.SetInteger((Tag)((uint)Meltavex.Dicom.Tags.OVERLAY_BIT_POSITION_00 | i), 0);
-						this.SetInteger((Tag)((uint)Meltavex.Dicom.Tags.OVERLAY_ROWS_00 | i), rows);
-						this.SetInteger((Tag)((uint)Meltavex.Dicom.Tags.OVERLAY_COLUMNS_00 | i), columns);
-						this.AddElement(new Element((VrDictionary.Tags)((uint)Meltavex.Dicom.Tags.OVERLAY_DATA_00 | i), VR.OW, new MemoryStream(b, 0, b.Length, true, true)));
+						this.SetInteger((Tag)((uint)Tag.OVERLAY_BITS_ALLOCATED | i), 1);
+						this.SetInteger((Tag)((uint)Tag.OVERLAY_BIT_POSITION | i), 0);
+						this.SetInteger((Tag)((uint)Tag.OVERLAY_ROWS | i), rows);
+						this.SetInteger((Tag)((uint)Tag.OVERLAY_COLUMNS | i), columns);
+						this.AddElement(new Element((VrDictionary.Tags)((uint)Tag.OVERLAY_DATA | i), VR.OW, new MemoryStream(b, 0, b.Length, true, true)));
 						if (_numFrames > 1)
 						{
-							this.SetInteger((Tag)((uint)Meltavex.Dicom.Tags.NUMBER_OF_FRAMES_IN_OVERLAY_00 | i), _numFrames);
-							this.SetInteger((Tag)((uint)Meltavex.Dicom.Tags.IMAGE_FRAME_ORIGIN_00 | i), 1);
+							this.SetInteger((Tag)((uint)Tag.NUMBER_OF_FRAMES_IN_OVERLAY | i), _numFrames);
+							this.SetInteger((Tag)((uint)Tag.IMAGE_FRAME_ORIGIN | i), 1);
 						}
 						this.Sort();
 					}
@@ -848,6 +848,119 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 					}
 
 					_frames[f].SetPixelDataBuffer(pixelData);
+				}
+
+				this.SetString(Tag.PHOTOMETRIC_INTERPRETATION, "RGB");
+				this.SetInteger(Tag.PLANAR_CONFIGURATION, 0);
+			} // lock (this)
+		}
+
+		/// <summary>
+		/// Color-by-plane pixel data (planar configuration 1: all red, then all green, then all
+		/// blue samples of a frame) is rewritten color-by-pixel (R, G, B per pixel).
+		/// </summary>
+		private unsafe void FixPlanarPixelData()
+		{
+			lock (this)
+			{
+				if (this.Compressed)
+					return;
+
+				int planarConfiguration = 0;
+				this.GetInteger(Tag.PLANAR_CONFIGURATION, ref planarConfiguration);
+				if (planarConfiguration != 1)
+					return;
+
+				int frames = 1;
+				int rows = 0;
+				int columns = 0;
+				this.GetInteger(Tag.NUMBER_OF_FRAMES, ref frames);
+				this.GetInteger(Tag.ROWS, ref rows);
+				this.GetInteger(Tag.COLUMNS, ref columns);
+				int planeSize = rows * columns;
+
+				for (int f = 0; f < frames; f++)
+				{
+					byte[] pixelData = _frames[f].GetPixelDataBuffer(true);
+					if (pixelData.Length < planeSize * 3)
+					{
+						throw new InvalidDicomImageException((uint)Tag.PIXEL_DATA,
+							"Invalid planar RGB image: not enough pixel data.");
+					}
+					byte[] interleaved = new byte[planeSize * 3];
+					fixed (byte* src = pixelData)
+					fixed (byte* dst = interleaved)
+					{
+						for (int i = 0; i < planeSize; i++)
+						{
+							dst[i * 3] = src[i];
+							dst[i * 3 + 1] = src[planeSize + i];
+							dst[i * 3 + 2] = src[2 * planeSize + i];
+						}
+					}
+
+					_frames[f].SetPixelDataBuffer(interleaved);
+				}
+
+				this.SetInteger(Tag.PLANAR_CONFIGURATION, 0);
+			} // lock (this)
+		}
+
+		/// <summary>
+		/// YBR_FULL_422 stores two horizontally neighbouring pixels as Y1 Y2 Cb Cr, sharing the
+		/// chroma; each frame is expanded to three RGB bytes per pixel.
+		/// </summary>
+		private unsafe void ConvertYBRFull422ToRGB()
+		{
+			lock (this)
+			{
+				if (this.Compressed)
+					return;
+
+				int frames = 1;
+				int rows = 0;
+				int columns = 0;
+				this.GetInteger(Tag.NUMBER_OF_FRAMES, ref frames);
+				this.GetInteger(Tag.ROWS, ref rows);
+				this.GetInteger(Tag.COLUMNS, ref columns);
+				int pairs = (columns + 1) / 2;
+
+				for (int f = 0; f < frames; f++)
+				{
+					byte[] pixelData = _frames[f].GetPixelDataBuffer(true);
+					if (pixelData.Length < rows * pairs * 4)
+					{
+						throw new InvalidDicomImageException((uint)Tag.PIXEL_DATA,
+							"Invalid YBR_FULL_422 image: not enough pixel data.");
+					}
+					byte[] rgb = new byte[rows * columns * 3];
+					fixed (byte* src = pixelData)
+					fixed (byte* dst = rgb)
+					{
+						for (int y = 0; y < rows; y++)
+						{
+							for (int p = 0; p < pairs; p++)
+							{
+								int pos = (y * pairs + p) * 4;
+								byte cb = src[pos + 2];
+								byte cr = src[pos + 3];
+								for (int k = 0; k < 2; k++)
+								{
+									int x = p * 2 + k;
+									if (x >= columns)
+										break;
+									byte r, g, b;
+									ConvertYBRPixelToRGBPixel(src[pos + k], cb, cr, out r, out g, out b);
+									int d = (y * columns + x) * 3;
+									dst[d] = r;
+									dst[d + 1] = g;
+									dst[d + 2] = b;
+								}
+							}
+						}
+					}
+
+					_frames[f].SetPixelDataBuffer(rgb);
 				}
 
 				this.SetString(Tag.PHOTOMETRIC_INTERPRETATION, "RGB");

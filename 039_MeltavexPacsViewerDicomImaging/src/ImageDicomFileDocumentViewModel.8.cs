@@ -57,7 +57,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         }
         public static string GenerateUID()
         {
-            return Meltavex.Dicom.Uid.Generate(114051).ToString(); 
+            return Meltavex.Common.DicomData.Uid.Generate(114051).ToString(); 
         }
 
         /// <summary>
@@ -302,7 +302,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         {
             // The VR comes from a dictionary lookup by tag, not from any element already in the
             // data set.
-            VR vr = this.LookupVR(tag);
+            VR vr = LookupVR(tag);
 
 
             if (vr == VR.UN)
@@ -530,7 +530,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         }
         public void SetFloat(Tag tag, float val)
         {
-            Meltavex.Common.DicomData.VR vr = this.LookupVR(tag);
+            Meltavex.Common.DicomData.VR vr = LookupVR(tag);
 
             if (vr == Meltavex.Common.DicomData.VR.UN)
             {
@@ -644,7 +644,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         }
         public void SetFloatList(Tag tag, List<float> list)
         {
-            Meltavex.Common.DicomData.VR vr = this.LookupVR(tag);
+            Meltavex.Common.DicomData.VR vr = LookupVR(tag);
 
             if (vr == Meltavex.Common.DicomData.VR.UN)
             {
@@ -961,7 +961,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                                         {
                                             // Disposing the StreamReader also closes the element's
                                             // stream, so later reads of this value may fail.
-                                            using (StreamReader sr = new StreamReader((Stream)val, Encoding.ASCII, true)){
+                                            using (System.IO.StreamReader sr = new System.IO.StreamReader((Stream)val, Encoding.ASCII, true)){
                                                 retval = sr.ReadToEnd();
                                             }
                                         }
@@ -1028,7 +1028,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             // writing fails.
             if (oldElement == null)
             {
-                oldElement = new Element((VrDictionary.Tags)tag, this.LookupVR(tag));
+                oldElement = new Element((VrDictionary.Tags)tag, LookupVR(tag));
                 this.AddElement(oldElement);
             }
 
@@ -1060,7 +1060,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 
         public unsafe void SetString(Tag tag, string val, int index)
         {
-            Meltavex.Common.DicomData.VR vr = this.LookupVR(tag);
+            Meltavex.Common.DicomData.VR vr = LookupVR(tag);
 
             if (vr == Meltavex.Common.DicomData.VR.UN)
             {

@@ -107,7 +107,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
     /// </summary>
     public void SetDate(Tag tag, DateTime dt) {
       VR vr = LookupVR(tag);
-      if (vr == VR.Unknown) {
+      if (vr == VR.UN) {
         throw new Exception("DicomDataset.SetDate -> Unknown VR for tag " + tag.ToString("X"));
       }
       SetTag(tag, vr, GetDateTimeString(tag, dt));
@@ -119,7 +119,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
     /// </summary>
     public void SetDate(Tag tag, DateTime dt, DateTime endDT) {
       VR vr = LookupVR(tag);
-      if (vr == VR.Unknown) {
+      if (vr == VR.UN) {
         throw new Exception("DicomDataset.SetDate -> Unknown VR for tag " + tag.ToString("X"));
       }
       SetTag(tag, vr, string.Format("{0}-{1}", GetDateTimeString(tag, dt), GetDateTimeString(tag, endDT)));
@@ -195,7 +195,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
           : new ElementEnumerable(_element) as IEnumerable;
       }
       foreach (Element dde in data) {
-        if (!recognizedOnly || dde.VR != VR.Unknown) {
+        if (!recognizedOnly || dde.VR != VR.UN) {
           Libraries.Dicom.DicomData.ElementsRow row = dicomData.Elements.NewElementsRow();
           row.Tag = (uint)dde.Tag;
           // Row names are looked up first in the standard Tag enum, then in the legacy private
@@ -463,10 +463,10 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
     /// Looks up the VR data for the requested tag.
     /// </summary>
     /// <param name="tag">The tag being requested.</param>
-    /// <returns>the VR.  If it isn't found then it will return VR.Unknown.</returns>
+    /// <returns>the VR.  If it isn't found then it will return VR.UN.</returns>
     public static VR LookupVR(Tag tag) {
       //look in the default list
-      VR vrVal = VR.Unknown;
+      VR vrVal = VR.UN;
       // The standard dictionary is consulted first, so a tag present in both dictionaries gets the
       // standard VR. A new dictionary instance is built on each call.
       IVrDictionary dict = new VrDictionary();
@@ -474,7 +474,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
         vrVal = dict.Vr((uint)tag);
       }
       //if not found, then check other lists
-      if (vrVal == VR.Unknown) {
+      if (vrVal == VR.UN) {
         dict = new PrivateDictionary();
         if (dict.Exists((uint)tag)) {
           vrVal = dict.Vr((uint)tag);

@@ -280,12 +280,12 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 
         public bool HasNRViewSettings
         {
-            get { return Model.LoadException == null && Exists((Tag)MeltavexPrivateTag.NR_VIEW_SETTINGS_SQ); }
+            get { return Model.LoadException == null && Exists(PrivateWindowCenterTag); }
         }
 
         public bool HasMaskSubtractionSequence
         {
-            get { return Model.LoadException == null && Model.DicomFile.DataSet.Exists(Tags.MASK_SUBTRACTION_SQ); }
+            get { return Model.LoadException == null && Model.DicomFile.DataSet.Exists(Tags.MaskSubtractionSequence); }
         }
 
         public bool ShouldSubtractAutomatically
@@ -293,7 +293,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             get
             {
                 var isSubtraction = false;
-                var sq = Model.LoadException != null ? null : this.Model.DicomFile.DataSet.Get(Tags.MASK_SUBTRACTION_SQ);
+                var sq = Model.LoadException != null ? null : this.Model.DicomFile.DataSet.Get(Tags.MaskSubtractionSequence);
                 if (sq != null)
                 {
                     var recommendedViewingMode = string.Empty;
@@ -335,7 +335,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             get
             {
                 var frameNumber = -1;
-                var sq = Model.LoadException != null ? null : this.Model.DicomFile.DataSet.Get(Tags.MASK_SUBTRACTION_SQ);
+                var sq = Model.LoadException != null ? null : this.Model.DicomFile.DataSet.Get(Tags.MaskSubtractionSequence);
                 if (sq != null)
                 {
                     for (var i = 0; i < sq.SequenceItemCount; ++i)
@@ -375,13 +375,13 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             // accept an end earlier than the start.
             if (NumFrames == 1)
             {
-                var lastImage = GetInteger(Tag.LAST_IMAGE);
+                var lastImage = GetInteger((Tag)OldMeltavexTag.NR_ORIGINAL_NUMBER_OF_FRAMES);
                 end = (lastImage - 1);
             }
-            var sq = Model.GetSequenceIOD<MaskSubtractionSequenceIOD>(Tags.MASK_SUBTRACTION_SQ);
+            var sq = Model.GetSequenceIOD<MaskSubtractionSequenceIOD>(Tags.MaskSubtractionSequence);
             if ((sq != null) && sq.BaseElement.SequenceItemCount > 0)
             {
-                var item = sq.BaseElement.GetSequenceItemElement(Tags.APPLICABLE_FRAME_RANGE, 0);
+                var item = sq.BaseElement.GetSequenceItemElement(Tags.ApplicableFrameRange, 0);
                 if (item != null && item.VM > 1)
                 {
                     // Mask subtraction frame numbers are 1-based; subtracting one gives the
@@ -448,8 +448,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 LoadedImages.Add(this);
             }
 
-            this.HorizontalJustification = DisplaySetJustification.None;
-            this.VerticalJustification = DisplaySetJustification.None;
+            this.HorizontalJustification = DisplaySetJustification.Center;
+            this.VerticalJustification = DisplaySetJustification.Center;
             InitializeModel(model);
         }
 
@@ -512,7 +512,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                                 if ((!gim.HasLossyImageCompression) || ((gim.HasLossyImageCompression) && (!gim.LossyImageCompression)))
                                 {
                                     _compressionRatio = 0f;
-                                    Model.DicomFile.DataSet.Remove(Tags.LOSSY_IMAGE_COMPRESSION_RATIO);
+                                    Model.DicomFile.DataSet.Remove(Tags.LossyImageCompressionRatio);
                                 }
                             }
                             var mm = Model.GetIOD<MultiFrameModuleIOD>();
@@ -611,7 +611,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                     // pixel data exists. Without this, a frame that arrives after a flip or
                     // rotation would be shown unrotated.
                     if (_operationHistory.Count > 0 &&
-                        Model.DicomFile.DataSet.Get(Tags.PIXEL_DATA) != null)
+                        Model.DicomFile.DataSet.Get(Tags.PixelData) != null)
                     {
                         foreach (var opEntry in _operationHistory)
                         {

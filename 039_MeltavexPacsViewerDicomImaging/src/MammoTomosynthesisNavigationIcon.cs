@@ -243,7 +243,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                       destinationRect,
                       new Rectangle(new Point(0, 0), _bitmapSize),
                       GraphicsUnit.Pixel,
-                      iconTransformMatrix
+                      iconTransformMatrix,
+                      PixelPadding.Empty
                       );
                   g.DrawOverlayImage(parameters);
 

@@ -136,29 +136,29 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 }
                 // Tags are moved into this overlay's group by OR-ing id << 16. A matching overlay
                 // header is written so the group reads as a one-bit user graphics overlay.
-                image.SetInteger(ImageDicomFileDocumentViewModel.OVERLAY_BITS_ALLOCATED | (this.id << 16), 0x00000001);
-                image.SetInteger(ImageDicomFileDocumentViewModel.OVERLAY_BIT_POSITION | (this.id << 16), 0x00000000);
-                image.SetInteger(ImageDicomFileDocumentViewModel.OVERLAY_ROWS | (this.id << 16), image.Height);
-                image.SetInteger(ImageDicomFileDocumentViewModel.OVERLAY_COLUMNS | (this.id << 16), image.Width);
-                image.SetString(ImageDicomFileDocumentViewModel.OVERLAY_VALUES | (this.id << 16), "G");
-                image.SetString(ImageDicomFileDocumentViewModel.OVERLAY_TYPE | (this.id << 16), "USER");
+                image.SetInteger(ImageDicomFileDocumentViewModel.OVERLAY_BITS_ALLOCATED + (this.id << 16), 0x00000001);
+                image.SetInteger(ImageDicomFileDocumentViewModel.OVERLAY_BIT_POSITION + (this.id << 16), 0x00000000);
+                image.SetInteger(ImageDicomFileDocumentViewModel.OVERLAY_ROWS + (this.id << 16), image.Height);
+                image.SetInteger(ImageDicomFileDocumentViewModel.OVERLAY_COLUMNS + (this.id << 16), image.Width);
+                image.SetString(ImageDicomFileDocumentViewModel.OVERLAY_VALUES + (this.id << 16), "G");
+                image.SetString(ImageDicomFileDocumentViewModel.OVERLAY_TYPE + (this.id << 16), "USER");
                 // The bitmap data is a two-byte placeholder. The real annotations are stored in
                 // the container tag written at the end.
-                image.SetBinaryDataStream(ImageDicomFileDocumentViewModel.OVERLAY_DATA | (this.id << 16), new MemoryStream(new byte[] { 0x00, 0x00 }));// Note: this isn't including the frame number
+                image.SetBinaryDataStream(ImageDicomFileDocumentViewModel.OVERLAY_DATA + (this.id << 16), new MemoryStream(new byte[] { 0x00, 0x00 }));// Note: this isn't including the frame number
 
                 var multiFrameModuleIod = ((DicomFileDocument)image.Model).GetIOD<MultiFrameModuleIOD>();
                 // Frame count and origin tags are written only for multi-frame images.
                 if (multiFrameModuleIod.NumberOfFrames > 1)
                 {
-                    image.SetInteger(ImageDicomFileDocumentViewModel.FIND_NUMBER_OF_FRAMES | (this.id << 16), ((DicomFileDocument)image.Model).GetIOD<MultiFrameModuleIOD>().NumberOfFrames);
-                    image.SetInteger(ImageDicomFileDocumentViewModel.OVERLAY_IMAGE_FRAME_ORIGIN | (this.id << 16), 0x00000001);
+                    image.SetInteger(ImageDicomFileDocumentViewModel.FIND_NUMBER_OF_FRAMES + (this.id << 16), ((DicomFileDocument)image.Model).GetIOD<MultiFrameModuleIOD>().NumberOfFrames);
+                    image.SetInteger(ImageDicomFileDocumentViewModel.OVERLAY_IMAGE_FRAME_ORIGIN + (this.id << 16), 0x00000001);
                 }
 
-                image.SetString(ImageDicomFileDocumentViewModel.OVERLAY_COMMENTS | (this.id << 16), userName);
-                image.SetDate(ImageDicomFileDocumentViewModel.OVERLAY_DATE | (this.id << 16), timeStamp);
+                image.SetString(ImageDicomFileDocumentViewModel.OVERLAY_COMMENTS + (this.id << 16), userName);
+                image.SetDate(ImageDicomFileDocumentViewModel.OVERLAY_DATE + (this.id << 16), timeStamp);
                 // The same timestamp supplies both the date and the time tag.
-                image.SetDate(ImageDicomFileDocumentViewModel.OVERLAY_TIME | (this.id << 16), timeStamp);
-                image.SetBinaryDataStream(ImageDicomFileDocumentViewModel.UNKNOWN | (this.id << 16), containerStream);
+                image.SetDate(ImageDicomFileDocumentViewModel.OVERLAY_TIME + (this.id << 16), timeStamp);
+                image.SetBinaryDataStream(ImageDicomFileDocumentViewModel.UNKNOWN + (this.id << 16), containerStream);
             }
         }
 

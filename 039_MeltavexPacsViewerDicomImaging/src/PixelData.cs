@@ -256,6 +256,14 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         }
 
         /// <summary>
+        /// Get a copy of the pixel data buffer.
+        /// </summary>
+        public byte[] GetPixelDataBuffer()
+        {
+            return GetPixelDataBuffer(true);
+        }
+
+        /// <summary>
         /// Get the pixel data buffer.
         /// </summary>
         /// <param name="makeCopy">Whether to make a copy.</param>

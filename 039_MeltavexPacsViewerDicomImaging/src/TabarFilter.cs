@@ -489,7 +489,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 // A texture is made and disposed on every draw, so nothing is kept between frames.
                 using (var texture = renderer.GraphicsProvider.CreateTextureWithBitmap(_icon, 1))
                 {
-                    DrawTexture(renderer, position, texture, BlendingTechnique.HardwareDefault);
+                    DrawTexture(renderer, position, texture, BlendingTechnique.Text);
                 }
             }
 
