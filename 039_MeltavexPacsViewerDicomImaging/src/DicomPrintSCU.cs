@@ -7,6 +7,7 @@ using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 using static Meltavex.Common.DicomData.VrDictionary;
 using Meltavex.Libraries.Dicom;
+using Print = Meltavex.Common.DicomCommunications.Print;
 
 namespace Meltavex.Pacs.ViewerDicomImaging
 {
@@ -93,7 +94,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 // grayscale is chosen when any image is MONOCHROME1 or MONOCHROME2.
                 if (printJob.PhotometricInterpretations.Contains("MONOCHROME1") || printJob.PhotometricInterpretations.Contains("MONOCHROME2"))
                 {
-                    Print.GrayscalePrintManagementMetaService printGrayMeta = new Print.GrayscalePrintManagementMetaService(DicomService.Role.SCUonly, WellKnownTSNs.ImplicitVrLittleEndian);
+                    Print.GrayscalePrintManagementMetaService printGrayMeta = new Print.GrayscalePrintManagementMetaService(DicomService.Role.Scu, WellKnownTSNs.ImplicitVrLittleEndian);
                     printGrayMeta.OnFilmBoxCreateConfirmation += new EventHandler<DicomService.MessageEventArgs>(printGrayMeta_OnFilmBoxCreateConfirmation);
                     printGrayMeta.OnFilmBoxDeleteConfirmation += new EventHandler<DicomService.MessageEventArgs>(printGrayMeta_OnFilmBoxDeleteConfirmation);
                     printGrayMeta.OnFilmBoxPrintConfirmation += new EventHandler<DicomService.MessageEventArgs>(printGrayMeta_OnFilmBoxPrintConfirmation);
@@ -108,7 +109,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 }
                 if (printJob.PhotometricInterpretations.Contains("RGB"))
                 {
-                    Print.ColorPrintManagementMetaService printColorMeta = new Print.ColorPrintManagementMetaService(DicomService.Role.SCUonly, WellKnownTSNs.ImplicitVrLittleEndian);
+                    Print.ColorPrintManagementMetaService printColorMeta = new Print.ColorPrintManagementMetaService(DicomService.Role.Scu, WellKnownTSNs.ImplicitVrLittleEndian);
                     printColorMeta.OnFilmSessionCreateConfirmation += new EventHandler<DicomService.MessageEventArgs>(colorMeta_OnFilmSessionCreateConfirmation);
                     printColorMeta.OnFilmSessionDeleteConfirmation += new EventHandler<DicomService.MessageEventArgs>(colorMeta_OnFilmSessionDeleteConfirmation);
                     printColorMeta.OnFilmSessionPrintConfirmation += new EventHandler<DicomService.MessageEventArgs>(colorMeta_OnFilmSessionPrintConfirmation);
@@ -124,7 +125,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 // The verification service is proposed beside print so the association has a
                 // context even if the printer accepts neither print class; its confirmation is
                 // only logged.
-                Meltavex.Common.DicomCommunications.Verification.VerificationService echoService = new Meltavex.Common.DicomCommunications.Verification.VerificationService(DicomService.Role.SCUonly, WellKnownTSNs.ImplicitVrLittleEndian);
+                Meltavex.Common.DicomCommunications.Verification.VerificationService echoService = new Meltavex.Common.DicomCommunications.Verification.VerificationService(DicomService.Role.Scu, WellKnownTSNs.ImplicitVrLittleEndian);
                 echoService.OnConfirmation += new EventHandler<DicomService.MessageEventArgs>(echoService_OnConfirmation);
                 acse.NegotiableItems.AddService(echoService);
 
@@ -582,7 +583,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             ElementList attributelist = msg.message.DataSet;
             // Only attributes the printer actually returned with at least one value are added to
             // the status text.
-            Tags[] Tagvalues = { Tags.PrinterStatus, Tags.PrinterStatusInfo, Tags.PrinterName, Tags.Manufacturer, Tags.ManufacturerModelName, Tags.DeviceSerialNumber, Tags.SoftwareVersions };
+            Tags[] Tagvalues = { Tags.PrinterStatus, Tags.PrinterStatusInfo, Tags.PrinterName, Tags.Manufacturer, Tags.ManufacturersModelName, Tags.DeviceSerialNumber, Tags.SoftwareVersions };
             foreach (Tags singleTags in Tagvalues)
             {
                 Element temp = attributelist.Get(singleTags);
