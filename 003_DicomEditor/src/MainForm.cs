@@ -18,6 +18,9 @@ using Meltavex.Pacs.DicomEditor;
 using System.Runtime.Remoting.Messaging;
 using System.Drawing.Drawing2D;
 using StreamWriter = System.IO.StreamWriter;
+using DicomFile = Meltavex.Common.DicomData.DicomFile;
+using DicomData = Meltavex.Libraries.Dicom.DicomData;
+using DicomImageView = Meltavex.Pacs.ViewerDicomImaging.DicomImageView;
 
 namespace DicomEditor
 {

@@ -10,6 +10,7 @@ using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Applications.PacsViewer.AppCore;
 using CustomTexture = Meltavex.Applications.PacsViewer.AppCore.DirectXConfiguration.CustomTexture;
 using Meltavex.Instrumentation;
+using Matrix = System.Drawing.Drawing2D.Matrix;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer.Views
 {
