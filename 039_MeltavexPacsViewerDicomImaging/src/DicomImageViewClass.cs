@@ -298,6 +298,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         Rectangle _lastSourceRect;
         bool _displayDataLoaded;
         bool _disposed;
+        bool _windowLevelPending;
 
         // Filters
         bool _subtracted;
@@ -344,7 +345,16 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 _slope = image.Slope == 0 ? 1.0f : image.Slope;
                 _intercept = image.Intercept;
                 _sourceRect = image.SourceRect;
-                CalculateWindowLevel(true);
+                if (image.WindowWidth > 0 && (image.HasWindowLevel || image.HasNRViewSettings))
+                {
+                    CalculateWindowLevel(true);
+                }
+                else
+                {
+                    // Worked out from the pixels when first drawn, once the subclass has chosen
+                    // how the frame is read (DoDecompression).
+                    _windowLevelPending = true;
+                }
             }
             if (_sourceRect.Width <= 0 || _sourceRect.Height <= 0)
             {
@@ -352,7 +362,6 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             }
             SaveReferenceWindowLevelValues();
 
-            image.AddView(this);
             lock (_allViews)
             {
                 _allViews.Add(new WeakReference(this));
@@ -877,6 +886,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             }
             if (_image.Model != null && _image.Model.LoadException == null)
             {
+                EnsureWindowLevel();
                 _image.WindowCenter = _windowCenter;
                 _image.WindowWidth = _windowWidth;
                 _image.SourceRect = _sourceRect;
@@ -887,11 +897,31 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 
         #region Window / level
 
+        /// <summary>
+        /// Images without window values of their own get them from their pixels on first use.
+        /// </summary>
+        void EnsureWindowLevel()
+        {
+            if (_windowLevelPending)
+            {
+                CalculateWindowLevel(false);
+                if (_referenceWindowWidth <= 0)
+                {
+                    SaveReferenceWindowLevelValues();
+                }
+            }
+        }
+
         public int WindowCenter
         {
-            get { return _windowCenter; }
+            get
+            {
+                EnsureWindowLevel();
+                return _windowCenter;
+            }
             set
             {
+                EnsureWindowLevel();
                 if (_windowCenter != value)
                 {
                     _windowCenter = value;
@@ -902,9 +932,14 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 
         public int WindowWidth
         {
-            get { return _windowWidth; }
+            get
+            {
+                EnsureWindowLevel();
+                return _windowWidth;
+            }
             set
             {
+                EnsureWindowLevel();
                 int width = Math.Max(1, value);
                 if (_windowWidth != width)
                 {
@@ -951,6 +986,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         /// </summary>
         public void AdjustWindowLevel(Point deltas)
         {
+            EnsureWindowLevel();
             int min;
             int max;
             int stored;
@@ -965,6 +1001,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         /// <summary> The window in stored pixel values (before slope and intercept). </summary>
         public void GetXFormedWindowWidthCenter(out int windowWidth, out int windowCenter)
         {
+            EnsureWindowLevel();
             float slope = _slope == 0 ? 1.0f : _slope;
             windowWidth = (int)Math.Round(_windowWidth / Math.Abs(slope));
             windowCenter = (int)Math.Round((_windowCenter - _intercept) / slope);
@@ -999,7 +1036,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         /// </summary>
         public WindowLevelValueType CalculateWindowLevel(bool useSuppliedValuesIfAvailable = true)
         {
-            if (useSuppliedValuesIfAvailable && _image.HasWindowLevel && _image.WindowWidth > 0)
+            _windowLevelPending = false;
+            if (useSuppliedValuesIfAvailable && _image.WindowWidth > 0 && (_image.HasWindowLevel || _image.HasNRViewSettings))
             {
                 _windowCenter = _image.WindowCenter;
                 _windowWidth = _image.WindowWidth;
@@ -1058,6 +1096,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         /// </summary>
         protected virtual void ProcessDicomIntensities()
         {
+            EnsureWindowLevel();
             bool color = _image.IsColorImage;
             bool wide = !color && _image.BPP > 8;
             bool signed = !color && PixelRepresentation != 0;
@@ -2423,6 +2462,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             DicomImageView clone = (DicomImageView)Activator.CreateInstance(GetType(), _image, _frameNumber, false);
             clone._windowCenter = _windowCenter;
             clone._windowWidth = _windowWidth;
+            clone._windowLevelPending = _windowLevelPending;
             clone._referenceWindowCenter = _referenceWindowCenter;
             clone._referenceWindowWidth = _referenceWindowWidth;
             clone._inverted = _inverted;
