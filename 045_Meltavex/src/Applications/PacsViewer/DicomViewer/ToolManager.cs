@@ -2432,13 +2432,13 @@ SetStudyFormToolCheckState(activeLightBox.IsKeyImagesFloating, "StudyForm_KeyIma
 }
 
 // Each finding display option is a flag in ShowFindingPart and gets its own mark.
-SetStudyFormToolCheckState((activeLightBox.ActiveStudy.ShowFindingPart & DicomImageView.ShowCaseOptions.Center) ==
-DicomImageView.ShowCaseOptions.Center, "StudyForm_SRShowFindingCenter");
-SetStudyFormToolCheckState((activeLightBox.ActiveStudy.ShowFindingPart & DicomImageView.ShowCaseOptions.Outline) ==
-DicomImageView.ShowCaseOptions.Outline, "StudyForm_SRShowFindingOutline");
+SetStudyFormToolCheckState((activeLightBox.ActiveStudy.ShowFindingPart & FindingPartType.Center) ==
+FindingPartType.Center, "StudyForm_SRShowFindingCenter");
+SetStudyFormToolCheckState((activeLightBox.ActiveStudy.ShowFindingPart & FindingPartType.Outline) ==
+FindingPartType.Outline, "StudyForm_SRShowFindingOutline");
 
-SetStudyFormToolCheckState((activeLightBox.ActiveStudy.ShowFindingPart & DicomImageView.ShowCaseOptions.ShowCalcifications) ==
-DicomImageView.ShowCaseOptions.ShowCalcifications, "StudyForm_SRShowIndividualCalcifcations");
+SetStudyFormToolCheckState((activeLightBox.ActiveStudy.ShowFindingPart & FindingPartType.IndCalc) ==
+FindingPartType.IndCalc, "StudyForm_SRShowIndividualCalcifcations");
 
 SetStudyFormToolCheckState(activeLightBox.ActiveStudy.Model.DocumentData.IsTeachingFile, "StudyForm_TeachingFile");
 }
