@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -63,15 +64,24 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 
             internal Overlay.Frame Frame { get; private set; }
 
-            public IEnumerable<Annotation> Annotations
+            public ArrayList Annotations
             {
                 get
                 {
                     if (Frame == null || Frame.Annotations == null)
                     {
-                        return new Annotation[0];
+                        return new ArrayList();
                     }
-                    return Frame.Annotations.OfType<Annotation>();
+                    return Frame.Annotations;
+                }
+            }
+
+            /// <summary> Takes the annotation off this overlay frame. </summary>
+            public void DeleteAnnotation(Annotation annotation)
+            {
+                if (Frame != null && Frame.Annotations != null)
+                {
+                    Frame.Annotations.Remove(annotation);
                 }
             }
         }
@@ -308,6 +318,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         bool _localContrastEnhanced;
 
         PixelPadding _pixelPadding;
+        List<OverlayView> _overlayViews;
         ScaleOverlay _scaleOverlay;
         DrawingProperties _scaleDrawingProperties;
         MammoTomosynthesisNavigationIcon _tomoNavigationIcon;
@@ -2151,7 +2162,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 
         public bool HasAnnotations
         {
-            get { return AnnotationInProgress != null || GetAnnotations().Count > 0 || OverlayViews.Any(o => o.Annotations.Any()); }
+            get { return AnnotationInProgress != null || GetAnnotations().Count > 0 || OverlayViews.Any(o => o.Annotations.Count > 0); }
         }
 
         public bool HasVoiceAnnotation
@@ -2159,23 +2170,31 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             get
             {
                 return GetAnnotations().Any(a => a is AnnotationVoice)
-                    || OverlayViews.Any(o => o.Annotations.Any(a => a is AnnotationVoice));
+                    || OverlayViews.Any(o => o.Annotations.OfType<AnnotationVoice>().Any());
             }
         }
 
+        /// <summary>
+        /// The overlays of the image shown on this frame. The list is made once and kept, so
+        /// clearing it takes the overlays off this view.
+        /// </summary>
         public List<OverlayView> OverlayViews
         {
             get
             {
-                List<OverlayView> views = new List<OverlayView>();
-                if (_image.Model != null && _image.Model.LoadException == null && _image.Overlays != null)
+                if (_overlayViews == null)
                 {
-                    foreach (Overlay overlay in _image.Overlays)
+                    List<OverlayView> views = new List<OverlayView>();
+                    if (_image.Model != null && _image.Model.LoadException == null && _image.Overlays != null)
                     {
-                        views.Add(new OverlayView(overlay, overlay.GetFrame(_frameNumber)));
+                        foreach (Overlay overlay in _image.Overlays)
+                        {
+                            views.Add(new OverlayView(overlay, overlay.GetFrame(_frameNumber)));
+                        }
                     }
+                    _overlayViews = views;
                 }
-                return views;
+                return _overlayViews;
             }
         }
 
@@ -2341,7 +2360,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                     graphics.DrawOverlayImage(new DrawImageParameters(bitmap, destination, new Rectangle(Point.Empty, bitmap.Size),
                         GraphicsUnit.Pixel, overlayTransform, PixelPadding.Empty));
                 }
-                foreach (Annotation annotation in overlay.Annotations)
+                foreach (Annotation annotation in overlay.Annotations.OfType<Annotation>())
                 {
                     annotation.Draw(graphics, transform ?? _imageToClient, _sourceRect, destination, _image, _frameNumber);
                 }
