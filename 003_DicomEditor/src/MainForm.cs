@@ -18,12 +18,13 @@ using Meltavex.Pacs.DicomEditor;
 using System.Runtime.Remoting.Messaging;
 using System.Drawing.Drawing2D;
 using StreamWriter = System.IO.StreamWriter;
-using DicomFile = Meltavex.Common.DicomData.DicomFile;
-using DicomData = Meltavex.Libraries.Dicom.DicomData;
-using DicomImageView = Meltavex.Pacs.ViewerDicomImaging.DicomImageView;
 
 namespace DicomEditor
 {
+    using DicomFile = Meltavex.Common.DicomData.DicomFile;
+    using DicomData = Meltavex.Libraries.Dicom.DicomData;
+    using DicomImageView = Meltavex.Pacs.ViewerDicomImaging.DicomImageView;
+
     public class MainForm : Form
     {
         public MainForm(string filename)

@@ -256,19 +256,11 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         }
 
         /// <summary>
-        /// Get a copy of the pixel data buffer.
-        /// </summary>
-        public byte[] GetPixelDataBuffer()
-        {
-            return GetPixelDataBuffer(true);
-        }
-
-        /// <summary>
         /// Get the pixel data buffer.
         /// </summary>
         /// <param name="makeCopy">Whether to make a copy.</param>
         /// <returns>The pixel data as a buffer of bytes.</returns>
-        public byte[] GetPixelDataBuffer(bool makeCopy)
+        public byte[] GetPixelDataBuffer(bool makeCopy = true)
         {
             lock (this)
             {
