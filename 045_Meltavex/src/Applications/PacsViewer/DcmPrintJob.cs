@@ -15,6 +15,13 @@ using Meltavex.Applications.PacsViewer.AppCore.Options;
 
 namespace Meltavex.Applications.PacsViewer
 {
+    using DicomImageView = Meltavex.Pacs.ViewerDicomImaging.DicomImageView;
+    using GdiGraphicsRenderer = Meltavex.Pacs.ViewerDicomImaging.GdiGraphicsRenderer;
+    using ZoomProperties = Meltavex.Pacs.ViewerDicomImaging.ZoomProperties;
+    using DrawingProperties = Meltavex.Pacs.ViewerDicomImaging.DrawingProperties;
+    using DicomPrintJob = Meltavex.Pacs.ViewerDicomImaging.DicomPrintJob;
+    using DicomPrintSCU = Meltavex.Pacs.ViewerDicomImaging.DicomPrintSCU;
+
     /// <summary>
     /// Prints the queued images through a DICOM print client: each film session holds consecutive
     /// queue images, and a new session starts when the queue runs out or, with

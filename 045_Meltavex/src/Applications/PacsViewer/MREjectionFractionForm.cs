@@ -27,6 +27,9 @@ using Meltavex.PACS.Services;
 
 namespace Meltavex.Applications.PacsViewer
 {
+    using ZoomProperties = Meltavex.Pacs.ViewerDicomImaging.ZoomProperties;
+    using IImageViewSettingsProvider = Meltavex.Pacs.ViewerDicomImaging.IImageViewSettingsProvider;
+
     public class MREjectionFractionForm : ViewerChildWindow, IImageViewSettingsProvider
     {
         /**********************************************************************************/

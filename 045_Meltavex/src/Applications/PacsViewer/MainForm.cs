@@ -67,6 +67,8 @@ using Meltavex.Pacs.ViewerStatistics;
 
 namespace Meltavex.Applications.PacsViewer
 {
+    using DicomImageView = Meltavex.Pacs.ViewerDicomImaging.DicomImageView;
+
 	internal partial class MainForm : HideOnMouseLeaveDialog, ISavePreferences, ICustomToolbarContainer
 	{
 		#region Public Constructors

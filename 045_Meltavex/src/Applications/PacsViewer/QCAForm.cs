@@ -16,6 +16,12 @@ using Meltavex.Libraries.DicomControls;
 
 namespace Meltavex.Applications.PacsViewer
 {
+    using DicomImageView = Meltavex.Pacs.ViewerDicomImaging.DicomImageView;
+    using GdiGraphicsRenderer = Meltavex.Pacs.ViewerDicomImaging.GdiGraphicsRenderer;
+    using ZoomProperties = Meltavex.Pacs.ViewerDicomImaging.ZoomProperties;
+    using RegionalCalibration = Meltavex.Pacs.ViewerDicomImaging.RegionalCalibration;
+    using UnitType = Meltavex.Pacs.ViewerDicomImaging.UnitType;
+
     public class QCAForm : ViewerChildWindow
     {
         enum State

@@ -22,6 +22,12 @@ using Meltavex.Applications.PacsViewer.Dialogs;
 
 namespace Meltavex.Applications.PacsViewer
 {
+    using DicomImageView = Meltavex.Pacs.ViewerDicomImaging.DicomImageView;
+    using GdiGraphicsRenderer = Meltavex.Pacs.ViewerDicomImaging.GdiGraphicsRenderer;
+    using ZoomProperties = Meltavex.Pacs.ViewerDicomImaging.ZoomProperties;
+    using RegionalCalibration = Meltavex.Pacs.ViewerDicomImaging.RegionalCalibration;
+    using UnitType = Meltavex.Pacs.ViewerDicomImaging.UnitType;
+
    public class QLVAForm : ViewerChildWindow
    {
       private const int RESULTS_IMAGE_WIDTH = 1024;

@@ -19,6 +19,9 @@ using Meltavex.PACS.Data;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {
+    using IGraphicsRenderer = Meltavex.Pacs.ViewerDicomImaging.IGraphicsRenderer;
+    using IPresentationStateManager = Meltavex.Pacs.ViewerDicomImaging.IPresentationStateManager;
+
     /// <summary>
     /// View model representing a series document.
     /// </summary>

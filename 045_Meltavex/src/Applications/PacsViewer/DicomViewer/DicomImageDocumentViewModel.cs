@@ -30,6 +30,8 @@ using Microsoft.Practices.Unity;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {
+    using DicomImageView = Meltavex.Pacs.ViewerDicomImaging.DicomImageView;
+
     public class DicomImageDocumentViewModel : ImageDocumentViewModel, Interfaces.ICineable
     {
         #region Data Members

@@ -1,5 +1,9 @@
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {
+    using DicomImageView = Meltavex.Pacs.ViewerDicomImaging.DicomImageView;
+    using ZoomProperties = Meltavex.Pacs.ViewerDicomImaging.ZoomProperties;
+    using IImageViewSettingsProvider = Meltavex.Pacs.ViewerDicomImaging.IImageViewSettingsProvider;
+
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -63,6 +63,9 @@ using ViewerExtension = Meltavex.Libraries.Viewer.Extensions;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {
+    using IFindingsProvider = Meltavex.Pacs.ViewerDicomImaging.IFindingsProvider;
+    using DatasetFinding = Meltavex.Pacs.ViewerDicomImaging.DatasetFinding;
+
 	/// <summary>	A light box (study form). </summary>
 	public sealed class LightBox : Form, ICustomToolbarContainer
 	{

@@ -7,6 +7,8 @@ using Meltavex.Pacs.ViewerDicomImaging;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {
+    using IGraphicsRenderer = Meltavex.Pacs.ViewerDicomImaging.IGraphicsRenderer;
+
     /// <summary>
     /// Base class for SRFinding items.
     /// </summary>

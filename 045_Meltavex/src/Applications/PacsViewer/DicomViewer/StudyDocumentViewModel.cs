@@ -37,6 +37,13 @@ using Meltavex.Shared.Messaging;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {
+    using IGraphicsRenderer = Meltavex.Pacs.ViewerDicomImaging.IGraphicsRenderer;
+    using IFindingsProvider = Meltavex.Pacs.ViewerDicomImaging.IFindingsProvider;
+    using IFinding = Meltavex.Pacs.ViewerDicomImaging.IFinding;
+    using DatasetFinding = Meltavex.Pacs.ViewerDicomImaging.DatasetFinding;
+    using FindingReportedHandler = Meltavex.Pacs.ViewerDicomImaging.FindingReportedHandler;
+    using FindingRequestedHandler = Meltavex.Pacs.ViewerDicomImaging.FindingRequestedHandler;
+
     public class StudyDocumentViewModel : ViewModel<StudyDocument>, IEnumerable, IFindingsProvider, System.Collections.Specialized.INotifyCollectionChanged
     {
         #region Static members

@@ -39,6 +39,8 @@ using Meltavex.ViewerMessaging;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {
+    using IImageViewSettingsProvider = Meltavex.Pacs.ViewerDicomImaging.IImageViewSettingsProvider;
+
 
 
 	/// <summary>
