@@ -373,6 +373,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             }
             SaveReferenceWindowLevelValues();
 
+            image.PixelDataChanged += OnPixelDataChanged;
             lock (_allViews)
             {
                 _allViews.Add(new WeakReference(this));
@@ -382,6 +383,33 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         #endregion
 
         #region Events
+
+        /// <summary>
+        /// New pixels in the image (edits, rotations, streamed frames) replace what this view
+        /// shows of that frame; a rotation also changes the image size, so the layout is redone.
+        /// </summary>
+        void OnPixelDataChanged(ImageDicomFileDocumentViewModel sender, int frame, bool justAppendedCompressedData)
+        {
+            if (frame >= 0 && frame != _frameNumber)
+            {
+                return;
+            }
+            lock (this)
+            {
+                _frameData = null;
+                _processedData = null;
+                _subtracted = _smoothed = _sharpened = _equalized = _localContrastEnhanced = false;
+                _pixelPadding = null;
+                if (_sourceRect.Right > sender.Width || _sourceRect.Bottom > sender.Height)
+                {
+                    _sourceRect = new Rectangle(0, 0, Math.Max(sender.Width, 1), Math.Max(sender.Height, 1));
+                    _imageCenterSet = false;
+                }
+                _clientRect = Rectangle.Empty;
+                _needToUpdatePixels = true;
+            }
+            FireRedraw();
+        }
 
         public event EventHandler ZoomChanged;
         public event EventHandler Redraw;
@@ -1420,6 +1448,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 
         public void UnloadDicomImage()
         {
+            _image.PixelDataChanged -= OnPixelDataChanged;
             DisposeDisplayData();
             _processedData = null;
             _image.RemoveView(this);
@@ -2520,6 +2549,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 ReleaseDisplayBuffer();
                 _frameData = null;
                 _processedData = null;
+                _image.PixelDataChanged -= OnPixelDataChanged;
                 _image.RemoveView(this);
             }
             lock (_allViews)
