@@ -744,8 +744,12 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                     _zoomLevel = 1.0f;
                     break;
                 case ZoomType.TrueSize:
-                    // Pixel spacing is in mm; 96 pixels per inch on the screen.
-                    _zoomLevel = _image.HasPixelSpacing && _image.PixelSpacingX > 0 ? _image.PixelSpacingX * 96f / 25.4f : 1.0f;
+                    // The level given with SetZoom is kept (printing asks for 1:1); without one the
+                    // image is shown at its physical size: pixel spacing in mm, 96 pixels an inch.
+                    if (_zoomLevel <= 0)
+                    {
+                        _zoomLevel = _image.HasPixelSpacing && _image.PixelSpacingX > 0 ? _image.PixelSpacingX * 96f / 25.4f : 1.0f;
+                    }
                     break;
                 default:
                     if (_zoomLevel <= 0)
