@@ -2437,28 +2437,40 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             Brush brush = SpineLabelReferenceBrush ?? Brushes.Yellow;
             Font font = SpineLabelReferenceFont ?? SystemFonts.DefaultFont;
             Matrix toClient = transform ?? _imageToClient;
+
+            // The spine labels of the other images that share this frame of reference, projected
+            // onto this image plane. Labels on images parallel to this one are not projected.
+            List<ImageDicomFileDocumentViewModel> sources = new List<ImageDicomFileDocumentViewModel>();
             foreach (AnnotationReference reference in AnnotationReferences)
             {
-                AnnotationSpineLabel spineLabel = reference.Annotation as AnnotationSpineLabel;
-                if (spineLabel == null || reference.ImageView == this || reference.ImageView == null)
+                if (!(reference.Annotation is AnnotationSpineLabel) || reference.ImageView == null || reference.ImageView == this)
                 {
                     continue;
                 }
                 ImageDicomFileDocumentViewModel other = reference.ImageView.DicomImage;
-                if (other.FrameOfReferenceUID != _image.FrameOfReferenceUID || !other.HasImageOrientation)
+                if (other == null || other == _image || sources.Contains(other) || other.FrameOfReferenceUID != _image.FrameOfReferenceUID)
                 {
                     continue;
                 }
                 bool sameSeries = other.Series.UID == _image.Series.UID;
-                bool coplanar = other.ClosestPlane == _image.ClosestPlane;
-                if (coplanar && !(sameSeries ? DisplaySpineLabelReferencesCoplanarNonMatchingSameSeries : DisplaySpineLabelReferencesCoplanarNonMatchingDiffSeries)
+                if (!(sameSeries ? DisplaySpineLabelReferencesCoplanarNonMatchingSameSeries : DisplaySpineLabelReferencesCoplanarNonMatchingDiffSeries)
                     && !DisplaySpineLabelReferencesCoplanarMatching)
                 {
                     continue;
                 }
-                foreach (SpineLabelReference label in other.GetSpineLabelReferences(new List<SpineLabelReference>()))
+                sources.Add(other);
+            }
+
+            foreach (ImageDicomFileDocumentViewModel other in sources)
+            {
+                List<SpineLabelReference> projected = _image.GetSpineLabelReferences(other.SpineLabelReferences);
+                if (projected == null)
                 {
-                    if (label.SpineLabelAnnotation != spineLabel || label.PatientPoint == null)
+                    continue;
+                }
+                foreach (SpineLabelReference label in projected)
+                {
+                    if (label.PatientPoint == null)
                     {
                         continue;
                     }
@@ -2466,7 +2478,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                     PointF[] points = new PointF[] { imagePoint };
                     toClient.TransformPoints(points);
                     graphics.DrawCircle(pen, points[0], 3);
-                    string text = spineLabel.GetText();
+                    string text = label.SpineLabelAnnotation != null ? label.SpineLabelAnnotation.GetText() : null;
                     if (!string.IsNullOrEmpty(text))
                     {
                         graphics.DrawString(text, font, brush, new PointF(points[0].X + 5, points[0].Y - 5));
