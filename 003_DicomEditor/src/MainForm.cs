@@ -22,6 +22,10 @@ using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
 
 namespace DicomEditor
 {
+    using DicomFile = Meltavex.Common.DicomData.DicomFile;
+    using DicomData = Meltavex.Libraries.Dicom.DicomData;
+    using DicomImageView = Meltavex.Pacs.ViewerDicomImaging.DicomImageView;
+
     public class MainForm : Form
     {
         public MainForm(string filename)

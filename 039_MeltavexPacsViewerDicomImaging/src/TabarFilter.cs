@@ -489,13 +489,13 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 // A texture is made and disposed on every draw, so nothing is kept between frames.
                 using (var texture = renderer.GraphicsProvider.CreateTextureWithBitmap(_icon, 1))
                 {
-                    DrawTexture(renderer, position, texture, BlendingTechnique.HardwareDefault);
+                    DrawTexture(renderer, position, texture, BlendingTechnique.Text);
                 }
             }
 
 
             private void DrawTexture(IRenderer renderer, PointF location,
-                                         ITexture2D texture, BlendingTechnique blending = BlendingTechnique.Subpixel)
+                                         ITexture2D texture, BlendingTechnique blending = BlendingTechnique.Text)
             {
                 if (texture == null)
                     return;

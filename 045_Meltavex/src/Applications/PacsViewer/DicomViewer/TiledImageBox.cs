@@ -42,6 +42,8 @@ using Meltavex.ViewerMessaging;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {
+    using IImageViewSettingsProvider = Meltavex.Pacs.ViewerDicomImaging.IImageViewSettingsProvider;
+
 
 
 	/// <summary>
