@@ -49,7 +49,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     var worker = sender as BackgroundWorker;
                     ProgressTracker tracker = new ProgressTracker(Strings.FindingMuscle, worker);
                     BitStreamSystem muscle = FindMuscle.DoFindMuscle(sampler, tracker);
-                    sampler.Scene.AddHighlight(sampler.PixelRegion.PresentationID, muscle, HighlightColor.Purple, "Muscle");
+                    sampler.Scene.AddHighlight(sampler.PixelRegion.PresentationID, muscle, HighlightColor.Magenta, "Muscle");
                 },
                 (sender2, e2) =>
                 {
@@ -315,7 +315,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             // ------------------
             //  Update the Scene
             // ------------------
-            sampler.Scene.AddHighlight(sampler.PixelRegion.PresentationID, allMuscle, HighlightColor.Purple, "Muscle");
+            sampler.Scene.AddHighlight(sampler.PixelRegion.PresentationID, allMuscle, HighlightColor.Magenta, "Muscle");
         }
 
         /// <summary>

@@ -8,7 +8,6 @@ using Meltavex.PACS.Graphics.Drawing.Controls;
 using Meltavex.PACS.Graphics.Drawing.Resources;
 using OpenTK;
 using Point = System.Drawing.Point;
-using Region3d = Meltavex.PACS.Graphics.Region3d;
 using Region3i = Meltavex.PACS.Graphics.Region3i;
 using Vector2 = OpenTK.Vector2;
 using Vector3 = OpenTK.Vector3;

@@ -225,7 +225,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 var r = _gfx.GetRenderer(_splash.Handle);
                 r.BeginScene();
                 var t2 = new Texture2DParams();
-                t2.Blending.BlendingTechnique = BlendingTechnique.DESTINATION_IS_OPAQUE;
+                t2.Blending.BlendingTechnique = BlendingTechnique.None;
                 t2.Renderer.WorldTransform = Matrix.Identity;
                 t2.Renderer.ViewTransform = Matrix.Identity;
                 t2.Renderer.ProjectionTransform = Matrix.OrthoOffCenterLH(0, 1, 1, 0, 0, 1);

@@ -93,7 +93,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 
             mp.DoSum = true;
             mp.DoSquare = true;
-            mp.Blending.BlendingTechnique = BlendingTechnique.INTENSITY_DIFFERENCE;
+            mp.Blending.BlendingTechnique = BlendingTechnique.Average;
 
             mp.Volume.Texture = refImage.Texture;
             mp.Volume.Intercept = intercept;

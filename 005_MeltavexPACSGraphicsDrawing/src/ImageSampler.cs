@@ -85,7 +85,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 
         public void ClipPixel(BitStreamSystem bits, string name)
         {
-            this.HighlightPixel(bits, HighlightColor.Normal, name);
+            this.HighlightPixel(bits, HighlightColor.Green, name);
         }
 
         public void HighlightPixel(Vector3s gridspace, HighlightColor color)

@@ -84,7 +84,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             ndc2DImage.Image.Texture = overlayTexture;
             ndc2DImage.Image.Slope = 1;
             ndc2DImage.Image.Intercept = 0;
-            ndc2DImage.Blending.BlendingTechnique = BlendingTechnique.Modulate;
+            ndc2DImage.Blending.BlendingTechnique = BlendingTechnique.Average;
             renderer.Draw(ndc2DImage);
         }
 

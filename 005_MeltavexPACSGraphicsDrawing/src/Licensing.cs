@@ -90,14 +90,14 @@ namespace Meltavex.PACS.Graphics.Drawing
             bool isLicensedSlab = IsLicensed(LicensedFeature.MPR  | LicensedFeature.Fusion);
             bool isLicensedVol = IsLicensed(LicensedFeature.ThreeD | LicensedFeature.Endoscopic);
 
-            if (blend == BlendingTechnique.MPRTransparency
-                || blend == BlendingTechnique.MPRAverage
-                || blend == BlendingTechnique.MPRMaximum
-                || blend == BlendingTechnique.MPRMinimum)
+            if (blend == BlendingTechnique.Text
+                || blend == BlendingTechnique.Average
+                || blend == BlendingTechnique.Max
+                || blend == BlendingTechnique.Min)
             {
                 return isLicensedSlab;
             }
-            if (blend == BlendingTechnique.Volume)
+            if (blend == BlendingTechnique.VR)
             {
                 return isLicensedVol;
             }

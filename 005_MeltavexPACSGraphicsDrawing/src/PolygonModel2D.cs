@@ -321,6 +321,15 @@ namespace Meltavex.PACS.Graphics.Drawing
             return DoesIntersect(mousePoint, container, out id);
         }
 
+        /// <summary>
+        /// The plane point is taken back to the container, where DoesIntersect does the test.
+        /// </summary>
+        public override bool DoesIntersectInPlane(Vector2 modelPoint, IDrawingContainer container)
+        {
+            int? id = null;
+            return DoesIntersect(container.TransformWorldToContainer(Vector3.TransformCoordinate(new Vector3(modelPoint, 0), ToWorldTransform)), container, out id);
+        }
+
         
         /// <summary>
         /// While drawing, this always reports a hit so clicks keep reaching the polygon. When

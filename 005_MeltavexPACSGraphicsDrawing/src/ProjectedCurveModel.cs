@@ -316,7 +316,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             public float AndersonDarlingThreshold = 5f;
             [Visibility(false)]
             public float StudentsThreshold = 5f;
-            public HighlightColor HighlightColor = HighlightColor.Teal;
+            public HighlightColor HighlightColor = HighlightColor.Cyan;
             public ProjectedCurveModel.Mode MouseTool = ProjectedCurveModel.Mode.Draw;
         }
         public enum Mode

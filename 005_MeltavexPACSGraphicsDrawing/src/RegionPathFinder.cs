@@ -1481,7 +1481,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
                     foreach (var reg in _regions.Value) {
                         bs.OrBits(reg.Inside);
                     }
-                    Sampler.HighlightPixel(bs, HighlightColor.Highlight1, "Region");
+                    Sampler.HighlightPixel(bs, HighlightColor.Red, "Region");
                     ChangeSignal.Fire(null, false, DrawStage.Stage2_Image, DrawType.Image);
                 } else {
                     ChangeSignal.Fire(null, false, DrawStage.Stage3_PostImage, DrawType.Tool);

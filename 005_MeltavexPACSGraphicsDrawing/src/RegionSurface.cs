@@ -122,7 +122,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 				},
 				taggedHull: v => { if (clipTagging) tagbits[v] = true; }
 				);
-			sampler.Scene.AddHighlight(sampler.PixelRegion.PresentationID, tagbits, HighlightColor.Disposable, "Tag");
+			sampler.Scene.AddHighlight(sampler.PixelRegion.PresentationID, tagbits, HighlightColor.White, "Tag");
 			var count = gridpoints.Count();
 			reg.RunsOutside = runsoutside;
 			reg.GridPoints = gridpoints;

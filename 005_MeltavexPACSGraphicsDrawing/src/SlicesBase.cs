@@ -134,7 +134,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             
             #endregion
 
-            if (volSettings.BlendingTechnique == BlendingTechnique.AverageButDifferentLighting)
+            if (volSettings.BlendingTechnique == BlendingTechnique.VR)
             {
                 Tex3Params.Lighting.LightingTechnique = container.ViewSettings.LightingTechnique;
                 Tex3Params.Lighting.LightingDirection = container.ViewSettings.LightingDirection;
@@ -170,7 +170,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             #region number of planes
             // Additive blending caps the plane count by how many planes fit across the smallest
             // box side, for example a side of 100 at spacing 2 gives at most 50.
-            if (volSettings.BlendingTechnique == BlendingTechnique.Additive)
+            if (volSettings.BlendingTechnique == BlendingTechnique.Add)
             {
                 var displaySize = _image3d.WorldBoundingBox.Value.Maximum - _image3d.WorldBoundingBox.Value.Minimum;
                 var displaySizeMinAbs = Math.Min(displaySize.X, Math.Min(displaySize.Y, displaySize.Z));

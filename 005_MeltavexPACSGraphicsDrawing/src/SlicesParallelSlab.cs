@@ -27,7 +27,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     // The blending technique can differ between fusion and non-fusion containers,
                     // so it is chosen per container type.
                     bool isFusion = e.Container is FusionContainer3D;
-                    if (volSettings.GetBlendingTechnique(isFusion) == BlendingTechnique.AlphaComposite)
+                    if (volSettings.GetBlendingTechnique(isFusion) == BlendingTechnique.VR)
                         DrawWhiteSurface(e.Renderer, e.Container, vertices, volSettings);
                     ITexture3DParams param = SetupEffect(e.Renderer, e.Container);
                     (param as IVertex3DParams).SetVertices3D(vertices, DrawingType.TriangleList);
@@ -44,7 +44,7 @@ namespace Meltavex.PACS.Graphics.Drawing
         private void DrawWhiteSurface(IRenderer renderer, IDrawingContainer container, List<Vector3> vertices, VolumeSettings volSettings)
         {
             ITexture3DParams param = SetupEffect(renderer, container);
-            param.Blending.BlendingTechnique = BlendingTechnique.Surface;
+            param.Blending.BlendingTechnique = BlendingTechnique.None;
             param.Volume.Slope = 1.0f;
             param.Volume.Intercept = 1.0f;
             (param as IVertex3DParams).SetVertices3D(vertices, DrawingType.TriangleList);

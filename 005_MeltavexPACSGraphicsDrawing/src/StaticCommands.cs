@@ -761,7 +761,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     // view, so each view keeps its own mode.
                     VolumeSettings vs = drawingContainer.Scene.GetCurrentVolumeSettings(drawingContainer.FixedView);
                     CommandAppearance rval = CommandAppearance.None;
-                    if (vs.BlendingTechnique == BlendingTechnique.Maximum)
+                    if (vs.BlendingTechnique == BlendingTechnique.Max)
                     {
                         rval |= CommandAppearance.Checked;
                     }
@@ -772,7 +772,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     // Failures while switching blending are swallowed, so the menu never throws.
                     try
                     {
-                        drawingContainer.Scene.GetCurrentVolumeSettings(drawingContainer.FixedView).BlendingTechnique = BlendingTechnique.Maximum;
+                        drawingContainer.Scene.GetCurrentVolumeSettings(drawingContainer.FixedView).BlendingTechnique = BlendingTechnique.Max;
                         // RenderingTimeOK is called before redrawing, and only the image stage is
                         // redrawn after a blending, lighting or filtering change.
                         drawingContainer.RenderingTimeOK();
@@ -795,7 +795,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 {
                     VolumeSettings vs2 = drawingContainer.Scene.GetCurrentVolumeSettings(drawingContainer.FixedView);
                     CommandAppearance rval = CommandAppearance.None;
-                    if (vs2.BlendingTechnique == BlendingTechnique.Minimum)
+                    if (vs2.BlendingTechnique == BlendingTechnique.Min)
                     {
                         rval |= CommandAppearance.Checked;
                     }
@@ -805,7 +805,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 {
                     try
                     {
-                        drawingContainer.Scene.GetCurrentVolumeSettings(drawingContainer.FixedView).BlendingTechnique = BlendingTechnique.Minimum;
+                        drawingContainer.Scene.GetCurrentVolumeSettings(drawingContainer.FixedView).BlendingTechnique = BlendingTechnique.Min;
                         drawingContainer.RenderingTimeOK();
                         drawingContainer.Scene.ChangeSignal.Fire(drawingContainer, false, DrawStage.Stage2_Image, DrawType.Image);
                     }
@@ -891,7 +891,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     {
                         rval |= CommandAppearance.Hidden;
                     }
-                    if (vs.BlendingTechnique == BlendingTechnique.VolumeRendering)
+                    if (vs.BlendingTechnique == BlendingTechnique.VR)
                     {
                         rval |= CommandAppearance.Checked;
                     }
@@ -901,7 +901,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 {
                     try
                     {
-                        drawingContainer.Scene.GetCurrentVolumeSettings(drawingContainer.FixedView).BlendingTechnique = BlendingTechnique.VolumeRendering;
+                        drawingContainer.Scene.GetCurrentVolumeSettings(drawingContainer.FixedView).BlendingTechnique = BlendingTechnique.VR;
                         drawingContainer.RenderingTimeOK();
                         drawingContainer.Scene.ChangeSignal.Fire(drawingContainer, false, DrawStage.Stage2_Image, DrawType.Image);
                     }

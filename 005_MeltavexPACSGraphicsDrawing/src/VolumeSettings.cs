@@ -234,32 +234,32 @@ namespace Meltavex.PACS.Graphics.Drawing
             return AlphaMultiplier * planeSpacing; 
         }
 
-        public BlendingTechnique BlendingTechnique = BlendingTechnique.MOD;        
+        public BlendingTechnique BlendingTechnique = BlendingTechnique.Max;        
         private BlendingTechnique GetBlendingTechnique()
         {
             // Inverting swaps MOD and MOD_INVERTED; every other technique passes through
             // unchanged.
-            if (Inverted && BlendingTechnique == BlendingTechnique.MOD)
+            if (Inverted && BlendingTechnique == BlendingTechnique.Max)
             {
-                return BlendingTechnique.MOD_INVERTED;
+                return BlendingTechnique.Min;
             }
-            else if (Inverted && BlendingTechnique == BlendingTechnique.MOD_INVERTED)
+            else if (Inverted && BlendingTechnique == BlendingTechnique.Min)
             {
-                return BlendingTechnique.MOD;
+                return BlendingTechnique.Max;
             }
             return BlendingTechnique;
         }
 
-        public BlendingTechnique FusionBlendingTechnique = BlendingTechnique.MOD;
+        public BlendingTechnique FusionBlendingTechnique = BlendingTechnique.Max;
         private BlendingTechnique GetFusionBlendingTechnique()
         {
-            if (FusionInverted && FusionBlendingTechnique == BlendingTechnique.MOD)
+            if (FusionInverted && FusionBlendingTechnique == BlendingTechnique.Max)
             {
-                return BlendingTechnique.MOD_INVERTED;
+                return BlendingTechnique.Min;
             }
-            else if (FusionInverted && FusionBlendingTechnique == BlendingTechnique.MOD_INVERTED)
+            else if (FusionInverted && FusionBlendingTechnique == BlendingTechnique.Min)
             {
-                return BlendingTechnique.MOD;
+                return BlendingTechnique.Max;
             }
             return FusionBlendingTechnique;
         }
@@ -291,7 +291,7 @@ namespace Meltavex.PACS.Graphics.Drawing
         {
             VolumeSettings toRet = new VolumeSettings()
             {
-                BlendingTechnique = BlendingTechnique.MOD,
+                BlendingTechnique = BlendingTechnique.Max,
                 PreferredWLSource = WindowLevelSource.Dicom
             };
             return toRet;
@@ -301,7 +301,7 @@ namespace Meltavex.PACS.Graphics.Drawing
         {
             VolumeSettings toRet = new VolumeSettings()
             {
-                BlendingTechnique = BlendingTechnique.Diffuse_Gradient_Magnitude,
+                BlendingTechnique = BlendingTechnique.VR,
                 PreferredWLSource = WindowLevelSource.Histogram,
                 ColorMap = ColorMap.GetNamedColorMap(Strings.LUT_BLACKBDY),
                 FusionColorMap = ColorMap.GetNamedColorMap(Strings.LUT_RAINRAMP)
@@ -314,7 +314,7 @@ namespace Meltavex.PACS.Graphics.Drawing
         {
             VolumeSettings toRet = new VolumeSettings()
             {
-                BlendingTechnique = BlendingTechnique.Diffuse_Gradient_Magnitude,
+                BlendingTechnique = BlendingTechnique.VR,
                 ColorMap = ColorMap.GetNamedColorMap(Strings.MenuItemColor_Black_Body),
                 FusionColorMap = ColorMap.GetNamedColorMap(Strings.MenuItemColor_Black_Body),
                 PreferredWLSource = WindowLevelSource.Histogram

@@ -72,7 +72,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
       p.Renderer.ViewTransform = Matrix.Identity;
       // The top edge is at 0 and the bottom at Height, so y grows downward as in GDI.
       p.Renderer.ProjectionTransform = Matrix.OrthoOffCenterLH(0, Width, Height, 0, 0, 10);
-      p.Blending.BlendingTechnique = BlendingTechnique.Solid;
+      p.Blending.BlendingTechnique = BlendingTechnique.None;
       p.Image.Intercept = 0;
       p.Image.Slope = 1;
       p.Image.Texture = _textureCheckers;

@@ -1008,39 +1008,39 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
 			EffectTechnique3D flags = EffectTechnique3D.None;
 			var vs = this.Scene.GetCurrentVolumeSettings(this.FixedView);
 
-			if(this.GetColorMap() != null) { flags |= EffectTechnique3D.ApplyColorMap; }
+			if(this.GetColorMap() != null) { flags |= EffectTechnique3D.Colorize; }
 		
-			if(vs.BlendingTechnique == BlendingTechnique.Blend) {
+			if(vs.BlendingTechnique == BlendingTechnique.BlendFactor) {
 				switch(this.ViewSettings.LightingTechnique) {
 					case LightingTechnique.Sample3:
-						flags |= EffectTechnique3D.LightInside;
+						flags |= EffectTechnique3D.Sample3Lighting;
 						break;
 					case LightingTechnique.Sample6:
-						flags |= EffectTechnique3D.LightInsideWithGradientShading;
+						flags |= EffectTechnique3D.Sample6Lighting;
 						break;
 					case LightingTechnique.Sample24:
-						flags |= EffectTechnique3D.LightWithGradientShading;
+						flags |= EffectTechnique3D.Sample24Lighting;
 						break;
 				}
 			}
 		
 			switch(this.ViewSettings.FilteringTechnique) {
-				case FilteringTechnique.Linear:
-					flags |= EffectTechnique3D.Anistropic8Filtering;
+				case FilteringTechnique.BSpline:
+					flags |= EffectTechnique3D.BSplineFilter;
 					break;
-				case FilteringTechnique.Linear:
-					flags |= EffectTechnique3D.Anistropic4Filtering;
+				case FilteringTechnique.Bell:
+					flags |= EffectTechnique3D.BellFilter;
 					break;
-				case FilteringTechnique.Linear:
-					flags |= EffectTechnique3D.LinearFiltering;
+				case FilteringTechnique.Tent:
+					flags |= EffectTechnique3D.TentFilter;
 					break;
-				case FilteringTechnique.Nearest:
-					flags |= EffectTechnique3D.NearestFiltering;
+				case FilteringTechnique.Parameterized:
+					flags |= EffectTechnique3D.ParameterizedFilter;
 					break;
 			}
 		
 			if(Scene.AnnotationSettings.ClippingPlaneVisible) {
-				flags |= EffectTechnique3D.ApplyClippingPlanes;
+				flags |= EffectTechnique3D.ClippingPlanes;
             }
 
 			return flags;
@@ -1054,7 +1054,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
 
 		public override bool DoSurfaceCaching  {
 			get	{
-				return _forceSurfaceCaching || Scene.GetCurrentVolumeSettings(this.FixedView).BlendingTechnique == BlendingTechnique.Maxplanes
+				return _forceSurfaceCaching || Scene.GetCurrentVolumeSettings(this.FixedView).BlendingTechnique == BlendingTechnique.Max
 					 || (this.FixedView & FixedView.GroupVolume) != 0;
 			}
 			set { _forceSurfaceCaching = value; }
@@ -1063,7 +1063,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
 
 		public override bool HiQualitySurface {
 			get	{
-				return base.HiQualitySurface || (Scene != null && Scene.GetCurrentVolumeSettings(this.FixedView).BlendingTechnique == BlendingTechnique.Maxplanes);
+				return base.HiQualitySurface || (Scene != null && Scene.GetCurrentVolumeSettings(this.FixedView).BlendingTechnique == BlendingTechnique.Max);
 			}
 			set { base.HiQualitySurface = value; }
 		}
@@ -1219,7 +1219,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
 				}
 				var pixDrawn = GetTotalPixelsDrawn();
 				
-				if((flags & (EffectTechnique3D.Lighting | EffectTechnique3D.FilteringMask)) != 0) {
+				if((flags & (EffectTechnique3D.GroupLighting | EffectTechnique3D.GroupAdvancedFilter)) != 0) {
 					okay = !ShouldAdjustRenderingEffect(flags, maxPixels, pixDrawn);
 				}
 				else {
@@ -1237,12 +1237,12 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
 			// check can drop the other.
 			if(pixDrawn >= maxPixels) {
 				// Disable filtering/lighting
-				if((flags & (EffectTechnique3D.FilteringMask)) != 0) {
+				if((flags & (EffectTechnique3D.GroupAdvancedFilter)) != 0) {
 					this.ViewSettings.FilteringTechnique = FilteringTechnique.Linear;
 				}
-				else if((flags & (EffectTechnique3D.Lighting)) != 0) {
+				else if((flags & (EffectTechnique3D.GroupLighting)) != 0) {
 					this.ViewSettings.LightingTechnique = LightingTechnique.Sample3;
-					this.Scene.GetCurrentVolumeSettings(this.FixedView).BlendingTechnique = BlendingTechnique.Simple;
+					this.Scene.GetCurrentVolumeSettings(this.FixedView).BlendingTechnique = BlendingTechnique.Average;
 				}
 				tooSlow = true;
 			}

@@ -349,7 +349,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
                 // Intercept 0 and slope 1 leave pixel values as they are.
                 p.Image.Intercept = 0f;
                 p.Image.Slope = 1f;
-                p.Blending.BlendingTechnique = BlendingTechnique.Normal;
+                p.Blending.BlendingTechnique = BlendingTechnique.Average;
                 p.Vertices3D = GraphicsProvider.UnitRectangle;
                 renderer.Draw(p);
                 OnRenderEnd(renderer);

@@ -183,7 +183,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
                 texparam.Image.Slope = 1.0f;
                 //blendingTechnique = 7 (AlphaLuminance)
 
-                texparam.Blending.BlendingTechnique = BlendingTechnique.AlphaLuminance;
+                texparam.Blending.BlendingTechnique = BlendingTechnique.Average;
                 // The fade is applied through the blend factor, and the clock is read on each
                 // draw.
                 texparam.Blending.BlendFactor = this.CurrentAlpha;

@@ -203,7 +203,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
                 texparam.Image.Slope = 1.0f;
                 //blendingTechnique = 7 (AlphaLuminance)
 
-                texparam.Blending.BlendingTechnique = BlendingTechnique.AlphaLuminance;
+                texparam.Blending.BlendingTechnique = BlendingTechnique.Average;
                 texparam.Blending.BlendFactor = this.CurrentAlpha;
                 texparam.Vertices3D = GraphicsProvider.UnitRectangle;
 

@@ -70,7 +70,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
                 var blendfactor = Scene.GetVolumeSettingsByGuidAndFixedView(loader.PresentationId, FixedView).BlendFactor;
 
                 tParams.Blending.BlendFactor = blendfactor;
-                tParams.Blending.BlendingTechnique = BlendingTechnique.Fusion;
+                tParams.Blending.BlendingTechnique = BlendingTechnique.Average;
 
                 tParams.Vertices3D = GraphicsProvider.UnitRectangle;
 

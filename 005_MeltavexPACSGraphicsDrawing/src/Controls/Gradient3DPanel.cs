@@ -179,7 +179,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 			// MapToMyRange results (0..1) land on it.
 			p3d.Renderer.ProjectionTransform = Matrix.OrthoOffCenterLH(0, 1, 0, 1, 0, 10);
 			p3d.Lighting.LightingTechnique = LightingTechnique.None;
-			p3d.Blending.BlendingTechnique = BlendingTechnique.NormalAlpha;
+			p3d.Blending.BlendingTechnique = BlendingTechnique.Average;
 			ColorMap colorMap = this.VolumeSettings.ColorMap;
 			// Tissue maps take slope and intercept from the image's rescale data. If there is no
 			// container or no Image3DModel, they stay at 1 and 0.

@@ -363,7 +363,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
             _mipContainer1.ImageCaptured += OnChildImageCaptured;
             _mipContainer1.ContainerResetAll += ResetAllContainers_EventHandler;
             _mipContainer1.GuidLoader = loaders.ElementAt(0).PresentationId;
-            _mipContainer1.DrawingContainer.GetVolumeSettings(_mipContainer1.GuidLoader).BlendingTechnique = BlendingTechnique.MaximumIntensityProjection;
+            _mipContainer1.DrawingContainer.GetVolumeSettings(_mipContainer1.GuidLoader).BlendingTechnique = BlendingTechnique.Max;
 
             _mipContainer2 = new SwitchableContainer();
             _mipContainer2.Dock = DockStyle.Fill;
@@ -373,7 +373,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
             _mipContainer2.ImageCaptured += OnChildImageCaptured;
             _mipContainer2.ContainerResetAll += ResetAllContainers_EventHandler;
             _mipContainer2.GuidLoader = loaders.ElementAt(1).PresentationId;
-            _mipContainer2.DrawingContainer.GetVolumeSettings(_mipContainer2.GuidLoader).BlendingTechnique = BlendingTechnique.MaximumIntensityProjection;
+            _mipContainer2.DrawingContainer.GetVolumeSettings(_mipContainer2.GuidLoader).BlendingTechnique = BlendingTechnique.Max;
 
             // The MIP containers go after all grid cells, so indices 0..rows*3-1 stay the grid
             // order DoLayout relies on.

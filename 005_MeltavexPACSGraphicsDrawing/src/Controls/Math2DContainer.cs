@@ -205,7 +205,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls {
           etm |= EffectTechniqueMath2D.Sum;
         }
         if(_technique == Technique.SubtractColor) {
-          etm |= EffectTechniqueMath2D.DoDifference;
+          etm |= EffectTechniqueMath2D.Sum | EffectTechniqueMath2D.Colorize;
         }
         var pp = new Math2DParams();
         pp.Renderer.WorldTransform = Matrix.Translation(-0.5f, -0.5f, 0.0f) * Matrix.Scaling(width, height, 1);

@@ -741,7 +741,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
                     // When the split runs, the plain tissue highlight is added and then cleared
                     // again further down, so only the visceral and subcutaneous parts remain
                     // visible.
-                    _container.Scene.AddHighlight(_presentationid, result.Tissue, HighlightColor.Orange, _tissueName, true);
+                    _container.Scene.AddHighlight(_presentationid, result.Tissue, HighlightColor.Yellow, _tissueName, true);
                     _container.Scene.AddHighlight(_presentationid, result.Body, HighlightColor.Blue, Strings.Body);
 
                     if (result.Bone != null)
@@ -755,8 +755,8 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
                     if (_separateVisceralSubcutaneous)
                     {
                         _container.Scene.AddHighlight(_presentationid, result.Visceral, HighlightColor.Green, Strings.Visceral, true);
-                        _container.Scene.AddHighlight(_presentationid, result.Subcutaneous, HighlightColor.Purple, Strings.Subcutaneous, true);
-                        _container.Scene.AddHighlight(_presentationid, result.Mask, HighlightColor.Orange, "Mask");
+                        _container.Scene.AddHighlight(_presentationid, result.Subcutaneous, HighlightColor.Magenta, Strings.Subcutaneous, true);
+                        _container.Scene.AddHighlight(_presentationid, result.Mask, HighlightColor.Yellow, "Mask");
                         _container.Scene.ClearHighlight(_tissueName);
                     }
 

@@ -178,6 +178,14 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
             }
         }
 
+        /// <summary>
+        /// A test pattern has no DICOM header to build an image from, so nothing is captured.
+        /// </summary>
+        public byte[] CreateDicomImage(IPixelSource pixelSource, PixelOrientation orientation, string seriesDescription, bool isSingleImageCapture, bool shouldCreateNewSeries, bool appendDescription = false)
+        {
+            return null;
+        }
+
         public IList<LabelBase> GetWarningLabels()
         {
             return new List<LabelBase>();

@@ -10,6 +10,7 @@ using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure;
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure.Interfaces;
 using Meltavex.PACS.Graphics.Drawing.Modules.Atlas;
 using Meltavex.Common.ComponentModel;
+using Meltavex.PACS.Collections;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation
 {
@@ -423,7 +424,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation
                 this.InternalHighlights.Add(highlight);
 
                 this.InternalStructures.Add(viewModel);
-                scene.AddHighlight(presId, structure, HighlightColor.User, highlight, true);
+                scene.AddHighlight(presId, structure, HighlightColor.Yellow, highlight, true);
             }
 
             // Tell everyone the scene changed...

@@ -136,14 +136,14 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation
             // share one colour.
             s_highlightColors = new Dictionary<FunctionalGroup, HighlightColor>();
 
-            s_highlightColors[FunctionalGroup.AttentionControl] = HighlightColor.None;
-            s_highlightColors[FunctionalGroup.AttentionImpulseControl] = HighlightColor.None;
+            s_highlightColors[FunctionalGroup.AttentionControl] = HighlightColor.White;
+            s_highlightColors[FunctionalGroup.AttentionImpulseControl] = HighlightColor.White;
 
             s_highlightColors[FunctionalGroup.ComplexObjectRecognition] = HighlightColor.Red;
             s_highlightColors[FunctionalGroup.WordRetrieval] = HighlightColor.Red;
 
-            s_highlightColors[FunctionalGroup.ExecutiveAttention] = HighlightColor.Maroon;
-            s_highlightColors[FunctionalGroup.ExecutiveFunctioning] = HighlightColor.Maroon;
+            s_highlightColors[FunctionalGroup.ExecutiveAttention] = HighlightColor.Magenta;
+            s_highlightColors[FunctionalGroup.ExecutiveFunctioning] = HighlightColor.Magenta;
 
             s_highlightColors[FunctionalGroup.LanguageAndSpeechMotorSystems] = HighlightColor.Blue;
             s_highlightColors[FunctionalGroup.LeftFrontalLanguageAreas] = HighlightColor.Blue;

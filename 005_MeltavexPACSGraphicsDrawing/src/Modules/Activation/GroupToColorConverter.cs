@@ -27,7 +27,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation
                     color.GradientStops.Add(new GradientStop(Colors.PaleVioletRed, 0.0));
                     color.GradientStops.Add(new GradientStop(Colors.DarkRed, 1.0));
                     break;
-                case HighlightColor.Maroon:
+                case HighlightColor.Magenta:
                     color.GradientStops.Clear();
                     color.GradientStops.Add(new GradientStop(Colors.Magenta, 0.0));
                     color.GradientStops.Add(new GradientStop(Colors.DarkMagenta, 1.0));
@@ -52,7 +52,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation
                     color.GradientStops.Add(new GradientStop(Colors.LightCyan, 0.0));
                     color.GradientStops.Add(new GradientStop(Colors.Cyan, 1.0));
                     break;
-                case HighlightColor.None:
+                case HighlightColor.White:
                     color.GradientStops.Clear();
                     color.GradientStops.Add(new GradientStop(Colors.White, 0.0));
                     color.GradientStops.Add(new GradientStop(Colors.AntiqueWhite, 1.0));

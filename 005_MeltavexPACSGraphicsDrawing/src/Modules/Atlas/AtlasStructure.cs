@@ -174,23 +174,23 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Atlas
                 zmap = new System.IO.Compression.GZipStream(executingAssembly.GetManifestResourceStream(string.Format("{0}.hemispheres.map.gz", nsmaps)), System.IO.Compression.CompressionMode.Decompress);
                 _hemispheres = (VoiMapResource)bf.Deserialize(zmap);
                 // Each category gets its own highlight colour.
-                _hemispheres.Color = HighlightColor.Bright1;
+                _hemispheres.Color = HighlightColor.Green;
 
                 zmap = new System.IO.Compression.GZipStream(executingAssembly.GetManifestResourceStream(string.Format("{0}.lobes.map.gz", nsmaps)), System.IO.Compression.CompressionMode.Decompress);
                 _lobes = (VoiMapResource)bf.Deserialize(zmap);
-                _lobes.Color = HighlightColor.Bright2;
+                _lobes.Color = HighlightColor.Blue;
 
                 zmap = new System.IO.Compression.GZipStream(executingAssembly.GetManifestResourceStream(string.Format("{0}.gyrus.map.gz", nsmaps)), System.IO.Compression.CompressionMode.Decompress);
                 _gyrus = (VoiMapResource)bf.Deserialize(zmap);
-                _gyrus.Color = HighlightColor.Bright3;
+                _gyrus.Color = HighlightColor.Cyan;
 
                 zmap = new System.IO.Compression.GZipStream(executingAssembly.GetManifestResourceStream(string.Format("{0}.tissuetype.map.gz", nsmaps)), System.IO.Compression.CompressionMode.Decompress);
                 _tissueType = (VoiMapResource)bf.Deserialize(zmap);
-                _tissueType.Color = HighlightColor.Bright5;
+                _tissueType.Color = HighlightColor.Magenta;
 
                 zmap = new System.IO.Compression.GZipStream(executingAssembly.GetManifestResourceStream(string.Format("{0}.celltype.map.gz", nsmaps)), System.IO.Compression.CompressionMode.Decompress);
                 _cellType = (VoiMapResource)bf.Deserialize(zmap);
-                _cellType.Color = HighlightColor.Bright6;
+                _cellType.Color = HighlightColor.Yellow;
             }
         }
 

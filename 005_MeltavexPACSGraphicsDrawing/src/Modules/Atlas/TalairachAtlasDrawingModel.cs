@@ -8,6 +8,7 @@ using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics;
 using Meltavex.Common.ComponentModel;
+using Meltavex.PACS.Collections;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Atlas
 {

@@ -88,7 +88,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Highlighting
                 {
                     Name = "Threshold",
                     PresentationID = _sampler.PixelRegion.PresentationID,
-                    Color = HighlightColor.Border,
+                    Color = HighlightColor.Blue,
                     Enabled = true,
                     Region = BitStreamSystem.ConvertFromBitStream(bits),
                 };
@@ -714,7 +714,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Highlighting
                 {
                     // A closed loop is stored with the Exclude color, while an open curve uses
                     // Borderline.
-                    _regionsToCreate.Add(CreateHighLight(Name, HighlightColor.Exclude, results));
+                    _regionsToCreate.Add(CreateHighLight(Name, HighlightColor.Clip, results));
                     curve.RemoveFromParent();
                     uiDone.Set();
                 };
@@ -762,7 +762,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Highlighting
                 _vm.Scene.Children.Add(curve);
                 curve.CurveCompleted += (s, e) =>
                 {
-                    _regionsToCreate.Add(CreateHighLight(Name, HighlightColor.Borderline, results));
+                    _regionsToCreate.Add(CreateHighLight(Name, HighlightColor.Yellow, results));
                     curve.RemoveFromParent();
                     uiDone.Set();
                 };
@@ -813,7 +813,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Highlighting
                 _vm.Scene.Children.Add(freehand);
                 freehand.ModelCompleted += (s, e) =>
                 {
-                    _regionsToCreate.Add(CreateHighLight(Name, HighlightColor.Border, freehand.GetEnclosedRegion(false)));
+                    _regionsToCreate.Add(CreateHighLight(Name, HighlightColor.Blue, freehand.GetEnclosedRegion(false)));
                     error = false;
                     freehand.RemoveFromParent();
                 };
@@ -868,7 +868,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Highlighting
                 _vm.Scene.Children.Add(freehand);
                 freehand.ModelCompleted += (s, e) =>
                 {
-                    _regionsToCreate.Add(CreateHighLight(Name, HighlightColor.Border, freehand.GetEnclosedRegion(false)));
+                    _regionsToCreate.Add(CreateHighLight(Name, HighlightColor.Blue, freehand.GetEnclosedRegion(false)));
                     error = false;
                     freehand.RemoveFromParent();
                 };

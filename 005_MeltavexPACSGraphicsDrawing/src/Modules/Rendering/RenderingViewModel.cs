@@ -105,7 +105,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 			//set the sampling and lighting values that will initiate the controls
 
 			//if lighting is enabled, set the Lighting property
-			if (_container.Scene.GetCurrentVolumeSettings(_container.FixedView).BlendingTechnique == BlendingTechnique.DVR || _container.Scene.GetCurrentVolumeSettings(_container.FixedView).BlendingTechnique == BlendingTechnique.SGIShaded)
+			if (_container.Scene.GetCurrentVolumeSettings(_container.FixedView).BlendingTechnique == BlendingTechnique.VR || _container.Scene.GetCurrentVolumeSettings(_container.FixedView).BlendingTechnique == BlendingTechnique.VR)
 			{
 				// This goes through the Lighting setter, so it writes the settings and fires a
 				// redraw during construction.
@@ -151,7 +151,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 		{
 			// Only DVR has a radio value other than 0. Under SGIShaded, Lighting stays at its
 			// default of 0.
-			if (_container.GetVolumeSettings(_container.Scene.CurrentSeriesID).BlendingTechnique == BlendingTechnique.DVR)
+			if (_container.GetVolumeSettings(_container.Scene.CurrentSeriesID).BlendingTechnique == BlendingTechnique.VR)
 			{
 				if (_container.ViewSettings.LightingTechnique == LightingTechnique.Sample3)
 				{
@@ -410,7 +410,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 			get
 			{
 				// Reports false in fusion mode regardless of the blending technique.
-				if (!_isFusion && _container.Scene.GetCurrentVolumeSettings(_container.FixedView).BlendingTechnique == BlendingTechnique.MaximumIntensity)
+				if (!_isFusion && _container.Scene.GetCurrentVolumeSettings(_container.FixedView).BlendingTechnique == BlendingTechnique.Max)
 				{
 					return true;
 				}
@@ -426,7 +426,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 		{
 			get
 			{
-				if (!_isFusion && _container.Scene.GetCurrentVolumeSettings(_container.FixedView).BlendingTechnique == BlendingTechnique.MinimumIntensity)
+				if (!_isFusion && _container.Scene.GetCurrentVolumeSettings(_container.FixedView).BlendingTechnique == BlendingTechnique.Min)
 				{
 					return true;
 				}
@@ -472,7 +472,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 			{
 				VolumeSettings settings = _container.Scene.GetCurrentVolumeSettings(_container.FixedView);
 
-				if (settings.BlendingTechnique == BlendingTechnique.SGIShaded || settings.BlendingTechnique == BlendingTechnique.DVR)
+				if (settings.BlendingTechnique == BlendingTechnique.VR)
 				{
 					return true;
 				}
@@ -742,15 +742,15 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 					{
 						if (!_isFusion)
 						{
-							settings.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.Average;
-							settings.FusionBlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.Average;
+							settings.BlendingTechnique = BlendingTechnique.Average;
+							settings.FusionBlendingTechnique = BlendingTechnique.Average;
 						}
 						else
 						{
-							settings1.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.Average;
-							settings2.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.Average;
-							_container.GetVolumeSettings(_container.ImageLayers[0]).FusionBlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.Average;
-							_container.GetVolumeSettings(_container.ImageLayers[1]).FusionBlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.Average;
+							settings1.BlendingTechnique = BlendingTechnique.Average;
+							settings2.BlendingTechnique = BlendingTechnique.Average;
+							_container.GetVolumeSettings(_container.ImageLayers[0]).FusionBlendingTechnique = BlendingTechnique.Average;
+							_container.GetVolumeSettings(_container.ImageLayers[1]).FusionBlendingTechnique = BlendingTechnique.Average;
 						}
 
 						OnPropertyChanged("Is3DSelected");
@@ -765,15 +765,15 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 					{
 						if (!_isFusion)
 						{
-							settings.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.MinimumIntensity;
-							settings.FusionBlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.MinimumIntensity;
+							settings.BlendingTechnique = BlendingTechnique.Min;
+							settings.FusionBlendingTechnique = BlendingTechnique.Min;
 						}
 						else
 						{
-							settings1.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.MinimumIntensity;
-							settings2.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.MinimumIntensity;
-							settings1.FusionBlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.MinimumIntensity;
-							settings2.FusionBlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.MinimumIntensity;
+							settings1.BlendingTechnique = BlendingTechnique.Min;
+							settings2.BlendingTechnique = BlendingTechnique.Min;
+							settings1.FusionBlendingTechnique = BlendingTechnique.Min;
+							settings2.FusionBlendingTechnique = BlendingTechnique.Min;
 						}
 
 						OnPropertyChanged("Is3DSelected");
@@ -787,15 +787,15 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 					{
 						if (!_isFusion)
 						{
-							settings.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.MaximumIntensity;
-							settings.FusionBlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.MaximumIntensity;
+							settings.BlendingTechnique = BlendingTechnique.Max;
+							settings.FusionBlendingTechnique = BlendingTechnique.Max;
 						}
 						else
 						{
-							settings1.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.MaximumIntensity;
-							settings2.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.MaximumIntensity;
-							settings1.FusionBlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.MaximumIntensity;
-							settings2.FusionBlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.MaximumIntensity;
+							settings1.BlendingTechnique = BlendingTechnique.Max;
+							settings2.BlendingTechnique = BlendingTechnique.Max;
+							settings1.FusionBlendingTechnique = BlendingTechnique.Max;
+							settings2.FusionBlendingTechnique = BlendingTechnique.Max;
 						}
 						OnPropertyChanged("Is3DSelected");
 
@@ -810,11 +810,11 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 						// uses DVR with the technique already set.
 						if (_lighting == 0)
 						{
-							settings.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.SGIShaded;
+							settings.BlendingTechnique = BlendingTechnique.VR;
 						}
 						else
 						{
-							settings.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.DVR;
+							settings.BlendingTechnique = BlendingTechnique.VR;
 						}
 						OnPropertyChanged("Is3DSelected");
 
@@ -830,25 +830,25 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 					{
 						case 0:
 							{
-								settings.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.SGIShaded;
+								settings.BlendingTechnique = BlendingTechnique.VR;
 							}
 							break;
 
 						case 1:
 							{
-								settings.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.DVR;
+								settings.BlendingTechnique = BlendingTechnique.VR;
 								_container.ViewSettings.LightingTechnique = LightingTechnique.Sample3;
 							}
 							break;
 						case 2:
 							{
-								settings.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.DVR;
+								settings.BlendingTechnique = BlendingTechnique.VR;
 								_container.ViewSettings.LightingTechnique = LightingTechnique.Sample6;
 							}
 							break;
 						case 3:
 							{
-								settings.BlendingTechnique = Meltavex.PACS.Graphics.Drawing.BlendingTechnique.DVR;
+								settings.BlendingTechnique = BlendingTechnique.VR;
 								_container.ViewSettings.LightingTechnique = LightingTechnique.Sample24;
 							}
 							break;

@@ -153,7 +153,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Sculpting
                 hL.OrBits(highlight);
 
                 // Add a new highlight layer that has both the 3D sculpt name, and current series as the layer name.
-                scene.AddHighlight(scene.CurrentSeriesID, hL, HighlightColor.Bright0, "3D Sculpting", true, null);
+                scene.AddHighlight(scene.CurrentSeriesID, hL, HighlightColor.Red, "3D Sculpting", true, null);
             }
 
             // The loop removes itself once the clip is applied, whether or not a mask was
