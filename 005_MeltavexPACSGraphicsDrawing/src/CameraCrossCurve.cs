@@ -108,7 +108,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 		private Vector3 BookmarkToWorld(double f)
 		{
 			Vector3 v;
-			v = SplineCurve.GetWorldPosition(SplineCurve.Spline.floatToSplineLoc((float)f));
+			v = SplineCurve.GetWorldPosition(SplineCurve.Spline.MoveAlong(new SplineLocation(0, 0), (float)f));
 			return v;
 
 		}
@@ -208,7 +208,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 		{
 			if (SplineCurve != null && SplineCurve.ModelFinished)
 			{
-				_splineLocation = SplineCurve.Spline.floatToSplineLoc(loc);
+				_splineLocation = SplineCurve.Spline.MoveAlong(new SplineLocation(0, 0), loc);
 				UpdatePosition();
 				this.ChangeSignal.Fire(null, false, DrawStage.Stage3_PostImage, DrawType.Tool, null);
 			}

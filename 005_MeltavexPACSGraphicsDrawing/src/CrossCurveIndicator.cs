@@ -131,7 +131,7 @@ namespace Meltavex.PACS.Graphics.Drawing
         {
             // The mouse args are made when the menu is built, so a lock click later moves the
             // marker using that container.
-            MouseDrawingArgs mouse = new MouseDrawingArgs(MouseButtons.Left, container);
+            MouseDrawingArgs mouse = new MouseDrawingArgs(Vector3.Zero, Vector3.Zero, Point.Empty, Point.Empty, WFMouseButtons.Left, container);
             if (_compare)
             {
                 var lockToolStripItem = new WFToolStripMenuItem(Strings.LockLocation);

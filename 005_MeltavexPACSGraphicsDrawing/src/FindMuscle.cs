@@ -229,7 +229,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 if (node.Item2 > depthStop) { break; }
 
                 Vector3s pos = node.Item1;
-                foreach (Vector3s nbr in pos.GetNeighbors26())
+                foreach (Vector3s nbr in pos.GetNeighbors26(1))
                 {
                     if (!region.Contains(nbr)) continue;
                     if (Covered[nbr]) continue;

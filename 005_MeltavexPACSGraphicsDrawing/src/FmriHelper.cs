@@ -310,7 +310,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 			FmriPars.Depth = sampleImg.Depth;
 			FmriPars.PixelType = sampleImg.PixelRegion.PixelType;
 			FmriPars.BaseTx = sampleImg.ToWorldTransform;
-			FmriPars.BytesPerPix = Meltavex.PACS.Graphics.Drawing.Util.PixelSize(FmriPars.PixelType);
+			FmriPars.BytesPerPix = Util.PixelSize(FmriPars.PixelType);
 			// Every stored pixel is shifted by this amount before statistics. For example, raw
 			// 32868 counts as 100.
 			FmriPars.ShiftAmt = -32768;
@@ -899,7 +899,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 		private void PixelPadTemplate(Image3DModel im, BitStreamSystem keep) {
 			var orig = im.Texture.LockForReading(0);
 			var pixReg = orig.PixelRegion;
-			var ps = new PixelStream(new MemoryStream(pixReg.Volume * Meltavex.PACS.Graphics.Drawing.Util.PixelSize(pixReg.PixelType)), pixReg);
+			var ps = new PixelStream(new MemoryStream(pixReg.Volume * Util.PixelSize(pixReg.PixelType)), pixReg);
 			for (short k = 0; k < pixReg.Depth; k++) {
 				for (short j = 0; j < pixReg.Height; j++) {
 					for (short i = 0; i < pixReg.Width; i++) {
@@ -1069,7 +1069,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 			int j = 0;
 
 			byte[] data = new byte[ reg0.Volume *
-				Meltavex.PACS.Graphics.Drawing.Util.PixelSize(reg0.PixelType) ];
+				Util.PixelSize(reg0.PixelType) ];
 			double[] outdata = new double[reg0.Volume * time_ct];
 
 			using( var ms = new System.IO.MemoryStream( data ) ) {
@@ -1504,7 +1504,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 			if (pixType != PixelType.UnsignedShort)
 				throw new ArgumentException(Strings.PixeltypeMustBeOfTypeUnsignedshort);
 
-			int bytesPerPix = Meltavex.PACS.Graphics.Drawing.Util.PixelSize(pixType);
+			int bytesPerPix = Util.PixelSize(pixType);
 			fixed (byte* pData = data) {
 				ushort* pUS = (ushort*)pData;
 				int count = data.Length / bytesPerPix;
@@ -2755,7 +2755,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
 			int width = FmriPars.Width;
 			int height = FmriPars.Height;
 			int depth = FmriPars.Depth;
-			int bppMin = Meltavex.PACS.Graphics.Drawing.Util.PixelSize(FmriPars.PixelType);
+			int bppMin = Util.PixelSize(FmriPars.PixelType);
 			int wh_bpp = width * height * bppMin;
 			byte[] origSliceArr = new byte[wh_bpp];
 			byte[] convolvedRow = new byte[wh_bpp];

@@ -282,7 +282,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 _dragPts = new List<Vector3>();
                 _dragPts.Add(Vector3.TransformCoordinate(e.WorldCurrent, FromWorldTransform));
             }
-            else if (e.DragOp == DragOp.Continue)
+            else if (e.DragOp == DragOp.None)
             {
                 _dragPts.Add(Vector3.TransformCoordinate(e.WorldCurrent, FromWorldTransform));
             }

@@ -110,7 +110,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                     }
                     _currentModel.OnDragCreate(args);
                 }
-                else if (args.DragOp == DragOp.Update)
+                else if (args.DragOp == DragOp.None)
                 {
                     _currentModel.OnDragCreate(args);
                 }

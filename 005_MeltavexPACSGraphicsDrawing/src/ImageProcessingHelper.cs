@@ -342,6 +342,61 @@ namespace Meltavex.PACS.Graphics.Drawing
         }
 
         /// <summary>
+        /// Applies the kernel separated (rows first, then columns) to an image buffer
+        /// </summary>
+        /// <param name="srcBuffer">input buffer</param>
+        /// <param name="destBuffer">output buffer, of the same size and type as the input</param>
+        /// <param name="rowkernel">row kernel</param>
+        /// <param name="colkernel">col kernel</param>
+        /// <param name="rowOperation">operation applied to each row after the row pass, or null</param>
+        /// <param name="imgParams">properties of the image to be processed</param>
+        public static unsafe void ApplySeparableKernel(byte* srcBuffer, byte* destBuffer, float[] rowkernel,
+            float[] colkernel, RowOperation rowOperation, ImageParams imgParams)
+        {
+            int w = imgParams.Width;
+            int h = imgParams.Height;
+            int channels = imgParams.ChannelNum;
+            Type type = imgParams.DataType;
+            int rowSamples = w * channels;
+            int rowBytes = rowSamples * imgParams.BytesPerSample;
+            float[] rows = new float[rowSamples * h];
+            float[] column = new float[rowSamples];
+
+            fixed (float* rowsPtr = rows)
+            fixed (float* rowKernelPtr = rowkernel)
+            fixed (float* columnPtr = column)
+            {
+                // Row pass: each image row is filtered into the float buffer.
+                for (int y = 0; y < h; y++)
+                {
+                    ApplyLinearKernel(srcBuffer + y * rowBytes, type, channels, rowSamples,
+                        rowsPtr + y * rowSamples, rowKernelPtr, rowkernel.Length);
+                    if (rowOperation != null)
+                    {
+                        float[] row = new float[rowSamples];
+                        Array.Copy(rows, y * rowSamples, row, 0, rowSamples);
+                        rowOperation(row, row);
+                        Array.Copy(row, 0, rows, y * rowSamples, rowSamples);
+                    }
+                }
+
+                // Column pass: each output row is the weighted sum of the filtered rows around it;
+                // rows past the top or bottom edge repeat the edge row.
+                int half = (colkernel.Length - 1) / 2;
+                for (int y = 0; y < h; y++)
+                {
+                    Array.Clear(column, 0, rowSamples);
+                    for (int k = 0; k < colkernel.Length; k++)
+                    {
+                        int sy = Math.Max(0, Math.Min(h - 1, y - half + k));
+                        AddLinearScalar(typeof(float), (byte*)(rowsPtr + sy * rowSamples), rowSamples, colkernel[k], columnPtr);
+                    }
+                    CopyLinearScalar(columnPtr, rowSamples, 1f, destBuffer + y * rowBytes, type);
+                }
+            }
+        }
+
+        /// <summary>
         /// linear scale and write to an output buffer
         /// </summary>
         /// <param name="srcPtr">input buffer</param>

@@ -113,6 +113,22 @@ namespace Meltavex.PACS.Graphics.Drawing
         }
 
         /// <summary>
+        /// Adds the intensity of every pixel set in mask to histogram; pixels that no volume holds
+        /// are skipped.
+        /// </summary>
+        public void FillHistogram(Histogram histogram, BitStream mask)
+        {
+            foreach (Vector3s v in mask.GetBits())
+            {
+                PixelValue value;
+                if (GetPixelIntensity(v, out value))
+                {
+                    histogram.AddPixelValue(value);
+                }
+            }
+        }
+
+        /// <summary>
         /// Returns false with a default PixelValue when no volume holds the point. When
         /// MedianFilter is above zero, it is passed through as the filter setting.
         /// </summary>

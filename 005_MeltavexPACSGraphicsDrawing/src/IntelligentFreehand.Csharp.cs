@@ -823,6 +823,33 @@ namespace Meltavex.PACS.Graphics.Drawing
                 }
             }
 
+            /// <summary>
+            /// Takes the lightest item off the heap and returns its data.
+            /// </summary>
+            public TValue Dequeue()
+            {
+                var result = this._innerList[0].Data;
+                int last = this._innerList.Count - 1;
+                this._innerList[0] = this._innerList[last];
+                this._innerList.RemoveAt(last);
+                int parentIndex = 0;
+                while (true)
+                {
+                    // The item at parentIndex sinks to the lighter child until both are heavier.
+                    int smallest = parentIndex;
+                    int left = 2 * parentIndex + 1, right = left + 1;
+                    if (left < this._innerList.Count && this._innerList[left].CompareTo(this._innerList[smallest]) < 0)
+                        smallest = left;
+                    if (right < this._innerList.Count && this._innerList[right].CompareTo(this._innerList[smallest]) < 0)
+                        smallest = right;
+                    if (smallest == parentIndex)
+                        break;
+                    SwitchElements(parentIndex, smallest);
+                    parentIndex = smallest;
+                }
+                return result;
+            }
+
         }
 
         public class EdgeSnapper

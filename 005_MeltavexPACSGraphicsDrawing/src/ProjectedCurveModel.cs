@@ -172,7 +172,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             {
                 if (this._settings.MouseTool == ProjectedCurveModel.Mode.Draw)
                 {
-                    this.Cursor = DrawingModel.RightDragCursor;
+                    this.Cursor = RightDragCursor;
                     return AnnotationMouseMode.DragCreate;
                 }
                 return AnnotationMouseMode.None;
@@ -272,7 +272,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             if (this._settings.MouseTool != ProjectedCurveModel.Mode.None)
             {
                 if (this._settings.MouseTool == ProjectedCurveModel.Mode.Draw)
-                    this.Cursor = DrawingModel.RightDragCursor;
+                    this.Cursor = RightDragCursor;
                 return true;
             }
             return false;
@@ -336,7 +336,7 @@ namespace Meltavex.PACS.Graphics.Drawing
             public CurveClippingLoop()
             {
                 this.Spline.Closed = true;
-                this.Cursor = DrawingModel.RightDragCursor;
+                this.Cursor = RightDragCursor;
             }
 
             public override string Name => Strings.ModelSplineClippingLoop;
@@ -361,7 +361,7 @@ namespace Meltavex.PACS.Graphics.Drawing
                 // ClippingMode.None leaves the loop waiting for the context menu to choose inside
                 // or outside.
                 if (this.Mode == CurveClippingLoop.ClippingMode.None)
-                    this.Cursor = DrawingModel.RightClickCursor;
+                    this.Cursor = RightClickCursor;
                 else
                     this.DoClip(this.Mode == CurveClippingLoop.ClippingMode.Outside);
             }

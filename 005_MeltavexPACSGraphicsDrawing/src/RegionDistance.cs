@@ -47,13 +47,13 @@ namespace Meltavex.PACS.Graphics.Drawing
 			// differently from in-plane pixels.
 			var zsq = zlen * zlen;
 			var distmap = Grow.CalculateDistanceFromEdgeStepped(
-				zlen: zlen,
+				zLen: zlen,
 				step: step,
 				edges: interior.OutsideEdges, 
-				interior: interior.Included,
-				progTracker: progressTracker,
-				ffb: v => localmaxima.Add(v),
-				finish: v => { distance.ProcessedPixels++;  progressTracker.AddDone(1); }
+				inside: interior.Included,
+				progressTracker: progressTracker,
+				foundLocalMaxima: v => localmaxima.Add(v),
+				processedPixel: v => { distance.ProcessedPixels++;  progressTracker.AddDone(1); }
 				);
 
 			var maxlist = new List<Vector3s>();

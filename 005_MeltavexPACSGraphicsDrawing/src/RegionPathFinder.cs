@@ -518,7 +518,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
                 // the recentring done by CloseEnough.
                 foreach (var camera in TopModel.GetAllDecendantsOfType<CameraModel>()) {
                     if (FixedView.GroupMprAny.HasFlag(camera.FixedView)) {
-                        camera.Reset();
+                        camera.Reset(null);
                     }
                 }
 
@@ -534,7 +534,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
                     var Sampled = new BitStreamSystem();
                     foreach (var node in path) {
                         Inside[node] = true;
-                        foreach (var n in node.GetNeighbors26()) {
+                        foreach (var n in node.GetNeighbors26(1)) {
                             Sampled[n] = true;
                         }
                     }
@@ -700,7 +700,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
                     foreach (var node in _finder.MakeContinuousLine(_endPoint1.Data, _endPoint2.Data))
                     {
                         Inside[node] = true;
-                        foreach (var n in node.GetNeighbors26()) {
+                        foreach (var n in node.GetNeighbors26(1)) {
                             Sampled[n] = true;
                         }
                     }

@@ -65,19 +65,19 @@ namespace Meltavex.PACS.Graphics.Drawing
 			var tagbits = new BitStreamSystem();
 			Grow.GrowSparceHugSurfaceColon(
 				sampler: sampler,
-				seed: start,
-				threshmin: imin,
-				threshmax: imax,
-				seedStep: step,
+				start: start,
+				imin: imin,
+				imax: imax,
+				step: step,
 				traverseTagging: traverseTagging,
-				traverseTaggingOutside: 5,
-				taggingMinumumInside: 100,
-				lastGrav: modelGravity,
-				clip: bounds,
+				stoolgap: 5,
+				stoolminsize: 100,
+				modelGravity: modelGravity,
+				bounds: bounds,
 				sampled: sampled,
-				inSurface: inside,
-				progTracker: progressTracker,
-				scanStart: v =>
+				inside: inside,
+				progressTracker: progressTracker,
+				processPixel: v =>
 				{
 					reg._processedPixels++;
 					// Pixels already in another region's interior are cleared from inside and not
@@ -96,9 +96,9 @@ namespace Meltavex.PACS.Graphics.Drawing
 					}
 					return true;
 				},
-				colSurface: (v, i) => { },
-				colExit: null,
-				enqueue: (v, m) =>
+				foundInterior: (v, i) => { },
+				foundExterior: null,
+				foundInsideEdge: (v, m) =>
 				{
 					edges.Add(v);
 					List<Vector3s> vn;
@@ -109,7 +109,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 					}
 					vn.Add(v);
 				},
-				notClipped: v =>
+				ranOutOfBounds: v =>
 				{
 					// Only pixels inside the Z range of bounds count as a run outside; others are
 					// reported as clipped.
@@ -120,7 +120,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 					}
 					return false;
 				},
-				taggedHull: v => { if (clipTagging) tagbits[v] = true; }
+				foundTagBorder: v => { if (clipTagging) tagbits[v] = true; }
 				);
 			sampler.Scene.AddHighlight(sampler.PixelRegion.PresentationID, tagbits, HighlightColor.White, "Tag");
 			var count = gridpoints.Count();

@@ -281,6 +281,25 @@ public abstract class SplineModel : DrawingModel, ISplineModel {
         return true;
     }
 
+    /// <summary>
+    /// True when the ray passes within width of the curve, tested on ten straight pieces per
+    /// segment.
+    /// </summary>
+    static bool DoesRayIntersect(SplineCatmullRom<Vector3> spline, Ray ray, float width) {
+        for (int i = 0; i < spline.SegmentCount; i++) {
+            var segment = spline.GetSegment(i);
+            Vector3 last = segment.GetPoint(0f);
+            for (int j = 1; j <= 10; j++) {
+                Vector3 next = segment.GetPoint(j / 10f);
+                if (Line.Distance(Line.NewSegment(last, next), ray) <= width) {
+                    return true;
+                }
+                last = next;
+            }
+        }
+        return false;
+    }
+
     public override bool DoesIntersect(Vector2 mousePoint, IDrawingContainer container) {
         if (SplineIsValid) {
             Ray ray = container.UnprojectRay(mousePoint.X,
@@ -292,7 +311,7 @@ public abstract class SplineModel : DrawingModel, ISplineModel {
             // translate pixel width to mm
             float mmWidth = (UniformScaleComponent * container.GetScreenPixelSize(WorldCenter)) * 8;
 
-            bool result = _spline.DoesRayIntersect(ray, mmWidth);
+            bool result = DoesRayIntersect(_spline, ray, mmWidth);
             if (result) {
                 Cursor = DefaultCursor;
             }

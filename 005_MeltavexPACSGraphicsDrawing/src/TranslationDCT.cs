@@ -205,7 +205,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 
             // Coefficients are resized to _gridDim per axis before the transform, giving a dense
             // field from few parameters.
-            var inter = DCT.Resize (DFunc.Periodic_Cubic_Spline, _dpoints, _dw, _dh, _dd, _gridDim, _gridDim, _gridDim);
+            var inter = DCT.Resize (DFunc.DCT3n, _dpoints, _dw, _dh, _dd, _gridDim, _gridDim, _gridDim);
             var points = DCT.DCT3D (new DCT.DCTMatrix (DCT.DCTMatrix3n), inter, _gridDim, _gridDim, _gridDim);
             _points = points;
         }

@@ -532,18 +532,18 @@ namespace Meltavex.PACS.Graphics.Drawing
             var edgeStream = edges;
 
             Vector3s maxVector;
-            var distmap = Grow.CalculateDistanceFromEdge(Sampler.ZLen, edgeStream.GetBits(), inside, tracker.NewChild(), out maxVector);
+            var distmap = Grow.CalculateDistanceFromEdge(Sampler.ZLen, edgeStream.GetBits(), inside, tracker.NewChild("", 1.0 / 3), out maxVector);
             // Choose maxima near start as new start
             start = Grow.GetClosestLocalMaxima(distmap, start);
 
             // Shortest path from furthest point in edge DT from start
-            pathMap = Grow.ComputeDijkstrasMap(inside, start, Sampler.ZLen, tracker.NewChild(), (v, d) => ushort.MaxValue - distmap[v].DistanceSq);
+            pathMap = Grow.ComputeDijkstrasMap(inside, start, Sampler.ZLen, tracker.NewChild("", 1.0 / 3), (v, d) => ushort.MaxValue - distmap[v].DistanceSq);
             // The voxel with the greatest path distance from start becomes the far end of the main
             // centerline.
             var radialExtremaPathFromStart = pathMap.MaxVector(p => p.Distance);
 
             distMap = distmap;
-            return Grow.FindBranches(pathMap, distmap, start, radialExtremaPathFromStart, _settings.BranchLevels, _settings.MinBranchToRadiusRatio, tracker.NewChild());
+            return Grow.FindBranches(pathMap, distmap, start, radialExtremaPathFromStart, _settings.BranchLevels, _settings.MinBranchToRadiusRatio, tracker.NewChild("", 1.0 / 3));
         }
 
         #region Vessel Metrics

@@ -283,7 +283,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 				// Each perimeter point can move only along its own ray from the centre, so the
 				// drag changes radius, not the angle order of the contour.
 				Line ray = Line.NewRay(center, ctrl - center);
-                Vector3 t, p;
+                float t; Vector3 p;
                 float dist = Line.Distance(Line.NewSegment(wcStart, wcEnd), ray, out t, out p);
                 bool between = false;
                 Vector3.IsBetweenSegment(p, wcStart, wcEnd, out between);

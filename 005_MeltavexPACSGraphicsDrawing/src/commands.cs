@@ -310,7 +310,7 @@ namespace Meltavex.PACS.Graphics.Drawing {
             };
             UpdateMenuItemAppearance(item, boundCmd);
             // When highlighting is on, commands of beta quality get a tinted background.
-            if (StaticCommandManager.HighlightBeta && cmd.Quality < CodeQuality.pragmatic) {
+            if (StaticCommandManager.HighlightBeta && cmd.Quality < CodeQuality.Release) {
                 PixelValue defaultColor = PixelValue.FromArgb(Control.DefaultBackColor.ToArgb());
                 item.BackColor = Color.FromArgb(defaultColor.GetAlteredColor(0, 1, 0.9f, 1).ToArgb());
             }

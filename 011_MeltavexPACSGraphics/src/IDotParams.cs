@@ -14,5 +14,10 @@ namespace Meltavex.PACS.Graphics {
 		ITexture2D Image            { get; set; }
 
 		PixelValue          Color   { get; set; }
+
+		/// <summary>
+		/// Disposes d together with these params.
+		/// </summary>
+		void TrackDisposable(IDisposable d);
 	}
 }

@@ -59,6 +59,14 @@ namespace Meltavex.PACS.Graphics
             get { return float.IsInfinity(MaxT) ? Point1 + Direction : GetPoint(MaxT); }
         }
 
+        /// <summary>
+        /// Halfway between Point1 and Point2, the middle of a segment.
+        /// </summary>
+        public Vector3 Center
+        {
+            get { return (Point1 + Point2) * 0.5f; }
+        }
+
         public Vector3 GetPoint(float t)
         {
             return Position + Direction * t;

@@ -160,7 +160,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
             dotsdrawing.Color = PixelValue.FromArgb(pen.Color.ToArgb());
             // Z is zero and the orthographic view uses the control size, so vertices stay in
             // client pixels.
-            dotsdrawing.SetVertices3D(from p in pts select new Vector3(p.X, p.Y, 0f), Meltavex.PACS.Graphics.SevenD.DrawingType.LineStrip);
+            dotsdrawing.SetVertices3D(from p in pts select new Vector3(p.X, p.Y, 0f), DrawingType.LineStrip);
 
             e.Renderer.Draw(dotsdrawing);
         }

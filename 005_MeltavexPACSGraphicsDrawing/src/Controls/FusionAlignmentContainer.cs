@@ -68,7 +68,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 
         protected override void InterpretMovingOperation(MovingOperation op, float delta)
         {
-            if (Scene.AlignMode == AlignmentMode.Disabled)
+            if (Scene.AlignMode == AlignmentMode.None)
             {
                 base.InterpretMovingOperation(op, delta);
                 return;

@@ -217,7 +217,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            Graphics g = e.Graphics;
+            System.Drawing.Graphics g = e.Graphics;
 
             // how far should we draw across and down?
             int numX = (int)Math.Ceiling(Width / 100.0) * _step;

@@ -435,7 +435,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
                 SplitterWidth = 2,
                 BackColor = System.Drawing.Color.White,
                 Dock = DockStyle.Fill,
-                Orientation = Orientation.Vertical
+                Orientation = System.Windows.Forms.Orientation.Vertical
             };
             _splitV.Panel1.BackColor = System.Drawing.Color.Black;
             _splitV.Panel2.BackColor = System.Drawing.Color.Black;
@@ -445,7 +445,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
                 SplitterWidth = 2,
                 BackColor = System.Drawing.Color.White,
                 Dock = DockStyle.Fill,
-                Orientation = Orientation.Horizontal
+                Orientation = System.Windows.Forms.Orientation.Horizontal
             };
             _splitH.Panel1.BackColor = System.Drawing.Color.Black;
             _splitH.Panel2.BackColor = System.Drawing.Color.Black;

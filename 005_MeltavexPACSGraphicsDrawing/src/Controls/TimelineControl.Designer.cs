@@ -103,7 +103,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
       // playReverse_button
       // 
       playReverse_button.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left))));
-      playReverse_button.Image = Resources.PlayReverse3636;
+      playReverse_button.Image = Properties.Resources.PlayReverse3636;
       playReverse_button.Location = new System.Drawing.Point(16, 35);
       playReverse_button.Name = "playReverse_button";
       playReverse_button.Size = new System.Drawing.Size(30, 30);
@@ -114,7 +114,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
       // pause_button
       // 
       pause_button.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left))));
-      pause_button.Image = Resources.Pause3636;
+      pause_button.Image = Properties.Resources.Pause3636;
       pause_button.Location = new System.Drawing.Point(46, 35);
       pause_button.Name = "pause_button";
       pause_button.Size = new System.Drawing.Size(24, 30);
@@ -125,7 +125,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
       // playForward_button
       // 
       playForward_button.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left))));
-      playForward_button.Image = Resources.PlayForward3636;
+      playForward_button.Image = Properties.Resources.PlayForward3636;
       playForward_button.Location = new System.Drawing.Point(70, 35);
       playForward_button.Name = "playForward_button";
       playForward_button.Size = new System.Drawing.Size(33, 30);
@@ -167,7 +167,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
       // camera_button
       // 
       camera_button.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left))));
-      camera_button.Image = Resources.CameraForward2424;
+      camera_button.Image = Properties.Resources.CameraForward2424;
       camera_button.Location = new System.Drawing.Point(113, 37);
       camera_button.Name = "camera_button";
       camera_button.Size = new System.Drawing.Size(26, 26);

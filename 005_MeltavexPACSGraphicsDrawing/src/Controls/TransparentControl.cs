@@ -56,5 +56,20 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
         protected virtual void OnPaintGDI(PaintEventArgs e)
         {
         }
+
+        /// <summary>
+        /// Redraws the area of the parent under this control, which repaints the control with it
+        /// (it has no background of its own).
+        /// </summary>
+        public void RefreshParent()
+        {
+            if (Parent == null)
+            {
+                Refresh();
+                return;
+            }
+            Parent.Invalidate(Bounds, true);
+            Parent.Update();
+        }
     }
 }

@@ -29,7 +29,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
       // 
       // lookBackward_button
       // 
-      lookBackward_button.Image = (System.Drawing.Image)Resources.CameraBackward2424;
+      lookBackward_button.Image = (System.Drawing.Image)Properties.Resources.CameraBackward2424;
       lookBackward_button.Location = new System.Drawing.Point(24, 24);
       lookBackward_button.Name = "lookBackward_button";
       lookBackward_button.Size = new System.Drawing.Size(24, 24);
@@ -39,7 +39,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
       // 
       // lookUp_button
       // 
-      lookUp_button.Image = (System.Drawing.Image)Resources.LookUp2424;
+      lookUp_button.Image = (System.Drawing.Image)Properties.Resources.LookUp2424;
       lookUp_button.Location = new System.Drawing.Point(37, 0);
       lookUp_button.Name = "lookUp_button";
       lookUp_button.Size = new System.Drawing.Size(24, 24);
@@ -50,7 +50,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
       // lookLeft_button
       // 
       lookLeft_button.Cursor = System.Windows.Forms.Cursors.Default;
-      lookLeft_button.Image = (System.Drawing.Image)Resources.LookLeft2424;
+      lookLeft_button.Image = (System.Drawing.Image)Properties.Resources.LookLeft2424;
       lookLeft_button.Location = new System.Drawing.Point(0, 24);
       lookLeft_button.Name = "lookLeft_button";
       lookLeft_button.Size = new System.Drawing.Size(24, 24);
@@ -60,7 +60,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
       // 
       // lookForward_button
       // 
-      lookForward_button.Image = (System.Drawing.Image)Resources.CameraForward2424;
+      lookForward_button.Image = (System.Drawing.Image)Properties.Resources.CameraForward2424;
       lookForward_button.Location = new System.Drawing.Point(48, 24);
       lookForward_button.Name = "lookForward_button";
       lookForward_button.Size = new System.Drawing.Size(24, 24);
@@ -70,7 +70,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
       // 
       // lookDown_button
       // 
-      lookDown_button.Image = (System.Drawing.Image)Resources.LookDown2424;
+      lookDown_button.Image = (System.Drawing.Image)Properties.Resources.LookDown2424;
       lookDown_button.Location = new System.Drawing.Point(37, 48);
       lookDown_button.Name = "lookDown_button";
       lookDown_button.Size = new System.Drawing.Size(24, 24);
@@ -80,7 +80,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
       // 
       // lookRight_button
       // 
-      lookRight_button.Image = (System.Drawing.Image)Resources.LookRight2424;
+      lookRight_button.Image = (System.Drawing.Image)Properties.Resources.LookRight2424;
       lookRight_button.Location = new System.Drawing.Point(72, 24);
       lookRight_button.Name = "lookRight_button";
       lookRight_button.Size = new System.Drawing.Size(24, 24);

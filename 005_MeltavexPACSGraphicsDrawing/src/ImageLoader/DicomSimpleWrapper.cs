@@ -228,7 +228,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
                     case 0x00185100: //patient position
                         string pp = ReadString(len);
                         // Enum.Parse throws if the value is not a PatientPosition member name.
-                        _pixelOrientation.PatientPosition = (PatientPosition)Enum.Parse(typeof(PatientPosition), pp);
+                        _pixelOrientation.PatientPosition = (Meltavex.Dicom.PatientPosition)Enum.Parse(typeof(Meltavex.Dicom.PatientPosition), pp);
                         break;
                     case 0x00280002: //samples per pixel
                         _pixelInfo.SamplesPerPixel = ReadInt(len);

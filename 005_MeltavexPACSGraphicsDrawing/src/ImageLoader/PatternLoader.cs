@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Meltavex.PACS.Graphics.TestPatterns;
 using Meltavex.PACS.Graphics.Drawing.Controls;
 
@@ -44,7 +45,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
             // Cube side is 2^levels, e.g. 6 levels gives 64.
             int size = 1 << levels;
             PixelRegion region = new PixelRegion(size, size, size, PixelType.UnsignedShort);
-            IPixelSource ps = TestPatternFactory.GetLodTest3DSources(levels);
+            IPixelSource ps = TestPatternFactory.GetLodTest3DSources(levels).First();
             PatternLoader pat = new PatternLoader();
             pat._stacks.Add(new PatternStack(region, ps));
             return pat;

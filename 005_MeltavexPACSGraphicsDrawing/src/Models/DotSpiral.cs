@@ -47,7 +47,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Models
                 // The texture is built once on first draw and kept until Dispose, so the provider
                 // must be set before the first draw.
                 _circle = _graphicsProvider.CreateSingleTexture2D(new PixelRegion(256, 256, PixelType.ARGB),
-                                                                  GraphicsFlags.None);
+                                                                  1);
                 new CirclePattern(new PixelRegion(256,256,PixelType.ARGB)).Fill(_circle.LockForWriting());
                 _circle.UnlockAll();
             }

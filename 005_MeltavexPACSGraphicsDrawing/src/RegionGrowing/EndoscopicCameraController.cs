@@ -497,7 +497,7 @@ namespace Meltavex.PACS.Graphics.Drawing.RegionGrowing
 
         protected BoundCommand GetBoundCommand(string key)
         {
-            var cmd = Commands.StaticCommandManager.GetCommand(key);
+            var cmd = StaticCommandManager.GetCommand(key);
             // Returns null without a context or for an unknown key. Each read builds a new
             // BoundCommand.
             if(CommandContext == null || cmd == null)
@@ -556,13 +556,13 @@ namespace Meltavex.PACS.Graphics.Drawing.RegionGrowing
                     _ptLocalize = GetBoundCommand("MenuItemPointCrossLocalize");
                     _ptLocalize.AppearanceChanged += (s, e) => OnPropertyChanged("PointCrossLocalize");
                 }
-                return _ptLocalize.Appearance.HasFlag(Commands.CommandAppearance.Checked);
+                return _ptLocalize.Appearance.HasFlag(CommandAppearance.Checked);
             }
             set
             {
                 // Execute toggles the command, so it only runs when the requested state differs
                 // from the current Checked flag.
-                if (value != _ptLocalize.Appearance.HasFlag(Commands.CommandAppearance.Checked))
+                if (value != _ptLocalize.Appearance.HasFlag(CommandAppearance.Checked))
                 {
                     _ptLocalize.Execute();
                 }
@@ -590,7 +590,7 @@ namespace Meltavex.PACS.Graphics.Drawing.RegionGrowing
                         if (drawing != null)
                         {
                             drawing.Camera.ToParentTransform = bookmark.CameraTransform;
-                            drawing.Scene.ChangeSignal.Fire(null, false, DrawStage.Stage2_Image, Soap.DrawType.Image, null);
+                            drawing.Scene.ChangeSignal.Fire(null, false, DrawStage.Stage2_Image, DrawType.Image, null);
                         }
                     }
                 }

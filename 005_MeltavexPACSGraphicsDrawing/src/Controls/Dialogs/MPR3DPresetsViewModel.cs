@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Input;
 using System;
 using Meltavex.PACS.Graphics.Drawing;
+using Meltavex.Common.ComponentModel;
 
 namespace Meltavex.PACS.Graphics.Drawing.Controls.Dialogs
 {

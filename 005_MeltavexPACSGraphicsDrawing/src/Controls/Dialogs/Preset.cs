@@ -2,6 +2,7 @@ using System;
 using System.Windows.Input;
 using System.ComponentModel;
 using System.Drawing;
+using Meltavex.Common.ComponentModel;
 
 namespace Meltavex.PACS.Graphics.Drawing.Controls.Dialogs
 {

@@ -1224,7 +1224,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls.ECGViewer
         /// </summary>
         public bool IsStripView(layoutECG ECGlayout)
         {
-            if ((int)ECGlayout > (int)layoutECG.eightleadstrip)
+            if ((int)ECGlayout > (int)layoutECG.allLeads)
                 return false;
             return true;
         }

@@ -275,7 +275,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls.ECGViewer
             this._ecgDisplayer.CalibrationPulse = 1F;
             this._ecgDisplayer.CurrentmVolt = 1.77F;
             this._ecgDisplayer.CurrentSecond = 0.68F;
-            this._ecgDisplayer.ECGLayout = Meltavex.PACS.Graphics.Drawing.Controls.ECGViewer.layoutECG.onelead;
+            this._ecgDisplayer.ECGLayout = Meltavex.PACS.Graphics.Drawing.layoutECG.onelead;
             this._ecgDisplayer.GraphBackgroundColor = global::System.Drawing.SystemColors.Control;
             this._ecgDisplayer.IsComparison = false;
             this._ecgDisplayer.Name = "_ecgDisplayer";

@@ -59,7 +59,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation
         public ActivationAtlasDrawingModel(IfMriTestProvider testProvider)
         {
             _fMriTestProvider = testProvider;
-            Cursor = DrawingModel.LeftClickCursor;
+            Cursor = LeftClickCursor;
         }
 
         /// <summary>
@@ -405,7 +405,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation
 
             foreach (var entry in transformedStructures)
             {
-                var viewModel = new StructureViewModel(entry.Name, Color.FromRgb(255, 255, 0));
+                var viewModel = new StructureViewModel(entry.Name, System.Windows.Media.Color.FromRgb(255, 255, 0));
 
                 // This reads _i3dGrid directly rather than InternalImage3dGrid, so it relies on
                 // the grid field already having been filled, for example by CaptureClicks or by

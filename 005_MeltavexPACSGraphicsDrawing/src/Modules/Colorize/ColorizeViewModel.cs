@@ -1,6 +1,7 @@
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Colorize
 {
     using global::Meltavex.PACS.Graphics;
+    using global::Meltavex.Common.ComponentModel;
     using global::Meltavex.PACS.Graphics.Drawing.Controls;
     using global::Meltavex.PACS.Graphics.Drawing.Controls.Dialogs;
     using System;
@@ -215,7 +216,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Colorize
             {
                 if (_editCommand == null)
                 {
-                    _editCommand = new RelayCommand(
+                    _editCommand = new DelegateCommand(
                         param => this.SwitchToEditingView(),
                         param => this.CanEdit);
                 }
@@ -229,7 +230,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Colorize
             {
                 if (_copyCommand == null)
                 {
-                    _copyCommand = new RelayCommand(
+                    _copyCommand = new DelegateCommand(
                         param => this.CopyColorMap(),
                         param => this.CanEdit);
                 }
@@ -243,7 +244,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Colorize
             {
                 if (_removeCommand == null)
                 {
-                    _removeCommand = new RelayCommand(
+                    _removeCommand = new DelegateCommand(
                         param => this.RemoveSelectedColorMap(),
                         param => this.CanRemove);
                 }
@@ -257,7 +258,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Colorize
             {
                 if (_cancelCommand == null)
                 {
-                    _cancelCommand = new RelayCommand(
+                    _cancelCommand = new DelegateCommand(
                         param => this.CancelButtonClicked(), null);
                 }
                 return _cancelCommand;
@@ -270,7 +271,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Colorize
             {
                 if (_invertCommand == null)
                 {
-                    _invertCommand = new RelayCommand(new Action<object>(param => this.ForceRefreshImages()), null);
+                    _invertCommand = new DelegateCommand(new Action<object>(param => this.ForceRefreshImages()), null);
                 }
                 return _invertCommand;
             }
@@ -282,7 +283,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Colorize
             {
                 if (_firstSeriesCommand == null)
                 {
-                    _firstSeriesCommand = new RelayCommand(new Action<object>(param => this.SwitchSeries(0)), null);
+                    _firstSeriesCommand = new DelegateCommand(new Action<object>(param => this.SwitchSeries(0)), null);
                 }
                 return _firstSeriesCommand;
             }
@@ -294,7 +295,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Colorize
             {
                 if (_secondSeriesCommand == null)
                 {
-                    _secondSeriesCommand = new RelayCommand(new Action<object>(param => this.SwitchSeries(1)), null);
+                    _secondSeriesCommand = new DelegateCommand(new Action<object>(param => this.SwitchSeries(1)), null);
                 }
                 return _secondSeriesCommand;
             }

@@ -257,7 +257,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Highlighting
         #region IUndoRedo Commands
 
         Meltavex.PACS.Graphics.Drawing.Wpf.UndoRedoCommands _undoRedo;
-        public INamedCommand UndoCommand
+        public ICommand UndoCommand
         {
             get
             {
@@ -272,7 +272,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Highlighting
                 return _undoRedo.UndoCommand;
             }
         }
-        public INamedCommand RedoCommand
+        public ICommand RedoCommand
         {
             get
             {

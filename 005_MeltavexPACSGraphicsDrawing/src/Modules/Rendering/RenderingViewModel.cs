@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 using Meltavex.PACS.Graphics.Drawing.Controls;
+using Meltavex.Common.ComponentModel;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 {
@@ -645,7 +646,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 			{
 				// Each command is created lazily on first binding and then reused.
 				if (_commandAverage == null)
-					_commandAverage = new RelayCommand(param => DoCommand("Average"), null);
+					_commandAverage = new DelegateCommand(param => DoCommand("Average"), null);
 				return _commandAverage;
 			}
 		}
@@ -658,7 +659,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 			get
 			{
 				if (_commandMin == null)
-					_commandMin = new RelayCommand(param => DoCommand("Min"), null);
+					_commandMin = new DelegateCommand(param => DoCommand("Min"), null);
 				return _commandMin;
 			}
 		}
@@ -671,7 +672,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 			get
 			{
 				if (_commandMax == null)
-					_commandMax = new RelayCommand(param => DoCommand("Max"), null);
+					_commandMax = new DelegateCommand(param => DoCommand("Max"), null);
 				return _commandMax;
 			}
 		}
@@ -684,7 +685,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 			get
 			{
 				if (_commandAdd == null)
-					_commandAdd = new RelayCommand(param => DoCommand("3D"), null);
+					_commandAdd = new DelegateCommand(param => DoCommand("3D"), null);
 				return _commandAdd;
 			}
 		}
@@ -697,7 +698,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Rendering
 			get
 			{
 				if (_commandStartDragging == null)
-					_commandStartDragging = new RelayCommand(param => DoCommand("StartDragging"), null);
+					_commandStartDragging = new DelegateCommand(param => DoCommand("StartDragging"), null);
 				return _commandStartDragging;
 			}
 		}
