@@ -6,7 +6,6 @@ using System.Drawing.Drawing2D;
 using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics;
 using System.ComponentModel;
-using FWAlgLib;
 
 namespace Meltavex.PACS.Graphics.Drawing.Controls
 {

@@ -1,5 +1,4 @@
 using Meltavex.PACS.Graphics.Drawing.Controls.Dialogs;
-using QueryResultsData;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
