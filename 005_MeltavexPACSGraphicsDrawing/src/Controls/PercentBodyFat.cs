@@ -233,7 +233,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
             // tissue to the region that the clipping planes bound.
             BitStream planes = new BitStream(intersection);
             planes.SetAll(true);
-            planes.CleanPadding();
+            planes.ClearPadding();
 
             BitStreamSystem bssPlanes = BitStreamSystem.ConvertFromBitStream(planes);
             return bssPlanes;
