@@ -168,12 +168,12 @@ namespace Meltavex.PACS.Graphics.Drawing
             _planeCount = depth - 2 * gopast;
         }
 
-        public void RunRegistration()
+        public void RunRegistration(DrawingModel topModel)
         {
             int moveImageIndex = 0, refImageIndex = 1;
 
             // TEMP / MOCK CODE
-            var i3ms = DrawingModel.Instance.GetAllDecendantsOfType<Image3DModel>();
+            var i3ms = topModel.GetAllDecendantsOfType<Image3DModel>();
             // The index names are swapped against their use: element 0 becomes the reference and
             // element 1 the moving image.
             var refI3M = i3ms[moveImageIndex];

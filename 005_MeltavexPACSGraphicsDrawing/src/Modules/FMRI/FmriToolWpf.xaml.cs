@@ -73,7 +73,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.FMRI
 
         private void _btnMotionCorrectionSettings_Click(object sender, RoutedEventArgs e)
         {
-            MotionCorrectionSettings m = FmriHelper.DefaultInstance.PreProcPars.MotionCorrectionSettings;
+            FixedRegistration.FixedSettings m = FmriHelper.DefaultInstance.PreProcPars.MotionCorrectionSettings;
             var settings = new SettingsDialog(m, "Motion Correction Settings");
             var wih = new WindowInteropHelper(this);
             // Makes the settings dialog a child of this tool window's native handle, so it stays
