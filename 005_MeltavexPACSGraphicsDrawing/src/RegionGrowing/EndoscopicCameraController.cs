@@ -517,7 +517,7 @@ namespace Meltavex.PACS.Graphics.Drawing.RegionGrowing
         {
             get
             {
-                return GetBoundCommand(Commands.CommandKeys.MeltavexAnnotationColonFinderRemoveBookmark);
+                return GetBoundCommand("DeleteBookmark");
             }
         }
 
