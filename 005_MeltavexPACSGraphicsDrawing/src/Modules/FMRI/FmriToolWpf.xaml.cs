@@ -24,6 +24,17 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.FMRI
             this.Loaded += new RoutedEventHandler(FmriResultWindow_Loaded);
         }
 
+        /// <summary>
+        /// Places the window so its centre is at the screen point (x, y).
+        /// </summary>
+        public void SetCenter(int x, int y)
+        {
+            double width = double.IsNaN(Width) ? ActualWidth : Width;
+            double height = double.IsNaN(Height) ? ActualHeight : Height;
+            Left = x - width / 2;
+            Top = y - height / 2;
+        }
+
         void FmriResultWindow_Loaded(object sender, RoutedEventArgs e)
         {
             // The Development section is hidden every time the window loads.
