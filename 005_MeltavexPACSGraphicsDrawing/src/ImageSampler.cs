@@ -85,7 +85,7 @@ namespace Meltavex.PACS.Graphics.Drawing
 
         public void ClipPixel(BitStreamSystem bits, string name)
         {
-            this.HighlightPixel(bits, HighlightColor.Normal, name);
+            this.HighlightPixel(bits, HighlightColor.Green, name);
         }
 
         public void HighlightPixel(Vector3s gridspace, HighlightColor color)
@@ -110,6 +110,22 @@ namespace Meltavex.PACS.Graphics.Drawing
         public void ClearHighlight(string name)
         {
             this.Scene.ClearHighlight(name);
+        }
+
+        /// <summary>
+        /// Adds the intensity of every pixel set in mask to histogram; pixels that no volume holds
+        /// are skipped.
+        /// </summary>
+        public void FillHistogram(Histogram histogram, BitStream mask)
+        {
+            foreach (Vector3s v in mask.GetBits())
+            {
+                PixelValue value;
+                if (GetPixelIntensity(v, out value))
+                {
+                    histogram.AddPixelValue(value);
+                }
+            }
         }
 
         /// <summary>

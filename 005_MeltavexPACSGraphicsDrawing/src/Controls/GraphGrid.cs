@@ -6,7 +6,6 @@ using System.Drawing.Drawing2D;
 using Meltavex.PACS.Graphics;
 using Meltavex.PACS.Graphics;
 using System.ComponentModel;
-using FWAlgLib;
 
 namespace Meltavex.PACS.Graphics.Drawing.Controls
 {
@@ -217,7 +216,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Controls
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            Graphics g = e.Graphics;
+            System.Drawing.Graphics g = e.Graphics;
 
             // how far should we draw across and down?
             int numX = (int)Math.Ceiling(Width / 100.0) * _step;

@@ -10,6 +10,7 @@ using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure;
 using Meltavex.PACS.Graphics.Drawing.Modules.Activation.Infrastructure.Interfaces;
 using Meltavex.PACS.Graphics.Drawing.Modules.Atlas;
 using Meltavex.Common.ComponentModel;
+using Meltavex.PACS.Collections;
 
 namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation
 {
@@ -58,7 +59,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation
         public ActivationAtlasDrawingModel(IfMriTestProvider testProvider)
         {
             _fMriTestProvider = testProvider;
-            Cursor = DrawingModel.LeftClickCursor;
+            Cursor = LeftClickCursor;
         }
 
         /// <summary>
@@ -404,7 +405,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation
 
             foreach (var entry in transformedStructures)
             {
-                var viewModel = new StructureViewModel(entry.Name, Color.FromRgb(255, 255, 0));
+                var viewModel = new StructureViewModel(entry.Name, System.Windows.Media.Color.FromRgb(255, 255, 0));
 
                 // This reads _i3dGrid directly rather than InternalImage3dGrid, so it relies on
                 // the grid field already having been filled, for example by CaptureClicks or by
@@ -423,7 +424,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.Activation
                 this.InternalHighlights.Add(highlight);
 
                 this.InternalStructures.Add(viewModel);
-                scene.AddHighlight(presId, structure, HighlightColor.User, highlight, true);
+                scene.AddHighlight(presId, structure, HighlightColor.Yellow, highlight, true);
             }
 
             // Tell everyone the scene changed...

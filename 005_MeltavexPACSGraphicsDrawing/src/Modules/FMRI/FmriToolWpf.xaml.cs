@@ -24,6 +24,17 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.FMRI
             this.Loaded += new RoutedEventHandler(FmriResultWindow_Loaded);
         }
 
+        /// <summary>
+        /// Places the window so its centre is at the screen point (x, y).
+        /// </summary>
+        public void SetCenter(int x, int y)
+        {
+            double width = double.IsNaN(Width) ? ActualWidth : Width;
+            double height = double.IsNaN(Height) ? ActualHeight : Height;
+            Left = x - width / 2;
+            Top = y - height / 2;
+        }
+
         void FmriResultWindow_Loaded(object sender, RoutedEventArgs e)
         {
             // The Development section is hidden every time the window loads.
@@ -73,7 +84,7 @@ namespace Meltavex.PACS.Graphics.Drawing.Modules.FMRI
 
         private void _btnMotionCorrectionSettings_Click(object sender, RoutedEventArgs e)
         {
-            MotionCorrectionSettings m = FmriHelper.DefaultInstance.PreProcPars.MotionCorrectionSettings;
+            FixedRegistration.FixedSettings m = FmriHelper.DefaultInstance.PreProcPars.MotionCorrectionSettings;
             var settings = new SettingsDialog(m, "Motion Correction Settings");
             var wih = new WindowInteropHelper(this);
             // Makes the settings dialog a child of this tool window's native handle, so it stays
