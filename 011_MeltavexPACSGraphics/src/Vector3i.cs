@@ -41,6 +41,8 @@ namespace Meltavex.PACS.Graphics
 
         public static Vector3i operator +(Vector3i a, Vector3i b) { return new Vector3i(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
         public static Vector3i operator -(Vector3i a, Vector3i b) { return new Vector3i(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
+        public static bool operator ==(Vector3i a, Vector3i b) { return a.Equals(b); }
+        public static bool operator !=(Vector3i a, Vector3i b) { return !a.Equals(b); }
 
         public static implicit operator Vector3(Vector3i v)
         {

@@ -1137,13 +1137,13 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
             switch (pType)
             {
                 case PixelType.UnsignedByte:
-                    ds = new PixelDataStream(pRows, pCols, PixelDataFormat.Gray8);
+                    ds = new PixelDataStream(pRows, pCols, PixelDataFormat.Format8bppGrayScale);
                     break;
                 case PixelType.UnsignedShort:
-                    ds = new PixelDataStream(pRows, pCols, PixelDataFormat.Gray16);
+                    ds = new PixelDataStream(pRows, pCols, PixelDataFormat.Format16bppGrayScale);
                     break;
                 case PixelType.RGB:
-                    ds = new PixelDataStream(pRows, pCols, PixelDataFormat.Bgr24);
+                    ds = new PixelDataStream(pRows, pCols, PixelDataFormat.Format24bppBgr);
                     // Bgr24 is written with pixels interleaved and converted to planar after all
                     // rows are written.
                     ds.PixelDataInfo.PlanarConfigurationByPixel = true;
@@ -1169,7 +1169,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
             ds.PixelDataInfo.Signed = false;
             if (stream.PixelRegion.PixelType == PixelType.RGB)
             {
-                ds = DicomPixelDataConverter.TransformPixelStream(ds, PixelDataFormat.BgrPlanar24);
+                ds = DicomPixelDataConverter.TransformPixelStream(ds, PixelDataFormat.Format24bppRgb);
             }
 
 

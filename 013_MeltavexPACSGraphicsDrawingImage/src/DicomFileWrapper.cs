@@ -158,7 +158,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
 
       using (var byteStream = new MemoryStream(stringBytes, 0, stringBytes.Length))
       {
-       using (var reader = new StreamReader(byteStream, Encoding.ASCII, true))
+       using (var reader = new System.IO.StreamReader(byteStream, Encoding.ASCII, true))
        {
         float result;
         if (float.TryParse(reader.ReadToEnd(), out result))
@@ -256,8 +256,8 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
    _pixelOrientation.SliceThickness = (float)pp.SliceThickness;
    _pixelOrientation.SliceSpacing = GetFloatFromDicomTag(Doc.DataSet, VrDictionary.Tags.SpacingBetweenSlices, 0);
 
-   PatientPosition patientPos = default(PatientPosition);
-   if (Enum.TryParse<PatientPosition>(gs.PatientPosition.Position.ToString(), out patientPos))
+   Meltavex.Dicom.PatientPosition patientPos = default(Meltavex.Dicom.PatientPosition);
+   if (Enum.TryParse<Meltavex.Dicom.PatientPosition>(gs.PatientPosition.Position.ToString(), out patientPos))
    {
     _pixelOrientation.PatientPosition = patientPos;
    }
@@ -448,7 +448,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
      if (stream.PixelDataInfo.PhotometricInterpretation == "RGB") // Force RGBA32
      {
       stream = DicomPixelDataConverter.TransformPixelStream(stream,
-       PixelDataFormat.Format32bppArgbLittleEndianPremultipliedAlpha);
+       PixelDataFormat.Format32bppArgb);
      }
      return new PixelStream(stream, _pixelRegion);
     }

@@ -80,7 +80,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
 
         override public void SaveReviewer(string firstName, string lastName)
         {
-            PersonName newReviewer = new PersonName(new Element(VrDictionary.Tags.NameOfPhysiciansReadingStudy, VR.PERSON_NAME))
+            PersonName newReviewer = new PersonName(new Element(VrDictionary.Tags.NameOfPhysiciansReadingStudy, VR.PN))
             {
                 FamilyName = lastName,
                 GivenName = firstName
@@ -176,7 +176,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
             }
             if (generalStudy.HasReferringPhysiciansName)
             {
-                GeneralInfo.ReferringPhysician = personListToList(generalStudy.ReferringPhysiciansName);
+                GeneralInfo.ReferringPhysician = personNameToString(generalStudy.ReferringPhysiciansName);
             }
             if (generalSeries.HasOperatorsName)
             {
@@ -184,7 +184,7 @@ namespace Meltavex.PACS.Graphics.Drawing.ImageLoader
             }
             if (patient.HasPatientName)
             {
-                GeneralInfo.PatientName = personListToList(patient.PatientName);
+                GeneralInfo.PatientName = personNameToString(patient.PatientName);
             }
             // An empty study ID is skipped, so an earlier value is not overwritten with blank.
             if (generalStudy.HasStudyID && !String.IsNullOrEmpty(generalStudy.StudyID))
