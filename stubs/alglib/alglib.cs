@@ -222,6 +222,9 @@ public partial class alglib
         Action<double[], double[]> counted = residuals;
         residuals = (a, r) => { counts.nfunc++; counted(a, r); };
         int n = x.Length;
+        // As in ALGLIB, no stopping condition at all means a small step limit.
+        if (epsg == 0 && epsf == 0 && epsx == 0 && maxits == 0)
+            epsx = 1e-6;
         var current = (double[])x.Clone();
         Clamp(current, lower, upper);
         var f = new double[m];
