@@ -29,7 +29,7 @@ namespace Meltavex.Tests.DicomEditor
         }
 
         /// <summary>A 16 by 16 gradient, 12 bits stored, with a patient name.</summary>
-        private void WriteImage()
+        internal static void WriteImage(string path)
         {
             var file = new DicomFile();
             file.MetaData.Tsn = WellKnownTSNs.ExplicitVrLittleEndian;
@@ -62,7 +62,7 @@ namespace Meltavex.Tests.DicomEditor
         [Fact]
         public void OpenedImageListsItsElementsAndADeletedElementIsGoneFromTheSavedFile()
         {
-            WriteImage();
+            WriteImage(path);
             new PacsApplication(new DicomEditorDefinition()).Initialize();
             using (var form = new global::DicomEditor.MainForm(path))
             {
