@@ -25,7 +25,9 @@ namespace Meltavex.Tests.ComponentModel
         {
             var application = new PacsApplication(new Product());
             var received = new List<LogRequestEventArgs>();
-            EventHandler<LogRequestEventArgs> listener = (s, e) => { Assert.Same(application, s); received.Add(e); };
+            // Every PacsApplication made in this process forwards log requests (none unsubscribes),
+            // so only those this application passes on count.
+            EventHandler<LogRequestEventArgs> listener = (s, e) => { if (ReferenceEquals(application, s)) received.Add(e); };
             PacsApplication.LogRequest += listener;
             try
             {
