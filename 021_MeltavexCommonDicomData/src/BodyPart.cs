@@ -36,6 +36,10 @@ namespace Meltavex.Common.DicomData
         Leg,
         Arm,
         Jaw,
-        NA
+        NA,
+        /// <summary>
+        /// Not set: a matching criterion that names no body part, told apart from Unknown.
+        /// </summary>
+        BodyPartNotSet
     }
 }

@@ -25,6 +25,10 @@ namespace Meltavex.Common.DicomData
         /// Unpaired (median)
         /// </summary>
         Unpaired = 4,
-        NA
+        NA,
+        /// <summary>
+        /// Not set: a matching criterion that names no laterality, told apart from Unknown.
+        /// </summary>
+        LateralityNotSet
     }
 }

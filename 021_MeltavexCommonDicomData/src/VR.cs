@@ -37,5 +37,6 @@ namespace Meltavex.Common.DicomData
         US, //Unsigned Short
         UT, //Unlimited Text
         NA,
+        AllValueRepresentations, //Any VR: a selector that matches its attribute whatever its VR
     }
 }

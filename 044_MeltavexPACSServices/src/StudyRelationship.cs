@@ -11,9 +11,11 @@ namespace Meltavex.PACS.Services
         RelatedProcedure                    = 1 << 2,
         SimilarStudyDescription             = 1 << 3,
         SamePatient                         = 1 << 4,
+        OtherStudyForSPS                    = 1 << 5,
+        SpsFromSameAccession                = 1 << 6,
 
         /// <summary>
-        /// 0xFF sets every defined bit along with three unused ones, so any HasFlag check on Self
+        /// 0xFF sets every defined bit along with one unused one, so any HasFlag check on Self
         /// returns true.
         /// </summary>
         Self                                = 0xFF,

@@ -7,6 +7,8 @@ using Meltavex.Common.ComponentModel;
 using Meltavex.Common.DicomData;
 using Meltavex.Dicom;
 using Meltavex.Pacs.HangingProtocolStudyPresenter.Models;
+using ImageBox3DRenderingType = Meltavex.Pacs.HangingProtocol.ImageBox3DRenderingType;
+using Modality = Meltavex.Dicom.Modality;
 
 namespace Meltavex.Pacs.HangingProtocolStudyPresenter
 {
@@ -353,7 +355,7 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
 
         public HangingProtocolDefinition()
         {
-            BodyPart = BodyParts.BodyPartNotSet;
+            BodyPart = BodyPart.BodyPartNotSet;
             Laterality = Laterality.LateralityNotSet;
         }
 
@@ -409,7 +411,7 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
 
         public Laterality Laterality { get; set; }
 
-        public BodyParts BodyPart { get; set; }
+        public BodyPart BodyPart { get; set; }
 
         public BodyPartAliases BodyPartAliases 
         { 
@@ -577,7 +579,7 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
         private bool _autoStartCine = true;
         private bool _useDicomFrameRate = true;
         private ImageBoxReformattingOperation _reformattingOperation = ImageBoxReformattingOperation.None;
-        private ImageBox3DRenderingType _rendering3DType = ImageBox3DRenderingType.VolumeRendering;
+        private ImageBox3DRenderingType _rendering3DType = ImageBox3DRenderingType.Volume;
 
         public ImageBox()
         {

@@ -17,7 +17,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 
 		private Action<DisplaySetPresentationGroupDefinition> _callback;
 
-		public AddDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol, Action<DisplaySetPresentationGroupDefinition> callback) : base(R.AddDisplaySetPresentationGroupCommandText, R.AddDisplaySetPresentationGroupCommandTooltip)
+		public AddDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol, Action<DisplaySetPresentationGroupDefinition> callback)
 		{
 			if (hangingProtocol == null)
 			{

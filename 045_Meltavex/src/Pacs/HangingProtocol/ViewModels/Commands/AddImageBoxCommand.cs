@@ -13,7 +13,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 
 		private Action<ImageBoxDefinition> _callback;
 
-		public AddImageBoxCommand(DisplaySetDefinition displaySet, Action<ImageBoxDefinition> callback) : base(R.AddImageBoxCommandText, R.AddImageBoxCommandTooltip)
+		public AddImageBoxCommand(DisplaySetDefinition displaySet, Action<ImageBoxDefinition> callback)
 		{
 			if (displaySet == null)
 			{

@@ -18,7 +18,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 
 		private Action<DisplaySetPresentationGroupDefinition> _callback;
 
-		public CreateDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol, Action<DisplaySetPresentationGroupDefinition> callback) : base(R.CreateDisplaySetPresentationGroupCommandText, R.CreateDisplaySetPresentationGroupCommandTooltip)
+		public CreateDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol, Action<DisplaySetPresentationGroupDefinition> callback)
 		{
 			if (hangingProtocol == null)
 			{

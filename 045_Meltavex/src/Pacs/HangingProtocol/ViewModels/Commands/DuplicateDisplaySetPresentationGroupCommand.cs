@@ -17,7 +17,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 
 		private Action<DisplaySetPresentationGroupDefinition> _callback;
 
-		public DuplicateDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol, Action<DisplaySetPresentationGroupDefinition> callback) : base(R.DuplicateDisplaySetPresentationGroupCommandText, R.DuplicateDisplaySetPresentationGroupCommandTooltip)
+		public DuplicateDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol, Action<DisplaySetPresentationGroupDefinition> callback)
 		{
 			if (hangingProtocol == null)
 			{

@@ -15,7 +15,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 	{
 		private HangingProtocolDefinitionViewModel _hangingProtocol;
 
-		public EditDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol) : base(R.EditDisplaySetPresentationGroupCommandText, R.EditDisplaySetPresentationGroupCommandTooltip)
+		public EditDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol)
 		{
 			if (hangingProtocol == null)
 			{

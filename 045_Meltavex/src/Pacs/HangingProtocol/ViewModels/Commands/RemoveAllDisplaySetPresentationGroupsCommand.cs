@@ -14,7 +14,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 
 		private Action _callback;
 
-		public RemoveAllDisplaySetPresentationGroupsCommand(HangingProtocolDefinitionViewModel hangingProtocol, Action callback) : base(R.RemoveAllPresentationGroupsCommandText, R.RemoveAllPresentationGroupsCommandTooltip)
+		public RemoveAllDisplaySetPresentationGroupsCommand(HangingProtocolDefinitionViewModel hangingProtocol, Action callback)
 		{
 			if (hangingProtocol == null)
 			{

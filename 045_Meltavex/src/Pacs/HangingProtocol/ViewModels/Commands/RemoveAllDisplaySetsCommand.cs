@@ -14,7 +14,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 
 		private Action _callback;
 
-		public RemoveAllDisplaySetsCommand(DisplaySetPresentationGroupDefinition presentationGroup, Action callback) : base(R.RemoveAllDisplaySetsCommandText, R.RemoveAllDisplaySetsCommandTooltip)
+		public RemoveAllDisplaySetsCommand(DisplaySetPresentationGroupDefinition presentationGroup, Action callback)
 		{
 			if (presentationGroup == null)
 			{

@@ -14,7 +14,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 
 		private Action _callback;
 
-		public RemoveAllImageBoxesCommand(DisplaySetDefinition displaySet, Action callback) : base(R.RemoveAllImageBoxesCommandText, R.RemoveAllImageBoxesCommandTooltip)
+		public RemoveAllImageBoxesCommand(DisplaySetDefinition displaySet, Action callback)
 		{
 			if (displaySet == null)
 			{

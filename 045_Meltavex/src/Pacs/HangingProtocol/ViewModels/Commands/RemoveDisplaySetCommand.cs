@@ -14,7 +14,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 
 		private Action<DisplaySetDefinition> _callback;
 
-		public RemoveDisplaySetCommand(DisplaySetPresentationGroupDefinitionViewModel presentationGroup, Action<DisplaySetDefinition> callback) : base(R.RemoveDisplaySetCommandText, R.RemoveDisplaySetCommandTooltip)
+		public RemoveDisplaySetCommand(DisplaySetPresentationGroupDefinitionViewModel presentationGroup, Action<DisplaySetDefinition> callback)
 		{
 			if (presentationGroup == null)
 			{

@@ -18,7 +18,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 
 		private Action<DisplaySetPresentationGroupDefinition> _callback;
 
-		public RemoveDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol, Action<DisplaySetPresentationGroupDefinition> callback) : base(R.RemoveDisplaySetPresentationGroupCommandText, R.RemoveDisplaySetPresentationGroupCommandTooltip)
+		public RemoveDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol, Action<DisplaySetPresentationGroupDefinition> callback)
 		{
 			if (hangingProtocol == null)
 			{

@@ -11,7 +11,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 
 		private Action<ImageBoxDefinition> _callback;
 
-		public RemoveImageBoxCommand(DisplaySetDefinitionViewModel displaySet, Action<ImageBoxDefinition> callback) : base(R.RemoveImageBoxCommandText, R.RemoveImageBoxCommandTooltip)
+		public RemoveImageBoxCommand(DisplaySetDefinitionViewModel displaySet, Action<ImageBoxDefinition> callback)
 		{
 			if (displaySet == null)
 			{

@@ -17,7 +17,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 	{
 		private HangingProtocolDefinitionViewModel _hangingProtocol;
 
-		public RepositionDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol) : base(R.RepositionPresentationGroupCommandText, R.RepositionPresentationGroupCommandTooltip)
+		public RepositionDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol)
 		{
 			if (hangingProtocol == null)
 			{

@@ -13,7 +13,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 	{
 		private HangingProtocolDefinitionViewModel _hangingProtocol;
 
-		public SelectDisplaySetPresentationGroupByNumberCommand(HangingProtocolDefinitionViewModel hangingProtocol) : base(R.SelectDisplaySetPresentationGroupByNumberCommandText, R.SelectDisplaySetPresentationGroupByNumberCommandTooltip)
+		public SelectDisplaySetPresentationGroupByNumberCommand(HangingProtocolDefinitionViewModel hangingProtocol)
 		{
 			if (hangingProtocol == null)
 			{

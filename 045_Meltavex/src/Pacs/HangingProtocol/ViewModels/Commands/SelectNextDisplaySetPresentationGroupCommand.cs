@@ -13,7 +13,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 	{
 		private HangingProtocolDefinitionViewModel _hangingProtocol;
 
-		public SelectNextDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol) : base(R.SelectNextDisplaySetPresentationGroupCommandText, R.SelectNextDisplaySetPresentationGroupCommandTooltip)
+		public SelectNextDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol)
 		{
 			if (hangingProtocol == null)
 			{

@@ -13,7 +13,7 @@ namespace Meltavex.Pacs.HangingProtocol.ViewModels.Commands
 	{
 		private HangingProtocolDefinitionViewModel _hangingProtocol;
 
-		public SelectPreviousDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol) : base(R.SelectPreviousDisplaySetPresentationGroupCommandText, R.SelectPreviousDisplaySetPresentationGroupCommandTooltip)
+		public SelectPreviousDisplaySetPresentationGroupCommand(HangingProtocolDefinitionViewModel hangingProtocol)
 		{
 			if (hangingProtocol == null)
 			{

@@ -13,6 +13,8 @@ using System.Threading;
 
 namespace Meltavex.Libraries.Viewer.Extensions.AdvancedImaging
 {
+	using Strings = Meltavex.Libraries.Viewer.Extensions.Resources.Strings;
+
 	/// <summary>
 	/// Hosts the engine control and only ever feeds it left-button events; other buttons and button
 	/// chords are turned into tool switches plus a made-up left-button drag.

@@ -6,6 +6,8 @@ using Meltavex.Common.Multimedia;
 
 namespace Meltavex.Libraries.Viewer.Extensions.Audio
 {
+    using Strings = Meltavex.Libraries.Viewer.Extensions.Resources.Strings;
+
     public partial class VoiceAnnotationForm : BasicAudioForm
     {
         public event AudioMousePositionChangedHandler AudioMousePositionChanged;
@@ -111,7 +113,7 @@ namespace Meltavex.Libraries.Viewer.Extensions.Audio
                 // needed only after recording.
                 AudioModes prevMode = _audio.Mode;
                 base.Pause();
-                if (prevMode == AudioModes.Record)
+                if (prevMode == AudioModes.Recording)
                     FixSubsequentMousePositions();
             }
             finally
@@ -149,7 +151,7 @@ namespace Meltavex.Libraries.Viewer.Extensions.Audio
                     // is saved without a pause.
                     AudioModes priorMode = _audio.Mode;
                     _audio.Save(_fileName);
-                    if (priorMode == AudioModes.Record)
+                    if (priorMode == AudioModes.Recording)
                         FixSubsequentMousePositions();
                 }
                 catch (Exception ex)
@@ -206,7 +208,7 @@ namespace Meltavex.Libraries.Viewer.Extensions.Audio
 
             //As we are playing through the audio controll, smoothly update the recorded
             //mouse position
-            if (mode == AudioModes.Play && _positions != null && AudioMousePositionChanged != null)
+            if (mode == AudioModes.Playing && _positions != null && AudioMousePositionChanged != null)
             {
                 // Positions are kept sorted by audioPosition, so this sends every point reached
                 // since the last tick, in order, and stops at the first one still ahead.
@@ -285,7 +287,7 @@ namespace Meltavex.Libraries.Viewer.Extensions.Audio
 
         private void OnParentControlMouseMove(object sender, MouseEventArgs e)
         {
-            if (_audio == null || _audio.Mode != AudioModes.Record)
+            if (_audio == null || _audio.Mode != AudioModes.Recording)
                 return;
             Point currentMove = new Point(e.X, e.Y);
             // Repeated events at the same pixel are dropped so the list holds only real movements.

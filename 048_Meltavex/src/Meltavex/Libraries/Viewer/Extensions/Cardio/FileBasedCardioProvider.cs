@@ -10,6 +10,8 @@ using Meltavex.Libraries.Viewer.Extensions.Resources;
 
 namespace Meltavex.Libraries.Viewer.Extensions.Cardio
 {
+    using Strings = Meltavex.Libraries.Viewer.Extensions.Resources.Strings;
+
     /// <summary>
     /// The Cardio Provider for file-based exchange.
     /// </summary>

@@ -6,6 +6,8 @@ using Meltavex.Libraries.Viewer.Extensions.Resources;
 
 namespace Meltavex.Libraries.Viewer.Extensions.Cardio
 {
+    using Strings = Meltavex.Libraries.Viewer.Extensions.Resources.Strings;
+
     public partial class MiralioProvider : ICardioProvider, IExternalDisplayProvider
     {
         private MiralioInterface _miralioInterface;

@@ -12,6 +12,8 @@ using Meltavex.Libraries.Viewer.Extensions.Resources;
 
 namespace Meltavex.Libraries.Viewer.Extensions.Dictation
 {
+    using Strings = Meltavex.Libraries.Viewer.Extensions.Resources.Strings;
+
     public class CommandLineDictationProvider : IDictationProvider
     {
         public void Initialize()

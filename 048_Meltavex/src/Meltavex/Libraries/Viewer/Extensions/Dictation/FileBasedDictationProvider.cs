@@ -8,6 +8,8 @@ using Meltavex.Libraries.Viewer.Extensions.Resources;
 
 namespace Meltavex.Libraries.Viewer.Extensions.Dictation
 {
+    using Strings = Meltavex.Libraries.Viewer.Extensions.Resources.Strings;
+
     /// <summary>
     /// An implementation of <see cref="IDictationProvider"/> that launches dictation and physician logon
     /// through the command line and passing dictation information through an xml file at a pre-defined

@@ -6,6 +6,8 @@ using Meltavex.PACS.Services;
 
 namespace Meltavex.Libraries.Viewer.Extensions.Mammo
 {
+    using Strings = Meltavex.Libraries.Viewer.Extensions.Resources.Strings;
+
     /// <summary>
     /// Handles event messages from the station. Status changes are mapped to archive status
     /// transitions; viewing and closed-case reports keep the provider's current patient up to date.

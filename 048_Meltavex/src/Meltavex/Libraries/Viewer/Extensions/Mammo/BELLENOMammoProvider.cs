@@ -18,6 +18,8 @@ using BELLENO.WS1;
 
 namespace Meltavex.Libraries.Viewer.Extensions.Mammo
 {
+    using Strings = Meltavex.Libraries.Viewer.Extensions.Resources.Strings;
+
     /// <summary>
     /// Connects the viewer to the WorkstationOne reading station over a WCF duplex channel: starts
     /// the process if needed, subscribes to its events, sends a heartbeat every minute and pushes

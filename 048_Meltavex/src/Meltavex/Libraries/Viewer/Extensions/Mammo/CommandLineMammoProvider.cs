@@ -7,6 +7,8 @@ using Meltavex.Pacs.ViewerDicomImaging;
 
 namespace Meltavex.Libraries.Viewer.Extensions.Mammo
 {
+    using Strings = Meltavex.Libraries.Viewer.Extensions.Resources.Strings;
+
     public class CommandLineMammoProvider : IMammoProvider, IExternalDisplayProvider
     {
         #region Fields

@@ -6,6 +6,8 @@ using Voxar3D_ActiveX_Client;
 
 namespace Meltavex.Libraries.Viewer.Extensions.AdvancedImaging.Voxar3D
 {
+    using Strings = Meltavex.Libraries.Viewer.Extensions.Resources.Strings;
+
     /// <summary>
     /// Receives capture callbacks from the 3D engine and raises them as managed events so the
     /// viewer can store captured images.

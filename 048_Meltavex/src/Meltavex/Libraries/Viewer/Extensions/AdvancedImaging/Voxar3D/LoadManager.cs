@@ -13,6 +13,8 @@ using Voxar3D_ActiveX_Client;
 
 namespace Meltavex.Libraries.Viewer.Extensions.AdvancedImaging.Voxar3D
 {
+    using Strings = Meltavex.Libraries.Viewer.Extensions.Resources.Strings;
+
     /// <summary>
     /// Feeds images to the engine on demand. LoadImages hands over UIDs, and the engine then calls
     /// GetImage back for each one.

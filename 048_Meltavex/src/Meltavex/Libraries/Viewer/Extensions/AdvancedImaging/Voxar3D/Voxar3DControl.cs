@@ -16,6 +16,8 @@ using ImageViewModel = Meltavex.Common.ComponentModel.ViewModel<Meltavex.Pacs.Do
 
 namespace Meltavex.Libraries.Viewer.Extensions.AdvancedImaging.Voxar3D
 {
+    using Strings = Meltavex.Libraries.Viewer.Extensions.Resources.Strings;
+
     /// <summary>
     /// Represents a Voxar 3D MPR control.
     /// </summary>

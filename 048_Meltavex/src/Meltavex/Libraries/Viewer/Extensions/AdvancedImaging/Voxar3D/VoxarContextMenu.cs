@@ -5,6 +5,8 @@ using Meltavex.Libraries.Viewer.Extensions.Resources;
 
 namespace Meltavex.Libraries.Viewer.Extensions.AdvancedImaging.Voxar3D
 {
+    using Strings = Meltavex.Libraries.Viewer.Extensions.Resources.Strings;
+
     /// <summary>
     /// VoxarContextMenu is a special type of context menu used for specifying specific
     /// overrides to the Voxar Plugin PAX Viewer
