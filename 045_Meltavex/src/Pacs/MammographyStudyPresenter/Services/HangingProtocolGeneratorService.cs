@@ -230,7 +230,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
 
             // A zoom level of 1 is paired with FitPage for every image box in this group.
             float sbZoomLevel = 1.0f;
-            ZoomType ftPageViewZoomType = ZoomType.FitPage;
+            ZoomType ftPageViewZoomType = ZoomType.ToFit;
 
             foreach (ImageBoxDefinition box in displaySet1.ImageBoxesSequence)
             {
@@ -277,7 +277,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             presentationGroup.DisplaySetsSequence.Add(displaySet2);
 
             float sbZoomLevel = 1.0f;
-            ZoomType ftPageViewZoomType = ZoomType.FitPage;
+            ZoomType ftPageViewZoomType = ZoomType.ToFit;
 
             foreach (ImageBoxDefinition box in displaySet1.ImageBoxesSequence)
             {
@@ -321,7 +321,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             presentationGroup.DisplaySetsSequence.Add(displaySet2);
 
             float sbZoomLevel = 1.0f;
-            ZoomType ftPageViewZoomType = ZoomType.FitPage;
+            ZoomType ftPageViewZoomType = ZoomType.ToFit;
 
             foreach (ImageBoxDefinition box in displaySet1.ImageBoxesSequence)
             {
@@ -363,7 +363,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             presentationGroup.DisplaySetsSequence.Add(displaySet2);
 
             float sbZoomLevel = 1.0f;
-            ZoomType ftPageViewZoomType = ZoomType.FitPage;
+            ZoomType ftPageViewZoomType = ZoomType.ToFit;
 
             foreach (ImageBoxDefinition box in displaySet1.ImageBoxesSequence)
             {

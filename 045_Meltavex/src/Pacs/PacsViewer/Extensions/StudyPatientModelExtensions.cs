@@ -1,3 +1,4 @@
+using Meltavex.PACS.Services;
 using Meltavex.Pacs.Documents.Models;
 using System.Linq;
 

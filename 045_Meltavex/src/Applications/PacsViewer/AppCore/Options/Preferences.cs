@@ -200,7 +200,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
     /// Typed accessors over ApplicationSettings, which has Machine, User and Site scopes. Each
     /// property hard-codes its key and its fallback default.
     /// </summary>
-    class AppSettings
+    public class AppSettings
     {
         private readonly ApplicationSettings _settings = new ApplicationSettings();
 

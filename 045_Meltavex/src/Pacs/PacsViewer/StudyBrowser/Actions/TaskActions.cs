@@ -7,6 +7,7 @@ using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.Documents.Models;
 using Meltavex.Pacs.ViewerDicomImaging;
+using Strings = Meltavex.Applications.PacsViewer.Strings;
 
 namespace Meltavex.Pacs.PacsViewer.StudyBrowser.Actions
 {

@@ -82,19 +82,19 @@ namespace Meltavex.Libraries.Viewer.Extensions.AdvancedImaging.Voxar3D
             _loadingFromFileList = false;
 
 
-            DicomDataset.Tag[] fieldsThatShouldMatch = new DicomDataset.Tag[]
+            ImageDicomFileDocumentViewModel.Tag[] fieldsThatShouldMatch = new ImageDicomFileDocumentViewModel.Tag[]
                                                            {
-                                                               DicomDataset.Tag.StudyInstanceUID, 
-                                                               DicomDataset.Tag.SeriesInstanceUID,
-                                                               DicomDataset.Tag.SOPClassUID,
-                                                               DicomDataset.Tag.Rows,
-                                                               DicomDataset.Tag.Columns,
-                                                               DicomDataset.Tag.SamplesPerPixel,
-                                                               DicomDataset.Tag.PixelRepresentation,
-                                                               DicomDataset.Tag.Modality,
-                                                               DicomDataset.Tag.EchoNumbers,
-                                                               DicomDataset.Tag.EchoTime,
-                                                               DicomDataset.Tag.ImageOrientationPatient
+                                                               ImageDicomFileDocumentViewModel.Tag.STUDY_INSTANCE_UID, 
+                                                               ImageDicomFileDocumentViewModel.Tag.SERIES_INSTANCE_UID,
+                                                               ImageDicomFileDocumentViewModel.Tag.SOP_CLASS_UID,
+                                                               ImageDicomFileDocumentViewModel.Tag.ROWS,
+                                                               ImageDicomFileDocumentViewModel.Tag.COLUMNS,
+                                                               ImageDicomFileDocumentViewModel.Tag.SAMPLES_PER_PIXEL,
+                                                               ImageDicomFileDocumentViewModel.Tag.PIXEL_REPRESENTATION,
+                                                               ImageDicomFileDocumentViewModel.Tag.MODALITY,
+                                                               ImageDicomFileDocumentViewModel.Tag.ECHO_NUMBERS,
+                                                               ImageDicomFileDocumentViewModel.Tag.ECHO_TIME,
+                                                               ImageDicomFileDocumentViewModel.Tag.IMAGE_ORIENTATION_PATIENT
                                                            };
 
             Dictionary<string, List<string>> uidVsStringMap = new Dictionary<string, List<string>>();
@@ -111,7 +111,7 @@ namespace Meltavex.Libraries.Viewer.Extensions.AdvancedImaging.Voxar3D
                 // The values of these tags are concatenated into one key, and images with equal
                 // keys are grouped as one consistent volume. A tag that is absent adds nothing, so
                 // a missing value can make different images look alike.
-                foreach (DicomDataset.Tag tag in fieldsThatShouldMatch)
+                foreach (ImageDicomFileDocumentViewModel.Tag tag in fieldsThatShouldMatch)
                 {
                     string value = "";
                     if (dicomImage.GetString(tag, ref value, false))
