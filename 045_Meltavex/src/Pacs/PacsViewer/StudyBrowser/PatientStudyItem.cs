@@ -10,6 +10,7 @@ using Meltavex.PACS.Common;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.Resources;
 using Meltavex.Libraries.WindowsControls;
+using Strings = Meltavex.Applications.PacsViewer.Strings;
 
 namespace Meltavex.Pacs.PacsViewer.StudyBrowser
 {

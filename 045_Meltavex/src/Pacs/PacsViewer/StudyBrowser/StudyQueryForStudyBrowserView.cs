@@ -19,6 +19,7 @@ using Meltavex.Shared.Messaging;
 using Meltavex.PACS.ClientData.Messages;
 using Meltavex.Pacs.AutomationHost;
 using System.Diagnostics;
+using Strings = Meltavex.Applications.PacsViewer.Strings;
 
 namespace Meltavex.Pacs.PacsViewer.StudyBrowser
 {
