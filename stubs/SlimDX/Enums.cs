@@ -10,7 +10,7 @@ namespace SlimDX.Direct3D9
     [Flags] public enum LockFlags { None = 0, ReadOnly = 16 }
     public enum RenderState { ZEnable = 7, FillMode = 8, AlphaBlendEnable = 27, SourceBlend = 19, DestinationBlend = 20, CullMode = 22, Lighting = 137, MultisampleAntialias = 161, ClipPlaneEnable = 152, BlendOperation = 171, BlendFactor = 193 }
     public enum TransformState { View = 2, Projection = 3, World = 256 }
-    public enum SamplerState { MipMapLodBias = 8 }
+    public enum SamplerState { MagFilter = 5, MinFilter = 6, MipFilter = 7, MipMapLodBias = 8 }
     public enum BlendOperation { Add = 1, Subtract = 2, Minimum = 4, Maximum = 5 }
     public enum Blend { One = 2, SourceAlpha = 5, InverseSourceAlpha = 6, BlendFactor = 14 }
     public enum TextureFilter { None = 0, Point = 1, Linear = 2 }
@@ -33,4 +33,11 @@ namespace SlimDX.Direct3D9
     [Flags] public enum TextureCaps { None = 0, Pow2 = 2 }
     [Flags] public enum DeviceCaps { None = 0, HWTransformAndLight = 0x10000, PureDevice = 0x100000 }
     public enum IncludeType { Local = 0, System = 1 }
+    [Flags] public enum SpriteFlags { None = 0, DoNotSaveState = 1, DoNotModifyRenderState = 2, ObjectSpace = 4, Billboard = 8, AlphaBlend = 16, SortTexture = 32 }
+    public enum FontWeight { DoNotCare = 0, Normal = 400, Bold = 700 }
+    public enum CharacterSet { Ansi = 0, Default = 1 }
+    public enum Precision { Default = 0 }
+    public enum FontQuality { Default = 0, ClearType = 5, ClearTypeNatural = 6 }
+    [Flags] public enum PitchAndFamily { Default = 0 }
+    [Flags] public enum DrawTextFormat { Top = 0, Left = 0, Center = 1, Right = 2, VerticalCenter = 4, Bottom = 8, WordBreak = 16, SingleLine = 32, NoClip = 256, CalculateRect = 1024 }
 }

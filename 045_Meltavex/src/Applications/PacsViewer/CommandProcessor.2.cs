@@ -14,6 +14,7 @@ using Meltavex.Pacs.PacsViewer.StudyBrowser;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
+using Meltavex.Pacs.PacsViewer;
 
 namespace Meltavex.Applications.PacsViewer
 {

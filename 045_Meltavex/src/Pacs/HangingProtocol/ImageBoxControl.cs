@@ -144,6 +144,15 @@ namespace Meltavex.Pacs.HangingProtocol
 		}
 
 		/// <summary>
+		/// Called with the wheel delta when the wheel turns over the box while it has no focus:
+		/// the box handles it as its own wheel message.
+		/// </summary>
+		public virtual void ProcessMouseWheel(int delta)
+		{
+			this.OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 0, 0, delta));
+		}
+
+		/// <summary>
 		/// Activates the box as a mouse click would, through WM_MOUSEACTIVATE.
 		/// </summary>
 		public void SendWmMouseActivateMessage()

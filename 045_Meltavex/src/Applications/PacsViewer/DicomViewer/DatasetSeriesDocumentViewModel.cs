@@ -15,6 +15,7 @@ using Meltavex.Pacs.RequestProcessor;
 using Meltavex.Pacs.ViewerDicomImaging;
 using IAnnotationManager = Meltavex.Pacs.ViewerDicomImaging.IAnnotationManager;
 using PresentationStateManager = Meltavex.Pacs.ViewerDicomImaging.PresentationStateManager;
+using DicomFile = Meltavex.Libraries.Dicom.DicomFile;
 using Meltavex.Applications.PacsViewer.Interfaces;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.PACS.Data;

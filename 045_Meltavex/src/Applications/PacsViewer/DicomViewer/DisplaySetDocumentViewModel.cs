@@ -3,6 +3,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
     using DicomImageView = Meltavex.Pacs.ViewerDicomImaging.DicomImageView;
     using ZoomProperties = Meltavex.Pacs.ViewerDicomImaging.ZoomProperties;
     using IImageViewSettingsProvider = Meltavex.Pacs.ViewerDicomImaging.IImageViewSettingsProvider;
+    using Strings = Meltavex.Applications.PacsViewer.Strings;
 
     using System;
     using System.Collections;

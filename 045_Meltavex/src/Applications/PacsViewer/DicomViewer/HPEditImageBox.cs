@@ -1,5 +1,6 @@
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {
+    using Strings = Meltavex.Applications.PacsViewer.Strings;
     using System;
     using System.ComponentModel;
     using System.Drawing;

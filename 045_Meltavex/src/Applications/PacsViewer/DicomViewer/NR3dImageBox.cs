@@ -30,7 +30,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         {
             public Uid SeriesInstanceUID;
             public IList<Uid> SopInstanceUIDs;
-            public AbstractSyntax SopClassUID;
+            public Meltavex.Common.DicomData.AbstractSyntax SopClassUID;
         }
 
         private const uint SeriesLayoutCommand = 1;
@@ -502,6 +502,26 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             // cancelled.
             if(!_wasStateCancelled && canLoad)
                 LoadImages();
+        }
+
+        public override int Level
+        {
+            get { return _3dControl != null ? _3dControl.WindowLevelManager.Level : 0; }
+            set
+            {
+                if (_3dControl != null)
+                    _3dControl.WindowLevelManager.Level = value;
+            }
+        }
+
+        public override int Window
+        {
+            get { return _3dControl != null ? _3dControl.WindowLevelManager.Window : 0; }
+            set
+            {
+                if (_3dControl != null)
+                    _3dControl.WindowLevelManager.Window = value;
+            }
         }
 
         public override void InvertWindowLevel()

@@ -1830,7 +1830,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         /// for this study. Only grayscale and color presentation state classes are accepted; any
         /// other class throws.
         /// </summary>
-        private Meltavex.Common.DicomData.DicomFile CreateDicomFile(AbstractSyntax sopClass)
+        private Meltavex.Common.DicomData.DicomFile CreateDicomFile(Meltavex.Common.DicomData.AbstractSyntax sopClass)
         {
             if (null == this.Model) return null;
 

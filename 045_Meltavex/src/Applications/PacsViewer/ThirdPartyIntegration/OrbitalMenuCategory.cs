@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Media;
 using Meltavex.Common.ComponentModel;
+using Meltavex.Pacs.OrbitalMenu.Models;
 
 namespace Meltavex.Applications.PacsViewer.ThirdPartyIntegration
 {

@@ -14,6 +14,7 @@ namespace Meltavex.Applications.PacsViewer.Services.Application
     using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
     using IAnnotationManager = Meltavex.Pacs.ViewerDicomImaging.IAnnotationManager;
     using PresentationStateManager = Meltavex.Pacs.ViewerDicomImaging.PresentationStateManager;
+    using DicomFile = Meltavex.Common.DicomData.DicomFile;
 
     internal partial class StudyAnonymizerService : IStudyAnonymizer
     {
