@@ -1229,7 +1229,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
                 var storage = this.PrimaryArchive.GetMeltavexServiceInterface<IStorage>();
 
                 // First, fetch all fetch sources
-                foreach (var archive in storage.GetStorageByUsage(StorageUsage.Fetch)) {
+                foreach (var archive in storage.GetStorageByUsage(StorageUsage.ClientDS)) {
                     DataSource serverDatasource = null;
 
                     switch ((StorageTypes)archive.Type) {
@@ -1294,7 +1294,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
                                 }
                             }
                             break;
-                        case StorageTypes.DicomPassthrough:
+                        case StorageTypes.DicomPassThrough:
                             var passthroughsettings = StorageSettingsResolver.ResolveStorageSettings(archive) as DicomPassthroughStorageSettings;
                             if (Pacs.PacsViewer.App.Instance.IsRunningAsClickOnce) {
                                 if (!String.IsNullOrWhiteSpace(passthroughsettings.NovaPACSRemoteAddress)) {
@@ -1556,7 +1556,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore {
         public void PopulateDataSourcesFilter(object o) {
 
             Multiselect dsUvm = new Multiselect() {
-                FilterGroupType = Multiselect.FilterGroupTypes.DataSourceFilter
+                FilterGroupType = Multiselect.FilterGroupTypes.DataSources
             };
             if (Pacs.PacsViewer.App.Instance.DataSources.EnabledSources != null) {
                 foreach (DataSource ds in Pacs.PacsViewer.App.Instance.DataSources.EnabledSources) {

@@ -74,7 +74,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
                 if (_forceRestartWhenNewUserAuthenticates == null)
                 {
                     var primaryArchive = App.Instance.DataSources.PrimaryArchive;
-                    if (primaryArchive != null && primaryArchive.SupportsFeature(FeatureListEnum.PacsUserAuthentication))
+                    if (primaryArchive != null && primaryArchive.SupportsFeature(FeatureListEnum.PacsUserAuthenticationOptions))
                     {
                         try
                         {
@@ -103,7 +103,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
 				if (_exitPacsIfNoSelectedWhenSessionExpires == null)
 				{
 					var primaryArchive = App.Instance.DataSources.PrimaryArchive;
-                    if (primaryArchive != null && primaryArchive.SupportsFeature(FeatureListEnum.PacsUserAuthentication))
+                    if (primaryArchive != null && primaryArchive.SupportsFeature(FeatureListEnum.PacsUserAuthenticationOptions))
 					{
 						try
 						{
@@ -234,7 +234,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
 		{
 			// Only PACS and generic data sources are authenticated here. Any other type, or null,
 			// yields a null token without any prompting.
-			if (source == null || (source.Type != DataSource.SourceType.Pacs && source.Type != DataSource.SourceType.DataSource))
+			if (source == null || (source.Type != DataSource.SourceType.NovaPacs && source.Type != DataSource.SourceType.NovaPacsLite))
 				return null;
 
 			var log = string.Format("<UserAuthentication> - Authenticate called for datasource {0} and autoLogin = {1}", source.SourceName, autoLogin);
@@ -778,7 +778,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
 				try
 				{
 					var siteData = dataSource.GetMeltavexServiceInterface<ISiteData>();
-                	var agreementForm = new AcceptRejectForm(Strings.R_UserAuthentication0002, siteData.GetSiteFile(FileType.UserAgreement, System.Threading.Thread.CurrentThread.CurrentUICulture)) { TopMost = true };
+                	var agreementForm = new AcceptRejectForm(Strings.R_UserAuthentication0002, siteData.GetSiteFile(FileType.LicenseAgreement, System.Threading.Thread.CurrentThread.CurrentUICulture)) { TopMost = true };
 
 					var result = agreementForm.ShowDialog();
 

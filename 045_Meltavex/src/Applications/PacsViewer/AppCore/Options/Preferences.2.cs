@@ -84,89 +84,89 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options {
 		public bool UsesDataSources = true;
 		
 		// Timeframe settings
-		public string TimeFrame = Filter.FieldDefaults[(int) Filter.FilterControls.TimeFrame]; 
+		public string TimeFrame = Filter.FieldDefaults[(int) Filter.Fields.TimeFrame]; 
 		public TimeSpan TimeFrameContextSpan;
 		public DateRange TimeFrameContextRange;	
 		public bool TimeFrameIsCustom;
 		
 		// Modality settings 
-		public string Modality = Filter.FieldDefaults[(int)Filter.FilterControls.Modality];
+		public string Modality = Filter.FieldDefaults[(int)Filter.Fields.Modality];
 		public string ModalityContext = Filter.ModalityDefaultQueryValue;
 		public ControlItem[] ModlityContextSet;
 		public bool ModalityIsCustom;
 
 		// Status settings	
-		public string Status = Filter.FieldDefaults[(int) Filter.FilterControls.Status];
+		public string Status = Filter.FieldDefaults[(int) Filter.Fields.Status];
 		public ControlItem[] StatusContext;
 
 		// Patient Group
-		public string PatientGroup = Filter.FieldDefaults[(int)Filter.FilterControls.PatientGroup];
+		public string PatientGroup = Filter.FieldDefaults[(int)Filter.Fields.PatientGroup];
 		public ControlItem[] PatientGroupContext;
 
 		// HasKeyImage
-		public string HasKeyImages = Filter.FieldDefaults[(int)Filter.FilterControls.HasKeyImages];
+		public string HasKeyImages = Filter.FieldDefaults[(int)Filter.Fields.HasKeyImages];
 		public object HasKeyImagesContext = Filter.HasKeyImagesDefaultQueryValue;
 		
 		// IsTeachingFile
-		public string IsTeachingFile = Filter.FieldDefaults[(int)Filter.FilterControls.IsTeachingFile];
+		public string IsTeachingFile = Filter.FieldDefaults[(int)Filter.Fields.IsTeachingFile];
 		public object IsTeachingFileContext = Filter.IsTeachingFileDefaultQueryValue;
 				
 		//IsStudyOfInterest
-		public string IsStudyOfInterest = Filter.FieldDefaults[(int) Filter.FilterControls.IsStudyOfInterest];
+		public string IsStudyOfInterest = Filter.FieldDefaults[(int) Filter.Fields.IsStudyOfInterest];
 		public object IsStudyOfInterestContext = Filter.IsStudyOfInterestDefaultQueryValue;
 
 		// HasReport
-		public string HasReport = Filter.FieldDefaults[(int) Filter.FilterControls.HasReport];
+		public string HasReport = Filter.FieldDefaults[(int) Filter.Fields.HasReport];
 		public object HasReportContext = Filter.HasReportDefaultQueryValue;
 
 		// HasNotes
-		public string HasNotes = Filter.FieldDefaults[(int) Filter.FilterControls.HasNotes];		
+		public string HasNotes = Filter.FieldDefaults[(int) Filter.Fields.HasNotes];		
 		public object HasNotesContext = Filter.HasNotesDefaultQueryValue;
 
 		// Procedure Status
-		public string ProcedureStatus = Filter.FieldDefaults[(int) Filter.FilterControls.ProcedureStatus];
+		public string ProcedureStatus = Filter.FieldDefaults[(int) Filter.Fields.ProcedureStatus];
 		public ControlItem[] ProcedureStatusContext; 
 		
 		// Priority
-		public string Priority = Filter.FieldDefaults[(int) Filter.FilterControls.Priority];
+		public string Priority = Filter.FieldDefaults[(int) Filter.Fields.Priority];
 		public ControlItem[] PriorityContext;
 
 		// Facility 
-		public string Facility = Filter.FieldDefaults[(int) Filter.FilterControls.Facility];
+		public string Facility = Filter.FieldDefaults[(int) Filter.Fields.Facility];
 		public ControlItem[] FacilityContext;
 
 		// Birth Date
-		public string BirthDate = Filter.FieldDefaults[(int) Filter.FilterControls.BirthDate];
+		public string BirthDate = Filter.FieldDefaults[(int) Filter.Fields.BirthDate];
 		public TimeSpan BirthDateContextSpan;
 		public DateRange BirthDateContextRange;
 		public bool BirthDateIsCustom;
 		
 		// Physicians
-		public string Physicians = Filter.FieldDefaults[(int) Filter.FilterControls.Physicians];
+		public string Physicians = Filter.FieldDefaults[(int) Filter.Fields.Physicians];
 		public ControlItem[] PhysiciansContext;
 
 		//Teaching File
-		public string Pathology = Filter.FieldDefaults[(int)Filter.FilterControls.Pathology];
+		public string Pathology = Filter.FieldDefaults[(int)Filter.Fields.PathologicEntity];
 		public ControlItem PathologyContext;
 
 		// Organ System
-		public string OrganSystem = Filter.FieldDefaults[(int)Filter.FilterControls.OrganSystem];
+		public string OrganSystem = Filter.FieldDefaults[(int)Filter.Fields.OrganSystem];
 		public ControlItem[] OrganSystemContext;
 
 		// Pathologic Category
-		public string PathologicCategory = Filter.FieldDefaults[(int)Filter.FilterControls.PathologicCategory];
+		public string PathologicCategory = Filter.FieldDefaults[(int)Filter.Fields.PathologicCategory];
 		public ControlItem[] PathologicCategoryContext;
 
 		// Anatomic Location
-		public string AnatomicLocation = Filter.FieldDefaults[(int)Filter.FilterControls.AnatomicLocation];
+		public string AnatomicLocation = Filter.FieldDefaults[(int)Filter.Fields.AnatomicLocation];
 		public ControlItem[] AnatomicLocationContext;
 
 		// Difficulty
-		public string Difficulty = Filter.FieldDefaults[(int)Filter.FilterControls.Difficulty];
+		public string Difficulty = Filter.FieldDefaults[(int)Filter.Fields.Difficulty];
 		public ControlItem[] DifficultyContext;
 
 		// Quality
-		public string Quality = Filter.FieldDefaults[(int)Filter.FilterControls.Quality];
+		public string Quality = Filter.FieldDefaults[(int)Filter.Fields.Quality];
 		public ControlItem[] QualityContext;
 
 		// Current User Name
@@ -238,20 +238,20 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options {
 			// and the query agree.
 			fp.IsTeachingFileContext = true;
 
-			fp.VisibleFilterControls[(int)Filter.FilterControls.TimeFrame] = true;
+			fp.VisibleFilterControls[(int)Filter.Fields.TimeFrame] = true;
 
 			// These are the default student teaching file filter settings
-			fp.VisibleFilterControls[(int) Filter.FilterControls.Pathology] = true;
-			fp.VisibleFilterControls[(int) Filter.FilterControls.OrganSystem] = true;
-			fp.VisibleFilterControls[(int) Filter.FilterControls.AnatomicLocation] = true;
-			fp.VisibleFilterControls[(int) Filter.FilterControls.Custom1] = true;
-			fp.VisibleFilterControls[(int) Filter.FilterControls.Custom2] = true;
-			fp.VisibleFilterControls[(int) Filter.FilterControls.IsTeachingFile] = true;
-			fp.VisibleFilterControls[(int) Filter.FilterControls.AnatomicalArea] = true; 
-			fp.VisibleFilterControls[(int) Filter.FilterControls.PathologicCategory] = true;
-			fp.VisibleFilterControls[(int) Filter.FilterControls.Custom3] = true;
-			fp.VisibleFilterControls[(int) Filter.FilterControls.Difficulty] = true;			
-			fp.VisibleFilterControls[(int) Filter.FilterControls.Quality] = true;
+			fp.VisibleFilterControls[(int) Filter.Fields.PathologicEntity] = true;
+			fp.VisibleFilterControls[(int) Filter.Fields.OrganSystem] = true;
+			fp.VisibleFilterControls[(int) Filter.Fields.AnatomicLocation] = true;
+			fp.VisibleFilterControls[(int) Filter.Fields.Custom1] = true;
+			fp.VisibleFilterControls[(int) Filter.Fields.Custom2] = true;
+			fp.VisibleFilterControls[(int) Filter.Fields.IsTeachingFile] = true;
+			fp.VisibleFilterControls[(int) Filter.Fields.AnatomicalArea] = true; 
+			fp.VisibleFilterControls[(int) Filter.Fields.PathologicCategory] = true;
+			fp.VisibleFilterControls[(int) Filter.Fields.Custom3] = true;
+			fp.VisibleFilterControls[(int) Filter.Fields.Difficulty] = true;			
+			fp.VisibleFilterControls[(int) Filter.Fields.Quality] = true;
 
 			return fp;
 		}

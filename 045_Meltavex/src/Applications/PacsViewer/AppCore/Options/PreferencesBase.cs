@@ -1038,15 +1038,15 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
       // Grid types other than these three are ignored.
       switch (layoutChangeMessage.DataGridType)
       {
-        case Meltavex.Pacs.StudyBrowserView.Models.DataGrids.DataGridTypeEnum.Studies:
+        case Meltavex.Pacs.StudyBrowserView.Models.DataGrids.DataGridTypeEnum.FilteredStudiesGrid:
           CopyGridValues(layoutChangeMessage.ColumnLayout, _gridPreferences.FilteredStudiesGridLayout);
           break;
 
-        case Meltavex.Pacs.StudyBrowserView.Models.DataGrids.DataGridTypeEnum.PatientHistory:
+        case Meltavex.Pacs.StudyBrowserView.Models.DataGrids.DataGridTypeEnum.PatientHistoryDialogRelatedStudiesGrid:
           CopyGridValues(layoutChangeMessage.ColumnLayout, _gridPreferences.PatientHistoryGridLayout);
           break;
 
-        case Meltavex.Pacs.StudyBrowserView.Models.DataGrids.DataGridTypeEnum.Series:
+        case Meltavex.Pacs.StudyBrowserView.Models.DataGrids.DataGridTypeEnum.SeriesView:
           CopyGridValues(layoutChangeMessage.ColumnLayout, _gridPreferences.SeriesGridLayout);
           break;
       }
@@ -1060,15 +1060,15 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
     {
       switch (sortOrderMessage.DataGridType)
       {
-        case Meltavex.Pacs.StudyBrowserView.Models.DataGrids.DataGridTypeEnum.Studies:
+        case Meltavex.Pacs.StudyBrowserView.Models.DataGrids.DataGridTypeEnum.FilteredStudiesGrid:
           _gridPreferences.FilteredStudiesFirstPriority = sortOrderMessage.FirstPriority;
           _gridPreferences.FilteredStudiesSecondPriority = sortOrderMessage.SecondPriority;
           break;
-        case Meltavex.Pacs.StudyBrowserView.Models.DataGrids.DataGridTypeEnum.PatientHistory:
+        case Meltavex.Pacs.StudyBrowserView.Models.DataGrids.DataGridTypeEnum.PatientHistoryDialogRelatedStudiesGrid:
           _gridPreferences.PatientHistoryFirstPriority = sortOrderMessage.FirstPriority;
           _gridPreferences.PatientHistorySecondPriority = sortOrderMessage.SecondPriority;
           break;
-        case Meltavex.Pacs.StudyBrowserView.Models.DataGrids.DataGridTypeEnum.Series:
+        case Meltavex.Pacs.StudyBrowserView.Models.DataGrids.DataGridTypeEnum.SeriesView:
           _gridPreferences.SeriesFirstPriority = sortOrderMessage.FirstPriority;
           _gridPreferences.SeriesSecondPriority = sortOrderMessage.SecondPriority;
           break;
