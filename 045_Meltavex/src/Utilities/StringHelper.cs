@@ -59,7 +59,7 @@ namespace Meltavex.Utilities
             return builder.ToString();
         }
 
-        public static string EncodeForURL(string value)
+        public static string EncodeForURL(this string value)
         {
             return Uri.EscapeDataString(value ?? string.Empty);
         }

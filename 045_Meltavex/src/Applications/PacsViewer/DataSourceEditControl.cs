@@ -68,7 +68,7 @@ namespace Meltavex.Applications.PacsViewer
 
 	    public DataSourceEditControl(DataSource ds, bool canModify)
 		{
-		    Title = Meltavex.Pacs.PacsViewer.Strings.DataSourceEditControl0001;
+		    Title = Strings.DataSourceEditControl0001;
 
             // Required for Windows Form Designer support
             InitializeComponent();
@@ -141,7 +141,7 @@ namespace Meltavex.Applications.PacsViewer
                     _userNameLink.Enabled = false;
                     _useStoredCredentialsCheckBox.Enabled = false;
 				}
-				else throw new ApplicationException( string.Format(Meltavex.Pacs.PacsViewer.Strings.R_DataSourceEditControl0002, _dataSource.Type) );
+				else throw new ApplicationException( string.Format(Strings.R_DataSourceEditControl0002, _dataSource.Type) );
 			}
 
 			// Archives supplied by the server keep their address, port and type fixed; only local
@@ -221,7 +221,7 @@ namespace Meltavex.Applications.PacsViewer
                         errorControl = textBoxAETitle;
                         aeTitle = textBoxAETitle.Text = textBoxAETitle.Text.Trim();
                         if (aeTitle.Length == 0)
-                            throw new Exception(Meltavex.Pacs.PacsViewer.Strings.DataSourcesAddForm0005);
+                            throw new Exception(Strings.DataSourcesAddForm0005);
                         errorControl = textBoxDicomPort;
                         port = UInt16.Parse(textBoxDicomPort.Text);
 
@@ -348,7 +348,7 @@ namespace Meltavex.Applications.PacsViewer
             // Text is trimmed and written back to the box, so an all-blank address counts as
             // empty.
             if (ip==null || ip.Length == 0)
-                throw new Exception(Meltavex.Pacs.PacsViewer.Strings.DataSourcesAddForm0002);
+                throw new Exception(Strings.DataSourcesAddForm0002);
             return ip;
         }
 
@@ -356,13 +356,13 @@ namespace Meltavex.Applications.PacsViewer
         {
             string name = textBoxName.Text = textBoxName.Text.Trim();
             if (name.Length == 0)
-                throw new Exception(Meltavex.Pacs.PacsViewer.Strings.DataSourcesAddForm0003);
+                throw new Exception(Strings.DataSourcesAddForm0003);
 
             // A name already used by another archive is rejected, but keeping the edited archive's
             // own name is allowed.
             if (App.Instance.DataSources.FindByName(name) != null
                 && _dataSource.SourceName != name)
-                throw new Exception(Meltavex.Pacs.PacsViewer.Strings.DataSourcesAddForm0004);
+                throw new Exception(Strings.DataSourcesAddForm0004);
 
             return name;
         }
@@ -466,7 +466,7 @@ namespace Meltavex.Applications.PacsViewer
                     // Cancel is turned into an exception only to leave through the empty catch, so
                     // the method returns null.
                     if( credForm.DialogResult == DialogResult.Cancel )
-                        throw new ApplicationException( Meltavex.Pacs.PacsViewer.Strings.MainForm0062 );
+                        throw new ApplicationException( Strings.MainForm0062 );
                     authToken = credForm.AuthenticationResult as AuthenticationToken;
                 }
             }
@@ -718,7 +718,7 @@ namespace Meltavex.Applications.PacsViewer
         /// RequestCompressionRatio stays false when it is selected.
         /// </summary>
         static CompressionLevelItem DefaultCompressionItem = new CompressionLevelItem(
-            Meltavex.Pacs.PacsViewer.Strings.R_DataSourcesAddForm0006, 
+            Strings.R_DataSourcesAddForm0006, 
             99);
 
     }
