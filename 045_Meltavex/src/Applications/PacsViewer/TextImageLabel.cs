@@ -11,7 +11,7 @@ namespace Meltavex.Applications.PacsViewer
     {
         private string text;
 
-        public TextImageLabel(String text, bool newLine, ImageLabel.LabelType labelType, LabelPreferences.DicomLabelProperties labelProperties)
+        public TextImageLabel(String text, bool newLine, ImageLabel.LabelType labelType, LabelPreferences.DicomLabelProperties labelProperties = null)
             : base(labelType, ImageLabel.LabelFontSize.MEDIUM, newLine, labelProperties)
         {
             this.text = text;

@@ -234,7 +234,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             {
                 Parent = _displaySetContentController.ImageSetContentController.Studies.ElementAt(0);
             }
-            DocumentData.SeriesType = DatasetType.Series;
+            DocumentData.SeriesType = Meltavex.PACS.Services.DatasetType.Image;
             Displayset = displaySetContentController.DisplaySet.Model;
             Name = displaySetContentController.DisplaySet.Label;
 
@@ -452,7 +452,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             {
                 int imageNumber = 1;
                 dataset.GetInteger(DicomTags.InstanceNumber, ref imageNumber);
-                if (!dataset.Exists(DicomTags.FrameNumber))
+                if (!dataset.Exists(DicomTags.RepresentativeFrameNumber))
                 {
                     this.InstanceUID = new Uid(dataset.GetString(DicomTags.SeriesInstanceUID));
                 }
@@ -533,7 +533,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     Name = string.Empty;
                     if ((_displaySetContentController = value) != null)
                     {
-                        DocumentData.SeriesType = DatasetType.Series;
+                        DocumentData.SeriesType = Meltavex.PACS.Services.DatasetType.Image;
                         Displayset = _displaySetContentController.DisplaySet.Model;
                         Name = _displaySetContentController.DisplaySet.Label;
                     }
@@ -871,7 +871,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             {
                 StudyDocumentViewModel newStudyDoc = Parent.CreateNewInstance();
                 newSvm = new DisplaySetDocumentViewModel(DocumentData.Clone(), newStudyDoc);
-                if (DocumentData.SeriesType == DatasetType.Series)
+                if (DocumentData.SeriesType == Meltavex.PACS.Services.DatasetType.Image)
                 {
                     foreach (DatasetSeriesDocumentViewModel datasetSeriesDoc in Parent.DatasetSeriesList)
                     {
@@ -1181,7 +1181,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             }
             catch (Exception e)
             {
-                State = DocumentState.LoadFailed;
+                State = DocumentState.Error;
                 throw new ApplicationException(Strings.SeriesDocument0007, e);
             }
             finally
@@ -2639,7 +2639,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     }
 
                     errormsg = String.Format(Strings.RequiredDicomElementMissing,
-                        ((DicomTags)((InvalidDicomImageException)mreex).OffendingElement).ToString());
+                        ((DicomDataset.Tag)((InvalidDicomImageException)mreex).OffendingElement).ToString());
 
                     if (Parent != null)
                     {
@@ -2907,7 +2907,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
             NetworkIORequestProcessor.SubmitRequest(r);
             blockingEvent.WaitOne();
-            if (r.State == RequestState.Failed)
+            if (r.State == RequestState.Error)
                 throw new Exception(Strings.ErrorWhileReceivingDataFromServer, r.StateData as System.Exception);
         }
 
@@ -3178,7 +3178,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
             // Look into the datasource for the series first...
             if (Parent.Model.DocumentData.Datasource != null &&
-                Parent.Model.DocumentData.Datasource.Type == DataSource.SourceType.Server)
+                Parent.Model.DocumentData.Datasource.Type == DataSource.SourceType.NovaPacs)
             {
                 try
                 {
@@ -3246,7 +3246,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 study = Parent.Model;
             }
             if (study != null && study.DocumentData.Datasource != null &&
-                study.DocumentData.Datasource.Type == DataSource.SourceType.Server && ImageCount > 0)
+                study.DocumentData.Datasource.Type == DataSource.SourceType.NovaPacs && ImageCount > 0)
             {
                 try
                 {
@@ -3442,7 +3442,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 doc.DesiredImageOrientation = _displaySetContentController.DisplaySet.DisplaySetPatientOrientation;
             }
 
-            if (status == DocumentState.LoadFailed || status == DocumentState.Loaded)
+            if (status == DocumentState.Error || status == DocumentState.Loaded)
             {
                 if (!ExitEvent.WaitOne(0, false))
                 {
@@ -3498,7 +3498,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 switch (e.PropertyName)
                 {
                     case "State":
-                        if (dicomDocument.State == DocumentState.Loaded || dicomDocument.State == DocumentState.LoadFailed)
+                        if (dicomDocument.State == DocumentState.Loaded || dicomDocument.State == DocumentState.Error)
                         {
                             Trace(string.Format("Document finished loading: {0}.", dicomDocument));
 
@@ -3512,7 +3512,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
                         OnImageStatusChanged(dicomDocument, dicomDocument.State);
 
-                        if (dicomDocument.State == DocumentState.Loaded || dicomDocument.State == DocumentState.LoadFailed)
+                        if (dicomDocument.State == DocumentState.Loaded || dicomDocument.State == DocumentState.Error)
                         {
                             UpdateLoadedStatus(dicomDocument);
                         }
@@ -3637,7 +3637,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             }
             catch (Exception ex)
             {
-                Parent.Model.DocumentData.Datasource.Logging.Error(Strings.SeriesDocument0021, ErrorSeverity.Low, ex, GetContext());
+                Parent.Model.DocumentData.Datasource.Logging.Error(Strings.SeriesDocument0021, Meltavex.Instrumentation.ErrorSeverity.Low, ex, GetContext());
             }
         }
 
@@ -3675,7 +3675,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         {
             if (ApplyToAll)
             {
-                if (Zoom.HasValue && Zoom.Value.Type != ZoomType.NoZoom)
+                if (Zoom.HasValue && Zoom.Value.Type != Meltavex.Dicom.ZoomType.NoZoom)
                 {
                     return Zoom.Value;
                 }

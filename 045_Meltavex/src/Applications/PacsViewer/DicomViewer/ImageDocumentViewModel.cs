@@ -142,12 +142,12 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 		private TextImageLabel _annotationLabel = new TextImageLabel("", true, ImageLabel.LabelType.NOTIFICATION);
 		private TextImageLabel _criticalFindingLabel = new TextImageLabel("", true, ImageLabel.LabelType.NOTIFICATION);
 		private TextImageLabel _spineLabelingLabel = new TextImageLabel("", true, ImageLabel.LabelType.NOTIFICATION);
-		private ImageIconType _imageIconMask = ImageIconType.None;
+		private ImageIconType _imageIconMask = ImageIconType.none;
 
 		protected object _imageViewLock = new object();
 		private DisplaySetPatientOrientation _desiredImageOrientation = null;
-		private DisplaySetJustification _horizontalJustification = DisplaySetJustification.DefaultStandard;
-		private DisplaySetJustification _verticalJustification = DisplaySetJustification.DefaultStandard;
+		private DisplaySetJustification _horizontalJustification = DisplaySetJustification.Center;
+		private DisplaySetJustification _verticalJustification = DisplaySetJustification.Center;
 
 		private Icon _currentKeyImagesIcon = DisabledKeyImagesIcon;
 		private Icon _currentCriticalFindingIcon = CriticalFindingDisabledIcon;
@@ -491,7 +491,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 							if (!study.FirstImageLoaded) {
 								study.FirstImageLoaded = true;
 								PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.StudyVisible, study);
-								StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.FIRST_IMAGE_RENDERED, new BrowserStudyModel() { Accession = pdd.AccessionNumber, StudyUID = pdd.StudyInstanceUID, Modality = pdd.Modality});
+								StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.FirstImageVisible, new BrowserStudyModel() { Accession = pdd.AccessionNumber, StudyUID = pdd.StudyInstanceUID, Modality = pdd.Modality});
 							}
 							LightBox lb = CommandProcessor.ActiveLightBox;
 							// Without an active light box, the all-display-sets check is skipped.
@@ -501,7 +501,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 							if (!study.AllMappedDisplaySetsVisible && lb.AreAllMappedDisplaySetsVisible()) {
 								study.AllMappedDisplaySetsVisible = true;
 								PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.VisibleSeriesLoaded, null);
-								StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.ALL_DISPLAY_SETS_RENDERED, new BrowserStudyModel() { Accession = pdd.AccessionNumber, StudyUID = pdd.StudyInstanceUID, Modality = pdd.Modality});
+								StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.AllSeriesVisible, new BrowserStudyModel() { Accession = pdd.AccessionNumber, StudyUID = pdd.StudyInstanceUID, Modality = pdd.Modality});
 							}
 						}
 					}
@@ -623,7 +623,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 		/// </summary>
 		private void ApplyDesiredImageOrientation(DisplaySetPatientOrientation desiredOrientation) {
 			if (_dicomImage != null)
-				if ((desiredOrientation.Right != AnatomicDirection.Unknown) || (desiredOrientation.Bottom != AnatomicDirection.Unknown)) {
+				if ((desiredOrientation.Right != AnatomicDirection.Unspecified) || (desiredOrientation.Bottom != AnatomicDirection.Unspecified)) {
 					_dicomImage.ResetImageDisplayOrientation(false);
 
 					char desiredRight = GetAnatomicDirectionValue(desiredOrientation.Right);
@@ -631,13 +631,13 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 
 					foreach (AutoOrientationHelper.OrientationStep step in AutoOrientationHelper.Instance.GetOrientationSteps(base.DicomFile, desiredRight, desiredBottom)) {
 						switch (step) {
-							case AutoOrientationHelper.OrientationStep.FLIP_VERTICAL:
+							case AutoOrientationHelper.OrientationStep.FlipAroundVerticalAxis:
 								_dicomImage.FlipAroundVerticalAxis(false);
 								break;
-							case AutoOrientationHelper.OrientationStep.ROTATE_RIGHT:
+							case AutoOrientationHelper.OrientationStep.RotateRight:
 								_dicomImage.RotateLeft(false);
 								break;
-							case AutoOrientationHelper.OrientationStep.ROTATE_LEFT:
+							case AutoOrientationHelper.OrientationStep.RotateLeft:
 								_dicomImage.RotateRight(false);
 								break;
 						}
@@ -823,8 +823,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 			if (series.DocumentData.IsKeyImages) {
 				other._imageView.SaveViewSettings(this.ImageView.SourceRect);
 				other._imageView.DicomImage.SaveOriginalSeriesUID();
-				other._imageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.MeltavexOriginalSOPInstanceUID, originalSopUid);
-				other._imageView.DicomImage.Remove(ImageDicomFileDocumentViewModel.Tag.MeltavexOriginalInstanceNumber);
+				other._imageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.NR_ORIGINAL_SOP_INSTANCE_UID, originalSopUid);
+				other._imageView.DicomImage.Remove(ImageDicomFileDocumentViewModel.Tag.NR_ORIGINAL_IMAGE_NUMBER);
 				other.DocumentData.InstanceNumber = other.Parent.ImageCount + 1;
 				other.DocumentData.SeriesInstanceUID = series.DocumentData.SeriesInstanceUID;
 				other.IsDirty = true;
@@ -1072,20 +1072,20 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 					// is written explicitly.
 					if (Parent.DocumentData.IsKeyImages || Parent.Parent.Model.DocumentData.IsTeachingFile) { // saving a keyimage rather than an original image series
 						// set keyimages patient and study info
-						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.PatientID, Parent.Parent.Model.DocumentData.Patient.ID);
-						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.PatientsName, String.Format(Strings.ImageDocument0004, Parent.Parent.Model.DocumentData.Patient.LastName, Parent.Parent.Model.DocumentData.Patient.FirstName));
-						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.StudyID, Parent.Parent.Model.DocumentData.StudyID);
-						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.StudyInstanceUID, Parent.Parent.Model.InstanceUID);
-						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.AccessionNumber, Parent.Parent.Model.DocumentData.AccessionNumber);
-						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.StudyDescription, Parent.Parent.Model.DocumentData.StudyDescription);
-						ImageView.DicomImage.SetInteger(ImageDicomFileDocumentViewModel.Tag.MeltavexTeachingFileFlag, Parent.Parent.Model.DocumentData.IsTeachingFile ? 1 : 0);
-						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.SeriesDescription, Parent.DocumentData.SeriesDescription);
-						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.SeriesInstanceUID, Parent.InstanceUID);
-						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.SeriesNumber, Parent.DocumentData.SeriesNumber.ToString());
+						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.PATIENT_ID, Parent.Parent.Model.DocumentData.Patient.ID);
+						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.PATIENT_NAME, String.Format(Strings.ImageDocument0004, Parent.Parent.Model.DocumentData.Patient.LastName, Parent.Parent.Model.DocumentData.Patient.FirstName));
+						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.STUDY_ID, Parent.Parent.Model.DocumentData.StudyID);
+						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.STUDY_INSTANCE_UID, Parent.Parent.Model.InstanceUID);
+						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.ACCESSION_NUMBER, Parent.Parent.Model.DocumentData.AccessionNumber);
+						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.STUDY_DESCRIPTION, Parent.Parent.Model.DocumentData.StudyDescription);
+						ImageView.DicomImage.SetInteger(ImageDicomFileDocumentViewModel.Tag.NR_TEACHING_FILE_FLAG, Parent.Parent.Model.DocumentData.IsTeachingFile ? 1 : 0);
+						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_DESCRIPTION, Parent.DocumentData.SeriesDescription);
+						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_INSTANCE_UID, Parent.InstanceUID);
+						ImageView.DicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_NUMBER, Parent.DocumentData.SeriesNumber.ToString());
 						// important - specifically save this tag as keyimages
-						ImageView.DicomImage.SetInteger(ImageDicomFileDocumentViewModel.Tag.MeltavexKeyImagesFlag, Parent.DocumentData.IsKeyImages ? 1 : 0);
-						ImageView.DicomImage.SetInteger(ImageDicomFileDocumentViewModel.Tag.InstanceNumber, DocumentData.InstanceNumber);
-						ImageView.DicomImage.Remove(ImageDicomFileDocumentViewModel.Tag.EchoNumbers);
+						ImageView.DicomImage.SetInteger(ImageDicomFileDocumentViewModel.Tag.NR_KEY_IMAGE_FLAG, Parent.DocumentData.IsKeyImages ? 1 : 0);
+						ImageView.DicomImage.SetInteger(ImageDicomFileDocumentViewModel.Tag.INSTANCE_NUMBER, DocumentData.InstanceNumber);
+						ImageView.DicomImage.Remove(ImageDicomFileDocumentViewModel.Tag.ECHO_NUMBERS);
 						if (!string.IsNullOrWhiteSpace(ImageView.ColorMapName)) {
 							ImageView.DicomImage.Model.GetIOD<NRVOILUTModuleIOD>().MeltavexColorMapName = ImageView.ColorMapName;
 						}
@@ -1235,10 +1235,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 							_imageView.SetZoom(((ImageDocumentViewModel)data).ImageView.ZoomType, ((ImageDocumentViewModel)data).ImageView.ZoomLevel, ((ImageDocumentViewModel)data).ImageView.ZoomCenter);
 						break;
 					case Operation.SET_ZOOM_TOFIT:
-						_imageView.SetZoom(ZoomType.Fit, _imageView.ZoomLevel, _imageView.ZoomCenter);
+						_imageView.SetZoom(Meltavex.Dicom.ZoomType.ToFit, _imageView.ZoomLevel, _imageView.ZoomCenter);
 						break;
 					case Operation.SET_ZOOM_TOFILL:
-						_imageView.SetZoom(ZoomType.Fill, _imageView.ZoomLevel, _imageView.ZoomCenter);
+						_imageView.SetZoom(Meltavex.Dicom.ZoomType.ToFill, _imageView.ZoomLevel, _imageView.ZoomCenter);
 						break;
 				}
 			}
@@ -1383,7 +1383,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 			if (ds == null || ds.SourceIdentifier == null)
 				return false;
 			if (!_AnonymizationSupportedCache.ContainsKey(ds.SourceIdentifier))
-				_AnonymizationSupportedCache.Add(ds.SourceIdentifier, ds.SupportsFeature(FeatureListEnum.Anonymize));
+				_AnonymizationSupportedCache.Add(ds.SourceIdentifier, ds.SupportsFeature(FeatureListEnum.AnonymizationServices));
 			return _AnonymizationSupportedCache.ContainsKey(ds.SourceIdentifier) && _AnonymizationSupportedCache[ds.SourceIdentifier];
 		}
 
@@ -1561,7 +1561,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 				if (_references != null) {
 					UpdateVisibleReferences(imageRect, destRect);
 					foreach (Reference reference in _visibleReferences) {
-						g.DrawLine(_referencePen, new PointF(reference.Start.X, reference.Start.Y), new PointF(reference.End.X, reference.End.Y));
+						g.DrawLine(_referencePen, new[] { new PointF(reference.Start.X, reference.Start.Y), new PointF(reference.End.X, reference.End.Y) });
 						g.DrawString(reference.Label, _referenceFont, _referenceBrush, new PointF(reference.Start.X - 15, reference.Start.Y - 10));
 					}
 				}
@@ -1702,10 +1702,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 			float radius = (size / 2) - lineSize;
 
 			g.DrawCircle(pen, p, radius);
-			g.DrawLine(pen, new PointF(p.X, p.Y + radius), new PointF(p.X, p.Y + radius + lineSize));
-			g.DrawLine(pen, new PointF(p.X, p.Y - radius), new PointF(p.X, p.Y - radius - lineSize));
-			g.DrawLine(pen, new PointF(p.X + radius, p.Y), new PointF(p.X + radius + lineSize, p.Y));
-			g.DrawLine(pen, new PointF(p.X - radius, p.Y), new PointF(p.X - radius - lineSize, p.Y));
+			g.DrawLine(pen, new[] { new PointF(p.X, p.Y + radius), new PointF(p.X, p.Y + radius + lineSize) });
+			g.DrawLine(pen, new[] { new PointF(p.X, p.Y - radius), new PointF(p.X, p.Y - radius - lineSize) });
+			g.DrawLine(pen, new[] { new PointF(p.X + radius, p.Y), new PointF(p.X + radius + lineSize, p.Y) });
+			g.DrawLine(pen, new[] { new PointF(p.X - radius, p.Y), new PointF(p.X - radius - lineSize, p.Y) });
 		}
 
 		/// <summary>
@@ -2121,7 +2121,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 		public ZoomProperties GetZoom(ZoomProperties defaultZoom) {
 			if (_imageViewSettingsProvider != null && Parent.ApplyToAll)
 				return _imageViewSettingsProvider.GetZoom(defaultZoom);
-			if (!Zoom.HasValue || Zoom.Value.Type == ZoomType.None)
+			if (!Zoom.HasValue || Zoom.Value.Type == Meltavex.Dicom.ZoomType.NoZoom)
 				return defaultZoom;
 			return Zoom.Value;
 		}
@@ -2258,10 +2258,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 
 				float value1 = 0f;
 				float value2 = 0f;
-				if (tag == DicomDataset.Tag.SliceLocation) {
+				if (tag == DicomDataset.Tag.SLICE_LOCATION) {
 					value1 = a.ImageView.DicomImage.SliceLocation;
 					value2 = b.ImageView.DicomImage.SliceLocation;
-				} else if (tag == DicomDataset.Tag.InstanceNumber) {
+				} else if (tag == DicomDataset.Tag.INSTANCE_NUMBER) {
 					value1 = a.DocumentData.InstanceNumber;
 					value2 = b.DocumentData.InstanceNumber;
 					// Equal instance numbers fall back to the frame number, so the frames of one
@@ -2272,8 +2272,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 						value2 = b.FrameNumber;
 					}
 				} else {
-					a.ImageView.DicomImage.GetFloat(tag, out value1);
-					b.ImageView.DicomImage.GetFloat(tag, out value2);
+					a.ImageView.DicomImage.GetFloat((ImageDicomFileDocumentViewModel.Tag)tag, ref value1);
+					b.ImageView.DicomImage.GetFloat((ImageDicomFileDocumentViewModel.Tag)tag, ref value2);
 				}
 
 				if (ascending)
