@@ -251,7 +251,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             base.DocumentData.SeriesDescription = seriesDescription;
             base.DocumentData.SeriesNumber = int.Parse(seriesNumber);
             base.DocumentData.Modality = modality;
-            base.State = DocumentState.Ready;
+            base.State = DocumentState.Loaded;
         }
 
         #endregion Constructors
@@ -397,7 +397,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 DelegateRequest request = new DelegateRequest(() => this.Parent.Model.DocumentData.Datasource.PatientData.ReadDatasets(this.InstanceUID));
                 this.DoSynchronousRemotingRequest(request);
 
-                if (request.State == RequestState.Complete)
+                if (request.State == RequestState.Completed)
                 {
                     series = request.StateData as List<DatasetsSeriesInfo>;
                 }                
@@ -410,7 +410,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     request = new DelegateRequest(() => Pacs.PacsViewer.App.Instance.DataSources.CacheDataSource.PatientData.ReadDatasets(this.InstanceUID));
                     this.DoSynchronousRemotingRequest(request);
 
-                    if (request.State == RequestState.Complete)
+                    if (request.State == RequestState.Completed)
                     {
                         datasetContents = request.StateData as List<DatasetsSeriesInfo>;
                     }
@@ -479,7 +479,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
                 foreach (var dataset in datasets)
                 {
-                    if (dataset.State == DocumentState.Ready)
+                    if (dataset.State == DocumentState.Loaded)
                     {
                         this.OnImageStatusChanged(dataset, dataset.State);
                     }
@@ -509,7 +509,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 // until the queued datasets finish.
                 if (this._documentLoadQueue.Count == 0)
                 {
-                    base.State = DocumentState.Ready;
+                    base.State = DocumentState.Loaded;
                 }
 
                 this.OnDocumentChanged();
@@ -630,7 +630,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                         // Only a Ready state removes the document from the in-flight set. Any
                         // other state change is still forwarded to OnImageStatusChanged, which
                         // ignores everything except Ready.
-                        if (doc.State == DocumentState.Ready)
+                        if (doc.State == DocumentState.Loaded)
                         {
                             this.Trace(string.Format("Document finished loading: {0}.", doc.ToString()));
                             lock (FileLoadRequestsBeingProcessed)
@@ -700,7 +700,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             DatasetSeriesDocumentViewModel.NetworkIORequestProcessor.SubmitRequest(r);
             blockingEvent.WaitOne();
 
-            if (r.State == RequestState.AsyncException)
+            if (r.State == RequestState.Error)
             {
                 // Rethrows the exception carried by the request on the calling thread. Other
                 // non-complete states return normally, and callers check request.State.
@@ -799,7 +799,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             // status is not Ready.
             DatasetDocumentViewModel imageDoc = (DatasetDocumentViewModel)sender;
 
-            if (status != DocumentState.Ready) return;
+            if (status != DocumentState.Loaded) return;
 
 
             // Once ExitEvent is set, late-finishing loads are no longer added to this series, but
@@ -819,7 +819,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             // reaches zero or below marks the whole study Ready.
             if (Interlocked.Decrement(ref imageDoc.Series.Parent.NumImagesExpected) <= 0)
             {
-                imageDoc.Series.Parent.Model.State = DocumentState.Ready;
+                imageDoc.Series.Parent.Model.State = DocumentState.Loaded;
             }
         }
     }

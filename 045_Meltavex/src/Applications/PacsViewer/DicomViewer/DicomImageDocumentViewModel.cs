@@ -100,11 +100,11 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 {
                     ImageView.CopyZoomFromView(source.ImageView);
                 }
-                State = DocumentState.STATE_LIVE;
+                State = DocumentState.Loaded;
             }
             catch (System.Exception ex)
             {
-                State = DocumentState.STATE_FAILED;
+                State = DocumentState.Error;
                 throw new System.ApplicationException(Strings.ImageDocument0001, ex);
             }
         }
@@ -141,11 +141,11 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     ImageView.CopyZoomFromView(src.ImageView);
                 }
 
-                State = DocumentState.STATE_LIVE;
+                State = DocumentState.Loaded;
             }
             catch (System.Exception ex)
             {
-                State = DocumentState.STATE_FAILED;
+                State = DocumentState.Error;
                 throw new System.ApplicationException(Strings.ImageDocument0001, ex);
             }
         }
@@ -166,7 +166,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             }
             catch (System.Exception ex)
             {
-                State = DocumentState.STATE_FAILED;
+                State = DocumentState.Error;
                 throw new System.ApplicationException(Strings.ImageDocument0002, ex);
             }
         }
@@ -367,7 +367,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             }
 
             // Don't save it if it didn't load
-            if (this._dicomImage.Model.State != DocumentState.STATE_FAILED)
+            if (this._dicomImage.Model.State != DocumentState.Error)
             {
                 // Key-image and teaching-file copies take on the identity of the study and series
                 // they are saved into, in place of the source image's identity.
@@ -419,7 +419,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     Parent.Parent.Model.DocumentData.Datasource.PatientData.SaveImageFile(Parent.Parent.Model.DocumentData.Patient.PatientGroup,
                         Parent.Parent.Model.DocumentData.Patient.ID, Parent.Parent.Model.DocumentData.StudyInstanceUID, Parent.DocumentData.Modality,
                         Parent.InstanceUID, DocumentData.InstanceNumber,
-                        new Meltavex.Libraries.Dicom.DicomFile(_dicomImage.Model.DicomFile)
+                        new Meltavex.Libraries.Dicom.DicomFile(_dicomImage.Model.DicomFile, Meltavex.Dicom.RequiredTags.None, false, false)
                     );
                 }
                 else
@@ -470,7 +470,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             // For now just go ahead and log the fact that there weren't enough resources.
             if (preRenderRequired)
             {
-                if (RenderingProviders.ProviderType == RenderingProviders.RendererType.GDI)
+                if (RenderingProviders.ProviderType == RenderingProviders.RendererType.GDIplus)
                 {
                     Logging.Default.Verbose(String.Format("Unable to pre-load image data with GDI+.  Memory status: {0}", App.Instance.ServiceProvider.Resolve<IMemoryManagementService>().CurrentMemoryStatus.ToString()));
                 }
@@ -486,7 +486,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             lock (_imageViewLock)
             {
                 // Nothing is released while the document is not live or has no frames.
-                if (_frameViews.Count == 0 || State != DocumentState.STATE_LIVE)
+                if (_frameViews.Count == 0 || State != DocumentState.Loaded)
                 {
                     // We don't want to call this when the document is loading, because
                     // it might be composing a picture tag at the time.
@@ -506,7 +506,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             lock (_imageViewLock)
             {
                 // There's no data
-                if (_frameViews.Count == 0 || State != DocumentState.STATE_LIVE)
+                if (_frameViews.Count == 0 || State != DocumentState.Loaded)
                     return;
 
                 // When the document is visible we want to keep more views loaded than when
@@ -690,10 +690,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                         }
                         break;
                     case Operation.SET_ZOOM_TOFIT:
-                        _frameViews.ForEach(imageView => imageView.SetZoom(ZoomType.Fit, imageView.ZoomLevel, imageView.ZoomCenter));
+                        _frameViews.ForEach(imageView => imageView.SetZoom(Meltavex.Dicom.ZoomType.ToFit, imageView.ZoomLevel, imageView.ZoomCenter));
                         break;
                     case Operation.SET_ZOOM_TOFILL:
-                        _frameViews.ForEach(imageView => imageView.SetZoom(ZoomType.Fill, imageView.ZoomLevel, imageView.ZoomCenter));
+                        _frameViews.ForEach(imageView => imageView.SetZoom(Meltavex.Dicom.ZoomType.ToFill, imageView.ZoomLevel, imageView.ZoomCenter));
                         break;
                 }
             }
@@ -1016,7 +1016,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 InitImage(_dicomImage, true);
                 LoadLabels();
 
-                State = DocumentState.STATE_LIVE;
+                State = DocumentState.Loaded;
             }
             finally
             {
@@ -1125,7 +1125,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         {
             // Preloading needs a Normal memory status: system memory under GDI, video memory under
             // DirectX. Any other renderer never preloads.
-            if (RenderingProviders.ProviderType == RenderingProviders.RendererType.GDI)
+            if (RenderingProviders.ProviderType == RenderingProviders.RendererType.GDIplus)
             {
                 if (App.Instance.ServiceProvider.Resolve<IMemoryManagementService>().CurrentMemoryStatus == MemoryMonitor.MemoryStatus.Normal)
                 {
