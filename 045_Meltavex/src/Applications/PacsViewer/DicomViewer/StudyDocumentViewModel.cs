@@ -271,7 +271,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                         {
                             AllImagesLoaded = true;
                             PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.StudyLoaded);
-                            StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.StudyLoadComplete, new BrowserStudyModel
+                            StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.AllImagesLoaded, new BrowserStudyModel
                             {
                                 Accession = Model.DocumentData.AccessionNumber,
                                 StudyUID = Model.DocumentData.StudyInstanceUID,
@@ -917,7 +917,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             get
             {
                 if (Model == null)
-                    return StudyStatus.NotReviewed;
+                    return StudyStatus.New;
                 else
                     return Model.DocumentData.StudyStatus;
             }
@@ -1271,7 +1271,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 DelegateRequest dr = null;
                 if (Model != null && Model.DocumentData != null && Model.DocumentData.Datasource != null && Model.DocumentData.Datasource.Type == DataSource.SourceType.Remote)
                 {
-                    StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.StudyLoading, new BrowserStudyModel 
+                    StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.OpenStudy, new BrowserStudyModel 
                     {
                              Accession = Model.DocumentData.AccessionNumber,
                              StudyUID = Model.DocumentData.StudyInstanceUID,
@@ -1302,7 +1302,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                         dr = new DelegateRequest(delegate() { return patientData.ReadSeriesForStudy(this.Model.InstanceUID); });
 
                         this.DoSynchronousRemotingRequest(dr);
-                        if (dr.State == RequestState.Complete)
+                        if (dr.State == RequestState.Completed)
                         {
                             seriesList = dr.StateData as List<SeriesStudyInfo>;
                         }
@@ -1418,7 +1418,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             catch
             {
                 if (Model != null)
-                    Model.State = DocumentState.Failed;
+                    Model.State = DocumentState.Error;
             }
             finally
             {
@@ -2030,7 +2030,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
             // A failed request rethrows its stored exception here so the caller's catch sees it; a
             // request in any other state returns normally, even with no result.
-            if (r.State == RequestState.Exception)
+            if (r.State == RequestState.Error)
                 throw r.StateData as Exception;
         }
 
