@@ -451,7 +451,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         {
             get
             {
-                return App.Instance.GetServiceProvider("DocumentServiceProvider").Components.ServiceContainer.GetService(typeof(IDicomFileFromDatasourceRequestPrioritizer)) as DicomFileLoadRequestPrioritizer;
+                return App.Instance.GetServiceProvider("DocumentServiceProvider").Components.ServiceContainer.GetService(typeof(Meltavex.Pacs.DocumentServices.IDicomFileFromDatasourceRequestPrioritizer)) as DicomFileLoadRequestPrioritizer;
             }
         }
 
