@@ -150,6 +150,11 @@ namespace Meltavex.Applications.PacsViewer
 			get { return this._dicomViewer; }
 		}
 
+		/// <summary>
+		/// Set when the form may really close: by Exit and when Windows ends the session or minimizes it.
+		/// </summary>
+		public bool AllowClose { get; set; }
+
 		public Rectangle DisplayRegion
 		{
 			get { return this._dicomViewer.DisplayMonitors.MaximumViewableBounds; }
@@ -1639,8 +1644,8 @@ namespace Meltavex.Applications.PacsViewer
 						Instrumentation.Logging.Default.Verbose("Error inserting image to study", ex);
 					}
 					break;
-				case DicomDataset.DatasetType.PR:
-				case DicomDataset.DatasetType.SR:
+				case DicomDataset.DatasetType.PresentationState:
+				case DicomDataset.DatasetType.StructuredReport:
 					this.InsertNonImageDataset(studyUID, dataset);
 					break;
 			}
@@ -1810,10 +1815,10 @@ namespace Meltavex.Applications.PacsViewer
 					switch (generalSeries.Modality.ToUpper())
 					{
 						case "SR":
-							type = DicomDataset.DatasetType.SR;
+							type = DicomDataset.DatasetType.StructuredReport;
 							break;
 						case "PR":
-							type = DicomDataset.DatasetType.PR;
+							type = DicomDataset.DatasetType.PresentationState;
 							break;
 					}
 				}
@@ -1981,8 +1986,8 @@ namespace Meltavex.Applications.PacsViewer
 
 			ConvertMainMenuToStudyBrowserViewMenu();
 
-			OrbitalOutgoingMediator.Instance.Register(OrbitalOutgoingMessages.OrbitalMenuCollectionChanged, OnOrbitalMenuCollectionChanged);
-			OrbitalOutgoingMediator.Instance.Register(OrbitalOutgoingMessages.ResetRadiusMode, OnResetRadiusMode);
+			OrbitalOutgoingMediator.Instance.Register(OrbitalOutgoingMessages.CollectionChanged, OnOrbitalMenuCollectionChanged);
+			OrbitalOutgoingMediator.Instance.Register(OrbitalOutgoingMessages.OnResetRadiusMode, OnResetRadiusMode);
 		}
 
 		private void ConvertMainMenuToStudyBrowserViewMenu()

@@ -170,7 +170,7 @@ namespace Meltavex.PACS.Services
         /// wrap. ReferringPhysician's display text is not read back; the separate name fields are
         /// used instead.
         /// </summary>
-        public static PatientStudyInfo FromBrowserStudyModel(BrowserStudyModel model)
+        public static PatientStudyInfo FromBrowserStudyModel(this BrowserStudyModel model)
         {
             return new PatientStudyInfo()
                 {
