@@ -16,6 +16,7 @@ using Meltavex.Utilities;
 
 using Meltavex.Pacs.Documents;
 using Meltavex.PACS.Graphics.Drawing;
+using IWindowLevel = Meltavex.Applications.PacsViewer.DicomViewer.Interfaces.IWindowLevel;
 
 namespace Meltavex.Applications.PacsViewer
 {

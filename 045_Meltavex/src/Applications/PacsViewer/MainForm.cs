@@ -33,6 +33,7 @@ using Meltavex.Applications.PacsViewer.Interfaces;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.Dialogs;
 using Meltavex.Libraries.Dicom;
+using Meltavex.Dicom;
 using Meltavex.Libraries.DicomControls;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Utilities;
@@ -2082,7 +2083,7 @@ namespace Meltavex.Applications.PacsViewer
 			// so a null list would throw here.
 			if (App.Instance.Preferences.OrbitalMenuPrefs.OrbitalMenuCategories == null || App.Instance.Preferences.OrbitalMenuPrefs.OrbitalMenuCategories.Count == 0)
 			{ //Fallback edge case setting
-				OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.ResetRadiusMode, null);
+				OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.OnLoadDefaultPreferences, null);
 			}
 			var jsonMessage = new List<OrbitalMenuCommandItem>();
 			foreach (var category in App.Instance.Preferences.OrbitalMenuPrefs.OrbitalMenuCategories)
@@ -2117,7 +2118,7 @@ namespace Meltavex.Applications.PacsViewer
 				Menus = jsonMessage,
 				Mode = App.Instance.Preferences.OrbitalMenuPrefs.Mode
 			};
-			OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.OrbitalMenuCollectionChanged, orbitalMessage);
+			OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.OrbitalMenuPreferencesLoadedEvent, orbitalMessage);
 		}
 
 		public static List<OrbitalMenuCommandItem> FillInOrbitalCommandItems(OrbitalMenuItem orbitalMenuItem,
