@@ -407,9 +407,9 @@ namespace Meltavex.Applications.PacsViewer
                         localImageDoc.Anonymize(groupingFolder, newStudyInstanceUid, newSeriesUids[localImageDoc.Series.UID],
                                                 DicomDataset.GenerateUID());
 
-                        localImageDoc.SetString(ImageDicomFileDocumentViewModel.Tag.StudyDescription,
+                        localImageDoc.SetString(ImageDicomFileDocumentViewModel.Tag.STUDY_DESCRIPTION,
                                                 disclaimerDlg.StudyDescription);
-                        localImageDoc.SetInteger(ImageDicomFileDocumentViewModel.Tag.InstanceNumber, instanceNumber++);
+                        localImageDoc.SetInteger(ImageDicomFileDocumentViewModel.Tag.INSTANCE_NUMBER, instanceNumber++);
 
                         // Equalized, subtracted or inverted views cannot be reproduced by window
                         // values alone, so the rendered view with its overlays replaces the pixel
@@ -440,12 +440,12 @@ namespace Meltavex.Applications.PacsViewer
                             // intercept) / slope. For example, with center 40, intercept -1024 and
                             // slope 1, the stored value is 1064. The result is truncated to an
                             // integer.
-                            localImageDoc.SetInteger(ImageDicomFileDocumentViewModel.Tag.WindowCenter,
+                            localImageDoc.SetInteger(ImageDicomFileDocumentViewModel.Tag.WINDOW_CENTER,
                                                      (int)((imageDoc.ImageView.WindowCenter - (float)localImageDoc.Model.GetIOD<ModalityLUTModuleIOD>().RescaleIntercept) / (float)localImageDoc.Model.GetIOD<ModalityLUTModuleIOD>().RescaleSlope));
 
                             // Width is a span rather than a position, so only the slope applies.
                             // With width 400 and slope 0.5, the stored width is 800.
-                            localImageDoc.SetInteger(ImageDicomFileDocumentViewModel.Tag.WindowWidth,
+                            localImageDoc.SetInteger(ImageDicomFileDocumentViewModel.Tag.WINDOW_WIDTH,
                                                      (int)(imageDoc.ImageView.WindowWidth / (float)localImageDoc.Model.GetIOD<ModalityLUTModuleIOD>().RescaleSlope));
                         }
 

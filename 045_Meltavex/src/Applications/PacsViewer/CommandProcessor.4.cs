@@ -201,7 +201,7 @@ namespace Meltavex.Applications.PacsViewer
 
 			// Runs whether or not the update threw, so filters are refreshed after a failed change
 			// as well.
-			FilterMediator.Instance.NotifyColleagues( FilterMessages.Updated );
+			FilterMediator.Instance.NotifyColleagues( FilterMessages.Updated, null );
 		}
 
 		/// <summary>
@@ -252,7 +252,7 @@ namespace Meltavex.Applications.PacsViewer
 			App.Instance.AnalysisService.TrackFeature( "StudyForm_Checkout" );
 			
 			Microsoft.Practices.Unity.UnityContainerExtensions.Resolve<Meltavex.Pacs.PacsViewer.Interfaces.IStudyStatusController>( Meltavex.Pacs.PacsViewer.App.Instance.ServiceProvider ).ChangeStudyStatus( ActiveStudyDocument, StudyStatusTransition.Checkout, true );
-			FilterMediator.Instance.NotifyColleagues( FilterMessages.Updated );
+			FilterMediator.Instance.NotifyColleagues( FilterMessages.Updated, null );
 		}
 
 		public static void StudyForm_UndoCheckout()
@@ -260,7 +260,7 @@ namespace Meltavex.Applications.PacsViewer
 			App.Instance.AnalysisService.TrackFeature( "StudyForm_UndoCheckout" );
 			
 			Microsoft.Practices.Unity.UnityContainerExtensions.Resolve<Meltavex.Pacs.PacsViewer.Interfaces.IStudyStatusController>( Meltavex.Pacs.PacsViewer.App.Instance.ServiceProvider ).ChangeStudyStatus( ActiveStudyDocument, StudyStatusTransition.UndoCheckout, true );
-			FilterMediator.Instance.NotifyColleagues( FilterMessages.Updated );
+			FilterMediator.Instance.NotifyColleagues( FilterMessages.Updated, null );
 		}
 
 		public static void StudyBrowser_StudyVerified( Meltavex.Pacs.PacsViewer.StudyBrowser.PatientStudyItem[] selectedStudies )
@@ -301,7 +301,7 @@ namespace Meltavex.Applications.PacsViewer
 			}
 
 			Microsoft.Practices.Unity.UnityContainerExtensions.Resolve<Meltavex.Pacs.PacsViewer.Interfaces.IStudyStatusController>( Meltavex.Pacs.PacsViewer.App.Instance.ServiceProvider ).ChangeStudyStatus( studyForm.ActiveStudy, transition, true );
-			FilterMediator.Instance.NotifyColleagues( FilterMessages.Updated );
+			FilterMediator.Instance.NotifyColleagues( FilterMessages.Updated, null );
 		}
 
 		/// <summary>
@@ -328,7 +328,7 @@ namespace Meltavex.Applications.PacsViewer
 			App.Instance.AnalysisService.TrackFeature( "StudyForm_ResetStatus" );
 			
 			Microsoft.Practices.Unity.UnityContainerExtensions.Resolve<Meltavex.Pacs.PacsViewer.Interfaces.IStudyStatusController>( Meltavex.Pacs.PacsViewer.App.Instance.ServiceProvider ).ChangeStudyStatus( ActiveStudyDocument, StudyStatusTransition.ResetStatus, true );
-			FilterMediator.Instance.NotifyColleagues( FilterMessages.Updated );
+			FilterMediator.Instance.NotifyColleagues( FilterMessages.Updated, null );
 		}
 
 		/// <summary>

@@ -189,7 +189,7 @@ namespace Meltavex.Applications.PacsViewer
 
             App.Instance.AnalysisService.TrackFeature("StudyForm_ByImageNumberAscending");
             series.SortImages(
-                    new ImageDocumentViewModel.Comparer(Tag.InstanceNumber, Tag.SliceLocation, true));
+                    new ImageDocumentViewModel.Comparer(Tag.INSTANCE_NUMBER, Tag.SLICE_LOCATION, true));
         }
         public static void StudyForm_ByImageNumberDescending(LightBox studyForm)
         {
@@ -202,7 +202,7 @@ namespace Meltavex.Applications.PacsViewer
             }
             App.Instance.AnalysisService.TrackFeature("StudyForm_ByImageNumberDescending");
             series.SortImages(
-                    new ImageDocumentViewModel.Comparer(Tag.InstanceNumber, Tag.SliceLocation, false));
+                    new ImageDocumentViewModel.Comparer(Tag.INSTANCE_NUMBER, Tag.SLICE_LOCATION, false));
         }
         public static void StudyForm_BySliceLocationAscending(LightBox studyForm)
         {
@@ -216,7 +216,7 @@ namespace Meltavex.Applications.PacsViewer
 
             App.Instance.AnalysisService.TrackFeature("StudyForm_BySliceLocationAscending");
             series.SortImages(
-                    new ImageDocumentViewModel.Comparer(Tag.SliceLocation, Tag.InstanceNumber, true));
+                    new ImageDocumentViewModel.Comparer(Tag.SLICE_LOCATION, Tag.INSTANCE_NUMBER, true));
         }
         public static void StudyForm_BySliceLocationDescending(LightBox studyForm)
         {
@@ -229,7 +229,7 @@ namespace Meltavex.Applications.PacsViewer
             }
             App.Instance.AnalysisService.TrackFeature("StudyForm_BySliceLocationDescending");
             series.SortImages(
-                    new ImageDocumentViewModel.Comparer(Tag.SliceLocation, Tag.InstanceNumber, false));
+                    new ImageDocumentViewModel.Comparer(Tag.SLICE_LOCATION, Tag.INSTANCE_NUMBER, false));
         }
 
         #region Exam Form Window/Level Commands

@@ -115,7 +115,7 @@ namespace Meltavex.Applications.PacsViewer {
 
 			App.Instance.MainForm.ShowStatus(Strings.ExitingPacsViewer, true);
 
-			StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.StudyBrowserExiting, null, synchronous: true);
+			StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.StudyBrowserExiting, null, switchToUIThread: false);
 
 #if !no_dictation
 			// shut down dictation
@@ -303,7 +303,7 @@ namespace Meltavex.Applications.PacsViewer {
 							return;
 						}
 					}
-					StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.RefreshStudyBrowser, null, synchronous: true);
+					StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.RefreshStudyBrowser, null, switchToUIThread: false);
 				}
 			} else {
 				App.Instance.AnalysisService.TrackFeature(UnavailableFeatureUsageAttempt);
@@ -351,7 +351,7 @@ namespace Meltavex.Applications.PacsViewer {
 		/// </summary>
 		public static void StudyBrowser_CloseAndOpenNextWorklistItem() {
 			App.Instance.MainForm.DicomViewer.ActiveWorkspace.CloseAllStudies();
-			StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.ObtainNextStudyToRead, null, synchronous: true);
+			StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.ObtainNextStudyToRead, null, switchToUIThread: false);
 		}
 
 		public static void StudyBrowser_MarkReviewedCloseAndOpenNextWorklistItem() {
@@ -361,7 +361,7 @@ namespace Meltavex.Applications.PacsViewer {
 				}
 			}
 			App.Instance.MainForm.DicomViewer.ActiveWorkspace.CloseAllStudies();
-			StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.ObtainNextStudyToRead, null, synchronous: true);
+			StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.ObtainNextStudyToRead, null, switchToUIThread: false);
 		}
 
 		public static void StudyBrowser_RemoveFromWorklist(IObservableEnumerable<StudyPatientModel> selectedStudies) {

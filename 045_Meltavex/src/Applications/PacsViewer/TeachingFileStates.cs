@@ -10,5 +10,6 @@ namespace Meltavex.Applications.PacsViewer
         InsertUpdateMap,
         RemoveFlagOnly,
         InprogressStatus,
+        NoChange,
     }
 }

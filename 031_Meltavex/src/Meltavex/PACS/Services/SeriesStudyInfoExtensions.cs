@@ -60,7 +60,7 @@ namespace Meltavex.PACS.Services
                 };
         }
 
-        public static SeriesStudyInfo FromBrowserSeriesModel(BrowserSeriesModel seriesModel)
+        public static SeriesStudyInfo FromBrowserSeriesModel(this BrowserSeriesModel seriesModel)
         {
             return new SeriesStudyInfo
                 {

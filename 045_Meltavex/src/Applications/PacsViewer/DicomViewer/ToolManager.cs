@@ -1175,7 +1175,7 @@ Workspace activeSession = App.Instance.MainForm.DicomViewer.ActiveWorkspace;
 
 // The click is reported to the statistics listeners before the command runs, so it is counted even
 // if the command fails.
-ViewerEventsMediator.Instance.NotifyColleagues(ViewerEventsMessages.ToolStripItemClick, toolName);
+ViewerEventsMediator.Instance.NotifyColleagues(ViewerEventsMessages.ViewerMenuCommandSelected, toolName);
 
 try
 {
@@ -2563,7 +2563,7 @@ private void OnImageClicked(DicomImageControl sender, DicomImageControl.ClickEve
 var mode = (ImageControl.ImageClickMode)e.Mode;
 
 // Notify the statistics collector.
-ViewerEventsMediator.Instance.NotifyColleagues(ViewerEventsMessages.ImageClickMode, mode.ToString());
+ViewerEventsMediator.Instance.NotifyColleagues(ViewerEventsMessages.ImageClickedAction, mode.ToString());
 
 using(Activity activity = new Activity(mode.ToString()))
 {
@@ -2671,7 +2671,7 @@ private void OnSeriesMouseWheelScrolled(ImageBoxControl sender, MouseWheelProper
 // listed do nothing.
 var mode = MousePreferences.GetWheelMode(slot);
 
-ViewerEventsMediator.Instance.NotifyColleagues(ViewerEventsMessages.MouseWheelScroll, mode.ToString());
+ViewerEventsMediator.Instance.NotifyColleagues(ViewerEventsMessages.MouseScrollAction, mode.ToString());
 
 switch(mode)
 {
