@@ -51,7 +51,7 @@ namespace Meltavex.Applications.PacsViewer
             foreach (DicomImageView.OverlayView view in vm.ImageView.OverlayViews)
                 foreach (Annotation a in view.Annotations)
                 {
-                    if (a.AnnotationType == AnnotationType.AnnotationVoice)
+                    if (a.AnnotationType == AnnotationType.Voice)
                     {
                         ++audioCount;
                         lastAudio = a as AnnotationVoice;
@@ -62,7 +62,7 @@ namespace Meltavex.Applications.PacsViewer
                     vm.ImageView.DicomImage,
                     vm.ImageView.FrameNumber))
             {
-                if (a.AnnotationType == AnnotationType.AnnotationVoice)
+                if (a.AnnotationType == AnnotationType.Voice)
                 {
                     ++audioCount;
                     lastAudio = a as AnnotationVoice;
@@ -599,7 +599,7 @@ namespace Meltavex.Applications.PacsViewer
             IDicomImageView ctrlView = imageControl.ImageView;
             IAnnotationManager annotator = imageControl.ImageView.DicomImage.AnnotationManager;
 
-            if (DragSubOp.DragStart == subOp)
+            if (DragSubOp.DragBegin == subOp)
             {
                 // Switching to a different tool resets the cursor and drops any half-drawn
                 // annotation of another type. An unfinished annotation of the same type is kept so
@@ -656,7 +656,7 @@ namespace Meltavex.Applications.PacsViewer
 
             try
             {
-                if (DragSubOp.DragStart == subOp)
+                if (DragSubOp.DragBegin == subOp)
                 {
                     // Points outside the displayed image area are ignored in every phase. A drag
                     // that ends outside still completes if the annotation is already valid and
