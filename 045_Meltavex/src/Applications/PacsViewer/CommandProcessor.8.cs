@@ -175,7 +175,7 @@ namespace Meltavex.Applications.PacsViewer
         public static Annotation AnnotationDragRoiPolygon(DicomImageControl sender, DicomImageControl.DragOpEventArgs e,
             DragSubOp subOp)
         {
-            return AnnotateDragAnnotation(sender, e, subOp, AnnotationType.RoiPolygon,
+            return AnnotateDragAnnotation(sender, e, subOp, AnnotationType.ROIPolygon,
                 RadiologistTool.AnnotateROIPolygon,
                 "roi_polygon.cur");
         }
@@ -183,21 +183,21 @@ namespace Meltavex.Applications.PacsViewer
         public static Annotation AnnotateDragRoiCircle(DicomImageControl sender, DicomImageControl.DragOpEventArgs e,
             DragSubOp subOp)
         {
-            return AnnotateDragAnnotation(sender, e, subOp, AnnotationType.RoiCircle, RadiologistTool.AnnotateROICircle,
+            return AnnotateDragAnnotation(sender, e, subOp, AnnotationType.ROICircle, RadiologistTool.AnnotateROICircle,
                 "roi_circle.cur");
         }
 
         public static Annotation AnnotateDragRoiRect(DicomImageControl sender, DicomImageControl.DragOpEventArgs e,
             DragSubOp subOp)
         {
-            return AnnotateDragAnnotation(sender, e, subOp, AnnotationType.RoiRect,
+            return AnnotateDragAnnotation(sender, e, subOp, AnnotationType.ROIRectangle,
                 RadiologistTool.AnnotateROIRectangle, "roi_rect.cur");
         }
 
         public static Annotation AnnotateDragRoiEllipse(DicomImageControl sender, DicomImageControl.DragOpEventArgs e,
             DragSubOp subOp)
         {
-            return AnnotateDragAnnotation(sender, e, subOp, AnnotationType.RoiEllipse,
+            return AnnotateDragAnnotation(sender, e, subOp, AnnotationType.ROIEllipse,
                 RadiologistTool.AnnotateROIEllipse, "roi_ellipse.cur");
         }
 
@@ -217,7 +217,7 @@ namespace Meltavex.Applications.PacsViewer
         public static Annotation AnnotateMeasure(DicomImageControl sender, DicomImageControl.DragOpEventArgs e,
             DragSubOp subOp)
         {
-            return AnnotateDragAnnotation(sender, e, subOp, AnnotationType.Measure, RadiologistTool.AnnotateMeasure, "measure.cur");
+            return AnnotateDragAnnotation(sender, e, subOp, AnnotationType.MeasureLength, RadiologistTool.AnnotateMeasure, "measure.cur");
         }
 
         public static Annotation AnnotateMeasurePath(DicomImageControl sender, DicomImageControl.DragOpEventArgs e,
@@ -258,7 +258,7 @@ namespace Meltavex.Applications.PacsViewer
         public static Annotation AnnotateDragRect(DicomImageControl sender, DicomImageControl.DragOpEventArgs e,
             DragSubOp subOp)
         {
-            return AnnotateDragAnnotation(sender, e, subOp, AnnotationType.Rect, RadiologistTool.AnnotateRectangle,
+            return AnnotateDragAnnotation(sender, e, subOp, AnnotationType.Rectangle, RadiologistTool.AnnotateRectangle,
                 "rect.cur");
         }
 
@@ -295,7 +295,7 @@ namespace Meltavex.Applications.PacsViewer
             DragSubOp subOp)
         {
             AnnotationSpineLabel ann = (AnnotationSpineLabel) AnnotateDragAnnotation(sender, e, subOp,
-                AnnotationType.SpineLabel, RadiologistTool.SpineLabeling, "arrow.cur");
+                AnnotationType.SpineLabeling, RadiologistTool.SpineLabeling, "arrow.cur");
             ActiveLightBox.AnnotateDragSpine(ann, sender, e, subOp);
         }
 
@@ -331,12 +331,12 @@ namespace Meltavex.Applications.PacsViewer
 
         public static Annotation AnnotateROIPoint(DicomImageControl sender, DicomImageControl.ClickEventArgs e)
         {
-            return AnnotateClickAnnotation(sender, e, AnnotationType.RoiPoint);
+            return AnnotateClickAnnotation(sender, e, AnnotationType.ROIPoint);
         }
 
         public static Annotation AnnotateClickMeasureAngle(DicomImageControl sender, DicomImageControl.ClickEventArgs e)
         {
-            return AnnotateClickAnnotation(sender, e, AnnotationType.Angle);
+            return AnnotateClickAnnotation(sender, e, AnnotationType.MeasureAngle);
         }
 
         public static Annotation AnnotateDragMeasureAngle(DicomImageControl sender, DicomImageControl.DragOpEventArgs e,
