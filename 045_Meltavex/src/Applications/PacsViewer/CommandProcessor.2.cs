@@ -384,19 +384,19 @@ namespace Meltavex.Applications.PacsViewer
         public static void StudyBrowser_Checkout(PatientStudyItem[] selectedStudies)
         {
             App.Instance.AnalysisService.TrackFeature("StudyBrowser_Checkout");
-            StudyBrowser_ChangeStatus(StudyStatusTransition.AssignToSelf, false, selectedStudies);
+            StudyBrowser_ChangeStatus(StudyStatusTransition.Checkout, false, selectedStudies);
         }
 
         public static void StudyBrowser_UndoCheckout(PatientStudyItem[] selectedStudies)
         {
             App.Instance.AnalysisService.TrackFeature("StudyBrowser_UndoCheckout");
-            StudyBrowser_ChangeStatus(StudyStatusTransition.CancelAssignment, false, selectedStudies);
+            StudyBrowser_ChangeStatus(StudyStatusTransition.Undo_Checkout, false, selectedStudies);
         }
 
         public static void StudyBrowser_ResetStatus(PatientStudyItem[] selectedStudies)
         {
             App.Instance.AnalysisService.TrackFeature("StudyBrowser_ResetStatus");
-            StudyBrowser_ChangeStatus(StudyStatusTransition.CancelFinishedReading, false, selectedStudies);
+            StudyBrowser_ChangeStatus(StudyStatusTransition.Reset_To_New, false, selectedStudies);
         }
 
         public static void StudyBrowser_Reviewed(PatientStudyItem[] selectedStudies)

@@ -259,21 +259,21 @@ namespace Meltavex.Applications.PacsViewer
 		{
 			App.Instance.AnalysisService.TrackFeature( "StudyForm_UndoCheckout" );
 			
-			Microsoft.Practices.Unity.UnityContainerExtensions.Resolve<Meltavex.Pacs.PacsViewer.Interfaces.IStudyStatusController>( Meltavex.Pacs.PacsViewer.App.Instance.ServiceProvider ).ChangeStudyStatus( ActiveStudyDocument, StudyStatusTransition.UndoCheckout, true );
+			Microsoft.Practices.Unity.UnityContainerExtensions.Resolve<Meltavex.Pacs.PacsViewer.Interfaces.IStudyStatusController>( Meltavex.Pacs.PacsViewer.App.Instance.ServiceProvider ).ChangeStudyStatus( ActiveStudyDocument, StudyStatusTransition.Undo_Checkout, true );
 			FilterMediator.Instance.NotifyColleagues( FilterMessages.Updated, null );
 		}
 
 		public static void StudyBrowser_StudyVerified( Meltavex.Pacs.PacsViewer.StudyBrowser.PatientStudyItem[] selectedStudies )
 		{
 			App.Instance.AnalysisService.TrackFeature( "StudyBrowser_StudyVerified" );
-			StudyBrowser_ChangeStatus( StudyStatusTransition.Verified, false, selectedStudies );
+			StudyBrowser_ChangeStatus( StudyStatusTransition.Verify, false, selectedStudies );
 		}
 
 		public static void StudyForm_StudyVerified( LightBox studyForm )
 		{
 			App.Instance.AnalysisService.TrackFeature( "StudyForm_StudyVerified" );
 			
-			StudyForm_ChangeStatus( StudyStatusTransition.Verified, studyForm, false );
+			StudyForm_ChangeStatus( StudyStatusTransition.Verify, studyForm, false );
 		}
 
 		/// <summary>
@@ -327,7 +327,7 @@ namespace Meltavex.Applications.PacsViewer
 		{
 			App.Instance.AnalysisService.TrackFeature( "StudyForm_ResetStatus" );
 			
-			Microsoft.Practices.Unity.UnityContainerExtensions.Resolve<Meltavex.Pacs.PacsViewer.Interfaces.IStudyStatusController>( Meltavex.Pacs.PacsViewer.App.Instance.ServiceProvider ).ChangeStudyStatus( ActiveStudyDocument, StudyStatusTransition.ResetStatus, true );
+			Microsoft.Practices.Unity.UnityContainerExtensions.Resolve<Meltavex.Pacs.PacsViewer.Interfaces.IStudyStatusController>( Meltavex.Pacs.PacsViewer.App.Instance.ServiceProvider ).ChangeStudyStatus( ActiveStudyDocument, StudyStatusTransition.Reset_To_New, true );
 			FilterMediator.Instance.NotifyColleagues( FilterMessages.Updated, null );
 		}
 
