@@ -1575,7 +1575,7 @@ namespace Meltavex.Applications.PacsViewer
 								PatientGroup = study.Model.DocumentData.Patient.PatientGroup
 
 							},
-							ProcedureStatus.Complete);
+							ProcedureStatus.Scan_Complete);
 				}
 				catch (Exception ex)
 				{
