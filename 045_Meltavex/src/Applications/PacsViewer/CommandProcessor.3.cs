@@ -498,7 +498,7 @@ namespace Meltavex.Applications.PacsViewer
                 // The new-case page is opened with the grouping folder, the same GUID passed to
                 // every Anonymize call, so the site can find this batch. The returned process is
                 // only disposed.
-                using (Process explorer = Process.Start(string.Format(Strings.CommandProcessor0021, MileNexSettings.NewCaseURL, groupingFolder), ""))
+                using (Process explorer = Process.Start(string.Format(Strings.CommandProcessor0021, AppCore.MileNexSettings.NewCaseURL, groupingFolder), ""))
                 { }
             }
             catch (Exception ex)
