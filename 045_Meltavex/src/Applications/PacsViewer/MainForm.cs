@@ -33,6 +33,7 @@ using Meltavex.Applications.PacsViewer.Interfaces;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Applications.PacsViewer.Dialogs;
 using Meltavex.Libraries.Dicom;
+using Meltavex.Dicom;
 using Meltavex.Libraries.DicomControls;
 using Meltavex.Libraries.WindowsControls;
 using Meltavex.Utilities;
@@ -149,6 +150,11 @@ namespace Meltavex.Applications.PacsViewer
 		{
 			get { return this._dicomViewer; }
 		}
+
+		/// <summary>
+		/// Set when the form may really close: by Exit and when Windows ends the session or minimizes it.
+		/// </summary>
+		public bool AllowClose { get; set; }
 
 		public Rectangle DisplayRegion
 		{
@@ -1569,7 +1575,7 @@ namespace Meltavex.Applications.PacsViewer
 								PatientGroup = study.Model.DocumentData.Patient.PatientGroup
 
 							},
-							ProcedureStatus.Complete);
+							ProcedureStatus.Scan_Complete);
 				}
 				catch (Exception ex)
 				{
@@ -1639,8 +1645,8 @@ namespace Meltavex.Applications.PacsViewer
 						Instrumentation.Logging.Default.Verbose("Error inserting image to study", ex);
 					}
 					break;
-				case DicomDataset.DatasetType.PR:
-				case DicomDataset.DatasetType.SR:
+				case DicomDataset.DatasetType.PresentationState:
+				case DicomDataset.DatasetType.StructuredReport:
 					this.InsertNonImageDataset(studyUID, dataset);
 					break;
 			}
@@ -1810,10 +1816,10 @@ namespace Meltavex.Applications.PacsViewer
 					switch (generalSeries.Modality.ToUpper())
 					{
 						case "SR":
-							type = DicomDataset.DatasetType.SR;
+							type = DicomDataset.DatasetType.StructuredReport;
 							break;
 						case "PR":
-							type = DicomDataset.DatasetType.PR;
+							type = DicomDataset.DatasetType.PresentationState;
 							break;
 					}
 				}
@@ -1981,8 +1987,8 @@ namespace Meltavex.Applications.PacsViewer
 
 			ConvertMainMenuToStudyBrowserViewMenu();
 
-			OrbitalOutgoingMediator.Instance.Register(OrbitalOutgoingMessages.OrbitalMenuCollectionChanged, OnOrbitalMenuCollectionChanged);
-			OrbitalOutgoingMediator.Instance.Register(OrbitalOutgoingMessages.ResetRadiusMode, OnResetRadiusMode);
+			OrbitalOutgoingMediator.Instance.Register(OrbitalOutgoingMessages.CollectionChanged, OnOrbitalMenuCollectionChanged);
+			OrbitalOutgoingMediator.Instance.Register(OrbitalOutgoingMessages.OnResetRadiusMode, OnResetRadiusMode);
 		}
 
 		private void ConvertMainMenuToStudyBrowserViewMenu()
@@ -2077,7 +2083,7 @@ namespace Meltavex.Applications.PacsViewer
 			// so a null list would throw here.
 			if (App.Instance.Preferences.OrbitalMenuPrefs.OrbitalMenuCategories == null || App.Instance.Preferences.OrbitalMenuPrefs.OrbitalMenuCategories.Count == 0)
 			{ //Fallback edge case setting
-				OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.ResetRadiusMode, null);
+				OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.OnLoadDefaultPreferences, null);
 			}
 			var jsonMessage = new List<OrbitalMenuCommandItem>();
 			foreach (var category in App.Instance.Preferences.OrbitalMenuPrefs.OrbitalMenuCategories)
@@ -2112,7 +2118,7 @@ namespace Meltavex.Applications.PacsViewer
 				Menus = jsonMessage,
 				Mode = App.Instance.Preferences.OrbitalMenuPrefs.Mode
 			};
-			OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.OrbitalMenuCollectionChanged, orbitalMessage);
+			OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.OrbitalMenuPreferencesLoadedEvent, orbitalMessage);
 		}
 
 		public static List<OrbitalMenuCommandItem> FillInOrbitalCommandItems(OrbitalMenuItem orbitalMenuItem,

@@ -99,7 +99,7 @@ StudyBrowserOutgoingMediator.Instance.Register(StudyBrowserOutgoingMessages.Menu
 StudyBrowserOutgoingMediator.Instance.Register(StudyBrowserOutgoingMessages.SelectedStudiesOperation, ProcessSelectedStudiesOperation);
 StudyBrowserOutgoingMediator.Instance.Register(StudyBrowserOutgoingMessages.SelectedStudiesSeriesOperation, ProccessSelectedStudiesAndSeries);
 StudyBrowserOutgoingMediator.Instance.Register(StudyBrowserOutgoingMessages.InvokeDataSourceConfiguration, OnDataSourceLinkClicked);
-OrbitalOutgoingMediator.Instance.Register(OrbitalOutgoingMessages.MenuItemClick, ProcessStudyViewerMenuItemClick);
+OrbitalOutgoingMediator.Instance.Register(OrbitalOutgoingMessages.MenuCommandSelected, ProcessStudyViewerMenuItemClick);
 HangingProtocolViewIncomingMediator.Instance.Register(HangingProtocolViewIncomingMessages.SwitchToMammoPresenter, OnSwitchToMammoPresenter);
 HangingProtocolViewIncomingMediator.Instance.Register(HangingProtocolViewIncomingMessages.SwitchToSeriesPresenter, OnSwitchToSeriesPresenter);
 }
@@ -1175,7 +1175,7 @@ Workspace activeSession = App.Instance.MainForm.DicomViewer.ActiveWorkspace;
 
 // The click is reported to the statistics listeners before the command runs, so it is counted even
 // if the command fails.
-ViewerEventsMediator.Instance.NotifyColleagues(ViewerEventsMessages.ToolStripItemClick, toolName);
+ViewerEventsMediator.Instance.NotifyColleagues(ViewerEventsMessages.ViewerMenuCommandSelected, toolName);
 
 try
 {
@@ -2563,7 +2563,7 @@ private void OnImageClicked(DicomImageControl sender, DicomImageControl.ClickEve
 var mode = (ImageControl.ImageClickMode)e.Mode;
 
 // Notify the statistics collector.
-ViewerEventsMediator.Instance.NotifyColleagues(ViewerEventsMessages.ImageClickMode, mode.ToString());
+ViewerEventsMediator.Instance.NotifyColleagues(ViewerEventsMessages.ImageClickedAction, mode.ToString());
 
 using(Activity activity = new Activity(mode.ToString()))
 {
@@ -2671,7 +2671,7 @@ private void OnSeriesMouseWheelScrolled(ImageBoxControl sender, MouseWheelProper
 // listed do nothing.
 var mode = MousePreferences.GetWheelMode(slot);
 
-ViewerEventsMediator.Instance.NotifyColleagues(ViewerEventsMessages.MouseWheelScroll, mode.ToString());
+ViewerEventsMediator.Instance.NotifyColleagues(ViewerEventsMessages.MouseScrollAction, mode.ToString());
 
 switch(mode)
 {
