@@ -42,6 +42,7 @@ using Meltavex.Pacs.ViewerDependencies.Interfaces;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
 using AnnotationSpineLabel = Meltavex.Pacs.ViewerDicomImaging.AnnotationSpineLabel;
+using StudyFindingPart = Meltavex.Pacs.ViewerDicomImaging.FindingPartType;
 using AnnotationType = Meltavex.Pacs.ViewerDicomImaging.AnnotationType;
 
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
@@ -3008,7 +3009,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 						{
 							SetLightBoxMenuItemCheckState((doc.ShowFindingPart & StudyFindingPart.Center) == StudyFindingPart.Center, "StudyForm_SRShowFindingCenter");
 							SetLightBoxMenuItemCheckState((doc.ShowFindingPart & StudyFindingPart.Outline) == StudyFindingPart.Outline, "StudyForm_SRShowFindingOutline");
-							SetLightBoxMenuItemCheckState((doc.ShowFindingPart & StudyFindingPart.Individual) == StudyFindingPart.Individual, "StudyForm_SRShowIndividualCalcifcations");
+							SetLightBoxMenuItemCheckState((doc.ShowFindingPart & StudyFindingPart.IndCalc) == StudyFindingPart.IndCalc, "StudyForm_SRShowIndividualCalcifcations");
 
 							this.Invalidate(true);
 						}
@@ -4428,7 +4429,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 					App.Instance.Preferences.Tool.StudyForm_CustomToolBar.ToolEnable(ActiveStudy.HasStructuredReport, "StudyForm_SR");
 					SetLightBoxMenuItemCheckState((ActiveStudy.ShowFindingPart & StudyFindingPart.Center) == StudyFindingPart.Center, "StudyForm_SRShowFindingCenter");
 					SetLightBoxMenuItemCheckState((ActiveStudy.ShowFindingPart & StudyFindingPart.Outline) == StudyFindingPart.Outline, "StudyForm_SRShowFindingOutline");
-					SetLightBoxMenuItemCheckState((ActiveStudy.ShowFindingPart & StudyFindingPart.Individual) == StudyFindingPart.Individual, "StudyForm_SRShowIndividualCalcifcations");
+					SetLightBoxMenuItemCheckState((ActiveStudy.ShowFindingPart & StudyFindingPart.IndCalc) == StudyFindingPart.IndCalc, "StudyForm_SRShowIndividualCalcifcations");
 				}
 				
 				// Teaching-file checking is updated even with no active study, and is then
