@@ -36,6 +36,7 @@ using Meltavex.Pacs.ViewerDicomImaging;
 using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
 using AnnotationCalciumScore = Meltavex.Pacs.ViewerDicomImaging.AnnotationCalciumScore;
 using CoronaryArtery = Meltavex.Pacs.ViewerDicomImaging.CoronaryArtery;
+using StreamReader = System.IO.StreamReader;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
 using Meltavex.ViewerMessaging;
@@ -776,8 +777,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 							if ((annotation as AnnotationCalciumScore) != null)
 							{
 								AnnotationCalciumScore scoreAnnotation = annotation as AnnotationCalciumScore;
-								if (artery == (CoronaryArtery.None | CoronaryArtery.LeftCircumflex | CoronaryArtery.LeftAnteriorDescending | CoronaryArtery.LeftMain
-								| CoronaryArtery.RightCoronary) || artery == scoreAnnotation.Artery)
+								if (artery == (CoronaryArtery.None | CoronaryArtery.LCX | CoronaryArtery.LAD | CoronaryArtery.LM
+								| CoronaryArtery.RCA) || artery == scoreAnnotation.Artery)
 								{
 									view.DeleteAnnotation(annotation);
 								}
@@ -789,8 +790,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 						if ((annotation as AnnotationCalciumScore) != null)
 						{
 							AnnotationCalciumScore scoreAnnotation = annotation as AnnotationCalciumScore;
-							if (artery == (CoronaryArtery.None | CoronaryArtery.LeftCircumflex | CoronaryArtery.LeftAnteriorDescending | CoronaryArtery.LeftMain
-							| CoronaryArtery.RightCoronary) || artery == scoreAnnotation.Artery)
+							if (artery == (CoronaryArtery.None | CoronaryArtery.LCX | CoronaryArtery.LAD | CoronaryArtery.LM
+							| CoronaryArtery.RCA) || artery == scoreAnnotation.Artery)
 							{
 								document.ImageView.DicomImage.AnnotationManager.RemoveAnnotation(document.ImageView.DicomImage.InstanceUID, document.ImageView.FrameNumber, annotation);
 							}
@@ -801,7 +802,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			}
 		}
 
-		private CoronaryArtery _activeScoringArtery = CoronaryArtery.RightCoronary;
+		private CoronaryArtery _activeScoringArtery = CoronaryArtery.RCA;
 		CoronaryArtery ICalciumScoringController.ActiveScoringArtery
 		{
 			get { return _activeScoringArtery; }
