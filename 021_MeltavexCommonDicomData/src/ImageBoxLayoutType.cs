@@ -18,6 +18,12 @@ namespace Meltavex.Common.DicomData
 
         Processed,
 
-        Single
+        Single,
+
+        Reformat,
+
+        ECG,
+
+        EncapsulatedDocument
     }
 }

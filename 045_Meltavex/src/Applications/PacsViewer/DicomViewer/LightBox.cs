@@ -43,6 +43,7 @@ using Meltavex.Pacs.ViewerDicomImaging;
 using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
 using AnnotationSpineLabel = Meltavex.Pacs.ViewerDicomImaging.AnnotationSpineLabel;
 using StudyFindingPart = Meltavex.Pacs.ViewerDicomImaging.FindingPartType;
+using ImageBoxReformattingOperation = Meltavex.Pacs.HangingProtocol.ImageBoxReformattingOperation;
 using AnnotationType = Meltavex.Pacs.ViewerDicomImaging.AnnotationType;
 
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
@@ -955,7 +956,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 					    }
 					    else
 					    {
-                            activeImageBoxDef.ReformattingOperation = ImageBoxReformattingOperation.MultiPlanarReformat;
+                            activeImageBoxDef.ReformattingOperation = ImageBoxReformattingOperation.MPR;
                             activeImageBoxDef.LayoutType = ImageBoxLayoutType.Reformat;
 						}
 						break;
@@ -968,7 +969,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 					    }
 					    else
 					    {
-                            activeImageBoxDef.ReformattingOperation = ImageBoxReformattingOperation.ImageFusion;
+                            activeImageBoxDef.ReformattingOperation = ImageBoxReformattingOperation.Fusion;
                             activeImageBoxDef.LayoutType = ImageBoxLayoutType.Reformat;
 						}
 						break;
@@ -992,7 +993,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 						}
 						break;
 					case SeriesViewMode.Doc:
-						activeImageBoxDef.ReformattingOperation = ImageBoxReformattingOperation.Document;
+						activeImageBoxDef.ReformattingOperation = ImageBoxReformattingOperation.Doc;
 						// Documents reuse the ECG layout type with the Document reformatting
 						// operation.
 						activeImageBoxDef.LayoutType = ImageBoxLayoutType.ECG;
@@ -4461,10 +4462,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     case ImageBoxLayoutType.Reformat:
                         switch (imageBoxControl.DataContext.ReformattingOperation)
                         {
-                            case ImageBoxReformattingOperation.MultiPlanarReformat:
+                            case ImageBoxReformattingOperation.MPR:
                                 viewMode = SeriesViewMode.MPR;
                                 break;
-                            case ImageBoxReformattingOperation.ImageFusion:
+                            case ImageBoxReformattingOperation.Fusion:
                                 viewMode = SeriesViewMode.ImageFusion;
                                 break;
                             default:

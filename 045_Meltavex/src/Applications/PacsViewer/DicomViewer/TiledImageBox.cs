@@ -1320,7 +1320,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 									ImageBoxDefinitionViewModel dataContext = this.DataContext;
 									if (dataContext != null)
 									{
-										dataContext.ReformattingOperation = ImageBoxReformattingOperation.EncapsulatedDocument;
+										dataContext.ReformattingOperation = ImageBoxReformattingOperation.Doc;
 										dataContext.LayoutType = ImageBoxLayoutType.EncapsulatedDocument;
 									}
 								}
