@@ -184,5 +184,16 @@ namespace Meltavex.Libraries.WindowsControls.Win32
             return ((byte)(r) | ((uint)((byte)(g)) << 8) | ((uint)((byte)(b)) << 16));
         }
         #endregion
+
+
+        #region Macros - Window messages
+
+        // Message and system-command numbers from WinUser.h.
+        public const int WM_MOUSEACTIVATE = 0x0021;
+        public const int WM_NCHITTEST = 0x0084;
+        public const int WM_NCLBUTTONDOWN = 0x00A1;
+        public const int WM_SYSCOMMAND = 0x0112;
+        public const int SC_CLOSE = 0xF060;
+        #endregion
     }
 }
