@@ -3267,10 +3267,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			{
 				string patientGroup = this.StudyPresenterAdapter.Study.Model.DocumentData.Patient.PatientGroup;
 				string patientIdString = this.StudyPresenterAdapter.Study.Model.DocumentData.Patient.ID;
-				string studyInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.StudyInstanceUID);
-				string seriesInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.SeriesInstanceUID);
-				string modality = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.Modality);
-				int instanceNumber = e.Image.GetInteger(ImageDicomFileDocumentViewModel.Tag.InstanceNumber);
+				string studyInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.STUDY_INSTANCE_UID);
+				string seriesInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.SERIES_INSTANCE_UID);
+				string modality = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.MODALITY);
+				int instanceNumber = e.Image.GetInteger(ImageDicomFileDocumentViewModel.Tag.INSTANCE_NUMBER);
 				// The capture is cached under the active study's patient, with the study, series,
 				// modality and instance number read from the image's own tags.
 				ClientPatientData.CacheImage(new DicomFile(e.Image.Model.DicomFile), patientGroup, patientIdString, studyInstanceUID, modality, seriesInstanceUID, instanceNumber, true);

@@ -2284,7 +2284,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             int numberOfFrames = 1;
             if (list.Count > 0)
             {
-                list[0].ImageView.DicomImage.GetInteger(ImageDicomFileDocumentViewModel.Tag.NumberOfFrames, ref numberOfFrames);
+                list[0].ImageView.DicomImage.GetInteger(ImageDicomFileDocumentViewModel.Tag.NUMBER_OF_FRAMES, ref numberOfFrames);
             }
 
             // Reload the whole series when nothing is selected.
@@ -3005,21 +3005,21 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             ImageDicomFileDocumentViewModel dicomFile;
             dicomFile = new ImageDicomFileDocumentViewModel(orig.Model.CreateNewInstance());
             dicomFile.ConvertToSingleFrame(frameNumber);
-            dicomFile.SetString(ImageDicomFileDocumentViewModel.Tag.SeriesInstanceUID, seriesUID);
-            dicomFile.SetInteger(ImageDicomFileDocumentViewModel.Tag.InstanceNumber, instanceNumber);
+            dicomFile.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_INSTANCE_UID, seriesUID);
+            dicomFile.SetInteger(ImageDicomFileDocumentViewModel.Tag.INSTANCE_NUMBER, instanceNumber);
             // clear cine and mask values that no longer apply after converting to single frame
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.RecommendedDisplayFrameRate);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.StartTrim);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.StopTrim);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.CineRate);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.FrameTime);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.FrameTimeVector);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MaskSubtractionSequence);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.RecommendedViewingMode);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MaskOperation);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MaskFrameNumbers);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MaskSubPixelShift);
-            dicomFile.SetString(ImageDicomFileDocumentViewModel.Tag.SeriesDescription, seriesDescription);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.RECOMMENDED_DISPLAY_FRAME_RATE);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.START_TRIM);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.STOP_TRIM);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.CINE_RATE);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.FRAME_TIME);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.FRAME_TIME_VECTOR);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_SUBTRACTION_SEQUENCE);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.RECOMMENDED_VIEWING_MODE);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_OPERATION);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_FRAME_NUMBERS);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_SUB_PIXEL_SHIFT);
+            dicomFile.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_DESCRIPTION, seriesDescription);
 
             return dicomFile;
         }
