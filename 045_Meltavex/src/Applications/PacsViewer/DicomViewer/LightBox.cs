@@ -42,6 +42,8 @@ using Meltavex.Pacs.ViewerDependencies.Interfaces;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
 using AnnotationSpineLabel = Meltavex.Pacs.ViewerDicomImaging.AnnotationSpineLabel;
+using StudyFindingPart = Meltavex.Pacs.ViewerDicomImaging.FindingPartType;
+using ImageBoxReformattingOperation = Meltavex.Pacs.HangingProtocol.ImageBoxReformattingOperation;
 using AnnotationType = Meltavex.Pacs.ViewerDicomImaging.AnnotationType;
 
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
@@ -954,7 +956,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 					    }
 					    else
 					    {
-                            activeImageBoxDef.ReformattingOperation = ImageBoxReformattingOperation.MultiPlanarReformat;
+                            activeImageBoxDef.ReformattingOperation = ImageBoxReformattingOperation.MPR;
                             activeImageBoxDef.LayoutType = ImageBoxLayoutType.Reformat;
 						}
 						break;
@@ -967,7 +969,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 					    }
 					    else
 					    {
-                            activeImageBoxDef.ReformattingOperation = ImageBoxReformattingOperation.ImageFusion;
+                            activeImageBoxDef.ReformattingOperation = ImageBoxReformattingOperation.Fusion;
                             activeImageBoxDef.LayoutType = ImageBoxLayoutType.Reformat;
 						}
 						break;
@@ -991,7 +993,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 						}
 						break;
 					case SeriesViewMode.Doc:
-						activeImageBoxDef.ReformattingOperation = ImageBoxReformattingOperation.Document;
+						activeImageBoxDef.ReformattingOperation = ImageBoxReformattingOperation.Doc;
 						// Documents reuse the ECG layout type with the Document reformatting
 						// operation.
 						activeImageBoxDef.LayoutType = ImageBoxLayoutType.ECG;
@@ -3008,7 +3010,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 						{
 							SetLightBoxMenuItemCheckState((doc.ShowFindingPart & StudyFindingPart.Center) == StudyFindingPart.Center, "StudyForm_SRShowFindingCenter");
 							SetLightBoxMenuItemCheckState((doc.ShowFindingPart & StudyFindingPart.Outline) == StudyFindingPart.Outline, "StudyForm_SRShowFindingOutline");
-							SetLightBoxMenuItemCheckState((doc.ShowFindingPart & StudyFindingPart.Individual) == StudyFindingPart.Individual, "StudyForm_SRShowIndividualCalcifcations");
+							SetLightBoxMenuItemCheckState((doc.ShowFindingPart & StudyFindingPart.IndCalc) == StudyFindingPart.IndCalc, "StudyForm_SRShowIndividualCalcifcations");
 
 							this.Invalidate(true);
 						}
@@ -3265,10 +3267,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			{
 				string patientGroup = this.StudyPresenterAdapter.Study.Model.DocumentData.Patient.PatientGroup;
 				string patientIdString = this.StudyPresenterAdapter.Study.Model.DocumentData.Patient.ID;
-				string studyInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.StudyInstanceUID);
-				string seriesInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.SeriesInstanceUID);
-				string modality = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.Modality);
-				int instanceNumber = e.Image.GetInteger(ImageDicomFileDocumentViewModel.Tag.InstanceNumber);
+				string studyInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.STUDY_INSTANCE_UID);
+				string seriesInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.SERIES_INSTANCE_UID);
+				string modality = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.MODALITY);
+				int instanceNumber = e.Image.GetInteger(ImageDicomFileDocumentViewModel.Tag.INSTANCE_NUMBER);
 				// The capture is cached under the active study's patient, with the study, series,
 				// modality and instance number read from the image's own tags.
 				ClientPatientData.CacheImage(new DicomFile(e.Image.Model.DicomFile), patientGroup, patientIdString, studyInstanceUID, modality, seriesInstanceUID, instanceNumber, true);
@@ -4428,7 +4430,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 					App.Instance.Preferences.Tool.StudyForm_CustomToolBar.ToolEnable(ActiveStudy.HasStructuredReport, "StudyForm_SR");
 					SetLightBoxMenuItemCheckState((ActiveStudy.ShowFindingPart & StudyFindingPart.Center) == StudyFindingPart.Center, "StudyForm_SRShowFindingCenter");
 					SetLightBoxMenuItemCheckState((ActiveStudy.ShowFindingPart & StudyFindingPart.Outline) == StudyFindingPart.Outline, "StudyForm_SRShowFindingOutline");
-					SetLightBoxMenuItemCheckState((ActiveStudy.ShowFindingPart & StudyFindingPart.Individual) == StudyFindingPart.Individual, "StudyForm_SRShowIndividualCalcifcations");
+					SetLightBoxMenuItemCheckState((ActiveStudy.ShowFindingPart & StudyFindingPart.IndCalc) == StudyFindingPart.IndCalc, "StudyForm_SRShowIndividualCalcifcations");
 				}
 				
 				// Teaching-file checking is updated even with no active study, and is then
@@ -4460,10 +4462,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     case ImageBoxLayoutType.Reformat:
                         switch (imageBoxControl.DataContext.ReformattingOperation)
                         {
-                            case ImageBoxReformattingOperation.MultiPlanarReformat:
+                            case ImageBoxReformattingOperation.MPR:
                                 viewMode = SeriesViewMode.MPR;
                                 break;
-                            case ImageBoxReformattingOperation.ImageFusion:
+                            case ImageBoxReformattingOperation.Fusion:
                                 viewMode = SeriesViewMode.ImageFusion;
                                 break;
                             default:

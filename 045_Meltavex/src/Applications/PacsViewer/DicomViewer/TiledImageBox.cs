@@ -36,6 +36,7 @@ using Meltavex.Pacs.ViewerDicomImaging;
 using Annotation = Meltavex.Pacs.ViewerDicomImaging.Annotation;
 using AnnotationCalciumScore = Meltavex.Pacs.ViewerDicomImaging.AnnotationCalciumScore;
 using CoronaryArtery = Meltavex.Pacs.ViewerDicomImaging.CoronaryArtery;
+using StreamReader = System.IO.StreamReader;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
 using Meltavex.ViewerMessaging;
@@ -776,8 +777,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 							if ((annotation as AnnotationCalciumScore) != null)
 							{
 								AnnotationCalciumScore scoreAnnotation = annotation as AnnotationCalciumScore;
-								if (artery == (CoronaryArtery.None | CoronaryArtery.LeftCircumflex | CoronaryArtery.LeftAnteriorDescending | CoronaryArtery.LeftMain
-								| CoronaryArtery.RightCoronary) || artery == scoreAnnotation.Artery)
+								if (artery == (CoronaryArtery.None | CoronaryArtery.LCX | CoronaryArtery.LAD | CoronaryArtery.LM
+								| CoronaryArtery.RCA) || artery == scoreAnnotation.Artery)
 								{
 									view.DeleteAnnotation(annotation);
 								}
@@ -789,8 +790,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 						if ((annotation as AnnotationCalciumScore) != null)
 						{
 							AnnotationCalciumScore scoreAnnotation = annotation as AnnotationCalciumScore;
-							if (artery == (CoronaryArtery.None | CoronaryArtery.LeftCircumflex | CoronaryArtery.LeftAnteriorDescending | CoronaryArtery.LeftMain
-							| CoronaryArtery.RightCoronary) || artery == scoreAnnotation.Artery)
+							if (artery == (CoronaryArtery.None | CoronaryArtery.LCX | CoronaryArtery.LAD | CoronaryArtery.LM
+							| CoronaryArtery.RCA) || artery == scoreAnnotation.Artery)
 							{
 								document.ImageView.DicomImage.AnnotationManager.RemoveAnnotation(document.ImageView.DicomImage.InstanceUID, document.ImageView.FrameNumber, annotation);
 							}
@@ -801,7 +802,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			}
 		}
 
-		private CoronaryArtery _activeScoringArtery = CoronaryArtery.RightCoronary;
+		private CoronaryArtery _activeScoringArtery = CoronaryArtery.RCA;
 		CoronaryArtery ICalciumScoringController.ActiveScoringArtery
 		{
 			get { return _activeScoringArtery; }
@@ -1319,7 +1320,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 									ImageBoxDefinitionViewModel dataContext = this.DataContext;
 									if (dataContext != null)
 									{
-										dataContext.ReformattingOperation = ImageBoxReformattingOperation.EncapsulatedDocument;
+										dataContext.ReformattingOperation = ImageBoxReformattingOperation.Doc;
 										dataContext.LayoutType = ImageBoxLayoutType.EncapsulatedDocument;
 									}
 								}
@@ -2283,7 +2284,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             int numberOfFrames = 1;
             if (list.Count > 0)
             {
-                list[0].ImageView.DicomImage.GetInteger(ImageDicomFileDocumentViewModel.Tag.NumberOfFrames, ref numberOfFrames);
+                list[0].ImageView.DicomImage.GetInteger(ImageDicomFileDocumentViewModel.Tag.NUMBER_OF_FRAMES, ref numberOfFrames);
             }
 
             // Reload the whole series when nothing is selected.
@@ -3004,21 +3005,21 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             ImageDicomFileDocumentViewModel dicomFile;
             dicomFile = new ImageDicomFileDocumentViewModel(orig.Model.CreateNewInstance());
             dicomFile.ConvertToSingleFrame(frameNumber);
-            dicomFile.SetString(ImageDicomFileDocumentViewModel.Tag.SeriesInstanceUID, seriesUID);
-            dicomFile.SetInteger(ImageDicomFileDocumentViewModel.Tag.InstanceNumber, instanceNumber);
+            dicomFile.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_INSTANCE_UID, seriesUID);
+            dicomFile.SetInteger(ImageDicomFileDocumentViewModel.Tag.INSTANCE_NUMBER, instanceNumber);
             // clear cine and mask values that no longer apply after converting to single frame
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.RecommendedDisplayFrameRate);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.StartTrim);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.StopTrim);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.CineRate);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.FrameTime);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.FrameTimeVector);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MaskSubtractionSequence);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.RecommendedViewingMode);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MaskOperation);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MaskFrameNumbers);
-            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MaskSubPixelShift);
-            dicomFile.SetString(ImageDicomFileDocumentViewModel.Tag.SeriesDescription, seriesDescription);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.RECOMMENDED_DISPLAY_FRAME_RATE);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.START_TRIM);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.STOP_TRIM);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.CINE_RATE);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.FRAME_TIME);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.FRAME_TIME_VECTOR);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_SUBTRACTION_SEQUENCE);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.RECOMMENDED_VIEWING_MODE);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_OPERATION);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_FRAME_NUMBERS);
+            dicomFile.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_SUB_PIXEL_SHIFT);
+            dicomFile.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_DESCRIPTION, seriesDescription);
 
             return dicomFile;
         }
