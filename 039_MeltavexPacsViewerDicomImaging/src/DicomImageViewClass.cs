@@ -1147,10 +1147,6 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             int maxGray = NumShadesOfGray - 1;
             float slope = color ? 1.0f : _slope;
             float intercept = color ? 0.0f : _intercept;
-            float width = Math.Max(1, _windowWidth);
-            float lower = _windowCenter - 0.5f - (width - 1) / 2f;
-            float upper = _windowCenter - 0.5f + (width - 1) / 2f;
-
             byte[] lut = new byte[size];
             for (int i = 0; i < size; i++)
             {
@@ -1159,21 +1155,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 {
                     stored = wide ? (int)(short)(ushort)i : (int)(sbyte)(byte)i;
                 }
-                float value = stored * slope + intercept;
-                float gray;
-                if (value <= lower)
-                {
-                    gray = 0;
-                }
-                else if (value > upper)
-                {
-                    gray = maxGray;
-                }
-                else
-                {
-                    gray = ((value - (_windowCenter - 0.5f)) / Math.Max(1f, width - 1) + 0.5f) * maxGray;
-                }
-                int g = (int)Math.Round(Math.Max(0, Math.Min(maxGray, gray)));
+                double gray = Meltavex.Common.DicomImaging.Imaging.Filters.WindowLevelFilter.Window(stored * slope + intercept, _windowCenter, Math.Max(1, _windowWidth), 0, maxGray);
+                int g = (int)Math.Round(gray);
                 lut[i] = (byte)(_inverted ? maxGray - g : g);
             }
             LUT = lut;

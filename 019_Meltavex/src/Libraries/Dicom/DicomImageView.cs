@@ -305,24 +305,14 @@ namespace Meltavex.Libraries.Dicom
             double slope = color ? 1.0 : _image.Slope;
             double intercept = color ? 0.0 : _image.Intercept;
 
-            // Linear window function of DICOM PS3.3 C.11.2.1.2.
-            double c = center - 0.5;
-            double w = width - 1.0;
             byte[] lut = new byte[lutLength];
             for (int i = 0; i < lutLength; i++)
             {
                 int stored = i;
                 if (signed)
                     stored = sixteenBit ? (int)(short)i : (int)(sbyte)i;
-                double value = stored * slope + intercept;
-
-                double level;
-                if (value <= c - w / 2)
-                    level = 0;
-                else if (value > c + w / 2)
-                    level = maxLevel;
-                else
-                    level = ((value - c) / w + 0.5) * maxLevel;
+                // Linear window function of DICOM PS3.3 C.11.2.1.2.
+                double level = Meltavex.Common.DicomImaging.Imaging.Filters.WindowLevelFilter.Window(stored * slope + intercept, center, width, 0, maxLevel);
 
                 if (invert)
                     level = maxLevel - level;

@@ -44,14 +44,23 @@ namespace Meltavex.Common.DicomImaging.Imaging.Filters
 
     private double Window(double value, double outputMinimum, double outputMaximum)
     {
-      double lower = _center - 0.5 - (_width - 1) / 2;
-      double upper = _center - 0.5 + (_width - 1) / 2;
+      return Window(value, _center, _width, outputMinimum, outputMaximum);
+    }
+
+    /// <summary>
+    /// The linear VOI function: value (after the modality rescale) mapped through the window onto
+    /// outputMinimum..outputMaximum. The image views build their display LUTs with it too.
+    /// </summary>
+    public static double Window(double value, double center, double windowWidth, double outputMinimum, double outputMaximum)
+    {
+      double lower = center - 0.5 - (windowWidth - 1) / 2;
+      double upper = center - 0.5 + (windowWidth - 1) / 2;
       if (value <= lower)
         return outputMinimum;
       if (value > upper)
         return outputMaximum;
-      double width = _width > 1 ? _width - 1 : 1;
-      return ((value - (_center - 0.5)) / width + 0.5) * (outputMaximum - outputMinimum) + outputMinimum;
+      double width = windowWidth > 1 ? windowWidth - 1 : 1;
+      return ((value - (center - 0.5)) / width + 0.5) * (outputMaximum - outputMinimum) + outputMinimum;
     }
   }
 }
