@@ -1,4 +1,3 @@
-using System.IO;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomImaging;
@@ -6,27 +5,14 @@ using Meltavex.Common.DicomImaging.Codecs;
 using Meltavex.Common.DicomImaging.Imaging;
 using Meltavex.Common.DicomImaging.Imaging.Filters;
 using Xunit;
-using Tags = Meltavex.Common.DicomData.VrDictionary.Tags;
 
 namespace Meltavex.Tests.DicomImaging
 {
     public class PixelDataConverterTests
     {
-        // 2 x 3 signed 12-bit frame: 1, 2, 3, 4, 5, -1 (0x0FFF).
         private static PixelDataStream DecodeFrame(string photometric)
         {
-            var file = new DicomFile();
-            file.MetaData.Tsn = WellKnownTSNs.ExplicitVrLittleEndian;
-            var pixelModule = new ImagePixelModuleIOD(file.DataSet);
-            pixelModule.Rows = 2;
-            pixelModule.Columns = 3;
-            pixelModule.SamplesPerPixel = 1;
-            pixelModule.PhotometricInterpretation = photometric;
-            pixelModule.BitsAllocated = 16;
-            pixelModule.BitsStored = 12;
-            pixelModule.HighBit = 11;
-            pixelModule.PixelRepresentation = 1;
-            file.DataSet.Add(new Element(Tags.PixelData, VR.OW, new MemoryStream(new byte[] { 1, 0, 2, 0, 3, 0, 4, 0, 5, 0, 0xFF, 0x0F })));
+            var file = UncompressedCodecTests.MakeImage(true, photometric);
             return new UncompressedCodec().Decode(file, new PixelDataDecoderIOD(new ElementList(), 0));
         }
 

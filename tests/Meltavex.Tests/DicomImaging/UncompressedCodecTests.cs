@@ -10,7 +10,8 @@ namespace Meltavex.Tests.DicomImaging
 {
     public class UncompressedCodecTests
     {
-        private static DicomFile MakeImage(bool withPixels)
+        /// <summary>2 x 3 signed 12-bit frame: 1, 2, 3, 4, 5, -1 (0x0FFF).</summary>
+        internal static DicomFile MakeImage(bool withPixels, string photometric = "MONOCHROME2")
         {
             var file = new DicomFile();
             file.MetaData.Tsn = WellKnownTSNs.ExplicitVrLittleEndian;
@@ -18,7 +19,7 @@ namespace Meltavex.Tests.DicomImaging
             pixelModule.Rows = 2;
             pixelModule.Columns = 3;
             pixelModule.SamplesPerPixel = 1;
-            pixelModule.PhotometricInterpretation = "MONOCHROME2";
+            pixelModule.PhotometricInterpretation = photometric;
             pixelModule.BitsAllocated = 16;
             pixelModule.BitsStored = 12;
             pixelModule.HighBit = 11;
