@@ -18,6 +18,9 @@ namespace Meltavex.Applications.PacsViewer
         /// Creates and initializes the burner the settings name; any other name is resolved as a
         /// type name, ignoring case, and throws if it cannot be found.
         /// </summary>
+        // An empty provider setting means the Windows XP burner, so a provider is always named.
+        public static bool IsAvailable { get { return true; } }
+
         public static void Initialize()
         {
             string text = App.Instance.AppSettings.CDBurningProvider.ToUpper().Trim();

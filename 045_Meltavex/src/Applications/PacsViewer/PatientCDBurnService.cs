@@ -93,7 +93,7 @@ namespace Meltavex.Applications.PacsViewer
                     List<PatientCDCreator.StudyToBurn> studyList = new List<PatientCDCreator.StudyToBurn>(20);
                     bool continueWithBurn;
 
-                    foreach (StudyBrowser.PatientStudyItem studyItem in selectedStudies)
+                    foreach (Meltavex.Pacs.PacsViewer.StudyBrowser.PatientStudyItem studyItem in selectedStudies)
                     {
                         try
                         {

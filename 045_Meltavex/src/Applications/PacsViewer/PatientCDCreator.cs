@@ -600,18 +600,18 @@ namespace Meltavex.Applications.PacsViewer
                     InstanceUID = dataset.InstanceUID
                 }, dataset.Version);
 
-                using (DicomFile source = new DicomFile(sourceFileName, RequiredTags.Identification, true, true))
+                using (DicomFile source = new DicomFile(sourceFileName, RequiredTags.Dataset, true, true))
                 {
                     // Images without a group get the study's patient group so the offline viewer
                     // can rebuild the cache path.
-                    source.GetString(DicomFile.AWS_ID_GROUP_CD, ref groupID);
+                    source.GetString(DicomDataset.Tag.NR_PATIENT_GROUP, ref groupID);
                     if (groupID == null || groupID=="")
                     {
-				        source.SetString(DicomFile.AWS_ID_GROUP_CD, studyInfo.PatientGroup);
+				        source.SetString(DicomDataset.Tag.NR_PATIENT_GROUP, studyInfo.PatientGroup);
 			        }
 
                     // Process possible multiframe
-                    source.GetInteger(DicomFile.NUMBER_OF_FRAMES, ref numFrames);
+                    source.GetInteger(DicomDataset.Tag.NUMBER_OF_FRAMES, ref numFrames);
                     // Summary series and key image series can carry a frame count greater than one
                     // without their instances being frames of one image, so they are copied as
                     // they are.
@@ -626,18 +626,18 @@ namespace Meltavex.Applications.PacsViewer
                         }
  					    // This is a multiframe dataset saved as separate images.
 					    // Reset the number of frames.
-                        source.GetString(DicomFile.SOP_INSTANCE_UID_CD, ref seriesUID);
-                        source.GetInteger(DicomFile.INSTANCE_NUMBER, ref imageNum);
+                        source.GetString(DicomDataset.Tag.SOP_INSTANCE_UID, ref seriesUID);
+                        source.GetInteger(DicomDataset.Tag.INSTANCE_NUMBER, ref imageNum);
                         destFileName = Path.Combine(dicomSeriesDir, 
                             string.Format(Strings.PatientCDCreator0014, imageNum));
 
     					// Restore values in first image that would have been overwritten
                         source.RestoreMultiframeImageFields();
-                        source.SetString(DicomFile.SOP_INSTANCE_UID_CD, seriesUID);
+                        source.SetString(DicomDataset.Tag.SOP_INSTANCE_UID, seriesUID);
 
                         // Set new series instance UID.
 					    seriesUID= DicomFile.GenerateUID();
-                        source.SetString(DicomFile.SERIES_INSTANCE_UID, seriesUID);
+                        source.SetString(DicomDataset.Tag.SERIES_INSTANCE_UID, seriesUID);
 					
 					    // Pull frames from source dataset.
 					    for (int i = 1; i < numFrames; i++)
