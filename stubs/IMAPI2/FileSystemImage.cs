@@ -1,7 +1,8 @@
 // Stand-in for IMAPI2's file-system image (MsftFileSystemImage, the coclass of IFileSystemImage) and its
 // tree (IFsiItem, IFsiFileItem, IFsiDirectoryItem) and result (IFileSystemImageResult). The tree is kept
 // here; CreateResultImage hands it on to the DiscUtils.Iso9660 package's CDBuilder, which writes a real
-// ISO 9660 image (with Joliet names when asked) to a temporary file that the result stream reads.
+// ISO 9660 image (with Joliet names when asked) to a temporary file, which the result hands out as a
+// COM stream opened by shlwapi's SHCreateStreamOnFile (off Windows: the stand-in in stubs/shlwapi).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -113,11 +114,18 @@ namespace IMAPI2.Interop
                 builder.VolumeIdentifier = VolumeName;
             AddToBuilder(builder, _root);
 
-            Stream image = new FileStream(Path.GetTempFileName(), FileMode.Create, FileAccess.ReadWrite, FileShare.None, 81920, FileOptions.DeleteOnClose);
-            builder.Build(image);
-            image.Position = 0;
-            return new FileSystemImageResult(AStream.ToIStream(image));
+            string imageFile = Path.GetTempFileName();
+            builder.Build(imageFile);
+            IStream imageStream;
+            uint result = SHCreateStreamOnFile(imageFile, 0 /* STGM_READ */, out imageStream);
+            File.Delete(imageFile);
+            if (result != 0)
+                throw new COMException("The image file cannot be opened", (int)result);
+            return new FileSystemImageResult(imageStream);
         }
+
+        [DllImport("shlwapi.dll", CharSet = CharSet.Unicode)]
+        private static extern uint SHCreateStreamOnFile(string pszFile, uint grfMode, out IStream ppstm);
 
         private void AddToBuilder(CDBuilder builder, FsiDirectoryItem directory)
         {

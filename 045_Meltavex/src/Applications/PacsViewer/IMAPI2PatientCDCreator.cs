@@ -75,7 +75,7 @@ namespace Meltavex.Applications.PacsViewer
                 _fileSystemImage = new MsftFileSystemImageClass();
 
                 // Remove the image, we'll recreate it later during the settting up of the file hierarchy.
-                Marshal.ReleaseComObject(_fileSystemImage);
+                if (Marshal.IsComObject(_fileSystemImage)) Marshal.ReleaseComObject(_fileSystemImage);
                 _fileSystemImage = null;
 
                 if (!_discMaster.IsSupportedEnvironment)
@@ -484,25 +484,25 @@ namespace Meltavex.Applications.PacsViewer
                 // released object.
                 _dataWriter.Update -= OnDataWriterUpdate;
 
-                Marshal.ReleaseComObject(_dataWriter);
+                if (Marshal.IsComObject(_dataWriter)) Marshal.ReleaseComObject(_dataWriter);
                 _dataWriter = null;
             }
 
             if (_fileSystemImage != null)
             {
-                Marshal.ReleaseComObject(_fileSystemImage);
+                if (Marshal.IsComObject(_fileSystemImage)) Marshal.ReleaseComObject(_fileSystemImage);
                 _fileSystemImage = null;
             }
 
             if (_discFormatErase != null)
             {
-                Marshal.ReleaseComObject(_discFormatErase);
+                if (Marshal.IsComObject(_discFormatErase)) Marshal.ReleaseComObject(_discFormatErase);
                 _discFormatErase = null;
             }
 
             if (_discMaster != null)
             {
-                Marshal.ReleaseComObject(_discMaster);
+                if (Marshal.IsComObject(_discMaster)) Marshal.ReleaseComObject(_discMaster);
                 _discMaster = null;
             }
         }

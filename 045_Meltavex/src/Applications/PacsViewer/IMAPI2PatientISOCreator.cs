@@ -80,7 +80,7 @@ namespace Meltavex.Applications.PacsViewer
             {
                 // Intentionally just testing for a COM exception if the class can't be created.
                 _fileSystemImage = new MsftFileSystemImage();
-                Marshal.ReleaseComObject(_fileSystemImage);
+                if (Marshal.IsComObject(_fileSystemImage)) Marshal.ReleaseComObject(_fileSystemImage);
                 _fileSystemImage = null;
             }
             catch (Exception )
@@ -256,7 +256,7 @@ namespace Meltavex.Applications.PacsViewer
             {
                 // FinalReleaseComObject drops every runtime-callable-wrapper reference, so the
                 // field is nulled and Initialize or CheckForDisc create a new image.
-                Marshal.FinalReleaseComObject(_fileSystemImage);
+                if (Marshal.IsComObject(_fileSystemImage)) Marshal.FinalReleaseComObject(_fileSystemImage);
                 _fileSystemImage = null;
             }
         }
