@@ -563,11 +563,14 @@ namespace DicomEditor
                     else {
                         files = new string[] { this._file };
                     }
-                    new ItemRetriever(RetrieveFileItems).BeginInvoke(
+                    // Posted first: Load is raised while the window is still being created,
+                    // before InvokeRequired knows the UI thread, so a retrieval finishing at once
+                    // would have OnItemsRetrieved touch the controls from the worker thread.
+                    BeginInvoke(new MethodInvoker(() => new ItemRetriever(RetrieveFileItems).BeginInvoke(
                         files,
                         OnItemsRetrieved,
                         null
-                    );
+                    )));
                 }
                 catch (Exception ex) {
                     ErrorBox.Show(string.Format(Strings.FileOpenError, this._file), ex, this.Text);

@@ -64,7 +64,10 @@ namespace DicomViewer {
                 // form is shown.
                 BeginInvoke(new EventHandler(OpenDicomFile));
             } else {
-                ReadDicomFile();
+                // Posted as well: Load is raised while the window is still being created, before
+                // InvokeRequired knows the UI thread, so a read finishing at once would have
+                // ReadCompletion touch the controls from the worker thread.
+                BeginInvoke(new MethodInvoker(ReadDicomFile));
             }
         }
 

@@ -14,7 +14,9 @@ namespace Meltavex.Tests.Multimedia
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mp3");
             var audio = new AudioController();
             audio.Record();
-            Thread.Sleep(300);
+            // Waits for the recorded position, not for the clock: a busy machine may sleep longer or
+            // shorter than asked.
+            Assert.True(SpinWait.SpinUntil(() => audio.Position >= 300, TimeSpan.FromSeconds(30)));
             Assert.Equal(AudioModes.Recording, audio.Mode);
             audio.Save(path);
             int length = audio.Length;
@@ -38,7 +40,7 @@ namespace Meltavex.Tests.Multimedia
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
             var recording = new AudioController { SupportsCompression = false };
             recording.Record();
-            Thread.Sleep(200);
+            Assert.True(SpinWait.SpinUntil(() => recording.Position >= 200, TimeSpan.FromSeconds(30)));
             recording.Save(path);
             recording.Close();
 
@@ -47,8 +49,7 @@ namespace Meltavex.Tests.Multimedia
             {
                 Assert.True(playback.Length >= 200);
                 playback.Play();
-                Thread.Sleep(playback.Length + 100);
-                Assert.Equal(AudioModes.Stopped, playback.Mode);
+                Assert.True(SpinWait.SpinUntil(() => playback.Mode == AudioModes.Stopped, TimeSpan.FromSeconds(30)));
                 Assert.Equal(playback.Length, playback.Position);
                 playback.Seek(0);
                 Assert.Equal(0, playback.Position);
