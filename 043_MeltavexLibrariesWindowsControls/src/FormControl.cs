@@ -88,7 +88,12 @@ namespace Meltavex.Libraries.WindowsControls
         /// <summary>
         /// Specifies the form bounds on the top, left, bottom, and right edges
         /// </summary>
-        All                = WMSZ.TOP | WMSZ.LEFT | WMSZ.BOTTOM | WMSZ.RIGHT
+        All                = WMSZ.TOP | WMSZ.LEFT | WMSZ.BOTTOM | WMSZ.RIGHT,
+
+        /// <summary>
+        /// Specifies no edge.
+        /// </summary>
+        None               = 0
     }
     #endregion
 

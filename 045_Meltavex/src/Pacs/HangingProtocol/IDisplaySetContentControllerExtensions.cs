@@ -24,7 +24,7 @@ namespace Meltavex.Pacs.HangingProtocol
                 var filterOperation = obj.DisplaySet.Model.FilterOperationsSequence[0];
 
                 if (null != filterOperation.SelectorAttribute
-                    && filterOperation.SelectorAttribute.Attribute == (uint)Common.DicomData.Tag.SeriesInstanceUID)
+                    && filterOperation.SelectorAttribute.Attribute == (uint)Common.DicomData.VrDictionary.Tags.SeriesInstanceUid)
                     result = true;
             }
 

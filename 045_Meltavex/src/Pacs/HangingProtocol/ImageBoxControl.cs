@@ -34,6 +34,11 @@ namespace Meltavex.Pacs.HangingProtocol
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
+		/// <summary>
+		/// The wheel turned over the box: the slot of the direction and modifier keys, and the ticks.
+		/// </summary>
+		public event MouseWheelProperties.MouseWheelHandler MouseWheelScrolled;
+
 		#endregion
 
 		#region Public Properties
@@ -299,6 +304,27 @@ namespace Meltavex.Pacs.HangingProtocol
 			Controls.Remove(_messagePanel);
 			_messagePanel.Dispose();
 			_messagePanel = null;
+		}
+
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			base.OnMouseWheel(e);
+
+			MouseWheelProperties.MouseWheelHandler handler = MouseWheelScrolled;
+			if (handler == null || e.Delta == 0)
+				return;
+
+			// Down/up pairs: control adds 2, shift 4, alt 8 to the plain DOWN (0) or UP (1).
+			Keys modifiers = ModifierKeys;
+			int slot = (e.Delta > 0) ? 1 : 0;
+			if ((modifiers & Keys.Control) != 0)
+				slot += 2;
+			if ((modifiers & Keys.Shift) != 0)
+				slot += 4;
+			if ((modifiers & Keys.Alt) != 0)
+				slot += 8;
+
+			handler(this, (MouseWheelProperties.MouseWheelSlot)slot, e.Delta / SystemInformation.MouseWheelScrollDelta);
 		}
 
 		protected virtual void OnPropertyChanging(string propertyName)

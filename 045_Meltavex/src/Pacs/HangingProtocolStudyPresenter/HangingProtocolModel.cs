@@ -566,7 +566,7 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
         private uint _number = 1;
         private RectangleF _spatialPosition = new RectangleF(0, 0, 1, 1);
         private ImageBoxLayoutType _layoutType = ImageBoxLayoutType.Tiled;
-        private ImageBoxScrollDirection _scrollDirection = ImageBoxScrollDirection.LeftToRightTopToBottom;
+        private ImageBoxScrollDirection _scrollDirection = ImageBoxScrollDirection.Horizontal;
         private DisplaySetJustification _tileHorizontalJustification;
         private DisplaySetJustification _tileVerticalJustification;
         private uint _tileHorizontalDimension = 1;
@@ -578,7 +578,7 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
         private uint _recommendedDislayFrameRate = 30;
         private bool _autoStartCine = true;
         private bool _useDicomFrameRate = true;
-        private ImageBoxReformattingOperation _reformattingOperation = ImageBoxReformattingOperation.None;
+        private ImageBoxReformattingOperation _reformattingOperation = ImageBoxReformattingOperation.Unknown;
         private ImageBox3DRenderingType _rendering3DType = ImageBox3DRenderingType.Volume;
 
         public ImageBox()

@@ -17,7 +17,7 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
         {
             get
             {
-                // The constructor always preselects Reconstruct, so the cast sees an item unless
+                // The constructor always preselects Rendering_3D, so the cast sees an item unless
                 // the selection is cleared elsewhere.
                 return ((EnumComboBoxItem<ImageBoxReformattingOperation>)_processedComboBox.SelectedItem).EnumItem;
             }
@@ -62,11 +62,11 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
         {
             // Only these two operations are offered; the order here is the order shown in the
             // drop-down.
-            _processedComboBox.Items.Add(new EnumComboBoxItem<ImageBoxReformattingOperation>(ImageBoxReformattingOperation.Reconstruct));
-            _processedComboBox.Items.Add(new EnumComboBoxItem<ImageBoxReformattingOperation>(ImageBoxReformattingOperation.MprA));
+            _processedComboBox.Items.Add(new EnumComboBoxItem<ImageBoxReformattingOperation>(ImageBoxReformattingOperation.Rendering_3D));
+            _processedComboBox.Items.Add(new EnumComboBoxItem<ImageBoxReformattingOperation>(ImageBoxReformattingOperation.MPR));
             // The default is selected after both items are added, which fires SelectedIndexChanged
             // and so PropertyChanged, though no one can have subscribed yet.
-            _processedComboBox.SelectedItem = new EnumComboBoxItem<ImageBoxReformattingOperation>(ImageBoxReformattingOperation.Reconstruct);
+            _processedComboBox.SelectedItem = new EnumComboBoxItem<ImageBoxReformattingOperation>(ImageBoxReformattingOperation.Rendering_3D);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
             set
             {
                 EnumComboBoxItem<ImageBoxReformattingOperation> item = new EnumComboBoxItem<ImageBoxReformattingOperation>(value);
-                // Any operation other than MprB is ignored, since that is the only item in the
+                // Any operation other than MPR is ignored, since that is the only item in the
                 // list.
                 if (_singleComboBox.Items.Contains(item))
                 {
@@ -57,7 +57,7 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
         /// </remarks>
         private void SetupComboBox()
         {
-            _singleComboBox.Items.Add(new EnumComboBoxItem<ImageBoxReformattingOperation>(ImageBoxReformattingOperation.MprB));
+            _singleComboBox.Items.Add(new EnumComboBoxItem<ImageBoxReformattingOperation>(ImageBoxReformattingOperation.MPR));
         }
     }
 }

@@ -33,16 +33,12 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
             // designer.
             _layoutButton.Image = Bitmaps.GetBitmap("ChooseImageLayout", false, BitmapSize.Small);
             // Add the zoom combobox items
-            // exclude not applicable
-            // exclude fold
-            // exclude stack
+            // exclude not defined
             foreach (ZoomType zoomType in Enum.GetValues(typeof(ZoomType)))
             {
-                // NotApplicable, Fold and Stack are left out of the zoom choices, so setting Zoom
-                // to one of them selects nothing and a later read of Zoom throws.
-                if ((zoomType != ZoomType.NotApplicable) &&
-                    (zoomType != ZoomType.Fold) &&
-                    (zoomType != ZoomType.Stack))
+                // NotDefined is left out of the zoom choices, so setting Zoom to it selects
+                // nothing and a later read of Zoom throws.
+                if (zoomType != ZoomType.NotDefined)
                 {
                     _zoom.Items.Add(new EnumComboBoxItem<ZoomType>(zoomType));
                 }
@@ -50,7 +46,7 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
 
             // Fit is the starting choice; selecting it raises OnZoomSelectionChanged, which also
             // disables the manual level box.
-            _zoom.SelectedItem = new EnumComboBoxItem<ZoomType>(ZoomType.Fit);
+            _zoom.SelectedItem = new EnumComboBoxItem<ZoomType>(ZoomType.ToFit);
 
             // Add the sequencing combobox items
             foreach (CinePlaybackSequencing sequencing in Enum.GetValues(typeof(CinePlaybackSequencing)))
@@ -134,7 +130,7 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
                 _zoom.SelectedItem = new EnumComboBoxItem<ZoomType>(value);
                 // Only the level box is toggled here; the level label is toggled by
                 // OnZoomSelectionChanged, which the selection change raises.
-                if (value == ZoomType.Manual)
+                if (value == ZoomType.Custom)
                 {
                     _zoomLevel.Enabled = true;
                 }

@@ -44,6 +44,11 @@ namespace Meltavex.Pacs.Documents
         /// Error occurred.
         /// </summary>
         Error,
+
+        /// <summary>
+        /// Closed.
+        /// </summary>
+        Closed,
     }
 
     /// <summary>

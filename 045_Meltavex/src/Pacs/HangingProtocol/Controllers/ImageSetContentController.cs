@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Pacs.Documents;
+using Meltavex.Common;
 using Meltavex.Common.ComponentModel;
 using Meltavex.Instrumentation;
 

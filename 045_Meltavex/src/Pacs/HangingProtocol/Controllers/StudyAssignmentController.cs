@@ -235,7 +235,7 @@ namespace Meltavex.Pacs.HangingProtocol.Controllers
                     {
                         // A study is loaded only when it is neither presented nor already loading,
                         // so a study shared by several image sets is not loaded twice.
-                        if (study.Model.State != Pacs.Documents.DocumentState.Presented && study.Model.State != Pacs.Documents.DocumentState.Loading)
+                        if (study.Model.State != Pacs.Documents.DocumentState.Loaded && study.Model.State != Pacs.Documents.DocumentState.Loading)
                         {
                             study.LoadOld();
                         }
@@ -254,7 +254,7 @@ namespace Meltavex.Pacs.HangingProtocol.Controllers
             // their controllers end up empty.
             switch (tbisvm.SelectorCategory)
             {
-                case Common.DicomData.ImageSetSelectorCategory.Relative:
+                case Common.DicomData.ImageSetSelectorCategory.RelativeTime:
                     observedStudies = GetRelativeStudies(tbisvm, studies);
                     break;
                 case Common.DicomData.ImageSetSelectorCategory.AbstractPrior:

@@ -571,11 +571,11 @@ namespace Meltavex.Pacs.HangingProtocol.Managers
                     // The relationship is evaluated against the opened study, so PrimaryStudy must
                     // be set before Relationship is read below.
                     relatedStudy.PrimaryStudyRelationship.PrimaryStudy = thisStudy;
-                    // A candidate is kept only if it carries at least one of the prior/later
-                    // relationship flags, generic or specific. Other related studies are skipped
-                    // and do not count toward the quota.
-                    if ((relatedStudy.PrimaryStudyRelationship.Relationship & (StudyRelationships.PriorStudy | StudyRelationships.LaterStudy)) != 0 ||
-                        (relatedStudy.PrimaryStudyRelationship.Relationship & (StudyRelationships.PriorStudySpecific | StudyRelationships.LaterStudySpecific)) != 0)
+                    // A candidate is kept only if it shares the patient, the scheduled procedure
+                    // step or the accession, as GetRelatedStudyCount counts priors. Other related
+                    // studies are skipped and do not count toward the quota.
+                    if ((relatedStudy.PrimaryStudyRelationship.Relationship & (StudyRelationship.OtherStudyForSPS | StudyRelationship.SamePatient)) != 0 ||
+                        (relatedStudy.PrimaryStudyRelationship.Relationship & (StudyRelationship.SpsFromSameAccession | StudyRelationship.OtherStudyForSPS)) != 0)
                     {
                         // Each call builds new StudyDocumentViewModel instances. Callers therefore
                         // get distinct objects on every call, which matters for the Contains check

@@ -467,16 +467,16 @@ namespace Meltavex.Pacs.HangingProtocol.Managers
 					ibc = _controlFactory.Create( ImageBoxControlUIDs.TiledImageBoxUID );
 					break;
 
-				case ImageBoxLayoutType.Movie:
+				case ImageBoxLayoutType.Cine:
 					ibc = _controlFactory.Create( ImageBoxControlUIDs.MovieImageBoxUID );
 					break;
 
-				case ImageBoxLayoutType.Reformatted:
+				case ImageBoxLayoutType.Reformat:
 				{
 					switch( ibvm.ReformattingOperation )
 					{
-						case ImageBoxReformattingOperation.Mpr2DVolume:
-						case ImageBoxReformattingOperation.Mpr3DVolume:
+						case ImageBoxReformattingOperation.MPR:
+						case ImageBoxReformattingOperation.Rendering_3D:
 							ibc = _controlFactory.Create( ViewerMprProviders.GetProviderImageBoxUID() );
 							break;
 
@@ -485,25 +485,25 @@ namespace Meltavex.Pacs.HangingProtocol.Managers
 							break;
 					}
 
-					// Reformatted with no operation handled here, or a provider whose Create
+					// Reformat with no operation handled here, or a provider whose Create
 					// returns null, falls back to a tiled panel.
 					if( ibc == null )
 						ibc = _controlFactory.Create( ImageBoxControlUIDs.TiledImageBoxUID );
 				}
 					break;
 
-				// Waveform with any other operation yields no control, and the caller then adds
+				// ECG layout with any other operation yields no control, and the caller then adds
 				// nothing.
-				case ImageBoxLayoutType.Waveform:
+				case ImageBoxLayoutType.ECG:
 				{
 					switch( ibvm.ReformattingOperation )
 					{
-						case ImageBoxReformattingOperation.Unspecified:
-						case ImageBoxReformattingOperation.Ecg:
+						case ImageBoxReformattingOperation.Unknown:
+						case ImageBoxReformattingOperation.ECG:
 							ibc = _controlFactory.Create( ImageBoxControlUIDs.EcgImageBoxUID );
 							break;
 
-						case ImageBoxReformattingOperation.Hemodynamics:
+						case ImageBoxReformattingOperation.Doc:
 							ibc = _controlFactory.Create( ImageBoxControlUIDs.DocImageBoxUID );
 							break;
 					}
