@@ -3,3 +3,5 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("PacsViewer")]
+// The tests drive the hanging protocol controllers and image boxes, which are internal too.
+[assembly: InternalsVisibleTo("Meltavex.Tests")]
