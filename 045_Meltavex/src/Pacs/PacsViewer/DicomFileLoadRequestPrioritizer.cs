@@ -156,7 +156,7 @@ namespace Meltavex.Pacs.PacsViewer
 		{
 			// Files are loaded locally for a cpu / network hit.
 			if ( study.Model.DocumentData.Datasource != null &&
-				 study.Model.DocumentData.Datasource.Type == Meltavex.PACS.Data.DataSource.SourceType.Local )
+				 study.Model.DocumentData.Datasource.Type == Meltavex.PACS.Data.DataSource.SourceType.Offline )
 			{
 				return;
 			}
@@ -349,6 +349,18 @@ namespace Meltavex.Pacs.PacsViewer
 			lock ( HighPrioritySeries )
 			{
 				this.HighPrioritySeries.Remove( series );
+			}
+		}
+
+		/// <summary>
+		/// Logs a verbose trace line, "method: message", through OnLogRequest while IsTracingEnabled
+		/// is on.
+		/// </summary>
+		private void Trace(string method, string message)
+		{
+			if (IsTracingEnabled)
+			{
+				OnLogRequest(new LogRequestEventArgs(string.Format("{0}: {1}", method, message), LogLevel.Verbose, null));
 			}
 		}
 	}

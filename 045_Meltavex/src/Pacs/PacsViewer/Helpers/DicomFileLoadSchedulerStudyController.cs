@@ -831,5 +831,17 @@ namespace Meltavex.Pacs.PacsViewer.Helpers
 
             return ((filepath.Length > 0) && File.Exists(filepath));
         }
+
+        /// <summary>
+        /// Logs a verbose trace line, "method: message", through OnLogRequest while IsTracingEnabled
+        /// is on.
+        /// </summary>
+        private void Trace(string method, string message)
+        {
+            if (IsTracingEnabled)
+            {
+                OnLogRequest(new LogRequestEventArgs(string.Format("{0}: {1}", method, message), LogLevel.Verbose, null));
+            }
+        }
     }
 }

@@ -169,7 +169,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
             SubItems.Insert((int)FieldName.Anatomical_Area, new ListViewSubItem(this, _patientStudy.AnatomicalArea == null ? "" : _patientStudy.AnatomicalArea));
             SubItems.Insert((int)FieldName.Radiologist, new ListViewSubItem(this, radiologist));
             SubItems.Insert((int)FieldName.Referring_Physician, new ListViewSubItem(this, assignedToName));
-            SubItems.Insert((int)FieldName.Status, new ListViewSubItem(this, _patientStudy.Status.GetEnumLocaleName()));
+            SubItems.Insert((int)FieldName.Status, new ListViewSubItem(this, Meltavex.PACS.Services.EnumRes.GetEnumLocaleName((StudyStatus)_patientStudy.Status)));
             SubItems.Insert((int)FieldName.Current_User, new ListViewSubItem(this, _patientStudy.CurrentUserUserName == null ? "" : _patientStudy.CurrentUserUserName));
             SubItems.Insert((int)FieldName.Image_Count, new ListViewSubItem(this, _numImagesAvailable.ToString()));
             SubItems.Insert((int)FieldName.Study_UID, new ListViewSubItem(this, _patientStudy.StudyUID));
@@ -185,8 +185,8 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
             SubItems.Insert((int)FieldName.Report, new ListViewSubItem(this, _patientStudy.HasReport ? "X" : " "));
             // Any non-null comment, even empty, marks the Notes column.
             SubItems.Insert((int)FieldName.Notes, new ListViewSubItem(this, _patientStudy.Comments == null ? " " : "X"));
-            SubItems.Insert((int)FieldName.Procedure_Status, new ListViewSubItem(this, ((ProcedureStatus)_patientStudy.ProcedureStatus).GetEnumLocaleName()));
-            SubItems.Insert((int)FieldName.Priority, new ListViewSubItem(this, ((StudyPriority)_patientStudy.Priority).GetEnumLocaleName()));
+            SubItems.Insert((int)FieldName.Procedure_Status, new ListViewSubItem(this, Meltavex.PACS.Services.EnumRes.GetEnumLocaleName((ProcedureStatus)_patientStudy.ProcedureStatus)));
+            SubItems.Insert((int)FieldName.Priority, new ListViewSubItem(this, Meltavex.PACS.Services.EnumRes.GetEnumLocaleName((StudyPriority)_patientStudy.Priority)));
             SubItems.Insert((int)FieldName.Facility, new ListViewSubItem(this, _patientStudy.FacilityName));
             SubItems.Insert((int)FieldName.Assigned_To, new ListViewSubItem(this, _patientStudy.AssignedToUserName == null ? "" : _patientStudy.AssignedToUserName));
             SubItems.Insert((int)FieldName.Assigned_To_Date, new ListViewSubItem(this, _patientStudy.AssignedToDate == null ? "" : _patientStudy.AssignedToDate.ToString()));
@@ -194,7 +194,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
 
             // _cached is not changed here, so this only applies when SetCachedData has already
             // been called on this row before the refresh.
-            if (_dataSource is CacheDataSource && _cached)
+            if (_dataSource.Cache && _cached)
             {
                 this.Font = StudyViewTableControl.FONT_STYLE_CACHED_RECORD;
             }

@@ -240,7 +240,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
                         asyncResults.Add(asyncResult.AsyncWaitHandle, asyncResult);
                         asyncWaitHandles.Add(asyncResult.AsyncWaitHandle);
                     }
-                    App.Instance.MainForm.ShowStatus();
+                    App.Instance.MainForm.ShowStatus(null);
 
                 }
                 
@@ -328,7 +328,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser
                                 // Cleared after sending, so the shown list is not changed by later
                                 // code in this method.
                                 listsForAllData = null;
-                                App.Instance.MainForm.ShowStatus();
+                                App.Instance.MainForm.ShowStatus(null);
                             }
                         }
                         catch (Exception ex)

@@ -15,6 +15,7 @@ using System.Diagnostics;
 using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 using Meltavex.PACS.Data;
 using Meltavex.Applications.PacsViewer;
+using Strings = Meltavex.Applications.PacsViewer.Strings;
 
 namespace Meltavex.Pacs.PacsViewer.StudyBrowser
 {

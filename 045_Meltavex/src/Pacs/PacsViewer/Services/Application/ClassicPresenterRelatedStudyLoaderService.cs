@@ -13,6 +13,7 @@ using Meltavex.Applications.PacsViewer;
 namespace Meltavex.Pacs.PacsViewer.Services.Application
 {
     using DicomViewer = Meltavex.Applications.PacsViewer.DicomViewer.DicomViewer;
+    using Strings = Meltavex.Applications.PacsViewer.Strings;
     /// <summary>
     /// Opens the older related studies of a study that has just been opened, unless another study
     /// of the same patient is already open.

@@ -78,7 +78,7 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser.Controls
             // Local colleagues are told whether auto search is allowed before any preferences are
             // sent.
             var autoSearchAllowed = App.Instance.IsAutoSearchAllowed();
-            StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.AutoSearchFilterAllowedUpdated, autoSearchAllowed, NotifyLocalColleaguesOnly: true);
+            StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.AutoSearchFilterAllowedUpdated, autoSearchAllowed);
 
             // The interval is clamped to at least 15 seconds, so a setting of 5 still gives 15000
             // ms between ticks.
@@ -143,19 +143,19 @@ namespace Meltavex.Pacs.PacsViewer.StudyBrowser.Controls
                 var filterSets = _prefs.FilterControlPreferences.ToStudyBrowserFilterInfo(_filterSets, _prefs.FilterControlPreferences.SelectedFilterSets);
                 filterSets.MigratedActiveTab = _prefs.FilterControlPreferences.ActiveFilterSet;
                 filterSets.SelectedSavedFilter = _prefs.FilterControlPreferences.SelectedSavedFilterItem;
-                StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.FilterSetUpdated, filterSets, NotifyLocalColleaguesOnly: true);
+                StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.FilterSetUpdated, filterSets);
                 _prefs.StudyBrowserViewFilterPreferences.FilterSets = filterSets;
             }
             else
             {
-                StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.FilterSetUpdated, _prefs.StudyBrowserViewFilterPreferences.FilterSets, NotifyLocalColleaguesOnly: true);
+                StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.FilterSetUpdated, _prefs.StudyBrowserViewFilterPreferences.FilterSets);
             }
 
             // Site settings are added to the copy sent to the view, after the user preferences are
             // converted, so the archive's stat-study rules override the local defaults.
             var prefsToSend = _prefs.ToStudyBrowserViewPreferences();
             AddSiteSettings(prefsToSend);
-            StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.StudyBrowserViewPreferencesUpdated, prefsToSend, NotifyLocalColleaguesOnly: true);
+            StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.StudyBrowserViewPreferencesUpdated, prefsToSend);
         }
 
         /// <summary>
