@@ -1,7 +1,7 @@
 // Stand-in for ClickOnce's System.Deployment.Application.ApplicationDeployment (the ClickOnce host),
-// which Mono's System.Deployment does not hold. Only DictationLauncher compiles against it. A program
-// started from a command line is not network deployed, as under .NET: IsNetworkDeployed is false and
-// CurrentDeployment throws.
+// which Mono's System.Deployment does not hold. Only the DictationLauncher and PacsViewer programs
+// compile against it. A program started from a command line is not network deployed, as under .NET:
+// IsNetworkDeployed is false and CurrentDeployment throws.
 using System;
 
 namespace System.Deployment.Application
