@@ -3,3 +3,6 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("PacsViewer")]
+// The PacsViewer tests build what Main builds after the licence check (App, the container's
+// registrations, DataSources, MainForm), which are internal like the start that builds them.
+[assembly: InternalsVisibleTo("Meltavex.Tests")]
