@@ -3,5 +3,6 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("PacsViewer")]
-// The tests drive the hanging protocol controllers and image boxes, which are internal too.
+// The tests drive what Main builds after the licence check (App, the container's registrations,
+// DataSources, MainForm) and the hanging protocol controllers and image boxes, all internal.
 [assembly: InternalsVisibleTo("Meltavex.Tests")]
