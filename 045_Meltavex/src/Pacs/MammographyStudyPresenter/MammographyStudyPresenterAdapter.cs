@@ -48,6 +48,8 @@ using Meltavex.PACS.Services;
 
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.PacsViewer.Services;
+using Strings = Meltavex.Applications.PacsViewer.Strings;
+using Resources = Meltavex.Applications.PacsViewer.Resources;
 
 
 
@@ -1173,15 +1175,15 @@ namespace Meltavex.Pacs.MammographyStudyPresenter
             StudyDocumentViewModel studyDocumentViewModel = Study;
             String patientGroup = studyDocumentViewModel.Model.DocumentData.Patient.PatientGroup;
             String patientId = studyDocumentViewModel.Model.DocumentData.Patient.ID;
-            String studyInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.StudyInstanceUID);
-            String seriesInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.SeriesInstanceUID);
+            String studyInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.STUDY_INSTANCE_UID);
+            String seriesInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.SERIES_INSTANCE_UID);
             // The sopInstanceUID value is read from the Modality tag, and it is passed to
             // CacheImage in the SOP instance position.
-            String sopInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.Modality);
-            int frameNumber = e.Image.GetInteger(ImageDicomFileDocumentViewModel.Tag.InstanceNumber);
+            String sopInstanceUID = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.MODALITY);
+            int frameNumber = e.Image.GetInteger(ImageDicomFileDocumentViewModel.Tag.INSTANCE_NUMBER);
 
             // Cache the image.
-            Meltavex.PACS.Data.ClientPatientData.CacheImage(new DicomFile(e.Image.Model.DicomFile), patientGroup, patientId, studyInstanceUID, sopInstanceUID, seriesInstanceUID, frameNumber, true);
+            Meltavex.PACS.Data.ClientPatientData.CacheImage(e.Image.Model.DicomFile, patientGroup, patientId, studyInstanceUID, sopInstanceUID, seriesInstanceUID, frameNumber, true);
 
             // Add to the viewer.
             App.Instance.MainForm.InsertImage(studyDocumentViewModel.Model.InstanceUID, e.Image, true);

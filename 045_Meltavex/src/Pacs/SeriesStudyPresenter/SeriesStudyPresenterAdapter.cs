@@ -53,6 +53,11 @@ using WinForms = System.Windows.Forms;
 namespace  Meltavex.Pacs.SeriesStudyPresenter
 {
     using IHangingProtocolManagerService = Meltavex.Pacs.SeriesStudyPresenter.Interfaces.IHangingProtocolManagerService;
+    using StudyAssignmentController = Meltavex.Pacs.SeriesStudyPresenter.Controllers.StudyAssignmentController;
+    using ImageSetAssignmentController = Meltavex.Pacs.SeriesStudyPresenter.Controllers.ImageSetAssignmentController;
+    using ImageSetContentControllerLifetimeManager = Meltavex.Pacs.SeriesStudyPresenter.Managers.ImageSetContentControllerLifetimeManager;
+    using DisplaySetDocumentAssignmentController = Meltavex.Pacs.SeriesStudyPresenter.Controllers.DisplaySetDocumentAssignmentController;
+    using DisplaySetDocumentNavigationController = Meltavex.Pacs.SeriesStudyPresenter.Controllers.DisplaySetDocumentNavigationController;
     /// <summary>
     /// An <see cref="IStudyPresenterAdapter"/> that uses a user-defined <see cref="HangingProtocol"/> to
     /// control the presentation layout.
@@ -708,7 +713,7 @@ namespace  Meltavex.Pacs.SeriesStudyPresenter
                         if (currentImageBox == null)
                         {
                             currentImageBox = new ImageBoxDefinition();
-                            currentImageBox.LayoutType = ImageBoxLayoutType.SingleImage;
+                            currentImageBox.LayoutType = ImageBoxLayoutType.Single;
                             currentImageBox.SpatialPosition = r;
 
                             DisplaySetDefinition imageSet = new DisplaySetDefinition { ImageSetNumber = 1 };
@@ -814,7 +819,7 @@ namespace  Meltavex.Pacs.SeriesStudyPresenter
                         if (currentImageBox == null)
                         {
                             currentImageBox = new ImageBoxDefinition();
-                            currentImageBox.LayoutType = ImageBoxLayoutType.SingleImage;
+                            currentImageBox.LayoutType = ImageBoxLayoutType.Single;
                             currentImageBox.SpatialPosition = ibPosition;
 
                             DisplaySetDefinition imageSet = new DisplaySetDefinition { ImageSetNumber = 1 };
@@ -1154,10 +1159,10 @@ namespace  Meltavex.Pacs.SeriesStudyPresenter
             StudyDocumentViewModel svm = Study;
             string pg = svm.Model.DocumentData.Patient.PatientGroup;
             string pid = svm.Model.DocumentData.Patient.ID;
-            string stiid = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.StudyInstanceUID);
-            string siid = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.SeriesInstanceUID);
-            string modality = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.Modality);
-            int imageNumber = e.Image.GetInteger(ImageDicomFileDocumentViewModel.Tag.InstanceNumber);
+            string stiid = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.STUDY_INSTANCE_UID);
+            string siid = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.SERIES_INSTANCE_UID);
+            string modality = e.Image.GetString(ImageDicomFileDocumentViewModel.Tag.MODALITY);
+            int imageNumber = e.Image.GetInteger(ImageDicomFileDocumentViewModel.Tag.INSTANCE_NUMBER);
             ClientPatientData.CacheImage(new Libraries.Dicom.DicomFile(e.Image.Model.DicomFile, RequiredTags.None, false, false), pg, pid, stiid, modality, siid, imageNumber, true);
             PacsViewer.App.Instance.MainForm.InsertImage((string)svm.Model.InstanceUID, e.Image, true);
             e.DisposeImage = false;
@@ -1264,14 +1269,14 @@ namespace  Meltavex.Pacs.SeriesStudyPresenter
         {
             var button = (Libraries.WindowsControls.CaptionBarButton) sender;
             var ibc = (ImageBoxControl) button.Parent.Parent;
-            _gotoNextAnnotationCmd.Execute(new GotoNextAnnotationCommand.SearchArgs(ibc,forward:true));
+            _gotoNextAnnotationCmd.Execute(new GotoNextAnnotationCommand.SearchArgs(ibc,searchForward:true));
         }
 
         private void OnPrevAnnotationClicked(object sender, EventArgs e)
         {
             var button = (Libraries.WindowsControls.CaptionBarButton)sender;
             var ibc = (ImageBoxControl)button.Parent.Parent;
-            _gotoNextAnnotationCmd.Execute(new GotoNextAnnotationCommand.SearchArgs(ibc, forward:false));
+            _gotoNextAnnotationCmd.Execute(new GotoNextAnnotationCommand.SearchArgs(ibc, searchForward:false));
         }
 
         #endregion
@@ -1636,7 +1641,7 @@ namespace  Meltavex.Pacs.SeriesStudyPresenter
             ibc.OpenStudiesManager = OpenStudiesManager;
             ibc.Resize += OnImageBoxControlResize;
             
-            if (ibc.DataContext.LayoutType != ImageBoxLayoutType.ThreeDimensional)
+            if (ibc.DataContext.LayoutType != ImageBoxLayoutType.Reformat)
             {
                 ibc.CaptionBarAddUserButton(R_StudyDisplayPanel0011, SeriesStudyPresenterAdapter.ControlButtonImage.GetImage(SeriesStudyPresenterAdapter.ControlButtonImage.CloseSeriesEnabled), SeriesStudyPresenterAdapter.ControlButtonImage.GetImage(SeriesStudyPresenterAdapter.ControlButtonImage.CloseSeriesDisabled), SeriesStudyPresenterAdapter.ControlButtonImage.GetTooltip(SeriesStudyPresenterAdapter.ControlButtonImage.CloseSeriesTooltip), OnCloseSeriesClicked);
             }
@@ -1645,11 +1650,11 @@ namespace  Meltavex.Pacs.SeriesStudyPresenter
             ibc.CaptionBarAddUserButton(R_StudyDisplayPanel0007, SeriesStudyPresenterAdapter.ControlButtonImage.GetImage(SeriesStudyPresenterAdapter.ControlButtonImage.VerticalSplitEnabled), SeriesStudyPresenterAdapter.ControlButtonImage.GetImage(SeriesStudyPresenterAdapter.ControlButtonImage.VerticalSplitDisabled), SeriesStudyPresenterAdapter.ControlButtonImage.GetTooltip(SeriesStudyPresenterAdapter.ControlButtonImage.VerticalSplitTooltip), OnAddVerticalSplitClicked);
             ibc.CaptionBarAddUserButton(R_StudyDisplayPanel0008, SeriesStudyPresenterAdapter.ControlButtonImage.GetImage(SeriesStudyPresenterAdapter.ControlButtonImage.HorizontalSplitEnabled), SeriesStudyPresenterAdapter.ControlButtonImage.GetImage(SeriesStudyPresenterAdapter.ControlButtonImage.HorizontalSplitDisabled), SeriesStudyPresenterAdapter.ControlButtonImage.GetTooltip(SeriesStudyPresenterAdapter.ControlButtonImage.HorizontalSplitTooltip), OnAddHorizontalSplitClicked);
             
-            if (ibc.DataContext.LayoutType == ImageBoxLayoutType.SingleImage)
+            if (ibc.DataContext.LayoutType == ImageBoxLayoutType.Single)
             {
                 ibc.CaptionBarAddUserButton(R_StudyDisplayPanel0012, SeriesStudyPresenterAdapter.ControlButtonImage.GetImage(SeriesStudyPresenterAdapter.ControlButtonImage.ImageLayoutEnabled), SeriesStudyPresenterAdapter.ControlButtonImage.GetImage(SeriesStudyPresenterAdapter.ControlButtonImage.ImageLayoutDisabled), SeriesStudyPresenterAdapter.ControlButtonImage.GetTooltip(SeriesStudyPresenterAdapter.ControlButtonImage.ImageLayoutTooltip), OnSelectLayoutClicked);
             }
-            else if (ibc.DataContext.LayoutType == ImageBoxLayoutType.ThreeDimensional && ibc.DataContext.ReformattingOperation != ImageBoxReformattingOperation.ThreeDimensionalMip)
+            else if (ibc.DataContext.LayoutType == ImageBoxLayoutType.Reformat && ibc.DataContext.ReformattingOperation != Meltavex.Pacs.HangingProtocol.ImageBoxReformattingOperation.Slab)
             {
                 ibc.CaptionBarAddUserButton(R_StudyDisplayPanel0012, SeriesStudyPresenterAdapter.ControlButtonImage.GetImage(SeriesStudyPresenterAdapter.ControlButtonImage.ImageLayoutEnabled), SeriesStudyPresenterAdapter.ControlButtonImage.GetImage(SeriesStudyPresenterAdapter.ControlButtonImage.ImageLayoutDisabled), SeriesStudyPresenterAdapter.ControlButtonImage.GetTooltip(SeriesStudyPresenterAdapter.ControlButtonImage.ImageLayoutTooltip), OnSelectLayoutClicked);
             }

@@ -1017,6 +1017,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
         public event EventHandler ImageSelectionChanged;
         public event EventHandler ImagesScrolled;
+        public event EventHandler<ActionButtonClickEventArgs> ActionButtonClicked;
         #endregion
 
         public event DragOpEndedHandler DragOpEnded;

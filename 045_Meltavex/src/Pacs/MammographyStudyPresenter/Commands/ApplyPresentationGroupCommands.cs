@@ -163,7 +163,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Commands
                 canApply = true;
             }
             else if (hp.NumberOfPriorsReferenced == 0 ||
-                     StudyPatientModelExtensions.GetRelatedStudyCount(_studyPresenter.StudyModel) > 0)
+                     _studyPresenter.StudyModel.GetRelatedStudyCount() > 0)
             {
                 canApply = true;
             }

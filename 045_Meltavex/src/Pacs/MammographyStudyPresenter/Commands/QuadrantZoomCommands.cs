@@ -587,7 +587,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Commands {
                     right = 0U;
                     for(int y = 0; y < imagePixelIOD.Rows; ++y) {
                         bool isRowValid = true;
-                        if(pixelPadding.Mask.AnyInRow(y)) {
+                        if(pixelPadding.Mask.AnyInRow(y, 0)) {
                             if(!canSetTop) {
                                 canSetTop = true;
                                 top = (uint)y;
@@ -719,7 +719,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Commands {
                     // the quadrant.
                     var zoomProperties = new ZoomProperties {
                         Level = 1.0f,
-                        Type = Meltavex.Dicom.ZoomType.Ratio,
+                        Type = Meltavex.Dicom.ZoomType.Custom,
                         Center = GetZoomCenterPoint(quadrant)
                     };                    
                     imageDoc.ImageView.SetZoom(zoomProperties.Type, zoomProperties.Level, zoomProperties.Center);

@@ -179,7 +179,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.WinForms
         {
             // This re-sends the current selection so the configuration screen matches the data
             // context. DataContext must already be set, or this throws.
-            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.SelectMammographyDisplaySetPresentationGroup, GetHashCode(), DataContext.HangingProtocol.SelectedPresentationGroup, true);
+            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.HpMammoItemSelected, GetHashCode(), DataContext.HangingProtocol.SelectedPresentationGroup, true);
         }
 
 
@@ -194,7 +194,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.WinForms
                 // The group is marked selected first, so the notice reports the data context's
                 // SelectedPresentationGroup rather than the clicked object directly.
                 selectedDisplaySetPresentationGroup.IsSelected = true;
-                HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.SelectMammographyDisplaySetPresentationGroup, GetHashCode(), DataContext.HangingProtocol.SelectedPresentationGroup, true);
+                HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.HpMammoItemSelected, GetHashCode(), DataContext.HangingProtocol.SelectedPresentationGroup, true);
             }
         }
         #region Data Context Event Handlers
@@ -293,7 +293,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.WinForms
             // Update
             if (obj is DisplaySetPresentationGroupDefinitionViewModel hpMammoPresentation)
             {
-                HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.SelectMammographyDisplaySetPresentationGroup, GetHashCode(), hpMammoPresentation, true);
+                HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.HpMammoItemSelected, GetHashCode(), hpMammoPresentation, true);
             }
         }
 
@@ -315,7 +315,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.WinForms
             if (_hangingProtocol == null)
                 return;
 
-            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.SelectMammographyDisplaySetPresentationGroup, GetHashCode(), _hangingProtocol.SelectedPresentationGroup, true);
+            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.HpMammoItemSelected, GetHashCode(), _hangingProtocol.SelectedPresentationGroup, true);
         }
 
         private void OnApplyNextCommandCanExecuteChanged(
@@ -341,7 +341,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.WinForms
             // Update
             if (obj is DisplaySetPresentationGroupDefinitionViewModel hpMammoPresentation)
             {
-                HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.SelectMammographyDisplaySetPresentationGroup, GetHashCode(), hpMammoPresentation, true);
+                HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.HpMammoItemSelected, GetHashCode(), hpMammoPresentation, true);
             }
         }
 
@@ -360,7 +360,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.WinForms
             if (_hangingProtocol == null)
                 return;
 
-            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.SelectMammographyDisplaySetPresentationGroup, GetHashCode(), _hangingProtocol.SelectedPresentationGroup, true);
+            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.HpMammoItemSelected, GetHashCode(), _hangingProtocol.SelectedPresentationGroup, true);
         }
 
         private void OnApplyPreviousCommandCanExecuteChanged(
@@ -542,7 +542,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.WinForms
             AllDisplaySetPresentationGroupsRemovedFromHangingProtcol();
             // The browser is refreshed with no items after the list is cleared, so stale
             // thumbnails of the old protocol are not left on screen.
-            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.Refresh, GetHashCode(), null, true);
+            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.HpClearAndHideAllPanels, GetHashCode(), null, true);
         }
 
         /// <summary>
@@ -632,7 +632,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.WinForms
             // The item list is rebuilt from scratch each time, and the browser is told to refresh
             // before the new items are sent.
             _hpMammoItemViewModels.Clear();
-            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.Refresh, GetHashCode(), null, true);
+            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.HpClearAndHideAllPanels, GetHashCode(), null, true);
 
 
             // Loop through all of the presentation groups and add nicely to the view
@@ -644,10 +644,10 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.WinForms
             }
 
             // Update
-            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.SetMammoPresentationGroups, GetHashCode(), new HPMammoItemsMessage { HpMammoLayoutItemViewModels = _hpMammoItemViewModels }, true);
+            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.HpMammoDrawCollection, GetHashCode(), new HPMammoItemsMessage { HpMammoLayoutItemViewModels = _hpMammoItemViewModels }, true);
 
             // Update selection
-            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.SelectMammographyDisplaySetPresentationGroup, GetHashCode(), hpvm.SelectedPresentationGroup, true);
+            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.HpMammoItemSelected, GetHashCode(), hpvm.SelectedPresentationGroup, true);
 
             // Update the description location
             UpdateDescriptionText(hpvm.Name);
@@ -764,7 +764,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.WinForms
                 // Update with the current description
                 description = CreateWorkflowSequenceDescription(hpName);
             }
-            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.EnableDescriptionDisplay, GetHashCode(), description, true);
+            HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(HangingProtocolViewContextIncomingMessages.HpMammoUpdateDescription, GetHashCode(), description, true);
         }
 
         private string CreateWorkflowSequenceDescription(string currentSeq)
@@ -891,7 +891,7 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.WinForms
                         // to show. They are left out of the text, though they still count toward
                         // the two-filter "all images" test.
                         if (
-                            filterOperation.FilterByAttributePresence != FilterByAttributePresence.Undefined ||
+                            filterOperation.FilterByAttributePresence != FilterByAttributePresence.Ignore ||
                             filterOperation.FilterByImagePlane)
                             continue;
 

@@ -208,7 +208,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.Commands
 			// Work on a clone with a fresh instance UID so the stored copy becomes a separate
 			// protocol and the one currently shown is left unchanged.
 			Models.HangingProtocol hp = (Models.HangingProtocol)hpvm.Model.Clone();
-			hp.InstanceUid = Uid.Generate(Uid.RootType.InstanceUid);
+			hp.InstanceUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
 
 			PresentationGroupPairViewModel sel =
 				hpvm.PresentationGroups.SingleOrDefault(o => o.IsSelected);
@@ -300,12 +300,12 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.Commands
 								{
 									FilterOperation filter = new FilterOperation
 									{
-										FilterByAttributePresence = FilterByAttributePresence.AttributePresent,
-										Operator = FilterByOperator.EqualToAny,
+										FilterByAttributePresence = FilterByAttributePresence.Ignore,
+										Operator = FilterByOperator.MemberOf,
 										SelectorAttribute = new SelectorAttribute
 										{
 											Attribute = 0x0008103E,
-											AttributeVR = VR.LongString,
+											AttributeVR = VR.LO,
 										}
 									};
 
@@ -322,12 +322,12 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.Commands
 									{
 										FilterOperation filter = new FilterOperation
 										{
-											FilterByAttributePresence = FilterByAttributePresence.AttributePresent,
-											Operator = FilterByOperator.EqualToAny,
+											FilterByAttributePresence = FilterByAttributePresence.Ignore,
+											Operator = FilterByOperator.MemberOf,
 											SelectorAttribute = new SelectorAttribute
 											{
 												Attribute = 0x00200011,
-												AttributeVR = VR.IntegerString,
+												AttributeVR = VR.IS,
 											}
 										};
 
@@ -446,12 +446,12 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.Commands
 								{
 									FilterOperation filter = new FilterOperation
 									{
-										FilterByAttributePresence = FilterByAttributePresence.AttributePresent,
-										Operator = FilterByOperator.EqualToAny,
+										FilterByAttributePresence = FilterByAttributePresence.Ignore,
+										Operator = FilterByOperator.MemberOf,
 										SelectorAttribute = new SelectorAttribute
 										{
 											Attribute = 0x0008103E,
-											AttributeVR = VR.LongString,
+											AttributeVR = VR.LO,
 										}
 									};
 
@@ -465,12 +465,12 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.Commands
 
 										FilterOperation filter = new FilterOperation
 										{
-											FilterByAttributePresence = FilterByAttributePresence.AttributePresent,
-											Operator = FilterByOperator.EqualToAny,
+											FilterByAttributePresence = FilterByAttributePresence.Ignore,
+											Operator = FilterByOperator.MemberOf,
 											SelectorAttribute = new SelectorAttribute
 											{
 												Attribute = 0x00200011,
-												AttributeVR = VR.IntegerString,
+												AttributeVR = VR.IS,
 											}
 										};
 
@@ -626,12 +626,12 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.Commands
 								{
 									FilterOperation filter = new FilterOperation
 									{
-										FilterByAttributePresence = FilterByAttributePresence.AttributePresent,
-										Operator = FilterByOperator.EqualToAny,
+										FilterByAttributePresence = FilterByAttributePresence.Ignore,
+										Operator = FilterByOperator.MemberOf,
 										SelectorAttribute = new SelectorAttribute
 										{
 											Attribute = 0x0008103E,
-											AttributeVR = VR.LongString,
+											AttributeVR = VR.LO,
 										}
 									};
 
@@ -644,12 +644,12 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.Commands
 									{
 										FilterOperation filter = new FilterOperation
 										{
-											FilterByAttributePresence = FilterByAttributePresence.AttributePresent,
-											Operator = FilterByOperator.EqualToAny,
+											FilterByAttributePresence = FilterByAttributePresence.Ignore,
+											Operator = FilterByOperator.MemberOf,
 											SelectorAttribute = new SelectorAttribute
 											{
 												Attribute = 0x00200011,
-												AttributeVR = VR.IntegerString,
+												AttributeVR = VR.IS,
 											}
 										};
 

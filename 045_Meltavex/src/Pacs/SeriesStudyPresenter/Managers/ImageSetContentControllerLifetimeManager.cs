@@ -115,7 +115,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.Managers
             {
                 ImageSetNumber = 1,
                 ImageSetLabel = string.Empty,
-                SelectorCategory = Common.DicomData.ImageSetSelectorCategory.Unspecified,
+                SelectorCategory = Common.DicomData.ImageSetSelectorCategory.NA,
                 RelativeTime = new ObjectPair<int, int>(0, 0)
             });
             IImageSetContentController controller = _contentControllerFactory.CreateImageSetContentController(item);

@@ -500,11 +500,11 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
                 case ImageBoxLayoutType.Tiled:
                     // The format takes rows (Height) first and columns (Width) second.
                     toolTipText += string.Format(Strings.HPFormatImageViewMxN, imageBox.TileDimensions.Height, imageBox.TileDimensions.Width);
-                    if (imageBox.ZoomType != ZoomType.None)
+                    if (imageBox.ZoomType != ZoomType.NoZoom)
                     {
                         toolTipText += string.Format("\n\t{0}", EnumRes.GetEnumLocaleName<ZoomType>(imageBox.ZoomType));
                         // The zoom factor is added only for ZOff.
-                        if (imageBox.ZoomType == ZoomType.ZOff)
+                        if (imageBox.ZoomType == ZoomType.Custom)
                         {
                             toolTipText += string.Format(Strings.HPFormatDescription_ZoomX, imageBox.ZoomLevel.ToString(Strings.HPFormatDescription_Zero));
                         }
@@ -519,8 +519,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
                     }
                     break;
                 case ImageBoxLayoutType.Single:
-                case ImageBoxLayoutType.MPR:
-                case ImageBoxLayoutType.ThreeD:
+                case ImageBoxLayoutType.Reformat:
                     break;
                 default:
                     break;

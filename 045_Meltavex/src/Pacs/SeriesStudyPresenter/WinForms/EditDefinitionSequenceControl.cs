@@ -151,9 +151,8 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
                 switch(modality)
                 {
                     // These values are left out of the choices offered to the user.
-                    case Modality.NULL:
-                    case Modality.NONE:
-                    case Modality.OTHER:
+                    case Modality.Unknown:
+                    case Modality.OT:
                         break;
                     default:
                         _cboModalities.Items.Add(modality.ToString());

@@ -218,7 +218,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
       // EnumComboBoxItem.
       switch ( ((EnumComboBoxItem<ImageBoxLayoutType>)_layoutType.SelectedItem).EnumItem )
       {
-        case ImageBoxLayoutType.Cinematic:
+        case ImageBoxLayoutType.Cine:
           _layoutTypePanel.Controls.Clear();
           _layoutTypePanel.Controls.Add( _cineLayoutControl );
           break;
@@ -230,7 +230,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
           _layoutTypePanel.Controls.Clear();
           _layoutTypePanel.Controls.Add( _singleLayoutControl );
           break;
-        case ImageBoxLayoutType.ThumbnailTriage:
+        case ImageBoxLayoutType.Stack:
           _layoutTypePanel.Controls.Clear();
           break;
         case ImageBoxLayoutType.Tiled:
@@ -280,7 +280,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
       // The tile controls hold uint values, while Size takes int. Columns map to Width and Rows
       // map to Height.
       _selectedImageBox.TileDimensions = new Size( (int) _tiledLayoutControl.Columns, (int) _tiledLayoutControl.Rows );
-      _selectedImageBox.ZoomType = _tiledLayoutControl.Zoom;
+      _selectedImageBox.ZoomType = (Meltavex.Pacs.HangingProtocol.ZoomType)_tiledLayoutControl.Zoom;
       _selectedImageBox.ZoomLevel = _tiledLayoutControl.ZoomLevel;
       _selectedImageBox.PreferredPlaybackSequencing = _tiledLayoutControl.PlaybackSequence;
       _selectedImageBox.RecommendedDisplayFrameRate = _tiledLayoutControl.DesiredFramerate;
@@ -307,7 +307,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
       {
         return;
       }
-      _selectedImageBox.ReformattingOperation = _processedLayoutControl.ReformattingOperation;
+      _selectedImageBox.ReformattingOperation = (Meltavex.Pacs.HangingProtocol.ImageBoxReformattingOperation)_processedLayoutControl.ReformattingOperation;
     }
 
     private void OnSingleLayoutControlPropertyChanged( object sender, EventArgs e )
@@ -316,7 +316,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
       {
         return;
       }
-      _selectedImageBox.ReformattingOperation = _singleLayoutControl.ReformattingOperation;
+      _selectedImageBox.ReformattingOperation = (Meltavex.Pacs.HangingProtocol.ImageBoxReformattingOperation)_singleLayoutControl.ReformattingOperation;
     }
 
     /// <summary>
@@ -359,7 +359,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
       _btnOK.Enabled = true;
       // Edits go to a clone of the model, so Cancel or Reset can throw them away. Only OK pushes
       // the clone back through UpdateCommand.
-      _dataContextClone = new PresentationGroupViewModel( (DisplaySetPresentationGroup)dataContext.Model.Clone() );
+      _dataContextClone = new PresentationGroupViewModel( (DisplaySetPresentationGroupDefinition)dataContext.Model.Clone() );
       _dataContextClone.PropertyChanging += OnDisplaySetPresentationGroupPropertyChanging;
       _dataContextClone.PropertyChanged += OnDisplaySetPresentationGroupPropertyChanged;
       _imageboxDisplayPanel.DataContext = _dataContextClone;
@@ -396,7 +396,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
     private void SetupDropDownLists()
     {
       _layoutType.Items.Add( new EnumComboBoxItem<ImageBoxLayoutType>( ImageBoxLayoutType.Tiled ) );
-      _layoutType.Items.Add( new EnumComboBoxItem<ImageBoxLayoutType>( ImageBoxLayoutType.Cinematic ) );
+      _layoutType.Items.Add( new EnumComboBoxItem<ImageBoxLayoutType>( ImageBoxLayoutType.Cine ) );
       _layoutType.Items.Add( new EnumComboBoxItem<ImageBoxLayoutType>( ImageBoxLayoutType.Processed ) );
     }
 
@@ -413,7 +413,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
 
       _dataContextClone.PropertyChanging -= OnDisplaySetPresentationGroupPropertyChanging;
       _dataContextClone.PropertyChanged -= OnDisplaySetPresentationGroupPropertyChanged;
-      _dataContextClone = new PresentationGroupViewModel( (DisplaySetPresentationGroup)DataContext.Model.Clone() );
+      _dataContextClone = new PresentationGroupViewModel( (DisplaySetPresentationGroupDefinition)DataContext.Model.Clone() );
       _dataContextClone.PropertyChanging += OnDisplaySetPresentationGroupPropertyChanging;
       _dataContextClone.PropertyChanged += OnDisplaySetPresentationGroupPropertyChanged;
       _imageboxDisplayPanel.DataContext = _dataContextClone;
@@ -519,7 +519,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
         
         // Tile / Common settings
         imageBoxDef.TileDimensions = new Size( (int) _tiledLayoutControl.Columns, (int) _tiledLayoutControl.Rows );
-        imageBoxDef.ZoomType = _tiledLayoutControl.Zoom;
+        imageBoxDef.ZoomType = (Meltavex.Pacs.HangingProtocol.ZoomType)_tiledLayoutControl.Zoom;
         imageBoxDef.ZoomLevel = _tiledLayoutControl.ZoomLevel;
 
         // Cine settings
@@ -599,7 +599,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
     {
       _tiledLayoutControl.Rows = (uint) ibvm.TileDimensions.Height;
       _tiledLayoutControl.Columns = (uint) ibvm.TileDimensions.Width;
-      _tiledLayoutControl.Zoom = ibvm.ZoomType;
+      _tiledLayoutControl.Zoom = (Meltavex.Dicom.ZoomType)ibvm.ZoomType;
       _tiledLayoutControl.ZoomLevel = ibvm.ZoomLevel;
       _tiledLayoutControl.PlaybackSequence = ibvm.PreferredPlaybackSequencing;
       _tiledLayoutControl.DesiredFramerate = ibvm.RecommendedDisplayFrameRate;
@@ -617,12 +617,12 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
 
     private void InitializeProcessedLayoutControl( ImageBoxDefinitionViewModel ibvm )
     {
-      _processedLayoutControl.ReformattingOperation = ibvm.ReformattingOperation;
+      _processedLayoutControl.ReformattingOperation = (Meltavex.Dicom.ImageBoxReformattingOperation)ibvm.ReformattingOperation;
     }
 
     private void InitializeSingleLayoutControl( ImageBoxDefinitionViewModel ibvm )
     {
-      _singleLayoutControl.ReformattingOperation = ibvm.ReformattingOperation;
+      _singleLayoutControl.ReformattingOperation = (Meltavex.Dicom.ImageBoxReformattingOperation)ibvm.ReformattingOperation;
     }
 
     /// <summary>

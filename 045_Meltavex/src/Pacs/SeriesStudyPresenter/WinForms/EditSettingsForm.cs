@@ -12,6 +12,7 @@ using Meltavex.Pacs.SeriesStudyPresenter.ViewModels;
 using Meltavex.Libraries.Viewer.Extensions;
 using Meltavex.Pacs.SeriesStudyPresenter.Interfaces;
 using Meltavex.Pacs.PacsViewer;
+using Strings = Meltavex.Applications.PacsViewer.Strings;
 
 namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
 {

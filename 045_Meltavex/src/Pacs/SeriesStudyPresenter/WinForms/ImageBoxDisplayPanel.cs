@@ -220,7 +220,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
                 new EventHandler(this.OnAddHorizontalSplitClicked));
 
             // A MIP 3D box always gets the layout button.
-            if (ibc.DataContext.LayoutType == Common.DicomData.ImageBoxLayoutType.MIP3D)
+            if (ibc.DataContext.LayoutType == Common.DicomData.ImageBoxLayoutType.Single)
             {
                 ibc.CaptionBarAddUserButton(Applications.PacsViewer.Strings.R_StudyDisplayPanel0012,
                     ControlButtonImage.GetImage(ControlButtonImage.ImageLayoutEnabled),
@@ -228,8 +228,8 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
                     ControlButtonImage.GetTooltip(ControlButtonImage.ImageLayoutTooltip),
                     new EventHandler(this.OnSelectLayoutClicked));
             }
-            else if(ibc.DataContext.LayoutType == Common.DicomData.ImageBoxLayoutType.Series3DReformat
-                && ibc.DataContext.ReformattingOperation != ImageBoxReformattingOperation.MipAverage)
+            else if(ibc.DataContext.LayoutType == Common.DicomData.ImageBoxLayoutType.Reformat
+                && ibc.DataContext.ReformattingOperation != ImageBoxReformattingOperation.Slab)
             {
                 // A 3D reformat box gets the same layout button unless its reformatting operation
                 // is MipAverage.

@@ -366,9 +366,9 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
                         case VrDictionary.Tags.SeriesDescription:
                             op = new FilterOperation()
                                 {
-                                    FilterByAttributePresence = FilterByAttributePresence.IgnoreAttributesMissing,
+                                    FilterByAttributePresence = FilterByAttributePresence.Ignore,
                                     FilterByImagePlane = false,
-                                    Operator = FilterByOperator.EqualTo
+                                    Operator = FilterByOperator.MemberOf
                                 };
                             op.SelectorAttribute.Attribute = attribute;
                             op.SelectorAttribute.AttributeVR = VR.LO;
@@ -377,9 +377,9 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
                         case VrDictionary.Tags.SeriesNumber:
                             op = new FilterOperation()
                             {
-                                FilterByAttributePresence = FilterByAttributePresence.IgnoreAttributesMissing,
+                                FilterByAttributePresence = FilterByAttributePresence.Ignore,
                                 FilterByImagePlane = false,
-                                Operator = FilterByOperator.EqualTo
+                                Operator = FilterByOperator.MemberOf
                             };
                             op.SelectorAttribute.Attribute = attribute;
                             op.SelectorAttribute.AttributeVR = VR.IS;

@@ -433,7 +433,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
             AllDisplaSetPresentationGroupsRemovedFromHangingProtocol();
             // The browser is purged and the description is blanked, so no layouts from the
             // released protocol stay on screen.
-            Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewContextIncomingMessages.PurgeHpLayoutItems, GetHashCode(), null);
+            Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewContextIncomingMessages.HpClearAndHideAllPanels, GetHashCode(), null);
             
         }               
 
@@ -544,7 +544,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
             // first, so it never holds items from an earlier pass next to the new ones.
             _hpLayoutItemViewModels.Clear();
 
-            Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewContextIncomingMessages.PurgeHpLayoutItems, GetHashCode(), null);
+            Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewContextIncomingMessages.HpClearAndHideAllPanels, GetHashCode(), null);
 
             // Layouts are added in ascending Number order, so the browser shows them in protocol
             // order whatever order the collection holds them in.
@@ -553,7 +553,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
                 DisplaySetPresentationGroupAddedToHangingProtocol(model);
             }
 
-            Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewContextIncomingMessages.AddHpLayoutItems, GetHashCode(), new Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.HangingProtocolMessages.HPLayoutItemsMessage { HPLayoutItemViewModels = _hpLayoutItemViewModels});
+            Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewContextIncomingMessages.HpSeriesStudyDrawCollection, GetHashCode(), new Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.HangingProtocolMessages.HPLayoutItemsMessage { HPLayoutItemViewModels = _hpLayoutItemViewModels});
             
             Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewContextIncomingMessages.HpSeriesStudyItemSelected, GetHashCode(), hpvm.SelectedPresentationGroup);
 
@@ -625,7 +625,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
                         TiledDimensions = iBoxSequenceItem.TileDimensions,
                         LayoutType = iBoxSequenceItem.LayoutType.ToString(),
                         ZoomType = iBoxSequenceItem.ZoomType.ToString(),
-                        ZoomTypeLocale = Meltavex.Applications.PacsViewer.EnumRes.GetEnumLocaleName<ZoomType>(iBoxSequenceItem.ZoomType),
+                        ZoomTypeLocale = Meltavex.Applications.PacsViewer.EnumRes.GetEnumLocaleName<Meltavex.Pacs.HangingProtocol.ZoomType>(iBoxSequenceItem.ZoomType),
                         ZoomLevel = String.Format(Meltavex.Applications.PacsViewer.Strings.HPFormatDescription_ZoomX, iBoxSequenceItem.ZoomLevel.ToString(Meltavex.Applications.PacsViewer.Strings.HPFormatDescription_Zero)),
                         RecommendedDisplayFrameRate = iBoxSequenceItem.RecommendedDisplayFrameRate.ToString(System.Globalization.CultureInfo.InvariantCulture),
                         AutoStartCine = iBoxSequenceItem.AutoStartCine
@@ -643,7 +643,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
                     {
                         // Only filters with no presence check and no image-plane filtering are
                         // listed. Each shows the tag name and the first selector value only.
-                        if (filterOperation.FilterByAttributePresence == Common.DicomData.FilterByAttributePresence.NoCheck
+                        if (filterOperation.FilterByAttributePresence == Common.DicomData.FilterByAttributePresence.Ignore
                             && !filterOperation.FilterByImagePlane)
                         {
                             // AttributeValues[0] needs at least one value on every listed filter.
@@ -682,7 +682,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.WinForms
                 message = string.Format("Layouts for: {0}", hp);
             }
 
-            Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewContextIncomingMessages.Hp_UpdateDescriptionLabel, GetHashCode(), message);
+            Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewIncomingContextMediator.Instance.NotifyColleagues(Meltavex.Pacs.StudyBrowserView.Messages.Mediators.HangingProtocolViewContextIncomingMessages.HpSeriesStudyUpdateDescriptionText, GetHashCode(), message);
         }
     }
 }

@@ -16,6 +16,7 @@ using Meltavex.Pacs.HangingProtocolStudyPresenter;
 using Meltavex.Pacs.HangingProtocolStudyPresenter.Obsolete;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.SeriesStudyPresenter.Models;
+using Modality = Meltavex.Dicom.Modality;
 
 namespace Meltavex.Pacs.StudyPresenter.Helpers
 {
@@ -266,7 +267,7 @@ namespace Meltavex.Pacs.StudyPresenter.Helpers
 			{
 				ImageBoxDefinition ib = new ImageBoxDefinition
 				{
-					LayoutType = ImageBoxLayoutType.Normal,
+					LayoutType = ImageBoxLayoutType.Tiled,
 					SpatialPosition = new RectangleF(0f, 0f, 1f, 1f)
 				};
 
@@ -290,7 +291,7 @@ namespace Meltavex.Pacs.StudyPresenter.Helpers
 				{
 					ImageBoxDefinition ib = new ImageBoxDefinition
 					{
-						LayoutType = ImageBoxLayoutType.Normal,
+						LayoutType = ImageBoxLayoutType.Tiled,
 						SpatialPosition = region
 					};
 
@@ -479,14 +480,14 @@ namespace Meltavex.Pacs.StudyPresenter.Helpers
 		{
 			var sortingOperation = new HangingProtocol.SortingOperation()
 			{
-				SortByCategory = SortByCategory.FilterOrder,
+				SortByCategory = Common.DicomData.SortByCategory.NA,
 				SelectorAttribute = new HangingProtocol.SelectorAttribute()
 				{
-					Attribute = (uint)(DicomAttributeTag.InstanceNumber),
+					Attribute = (uint)(VrDictionary.Tags.InstanceNumber),
 					AttributeVR = VR.IS,
 					ValueNumber = 1
 				},
-				SortDirection = SortingDirection.IsIncreasing
+				SortDirection = Common.DicomData.SortingDirection.Increasing
 			};
 
 			ds.SortingOperationsSequence.Add(sortingOperation);
@@ -589,7 +590,7 @@ namespace Meltavex.Pacs.StudyPresenter.Helpers
 					{
 						ImageSetNumber = 1,
 						ImageSetLabel = string.Empty,
-						SelectorCategory = ImageSetSelectorCategory.None,
+						SelectorCategory = Common.DicomData.ImageSetSelectorCategory.NA,
 						RelativeTime = new ComponentModel.ObjectPair<int, int>(0, 0)
 					};
 
@@ -710,7 +711,7 @@ namespace Meltavex.Pacs.StudyPresenter.Helpers
 			{
 				ImageSetLabel = Strings.PriorStudy,
 				ImageSetNumber = 2,
-				SelectorCategory = ImageSetSelectorCategory.Prior,
+				SelectorCategory = Common.DicomData.ImageSetSelectorCategory.AbstractPrior,
 				AbstractPriorValue = new ComponentModel.ObjectPair<int,int>(1,1),
 			};
 		}
@@ -791,7 +792,7 @@ namespace Meltavex.Pacs.StudyPresenter.Helpers
 					{
 						var legacyHp = new SeriesStudyPresenter.Models.HangingProtocol
 						{
-							InstanceUid = new Uid(hp.InstanceUid.UidString),
+							InstanceUid = new Uid(hp.InstanceUid.AsString),
 							Name = hp.Name,
 							Description = hp.Description,
 							Creator = hp.Creator,
@@ -873,7 +874,7 @@ namespace Meltavex.Pacs.StudyPresenter.Helpers
 		{
 			SeriesStudyPresenter.Models.HangingProtocol legacyHp = new SeriesStudyPresenter.Models.HangingProtocol
 			{
-				InstanceUid = new Uid(hp.InstanceUid.UidString),
+				InstanceUid = new Uid(hp.InstanceUid.AsString),
 				Name = hp.Name,
 				Description = hp.Description,
 				Creator = hp.Creator,
@@ -952,7 +953,7 @@ namespace Meltavex.Pacs.StudyPresenter.Helpers
 					Pacs.HangingProtocol.ImageSetSelectorDefinition newSelector =
 						new Pacs.HangingProtocol.ImageSetSelectorDefinition
 						{
-							UsageFlag = imageSetSelector.UsageFlag,
+							UsageFlag = (Common.DicomData.ImageSetSelectorUsageFlag)imageSetSelector.UsageFlag,
 							SelectorAttribute = ConvertLegacySelectorAttribute(imageSetSelector.SelectorAttribute)
 						};
 
@@ -966,12 +967,12 @@ namespace Meltavex.Pacs.StudyPresenter.Helpers
 						{
 							ImageSetNumber = imageSetDef.ImageSetNumber,
 							ImageSetLabel = imageSetDef.ImageSetLabel,
-							SelectorCategory = imageSetDef.SelectorCategory,
+							SelectorCategory = (Common.DicomData.ImageSetSelectorCategory)imageSetDef.SelectorCategory,
 							RelativeTime =
 								new ComponentModel.ObjectPair<int, int>(
 									imageSetDef.RelativeTime.Value1,
 									imageSetDef.RelativeTime.Value2),
-							RelativeTimeUnits = imageSetDef.RelativeTimeUnits,
+							RelativeTimeUnits = (Common.DicomData.RelativeTimeUnits)imageSetDef.RelativeTimeUnits,
 							AbstractPriorValue =
 								new ComponentModel.ObjectPair<int, int>(
 									imageSetDef.AbstractPriorValue.Value1,
@@ -1075,7 +1076,7 @@ namespace Meltavex.Pacs.StudyPresenter.Helpers
 				var newFOp = new Pacs.HangingProtocol.FilterOperation
 				{
 					FilterByImagePlane = fOp.FilterByImagePlane,
-					FilterByAttributePresence = fOp.FilterByAttributePresence,
+					FilterByAttributePresence = (Common.DicomData.FilterByAttributePresence)fOp.FilterByAttributePresence,
 					Operator = fOp.Operator,
 					SelectorAttribute = ConvertLegacySelectorAttribute(fOp.SelectorAttribute)
 				};
@@ -1087,8 +1088,8 @@ namespace Meltavex.Pacs.StudyPresenter.Helpers
 			{
 				var newSOp = new Pacs.HangingProtocol.SortingOperation
 				{
-					SortByCategory = sOp.SortByCategory,
-					SortDirection = sOp.SortDirection,
+					SortByCategory = (Common.DicomData.SortByCategory)sOp.SortByCategory,
+					SortDirection = (Common.DicomData.SortingDirection)sOp.SortDirection,
 					SelectorAttribute = ConvertLegacySelectorAttribute(sOp.SelectorAttribute)
 				};
 
@@ -1106,7 +1107,7 @@ namespace Meltavex.Pacs.StudyPresenter.Helpers
 				Number = ib.Number,
 				SpatialPosition = ib.SpatialPosition,
 				LayoutType = ib.LayoutType,
-				ZoomType = ib.Zoom,
+				ZoomType = (Pacs.HangingProtocol.ZoomType)ib.Zoom,
 				ZoomLevel = ib.ZoomLevel,
 				ShowScale = ib.ShowScale,
 				TileDimensions = ib.TileDimensions,
@@ -1115,7 +1116,7 @@ namespace Meltavex.Pacs.StudyPresenter.Helpers
 				PreferredPlaybackSequencing = ib.PreferredPlaybackSequencing,
 				RecommendedDisplayFrameRate = ib.RecommendedDisplayFrameRate,
 				Rendering3DType = ib.Rendering3DType,
-				ReformattingOperation = ib.ReformattingOperation
+				ReformattingOperation = (Pacs.HangingProtocol.ImageBoxReformattingOperation)ib.ReformattingOperation
 			};
 
 			return newIB;

@@ -73,7 +73,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.ViewModels.Commands
         return
         (state is DisplaySetPresentationGroupDefinition)
         && (
-          App.Instance.IsAuthorized<Security.Permission>(Security.Permission.EditHangingProtocols)
+          App.Instance.IsAuthorized<Security.Permission>(Security.Permission.EditHardCopiesAndHanging)
           || App.Instance.IsAuthorized<NovaPacsPermission>(NovaPacsPermission.EditHangingProtocols)
           );
     }

@@ -12,6 +12,7 @@ using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.SeriesStudyPresenter.Interfaces;
 using Meltavex.Pacs.SeriesStudyPresenter.Models;
 using Meltavex.Pacs.SeriesStudyPresenter.WinForms;
+using Strings = Meltavex.Applications.PacsViewer.Strings;
 
 namespace Meltavex.Pacs.SeriesStudyPresenter.ViewModels.Commands
 {
@@ -93,7 +94,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.ViewModels.Commands
                 return false;
             }
         }
-        return (App.Instance.IsAuthorized<Security.Permission>(Security.Permission.EditHangingProtocols)) || (App.Instance.IsAuthorized<NovaPacsPermission>(NovaPacsPermission.EditHangingProtocols));
+        return (App.Instance.IsAuthorized<Security.Permission>(Security.Permission.EditHardCopiesAndHanging)) || (App.Instance.IsAuthorized<NovaPacsPermission>(NovaPacsPermission.EditHangingProtocols));
     }
 
     /// <summary>

@@ -121,7 +121,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.ViewModels.Commands
             }
         }
         return
-        (App.Instance.IsAuthorized<Security.Permission>(Security.Permission.EditHangingProtocols)
+        (App.Instance.IsAuthorized<Security.Permission>(Security.Permission.EditHardCopiesAndHanging)
         || App.Instance.IsAuthorized<NovaPacsPermission>(NovaPacsPermission.EditHangingProtocols)
         ) && _hangingProtocol.SelectedPresentationGroup != null;
     }

@@ -10,6 +10,7 @@ using Meltavex.Pacs.Documents;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.Pacs.SeriesStudyPresenter.Interfaces;
 using Meltavex.Pacs.SeriesStudyPresenter.WinForms;
+using Strings = Meltavex.Applications.PacsViewer.Strings;
 
 namespace Meltavex.Pacs.SeriesStudyPresenter.ViewModels.Commands
 {
@@ -126,7 +127,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.ViewModels.Commands
                 return false;
             }
         }
-        return (App.Instance.IsAuthorized<Security.Permission>(Security.Permission.EditHangingProtocols) || App.Instance.IsAuthorized<NovaPacsPermission>(NovaPacsPermission.EditHangingProtocols)) && _hangingProtocol.SelectedPresentationGroup != null;
+        return (App.Instance.IsAuthorized<Security.Permission>(Security.Permission.EditHardCopiesAndHanging) || App.Instance.IsAuthorized<NovaPacsPermission>(NovaPacsPermission.EditHangingProtocols)) && _hangingProtocol.SelectedPresentationGroup != null;
     }
 
     /// <summary>

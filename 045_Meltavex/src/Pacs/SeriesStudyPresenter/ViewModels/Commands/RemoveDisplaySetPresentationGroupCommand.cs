@@ -121,7 +121,7 @@ namespace Meltavex.Pacs.SeriesStudyPresenter.ViewModels.Commands
         return
         (_hangingProtocol.SelectedPresentationGroup != null)
         && (_hangingProtocol.PresentationGroups.Count() > 1)
-        && (App.Instance.IsAuthorized<Security.Permission>(Security.Permission.EditHangingProtocols)
+        && (App.Instance.IsAuthorized<Security.Permission>(Security.Permission.EditHardCopiesAndHanging)
         || App.Instance.IsAuthorized<NovaPacsPermission>(NovaPacsPermission.EditHangingProtocols)
         )
         ;
