@@ -41,6 +41,19 @@ namespace Meltavex.PACS.Services
         /// It can be deleted and undone.
         /// </summary>
         [EnumMember]
-        LockedForEdit = 5
+        LockedForEdit = 5,
+
+        // Statuses of the mammography reading station's workflow (BELLENOPriorStudyRetriever).
+        [EnumMember]
+        UpdatesRequested = 6,
+
+        [EnumMember]
+        Draft = 7,
+
+        [EnumMember]
+        Complete = 8,
+
+        [EnumMember]
+        ComponentReviewed = 9
     }
 }

@@ -19,6 +19,11 @@ namespace Meltavex.PACS.Services
         Reset_To_New,
         Verify,
         LockForEdit,
-        Unlock
+        Unlock,
+        // Transitions of the mammography reading station's workflow (BELLENOPriorStudyRetriever).
+        MarkAsDraft,
+        CompleteReview,
+        CompleteAddendum,
+        CompleteFinal
     }
 }

@@ -270,7 +270,7 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 		/// </summary>
 		internal bool TrySettingStatusToReviewed(StudyDocumentViewModel studyDoc, StatusChangeDiagnostics changeDiagnostics)
 		{
-			StudyStatusUpdateRejectedException exception = ChangeStudyStatus(studyDoc, StudyStatusTransition.SetToStudyStatusReviewed);
+			StudyStatusUpdateRejectedException exception = ChangeStudyStatus(studyDoc, StudyStatusTransition.Review);
 			// Pop the dialog telling the user what happened.
 			if (exception != null)
 			{
@@ -326,7 +326,7 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 			{
 				markAsReviewed = false;
 				// If it wasn't already checked out before.
-				if (studyDocument.PreviousStudyStatus != StudyStatus.AuthorAmendable)
+				if (studyDocument.PreviousStudyStatus != StudyStatus.Checked_Out)
 				{
 					// A comparison study that was already AuthorAmendable before opening was
 					// checked out by the user on purpose, so it is left checked out.
@@ -457,16 +457,11 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 				// Check-in is only attempted when this user holds the study checked out; otherwise
 				// the status is left alone.
 				if (studyDocument.Model.DocumentData.CurrentUser.ID == studyDocument.Model.DocumentData.Datasource.UserID &&
-				studyDocument.Model.DocumentData.StudyStatus == StudyStatus.AuthorAmendable)
+				studyDocument.Model.DocumentData.StudyStatus == StudyStatus.Checked_Out)
 				{
-					StudyStatusTransition transition = StudyStatusTransition.CheckInStudy;
-					// A study that was reviewed before checkout goes back to reviewed instead of
-					// preliminary.
-					if (studyDocument.PreviousStudyStatus == StudyStatus.StudyStatusReviewed)
-					{
-						transition = StudyStatusTransition.CheckInStudyReviewed;
-					}
-					ChangeStudyStatus(studyDocument, transition);
+					// Undo_Checkout also serves a study that was reviewed before checkout: the local
+					// status goes back to reviewed instead of new (ConvertTransitionToStudyStatus).
+					ChangeStudyStatus(studyDocument, StudyStatusTransition.Undo_Checkout);
 				}
 			}
 			catch (NullReferenceException ex)
@@ -506,7 +501,7 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 			// study or dictation was started.
 			return studyDocument.Model.DocumentData.CurrentUser.ID == studyDocument.Model.DocumentData.Datasource.UserID &&
 				Meltavex.Pacs.PacsViewer.App.Instance.Preferences.General.AutoReviewOnClose &&
-				(!autoCheckoutOverridden || studyDocument.Model.DocumentData.StudyStatus == StudyStatus.StudyStatusAuthorAmendable) &&
+				(!autoCheckoutOverridden || studyDocument.Model.DocumentData.StudyStatus == StudyStatus.Checked_Out) &&
 				(studyDocument.IsCurrentStudy || studyDocument.StartedDictation);
 		}
 
@@ -515,7 +510,7 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 			// Only meaningful when auto checkout on open is on; then any collaboration status
 			// other than AuthorAmendable means the user changed it.
 			return Meltavex.Pacs.PacsViewer.App.Instance.Preferences.General.AutoCheckoutOnOpen &&
-				studyDocument.CollaborationStatus != StudyStatus.AuthorAmendable;
+				studyDocument.CollaborationStatus != StudyStatus.Checked_Out;
 		}
 
 		/// <summary>
@@ -528,29 +523,26 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 
 			switch (transition)
 			{
-				case StudyStatusTransition.SetToStudyStatusPrelim:
-					if (studyDocument.Model.DocumentData.StudyStatus != StudyStatus.StudyStatusAuthorAmendable)
+				case StudyStatusTransition.Reset_To_New:
+					if (studyDocument.Model.DocumentData.StudyStatus != StudyStatus.Checked_Out)
 					{
-						newStatus = StudyStatus.Preliminary;
+						newStatus = StudyStatus.New;
 					}
 					break;
-				case StudyStatusTransition.CheckOutStudy:
-					if (studyDocument.Model.DocumentData.StudyStatus != StudyStatus.StudyStatusAuthorAmendable)
+				case StudyStatusTransition.Checkout:
+					if (studyDocument.Model.DocumentData.StudyStatus != StudyStatus.Checked_Out)
 					{
-						newStatus = StudyStatus.AuthorAmendable;
+						newStatus = StudyStatus.Checked_Out;
 					}
 					break;
-				case StudyStatusTransition.SetToStudyStatusReviewed:
+				case StudyStatusTransition.Review:
 					newStatus = StudyStatus.Reviewed;
 					break;
-				case StudyStatusTransition.CheckInStudyReviewed:
-					newStatus = StudyStatus.StudyStatusReviewed;
-					break;
-				case StudyStatusTransition.CheckInStudy:
-					newStatus = StudyStatus.Preliminary;
-					if (studyDocument.PreviousStudyStatus == StudyStatus.StudyStatusReviewed)
+				case StudyStatusTransition.Undo_Checkout:
+					newStatus = StudyStatus.New;
+					if (studyDocument.PreviousStudyStatus == StudyStatus.Reviewed)
 					{
-						newStatus = StudyStatus.StudyStatusReviewed;
+						newStatus = StudyStatus.Reviewed;
 					}
 					break;
 

@@ -154,10 +154,10 @@ namespace Meltavex.Applications.PacsViewer.Dialogs
             // Each combo item maps a display level to a label type; SaveSelectedLevel looks up
             // properties by that type, so a type with no matching entry in the constructor
             // argument leaves Find returning null.
-            _labelLevelCombo.Items.Add(new LevelComboBoxItem(ImageLabel.LabelType.INFORMATION1, EnumRes.GetEnumLocaleName(Level.Patient)));
-            _labelLevelCombo.Items.Add(new LevelComboBoxItem(ImageLabel.LabelType.INFORMATION2, EnumRes.GetEnumLocaleName(Level.Study)));
-            _labelLevelCombo.Items.Add(new LevelComboBoxItem(ImageLabel.LabelType.INFORMATION3, EnumRes.GetEnumLocaleName(Level.Series)));
-            _labelLevelCombo.Items.Add(new LevelComboBoxItem(ImageLabel.LabelType.INFORMATION4, EnumRes.GetEnumLocaleName(Level.Image)));
+            _labelLevelCombo.Items.Add(new LevelComboBoxItem(ImageLabel.LabelType.INFORMATION1, EnumRes.GetEnumLocaleName(Level.PATIENT)));
+            _labelLevelCombo.Items.Add(new LevelComboBoxItem(ImageLabel.LabelType.INFORMATION2, EnumRes.GetEnumLocaleName(Level.STUDY)));
+            _labelLevelCombo.Items.Add(new LevelComboBoxItem(ImageLabel.LabelType.INFORMATION3, EnumRes.GetEnumLocaleName(Level.SERIES)));
+            _labelLevelCombo.Items.Add(new LevelComboBoxItem(ImageLabel.LabelType.INFORMATION4, EnumRes.GetEnumLocaleName(Level.IMAGE)));
             _labelLevelCombo.Items.Add(new LevelComboBoxItem(ImageLabel.LabelType.NOTIFICATION, EnumRes.GetEnumLocaleName(ImageLabel.LabelType.NOTIFICATION)));
         }
 

@@ -26,6 +26,15 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
             MAMMO_NEXT_STEP,
             MAMMO_PREVIOUS_STEP,
+
+            WINDOW_LEVEL,
+            ZOOM,
+            WINDOW_LEVEL_WIDTH,
+            SLICE,
+            SERIES,
+            ROTATE,
+            THICKNESS,
+            MIP_ROTATE,
         }
 
         public enum MouseWheelSlot
@@ -57,6 +66,16 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             SHIFT_ALT_UP,
             CONTROL_SHIFT_ALT_DOWN,
             CONTROL_SHIFT_ALT_UP,
+
+            // Tool slots that MousePreferences gives default wheel modes.
+            SCALE_AND_LEVEL,
+            ZOOM,
+            CONTRAST,
+            SLICE,
+            SERIES,
+            ROTATE,
+            MIP_THICKNESS,
+            MIP_ROTATE,
         }
 
         #endregion

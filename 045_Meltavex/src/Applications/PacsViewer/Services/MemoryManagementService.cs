@@ -365,7 +365,7 @@ namespace Meltavex.Applications.PacsViewer.Services
         {
             // Video memory is released only with a hardware rendering provider; software rendering
             // holds no video memory to free.
-            if( RenderingProviders.ProviderType != ProviderType.SoftwareRendering )
+            if( RenderingProviders.ProviderType != RenderingProviders.RendererType.GDIplus )
             {
                 displaySet.UnloadVideoMemory();
             }

@@ -52,11 +52,11 @@ namespace Meltavex.Applications.PacsViewer.TeachingStudies
                 return; // No Study - No Info
 
             // A local index never holds teaching file info, so the service is not asked.
-            if (_study.Model.DocumentData.Datasource.Type == Meltavex.PACS.Data.DataSource.SourceType.LOCAL_INDEX)
+            if (_study.Model.DocumentData.Datasource.Type == Meltavex.PACS.Data.DataSource.SourceType.Offline)
                 return; // If we are a local index dont even try for teaching file info, there will be none
 
             // Asks only for studies of interest on data sources that support teaching mode.
-            if (!_study.Model.DocumentData.IsStudyOfInterest || !_study.Model.DocumentData.Datasource.SupportsFeature(FeatureListEnum.TeachingMode))
+            if (!_study.Model.DocumentData.IsStudyOfInterest || !_study.Model.DocumentData.Datasource.SupportsFeature(FeatureListEnum.InprogressTeachingFiles))
                 return; // Do not even bother asking the service. It could be someone else is teaching this study or the datasource does not support teaching mode.
 
             ITeachingFileMapData teachingFileMapDataService = null;

@@ -470,24 +470,24 @@ namespace Meltavex.Applications.PacsViewer.ThirdPartyIntegration
                 // ComponentReviewed and unknown statuses are never changed.
                 switch (cur.Status)
                 {
-                    case StudyStatus.Unread:
+                    case (int)StudyStatus.New:
                         if (transitionStatus != StudyStatusTransition.MarkAsDraft)
                             satisfactoryDraft = true;
                         break;
-                    case StudyStatus.UpdatesRequested:
+                    case (int)StudyStatus.UpdatesRequested:
                         if (transitionStatus != StudyStatusTransition.CompleteReview)
                             satisfactoryDraft = true;
                         break;
-                    case StudyStatus.Draft:
+                    case (int)StudyStatus.Draft:
                         if (transitionStatus != StudyStatusTransition.CompleteAddendum)
                             satisfactoryDraft = true;
                         break;
-                    case StudyStatus.Complete:
+                    case (int)StudyStatus.Complete:
                         satisfactoryDraft = true;
                         if (transitionStatus == StudyStatusTransition.CompleteReview || transitionStatus == StudyStatusTransition.MarkAsDraft)
                             satisfactoryDraft = false;
                         break;
-                    case StudyStatus.ComponentReviewed:
+                    case (int)StudyStatus.ComponentReviewed:
                     default:
                         satisfactoryDraft = false;
                         break;

@@ -13,5 +13,6 @@ namespace Meltavex.Pacs.ViewerStatistics.Mediators
         StudyClosed,
         FirstImageVisible,
         AllSeriesVisible,
+        MammoOpenNextFromStudy,
     }
 }

@@ -240,7 +240,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
             GetFilterVisibility(filterData, this.WorklistFilterValues.VisibleFilterControls);
             // Set after GetFilterVisibility so it overrides the stored visibility at index 25 for
             // this tab.
-            filterData[StudyFilterType.AssigendToMe].Visible = true;
+            filterData[StudyFilterType.AssignedTo].Visible = true;
             // The reset check uses the stored array, so the forced AssignedToMe visibility does
             // not stop a reset when everything else is hidden.
             customfilterSets.ResetWorklistFilter = CheckForResetNeededOnVisibility(this.WorklistFilterValues.VisibleFilterControls);
@@ -250,7 +250,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
             GetFilterValues(filterData, this.WorklistFilterValues);
             // Must come after GetFilterValues, which writes AssignedToDisplay into the same filter
             // and would otherwise replace this fixed value.
-            filterData[StudyFilterType.AssigendToMe].FilterValue = CommonStrings.AssignedToMeValue;
+            filterData[StudyFilterType.AssignedTo].FilterValue = CommonStrings.AssignedToMeValue;
             customfilterSets.WorklistFilterDictionary = filterData;
         }
 
@@ -335,37 +335,37 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
             {
                 // For example, {"A","B"} becomes "A|B". An empty array yields an empty string,
                 // which the next check turns into All.
-                filterData[StudyFilterType.DataSource].FilterValue = string.Join("|", filterValues.SelectedDataSources);
+                filterData[StudyFilterType.DataSources].FilterValue = string.Join("|", filterValues.SelectedDataSources);
             }
             // Runs even when SelectedDataSources is null, so a missing or empty selection always
             // ends up as All.
-            if (string.IsNullOrEmpty(filterData[StudyFilterType.DataSource].FilterValue))
+            if (string.IsNullOrEmpty(filterData[StudyFilterType.DataSources].FilterValue))
             {
-                filterData[StudyFilterType.DataSource].FilterValue = CommonStrings.All;
+                filterData[StudyFilterType.DataSources].FilterValue = CommonStrings.All;
             }
 
             // Single-value filters are copied as they are, including null.
-            filterData[StudyFilterType.Timeframe].FilterValue = filterValues.TimeFrame;
+            filterData[StudyFilterType.TimeFrames].FilterValue = filterValues.TimeFrame;
 
             string modalityFilterValues = JoinSelectedItems(filterValues.ModlityContextSet);
-            filterData[StudyFilterType.Modality].FilterValue = modalityFilterValues;
+            filterData[StudyFilterType.Modalities].FilterValue = modalityFilterValues;
             filterData[StudyFilterType.Radiologist].FilterValue = filterValues.RadiologistLastNameOrUserName;
-            filterData[StudyFilterType.Physician].FilterValue = filterValues.PhysicianLastNameOrUserName;
+            filterData[StudyFilterType.ReferringPhysician].FilterValue = filterValues.PhysicianLastNameOrUserName;
             string studyStatusFilterValues = JoinSelectedItems(filterValues.StatusContext);
-            filterData[StudyFilterType.StudyStatus].FilterValue = studyStatusFilterValues;
+            filterData[StudyFilterType.Statuses].FilterValue = studyStatusFilterValues;
 
             string patientGroupFilter = JoinSelectedItems(filterValues.PatientGroupContext);
             filterData[StudyFilterType.PatientGroup].FilterValue = patientGroupFilter;
 
             filterData[StudyFilterType.Institution].FilterValue = filterValues.Institution;
             filterData[StudyFilterType.StudyID].FilterValue = filterValues.StudyID;
-            filterData[StudyFilterType.PatientID].FilterValue = filterValues.PatientID;
+            filterData[StudyFilterType.PatientId].FilterValue = filterValues.PatientID;
             filterData[StudyFilterType.LastName].FilterValue = filterValues.LastName;
             filterData[StudyFilterType.FirstName].FilterValue = filterValues.FirstName;
-            filterData[StudyFilterType.AnatomicArea].FilterValue = filterValues.AnatomicalArea;
-            filterData[StudyFilterType.Accession].FilterValue = filterValues.AccessionNum;
+            filterData[StudyFilterType.AnatomicalArea].FilterValue = filterValues.AnatomicalArea;
+            filterData[StudyFilterType.AccessionNumber].FilterValue = filterValues.AccessionNum;
             filterData[StudyFilterType.HasKeyImages].FilterValue = filterValues.HasKeyImages;
-            filterData[StudyFilterType.TeachingFile].FilterValue = filterValues.IsTeachingFile;
+            filterData[StudyFilterType.IsTeachingFile].FilterValue = filterValues.IsTeachingFile;
             filterData[StudyFilterType.Custom1].FilterValue = filterValues.Custom1;
             filterData[StudyFilterType.Custom2].FilterValue = filterValues.Custom2;
             filterData[StudyFilterType.Custom3].FilterValue = filterValues.Custom3;
@@ -378,15 +378,15 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
             filterData[StudyFilterType.Priority].FilterValue = priorityFilterValues;
 
             string facilityFilterValues = JoinSelectedItems(filterValues.FacilityContext);
-            filterData[StudyFilterType.Facility].FilterValue = facilityFilterValues;
+            filterData[StudyFilterType.Facilities].FilterValue = facilityFilterValues;
 
             filterData[StudyFilterType.BirthDate].FilterValue = filterValues.BirthDate;
-            filterData[StudyFilterType.CurrentUserName].FilterValue = filterValues.CurrentUserName;
-            filterData[StudyFilterType.AssigendToMe].FilterValue = filterValues.AssignedToDisplay;
+            filterData[StudyFilterType.CurrentUser].FilterValue = filterValues.CurrentUserName;
+            filterData[StudyFilterType.AssignedTo].FilterValue = filterValues.AssignedToDisplay;
             string physiciansFilterValues = JoinSelectedItems(filterValues.PhysiciansContext);
-            filterData[StudyFilterType.Physicians].FilterValue = physiciansFilterValues;
+            filterData[StudyFilterType.Physician].FilterValue = physiciansFilterValues;
 
-            filterData[StudyFilterType.Pathology].FilterValue = filterValues.Pathology;
+            filterData[StudyFilterType.PathologicEntity].FilterValue = filterValues.Pathology;
             string organSystemFilterValues = JoinSelectedItems(filterValues.OrganSystemContext);
             filterData[StudyFilterType.OrganSystem].FilterValue = organSystemFilterValues;
 
@@ -407,27 +407,27 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
         private void GetFilterWidths(FilterData filterData, int[] widths)
         {
             // DataSource width is always 130 and takes no slot in the widths array.
-            filterData[StudyFilterType.DataSource].Width = 130; //DataSource?width=130
+            filterData[StudyFilterType.DataSources].Width = 130; //DataSource?width=130
             
             // A shorter array leaves the remaining filters at their FilterData defaults. Entries
             // past index 33 are ignored.
             if(widths.Length != 0)
-                filterData[StudyFilterType.Timeframe].Width = widths[0];
+                filterData[StudyFilterType.TimeFrames].Width = widths[0];
 
             if (widths.Length > 1)
-                filterData[StudyFilterType.Modality].Width = widths[1];
+                filterData[StudyFilterType.Modalities].Width = widths[1];
 
             if (widths.Length > 2)
                 filterData[StudyFilterType.Radiologist].Width = widths[2];
 
             if (widths.Length > 3)
-                filterData[StudyFilterType.Physician].Width = widths[3];
+                filterData[StudyFilterType.ReferringPhysician].Width = widths[3];
 
             if (widths.Length > 4)
-                filterData[StudyFilterType.StudyStatus].Width = widths[4];
+                filterData[StudyFilterType.Statuses].Width = widths[4];
 
             if (widths.Length > 5)
-                filterData[StudyFilterType.CurrentUserName].Width = widths[5];
+                filterData[StudyFilterType.CurrentUser].Width = widths[5];
 
             if (widths.Length > 6)
                 filterData[StudyFilterType.PatientGroup].Width = widths[6];
@@ -439,7 +439,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
                 filterData[StudyFilterType.StudyID].Width = widths[8];
 
             if (widths.Length > 9)
-                filterData[StudyFilterType.PatientID].Width = widths[9];
+                filterData[StudyFilterType.PatientId].Width = widths[9];
 
             if (widths.Length > 10)
                 filterData[StudyFilterType.LastName].Width = widths[10];
@@ -448,16 +448,16 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
                 filterData[StudyFilterType.FirstName].Width = widths[11];
 
             if (widths.Length > 12)
-                filterData[StudyFilterType.AnatomicArea].Width = widths[12];
+                filterData[StudyFilterType.AnatomicalArea].Width = widths[12];
 
             if (widths.Length > 13)
-                filterData[StudyFilterType.Accession].Width = widths[13];
+                filterData[StudyFilterType.AccessionNumber].Width = widths[13];
 
             if (widths.Length > 14)
                 filterData[StudyFilterType.HasKeyImages].Width = widths[14];
 
             if (widths.Length > 15)
-                filterData[StudyFilterType.TeachingFile].Width = widths[15];
+                filterData[StudyFilterType.IsTeachingFile].Width = widths[15];
 
             if (widths.Length > 16)
                 filterData[StudyFilterType.Custom1].Width = widths[16];
@@ -481,19 +481,19 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
                 filterData[StudyFilterType.Priority].Width = widths[22];
 
             if (widths.Length > 23)
-                filterData[StudyFilterType.Facility].Width = widths[23];
+                filterData[StudyFilterType.Facilities].Width = widths[23];
 
             if (widths.Length > 24)
                 filterData[StudyFilterType.BirthDate].Width = widths[24];
 
             if (widths.Length > 25)
-                filterData[StudyFilterType.AssigendToMe].Width = widths[25];
+                filterData[StudyFilterType.AssignedTo].Width = widths[25];
 
             if (widths.Length > 26)
-                filterData[StudyFilterType.Physicians].Width = widths[26];
+                filterData[StudyFilterType.Physician].Width = widths[26];
 
             if (widths.Length > 27)
-                filterData[StudyFilterType.Pathology].Width = widths[27];
+                filterData[StudyFilterType.PathologicEntity].Width = widths[27];
 
             if (widths.Length > 28)
                 filterData[StudyFilterType.OrganSystem].Width = widths[28];
@@ -518,26 +518,26 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
         {
             // DataSource is always shown and takes no slot in the visibility array, so index 0
             // maps to Timeframe.
-            filterData[StudyFilterType.DataSource].Visible = true; //Data source is visible
+            filterData[StudyFilterType.DataSources].Visible = true; //Data source is visible
             
             // Pattern: filterdata[studyfiltertype.control] = visible[control index in preferences file]
             if(visible.Length != 0)
-                filterData[StudyFilterType.Timeframe].Visible = visible[0];
+                filterData[StudyFilterType.TimeFrames].Visible = visible[0];
 
             if (visible.Length > 1)
-                filterData[StudyFilterType.Modality].Visible = visible[1];
+                filterData[StudyFilterType.Modalities].Visible = visible[1];
 
             if (visible.Length > 2)
                 filterData[StudyFilterType.Radiologist].Visible = visible[2];
 
             if (visible.Length > 3)
-                filterData[StudyFilterType.Physician].Visible = visible[3];
+                filterData[StudyFilterType.ReferringPhysician].Visible = visible[3];
 
             if (visible.Length > 4)
-                filterData[StudyFilterType.StudyStatus].Visible = visible[4];
+                filterData[StudyFilterType.Statuses].Visible = visible[4];
 
             if (visible.Length > 5)
-                filterData[StudyFilterType.CurrentUserName].Visible = visible[5];
+                filterData[StudyFilterType.CurrentUser].Visible = visible[5];
 
             if (visible.Length > 6)
                 filterData[StudyFilterType.PatientGroup].Visible = visible[6];
@@ -549,7 +549,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
                 filterData[StudyFilterType.StudyID].Visible = visible[8];
 
             if (visible.Length > 9)
-                filterData[StudyFilterType.PatientID].Visible = visible[9];
+                filterData[StudyFilterType.PatientId].Visible = visible[9];
 
             if (visible.Length > 10)
                 filterData[StudyFilterType.LastName].Visible = visible[10];
@@ -558,16 +558,16 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
                 filterData[StudyFilterType.FirstName].Visible = visible[11];
 
             if (visible.Length > 12)
-                filterData[StudyFilterType.AnatomicArea].Visible = visible[12];
+                filterData[StudyFilterType.AnatomicalArea].Visible = visible[12];
 
             if (visible.Length > 13)
-                filterData[StudyFilterType.Accession].Visible = visible[13];
+                filterData[StudyFilterType.AccessionNumber].Visible = visible[13];
 
             if (visible.Length > 14)
                 filterData[StudyFilterType.HasKeyImages].Visible = visible[14];
 
             if (visible.Length > 15)
-                filterData[StudyFilterType.TeachingFile].Visible = visible[15];
+                filterData[StudyFilterType.IsTeachingFile].Visible = visible[15];
 
             if (visible.Length > 16)
                 filterData[StudyFilterType.Custom1].Visible = visible[16];
@@ -591,19 +591,19 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
                 filterData[StudyFilterType.Priority].Visible = visible[22];
 
             if (visible.Length > 23)
-                filterData[StudyFilterType.Facility].Visible = visible[23];
+                filterData[StudyFilterType.Facilities].Visible = visible[23];
 
             if (visible.Length > 24)
                 filterData[StudyFilterType.BirthDate].Visible = visible[24];
 
             if (visible.Length > 25)
-                filterData[StudyFilterType.AssigendToMe].Visible = visible[25];
+                filterData[StudyFilterType.AssignedTo].Visible = visible[25];
 
             if (visible.Length > 26)
-                filterData[StudyFilterType.Physicians].Visible = visible[26];
+                filterData[StudyFilterType.Physician].Visible = visible[26];
 
             if (visible.Length > 27)
-                filterData[StudyFilterType.Pathology].Visible = visible[27];
+                filterData[StudyFilterType.PathologicEntity].Visible = visible[27];
 
             if (visible.Length > 28)
                 filterData[StudyFilterType.OrganSystem].Visible = visible[28];

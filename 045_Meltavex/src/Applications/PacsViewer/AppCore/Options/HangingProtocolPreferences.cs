@@ -235,7 +235,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
             // (0008,103E) Series Description, (0020,0011) Series Number
             if ((ds.SeriesFilterAttribute == 0x0008103Eu) || (ds.SeriesFilterAttribute == 0x00200011u))
             {
-                // Each value becomes its own Contains operation. For example, the values "AX" and
+                // Each value becomes its own MemberOf operation. For example, the values "AX" and
                 // "COR" on Series Description become two operations.
                 foreach (string val in ds.SeriesFilter)
                 {
@@ -246,7 +246,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
                     // keeps the tag's value representation.
                     f.SelectorAttribute.AttributeVR = VRDictionary.Vr(ds.SeriesFilterAttribute);
                     f.SelectorAttribute.Values.Add(val);
-                    f.Operator = FilterByOperator.Contains;
+                    f.Operator = FilterByOperator.MemberOf;
                     ds.FilterOperations.Add(f);
                 }
             }

@@ -11,7 +11,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
     /// </summary>
     public class MprPreferences : PreferencesBase, IMprPreferences
     {
-        private AdvancedImageLayout _imageLayout = AdvancedImageLayout.Layout4Up;
+        private AdvancedImageLayout _imageLayout = AdvancedImageLayout.TwoByTwo;
         private MprMode _defaultMode = MprMode.Oblique;
         private bool _showBorders = true;
         private bool _showTitles = true;
@@ -21,7 +21,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
         private bool _showVoiOutline = false;
         private bool _showAnnotations = true;
         private bool _emphasizeLines = true;
-        private OrientationLabelFormat _orientationLabelFormat = OrientationLabelFormat.RAL;
+        private OrientationLabelFormat _orientationLabelFormat = OrientationLabelFormat.Abbreviations;
         /// <summary>
         /// Step sizes and slab thickness are in millimetres. Each defaults to 5.0 and has no range
         /// check.
@@ -34,7 +34,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
         /// or a negative value.
         /// </summary>
         private int _rotationStepDegrees = 90;
-        private SlabRenderingMethod _slabRenderingMethod = SlabRenderingMethod.AverageIntensity;
+        private SlabRenderingMethod _slabRenderingMethod = SlabRenderingMethod.AvIP;
         private VrShading _vrShading = VrShading.Rainbow;
         /// <summary>
         /// This has no initializer, so it starts at the enum's default value until deserialization

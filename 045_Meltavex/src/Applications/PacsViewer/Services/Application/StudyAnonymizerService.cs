@@ -78,7 +78,7 @@ namespace Meltavex.Applications.PacsViewer.Services.Application
             PersonName physicianName = new PersonName(new Element(0x00081060u, VR.PN));
             physicianName.GivenName = createdFirstName;
             physicianName.FamilyName = createdLastName;
-            PersonName patientName = new PersonName(new Element((uint)DicomTag.PatientsName, VR.PN));
+            PersonName patientName = new PersonName(new Element((uint)VrDictionary.Tags.PatientsName, VR.PN));
             // Empty or null names fall back to "Anonymous Patient".
             patientName.GivenName = (string.IsNullOrEmpty(patientFirstName) ? "Anonymous" : patientFirstName);
             patientName.FamilyName = (string.IsNullOrEmpty(patientLastName) ? "Patient" : patientLastName);
@@ -164,6 +164,19 @@ namespace Meltavex.Applications.PacsViewer.Services.Application
         private IAnnotationManager AnnotationManager
         {
             get { return _prManager; }
+        }
+
+        /// <summary>
+        /// Starts a new annotation manager whose presentation states carry the anonymized patient
+        /// and study, built by a fresh annotation file creator.
+        /// </summary>
+        private void PrepareAnnotationManager(StudyDocumentViewModel study, TeachingFileMapInfo tfmi, PersonName patientName, PersonName physicianName, string studyDescription, string studyID, bool isTeachingFile)
+        {
+            var creator = new AnnotationFileCreator();
+            creator.SetParameters(tfmi.TargetPatientID, tfmi.TargetStudyUID, patientName, study.Model.DocumentData.Patient.DateOfBirth,
+                study.Model.DocumentData.StudyDate, studyDescription, studyID, "TeachingFile", physicianName, isTeachingFile);
+            _annotationFileCreator = creator;
+            _prManager = new PresentationStateManager(null, creator.CreateDicomFile);
         }
 
         private Dictionary<string, string> _seriesUIDMap = new Dictionary<string, string>();

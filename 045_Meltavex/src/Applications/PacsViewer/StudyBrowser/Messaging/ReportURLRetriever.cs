@@ -44,7 +44,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Messaging
         {
             StudyBrowserOutgoingMediator.Instance.Register(StudyBrowserOutgoingMessages.RequestReportURL, OnReportURLRequested);
 
-            ReportViewOutgoingMediator.Instance.Register(ReportViewOutgoingMessages.RequestURL, OnReportURLRequested);
+            ReportViewOutgoingMediator.Instance.Register(ReportViewOutgoingMessages.RequestReportURL, OnReportURLRequested);
         }
 
         /// <summary>

@@ -89,7 +89,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Messaging
 
                 var options = new DatasetGraphicOptions
                 {
-                    Format = DatasetGraphicFormat.NsgdPng,
+                    Format = DatasetGraphicFormat.Png,
                     Height = 120,
                     Width = 120
                 };
@@ -108,7 +108,7 @@ namespace Meltavex.Applications.PacsViewer.StudyBrowser.Messaging
                         return;
                     }
                     // Only DICOM series get thumbnails; other types are skipped silently.
-                    if (info.Type == BrowserSeriesModel.DatasetType.Dicom)
+                    if (info.Type == BrowserSeriesModel.DatasetType.Image)
                     {
                         SeriesThumbnail thumbnail = null;
                         try

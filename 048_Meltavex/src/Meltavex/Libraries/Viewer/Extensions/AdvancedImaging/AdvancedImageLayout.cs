@@ -9,5 +9,7 @@ namespace Meltavex.Libraries.Viewer.Extensions.AdvancedImaging
     Unknown = 0,
     TwoByTwo = 1,
     ThreePlusOne = 2,
+    SagittalCoronal = 3,
+    CoronalSagittal = 4,
   }
 }

@@ -18,5 +18,6 @@ namespace Meltavex.Libraries.Viewer.Extensions.AdvancedImaging
     TextAnnotation = 9,
     WindowLevel = 10,
     Zoom = 11,
+    Oblique = 12,
   }
 }

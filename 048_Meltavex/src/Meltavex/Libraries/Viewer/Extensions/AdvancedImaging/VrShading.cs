@@ -13,5 +13,6 @@ namespace Meltavex.Libraries.Viewer.Extensions.AdvancedImaging
     SpecularMedium = 4,
     SpecularHigh = 5,
     SpecularVeryHigh = 6,
+    Rainbow = 7,
   }
 }
