@@ -14,6 +14,10 @@ using Meltavex.PACS.Services;
 using Meltavex.Applications.PacsViewer.Controllers.HelperClasses;
 using Meltavex.Applications.PacsViewer.Resources;
 using System.Windows.Forms;
+using Meltavex.Pacs.StudyBrowserView.Messages;
+using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
+using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Studies;
+using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 
 namespace Meltavex.Applications.PacsViewer.Controllers
 {
@@ -485,6 +489,26 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 				}
 				Logging.Default.Error(String.Format("{0} ({1}) : /r/n {2}", ex.Message, result, ex.StackTrace), ErrorSeverity.High);
 				throw;
+			}
+		}
+
+		/// <summary>
+		/// Tells the study browser the study's new status, so its row shows it without a new
+		/// query. A transition that leaves the local status unchanged sends nothing.
+		/// </summary>
+		private static void UpdateStudyPatientModel(StudyDocumentViewModel studyDocument, StudyStatusTransition transition)
+		{
+			StudyStatus? newStatus = ConvertTransitionToStudyStatus(transition, studyDocument);
+			if (newStatus.HasValue)
+			{
+				var studyIdentifier = new UniqueStudyIdentifier
+				{
+					PatientGroup = studyDocument.Model.DocumentData.Patient.PatientGroup,
+					StudyUID = (string)studyDocument.Model.DocumentData.StudyInstanceUID
+				};
+				// StudyStatus and the browser's StatusTypes list the same statuses in the same order.
+				StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.StudyPropertyUpdated,
+					new StudyPropertyUpdate(studyIdentifier, "StatusType", (BrowserStudyModel.StatusTypes)(int)newStatus.Value));
 			}
 		}
 
