@@ -11,7 +11,30 @@ namespace SlimDX
     /// </summary>
     public class DataStream : MemoryStream
     {
-        public DataStream(byte[] buffer) : base(buffer, 0, buffer.Length, true, true) { }
+        private readonly byte[] _buffer;
+        private GCHandle _pin;
+
+        public DataStream(byte[] buffer) : base(buffer, 0, buffer.Length, true, true) { _buffer = buffer; }
+
+        /// <summary>
+        /// The address of the locked memory: the buffer is pinned until the stream is disposed.
+        /// </summary>
+        public IntPtr DataPointer
+        {
+            get
+            {
+                if (!_pin.IsAllocated)
+                    _pin = GCHandle.Alloc(_buffer, GCHandleType.Pinned);
+                return _pin.AddrOfPinnedObject();
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (_pin.IsAllocated)
+                _pin.Free();
+            base.Dispose(disposing);
+        }
 
         public void WriteRange<T>(T[] data) where T : struct
         {

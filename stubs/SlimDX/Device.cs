@@ -47,6 +47,7 @@ namespace SlimDX.Direct3D9
         }
 
         public Result Clear(ClearFlags flags, int color, float z, int stencil) { return ResultCode.Success; }
+        public Result Clear(ClearFlags flags, Color4 color, float z, int stencil) { return ResultCode.Success; }
         public Result BeginScene() { return ResultCode.Success; }
         public Result EndScene() { return ResultCode.Success; }
         public Result Present() { return ResultCode.Success; }

@@ -57,6 +57,12 @@ namespace SlimDX.Direct3D9
             return new Effect();
         }
 
+        public static Effect FromStream(Device device, Stream stream, ShaderFlags flags)
+        {
+            string compilationErrors;
+            return FromStream(device, stream, null, null, null, flags, null, out compilationErrors);
+        }
+
         public EffectDescription Description { get { return new EffectDescription(_techniques.Count); } }
         public EffectHandle Technique { get; set; }
 

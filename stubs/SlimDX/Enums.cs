@@ -4,8 +4,8 @@ using System;
 
 namespace SlimDX.Direct3D9
 {
-    public enum Format { Unknown = 0, A8R8G8B8 = 21, X8R8G8B8 = 22, A2B10G10R10 = 31, A16B16G16R16 = 36, L8 = 50, A8L8 = 51, L16 = 81, A16B16G16R16F = 113, A32B32G32R32F = 116 }
-    [Flags] public enum Usage { None = 0, RenderTarget = 1, WriteOnly = 8, QueryPostPixelShaderBlending = 0x800000 }
+    public enum Format { Unknown = 0, A8R8G8B8 = 21, X8R8G8B8 = 22, A2B10G10R10 = 31, A16B16G16R16 = 36, L8 = 50, A8L8 = 51, L16 = 81, A16B16G16R16F = 113, A32B32G32R32F = 116, A8B8G8R8 = 32 }
+    [Flags] public enum Usage { None = 0, RenderTarget = 1, WriteOnly = 8, QueryPostPixelShaderBlending = 0x800000, Dynamic = 0x200 }
     public enum Pool { Default = 0, Managed = 1, SystemMemory = 2 }
     [Flags] public enum LockFlags { None = 0, ReadOnly = 16 }
     public enum RenderState { ZEnable = 7, FillMode = 8, AlphaBlendEnable = 27, SourceBlend = 19, DestinationBlend = 20, CullMode = 22, Lighting = 137, MultisampleAntialias = 161, ClipPlaneEnable = 152, BlendOperation = 171, BlendFactor = 193 }
@@ -34,6 +34,8 @@ namespace SlimDX.Direct3D9
     [Flags] public enum DeviceCaps { None = 0, HWTransformAndLight = 0x10000, PureDevice = 0x100000 }
     public enum IncludeType { Local = 0, System = 1 }
     [Flags] public enum SpriteFlags { None = 0, DoNotSaveState = 1, DoNotModifyRenderState = 2, ObjectSpace = 4, Billboard = 8, AlphaBlend = 16, SortTexture = 32 }
+    [Flags] public enum FilterCaps { None = 0, MinPoint = 0x100, MinLinear = 0x200, MagPoint = 0x1000000, MagLinear = 0x2000000 }
+    public enum MultisampleType { None = 0 }
     public enum FontWeight { DoNotCare = 0, Normal = 400, Bold = 700 }
     public enum CharacterSet { Ansi = 0, Default = 1 }
     public enum Precision { Default = 0 }

@@ -63,5 +63,9 @@ namespace SlimDX
     {
         public float Red, Green, Blue, Alpha;
         public Color4(float alpha, float red, float green, float blue) { Alpha = alpha; Red = red; Green = green; Blue = blue; }
+        public Color4(int argb)
+        {
+            Alpha = ((argb >> 24) & 0xFF) / 255f; Red = ((argb >> 16) & 0xFF) / 255f; Green = ((argb >> 8) & 0xFF) / 255f; Blue = (argb & 0xFF) / 255f;
+        }
     }
 }

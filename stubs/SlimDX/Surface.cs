@@ -6,6 +6,27 @@ namespace SlimDX.Direct3D9
     {
         internal Surface(int width, int height, Format format) { Description = new SurfaceDescription(width, height, format); }
         public SurfaceDescription Description { get; private set; }
+
+        private byte[] _data;
+
+        public static Surface CreateRenderTarget(Device device, int width, int height, Format format, MultisampleType multisampleType, int multisampleQuality, bool lockable)
+        {
+            return new Surface(width, height, format);
+        }
+
+        /// <summary>
+        /// The surface's pixels, kept in memory; the stand-in draws nothing, so they stay as
+        /// written (zero after creation).
+        /// </summary>
+        public DataRectangle LockRectangle(LockFlags flags)
+        {
+            int pitch = Description.Width * BaseTexture.BytesPerPixel(Description.Format);
+            if (_data == null)
+                _data = new byte[pitch * Description.Height];
+            return new DataRectangle(pitch, new DataStream(_data));
+        }
+
+        public Result UnlockRectangle() { return ResultCode.Success; }
     }
 
     public class SurfaceDescription

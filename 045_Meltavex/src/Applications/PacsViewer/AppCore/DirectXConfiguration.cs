@@ -46,7 +46,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore
 		{
 			// Device-lost results are told to be ignored, so SlimDX does not raise them as
 			// exceptions.
-			Configuration.AddResultWatch(SlimDX.Direct3D9.ResultCode.DeviceLost, ResultWatchFlags.AlwaysIgnore);
+			SlimDX.Configuration.AddResultWatch(SlimDX.Direct3D9.ResultCode.DeviceLost, SlimDX.ResultWatchFlags.AlwaysIgnore);
 			Direct3D = new Direct3D();
 			InitializeAdapterToDeviceList();
 			BitsSupported = 16;
