@@ -14,6 +14,10 @@ using Meltavex.PACS.Services;
 using Meltavex.Applications.PacsViewer.Controllers.HelperClasses;
 using Meltavex.Applications.PacsViewer.Resources;
 using System.Windows.Forms;
+using Meltavex.Pacs.StudyBrowserView.Messages;
+using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
+using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Studies;
+using Meltavex.Pacs.StudyBrowserView.Models.Studies;
 
 namespace Meltavex.Applications.PacsViewer.Controllers
 {
@@ -270,7 +274,7 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 		/// </summary>
 		internal bool TrySettingStatusToReviewed(StudyDocumentViewModel studyDoc, StatusChangeDiagnostics changeDiagnostics)
 		{
-			StudyStatusUpdateRejectedException exception = ChangeStudyStatus(studyDoc, StudyStatusTransition.SetToStudyStatusReviewed);
+			StudyStatusUpdateRejectedException exception = ChangeStudyStatus(studyDoc, StudyStatusTransition.Review);
 			// Pop the dialog telling the user what happened.
 			if (exception != null)
 			{
@@ -326,7 +330,7 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 			{
 				markAsReviewed = false;
 				// If it wasn't already checked out before.
-				if (studyDocument.PreviousStudyStatus != StudyStatus.AuthorAmendable)
+				if (studyDocument.PreviousStudyStatus != StudyStatus.Checked_Out)
 				{
 					// A comparison study that was already AuthorAmendable before opening was
 					// checked out by the user on purpose, so it is left checked out.
@@ -457,16 +461,11 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 				// Check-in is only attempted when this user holds the study checked out; otherwise
 				// the status is left alone.
 				if (studyDocument.Model.DocumentData.CurrentUser.ID == studyDocument.Model.DocumentData.Datasource.UserID &&
-				studyDocument.Model.DocumentData.StudyStatus == StudyStatus.AuthorAmendable)
+				studyDocument.Model.DocumentData.StudyStatus == StudyStatus.Checked_Out)
 				{
-					StudyStatusTransition transition = StudyStatusTransition.CheckInStudy;
-					// A study that was reviewed before checkout goes back to reviewed instead of
-					// preliminary.
-					if (studyDocument.PreviousStudyStatus == StudyStatus.StudyStatusReviewed)
-					{
-						transition = StudyStatusTransition.CheckInStudyReviewed;
-					}
-					ChangeStudyStatus(studyDocument, transition);
+					// Undo_Checkout also serves a study that was reviewed before checkout: the local
+					// status goes back to reviewed instead of new (ConvertTransitionToStudyStatus).
+					ChangeStudyStatus(studyDocument, StudyStatusTransition.Undo_Checkout);
 				}
 			}
 			catch (NullReferenceException ex)
@@ -493,6 +492,26 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 			}
 		}
 
+		/// <summary>
+		/// Tells the study browser the study's new status, so its row shows it without a new
+		/// query. A transition that leaves the local status unchanged sends nothing.
+		/// </summary>
+		private static void UpdateStudyPatientModel(StudyDocumentViewModel studyDocument, StudyStatusTransition transition)
+		{
+			StudyStatus? newStatus = ConvertTransitionToStudyStatus(transition, studyDocument);
+			if (newStatus.HasValue)
+			{
+				var studyIdentifier = new UniqueStudyIdentifier
+				{
+					PatientGroup = studyDocument.Model.DocumentData.Patient.PatientGroup,
+					StudyUID = (string)studyDocument.Model.DocumentData.StudyInstanceUID
+				};
+				// StudyStatus and the browser's StatusTypes list the same statuses in the same order.
+				StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.StudyPropertyUpdated,
+					new StudyPropertyUpdate(studyIdentifier, "StatusType", (BrowserStudyModel.StatusTypes)(int)newStatus.Value));
+			}
+		}
+
 		internal static bool ReviewIsRequired(StudyDocumentViewModel studyDocument)
 		{
 			return studyDocument.ForceReview || ((studyDocument.HasUnviewedImages == true) &&
@@ -506,7 +525,7 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 			// study or dictation was started.
 			return studyDocument.Model.DocumentData.CurrentUser.ID == studyDocument.Model.DocumentData.Datasource.UserID &&
 				Meltavex.Pacs.PacsViewer.App.Instance.Preferences.General.AutoReviewOnClose &&
-				(!autoCheckoutOverridden || studyDocument.Model.DocumentData.StudyStatus == StudyStatus.StudyStatusAuthorAmendable) &&
+				(!autoCheckoutOverridden || studyDocument.Model.DocumentData.StudyStatus == StudyStatus.Checked_Out) &&
 				(studyDocument.IsCurrentStudy || studyDocument.StartedDictation);
 		}
 
@@ -515,7 +534,7 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 			// Only meaningful when auto checkout on open is on; then any collaboration status
 			// other than AuthorAmendable means the user changed it.
 			return Meltavex.Pacs.PacsViewer.App.Instance.Preferences.General.AutoCheckoutOnOpen &&
-				studyDocument.CollaborationStatus != StudyStatus.AuthorAmendable;
+				studyDocument.CollaborationStatus != StudyStatus.Checked_Out;
 		}
 
 		/// <summary>
@@ -528,29 +547,26 @@ namespace Meltavex.Applications.PacsViewer.Controllers
 
 			switch (transition)
 			{
-				case StudyStatusTransition.SetToStudyStatusPrelim:
-					if (studyDocument.Model.DocumentData.StudyStatus != StudyStatus.StudyStatusAuthorAmendable)
+				case StudyStatusTransition.Reset_To_New:
+					if (studyDocument.Model.DocumentData.StudyStatus != StudyStatus.Checked_Out)
 					{
-						newStatus = StudyStatus.Preliminary;
+						newStatus = StudyStatus.New;
 					}
 					break;
-				case StudyStatusTransition.CheckOutStudy:
-					if (studyDocument.Model.DocumentData.StudyStatus != StudyStatus.StudyStatusAuthorAmendable)
+				case StudyStatusTransition.Checkout:
+					if (studyDocument.Model.DocumentData.StudyStatus != StudyStatus.Checked_Out)
 					{
-						newStatus = StudyStatus.AuthorAmendable;
+						newStatus = StudyStatus.Checked_Out;
 					}
 					break;
-				case StudyStatusTransition.SetToStudyStatusReviewed:
+				case StudyStatusTransition.Review:
 					newStatus = StudyStatus.Reviewed;
 					break;
-				case StudyStatusTransition.CheckInStudyReviewed:
-					newStatus = StudyStatus.StudyStatusReviewed;
-					break;
-				case StudyStatusTransition.CheckInStudy:
-					newStatus = StudyStatus.Preliminary;
-					if (studyDocument.PreviousStudyStatus == StudyStatus.StudyStatusReviewed)
+				case StudyStatusTransition.Undo_Checkout:
+					newStatus = StudyStatus.New;
+					if (studyDocument.PreviousStudyStatus == StudyStatus.Reviewed)
 					{
-						newStatus = StudyStatus.StudyStatusReviewed;
+						newStatus = StudyStatus.Reviewed;
 					}
 					break;
 
