@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 
@@ -144,7 +145,7 @@ namespace Meltavex.Applications.PacsViewer
 
 			if (_imageDoc != null)
 			{
-				foreach (OverlayView overlay in _imageDoc.ImageView.OverlayViews)
+				foreach (DicomImageView.OverlayView overlay in _imageDoc.ImageView.OverlayViews)
 				{ 
 					foreach (Annotation annotation in overlay.Annotations)
 					{
@@ -160,7 +161,7 @@ namespace Meltavex.Applications.PacsViewer
 					}
 				}
 
-				ImageAnnotationCollection imageAnnotations = 
+				IEnumerable<Annotation> imageAnnotations = 
 					_imageDoc.ImageView.DicomImage.AnnotationManager.GetAnnotations(_imageDoc.ImageView.DicomImage, _imageDoc.ImageView.FrameNumber);
 
 				foreach (Annotation annotation in imageAnnotations)

@@ -27,7 +27,7 @@ namespace Meltavex.Applications.PacsViewer {
 		public CalciumScoringEraseForm() {
 			InitializeComponent();
 			// Default until the caller sets the artery shown in the dialog.
-			CurrentArtery = CoronaryArtery.LeftMain;
+			CurrentArtery = CoronaryArtery.LM;
 		}
 
 		public CoronaryArtery CurrentArtery {

@@ -22,7 +22,7 @@ namespace Meltavex.Applications.PacsViewer {
 
 			private List<ArteryCalciumScore> _scores = new List<ArteryCalciumScore>();
 			private Meltavex.Applications.PacsViewer.DicomViewer.Interfaces.ICalciumScoringController _scoringController;
-			private CoronaryArtery _activeScoringArtery = CoronaryArtery.LeftMain;
+			private CoronaryArtery _activeScoringArtery = CoronaryArtery.LM;
 
 			private System.ComponentModel.IContainer components;
 			private ListView _scoresList;
@@ -46,7 +46,7 @@ namespace Meltavex.Applications.PacsViewer {
 				InitializeComponent();
 				// NotSet and Total are not real arteries, so they get no button.
 				CoronaryArtery[] scoringArteries = Array.FindAll((CoronaryArtery[]) Enum.GetValues(typeof(CoronaryArtery)), delegate(CoronaryArtery artery) {
-						return (artery != CoronaryArtery.NotSet && artery != CoronaryArtery.Total);
+						return (artery != CoronaryArtery.None && artery != CoronaryArtery.All);
 					});
 				_arteryButtonsPanel.ColumnCount = 0;
 				_arteryButtonsPanel.ColumnStyles.Clear();
@@ -82,7 +82,7 @@ namespace Meltavex.Applications.PacsViewer {
 				set {
 					if (_scoringController != null) {
 						_scoringController.ScoresChanged -= OnScoresChanged;
-						_scoringController.ActiveScoringArtery = CoronaryArtery.NotSet;
+						_scoringController.ActiveScoringArtery = CoronaryArtery.None;
 						_scoringController = null;
 					}
 
@@ -137,7 +137,7 @@ namespace Meltavex.Applications.PacsViewer {
 					}
 
 					ArteryCalciumScore totalScore = new ArteryCalciumScore {
-															Artery = CoronaryArtery.Total
+															Artery = CoronaryArtery.All
 														};
 					Dictionary<CoronaryArtery, ArteryCalciumScore> arteryScoreMap = new Dictionary<CoronaryArtery, ArteryCalciumScore>();
 					foreach (CoronaryArtery artery in arteryScoresMap.Keys) {
@@ -237,7 +237,7 @@ namespace Meltavex.Applications.PacsViewer {
 								break;
 							case CalciumScoringEraseForm.EraseSelection.All:
 								// Total stands for every artery when deleting.
-								_scoringController.DeleteAnnotations(CoronaryArtery.Total);
+								_scoringController.DeleteAnnotations(CoronaryArtery.All);
 								break;
 						}
 					}

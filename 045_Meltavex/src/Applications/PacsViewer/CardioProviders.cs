@@ -102,7 +102,7 @@ namespace Meltavex.Applications.PacsViewer
                         type = typeof(FileBasedCardioProvider);
                         break;
                     case "MIRALIO":
-                        type = typeof(MiralioProvider);
+                        type = typeof(Meltavex.Libraries.Viewer.Extensions.Cardio.MiralioProvider);
                         break;
                     default:
                         type = Type.GetType(text, true, true);
@@ -133,7 +133,7 @@ namespace Meltavex.Applications.PacsViewer
                 return;
             try
             {
-                SeriesStudyInfo seriesStudyInfo = source.PatientData.ReadSeriesForStudy(studyInfo.StudyUID).FirstOrDefault((SeriesStudyInfo series) => series.Type == SeriesType.Cardio);
+                SeriesStudyInfo seriesStudyInfo = source.PatientData.ReadSeriesForStudy(studyInfo.StudyUID).FirstOrDefault((SeriesStudyInfo series) => series.Type == (byte)Meltavex.Libraries.Dicom.DicomDataset.DatasetType.StructuredReport);
                 if (seriesStudyInfo != null)
                 {
                     List<DatasetsSeriesInfo> list = source.PatientData.ReadDatasets(seriesStudyInfo.SeriesUID);

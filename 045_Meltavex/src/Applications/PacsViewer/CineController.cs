@@ -392,7 +392,7 @@ namespace Meltavex.Applications.PacsViewer
 
                 CurrentState = CineState.Stopped;
 
-                if (CinePlaybackSequencing.BackAndForth == PlaybackMode)
+                if (CinePlaybackSequencing.Sweeping == PlaybackMode)
                 {
                     Direction = CineDirection.Forward;
                 }
@@ -479,7 +479,7 @@ namespace Meltavex.Applications.PacsViewer
 
             switch (PlaybackMode)
             {
-                case CinePlaybackSequencing.ForwardOnly:
+                case CinePlaybackSequencing.Stop:
                     if (Direction == CineDirection.Forward)
                     {
                         SetFrame(0);
@@ -489,7 +489,7 @@ namespace Meltavex.Applications.PacsViewer
                         SetFrame(_objToCine.NumFrames - 1);
                     }
                     break;
-                case CinePlaybackSequencing.Loop:
+                case CinePlaybackSequencing.Looping:
                     if (Direction == CineDirection.Forward)
                     {
                         SetFrame(0);
@@ -501,7 +501,7 @@ namespace Meltavex.Applications.PacsViewer
                     break;
 
                 // Back-and-forth always starts at frame 0, whatever the direction.
-                case CinePlaybackSequencing.BackAndForth:
+                case CinePlaybackSequencing.Sweeping:
                     SetFrame(0);
                     break;
             }
@@ -516,7 +516,7 @@ namespace Meltavex.Applications.PacsViewer
 
             switch (PlaybackMode)
             {
-                case CinePlaybackSequencing.ForwardOnly:
+                case CinePlaybackSequencing.Stop:
                     if (Direction == CineDirection.Forward)
                     {
                         SetFrame(_objToCine.NumFrames - 1);
@@ -527,7 +527,7 @@ namespace Meltavex.Applications.PacsViewer
                     }
                     break;
 
-                case CinePlaybackSequencing.Loop:
+                case CinePlaybackSequencing.Looping:
                     if (Direction == CineDirection.Forward)
                     {
                         SetFrame(_objToCine.NumFrames - 1);
@@ -537,7 +537,7 @@ namespace Meltavex.Applications.PacsViewer
                         SetFrame(0);
                     }
                     break;
-                case CinePlaybackSequencing.BackAndForth:
+                case CinePlaybackSequencing.Sweeping:
                     SetFrame(_objToCine.NumFrames - 1);
                     break;
             }
@@ -618,7 +618,7 @@ namespace Meltavex.Applications.PacsViewer
 
             switch (PlaybackMode)
             {
-                case CinePlaybackSequencing.Loop:
+                case CinePlaybackSequencing.Looping:
                     if (nextFrame >= _objToCine.NumFrames)
                     {
                         nextFrame = 0;
@@ -629,7 +629,7 @@ namespace Meltavex.Applications.PacsViewer
                     }
                     break;
 
-                case CinePlaybackSequencing.BackAndForth:
+                case CinePlaybackSequencing.Sweeping:
                     if (nextFrame >= _objToCine.NumFrames)
                     {
                         nextFrame = _objToCine.NumFrames - 1;
@@ -645,7 +645,7 @@ namespace Meltavex.Applications.PacsViewer
                     }
                     break;
 
-                case CinePlaybackSequencing.ForwardOnly:
+                case CinePlaybackSequencing.Stop:
                     if (nextFrame >= _objToCine.NumFrames || nextFrame < 0)
                     {
                         Stop();
@@ -815,7 +815,7 @@ namespace Meltavex.Applications.PacsViewer
                 SetActiveFrame(loader.FrameNumber);
 
                 // Stop after the last frame for ForwardOnly
-                if (PlaybackMode == CinePlaybackSequencing.ForwardOnly && loader.FrameNumber == _objToCine.NumFrames - 1)
+                if (PlaybackMode == CinePlaybackSequencing.Stop && loader.FrameNumber == _objToCine.NumFrames - 1)
                 {
                     Stop();
                 }

@@ -702,7 +702,7 @@ namespace Meltavex.Applications.PacsViewer
                                 // Defaults to 1 when the tag is absent, so an image without the
                                 // tag is calibrated alone unless ApplyToSeries is chosen.
                                 int nMagFrame = 1;
-                                imageControl.ImageView.DicomImage.GetInteger(ImageDicomFileDocumentViewModel.Tag.MagICMultiframeImage, ref nMagFrame);
+                                imageControl.ImageView.DicomImage.GetInteger(ImageDicomFileDocumentViewModel.Tag.NUMBER_OF_FRAMES, ref nMagFrame);
 
                                 // Scope order: the whole active series when the user asks for it,
                                 // else every image in this control's display set when the tag is

@@ -255,8 +255,8 @@ namespace Meltavex.Applications.PacsViewer
 
                                 // Images narrower than 256 pixels are scaled up in proportion for
                                 // non true-size printing. For example, 128x100 becomes 256x200.
-                                if (ZoomType != Meltavex.Dicom.ZoomType.True_Size &&
-                                    ZoomType != Meltavex.Dicom.ZoomType.True_Size_No_Padding &&
+                                if (ZoomType != Meltavex.Dicom.ZoomType.TrueSize &&
+                                    ZoomType != Meltavex.Dicom.ZoomType.NoZoom &&
                                     drawingRect.Width < MinimumClientWidth)
                                 {
                                     float multiplier = (float)MinimumClientWidth / drawingRect.Width;
@@ -269,19 +269,19 @@ namespace Meltavex.Applications.PacsViewer
                                 {
                                     // True size renders at 1:1 over the full image, so the film
                                     // size is decided later by MakeTrueSize, not by this zoom.
-                                    case Meltavex.Dicom.ZoomType.True_Size_No_Padding:
-                                    case Meltavex.Dicom.ZoomType.True_Size:
+                                    case Meltavex.Dicom.ZoomType.NoZoom:
+                                    case Meltavex.Dicom.ZoomType.TrueSize:
                                         zoomLevel = 1f;
-                                        copy.ImageView.SetZoom(Meltavex.Dicom.ZoomType.True_Size, zoomLevel, new Point(imageDocumentDicomImage.Width / 2, imageDocumentDicomImage.Height / 2));
+                                        copy.ImageView.SetZoom(Meltavex.Dicom.ZoomType.TrueSize, zoomLevel, new Point(imageDocumentDicomImage.Width / 2, imageDocumentDicomImage.Height / 2));
                                         copy.ImageView.SourceRect = new Rectangle(0, 0, imageDocumentDicomImage.Width, imageDocumentDicomImage.Height);
                                         break;
-                                    case Meltavex.Dicom.ZoomType.Zoom_To_Fill:
+                                    case Meltavex.Dicom.ZoomType.ToFill:
                                         zoomLevel = DicomImageView.CalculateZoomToFill(drawingRect, copy.ImageView.SourceRect);
-                                        copy.ImageView.SetZoom(Meltavex.Dicom.ZoomType.Zoom_In, zoomLevel, copy.ImageView.ZoomCenter);
+                                        copy.ImageView.SetZoom(Meltavex.Dicom.ZoomType.Custom, zoomLevel, copy.ImageView.ZoomCenter);
                                         break;
-                                    case Meltavex.Dicom.ZoomType.Zoom_To_Fit:
+                                    case Meltavex.Dicom.ZoomType.ToFit:
                                         zoomLevel = DicomImageView.CalculateZoomToFit(drawingRect, copy.ImageView.SourceRect);
-                                        copy.ImageView.SetZoom(Meltavex.Dicom.ZoomType.Zoom_In, zoomLevel, copy.ImageView.ZoomCenter);
+                                        copy.ImageView.SetZoom(Meltavex.Dicom.ZoomType.Custom, zoomLevel, copy.ImageView.ZoomCenter);
                                         break;
                                 }
 
@@ -299,7 +299,7 @@ namespace Meltavex.Applications.PacsViewer
                                     // through.
                                     lock (copy.ImageView)
                                     {
-                                        copy.ImageView.GSDF = GSDFType.OSDFD14;
+                                        copy.ImageView.GSDF = GSDFType.Transmissive;
                                         GdiGraphicsRenderer graphicsRenderer = new GdiGraphicsRenderer();
                                         graphicsRenderer.SetGraphics(graphics);
                                         copy.ImageView.DrawImage(graphicsRenderer, destRect, null);
@@ -327,11 +327,11 @@ namespace Meltavex.Applications.PacsViewer
                                 copy.ImageView.Reset();
                                 copy.ImageView.CalculateWindowLevel(true);
 
-                                if (ZoomType == Meltavex.Dicom.ZoomType.True_Size ||
-                                   ZoomType == Meltavex.Dicom.ZoomType.True_Size_No_Padding)
+                                if (ZoomType == Meltavex.Dicom.ZoomType.TrueSize ||
+                                   ZoomType == Meltavex.Dicom.ZoomType.NoZoom)
                                 {
                                     MakeTrueSize(this.filmSize, this.filmOrientation, copy);
-                                    copy.ImageView.SetZoom(Meltavex.Dicom.ZoomType.True_Size, 1, new Point(imageDocumentDicomImage.Width / 2, imageDocumentDicomImage.Height / 2));
+                                    copy.ImageView.SetZoom(Meltavex.Dicom.ZoomType.TrueSize, 1, new Point(imageDocumentDicomImage.Width / 2, imageDocumentDicomImage.Height / 2));
                                 }
                                 else
                                 {
@@ -350,7 +350,7 @@ namespace Meltavex.Applications.PacsViewer
                                     {
                                         lock (copy.ImageView)
                                         {
-                                            copy.ImageView.GSDF = GSDFType.OSDFD14;
+                                            copy.ImageView.GSDF = GSDFType.Transmissive;
                                             // Label fonts are scaled to the image size with a
                                             // factor of 0.024, so text stays readable in
                                             // proportion to the film.
@@ -365,7 +365,7 @@ namespace Meltavex.Applications.PacsViewer
                                             Meltavex.Dicom.ZoomType tempZoomType = copy.ImageView.ZoomType;
                                             Point tempZoomCenter = copy.ImageView.ZoomCenter;
                                             float tempZoomLevel = copy.ImageView.ZoomLevel;
-                                            copy.ImageView.SetZoom(Meltavex.Dicom.ZoomType.True_Size_No_Padding, 1, new Point(drawingRect.Width / 2, drawingRect.Height / 2));
+                                            copy.ImageView.SetZoom(Meltavex.Dicom.ZoomType.NoZoom, 1, new Point(drawingRect.Width / 2, drawingRect.Height / 2));
                                             copy.ImageView.DrawImage(graphicsRenderer, drawingRect, null);
                                             copy.ImageView.SetZoom(tempZoomType, tempZoomLevel, tempZoomCenter);
 
@@ -384,7 +384,7 @@ namespace Meltavex.Applications.PacsViewer
                                 {
                                     imageDocumentDicomImage.SetString(ImageDicomFileDocumentViewModel.Tag.PHOTOMETRIC_INTERPRETATION, "MONOCHROME2");
                                 }
-                                imageDocumentDicomImage.Remove(ImageDicomFileDocumentViewModel.Tag.VOILUT_SEQUENCE);
+                                imageDocumentDicomImage.Remove(ImageDicomFileDocumentViewModel.Tag.VOI_LUT);
 
                                 printJob.AddImage(imageDocumentDicomImage);
                                 this.currentImageIdx++;
@@ -419,35 +419,35 @@ namespace Meltavex.Applications.PacsViewer
 
             switch (filmSize)
             {
-                case PrinterOptions.FilmSizes.A5:
+                case PrinterOptions.FilmSizes._8inX10in:
                     width = 203.2;
                     height = 254;
                     break;
-                case PrinterOptions.FilmSizes.A4:
+                case PrinterOptions.FilmSizes._10inX12in:
                     width = 254;
                     height = 12 * 25.4;
                     break;
-                case PrinterOptions.FilmSizes.A3:
+                case PrinterOptions.FilmSizes._10inX14in:
                     width = 254;
                     height = 14 * 25.4;
                     break;
-                case PrinterOptions.FilmSizes.A_Size_4R:
+                case PrinterOptions.FilmSizes._11inX14in:
                     width = 279.4;
                     height = 14 * 25.4;
                     break;
-                case PrinterOptions.FilmSizes.X_Inch_14:
+                case PrinterOptions.FilmSizes._14inX14in:
                     width = 14 * 25.4;
                     height = 14 * 25.4;
                     break;
-                case PrinterOptions.FilmSizes.Inch_14:
+                case PrinterOptions.FilmSizes._14inX17in:
                     width = 14 * 25.4;
                     height = 17 * 25.4;
                     break;
-                case PrinterOptions.FilmSizes.Inch_8:
+                case PrinterOptions.FilmSizes._24cmX24cm:
                     width = 240.0;
                     height = 240.0;
                     break;
-                case PrinterOptions.FilmSizes.Inch_8x10:
+                case PrinterOptions.FilmSizes._24cmX30cm:
                     width = 240.0;
                     height = 300.0;
                     break;

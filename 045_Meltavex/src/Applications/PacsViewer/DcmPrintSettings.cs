@@ -142,11 +142,11 @@ namespace Meltavex.Applications.PacsViewer
             public PrinterOptions.SmoothingTypes smoothingType = PrinterOptions.SmoothingTypes.None;
             public PrinterOptions.MagnificationTypes magType = PrinterOptions.MagnificationTypes.None;
             public PrinterOptions.MediumTypes mediumType = PrinterOptions.MediumTypes.Blue_Film;
-            public PrinterOptions.FilmSizes filmSize = PrinterOptions.FilmSizes.Inch_14;
+            public PrinterOptions.FilmSizes filmSize = PrinterOptions.FilmSizes._14inX17in;
             public bool print8Bit = true;
             public uint numRows = 1;
             public uint numColumns = 1;
-            public PrinterOptions.FilmDestinations filmDestination = PrinterOptions.FilmDestinations.FilmPrintOnFilm;
+            public PrinterOptions.FilmDestinations filmDestination = PrinterOptions.FilmDestinations.PROCESSOR;
         }
 
         #endregion

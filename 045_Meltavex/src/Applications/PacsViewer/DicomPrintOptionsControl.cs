@@ -84,8 +84,8 @@ namespace Meltavex.Applications.PacsViewer
 
             // Borders are only set for these two zoom types, and a printer that gives no width
             // gets 72 on each side.
-            if (dcmJob.ZoomType == ZoomType.ShrinkToFitViewableArea ||
-                dcmJob.ZoomType == ZoomType.NoEnlargement)
+            if (dcmJob.ZoomType == ZoomType.ToFit ||
+                dcmJob.ZoomType == ZoomType.NoZoom)
             {
                 dcmJob.TopBorderWidth = printerOptionsControl.Printer.TopBorderWidth ?? 72;
                 dcmJob.BottomBorderWidth = printerOptionsControl.Printer.BottomBorderWidth ?? 72;

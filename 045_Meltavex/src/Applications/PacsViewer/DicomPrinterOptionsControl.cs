@@ -206,10 +206,9 @@ namespace Meltavex.Applications.PacsViewer
 			}
 			set
 			{
-				// Both TrueSize and FilmSize map to the single true-size entry; reading it back
-				// always yields TrueSize. If that entry was not added, the selection is left
+				// TrueSize maps to the single true-size entry. If that entry was not added, the selection is left
 				// unchanged.
-				if (value == ZoomType.TrueSize || value == ZoomType.FilmSize)
+				if (value == ZoomType.TrueSize)
 					_zoom.SelectedItem = Strings.R_DicomPrinterOptionsControl0001;
 				else
 					_zoom.SelectedItem = new EnumComboBoxItem<ZoomType>(value);
@@ -622,9 +621,9 @@ namespace Meltavex.Applications.PacsViewer
 				_zoom.Items.Add(Strings.R_DicomPrinterOptionsControl0001);
 			foreach (ZoomType z in Enum.GetValues(typeof(ZoomType)))
 			{
-				// Only ScreenSize and ActualSize are added from the enum; the other zoom types
+				// Only ViewSettings and NoZoom are added from the enum; the other zoom types
 				// cannot be chosen here.
-				if (z == ZoomType.ScreenSize || z == ZoomType.ActualSize)
+				if (z == ZoomType.ViewSettings || z == ZoomType.NoZoom)
 					_zoom.Items.Add(new EnumComboBoxItem<ZoomType>(z));
 			}
 			ZoomType = App.Instance.Preferences.General.DcmPrintSettings.ZoomType;

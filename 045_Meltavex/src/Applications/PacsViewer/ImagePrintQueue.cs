@@ -199,7 +199,7 @@ namespace Meltavex.Applications.PacsViewer
                             Level = newImageDocument.ImageView.ZoomLevel });
 
                         // Print copies are always set to fit zoom, keeping the level and centre.
-                        newImageDocument.ImageView.SetZoom(ZoomType.FIT, newImageDocument.ImageView.ZoomLevel,
+                        newImageDocument.ImageView.SetZoom(ZoomType.ToFit, newImageDocument.ImageView.ZoomLevel,
                             newImageDocument.ImageView.ZoomCenter);
 
                         _imageList.Add(newImageDocument);

@@ -378,7 +378,7 @@ namespace Meltavex.Applications.PacsViewer
 
                     var layoutDefinition = new ImageBoxDefinition();
                     layoutDefinition.TileDimensions = new Size(1, 1);
-                    layoutDefinition.LayoutType = ImageBoxLayoutType.Custom;
+                    layoutDefinition.LayoutType = ImageBoxLayoutType.Single;
 
                     var viewModel = new ImageBoxDefinitionViewModel(layoutDefinition);
                     _diastoleControl = new TiledImageBox() { DataContext = viewModel };
@@ -553,7 +553,7 @@ namespace Meltavex.Applications.PacsViewer
 
                     var layoutDefinition = new ImageBoxDefinition();
                     layoutDefinition.TileDimensions = new Size(1, 1);
-                    layoutDefinition.LayoutType = ImageBoxLayoutType.Custom;
+                    layoutDefinition.LayoutType = ImageBoxLayoutType.Single;
 
                     var viewModel = new ImageBoxDefinitionViewModel(layoutDefinition);
                     _systoleControl = new TiledImageBox() { DataContext = viewModel };
@@ -1057,31 +1057,31 @@ namespace Meltavex.Applications.PacsViewer
                 sopcommonmoduleiod.SOPInstanceUID = Uid.Generate(Meltavex.Common.DicomData.DicomData.ImplementationRoot);
 
                 ImageDicomFileDocumentViewModel imageDoc = new ImageDicomFileDocumentViewModel(new ImageDicomFileDocument(newDicomFile));
-                imageDoc.SetString(ImageDicomFileDocumentViewModel.Tag.SeriesInstanceUID, DicomDataset.GenerateUID());
-                imageDoc.SetString(ImageDicomFileDocumentViewModel.Tag.SOPInstanceUID, DicomDataset.GenerateUID());
-                imageDoc.SetInteger(ImageDicomFileDocumentViewModel.Tag.InstanceNumber, 1);
+                imageDoc.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_INSTANCE_UID, DicomDataset.GenerateUID());
+                imageDoc.SetString(ImageDicomFileDocumentViewModel.Tag.SOP_INSTANCE_UID, DicomDataset.GenerateUID());
+                imageDoc.SetInteger(ImageDicomFileDocumentViewModel.Tag.INSTANCE_NUMBER, 1);
                 // Marked as secondary capture with modality SC, since the pixels become a rendered
                 // table.
-                imageDoc.SetString(ImageDicomFileDocumentViewModel.Tag.SOPClassUid, (string)(Uid)WellKnownASNs.SecondaryCaptureImageStorage);
-                imageDoc.SetString(ImageDicomFileDocumentViewModel.Tag.Modality, Modality.SC.ToString());
+                imageDoc.SetString(ImageDicomFileDocumentViewModel.Tag.SOP_CLASS_UID, (string)(Uid)WellKnownASNs.SecondaryCaptureImageStorage);
+                imageDoc.SetString(ImageDicomFileDocumentViewModel.Tag.MODALITY, Modality.SC.ToString());
                 // Cine, frame-timing and mask attributes are removed because the result is a
                 // single still frame.
-                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.RecommendedDisplayFrameRate);
-                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.StartTrim);
-                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.StopTrim);
-                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.CineRate);
-                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.FrameTime);
-                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.FrameTimeVector);
-                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.MaskSubtractionSequence);
-                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.RecommendedViewingMode);
-                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.MaskOperation);
-                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.MaskFrameNumbers);
-                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.MaskSubPixelShift);
+                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.RECOMMENDED_DISPLAY_FRAME_RATE);
+                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.START_TRIM);
+                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.STOP_TRIM);
+                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.CINE_RATE);
+                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.FRAME_TIME);
+                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.FRAME_TIME_VECTOR);
+                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_SUBTRACTION_SEQUENCE);
+                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.RECOMMENDED_VIEWING_MODE);
+                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_OPERATION);
+                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_FRAME_NUMBERS);
+                imageDoc.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_SUB_PIXEL_SHIFT);
 
                 //-----Add on the dialog's info to the dicom image's series description-----
-                string stringBuilder = imageDoc.GetString(ImageDicomFileDocumentViewModel.Tag.SeriesDescription);
+                string stringBuilder = imageDoc.GetString(ImageDicomFileDocumentViewModel.Tag.SERIES_DESCRIPTION);
                 // The dialog's text is appended to the source series description.
-                imageDoc.SetString(ImageDicomFileDocumentViewModel.Tag.SeriesDescription, stringBuilder += Strings.QLVAForm0006);
+                imageDoc.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_DESCRIPTION, stringBuilder += Strings.QLVAForm0006);
 
                 // A 768 × 768 black square. The table spans x 64 to 704, which leaves 64 pixels on
                 // each side.
@@ -1212,17 +1212,17 @@ namespace Meltavex.Applications.PacsViewer
 
             //-----Get the site logo-----
             ISiteData data = study.Model.DocumentData.Datasource.GetMeltavexServiceInterface<ISiteData>();
-            byte[] siteLogo = data.GetSiteFile(FileType.SiteBrandImage, Thread.CurrentThread.CurrentUICulture);
+            byte[] siteLogo = data.GetSiteFile(FileType.SiteLogo, Thread.CurrentThread.CurrentUICulture);
             if (siteLogo == null)
             {
                 throw new ApplicationException("Unable to download site logo. Details are available in the server event log.");
             }
             // The logo is written as a file beside the application, presumably for the template to
             // reference.
-            File.WriteAllBytes(Path.Combine(Application.StartupPath, string.Format("{0}{1}", FileType.SiteBrandImage, ".jpg")), siteLogo);
+            File.WriteAllBytes(Path.Combine(Application.StartupPath, string.Format("{0}{1}", FileType.SiteLogo, ".jpg")), siteLogo);
 
             //-----Get the site template-----
-            byte[] file = data.GetSiteFile(FileType.MtfMotfReportTemplate, Thread.CurrentThread.CurrentUICulture);
+            byte[] file = data.GetSiteFile(FileType.EjectionFractionReportTemplate, Thread.CurrentThread.CurrentUICulture);
             if (file == null)
             {
                 throw new ApplicationException("Unable to download a report template. Details are available in the server event log.");
@@ -1369,7 +1369,7 @@ namespace Meltavex.Applications.PacsViewer
         private void InitializeCrosslocalizeControl()
         {
             _crosslocalizeLayoutDefinition = new ImageBoxDefinition();
-            _crosslocalizeLayoutDefinition.LayoutType = ImageBoxLayoutType.Custom;
+            _crosslocalizeLayoutDefinition.LayoutType = ImageBoxLayoutType.Single;
             _crosslocalizeLayoutDefinition.TileDimensions = new Size(1, 1);
 
             var viewModel = new ImageBoxDefinitionViewModel(_crosslocalizeLayoutDefinition);
@@ -1427,7 +1427,7 @@ namespace Meltavex.Applications.PacsViewer
         {
             //-----Create the subseries image label-----
             _selectionLayoutDefinition = new ImageBoxDefinition();
-            _selectionLayoutDefinition.LayoutType = ImageBoxLayoutType.Custom;
+            _selectionLayoutDefinition.LayoutType = ImageBoxLayoutType.Single;
             _selectionLayoutDefinition.TileDimensions = new Size(1, 1);
 
             var viewModel = new ImageBoxDefinitionViewModel(_selectionLayoutDefinition);
@@ -2093,7 +2093,7 @@ namespace Meltavex.Applications.PacsViewer
             float sliceThickness = 0;
 
             // The local stays 0 when the tag is absent, which lets the checks below skip it.
-            imageDoc.ImageView.DicomImage.GetFloat(ImageDicomFileDocumentViewModel.Tag.SpacingBetweenSlices, ref sliceSpacing);
+            imageDoc.ImageView.DicomImage.GetFloat(ImageDicomFileDocumentViewModel.Tag.SLICE_SPACING, ref sliceSpacing);
             sliceThickness = imageDoc.ImageView.DicomImage.SliceThickness;
 
             pixelArea = imageDoc.ImageView.DicomImage.PixelSpacingX * imageDoc.ImageView.DicomImage.PixelSpacingY;

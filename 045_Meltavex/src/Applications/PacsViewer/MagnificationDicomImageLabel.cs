@@ -10,7 +10,7 @@ namespace Meltavex.Applications.PacsViewer
     {
         private float _mag = 0;
 
-        private Meltavex.Dicom.ZoomType _zoomType = Meltavex.Dicom.ZoomType.FitToWindow;
+        private Meltavex.Dicom.ZoomType _zoomType = Meltavex.Dicom.ZoomType.ToFit;
 
 
         /// <summary>
@@ -18,7 +18,7 @@ namespace Meltavex.Applications.PacsViewer
         /// comes only from SetText.
         /// </summary>
         public MagnificationDicomImageLabel(bool newLine, DicomLabelProperties labelProperties)
-            : base((Meltavex.Libraries.Dicom.DicomDataset.Tag)0x00050035, DicomLabelLevel.Image, "", newLine, labelProperties)
+            : base((Meltavex.Libraries.Dicom.DicomDataset.Tag)0x00050035, DicomLabelLevel.IMAGE, "", newLine, labelProperties)
         {
         }
 

@@ -2567,7 +2567,7 @@ namespace Meltavex.Applications.PacsViewer
 				else
 				{
 					PACS.Data.DataSource source = App.Instance.DataSources.FindByName(Strings.DefaultOfflineDSName);
-					DicomFile file = new DicomFile(fileName, RequiredTags.PatientLevel | RequiredTags.StudyLevel | RequiredTags.SeriesLevel, true);
+					DicomFile file = new DicomFile(fileName, RequiredTags.Dataset, true);
 					StudyDocumentViewModel study = new StudyDocumentViewModel(file, source);
 
 					int existingStudyIndex = studies.IndexOf(study);

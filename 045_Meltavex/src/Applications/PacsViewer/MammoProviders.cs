@@ -101,7 +101,7 @@ namespace Meltavex.Applications.PacsViewer
                 }
                 else if (provider == "BELLENO")
                 {
-                    type = typeof (BELLENOMammoProvider);
+                    type = typeof (Meltavex.Libraries.Viewer.Extensions.Mammo.BELLENOMammoProvider);
                 }
                 else
                 {

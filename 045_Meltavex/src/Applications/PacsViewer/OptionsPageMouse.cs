@@ -227,7 +227,7 @@ namespace Meltavex.Applications.PacsViewer
 			// populate listBoxMouseClick
 			foreach( DicomViewer.ImageControl.ImageClickMode clickMode in Enum.GetValues( typeof( DicomViewer.ImageControl.ImageClickMode ) ) )
 			{
-				if( clickMode != DicomViewer.ImageControl.ImageClickMode.None )
+				if( clickMode != DicomViewer.ImageControl.ImageClickMode.NONE )
 				{
 					listBoxMouseClick.Items.Add( new ControlItem( EnumRes.GetEnumLocaleName( clickMode ), clickMode ) );
 				}
@@ -238,7 +238,7 @@ namespace Meltavex.Applications.PacsViewer
 			// populate listBoxMouseDrag
 			foreach( DicomViewer.ImageControl.ImageDragMode dragMode in Enum.GetValues( typeof( DicomViewer.ImageControl.ImageDragMode ) ) )
 			{
-				if( dragMode != DicomViewer.ImageControl.ImageDragMode.None )
+				if( dragMode != DicomViewer.ImageControl.ImageDragMode.NONE )
 				{
 					listBoxMouseDrag.Items.Add( new ControlItem( EnumRes.GetEnumLocaleName( dragMode ), dragMode ) );
 				}
@@ -397,7 +397,7 @@ namespace Meltavex.Applications.PacsViewer
 			}
 
 			ControlItem item = (ControlItem) listBoxMouseDrag.SelectedItem;
-			DicomViewer.ImageControl.ImageDragMode mode = DicomViewer.ImageControl.ImageDragMode.None;
+			DicomViewer.ImageControl.ImageDragMode mode = DicomViewer.ImageControl.ImageDragMode.NONE;
 
 			DicomImageControl.DragSlot selectedSlot = default(DicomImageControl.DragSlot);
 			if( item.contextValue == null )

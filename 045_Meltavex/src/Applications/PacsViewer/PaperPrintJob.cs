@@ -222,16 +222,16 @@ namespace Meltavex.Applications.PacsViewer
                 float zoom = 1.0f;
                 switch( this.ZoomType )
                 {
-                    case Dicom.ZoomType.ZOOM_FILL:
+                    case Dicom.ZoomType.ToFill:
                         zoom = Pacs.ViewerDicomImaging.DicomImageView.CalculateZoomToFill( slot.Rectangle, image.ImageView.SourceRect );
-                        image.ImageView.SetZoom( Dicom.ZoomType.NORMAL, zoom, image.ImageView.ZoomCenter );
+                        image.ImageView.SetZoom( Dicom.ZoomType.Custom, zoom, image.ImageView.ZoomCenter );
                         break;
-                    case Dicom.ZoomType.ZOOM_FIT:
+                    case Dicom.ZoomType.ToFit:
                         zoom = Pacs.ViewerDicomImaging.DicomImageView.CalculateZoomToFit( slot.Rectangle, image.ImageView.SourceRect );
-                        image.ImageView.SetZoom( Dicom.ZoomType.NORMAL, zoom, image.ImageView.ZoomCenter );
+                        image.ImageView.SetZoom( Dicom.ZoomType.Custom, zoom, image.ImageView.ZoomCenter );
                         break;
-                    case Dicom.ZoomType.ZOOM_NO_ZOOM:
-                    case Dicom.ZoomType.ZOOM_TRUE_SIZE:
+                    case Dicom.ZoomType.NoZoom:
+                    case Dicom.ZoomType.TrueSize:
                         throw new NotImplementedException( "Paper print does not support no zoom or true size." );
                 }
 
@@ -242,7 +242,7 @@ namespace Meltavex.Applications.PacsViewer
                 // viewer while its GSDF and zoom state are changed for printing.
                 lock( image.ImageView )
                 {
-                    image.ImageView.GSDF = Pacs.ViewerDicomImaging.GSDFType.GSDF;
+                    image.ImageView.GSDF = Pacs.ViewerDicomImaging.GSDFType.Reflective;
 
                     image.ImageView.DrawImage( gdiGS, destRect, null );
                     if( this.PrintOverlays )

@@ -100,11 +100,11 @@ namespace Meltavex.Applications.PacsViewer
             // passed on to the job.
             if (this._fillRadio.Checked)
             {
-                paperPrintSettings.ZoomType = Meltavex.Dicom.ZoomType.ZOOM_FILL;
+                paperPrintSettings.ZoomType = Meltavex.Dicom.ZoomType.ToFill;
             }
             else if (this._fitRadio.Checked)
             {
-                paperPrintSettings.ZoomType = Meltavex.Dicom.ZoomType.ZOOM_FIT;
+                paperPrintSettings.ZoomType = Meltavex.Dicom.ZoomType.ToFit;
             }
 
             // The job's zoom type is taken from the settings, so it follows the last choice saved.
@@ -317,11 +317,11 @@ namespace Meltavex.Applications.PacsViewer
                 // designer default, which is fit.
                 switch (options.ZoomType)
                 {
-                    case Meltavex.Dicom.ZoomType.ZOOM_FILL:
+                    case Meltavex.Dicom.ZoomType.ToFill:
                         this._fillRadio.Checked = true;
                         this._fitRadio.Checked = false;
                         break;
-                    case Meltavex.Dicom.ZoomType.ZOOM_FIT:
+                    case Meltavex.Dicom.ZoomType.ToFit:
                         this._fitRadio.Checked = true;
                         this._fillRadio.Checked = false;
                         break;

@@ -882,10 +882,10 @@ namespace Meltavex.Applications.PacsViewer
                     // Only regions whose units are neither RELATIVE nor PERCENT on both axes pass;
                     // a region with RELATIVE or PERCENT units on either axis makes the measurement
                     // invalid.
-                    if ((regionX.UnitTypeX != UnitType.RELATIVE
-                        && regionX.UnitTypeX != UnitType.PERCENT)
-                        || (regionX.UnitTypeY != UnitType.RELATIVE
-                        && regionX.UnitTypeY != UnitType.PERCENT))
+                    if ((regionX.UnitTypeX != UnitType.Unknown
+                        && regionX.UnitTypeX != UnitType.Percent)
+                        || (regionX.UnitTypeY != UnitType.Unknown
+                        && regionX.UnitTypeY != UnitType.Percent))
                     {
                         return false;
                     }
@@ -962,23 +962,23 @@ namespace Meltavex.Applications.PacsViewer
             // Shares the reference image's annotation manager, so the drawn measurement lines are
             // carried onto the rendered frame.
             newDocument.AnnotationManager = this._referenceImage.ImageView.DicomImage.AnnotationManager;
-            newDocument.SetString(ImageDicomFileDocumentViewModel.Tag.SeriesInstanceUid, Meltavex.Libraries.Dicom.DicomDataset.GenerateUID());
-            newDocument.SetInteger(ImageDicomFileDocumentViewModel.Tag.InstanceNumber, 1);
+            newDocument.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_INSTANCE_UID, Meltavex.Libraries.Dicom.DicomDataset.GenerateUID());
+            newDocument.SetInteger(ImageDicomFileDocumentViewModel.Tag.INSTANCE_NUMBER, 1);
 
-            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.RecommendedDisplayFrameRate);
-            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.StartTrim);
-            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.StopTrim);
-            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.CineRate);
-            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.FrameTime);
-            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.FrameTimeVector);
-            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.MaskSubtractionSequence);
-            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.RecommendedViewingMode);
-            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.MaskOperation);
-            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.MaskFrameNumbers);
-            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.MaskSubPixelShift);
+            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.RECOMMENDED_DISPLAY_FRAME_RATE);
+            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.START_TRIM);
+            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.STOP_TRIM);
+            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.CINE_RATE);
+            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.FRAME_TIME);
+            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.FRAME_TIME_VECTOR);
+            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_SUBTRACTION_SEQUENCE);
+            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.RECOMMENDED_VIEWING_MODE);
+            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_OPERATION);
+            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_FRAME_NUMBERS);
+            newDocument.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_SUB_PIXEL_SHIFT);
 
-            String description = newDocument.GetString(ImageDicomFileDocumentViewModel.Tag.SeriesDescription);
-            newDocument.SetString(ImageDicomFileDocumentViewModel.Tag.SeriesDescription, description + Strings.QCAForm0005);
+            String description = newDocument.GetString(ImageDicomFileDocumentViewModel.Tag.SERIES_DESCRIPTION);
+            newDocument.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_DESCRIPTION, description + Strings.QCAForm0005);
 
             this._newSeries = new DisplaySetDocumentViewModel(this._sourceSeries.Parent, new Meltavex.Libraries.Dicom.DicomFile(newDocument.Model.DicomFile, Meltavex.Dicom.RequiredTags.None, false, false), true);
             this._newImage = new ImageDocumentViewModel(this._newSeries, newDocument, 0);
@@ -1094,7 +1094,7 @@ namespace Meltavex.Applications.PacsViewer
                                             Rectangle zoomRect;
                                             view.CalculateDestinationClientRect(rect, out zoomRect, new ZoomProperties()
                                             {
-                                                Type = Meltavex.Dicom.ZoomType.ScaleToFit
+                                                Type = Meltavex.Dicom.ZoomType.ToFit
                                             });
 
                                             view.DrawImage(renderer, zoomRect, null);
@@ -1131,7 +1131,7 @@ namespace Meltavex.Applications.PacsViewer
             // The source rectangle covers the whole 1024 square so that the full results page is
             // shown scaled to fit.
             this._newImage.ImageView.SourceRect = new Rectangle(0, 0, RESULTS_IMAGE_WIDTH, RESULTS_IMAGE_WIDTH);
-            this._imageControl.SetZoom(Meltavex.Dicom.ZoomType.ScaleToFit, 1);
+            this._newImage.ImageView.SetZoom(Meltavex.Dicom.ZoomType.ToFit, 1, this._newImage.ImageView.ZoomCenter);
 
             this.SetActiveDocument(this._newImage);
 

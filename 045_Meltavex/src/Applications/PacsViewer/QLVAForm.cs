@@ -150,7 +150,7 @@ namespace Meltavex.Applications.PacsViewer
             ImageDocumentViewModel newImageDoc = CopyImage(imageDoc);
             series.AddImage(newImageDoc);
          }
-         series.State = DocumentState.Ready;
+         series.State = DocumentState.Loaded;
          return series;
       }
 
@@ -794,26 +794,26 @@ namespace Meltavex.Applications.PacsViewer
          new Meltavex.Common.DicomData.Iod.SOPCommonModuleIOD(metaDicomFile.DataSet).SOPInstanceUID = Uid.Generate(DicomData.ImplementationRoot);
          newMetaImage = new ImageDicomFileDocumentViewModel(new ImageDicomFileDocument(metaDicomFile));
 
-         newMetaImage.SetString(ImageDicomFileDocumentViewModel.Tag.SeriesInstanceUID, DicomDataset.GenerateUID());
-         newMetaImage.SetInteger(ImageDicomFileDocumentViewModel.Tag.InstanceNumber, 1);
+         newMetaImage.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_INSTANCE_UID, DicomDataset.GenerateUID());
+         newMetaImage.SetInteger(ImageDicomFileDocumentViewModel.Tag.INSTANCE_NUMBER, 1);
 
          // delete frame timing and mask fields because there is only one frame
-         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.RecommendedDisplayFrameRate);
-         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.StartTrim);
-         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.StopTrim);
-         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.CineRate);
-         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.FrameTime);
-         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.FrameTimeVector);
-         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.MaskSubtractionSequence);
-         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.RecommendedViewingMode);
-         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.MaskOperation);
-         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.MaskFrameNumbers);
-         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.MaskSubPixelShift);
+         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.RECOMMENDED_DISPLAY_FRAME_RATE);
+         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.START_TRIM);
+         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.STOP_TRIM);
+         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.CINE_RATE);
+         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.FRAME_TIME);
+         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.FRAME_TIME_VECTOR);
+         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_SUBTRACTION_SEQUENCE);
+         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.RECOMMENDED_VIEWING_MODE);
+         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_OPERATION);
+         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_FRAME_NUMBERS);
+         newMetaImage.Remove(ImageDicomFileDocumentViewModel.Tag.MASK_SUB_PIXEL_SHIFT);
 
-         string desc = newMetaImage.GetString(ImageDicomFileDocumentViewModel.Tag.SeriesDescription);
-         newMetaImage.SetString(ImageDicomFileDocumentViewModel.Tag.SeriesDescription, desc + Strings.QLVAForm0006);
+         string desc = newMetaImage.GetString(ImageDicomFileDocumentViewModel.Tag.SERIES_DESCRIPTION);
+         newMetaImage.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_DESCRIPTION, desc + Strings.QLVAForm0006);
 
-         _newSeries = new DisplaySetDocumentViewModel(_sourceSeries.Parent, new Meltavex.Libraries.Dicom.DicomFile(newMetaImage.Model.DicomFile, RequiredTags.Default, false, false), true);
+         _newSeries = new DisplaySetDocumentViewModel(_sourceSeries.Parent, new Meltavex.Libraries.Dicom.DicomFile(newMetaImage.Model.DicomFile, RequiredTags.None, false, false), true);
          _newImage = new ImageDocumentViewModel(_newSeries, newMetaImage, 0);
          _newImage.ImageView.WindowCenter = _diastolicImage.ImageView.WindowCenter;
          _newImage.ImageView.WindowWidth = _diastolicImage.ImageView.WindowWidth;
@@ -895,7 +895,7 @@ namespace Meltavex.Applications.PacsViewer
                int diastolicFrame = _diastolicImage.ImageView.FrameNumber;
                using (DicomImageView view = _diastolicImage.ImageView.DicomImage.CreateView(diastolicFrame, false))
                {
-                  view.CalculateDestinationClientRect(rect, out rect, new ZoomProperties { Type = ZoomType.ZOOM_TO_RECT });
+                  view.CalculateDestinationClientRect(rect, out rect, new ZoomProperties { Type = ZoomType.ToFit });
                   view.DrawImage(renderer, rect, null);
                   view.DrawOverlays(renderer, rect, null, null);
                }
@@ -903,7 +903,7 @@ namespace Meltavex.Applications.PacsViewer
                rect = new Rectangle(512, 512, 512, 512);
                using (DicomImageView view = _systolicImage.ImageView.DicomImage.CreateView(systolicFrame, false))
                {
-                  view.CalculateDestinationClientRect(rect, out rect, new ZoomProperties { Type = ZoomType.ZOOM_TO_RECT });
+                  view.CalculateDestinationClientRect(rect, out rect, new ZoomProperties { Type = ZoomType.ToFit });
                   view.DrawImage(renderer, rect, null);
                   view.DrawOverlays(renderer, rect, null, null);
                }
@@ -933,7 +933,7 @@ namespace Meltavex.Applications.PacsViewer
          _newSeries.IsDirty = true;
          _newImage.ImageView.SourceRect = new Rectangle(0, 0, RESULTS_IMAGE_WIDTH, RESULTS_IMAGE_WIDTH);
 
-         _imageControl.SetZoom(ZoomType.ZOOM_TO_RECT, 1.0f);
+         _newImage.ImageView.SetZoom(ZoomType.ToFit, 1.0f, _newImage.ImageView.ZoomCenter);
 
          SetActiveDocument(_newImage);
          _imageControl.ImageView.Reset();
@@ -990,9 +990,9 @@ namespace Meltavex.Applications.PacsViewer
          {
             if (axis1Calibration == axis2Calibration)
             {
-               if (axis1Calibration.UnitTypeX == UnitType.CENTIMETERS || axis1Calibration.UnitTypeX == UnitType.MM)
+               if (axis1Calibration.UnitTypeX == UnitType.Centimeters || axis1Calibration.UnitTypeX == UnitType.Millimeters)
                {
-                  if (axis1Calibration.UnitTypeY == UnitType.CENTIMETERS || axis1Calibration.UnitTypeY == UnitType.MM)
+                  if (axis1Calibration.UnitTypeY == UnitType.Centimeters || axis1Calibration.UnitTypeY == UnitType.Millimeters)
                   {
                      return true;
                   }
@@ -1027,7 +1027,7 @@ namespace Meltavex.Applications.PacsViewer
                   // Region deltas are taken as millimetres, so a centimetre region is scaled to mm
                   // squared. The axis length itself is still in pixels and is never scaled.
                   unitArea = rc1.UnitDeltaX * rc1.UnitDeltaY;
-                  if (rc1.UnitTypeX == UnitType.CENTIMETERS)
+                  if (rc1.UnitTypeX == UnitType.Centimeters)
                      unitArea *= 100; //1cm = 10mm, so 1cm squared is 100mm squared
                }
                else

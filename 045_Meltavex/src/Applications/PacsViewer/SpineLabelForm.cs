@@ -69,7 +69,7 @@ namespace Meltavex.Applications.PacsViewer
                 String startLabel = EnumRes.GetEnumLocaleName<SpineLabelOptionStartLabelType>(
                     spineLabelingOption.StartLabel);
 
-                if (spineLabelingOption.SpinePart == SpineLabelOptionSpinePartType.C)
+                if (spineLabelingOption.SpinePart == SpineLabelOptionSpinePartType.VertebralBody)
                 {
                     _spineLabelingTabControl.SelectedTab = _vertebralBodyTabPage;
 

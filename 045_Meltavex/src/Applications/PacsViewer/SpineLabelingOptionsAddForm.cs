@@ -191,7 +191,7 @@ namespace Meltavex.Applications.PacsViewer
             foreach (Modality i in Enum.GetValues(typeof(Modality)))
             {
                 // We skip None because we use that has "Don't care about modality"
-                if (i != Modality.None)
+                if (i != Modality.All)
                 {
                     _modalityComboBox.Items.Add(i);
                 }
@@ -244,7 +244,7 @@ namespace Meltavex.Applications.PacsViewer
 
             // None is never listed in the modality combo, so an option stored with None shows the
             // first listed modality. Pressing OK then saves that modality instead of None.
-            if (Option.Modality == Modality.None)
+            if (Option.Modality == Modality.All)
             {
                 _modalityComboBox.SelectedIndex = 0;
             }

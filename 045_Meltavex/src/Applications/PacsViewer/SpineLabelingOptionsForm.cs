@@ -67,7 +67,7 @@ namespace Meltavex.Applications.PacsViewer
 						// UNK rules are never listed. Since OnClosed rebuilds the preferences from
 						// the list, pressing OK drops them, along with any stored duplicates that
 						// AddOption skips here.
-						if (opt.Modality != Modality.UNK)
+						if (opt.Modality != Modality.NumFields)
 						{
 							AddOption(opt, -1, false);
 						}
@@ -720,7 +720,7 @@ namespace Meltavex.Applications.PacsViewer
 				if (!Enum.TryParse<Modality>(modality, true, out modalityEnum))
 				{
 					// If this didn't parse the modality, it was set manually
-					modalityEnum = Modality.UNK;
+					modalityEnum = Modality.NumFields;
 				}
 
 				return new SpineLabelingOption(

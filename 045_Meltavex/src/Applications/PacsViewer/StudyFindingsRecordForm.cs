@@ -166,10 +166,10 @@ namespace Meltavex.Applications.PacsViewer
                             {
                                 switch (key)
                                 {
-                                    case NotificationType.Voicemail:
+                                    case NotificationType.VoiceMessage:
                                     case NotificationType.Email:
-                                    case NotificationType.PagePhone:
-                                    case NotificationType.TextPhone:
+                                    case NotificationType.Fax:
+                                    case NotificationType.TextMessage:
                                         Acknowledged = true;
                                         break;
                                 }

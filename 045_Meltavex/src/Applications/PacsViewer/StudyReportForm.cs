@@ -35,7 +35,7 @@ namespace Meltavex.Applications.PacsViewer
       // context; the hash code pairs the view with this form's mediator messages.
       Meltavex.Pacs.StudyBrowserView.Views.Reports.ReportView.CreationContext = new ReportViewCreationContext
       {
-        CreationType = ReportViewCreationType.StudyReportViewForm,
+        CreationType = ReportViewCreationType.ReportDialogView,
         HashCodeContext = this.GetHashCode(),
       };
 

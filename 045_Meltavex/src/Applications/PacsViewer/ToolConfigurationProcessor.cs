@@ -1191,33 +1191,29 @@ namespace Meltavex.Applications.PacsViewer
             multiFrameFields.BaseElementList.Add(new Element(Tags.NumberOfFrames, VR.IS, originalNumberOfFrames.ToString()));
 
             //Restore "Instance Number" with original value.
-            InstanceNumber = (ushort)multiFrameFields.BaseElementList.Get(Tags.MeltavexOriginalInstanceNumber).GetValue(0);
+            InstanceNumber = (ushort)multiFrameFields.BaseElementList.Get((Tags)PrivateDictionary.Tags.NR_ORIGINAL_IMAGE_NUMBER).GetValue(0);
             multiFrameFields.BaseElementList.Get(Tags.InstanceNumber).SetValue(0, InstanceNumber.ToString());
 
             //Restore "Series Instance UID" with original value.
-            SeriesInstanceUID = (string)multiFrameFields.BaseElementList.Get(Tags.MeltavexOriginalSeriesInstanceUID).GetValue(0);
-            multiFrameFields.BaseElementList.Get(Tags.SeriesInstanceUID).SetValue(0, SeriesInstanceUID);
+            SeriesInstanceUID = (string)multiFrameFields.BaseElementList.Get((Tags)PrivateDictionary.Tags.NR_ORIGINAL_SERIES_UID).GetValue(0);
+            multiFrameFields.BaseElementList.Get(Tags.SeriesInstanceUid).SetValue(0, SeriesInstanceUID);
 
             //Restore or Assign new "SOP Instance UID"
-            SOPInstanceUID = (string)multiFrameFields.BaseElementList.Get(Tags.MeltavexOriginalSOPInstanceUID).GetValue(0);
-            Element sopInstanceUIDElement = multiFrameFields.BaseElementList.Get(Tags.SOPInstanceUID);
+            SOPInstanceUID = (string)multiFrameFields.BaseElementList.Get((Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID).GetValue(0);
+            Element sopInstanceUIDElement = multiFrameFields.BaseElementList.Get(Tags.SopInstanceUid);
             Uid newUID = GenerateUID(114051);
             // The original SOP instance UID is put back when one was recorded. The newly generated
             // UID is used only when the recorded value is empty, although it is always generated.
             sopInstanceUIDElement.SetValue(0, SOPInstanceUID.Length > 0 ? SOPInstanceUID : newUID.ToString());
 
-            //Remove other tags specific for re-assembly.
-            baseDF.DataSet.Remove(Tags.MeltavexOriginalNumberOfSlices);
-            baseDF.DataSet.Remove(Tags.MeltavexOriginalNumberOfPhases);
-            baseDF.DataSet.Remove(Tags.MeltavexOriginalNumberOfCoilCombinationChannels);
-            baseDF.DataSet.Remove(Tags.MeltavexOriginalNumberOfFrames);
-            baseDF.DataSet.Remove(Tags.MeltavexOriginalPixelDataType);
-            baseDF.DataSet.Remove(Tags.MeltavexOriginalPixelDataLength);
+            //Remove other tags specific for re-assembly (the private dictionary holds no slice,
+            //phase, coil-channel or pixel-data-type/length tags, so only the frame count is removed).
+            baseDF.DataSet.Remove((Tags)PrivateDictionary.Tags.NR_ORIGINAL_NUMBER_OF_FRAMES);
             //Remove original Multiframe fields
-            baseDF.DataSet.Remove(Tags.MeltavexOriginalInstanceNumber);
-            baseDF.DataSet.Remove(Tags.MeltavexOriginalStudyInstanceUID);
-            baseDF.DataSet.Remove(Tags.MeltavexOriginalSeriesInstanceUID);
-            baseDF.DataSet.Remove(Tags.MeltavexOriginalSOPInstanceUID);
+            baseDF.DataSet.Remove((Tags)PrivateDictionary.Tags.NR_ORIGINAL_IMAGE_NUMBER);
+            baseDF.DataSet.Remove((Tags)PrivateDictionary.Tags.NR_ORIGINAL_STUDY_UID);
+            baseDF.DataSet.Remove((Tags)PrivateDictionary.Tags.NR_ORIGINAL_SERIES_UID);
+            baseDF.DataSet.Remove((Tags)PrivateDictionary.Tags.NR_ORIGINAL_SOP_INSTANCE_UID);
         }
 
         public static Uid GenerateUID(ulong root)
