@@ -860,7 +860,7 @@ namespace Meltavex.Applications.PacsViewer
             if (result == 0)
             {
                 // Determine what resolution to set - the largest allowable within _targetResolution.
-                _timerResolution = Math.Min(Math.Max(tc.wPeriodMin, _targetResolution), tc.wPeriodMax);
+                _timerResolution = (uint)Math.Min(Math.Max(tc.wPeriodMin, _targetResolution), tc.wPeriodMax);
                 return;
             }
 

@@ -119,7 +119,7 @@ namespace Meltavex.Applications.PacsViewer
         {
             // Opens without auto layout so only the chosen series are shown, then brings the
             // viewer showing them to the front.
-            App.Instance.MainForm.Open(selectedStudy, selectedSeries, autoLayout: false);
+            App.Instance.MainForm.Open(selectedStudy, selectedSeries, addToCurrentWorkspace: false);
             App.Instance.MainForm.BringToFront(selectedStudy, selectedSeries);
         }
 
@@ -169,7 +169,7 @@ namespace Meltavex.Applications.PacsViewer
                 PatientStudyItem[] selectedStudies = selectedItems.Select(o => new PatientStudyItem(o.Datasource, o.ToPatientStudyInfo())).ToArray();
                 // All selected studies open together in the current workspace with auto layout;
                 // nothing happens for an empty selection.
-                App.Instance.MainForm.Open(selectedStudies, autoLayout: true);
+                App.Instance.MainForm.Open(selectedStudies, addToCurrentWorkspace: true);
             }
         }
 
@@ -483,7 +483,7 @@ namespace Meltavex.Applications.PacsViewer
 
                     // Peer review is only allowed on studies already in Reviewed status; anything
                     // else fails with a message for that study and the loop moves on to the next.
-                    if (item.Data.Status != StudyStatus.Reviewed)
+                    if ((StudyStatus)item.Data.Status != StudyStatus.Reviewed)
                     {
                         App.Instance.AnalysisService.TrackFeature(UnavailableFeatureUsageAttempt);
                         throw new ApplicationException(Strings.CommandProcessor0008);

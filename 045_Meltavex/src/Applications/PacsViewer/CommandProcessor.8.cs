@@ -459,7 +459,7 @@ namespace Meltavex.Applications.PacsViewer
                     // When the data source reports the NSR feature, its own anonymizer service
                     // does the work synchronously; otherwise the locally resolved IStudyAnonymizer
                     // runs on a delegate thread behind a status form.
-                    if (study.Model.DocumentData.Datasource.SupportsFeature(FeatureListEnum.NsrEnabled))
+                    if (study.Model.DocumentData.Datasource.SupportsFeature(FeatureListEnum.AnonymizationServices))
                         nsrAnonymizer = study.Model.DocumentData.Datasource.GetMeltavexServiceInterface<IAnonymizer>();
 
                     // Stays empty on the map-update path, so that trace line always logs an empty

@@ -132,7 +132,7 @@ namespace Meltavex.Applications.PacsViewer {
 #endif
 			if (App.Instance.MainForm != null) {
 				if (taskbarexit)
-					App.Instance.MainForm.Exit(shutdownComputer: false);
+					App.Instance.MainForm.Exit(promptBeforeClose: false);
 				else
 					App.Instance.MainForm.Exit();
 			} else
@@ -147,7 +147,7 @@ namespace Meltavex.Applications.PacsViewer {
 			App.Instance.AnalysisService.TrackFeature("StudyBrowser_Open");
 			// open 
 			if (selectedStudies != null)
-				App.Instance.MainForm.Open(selectedStudies);
+				App.Instance.MainForm.Open(selectedStudies, false);
 		}
 
 		/// <summary>
@@ -167,7 +167,7 @@ namespace Meltavex.Applications.PacsViewer {
 				App.Instance.AnalysisService.TrackFeature("StudyBrowser_CloseAll");
 
 			// close the studies, but not individual workspaces
-			App.Instance.MainForm.DicomViewer.CloseAllStudies(closeWorkspaces: false);
+			App.Instance.MainForm.DicomViewer.CloseAllStudies();
 			App.Instance.MainForm.ShowStudyBrowser();
 			SingleMessageAutomationMediator.Instance.NotifyColleagues(Meltavex.Pacs.AutomationHost.AutomationMessages.AllStudiesClosed, null);
 
@@ -472,7 +472,7 @@ namespace Meltavex.Applications.PacsViewer {
 					var documentStudy = selectedStudies[0];
 					// Pass along the parameters for the study and series
 					var parameters = DicomViewer.DicomViewer.CreateStudyParameterDict(documentStudy);
-					CardioProviders.LaunchCardio(documentStudy.DataSource, parameters);
+					CardioProviders.LaunchCardio(documentStudy.DataSource, parameters, null);
 				} else {
 					App.Instance.AnalysisService.TrackFeature(UnavailableFeatureUsageAttempt);
 				}
@@ -490,10 +490,10 @@ namespace Meltavex.Applications.PacsViewer {
 					// so, pass selection to method and hope condition doesn't happen again
 					App.Instance.AnalysisService.TrackFeature("StudyBrowser_LaunchMammo");
 					// use the first document
-					var documentStudy = new DicomViewer.StudyDocumentViewModel( selectedStudies[0], includeNonImages: true);
+					var documentStudy = new DicomViewer.StudyDocumentViewModel( selectedStudies[0]);
 
 					// Pass along the parameters for the study and series
-					var parameters = DicomViewer.DicomViewer.CreateStudyParameterDict(documentStudy, includeExamStudies: true);
+					var parameters = DicomViewer.DicomViewer.CreateStudyParameterDict(documentStudy, requiresAuthTicket: true);
 
 					MammoProviders.Current.Launch(parameters, findingsProvider: documentStudy);
 				} else {

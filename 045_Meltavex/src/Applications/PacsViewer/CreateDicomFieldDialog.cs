@@ -439,7 +439,7 @@ namespace Meltavex.Applications.PacsViewer
           // label administration.
           if (!(group == originalGroup && element == originalElement && this.shouldDelete == false))
           {
-            if (App.Instance.DataSources.PrimaryArchive.SupportsFeature(FeatureListEnum.AdministrateLabels))
+            if (App.Instance.DataSources.PrimaryArchive.SupportsFeature(FeatureListEnum.RemoveDicomLabel))
             {
 
               dicomLabels.RemoveDicomLabel(this.DicomLabel);

@@ -326,7 +326,7 @@ namespace Meltavex.Applications.PacsViewer
                 // The series flag reflects every finding kept for this image, including immutable
                 // ones from other users.
                 imageDocument.Parent.DocumentData.HasCriticalFindings = 0 < result.Count ? true : false;
-                Boolean success = datasource.PatientData.UpdateSeriesHasCriticalFindings(imageDocument.Parent.InstanceUID, imageDocument.Parent.DocumentData.HasCriticalFindings);
+                datasource.PatientData.UpdateSeriesHasCriticalFindings(imageDocument.Parent.InstanceUID, imageDocument.Parent.DocumentData.HasCriticalFindings);
             }
             catch (Exception ex)
             {

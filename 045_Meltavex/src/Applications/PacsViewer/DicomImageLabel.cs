@@ -41,7 +41,7 @@ namespace Meltavex.Applications.PacsViewer
                     retVal = new ImageNumberDicomImageLabel(label, newLine, labelProperties);
                     break;
 
-                case DicomDataset.Tag.IMAGE_INDEX:
+                case DicomDataset.Tag.NR_INTERNAL_IMAGE_INDEX:
                     retVal = new ImageIndexLabel(label, newLine, labelProperties);
                     break;
 
@@ -61,7 +61,7 @@ namespace Meltavex.Applications.PacsViewer
         }
 
         protected DicomImageLabel(DicomDataset.Tag tag, DicomLabelLevel level, string label, bool newLine, LabelPreferences.DicomLabelProperties labelProperties)
-            :base (level, LabelFontSize.MEDIUM, newLine, labelProperties)
+            :base ((LabelType)level, LabelFontSize.MEDIUM, newLine, labelProperties)
         {
             this.tag = tag;
             this.level = level;

@@ -31,7 +31,7 @@ namespace Meltavex.Applications.PacsViewer
 
             // The default "1" remains when the instance number is absent.
             text = "1";
-            imageView.DicomImage.GetString(DicomDataset.Tag.INSTANCE_NUMBER, ref text);
+            imageView.DicomImage.GetString((ImageDicomFileDocumentViewModel.Tag)DicomDataset.Tag.INSTANCE_NUMBER, ref text);
         }
     }
 }

@@ -21,8 +21,8 @@ namespace Meltavex.Applications.PacsViewer
             int cols = 0;
 
             // If a tag is absent, its value stays 0.
-            imageView.DicomImage.GetInteger(DicomDataset.Tag.COLUMNS, ref cols);
-            imageView.DicomImage.GetInteger(DicomDataset.Tag.ROWS, ref rows);
+            imageView.DicomImage.GetInteger((ImageDicomFileDocumentViewModel.Tag)DicomDataset.Tag.COLUMNS, ref cols);
+            imageView.DicomImage.GetInteger((ImageDicomFileDocumentViewModel.Tag)DicomDataset.Tag.ROWS, ref rows);
 
             text = String.Format(Strings.DicomImageLabel0002, cols, rows);
         }

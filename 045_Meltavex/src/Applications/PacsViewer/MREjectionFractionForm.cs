@@ -1233,7 +1233,7 @@ namespace Meltavex.Applications.PacsViewer
                
                 using (MemoryStream stream = new MemoryStream(file))
                 {
-                    using (StreamReader sr = new StreamReader(stream))
+                    using (System.IO.StreamReader sr = new System.IO.StreamReader(stream))
                     {
                         String rawText = sr.ReadToEnd();
                         // The capacity is doubled up front, since the replacements can lengthen

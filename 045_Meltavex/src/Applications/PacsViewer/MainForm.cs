@@ -170,7 +170,7 @@ namespace Meltavex.Applications.PacsViewer
 
 			App.Instance.Preferences.GeneralPreferencesLoadedEvent += this.OnGeneralPreferencesLoaded;
 			App.Instance.Preferences.ToolPreferencesLoadedEvent += this.OnToolPreferencesLoaded;
-			App.Instance.Preferences.OrbitalMenuPerferenceLoadedEvent += OnOrbitalMenuPreferencesLoaded;
+			App.Instance.Preferences.OrbitalMenuPerferenceLoadedEvent += OnAppCore.Options.OrbitalMenuPreferencesLoaded;
 			PacsApplication.LogRequest += OnModelLogRequest;
 
 			// Relaxes UID validation so datasets with non-conforming UIDs still load.
@@ -1300,7 +1300,7 @@ namespace Meltavex.Applications.PacsViewer
 		
 		public void Open(PatientStudyItem study, bool addToCurrentWorkspace)
 		{
-			this.Open(study, null, addToCurrentWorkspace);
+			this.Open(study, (PACS.Services.SeriesStudyInfo[])null, addToCurrentWorkspace);
 		}
 
 		public void Open(PatientStudyItem study, PACS.Services.SeriesStudyInfo[] seriesToOpen, bool addToCurrentWorkspace)
@@ -2009,13 +2009,13 @@ namespace Meltavex.Applications.PacsViewer
 			{
 				// Unsubscribed while the preferences are replaced so the loaded event does not
 				// send them back to the menu; the finally block always subscribes again.
-				App.Instance.Preferences.OrbitalMenuPerferenceLoadedEvent -= OnOrbitalMenuPreferencesLoaded;
+				App.Instance.Preferences.OrbitalMenuPerferenceLoadedEvent -= OnAppCore.Options.OrbitalMenuPreferencesLoaded;
 
 				var orbitalMenus = obj as List<OrbitalMenuCommandItem>;
 
 				if (orbitalMenus != null)
 				{
-					var orbitalMenuPrefs = new OrbitalMenuPreferences();
+					var orbitalMenuPrefs = new AppCore.Options.OrbitalMenuPreferences();
 					var allSettings = new List<OrbitalMenuCategory>();
 					foreach (var orbitalMenuItem in orbitalMenus)
 					{
@@ -2039,7 +2039,7 @@ namespace Meltavex.Applications.PacsViewer
 			}
 			finally
 			{
-				App.Instance.Preferences.OrbitalMenuPerferenceLoadedEvent += OnOrbitalMenuPreferencesLoaded;
+				App.Instance.Preferences.OrbitalMenuPerferenceLoadedEvent += OnAppCore.Options.OrbitalMenuPreferencesLoaded;
 			}
 		}
 
@@ -2070,7 +2070,7 @@ namespace Meltavex.Applications.PacsViewer
 			}
 		}
 
-		private void OnOrbitalMenuPreferencesLoaded(Object sender, EventArgs e)
+		private void OnAppCore.Options.OrbitalMenuPreferencesLoaded(Object sender, EventArgs e)
 		{
 			SendPreferencesToOrbitalMenu();
 			// A mode of -1 or lower means the radial menu is off.
@@ -2118,7 +2118,7 @@ namespace Meltavex.Applications.PacsViewer
 				Menus = jsonMessage,
 				Mode = App.Instance.Preferences.OrbitalMenuPrefs.Mode
 			};
-			OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.OrbitalMenuPreferencesLoadedEvent, orbitalMessage);
+			OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.AppCore.Options.OrbitalMenuPreferencesLoadedEvent, orbitalMessage);
 		}
 
 		public static List<OrbitalMenuCommandItem> FillInOrbitalCommandItems(OrbitalMenuItem orbitalMenuItem,

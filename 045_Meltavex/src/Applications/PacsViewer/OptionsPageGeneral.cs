@@ -845,7 +845,7 @@ namespace Meltavex.Applications.PacsViewer
             scrollSensitivityTrackBar.Value = Math.Min(scrollSensitivityTrackBar.Maximum, App.Instance.Preferences.General.MouseScrollSensitivity);
             wheelSensitivityTrackBar.Value = Math.Min(wheelSensitivityTrackBar.Maximum, App.Instance.Preferences.General.MouseWheelSensitivity);
 
-            if (!App.Instance.IsAuthorized(Permission.PacsViewer) &&
+            if (!App.Instance.IsAuthorized(NovaPacsPermission.PacsViewerReadStudies) &&
                 !App.Instance.IsAuthorized(NovaPacsPermission.Secondary_Clearing_Wksp__Cleared_FCC))
             {
                 // Chained assignment runs right to left, so Checked, Visible and Enabled all
@@ -855,7 +855,7 @@ namespace Meltavex.Applications.PacsViewer
             }
             showStudyNotesCheck.Checked = App.Instance.Preferences.General.ShowCommentsFormAutomatically;
 
-            if (!App.Instance.IsAuthorized(Permission.PacsViewer) &&
+            if (!App.Instance.IsAuthorized(NovaPacsPermission.PacsViewerReadStudies) &&
                 !App.Instance.IsAuthorized(NovaPacsPermission.Comparison_ClearinghSuggested_Studies__Display_Related_Studies))
             {
                 autoSelectRelatedStudyCheck.Enabled = autoSelectRelatedStudyCheck.Visible = false;
@@ -865,7 +865,7 @@ namespace Meltavex.Applications.PacsViewer
             autoSelectRelatedStudyCheck.Checked = App.Instance.Preferences.General.AutoDisplayOld;
             promptForRelatedStudiesCheck.Checked = App.Instance.Preferences.General.PromptForRelatedStudies;
 
-            if (!App.Instance.IsAuthorized(Permission.PacsViewer) &&
+            if (!App.Instance.IsAuthorized(NovaPacsPermission.PacsViewerReadStudies) &&
                 !App.Instance.IsAuthorized(NovaPacsPermission.Checkout_Review_Wksp__Checkout_Studies_When_Launching_Viewer))
             {
                 checkBoxAutoCheckoutOnOpen.Enabled = checkBoxAutoCheckoutOnOpen.Visible = false;
@@ -886,14 +886,14 @@ namespace Meltavex.Applications.PacsViewer
             // the loads above.
             UpdateRelatedControls();
 
-            if (!App.Instance.IsAuthorized(Permission.PacsViewer) &&
+            if (!App.Instance.IsAuthorized(NovaPacsPermission.PacsViewerReadStudies) &&
                 !App.Instance.IsAuthorized(NovaPacsPermission.Cache_Control__Popup_Patient_History_After_Order_Search))
             {
                 checkBoxShowHistoryWhenOpeningWithBarcode.Enabled = checkBoxShowHistoryWhenOpeningWithBarcode.Visible = false;
             }
             checkBoxShowHistoryWhenOpeningWithBarcode.Checked = App.Instance.Preferences.General.ShowHistoryWhenOpeningWithBarcode;
 
-            if (!App.Instance.IsAuthorized(Permission.PacsViewer) &&
+            if (!App.Instance.IsAuthorized(NovaPacsPermission.PacsViewerReadStudies) &&
                 !App.Instance.IsAuthorized(NovaPacsPermission.Hanging_Protocols__Synchronize_Hanging_Protocol))
             {
                 syncHPPanel.Enabled = syncHPPanel.Visible = false;
@@ -976,7 +976,7 @@ namespace Meltavex.Applications.PacsViewer
                 sortPriorityCheck.Enabled = false;
                 AddSortPriorityTooltip();
             }
-            if (!App.Instance.IsAuthorized(Permission.PacsViewer) &&
+            if (!App.Instance.IsAuthorized(NovaPacsPermission.PacsViewerReadStudies) &&
                 !App.Instance.IsAuthorized(NovaPacsPermission.Annotations_Bookmarking__Prompt_to_Save_Annoations_On_Exit))
             {
                 promptBeforeSavingCheck.Enabled = promptBeforeSavingCheck.Visible = false;
@@ -999,7 +999,7 @@ namespace Meltavex.Applications.PacsViewer
             _showKeyImagesDialog.Checked = App.Instance.Preferences.General.ShowKeyImagesDialog;
             _resetCursorWithStudyClose.Checked = App.Instance.Preferences.General.ResetCursorWithStudyClose;
             _drawArrowHeadToTail.Checked = App.Instance.Preferences.General.DrawArrowHeadToTail;
-            if (!App.Instance.IsAuthorized(Permission.PacsViewer) &&
+            if (!App.Instance.IsAuthorized(NovaPacsPermission.PacsViewerReadStudies) &&
                 !App.Instance.IsAuthorized(NovaPacsPermission.TeachingFiles__Enable_Teaching_File_Functionality))
             {
                 _enableTeachingFiles.Enabled = _enableTeachingFiles.Visible = false;
@@ -1179,7 +1179,7 @@ namespace Meltavex.Applications.PacsViewer
         {
             // The checkout and review chain is enforced only for users who hold one of these
             // permissions. Otherwise those boxes keep their loaded state.
-            if (App.Instance.IsAuthorized(Permission.PacsViewer) || App.Instance.IsAuthorized(NovaPacsPermission.Checkout_Review_Wksp__Assign_Checked_Out_By))
+            if (App.Instance.IsAuthorized(NovaPacsPermission.PacsViewerReadStudies) || App.Instance.IsAuthorized(NovaPacsPermission.Checkout_Review_Wksp__Assign_Checked_Out_By))
             {
 
                 checkBoxAutoReviewOnClose.Enabled = checkBoxAutoCheckoutOnOpen.Checked;

@@ -133,7 +133,7 @@ namespace Meltavex.Applications.PacsViewer
             this.Controls.Add(this.browserGroupBox);
             this.Name = "OptionsPageKeyboardShortcuts";
             resources.ApplyResources(this, "$this");
-            this.Title = global::PacsViewer.Strings.R_OptionsPageKeyboardShortcuts0007;
+            this.Title = global::Meltavex.Applications.PacsViewer.Strings.R_OptionsPageKeyboardShortcuts0007;
             this.Load += new System.EventHandler(this.OnLoad);
             this.SizeChanged += new System.EventHandler(this.OnSizeChanged);
             this.browserGroupBox.ResumeLayout(false);
@@ -154,7 +154,7 @@ namespace Meltavex.Applications.PacsViewer
 				App.Instance.Preferences.Tool == null || App.Instance.Preferences.Tool.StudyForm_CustomToolBar == null ||
 				App.Instance.Preferences.Tool.StudyBrowser_CustomToolBar == null)
 			{
-				throw new Exception(global::PacsViewer.Strings.OptionsPageKeyboardShortcuts0001);
+				throw new Exception(global::Meltavex.Applications.PacsViewer.Strings.OptionsPageKeyboardShortcuts0001);
 			}
 
             // Build the shortcut dropdown box contents
@@ -296,7 +296,7 @@ namespace Meltavex.Applications.PacsViewer
 								menuItemName = friendlyName.Replace("&", "");
 
 							// Confirm they want to screw up someone else's menu command
-							if (DialogResult.Yes != MessageBox.Show(this, string.Format(global::PacsViewer.Strings.OptionsPageKeyboardShortcuts0002, menuItemName), global::PacsViewer.Strings.OptionsPageKeyboardShortcuts0005, MessageBoxButtons.YesNo, MessageBoxIcon.Question))
+							if (DialogResult.Yes != MessageBox.Show(this, string.Format(global::Meltavex.Applications.PacsViewer.Strings.OptionsPageKeyboardShortcuts0002, menuItemName), global::Meltavex.Applications.PacsViewer.Strings.OptionsPageKeyboardShortcuts0005, MessageBoxButtons.YesNo, MessageBoxIcon.Question))
 							{
 								// This will retrieve the key combo text back
 								System.Windows.Forms.TreeNode sel = browserTreeView.SelectedNode;
@@ -353,8 +353,8 @@ namespace Meltavex.Applications.PacsViewer
 						menuItemName = friendlyName.Replace("&", "");
 
                     // Confirm they want to screw up someone else's menu command
-                    if (DialogResult.Yes != MessageBox.Show(this, string.Format(global::PacsViewer.Strings.OptionsPageKeyboardShortcuts0004, menuItemName),
-						global::PacsViewer.Strings.OptionsPageKeyboardShortcuts0005, MessageBoxButtons.YesNo, MessageBoxIcon.Question))
+                    if (DialogResult.Yes != MessageBox.Show(this, string.Format(global::Meltavex.Applications.PacsViewer.Strings.OptionsPageKeyboardShortcuts0004, menuItemName),
+						global::Meltavex.Applications.PacsViewer.Strings.OptionsPageKeyboardShortcuts0005, MessageBoxButtons.YesNo, MessageBoxIcon.Question))
                     {
                         // Just set the current key combo to nothing
                         textBoxImageWindowShortcut.KeyCombo = Keys.None;

@@ -64,7 +64,7 @@ namespace Meltavex.Applications.PacsViewer
             // Fields can be removed only when the primary archive supports DICOM labels and the
             // user holds the ManageDicomLabels permission. Both the button state and
             // OnDeleteFieldClicked check this flag.
-            this.canRemoveFields = App.Instance.DataSources.PrimaryArchive.SupportsFeature(FeatureListEnum.DicomLabels) && App.Instance.DataSources.PrimaryArchive.UserPermissions.IsAuthorized<NovaPacsPermission>(NovaPacsPermission.ManageDicomLabels);
+            this.canRemoveFields = App.Instance.DataSources.PrimaryArchive.SupportsFeature(FeatureListEnum.RemoveDicomLabel) && App.Instance.DataSources.PrimaryArchive.UserPermissions.IsAuthorized<NovaPacsPermission>(NovaPacsPermission.ManageDicomLabels);
 
             // InitializeComponent must run first because each later step uses the controls it
             // creates.
@@ -611,7 +611,7 @@ namespace Meltavex.Applications.PacsViewer
             // in edit, delete and add.
             String currentLabel = dialog.DicomLabel.Modality + dialog.DicomLabel.DicomTag;
             if (labelPrefs.LabelProperties.ContainsKey(currentLabel))
-                dialog.LabelProperties = (labelPrefs.LabelProperties[currentLabel] as LabelPreferences.LabelDisplayProperties);
+                dialog.LabelProperties = (labelPrefs.LabelProperties[currentLabel] as LabelPreferences.DicomLabelProperties);
 
             dialog.DefaultLabelLevelProperties = labelPrefs.LabelLevelProperties;
 

@@ -140,7 +140,7 @@ namespace Meltavex.Applications.PacsViewer
 			// Rebuilt from the stored preferences every time.
 			listView.Items.Clear();
 
-			ReadOnlyCollection<Meltavex.Applications.PacsViewer.AppCore.Options.LexiconValue> values = Meltavex.Pacs.PacsViewer.App.Instance.Preferences.Lexicon.LexiconValues;
+			ReadOnlyCollection<Meltavex.Applications.PacsViewer.AppCore.Options.LexiconValue> values = Array.AsReadOnly(Meltavex.Pacs.PacsViewer.App.Instance.Preferences.Lexicon.LexiconValues);
 
 			foreach (Meltavex.Applications.PacsViewer.AppCore.Options.LexiconValue value in values)
 			{

@@ -114,7 +114,7 @@ namespace Meltavex.Applications.PacsViewer
             this.Controls.Add(this._renderProviderPanel);
             this.Name = "OptionsPagePlugins";
             resources.ApplyResources(this, "$this");
-            this.Title = global::Meltavex.Pacs.PacsViewer.Strings.OptionsPagePlugins_Title;
+            this.Title = global::Meltavex.Applications.PacsViewer.Strings.OptionsPagePlugins_Title;
             this.Load += new System.EventHandler(this.OnLoad);
             this._burningProviderPanel.ResumeLayout(false);
             this._burningProviderPanel.PerformLayout();

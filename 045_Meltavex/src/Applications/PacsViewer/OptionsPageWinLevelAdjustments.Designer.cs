@@ -253,7 +253,7 @@ namespace Meltavex.Applications.PacsViewer
             this.Controls.Add(this.editButton);
             this.Controls.Add(this.adjustmentsListView);
             this.Name = "OptionsPageWinLevelAdjustments";
-            this.Title = Meltavex.Pacs.PacsViewer.Strings.R_OptionsPageAutoWinLevelParams0003;
+            this.Title = Meltavex.Applications.PacsViewer.Strings.R_OptionsPageAutoWinLevelParams0003;
             this.Load += new System.EventHandler(this.OnLoad);
             this.SizeChanged += new System.EventHandler(this.OptionsPageWinLevelAdjustmentsSizeChanged);
             this.ResumeLayout(false);

@@ -19,7 +19,7 @@ namespace Meltavex.Applications.PacsViewer
         {
             Refresh(document);
             List<float> position = null;
-            imageView.DicomImage.GetFloatList(DicomDataset.Tag.IMAGE_POSITION_PATIENT, ref position);
+            imageView.DicomImage.GetFloatList((ImageDicomFileDocumentViewModel.Tag)DicomDataset.Tag.IMAGE_POSITION_PATIENT, ref position);
             
             // Fewer than three coordinates shows nothing rather than throwing an exception.
             if (position == null || position.Count < 3)

@@ -124,7 +124,7 @@ namespace Meltavex.Applications.PacsViewer
             newSeries.SetShouldCalculateWindowLevelWithoutController(true);
 
             newSeries.SetImageWindowLevel(sourceSeries.Window, sourceSeries.Level, false, true);
-            foreach (var image in sourceSeries)
+            foreach (ImageDocumentViewModel image in sourceSeries)
             {
                 ImageDocumentViewModel newImage = CopyImage(image);
                 newSeries.AddImage(newImage);

@@ -791,7 +791,7 @@ namespace Meltavex.Applications.PacsViewer
          metaDicomFile.DataSet.Remove(VrDictionary.Tags.PixelData);
          metaDicomFile.DataSet.Remove(VrDictionary.Tags.PhotometricInterpretation);
          metaDicomFile.DataSet.Remove(VrDictionary.Tags.NumberOfFrames);
-         new Meltavex.Common.DicomData.Iod.SOPCommonModuleIOD(metaDicomFile.DataSet).SOPInstanceUID = Uid.Generate(DicomData.ImplementationRoot);
+         new Meltavex.Common.DicomData.Iod.SOPCommonModuleIOD(metaDicomFile.DataSet).SOPInstanceUID = Uid.Generate(Meltavex.Common.DicomData.DicomData.ImplementationRoot);
          newMetaImage = new ImageDicomFileDocumentViewModel(new ImageDicomFileDocument(metaDicomFile));
 
          newMetaImage.SetString(ImageDicomFileDocumentViewModel.Tag.SERIES_INSTANCE_UID, DicomDataset.GenerateUID());

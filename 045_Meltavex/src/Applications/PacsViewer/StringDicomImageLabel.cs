@@ -22,7 +22,7 @@ namespace Meltavex.Applications.PacsViewer
         {
             Refresh(document);
             text = "";
-            imageView.DicomImage.GetString(Tag, ref text, (int)Tag == 0x00100010);
+            imageView.DicomImage.GetString((ImageDicomFileDocumentViewModel.Tag)Tag, ref text, (int)Tag == 0x00100010);
             text = text.Trim();
         }
     }

@@ -447,7 +447,7 @@ namespace Meltavex.Applications.PacsViewer
         /// </summary>
         public DialogResult TryShow(IWin32Window owner)
         {
-            if(!_study.Model.DocumentData.Datasource.SupportsFeature(FeatureListEnum.TeachingFileData))
+            if(!_study.Model.DocumentData.Datasource.SupportsFeature(FeatureListEnum.InprogressTeachingFiles))
             {
                 MessageBox.Show(Strings.TeachingFileDlg_Non_supported_server_warning, Strings.TeachingFileServerConflictMsg, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 DialogResult = DialogResult.Cancel;
@@ -498,7 +498,7 @@ namespace Meltavex.Applications.PacsViewer
 
             // An in-progress record found here is loaded into the controls by
             // PrepareInProgressStatus.
-            bool serverCanDoInProgressWork = _study.Model.DocumentData.Datasource.SupportsFeature(FeatureListEnum.TeachingFileInProgressWork);
+            bool serverCanDoInProgressWork = _study.Model.DocumentData.Datasource.SupportsFeature(FeatureListEnum.InprogressTeachingFiles);
             if (serverCanDoInProgressWork)
             {
                 // Update the Current Teaching File Map

@@ -704,7 +704,7 @@ namespace Meltavex.Applications.PacsViewer
             List<String> imageFilesList = new List<String>();
             // Each dataset of the series is retrieved one by one, and its version is passed
             // through.
-            DatasetsSeriesInfo[] imageInfo = studyData.Datasource.PatientData.ReadDatasets(seriesData.UID);
+            List<DatasetsSeriesInfo> imageInfo = studyData.Datasource.PatientData.ReadDatasets(seriesData.UID);
             foreach (DatasetsSeriesInfo ii in imageInfo)
             {
                 var imagepath = studyData.Datasource.PatientData.RetrieveDicomFile(new DicomDatasetIdentifier
