@@ -854,7 +854,7 @@ namespace Meltavex.Applications.PacsViewer
         {
             TIMECAPS tc = new TIMECAPS();
 
-            uint result = Win32API.TimeGetDevCaps(ref tc, (uint)Marshal.SizeOf(tc));
+            int result = Win32API.TimeGetDevCaps(ref tc, (uint)Marshal.SizeOf(tc));
 
             // See if we got a valid result.
             if (result == 0)

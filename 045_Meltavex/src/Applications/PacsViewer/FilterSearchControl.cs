@@ -8,6 +8,8 @@ namespace Meltavex.Applications.PacsViewer
   using Meltavex.PACS.Services;
   using Meltavex.Pacs.PacsViewer;
   using Pacs.StudyBrowserView.Messages.Mediators;
+  using Pacs.StudyBrowserView.Models.Filters.FilterElements;
+  using Pacs.StudyBrowserView.ViewModels.Filters.FilterControls.FilterSubElements;
   using System;
   using System.Collections;
   using System.Collections.Generic;

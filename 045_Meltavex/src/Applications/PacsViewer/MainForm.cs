@@ -170,7 +170,7 @@ namespace Meltavex.Applications.PacsViewer
 
 			App.Instance.Preferences.GeneralPreferencesLoadedEvent += this.OnGeneralPreferencesLoaded;
 			App.Instance.Preferences.ToolPreferencesLoadedEvent += this.OnToolPreferencesLoaded;
-			App.Instance.Preferences.OrbitalMenuPerferenceLoadedEvent += OnAppCore.Options.OrbitalMenuPreferencesLoaded;
+			App.Instance.Preferences.OrbitalMenuPerferenceLoadedEvent += OnOrbitalMenuPreferencesLoaded;
 			PacsApplication.LogRequest += OnModelLogRequest;
 
 			// Relaxes UID validation so datasets with non-conforming UIDs still load.
@@ -2009,7 +2009,7 @@ namespace Meltavex.Applications.PacsViewer
 			{
 				// Unsubscribed while the preferences are replaced so the loaded event does not
 				// send them back to the menu; the finally block always subscribes again.
-				App.Instance.Preferences.OrbitalMenuPerferenceLoadedEvent -= OnAppCore.Options.OrbitalMenuPreferencesLoaded;
+				App.Instance.Preferences.OrbitalMenuPerferenceLoadedEvent -= OnOrbitalMenuPreferencesLoaded;
 
 				var orbitalMenus = obj as List<OrbitalMenuCommandItem>;
 
@@ -2039,7 +2039,7 @@ namespace Meltavex.Applications.PacsViewer
 			}
 			finally
 			{
-				App.Instance.Preferences.OrbitalMenuPerferenceLoadedEvent += OnAppCore.Options.OrbitalMenuPreferencesLoaded;
+				App.Instance.Preferences.OrbitalMenuPerferenceLoadedEvent += OnOrbitalMenuPreferencesLoaded;
 			}
 		}
 
@@ -2070,7 +2070,7 @@ namespace Meltavex.Applications.PacsViewer
 			}
 		}
 
-		private void OnAppCore.Options.OrbitalMenuPreferencesLoaded(Object sender, EventArgs e)
+		private void OnOrbitalMenuPreferencesLoaded(Object sender, EventArgs e)
 		{
 			SendPreferencesToOrbitalMenu();
 			// A mode of -1 or lower means the radial menu is off.
@@ -2118,7 +2118,7 @@ namespace Meltavex.Applications.PacsViewer
 				Menus = jsonMessage,
 				Mode = App.Instance.Preferences.OrbitalMenuPrefs.Mode
 			};
-			OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.AppCore.Options.OrbitalMenuPreferencesLoadedEvent, orbitalMessage);
+			OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.OrbitalMenuPreferencesLoadedEvent, orbitalMessage);
 		}
 
 		public static List<OrbitalMenuCommandItem> FillInOrbitalCommandItems(OrbitalMenuItem orbitalMenuItem,
