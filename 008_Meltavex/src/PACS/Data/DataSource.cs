@@ -75,7 +75,15 @@ namespace Meltavex.PACS.Data
             /// A NovaPACS server identified by its address and port.
             /// </summary>
             NovaPacsLite,
-            Distribution
+            Distribution,
+            /// <summary>
+            /// A NovaPACS server that hands out anonymized data (the source named "milenex").
+            /// </summary>
+            MeltavexAnonymized,
+            /// <summary>
+            /// A NovaPACS server reached through an anonymizing data filter; it keeps its type when edited.
+            /// </summary>
+            AnonymizedDataFilter
         }
 
         #endregion // Enums

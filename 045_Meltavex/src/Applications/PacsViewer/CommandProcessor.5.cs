@@ -59,7 +59,7 @@ namespace Meltavex.Applications.PacsViewer
                     // The wait cursor is set on this image box only and is restored after
                     // SubtractImage returns. It is not restored if that call throws.
                     ib.Cursor = Cursors.WaitCursor;
-                    ib.SubtractImage(ActiveImageDocument);
+                    ib.SubtractImage(ActiveImageDocument, "");
                     ib.Cursor = Cursors.Default;
                 }
                 else
@@ -445,7 +445,7 @@ namespace Meltavex.Applications.PacsViewer
                 // image's computed value from being spread over the others.
                 foreach (var view in lightbox.DisplaySetDocumentViewModels)
                     view.ApplyToAll = false;
-                foreach (var doc in activeStudyDoc)
+                foreach (DisplaySetDocumentViewModel doc in activeStudyDoc)
                 {
                     doc.ApplyToAll = false;
                     // Each document computes the window/level for all of its own images. A failure

@@ -333,7 +333,7 @@ namespace Meltavex.Applications.PacsViewer
           this.modalityCombo.Items.Add(modality);
 
           // Selecting during the loop picks the label's modality as soon as it is added.
-          if (this._dicomLabel != null && this._dicomLabel.Modality == ((Modality)modality).Code)
+          if (this._dicomLabel != null && this._dicomLabel.Modality == ((Meltavex.PACS.Services.Modality)modality).Code)
             this.modalityCombo.SelectedItem = modality;
         }
         if (_dicomLabel != null)
@@ -402,7 +402,7 @@ namespace Meltavex.Applications.PacsViewer
       // its code.
       string modality = this.modalityCombo.SelectedItem is string ?                   // start with the special case
                           (string)this.modalityCombo.SelectedItem :                   // it's the generic modalities case
-                          ((Modality)(ModalityInfo)modalityCombo.SelectedItem).Code;  // else get the modality from the items stored
+                          ((Meltavex.PACS.Services.Modality)(ModalityInfo)modalityCombo.SelectedItem).Code;  // else get the modality from the items stored
 
       uint group, element;
       uint originalGroup = 0, originalElement = 0;

@@ -359,7 +359,7 @@ namespace Meltavex.Applications.PacsViewer
 
       var ctrlCombo = new FilterStringListViewModel(null);
       ctrlCombo.FilterOptions = new System.Collections.ObjectModel.ObservableCollection<string>(prefs.SavedFilters_Names.ToList());
-      ctrlCombo.StringListType = FilterStringListViewModel.FilterListTypes.WorkListName;
+      ctrlCombo.StringListType = FilterStringListViewModel.FilterListTypes.SavedFilters;
 
       // Sends the saved filter names to the other study browser view through the mediator.
       StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.FilterListUpdated, ctrlCombo, true);
@@ -1032,7 +1032,7 @@ namespace Meltavex.Applications.PacsViewer
       DisconnectDataSourceEvents();
 
       var viewModel = new FilterGroupMultiSelectViewModel();
-      viewModel.FilterGroupType = FilterGroupMultiSelectViewModel.FilterGroupTypes.DataSourceList;
+      viewModel.FilterGroupType = FilterGroupMultiSelectViewModel.FilterGroupTypes.DataSources;
 
       _dataSourceCombo.ComboBox.Items.Clear();
       _dataSourceCombo.ComboBox.SetupCombo();

@@ -232,7 +232,7 @@ namespace Meltavex.Applications.PacsViewer
 				_filtersetPanel.Controls.Add(minus, 0, filterIndex);
 			}
 
-			var studyFilterControl = new WorklistFilterSearchControl();
+			var studyFilterControl = new FilterSearchControl();
 			studyFilterControl.UseSavedFilters = false;
 			studyFilterControl.ResizeDesired += OnFilterControlResizeDesired;
 			studyFilterControl.Location = new Point(0, 0);

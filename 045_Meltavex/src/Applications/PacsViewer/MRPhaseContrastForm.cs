@@ -459,7 +459,7 @@ namespace Meltavex.Applications.PacsViewer
                     ImageBoxDefinition ibd = new ImageBoxDefinition()
                     {
                         TileDimensions = new Size(1, 1),
-                        LayoutType = ImageBoxLayoutType.ROWS_BY_COLUMNS
+                        LayoutType = ImageBoxLayoutType.Tiled
                     };
 
                     _magnitudeImageBox = new TiledImageBox()
@@ -468,7 +468,7 @@ namespace Meltavex.Applications.PacsViewer
                     };
 
                     _magnitudeImageBox.ShowCaptionBar = false;
-                    _magnitudeImageBox.BorderStyle = ControlBorderStyle.NONE;
+                    _magnitudeImageBox.BorderStyle = ControlBorderStyle.None;
                     _magnitudeImageBox.Dock = DockStyle.Fill;
                     _magnitudeImageBox.AllowInternalChangesToLayoutSize = false;
                     _magnitudeImageBox.Visible = true;
@@ -577,7 +577,7 @@ namespace Meltavex.Applications.PacsViewer
                     ImageBoxDefinition ibd = new ImageBoxDefinition()
                     {
                         TileDimensions = new Size(1, 1),
-                        LayoutType = ImageBoxLayoutType.ROWS_BY_COLUMNS
+                        LayoutType = ImageBoxLayoutType.Tiled
                     };
 
                     _phaseImageBox = new TiledImageBox()
@@ -586,7 +586,7 @@ namespace Meltavex.Applications.PacsViewer
                     };
 
                     _phaseImageBox.ShowCaptionBar = false;
-                    _phaseImageBox.BorderStyle = ControlBorderStyle.NONE;
+                    _phaseImageBox.BorderStyle = ControlBorderStyle.None;
                     _phaseImageBox.Dock = DockStyle.Fill;
                     _phaseImageBox.AllowInternalChangesToLayoutSize = false;
                     _phaseImageBox.Visible = true;
@@ -999,7 +999,7 @@ namespace Meltavex.Applications.PacsViewer
         private void InitializeSelectionControl()
         {
             _selectionLayoutDefinition = new ImageBoxDefinition();
-            _selectionLayoutDefinition.LayoutType = ImageBoxLayoutType.ROWS_BY_COLUMNS;
+            _selectionLayoutDefinition.LayoutType = ImageBoxLayoutType.Tiled;
             _selectionLayoutDefinition.TileDimensions = new Size(1, 1);
 
             var vm = new ImageBoxDefinitionViewModel(_selectionLayoutDefinition);
@@ -1012,7 +1012,7 @@ namespace Meltavex.Applications.PacsViewer
             _selectionImageBox.ShowMaximizeButton = false;
             _selectionImageBox.ShowCloseButton = false;
             _selectionImageBox.AllowInternalChangesToLayoutSize = false;
-            _selectionImageBox.BorderStyle = ControlBorderStyle.NONE;
+            _selectionImageBox.BorderStyle = ControlBorderStyle.None;
             
             _selectionImageBox.CaptionBarAddUserButton(Strings.R_StudyDisplayPanel0012,
                            Bitmaps.GetBitmap("ChooseImageLayoutButton14.png"),
@@ -1115,7 +1115,7 @@ namespace Meltavex.Applications.PacsViewer
         {
             Control button = (Control)sender;
             ImageBoxControl imageBoxControl = button.Parent.Parent as ImageBoxControl;
-            ImageBoxCommand cmd = new ImageBoxCommand((uint)ImageBoxCommandID.EDIT_HANGING_PROTOCOL_SELECTION_LAYOUT, null);
+            ImageBoxCommand cmd = new ImageBoxCommand((uint)ImageBoxCommands.ChooseItemLayout, null);
 
             imageBoxControl.PerformOperation(ref cmd);
         }

@@ -1171,5 +1171,35 @@ namespace Meltavex.Applications.PacsViewer {
                 return ResourceManager.GetString("Tag_GANTRY_TILT_Label", resourceCulture);
             }
         }
+        
+        public static string ResetPreferencesConfirm {
+            get {
+                return ResourceManager.GetString("ResetPreferencesConfirm", resourceCulture);
+            }
+        }
+        
+        public static string UnableToImportPreferences {
+            get {
+                return ResourceManager.GetString("UnableToImportPreferences", resourceCulture);
+            }
+        }
+        
+        public static string UnableToContactSupport {
+            get {
+                return ResourceManager.GetString("UnableToContactSupport", resourceCulture);
+            }
+        }
+        
+        public static string UnableToSubmitFeedback {
+            get {
+                return ResourceManager.GetString("UnableToSubmitFeedback", resourceCulture);
+            }
+        }
+        
+        public static string InstructionsDialogText {
+            get {
+                return ResourceManager.GetString("InstructionsDialogText", resourceCulture);
+            }
+        }
     }
 }

@@ -802,7 +802,7 @@ namespace Meltavex.Applications.PacsViewer
                     // anon patient.
                     if (String.IsNullOrEmpty(TargetPatientID))
                     {
-                        TargetPatientID = CurrentTeachingFileMapInfo.UniquePatientID();
+                        TargetPatientID = AnonymizerTools.TeachingFileUniquePatientID();
                         CurrentTeachingFileMapInfo.TargetPatientID = TargetPatientID;
                     }
                 }

@@ -285,7 +285,7 @@ namespace Meltavex.Applications.PacsViewer
             foreach (DataSource source in App.Instance.DataSources.Sources)
             {
                 if (source.Status == Meltavex.PACS.Data.DataSourceStatus.OK
-                    && source.Type == DataSource.SourceType.PacsViewer )
+                    && source.Type == DataSource.SourceType.NovaPacs )
                 {
                     _customToolManager.AddToolCollector(source);
                 }
