@@ -1300,7 +1300,7 @@ namespace Meltavex.Applications.PacsViewer
 		
 		public void Open(PatientStudyItem study, bool addToCurrentWorkspace)
 		{
-			this.Open(study, null, addToCurrentWorkspace);
+			this.Open(study, (PACS.Services.SeriesStudyInfo[])null, addToCurrentWorkspace);
 		}
 
 		public void Open(PatientStudyItem study, PACS.Services.SeriesStudyInfo[] seriesToOpen, bool addToCurrentWorkspace)
@@ -2015,7 +2015,7 @@ namespace Meltavex.Applications.PacsViewer
 
 				if (orbitalMenus != null)
 				{
-					var orbitalMenuPrefs = new OrbitalMenuPreferences();
+					var orbitalMenuPrefs = new AppCore.Options.OrbitalMenuPreferences();
 					var allSettings = new List<OrbitalMenuCategory>();
 					foreach (var orbitalMenuItem in orbitalMenus)
 					{
@@ -2567,7 +2567,7 @@ namespace Meltavex.Applications.PacsViewer
 				else
 				{
 					PACS.Data.DataSource source = App.Instance.DataSources.FindByName(Strings.DefaultOfflineDSName);
-					DicomFile file = new DicomFile(fileName, RequiredTags.PatientLevel | RequiredTags.StudyLevel | RequiredTags.SeriesLevel, true);
+					DicomFile file = new DicomFile(fileName, RequiredTags.Dataset, true);
 					StudyDocumentViewModel study = new StudyDocumentViewModel(file, source);
 
 					int existingStudyIndex = studies.IndexOf(study);
