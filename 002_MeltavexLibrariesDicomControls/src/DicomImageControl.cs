@@ -130,7 +130,7 @@ namespace Meltavex.Libraries.DicomControls
             public Point Point { get; private set; }
 
             /// <summary> Movement since the previous drag event. </summary>
-            public Point Deltas { get; private set; }
+            public Point Deltas { get; set; }
 
             /// <summary> Set by a handler that changed what is shown, so the control repaints. </summary>
             public bool SomethingChanged { get; set; }

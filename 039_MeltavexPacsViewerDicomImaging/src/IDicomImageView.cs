@@ -19,6 +19,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 		Reflective,
 		Transmissive,
 		NumTypes,
+		None,
 	}
 
 	/// <summary>

@@ -16,6 +16,8 @@ namespace Meltavex.PACS.Services
     PresentationState,
     WaveForm,
     Doc,
-    MeltavexDiagnosticReport
+    MeltavexDiagnosticReport,
+    ViewerCommands,
+    OrientationGraphics
   }
 }

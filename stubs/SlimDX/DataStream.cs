@@ -11,7 +11,34 @@ namespace SlimDX
     /// </summary>
     public class DataStream : MemoryStream
     {
+        private GCHandle _pin;
+
         public DataStream(byte[] buffer) : base(buffer, 0, buffer.Length, true, true) { }
+
+        /// <summary>
+        /// The address of the buffer, pinned until the resource is unlocked or the stream disposed.
+        /// </summary>
+        public IntPtr DataPointer
+        {
+            get
+            {
+                if (!_pin.IsAllocated)
+                    _pin = GCHandle.Alloc(GetBuffer(), GCHandleType.Pinned);
+                return _pin.AddrOfPinnedObject();
+            }
+        }
+
+        internal void Unpin()
+        {
+            if (_pin.IsAllocated)
+                _pin.Free();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            Unpin();
+            base.Dispose(disposing);
+        }
 
         public void WriteRange<T>(T[] data) where T : struct
         {

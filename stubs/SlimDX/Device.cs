@@ -36,10 +36,13 @@ namespace SlimDX.Direct3D9
         public Result SetRenderState(RenderState state, bool value) { return SetRenderState(state, value ? 1 : 0); }
         public Result SetRenderState<T>(RenderState state, T value) where T : struct, IConvertible { return SetRenderState(state, value.ToInt32(null)); }
 
+        public int GetRenderState(RenderState state) { int v; return _renderStates.TryGetValue(state, out v) ? v : 0; }
+
         public Result SetTransform(TransformState state, Matrix value) { _transforms[state] = value; return ResultCode.Success; }
         public Result SetClipPlane(int index, Plane plane) { return ResultCode.Success; }
 
         public Result SetSamplerState(int sampler, SamplerState state, float value) { _samplerStates[state] = value; return ResultCode.Success; }
+        public Result SetSamplerState(int sampler, SamplerState state, TextureFilter value) { return SetSamplerState(sampler, state, (float)value); }
         public T GetSamplerState<T>(int sampler, SamplerState state) where T : struct
         {
             float v;
@@ -47,6 +50,7 @@ namespace SlimDX.Direct3D9
         }
 
         public Result Clear(ClearFlags flags, int color, float z, int stencil) { return ResultCode.Success; }
+        public Result Clear(ClearFlags flags, Color4 color, float z, int stencil) { return ResultCode.Success; }
         public Result BeginScene() { return ResultCode.Success; }
         public Result EndScene() { return ResultCode.Success; }
         public Result Present() { return ResultCode.Success; }
@@ -69,6 +73,22 @@ namespace SlimDX.Direct3D9
 
         public Result SetStreamSource(int stream, VertexBuffer buffer, int offset, int stride) { return ResultCode.Success; }
         public Result DrawPrimitives(PrimitiveType type, int startVertex, int primitiveCount) { return ResultCode.Success; }
+        public Result DrawUserPrimitives<T>(PrimitiveType type, int startIndex, int primitiveCount, T[] data) where T : struct { return ResultCode.Success; }
+        public Result DrawUserPrimitives<T>(PrimitiveType type, int primitiveCount, T[] data) where T : struct { return DrawUserPrimitives(type, 0, primitiveCount, data); }
+
+        public Result ColorFill(Surface surface, Rectangle rectangle, Color4 color) { return ResultCode.Success; }
+
+        /// <summary>
+        /// Copies every level of a texture into another of the same layout.
+        /// </summary>
+        public Result UpdateTexture(BaseTexture sourceTexture, BaseTexture destinationTexture)
+        {
+            var source = sourceTexture as Texture;
+            var destination = destinationTexture as Texture;
+            if (source != null && destination != null)
+                source.CopyTo(destination);
+            return ResultCode.Success;
+        }
     }
 
     public class SwapChain : ComObject
@@ -77,10 +97,13 @@ namespace SlimDX.Direct3D9
 
         public SwapChain(Device device, PresentParameters presentParameters)
         {
+            PresentParameters = presentParameters;
             _backBuffer = new Surface(Math.Max(1, presentParameters.BackBufferWidth), Math.Max(1, presentParameters.BackBufferHeight), presentParameters.BackBufferFormat);
         }
 
+        public PresentParameters PresentParameters { get; private set; }
         public Surface GetBackBuffer(int index) { return _backBuffer; }
+        public Result Present(Present flags) { return ResultCode.Success; }
         public Result Present(Present flags, Rectangle sourceRectangle, Rectangle destinationRectangle, IntPtr windowOverride) { return ResultCode.Success; }
         public Result Present(Present flags, Rectangle sourceRectangle, Rectangle destinationRectangle, IntPtr windowOverride, Region region) { return ResultCode.Success; }
     }

@@ -61,6 +61,8 @@ namespace SlimDX.Direct3D9
         public int MaxVolumeExtent { get { return 2048; } }
         public TextureCaps TextureCaps { get { return TextureCaps.None; } }
         public DeviceCaps DeviceCaps { get { return DeviceCaps.HWTransformAndLight; } }
+        public FilterCaps StretchRectFilterCaps { get { return FilterCaps.MinPoint | FilterCaps.MinLinear | FilterCaps.MagPoint | FilterCaps.MagLinear; } }
+        public Version PixelShaderVersion { get { return new Version(3, 0); } }
     }
 
     public class PresentParameters

@@ -10,6 +10,8 @@ namespace SlimDX.Direct3D9
     {
         internal EffectHandle(string name) { Name = name; }
         internal string Name { get; private set; }
+
+        public static implicit operator EffectHandle(string name) { return new EffectHandle(name); }
     }
 
     public struct Macro
@@ -57,6 +59,12 @@ namespace SlimDX.Direct3D9
             return new Effect();
         }
 
+        public static Effect FromStream(Device device, Stream stream, ShaderFlags flags)
+        {
+            string compilationErrors;
+            return FromStream(device, stream, null, null, null, flags, null, out compilationErrors);
+        }
+
         public EffectDescription Description { get { return new EffectDescription(_techniques.Count); } }
         public EffectHandle Technique { get; set; }
 
@@ -80,6 +88,7 @@ namespace SlimDX.Direct3D9
         public Result SetTexture(EffectHandle parameter, BaseTexture texture) { _values[parameter.Name] = texture; return ResultCode.Success; }
 
         public int Begin(FX flags) { return 1; }
+        public int Begin() { return Begin(FX.None); }
         public Result BeginPass(int pass) { return ResultCode.Success; }
         public Result CommitChanges() { return ResultCode.Success; }
         public Result EndPass() { return ResultCode.Success; }

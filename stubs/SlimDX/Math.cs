@@ -6,6 +6,22 @@ namespace SlimDX
     {
         public float X, Y;
         public Vector2(float x, float y) { X = x; Y = y; }
+
+        public float Length() { return (float)System.Math.Sqrt(X * X + Y * Y); }
+
+        public void Normalize()
+        {
+            float length = Length();
+            if (length != 0f)
+            {
+                X /= length;
+                Y /= length;
+            }
+        }
+
+        public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.X - b.X, a.Y - b.Y); }
+        public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.X + b.X, a.Y + b.Y); }
+        public static Vector2 operator *(Vector2 v, float scale) { return new Vector2(v.X * scale, v.Y * scale); }
     }
 
     public struct Vector3
@@ -63,5 +79,7 @@ namespace SlimDX
     {
         public float Red, Green, Blue, Alpha;
         public Color4(float alpha, float red, float green, float blue) { Alpha = alpha; Red = red; Green = green; Blue = blue; }
+        public Color4(System.Drawing.Color color) : this(color.A / 255f, color.R / 255f, color.G / 255f, color.B / 255f) { }
+        public Color4(int argb) : this(System.Drawing.Color.FromArgb(argb)) { }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for SlimDX (Direct3D 9 wrapper, not served by any registry): a plain in-memory
 // stand-in that lets the DirectX 9 back end run without a GPU. It keeps data and states; it draws nothing.
 using System;
+using System.IO;
 
 namespace SlimDX.Direct3D9
 {
@@ -28,9 +29,18 @@ namespace SlimDX.Direct3D9
         {
             switch (format)
             {
-                case Format.L8: return 1;
+                case Format.L8:
+                case Format.A8:
+                case Format.R3G3B2: return 1;
                 case Format.L16:
-                case Format.A8L8: return 2;
+                case Format.A8L8:
+                case Format.R5G6B5:
+                case Format.X1R5G5B5:
+                case Format.A1R5G5B5:
+                case Format.A4R4G4B4:
+                case Format.A8R3G3B2:
+                case Format.X4R4G4B4: return 2;
+                case Format.R8G8B8: return 3;
                 case Format.A16B16G16R16:
                 case Format.A16B16G16R16F: return 8;
                 case Format.A32B32G32R32F: return 16;
@@ -48,12 +58,14 @@ namespace SlimDX.Direct3D9
     {
         private readonly int _width, _height;
         private readonly byte[][] _levels;
+        private readonly DataStream[] _locked;
 
         public Texture(Device device, int width, int height, int levelCount, Usage usage, Format format, Pool pool)
             : base(levelCount, pool, format)
         {
             _width = width; _height = height;
             _levels = new byte[LevelCount][];
+            _locked = new DataStream[LevelCount];
             for (int i = 0; i < LevelCount; i++)
                 _levels[i] = new byte[LevelSize(width, i) * LevelSize(height, i) * BytesPerPixel(format)];
         }
@@ -68,12 +80,43 @@ namespace SlimDX.Direct3D9
             return new Surface(LevelSize(_width, level), LevelSize(_height, level), Format);
         }
 
-        public DataRectangle LockRectangle(int level, LockFlags flags)
+        /// <summary>
+        /// Reads raw pixel rows from the stream into level 0 (no image file decoding).
+        /// </summary>
+        public static Texture FromStream(Device device, Stream stream, int width, int height, int levelCount, Usage usage, Format format, Pool pool, Filter filter, Filter mipFilter, int colorKey)
         {
-            return new DataRectangle(LevelSize(_width, level) * BytesPerPixel(Format), new DataStream(_levels[level]));
+            var texture = new Texture(device, width, height, levelCount, usage, format, pool);
+            int offset = 0, read;
+            byte[] level = texture._levels[0];
+            while (offset < level.Length && (read = stream.Read(level, offset, level.Length - offset)) > 0)
+                offset += read;
+            return texture;
         }
 
-        public Result UnlockRectangle(int level) { return ResultCode.Success; }
+        public DataRectangle LockRectangle(int level, LockFlags flags)
+        {
+            _locked[level] = new DataStream(_levels[level]);
+            return new DataRectangle(LevelSize(_width, level) * BytesPerPixel(Format), _locked[level]);
+        }
+
+        public Result UnlockRectangle(int level)
+        {
+            if (_locked[level] != null)
+                _locked[level].Unpin();
+            _locked[level] = null;
+            return ResultCode.Success;
+        }
+
+        /// <summary>
+        /// The whole texture counts as dirty: UpdateTexture always copies every level.
+        /// </summary>
+        public Result AddDirtyRectangle() { return ResultCode.Success; }
+
+        internal void CopyTo(Texture destination)
+        {
+            for (int i = 0; i < Math.Min(LevelCount, destination.LevelCount); i++)
+                Buffer.BlockCopy(_levels[i], 0, destination._levels[i], 0, Math.Min(_levels[i].Length, destination._levels[i].Length));
+        }
     }
 
     public class VolumeTexture : BaseTexture

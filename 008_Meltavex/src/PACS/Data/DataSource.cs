@@ -75,7 +75,8 @@ namespace Meltavex.PACS.Data
             /// A NovaPACS server identified by its address and port.
             /// </summary>
             NovaPacsLite,
-            Distribution
+            Distribution,
+            Remote
         }
 
         #endregion // Enums

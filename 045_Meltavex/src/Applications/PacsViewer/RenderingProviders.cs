@@ -15,7 +15,7 @@ namespace Meltavex.Applications.PacsViewer
 	{
 		public static bool IsAvailable { get { return true; } }
 
-		public enum RendererType : uint { GDIplus=0, DirectX=1, NovaGraphics=2 };
+		public enum RendererType : uint { GDIplus=0, DirectX=1, NovaGraphics=2, External=3 };
 		/// <summary>
 		/// Defaults to GDIplus (0) until Initialize succeeds.
 		/// </summary>

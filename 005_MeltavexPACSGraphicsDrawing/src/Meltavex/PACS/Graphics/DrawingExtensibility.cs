@@ -37,7 +37,9 @@ namespace Meltavex.PACS.Graphics.Drawing
 		Fusion = 8,
 		Vessels = 16,
 		Endoscopic = 32,
-		All = 62
+		All = 62,
+		MouseToolsClickAndDrag = 64,
+		MouseToolsWindowLevel = 128
 	}
 
 	public enum SampleAlgorithm

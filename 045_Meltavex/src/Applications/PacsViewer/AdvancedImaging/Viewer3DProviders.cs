@@ -177,7 +177,7 @@ namespace Meltavex.Applications.PacsViewer.AdvancedImaging
 
 				string args = string.Format("/varfile=\"{0}\" /autovolume /startupmode=3dreview", tempFileName);
 
-				if (series.Parent.Model.DocumentData.Datasource != null && series.Parent.Model.DocumentData.Datasource.Type == DataSource.SourceType.MeltavexArchive)
+				if (series.Parent.Model.DocumentData.Datasource != null && series.Parent.Model.DocumentData.Datasource.Type == DataSource.SourceType.NovaPacs)
 				{
 					DataSource datasource = series.Parent.Model.DocumentData.Datasource;
 					IDicomSourceData sourceData = datasource.GetMeltavexServiceInterface<IDicomSourceData>();

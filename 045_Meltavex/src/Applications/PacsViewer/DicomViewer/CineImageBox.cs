@@ -363,6 +363,15 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         }   // dragOpBeginning
 
         /// <summary>
+        /// Keeps the zoom of the given image for the display set and gives it to every image.
+        /// </summary>
+        private void CommitZoom(ImageDocumentViewModel imageDoc)
+        {
+            DisplaySetDocument.SetZoom(new ZoomProperties { Type = imageDoc.ImageView.ZoomType, Level = imageDoc.ImageView.ZoomLevel, Center = imageDoc.ImageView.ZoomCenter });
+            DisplaySetDocument.PerformOperationOnImages(ImageDocumentViewModel.Operation.SET_ZOOM_LEVEL, imageDoc, false, false);
+        }
+
+        /// <summary>
         /// Commits the result of the drag to the whole display set, then resumes playback if the
         /// drag forced the pause.
         /// </summary>
@@ -465,7 +474,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     _vcrControls.Enabled = false;
                 }
 
-                if (DisplaySetDocument != null && DisplaySetDocument.State == DocumentState.LoadingImagesOrData)
+                if (DisplaySetDocument != null && DisplaySetDocument.State == DocumentState.Loading)
                 {
                     OpenDisplaySetMessagePanel(Strings.R_LoadingDisplaySetMessagePanel0001);
                 }

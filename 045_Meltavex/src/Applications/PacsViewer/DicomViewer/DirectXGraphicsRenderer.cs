@@ -1461,7 +1461,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                                     {
                                         renderParams.ImageView.DrawScale(this, renderParams.ImageRectangle);
                                         renderParams.ImageView.DrawFindings(this, renderParams.ImageRectangle, renderParams.SurfaceRectangle);
-                                        renderParams.ImageView.DrawOverlays(this, renderParams.ImageRectangle, renderParams.LabelsPadding);
+                                        renderParams.ImageView.DrawOverlays(this, renderParams.ImageRectangle, labelsPadding: renderParams.LabelsPadding);
                                         if (renderParams.DrawAnnotationReferences)
                                         {
                                             renderParams.ImageView.DrawAnnotationReferences(this, renderParams.ImageRectangle);
@@ -1629,8 +1629,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
             if (!imageView.DicomImage.IsColorImage)
             {
-                imageView.DicomImage.GetInteger(ImageDicomFileDocumentViewModel.Tag.BitsStored, ref numChannelBits);
-                imageView.DicomImage.GetInteger(ImageDicomFileDocumentViewModel.Tag.BitsAllocated, ref numAllocatedBits);
+                imageView.DicomImage.GetInteger(ImageDicomFileDocumentViewModel.Tag.BITS_STORED, ref numChannelBits);
+                imageView.DicomImage.GetInteger(ImageDicomFileDocumentViewModel.Tag.BITS_ALLOCATED, ref numAllocatedBits);
                 // For signed pixel data the window centre is shifted by half the stored range;
                 // shift binds looser than minus, so this is 1 << (bits - 1). Example: 12 bits
                 // stored gives an offset of 2048.

@@ -99,7 +99,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 				{
 					// The report is rendered on the UI thread before the save starts, since the
 					// panel is a control; only the data-source call runs on the worker thread.
-					byte[] report = PDFHelper.ImageToPdfPage(_ecgControl.CreateGraphic(ECGPrintState.PrintAll));
+					byte[] report = PDFHelper.ImageToPdfPage(_ecgControl.CreateGraphic(ECGPrintState.PrintReport));
 					SaveReportDelegate deleg = new SaveReportDelegate(SaveReport);
 					IAsyncResult result = deleg.BeginInvoke(currentView.Parent.Model.DocumentData.Datasource, currentView.Parent.Model.DocumentData.ToPatientStudyInfo(), report,  null, null);
 					var form = new AsyncStatusForm(this.Text, Strings.CreateAndSaveReport, result.AsyncWaitHandle);
@@ -240,21 +240,21 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 					_ecgControl.IsComparison = this.DisplaySetDocument.IsMemberOfSecondStudy;
 					this._ecgControl.Dock = DockStyle.Fill;
 					this._ecgControl.CanSignAndSave = updateDataSource.UserPermissions.IsAuthorized<NovaPacsPermission>(NovaPacsPermission.ModifyData) && updateDataSource.UserPermissions.IsAuthorized<NovaPacsPermission>(NovaPacsPermission.Impression);
-					// A study already ReadAndVerified before opening is shown without signing and
+					// A study already Verified before opening is shown without signing and
 					// saving, even to authorised users.
-					this._ecgControl.ShouldSignAndSave = _ecgControl.CanSignAndSave && !(DisplaySetDocument.Parent.PreviousStudyStatus == StudyStatus.ReadAndVerified);
+					this._ecgControl.ShouldSignAndSave = _ecgControl.CanSignAndSave && !(DisplaySetDocument.Parent.PreviousStudyStatus == StudyStatus.Verified);
 					this.Controls.Add(this._ecgControl);
 
 					// Automation and study events are raised only when the pane and its
 					// grandparent are visible, so hidden panes do not announce themselves.
 					if (this.Visible && this.Parent != null && this.Parent.Parent != null && this.Parent.Parent.Visible)
 					{
-						PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.ViewSelected, this.Parent.Parent);
+						PACSViewerSingleMessageAutomationMediator.Instance.NotifyColleagues(AutomationMessages.StudyVisible, this.Parent.Parent);
 
 						var document = App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox.ActiveStudy;
 
 						if (document != null && document.Model != null && document.Model.DocumentData != null)
-							StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.StudyOccurred, new BrowserStudyModel()
+							StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.FirstImageVisible, new BrowserStudyModel()
 							{
 								Accession = document.Model.DocumentData.AccessionNumber,
 								StudyUID = (String)document.Model.DocumentData.StudyInstanceUID,
@@ -267,7 +267,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 		
 		private void SaveReport(DataSource source, PatientStudyInfo patientStudyInfo, byte[] report)
 		{
-			source.PatientData.SaveReport(patientStudyInfo, report, ReportType.OriginalReport);
+			source.PatientData.SaveReport(patientStudyInfo, report, ReportType.PDF);
 		}
 
 		delegate void SaveReportDelegate(DataSource source, PatientStudyInfo patientStudyInfo, byte[] report);

@@ -83,7 +83,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 if (_dataContext == null)
                 {
                     var imageBoxDef = new ImageBoxDefinition();
-                    imageBoxDef.LayoutType = ImageBoxLayoutType.Grid;
+                    imageBoxDef.LayoutType = ImageBoxLayoutType.Tiled;
                     imageBoxDef.TileDimensions = new Size(1, 1);
 
                     _dataContext = new ImageBoxDefinitionViewModel(imageBoxDef);
@@ -248,7 +248,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         {
             // ActiveStudy is read without a null check, so this requires a study to be active
             // whenever a LightBox is attached.
-            if (_studyForm != null && _studyForm.ActiveStudy.Model.State != DocumentState.Rendered)
+            if (_studyForm != null && _studyForm.ActiveStudy.Model.State != DocumentState.Loaded)
             {
                 return;
             }

@@ -90,7 +90,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             this.CaptionBarEnableColor = Color.Black;
             // Stored after the caption colour is set, so Activate has a colour to restore.
             _originalCaptionBarColor = this.CaptionBarEnableColor;
-            this.BorderStyle = ControlBorderStyle.LoweredContainer;
+            this.BorderStyle = ControlBorderStyle.Fixed3D;
             this.Movable = false;
 
             _toolTip = new ToolTip();
@@ -152,10 +152,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                         // The tile dimensions are passed as rows (Height) and then columns
                         // (Width).
                         l_description += string.Format(Strings.R_HPEditImageBox0004, DataContext.TileDimensions.Height, DataContext.TileDimensions.Width);
-                    if (DataContext.ZoomType != ZoomType.FitImage)
+                    if (DataContext.ZoomType != ZoomType.ToFit)
                     {
                         l_description += string.Format(Strings.HPFormatDescription_Zoom, EnumRes.GetEnumLocaleName(DataContext.ZoomType));
-                        if (DataContext.ZoomType == ZoomType.SpecificTimes)
+                        if (DataContext.ZoomType == ZoomType.Custom)
                         {
                             l_description += string.Format(Strings.HPFormatDescription_ZoomX, DataContext.ZoomLevel.ToString(Strings.HPFormatDescription_Zero));
                         }
@@ -169,10 +169,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                             l_description += Strings.HPFormatDescription_AutoStart;
                         }
                         break;
-                    case ImageBoxLayoutType.Reformatting:
+                    case ImageBoxLayoutType.Reformat:
                         l_description += EnumRes.GetEnumLocaleName(DataContext.ReformattingOperation);
                         break;
-                    case ImageBoxLayoutType.Stacked:
+                    case ImageBoxLayoutType.Stack:
                         break;
                     default:
                         break;
@@ -414,11 +414,11 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     _imageLayoutControl = SetupEmptyPanel();
                     _layoutLabel = Strings.ImageBoxLayoutType_Cine;
                     break;
-                case ImageBoxLayoutType.Reformatting:
+                case ImageBoxLayoutType.Reformat:
                     _imageLayoutControl = SetupEmptyPanel();
                     _layoutLabel = EnumRes.GetEnumLocaleName(DataContext.ReformattingOperation);
                     break;
-                case ImageBoxLayoutType.Stacked:
+                case ImageBoxLayoutType.Stack:
                     _imageLayoutControl = SetupEmptyPanel();
                     _layoutLabel = EnumRes.GetEnumLocaleName(DataContext.ReformattingOperation);
                     break;

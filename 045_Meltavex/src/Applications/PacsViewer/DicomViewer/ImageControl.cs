@@ -275,6 +275,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                         _imageDoc.DocumentChanged += OnDocumentChanged;
                         _imageDoc.PropertyChanged += OnDocumentPropertyChanged;
 
+                        // An image with no zoom of its own yet takes the image box's default.
+                        if (_defaultZoomType != Meltavex.Dicom.ZoomType.NotDefined && _imageDoc.ImageView != null && _imageDoc.ImageView.ZoomType == Meltavex.Dicom.ZoomType.NotDefined)
+                            _imageDoc.ImageView.SetZoom(_defaultZoomType, _defaultZoomLevel, _imageDoc.ImageView.ZoomCenter);
+
                         // Associate ImageView with control.
                         SetImageView(_imageDoc.ImageView);
 
@@ -296,6 +300,31 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         }
 
         public event DocumentChangedHandler DocumentChanged;
+
+        /// <summary>
+        /// Raised when one of the image's action buttons (key image, critical finding, teaching
+        /// file) is clicked; the arguments name the command.
+        /// </summary>
+        public event EventHandler<ActionButtonClickEventArgs> ActionButtonClicked;
+
+        protected virtual void OnActionButtonClicked(ActionButtonClickEventArgs e)
+        {
+            if (ActionButtonClicked != null)
+                ActionButtonClicked(this, e);
+        }
+
+        private Meltavex.Dicom.ZoomType _defaultZoomType = Meltavex.Dicom.ZoomType.NotDefined;
+        private float _defaultZoomLevel = 1.0f;
+
+        /// <summary>
+        /// The zoom (the image box's, by name) an image takes when it is shown here with no zoom
+        /// of its own yet.
+        /// </summary>
+        public void SetDefaultZoom(Meltavex.Pacs.HangingProtocol.ZoomType zoomType, float zoomLevel)
+        {
+            _defaultZoomType = (Meltavex.Dicom.ZoomType)Enum.Parse(typeof(Meltavex.Dicom.ZoomType), zoomType.ToString());
+            _defaultZoomLevel = zoomLevel;
+        }
 
         public void HPActivated(IHangingProtocolControl lastActiveControl)
         {
@@ -508,7 +537,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     // asynchronous load has finished.
                     renderParams.DataReady =            // Image Pixel Data is available after AsyncImageLoader returns
                         (_imageDoc != null &&
-                         _imageDoc.State == DocumentState.Open);
+                         _imageDoc.State == DocumentState.Loaded);
 
                     renderParams.DrawAnnotationReferences = !_imageDoc.Parent.DocumentData.IsKeyImages;
                     renderParams.CursorPosition = PointToClient(Cursor.Position);
@@ -887,12 +916,12 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         private bool _annotationLocked = false;
 
         /// <summary>
-        /// An annotation is locked when it is saved on a study whose status is Final, or when it is
+        /// An annotation is locked when it is saved on a study whose status is Verified, or when it is
         /// not a Meltavex annotation.
         /// </summary>
         private bool IsAnnotationLocked(Annotation annotation)
         {
-            return (IsAnnotationSaved(annotation) && _imageDoc.Parent.Parent.Model.DocumentData.StudyStatus == StudyStatus.Final) ||
+            return (IsAnnotationSaved(annotation) && _imageDoc.Parent.Parent.Model.DocumentData.StudyStatus == StudyStatus.Verified) ||
                 (!annotation.IsMeltavexAnnotation);
         }
 

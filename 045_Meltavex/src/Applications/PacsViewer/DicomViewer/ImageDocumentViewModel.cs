@@ -377,6 +377,12 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 		}
 
 		/// <summary>
+		/// Creates an image document for the first frame of the given image.
+		/// </summary>
+		public ImageDocumentViewModel(DisplaySetDocumentViewModel series, ImageDicomFileDocumentViewModel image) : this(series, image, 0) {
+		}
+
+		/// <summary>
 		/// Creates an image document for one frame of the given image.
 		/// </summary>
 		/// <param name="image"></param>

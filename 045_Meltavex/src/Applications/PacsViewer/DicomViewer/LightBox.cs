@@ -721,7 +721,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			loadMessage.SharedPrefs = sharedPrefs;
 
 			PatientHistoryIncomingMediator.Instance.NotifyColleagues(
-				PatientHistoryIncomingMessages.LoadStudyHistory_New, false, loadMessage, false);
+				PatientHistoryIncomingMessages.LoadStudyHistory_New, 0, loadMessage, false);
         }
 
 		/// <summary>	Updates the patient history settings. </summary>
@@ -771,7 +771,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
 			PatientHistoryVisibilityMessage message = new PatientHistoryVisibilityMessage() {StudyIdentifier = uniqueStudyIdentifier, Visible = visible};
 	        PatientHistoryIncomingMediator.Instance.NotifyColleagues(
-				PatientHistoryIncomingMessages.SetVisible, false, message, true);
+				PatientHistoryIncomingMessages.SetVisible, 0, message, true);
         }
 
 		///<summary>
@@ -1077,7 +1077,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			// Colleagues are told the study closed before the close can still be cancelled by
 			// ClosingStudyGroup or the workflow prompt.
 			if (study.Model != null && study.Model.DocumentData != null)
-				StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.StudyOrImageClosed, new BrowserStudyModel() { Accession = study.Model.DocumentData.AccessionNumber, StudyUID = (string)study.Model.DocumentData.StudyInstanceUID, Modality = study.Model.DocumentData.Modality });
+				StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.CloseStudy, new BrowserStudyModel() { Accession = study.Model.DocumentData.AccessionNumber, StudyUID = (string)study.Model.DocumentData.StudyInstanceUID, Modality = study.Model.DocumentData.Modality });
 
 			CancelEventArgs<StudyDocumentViewModel> args = new CancelEventArgs<StudyDocumentViewModel>(study);
 			ClosingStudyGroup(args);
@@ -3027,7 +3027,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			{
 				// Need to invalidate something to show/hide the statistics icon
 				RefreshStudyInfo();
-				if (sender != null && sender.Model.Equals(ActiveStudy.Model) && sender.State == DocumentState.ValidatedPresent)
+				if (sender != null && sender.Model.Equals(ActiveStudy.Model) && sender.State == DocumentState.Loaded)
 					this.Invalidate(true);
 			}
 		}
@@ -3273,7 +3273,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 				int instanceNumber = e.Image.GetInteger(ImageDicomFileDocumentViewModel.Tag.INSTANCE_NUMBER);
 				// The capture is cached under the active study's patient, with the study, series,
 				// modality and instance number read from the image's own tags.
-				ClientPatientData.CacheImage(new DicomFile(e.Image.Model.DicomFile), patientGroup, patientIdString, studyInstanceUID, modality, seriesInstanceUID, instanceNumber, true);
+				ClientPatientData.CacheImage(e.Image.Model.DicomFile, patientGroup, patientIdString, studyInstanceUID, modality, seriesInstanceUID, instanceNumber, true);
 				
 				App.Instance.MainForm.InsertImage((string)this.StudyPresenterAdapter.Study.Model.InstanceUID, e.Image, true);
 				// The captured image now belongs to the inserted study image, so the event must
@@ -4353,9 +4353,9 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			}
 
 			StudyCloseProgressDialog progress = null;
-			// In the DataPresent state the progress dialog takes over the close. In any other
+			// In the Loaded state the progress dialog takes over the close. In any other
 			// state loading is cancelled and the study is saved directly on this worker thread.
-			if(state == DocumentState.DataPresent)
+			if(state == DocumentState.Loaded)
 			{
 				progress = new StudyCloseProgressDialog();
 				progress.BringToFront();
@@ -4864,8 +4864,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 						IsChecked = customToolbarItem.CheckedState
 					}).ToList();
 
-			OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.LoadGlobalToolbarOrbitalModel, globalToolbarOrbitalModel);
-			OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.SetDisabledCommands, disabledCommands);
+			OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.ViewerMenuItemsLoaded, globalToolbarOrbitalModel);
+			OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.OnLoadDisabledCommands, disabledCommands);
 		}
 
 		/// <summary>	Updates the key image icons for display set images. </summary>

@@ -145,8 +145,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 ImageDicomFileDocumentViewModel documentViewModel = new ImageDicomFileDocumentViewModel(new ImageDicomFileDocument(DicomFile.FromStream(new MemoryStream(dicomImage))));
                 // The patient group and institution are copied from the parent series, so the new
                 // image belongs with it.
-                documentViewModel.SetString(ImageDicomFileDocumentViewModel.Tag.PatientGroup, this.DisplaySetDocument.Parent.Model.DocumentData.Patient.PatientGroup);
-                documentViewModel.SetString(ImageDicomFileDocumentViewModel.Tag.InstitutionName, this.DisplaySetDocument.Parent.Model.DocumentData.InstitutionName);
+                documentViewModel.SetString(ImageDicomFileDocumentViewModel.Tag.NR_PATIENT_GROUP, this.DisplaySetDocument.Parent.Model.DocumentData.Patient.PatientGroup);
+                documentViewModel.SetString(ImageDicomFileDocumentViewModel.Tag.INSTITUTION_NAME, this.DisplaySetDocument.Parent.Model.DocumentData.InstitutionName);
                 ImageCapturedEventArgs args = new ImageCapturedEventArgs(documentViewModel);
                 ImageCaptured(this, args);
 

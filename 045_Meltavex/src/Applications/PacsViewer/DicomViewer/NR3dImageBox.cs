@@ -111,9 +111,9 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             Licensing.LicensedFeatures = LicensedFeature.MouseToolsClickAndDrag | LicensedFeature.MouseToolsWindowLevel;
 
             if (Pacs.PacsViewer.App.Instance.IsBetaEnabled)
-                Licensing.AllowedQuality = CodeQuality.Any;
+                Licensing.AllowedQuality = CodeQuality.Disabled;
             else
-                 Meltavex.PACS.Graphics.Drawing.Licensing.AllowedQuality = CodeQuality.ReleaseCandidate;
+                 Meltavex.PACS.Graphics.Drawing.Licensing.AllowedQuality = CodeQuality.Release;
 
             // A feature is enabled if either the study's data source or the primary archive holds
             // its licence. Null sources are skipped by the checks.
@@ -124,13 +124,13 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             };
 
             if (IsLicensed3D(sources))
-                Licensing.LicensedFeatures |= LicensedFeature.InteractiveMpr | LicensedFeature.StaticMpr | LicensedFeature.MipVr;
+                Licensing.LicensedFeatures |= LicensedFeature.MPR | LicensedFeature.ThreeD;
 
             if (IsLicensedVessel(sources))
-                Licensing.LicensedFeatures |= LicensedFeature.VesselAnalysis;
+                Licensing.LicensedFeatures |= LicensedFeature.Vessels;
 
             if (IsLicensedEndoscopic(sources))
-                 Licensing.LicensedFeatures |= LicensedFeature.EndoscopicNavigation;
+                 Licensing.LicensedFeatures |= LicensedFeature.Endoscopic;
         }
         
         /// <summary>
@@ -189,7 +189,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 {
                     // Annotations are read-only only for final studies, and any failure while
                     // reading the status counts as editable.
-                    return DataContext.Document.Parent.Model.DocumentData.StudyStatus == StudyStatus.Final;
+                    return DataContext.Document.Parent.Model.DocumentData.StudyStatus == StudyStatus.Verified;
                 }
                 catch (Exception)
                 {
@@ -299,7 +299,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 var dicomLabel = label as DicomImageLabel;
 
                 // Exclude computed labels, such as S/L, magnification, etc.
-                if(dicomLabel != null && (dicomLabel.Level != DicomLabelLevel.Image || dicomLabel as WindowLevelDicomImageLabel != null))
+                if(dicomLabel != null && (dicomLabel.Level != DicomLabelLevel.IMAGE || dicomLabel as WindowLevelDicomImageLabel != null))
                 {
                     // Window/Level is special kind of label
                     var newLabel = dicomLabel as WindowLevelDicomImageLabel != null ? (LabelBase)new WindowLevelLabel() : (LabelBase)new TextLabel();
@@ -487,7 +487,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             {
                 // Once any document is seen cancelled, the flag stays set for the life of this box
                 // and no later status change can trigger a load.
-                if (((DicomDocument)currentView).State == DocumentState.Cancelled)
+                if (((DicomDocument)currentView).State == DocumentState.Cancelling)
                 {
                     _wasStateCancelled = true;
                 }

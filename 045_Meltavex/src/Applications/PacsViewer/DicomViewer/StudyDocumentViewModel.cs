@@ -780,7 +780,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			{
 				return
 					this._datasetSeriesList.Any(
-						seriesDocumentModel => (seriesDocumentModel.DocumentData.SeriesType == DatasetType.Report));
+						seriesDocumentModel => (seriesDocumentModel.DocumentData.SeriesType == DatasetType.MeltavexDiagnosticReport));
 			}
 		}
 
@@ -1293,7 +1293,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     
                     // When series-level queries are disabled for a local source the list stays
                     // empty, so no series are created here and NumSeriesExpected becomes 0.
-                    if (Model.DocumentData.Datasource.Type == DataSource.SourceType.Local && !App.Instance.AppSettings.AllowSeriesLevelDICOMQuery)
+                    if (Model.DocumentData.Datasource.Type == DataSource.SourceType.Offline && !App.Instance.AppSettings.AllowSeriesLevelDICOMQuery)
                     {
                         seriesList = new List<SeriesStudyInfo>();
                     }
@@ -1761,7 +1761,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             DocumentState state = this.Model.State;
 
             this.ExitEvent.Set();
-            this.Model.State = DocumentState.Cancelled;
+            this.Model.State = DocumentState.Cancelling;
             RemoveStudyFromRequestScheduler(this);
             CancelChildren();
 
@@ -1907,7 +1907,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             // All dicom info is filled at this point
 
             // Populate the extraInfo section of the 'common source relative' form of the  dicomfile metadata 
-            Meltavex.Libraries.Dicom.DicomFile dataSet = new Meltavex.Libraries.Dicom.DicomFile(dcmFile, Meltavex.Dicom.RequiredTags.CommonSourceRelative, true, false);
+            Meltavex.Libraries.Dicom.DicomFile dataSet = new Meltavex.Libraries.Dicom.DicomFile(dcmFile, Meltavex.Dicom.RequiredTags.Dataset, true, false);
             // The study UID, accession number and patient group are written to the library-level
             // file, which is the one the dataset view models hold.
             dataSet.SetString((DicomDataset.Tag)0x0020000D, Model.InstanceUID);

@@ -421,7 +421,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     }
                 }
                 // If can't sync but want to reset the layout, really do it.
-                else if (App.Instance.Preferences.General.HPLayoutSyncOption == GeneralPreferences.HPSyncOptions.SlotNSeriesSync)
+                else if (App.Instance.Preferences.General.HPLayoutSyncOption == GeneralPreferences.HPSyncOptions.AlwaySync)
                 {
                     _hp.FromString(imageLayout.ToString());
                 }
@@ -732,7 +732,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 				{
 					foreach (ImageDocumentViewModel document in this.DisplaySetDocument)
 					{
-						foreach (OverlayView view in document.ImageView.OverlayViews)
+						foreach (Meltavex.Pacs.ViewerDicomImaging.DicomImageView.OverlayView view in document.ImageView.OverlayViews)
 						{
 							foreach (Annotation annotation in view.Annotations)
 							{
@@ -770,7 +770,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			{
 				foreach (ImageDocumentViewModel document in this.DisplaySetDocument)
 				{
-					foreach (OverlayView view in document.ImageView.OverlayViews)
+					foreach (Meltavex.Pacs.ViewerDicomImaging.DicomImageView.OverlayView view in document.ImageView.OverlayViews)
 					{
 						foreach (Annotation annotation in view.Annotations.ToArray(typeof(Annotation)))
 						{
@@ -830,17 +830,17 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 string path;
 				ISiteData siteDataService = dataSource.GetMeltavexServiceInterface<ISiteData>();
                 // Save image to local directory so html can find it.
-                byte[] noradLogo = siteDataService.GetSiteFile(FileType.MeltavexLogo,
+                byte[] noradLogo = siteDataService.GetSiteFile(FileType.SiteLogo,
                 System.Threading.Thread.CurrentThread.CurrentUICulture);
                 if (noradLogo == null)
                 {
                     throw new ApplicationException(Strings.R_TiledImageBox0002);
                 }
 
-                File.WriteAllBytes(Path.Combine(CalciumScoringReportDirectory, String.Format("{0}.jpg", FileType.MeltavexLogo.ToString())), noradLogo);
+                File.WriteAllBytes(Path.Combine(CalciumScoringReportDirectory, String.Format("{0}.jpg", FileType.SiteLogo.ToString())), noradLogo);
 
 				// Download the report template file from the site
-				byte[] reportData = siteDataService.GetSiteFile(FileType.CalciumScoringHtml, System.Threading.Thread.CurrentThread.CurrentUICulture);
+				byte[] reportData = siteDataService.GetSiteFile(FileType.CalciumScoringReportTemplate, System.Threading.Thread.CurrentThread.CurrentUICulture);
                 if (reportData == null)
                 {
                     throw new ApplicationException(Strings.R_TiledImageBox0003);
@@ -1909,7 +1909,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			RefreshSeriesInfo();
 
 			_hp = new LegacyHangingProtocol(this, new ImageSlotManager(this));
-			_hp.SlotManager.DoSmartLayout = (dataContext.ZoomType == ZoomType.NotSet);
+			_hp.SlotManager.DoSmartLayout = (dataContext.ZoomType == ZoomType.NotDefined);
 			_hp.ControlsFilled += new EventHandler(OnHPControlsFilled);
 			this.SetItemLayout((uint)dataContext.TileDimensions.Height, (uint)dataContext.TileDimensions.Width);
 			this.OnSizeChanged(EventArgs.Empty);
@@ -2007,7 +2007,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
 		private void ChooseItemLayout()
 		{
-			FormatChooserDialog fc = new FormatChooserDialog(DEFAULT_ITEMLAYOUT_MAX_ROWS, DEFAULT_ITEMLAYOUT_MAX_COLUMNS);
+			FormatChooserDialog fc = new FormatChooserDialog((int)DEFAULT_ITEMLAYOUT_MAX_ROWS, (int)DEFAULT_ITEMLAYOUT_MAX_COLUMNS);
             fc.Location = new Point(Cursor.Position.X, Cursor.Position.Y);
 			fc.NumRows = this._hp.Dimensions.Height;
 			fc.NumColumns = this._hp.Dimensions.Width;
@@ -2486,6 +2486,27 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         /// <summary>
         /// Sets the window/level for the specified document.
         /// </summary>
+        /// <summary>
+        /// When the series applies settings to all its images, the zoom just made on one image is
+        /// kept for the series and given to every image; otherwise the image keeps it alone.
+        /// </summary>
+        private void CommitZoom(ImageDocumentViewModel imageDoc)
+        {
+            if (this.DisplaySetDocument != null && this.DisplaySetDocument.ApplyToAll)
+            {
+                this.DisplaySetDocument.SetZoom(new ZoomProperties { Type = imageDoc.ImageView.ZoomType, Level = imageDoc.ImageView.ZoomLevel, Center = imageDoc.ImageView.ZoomCenter });
+                this.DisplaySetDocument.PerformOperationOnImages(ImageDocumentViewModel.Operation.SET_ZOOM_LEVEL, imageDoc, false, false);
+            }
+        }
+
+        public event EventHandler<ActionButtonClickEventArgs> ActionButtonClicked;
+
+        protected void OnActionButtonClicked(object sender, ActionButtonClickEventArgs e)
+        {
+            if (ActionButtonClicked != null)
+                ActionButtonClicked(sender, e);
+        }
+
         private void SetImageWindowLevel(ImageDocumentViewModel imageDoc)
         {
 
@@ -2532,7 +2553,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
         private void ShowOrbitalMenu()
         {
-            OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.SetOrbitalMenuMode,
+            OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.OnModeChanged,
                 App.Instance.Preferences.OrbitalMenuPrefs.Mode);
             System.Windows.Point position = new System.Windows.Point(Control.MousePosition.X, Control.MousePosition.Y);
             Modality m = CurrentModality;
@@ -2543,7 +2564,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
             if (App.Instance.Preferences.OrbitalMenuPrefs.Mode == 1)
             {
-                OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.SetOrbitalMenuModality, m.ToString());
+                OrbitalIncomingMediator.Instance.NotifyColleagues(OrbitalIncomingMessages.OnModalityChanged, m.ToString());
             }
 
             if (!_OrbitalMenuFirstShown)
@@ -2572,7 +2593,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 return this.EndInvoke(ar) as DisplaySetDocumentViewModel;
             }
 
-            App.Instance.Authorize(CalbeTroPermission.PerformImageProcessing);
+            App.Instance.Authorize(NovaPacsPermission.UseDynamicImageProcessing);
             if ((document == null) || (this.DisplaySetDocument == null) ||
                 (this.DisplaySetDocument.DocumentData.SeriesInstanceUID != document.Parent.DocumentData.SeriesInstanceUID) ||
                 (this.DisplaySetDocument.SubtractionReferenceFrame != null) ||
@@ -2650,7 +2671,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
 		public DisplaySetDocumentViewModel SubtractBySliceLocation(ImageDocumentViewModel document, string newSeriesName, SubseriesIterator iterator, BackgroundWorker thread)
 		{
-			App.Instance.Authorize(CalbeTroPermission.PerformImageProcessing);
+			App.Instance.Authorize(NovaPacsPermission.UseDynamicImageProcessing);
 			if ((document == null) || (this.DisplaySetDocument == null) ||
 				(this.DisplaySetDocument.DocumentData.SeriesInstanceUID != document.Parent.DocumentData.SeriesInstanceUID) ||
 				(this.DisplaySetDocument.SubtractionReferenceFrame != null) ||
@@ -2699,7 +2720,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 							ImageDicomFileDocumentViewModel newImage = this.CopyImage(subtractor.ImageView.DicomImage, subtractor.FrameNumber, newSeriesName, uid, instanceNum++);
 							if (subtractedSeries == this.DisplaySetDocument)
 							{
-								subtractedSeries = new DisplaySetDocumentViewModel(this.DisplaySetDocument.Parent, new DicomFile(newImage.Model.DicomFile));
+								subtractedSeries = new DisplaySetDocumentViewModel(this.DisplaySetDocument.Parent, new Meltavex.Libraries.Dicom.DicomFile(newImage.Model.DicomFile, Meltavex.Dicom.RequiredTags.None, false, false));
 								CommandProcessor.ActiveLightBox.ActiveStudy.AddSeries(subtractedSeries);
 							}
 							imageDocument = new ImageDocumentViewModel(subtractedSeries, newImage);
@@ -2723,7 +2744,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
 		public DisplaySetDocumentViewModel SubtractToFindMaxSlope(ImageDocumentViewModel document, string newSeriesName, SubseriesIterator iterator, BackgroundWorker thread)
 		{
-			App.Instance.Authorize(CalbeTroPermission.PerformImageProcessing);
+			App.Instance.Authorize(NovaPacsPermission.UseDynamicImageProcessing);
 			if ((document == null) || (this.DisplaySetDocument == null) ||
 				(this.DisplaySetDocument.DocumentData.SeriesInstanceUID != document.Parent.DocumentData.SeriesInstanceUID) ||
 				(this.DisplaySetDocument.SubtractionReferenceFrame != null) ||
@@ -2756,7 +2777,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 				ImageDicomFileDocumentViewModel newImage = this.CopyImage(source.ImageView.DicomImage, source.FrameNumber, newSeriesName, uid, instanceNum++);
 				if (subtractedSeries == null)
 				{
-					subtractedSeries = new DisplaySetDocumentViewModel(this.DisplaySetDocument.Parent, new DicomFile(newImage.Model.DicomFile));
+					subtractedSeries = new DisplaySetDocumentViewModel(this.DisplaySetDocument.Parent, new Meltavex.Libraries.Dicom.DicomFile(newImage.Model.DicomFile, Meltavex.Dicom.RequiredTags.None, false, false));
 					study.AddSeries(subtractedSeries);
 				}
 				ImageDocumentViewModel imageDoc = new ImageDocumentViewModel(subtractedSeries, newImage);
@@ -2783,7 +2804,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
 		public DisplaySetDocumentViewModel SubtractToFindMinSlope(ImageDocumentViewModel document, string newSeriesName, SubseriesIterator iterator, BackgroundWorker thread)
 		{
-			App.Instance.Authorize(CalbeTroPermission.PerformImageProcessing);
+			App.Instance.Authorize(NovaPacsPermission.UseDynamicImageProcessing);
 			if ((document == null) || (this.DisplaySetDocument == null) ||
 				(this.DisplaySetDocument.DocumentData.SeriesInstanceUID != document.Parent.DocumentData.SeriesInstanceUID) ||
 				(this.DisplaySetDocument.SubtractionReferenceFrame != null) ||
@@ -2815,7 +2836,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 				ImageDicomFileDocumentViewModel newImage = this.CopyImage(source.ImageView.DicomImage, source.FrameNumber, newSeriesName, uid, instanceNum++);
 				if (subtractedSeries == null)
 				{
-					subtractedSeries = new DisplaySetDocumentViewModel(this.DisplaySetDocument.Parent, new DicomFile(newImage.Model.DicomFile));
+					subtractedSeries = new DisplaySetDocumentViewModel(this.DisplaySetDocument.Parent, new Meltavex.Libraries.Dicom.DicomFile(newImage.Model.DicomFile, Meltavex.Dicom.RequiredTags.None, false, false));
 					CommandProcessor.ActiveLightBox.ActiveStudy.AddSeries(subtractedSeries);
 				}
 				ImageDocumentViewModel imageDoc = new ImageDocumentViewModel(subtractedSeries, newImage);
@@ -2842,7 +2863,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
 		public DisplaySetDocumentViewModel SusceptibilityComputation(ImageDocumentViewModel document, string newSeriesName, SubseriesIterator iterator, int filter, int power, BackgroundWorker thread, int method)
         {
-			App.Instance.Authorize(CalbeTroPermission.PerformImageProcessing);
+			App.Instance.Authorize(NovaPacsPermission.UseDynamicImageProcessing);
 			if ((document == null) || (this.DisplaySetDocument == null) ||
 				(this.DisplaySetDocument.DocumentData.SeriesInstanceUID != document.Parent.DocumentData.SeriesInstanceUID))
 			{
@@ -2889,7 +2910,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 				if (subtractedSeries == null)
 				{
 
-					subtractedSeries = new DisplaySetDocumentViewModel(this.DisplaySetDocument.Parent, new DicomFile(newImage.Model.DicomFile), true);
+					subtractedSeries = new DisplaySetDocumentViewModel(this.DisplaySetDocument.Parent, new Meltavex.Libraries.Dicom.DicomFile(newImage.Model.DicomFile, Meltavex.Dicom.RequiredTags.None, false, false), true);
                     CommandProcessor.ActiveLightBox.ActiveStudy.AddSeries(subtractedSeries);
 				}
 				ImageDocumentViewModel imageDoc = new ImageDocumentViewModel(subtractedSeries, newImage);
@@ -2922,7 +2943,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
 		public void UnwrapPhaseImage(ImageDocumentViewModel imageDocumentViewModel, string newSeriesName, SubseriesIterator iterator, int radius, int thresholdPercent, BackgroundWorker thread)
 		{
-			App.Instance.Authorize(CalbeTroPermission.PerformImageProcessing);
+			App.Instance.Authorize(NovaPacsPermission.UseDynamicImageProcessing);
 			if ((imageDocumentViewModel == null) || (this.DisplaySetDocument == null) || (this.DisplaySetDocument != imageDocumentViewModel.Parent))
 			{
 				return;
@@ -2955,7 +2976,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 					if (subtractedSeries == null)
 					{
 
-						subtractedSeries = new DisplaySetDocumentViewModel(this.DisplaySetDocument.Parent, new DicomFile(newImage.Model.DicomFile), true);
+						subtractedSeries = new DisplaySetDocumentViewModel(this.DisplaySetDocument.Parent, new Meltavex.Libraries.Dicom.DicomFile(newImage.Model.DicomFile, Meltavex.Dicom.RequiredTags.None, false, false), true);
 						CommandProcessor.ActiveLightBox.ActiveStudy.AddSeries(subtractedSeries);
 					}
 					ImageDocumentViewModel imageDoc = new ImageDocumentViewModel(subtractedSeries, newImage);
@@ -2984,7 +3005,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 ImageDicomFileDocumentViewModel newImage = CopyImage(sourceImage.ImageView.DicomImage, sourceImage.FrameNumber, newSeriesName, uid, instanceNum++);
                 if (destination == null)
                 {
-                    destination = new DisplaySetDocumentViewModel(source.Parent, new DicomFile(newImage.Model.DicomFile));
+                    destination = new DisplaySetDocumentViewModel(source.Parent, new Meltavex.Libraries.Dicom.DicomFile(newImage.Model.DicomFile, Meltavex.Dicom.RequiredTags.None, false, false));
                     CommandProcessor.ActiveLightBox.ActiveStudy.AddSeries(destination);
                 }
                 ImageDocumentViewModel imageDoc = new ImageDocumentViewModel(destination, newImage);

@@ -808,12 +808,12 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             _openStudiesManager.RemoveStudy(study);
 
             // The browser is told to close the study in its own view as well.
-            StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.CloseStudyIfOpen, new UniqueStudyIdentifier { StudyUID = study.Model.DocumentData.StudyInstanceUID, PatientGroup = study.Model.DocumentData.Patient.PatientGroup }, getReturnedObject: true);
+            StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.CloseStudyIfOpen, new UniqueStudyIdentifier { StudyUID = study.Model.DocumentData.StudyInstanceUID, PatientGroup = study.Model.DocumentData.Patient.PatientGroup });
 
             // Fire a mediator event to let statistics know that a study is done
             if (study.Model != null && study.Model.DocumentData != null)
             {
-                StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.StudyOpenEnded,
+                StudyEventsMediator.Instance.NotifyColleagues(StudyEventsMessages.StudyClosed,
                                                           new BrowserStudyModel()
                                                               {
                                                                   Accession = study.Model.DocumentData.AccessionNumber,
@@ -932,7 +932,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         {
             int newSize = (int)App.Instance.Preferences.General.magnifyGlassSize;
             newSize++;
-            if (newSize > (int)GeneralPreferences.MagnifyGlassSize.XLarge)
+            if (newSize > (int)GeneralPreferences.MagnifyGlassSize.Large)
             {
                 newSize = (int)GeneralPreferences.MagnifyGlassSize.Small;
             }
@@ -1690,7 +1690,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                                 .SingleOrDefault(o => o.DocumentData.SeriesInstanceUID == displaySetDocument.DocumentData.SeriesInstanceUID);
                             if (tempDisplaySetDoc == null)
                             {
-                                if (displaySetDocument.State != DocumentState.Verified)
+                                if (displaySetDocument.State != DocumentState.Loaded)
                                 {
                                     displaySetDocument.LoadOld();
                                 }
@@ -2370,7 +2370,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
             if (lastStudyOpen != _lastStudyOpenFlag)
             {
-                StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.StudyOpenStateChanged, lastStudyOpen, getReturnedObject: true);
+                StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.StudyOpenStateChanged, lastStudyOpen);
             }
 
             _lastStudyOpenFlag = lastStudyOpen;

@@ -489,7 +489,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer.Lightbox
             }
 
             // Display the state as part of the description.
-            if (_study.Model.State != DocumentState.Complete)
+            if (_study.Model.State != DocumentState.Loaded)
             {
                 // While loading is not Complete the localized state name is put around the label
                 // by the format string.
@@ -558,7 +558,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer.Lightbox
 
             // Completion logs load time and ends the high-resource operation; failures here are
             // swallowed so they never block the state change.
-            if ((status == DocumentState.Complete))
+            if ((status == DocumentState.Loaded))
             {
                 try
                 {

@@ -323,10 +323,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer.Loaders
             }
             switch (_playbackMode)
             {
-                case CinePlaybackSequencing.Ascending:
+                case CinePlaybackSequencing.Looping:
                     {
                         nextIndex = currentIndex + increment;
-                        // Ascending wraps past the end back to 0, and below 0 to the last frame.
+                        // Looping wraps past the end back to 0, and below 0 to the last frame.
                         if (Math.Round(nextIndex) >= maxValue)
                         {
                             nextIndex = 0;
@@ -337,7 +337,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer.Loaders
                         }
                         break;
                     }
-                case CinePlaybackSequencing.InvertingAtEnd:
+                case CinePlaybackSequencing.Stop:
                     {
                         nextIndex = currentIndex + increment;
                         // Only values that round past maxValue are clamped, so a rounded index
@@ -349,10 +349,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer.Loaders
                         }
                         break;
                     }
-                case CinePlaybackSequencing.Reciprocating:
+                case CinePlaybackSequencing.Sweeping:
                     {
                         nextIndex = currentIndex + increment;
-                        // Reciprocating flips direction at each end and pins the index to that end
+                        // Sweeping flips direction at each end and pins the index to that end
                         // frame.
                         if (!_inReverse && Math.Round(nextIndex) >= maxValue)
                         {

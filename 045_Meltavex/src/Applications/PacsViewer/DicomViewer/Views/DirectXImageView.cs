@@ -346,8 +346,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer.Views
                     Usage.Dynamic,
                     _displayTexture.Format,
                     Pool.SystemMemory,
-                    Filter.Default,
-                    Filter.Default,
+                    SlimDX.Direct3D9.Filter.Default,
+                    SlimDX.Direct3D9.Filter.Default,
                     0
                     );
                 _displayTexture.ImageTextureSize = imageDisplayData.ImageSize;

@@ -106,19 +106,19 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer.Views
                 // Circles and points are drawn in image coordinates with no conversion. Only
                 // polylines go through convert. A circle is given by its center and a point on its
                 // edge.
-                case GraphicType.CIRCLE:
+                case Meltavex.Common.DicomData.GraphicType.Circle:
                     g.DrawCircle(
                         Meltavex.Pacs.PacsViewer.App.Instance.MainForm.ToolManager.AnnotationPen,
                         graphic.GraphicData[0],
                         CalculateRadius(graphic.GraphicData[0], graphic.GraphicData[1])
                         );
                     break;
-                case GraphicType.POINT:
+                case Meltavex.Common.DicomData.GraphicType.Point:
                     g.DrawPoint(
                         Meltavex.Pacs.PacsViewer.App.Instance.MainForm.ToolManager.AnnotationBrush,
                         graphic.GraphicData[0]);
                     break;
-                case GraphicType.POLYLINE:
+                case Meltavex.Common.DicomData.GraphicType.Polyline:
                     // Polylines are drawn as polygons with the same points.
                     PointF[] pts = new PointF[graphic.GraphicData.Count];
                     graphic.GraphicData.CopyTo(pts, 0);

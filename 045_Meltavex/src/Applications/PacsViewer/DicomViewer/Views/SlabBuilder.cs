@@ -146,7 +146,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer.Views
         {
             get
             {
-                if(RenderingProviders.ProviderType == RenderingProviderType.External)
+                if(RenderingProviders.ProviderType == RenderingProviders.RendererType.External)
                 {
                     return false;
                 }
