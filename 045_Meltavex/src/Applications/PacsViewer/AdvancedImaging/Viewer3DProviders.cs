@@ -148,7 +148,7 @@ namespace Meltavex.Applications.PacsViewer.AdvancedImaging
 				string password = AquariusSettings.AquariusPassword;
 				// Arguments go to the viewer in this fixed order: user, password, parent UID,
 				// series UID, server IP, port. Empty settings leave gaps in the command line.
-				string args = string.Format("-OneInstance -l {0} -p {1} -s1 {2} -s2 {3} {4} {5}", user, password, series.Parent.Model.InstanceUID, series.Model.InstanceUID, ip, port);
+				string args = string.Format("-OneInstance -l {0} -p {1} -s1 {2} -s2 {3} {4} {5}", user, password, series.Parent.Model.InstanceUID, series.DocumentData.SeriesInstanceUID, ip, port);
 				Process.Start(exePath, args);
 			}
 			catch (Exception e)
@@ -169,7 +169,7 @@ namespace Meltavex.Applications.PacsViewer.AdvancedImaging
 				// ASCII encoding turns any non-ASCII character in a cached path into '?'.
 				using (StreamWriter writer = new StreamWriter(tempFileName, false, Encoding.ASCII))
 				{
-					foreach (var series1 in series)
+					foreach (ImageDocumentViewModel series1 in series)
 					{
 						writer.WriteLine(series1.ImageView.DicomImage.Model.CachedFilePath);
 					}

@@ -468,7 +468,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                                 Strings.R_ImageControl0004,
                                 "",
                                 doc.Model.DocumentData.Datasource.UserName,
-                                doc.GetContext()
+                                doc.Model.GetContext()
                                 );
                         }
                     }
@@ -988,7 +988,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 // Multi-frame means more than one original frame. The SOP class is read from the
                 // image model so the annotation is re-added with the same class it was stored
                 // under.
-                AbstractSyntax sop = ((NRSOPCommonModuleIOD)ImageView.DicomImage.Model.GetIOD<NRSOPCommonModuleIOD>()).SOPClassUID;
+                Meltavex.Common.DicomData.AbstractSyntax sop = ((NRSOPCommonModuleIOD)ImageView.DicomImage.Model.GetIOD<NRSOPCommonModuleIOD>()).SOPClassUID;
                 bool isMultifile = ImageView.DicomImage.OriginalNumberOfFrames > 1;
 
                 ImageView.DicomImage.AnnotationManager.RemoveAnnotation(

@@ -12,6 +12,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
     using Meltavex.PACS.Graphics;
     using Meltavex.PACS.Graphics.Drawing;
     using Meltavex.PACS.Graphics.Drawing.ImageLoader;
+    using Strings = Meltavex.Applications.PacsViewer.Strings;
 
     #endregion
 
@@ -25,6 +26,44 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         private StudyDocumentViewModel _studyDocument;
         private DisplaySetSelectorDialog _dialog;
         private StudyDocumentViewModel _study;
+        private readonly List<DisplaySetDocumentViewModel> _displaySetDocuments = new List<DisplaySetDocumentViewModel>();
+        #endregion
+
+        #region Display sets
+        /// <summary>
+        /// The series of the study offered for fusion.
+        /// </summary>
+        private DisplaySetDocumentViewModel[] DisplaySetDocuments
+        {
+            get { return _displaySetDocuments.ToArray(); }
+        }
+
+        /// <summary>
+        /// The series chosen for fusion and shown.
+        /// </summary>
+        private DisplaySetDocumentViewModel[] DisplaySetDocumentViews
+        {
+            get { return _docsToLoad.ToArray(); }
+        }
+
+        private void AddDisplaySetDocument(DisplaySetDocumentViewModel displaySet)
+        {
+            if (!_displaySetDocuments.Contains(displaySet))
+                _displaySetDocuments.Add(displaySet);
+        }
+
+        /// <summary>
+        /// Drops the series offered; with closeViews the series shown are dropped too.
+        /// </summary>
+        private void RemoveAllDisplaySetDocuments(bool closeViews)
+        {
+            _displaySetDocuments.Clear();
+            if (closeViews)
+            {
+                UnsubscribeEvents();
+                _docsToLoad.Clear();
+            }
+        }
         #endregion
 
         #region Constructor

@@ -10,6 +10,7 @@ using Meltavex.Instrumentation;
 using Meltavex.Pacs.ViewerDicomImaging;
 using Meltavex.Applications.PacsViewer.DicomViewer.Interfaces;
 using Meltavex.Applications.PacsViewer.Resources;
+using DCTag = Meltavex.Common.DicomData.VrDictionary.Tags;
 
 namespace Meltavex.Applications.PacsViewer.DicomViewer
 {

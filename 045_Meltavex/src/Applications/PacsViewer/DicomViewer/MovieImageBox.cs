@@ -274,7 +274,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
 		private void OnDisplayControlDragOperationPerformed(DicomImageControl sender, DicomImageControl.DragOpEventArgs e)
 		{
-			ImageDocumentViewModel doc = (sender as ImageControl).Document;
+			ImageDocumentViewModel doc = (ImageDocumentViewModel)(sender as ImageControl).Document;
 			ImageControl.ImageDragMode mode = (ImageControl.ImageDragMode)e.Mode;
 			// Vertical rapid-scroll drags adjust the frame rate; every other drag mode goes to the
 			// base handling.
@@ -291,7 +291,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
 		private void OnDisplayControlDragOperationEnded(DicomImageControl sender, DicomImageControl.DragOpEventArgs e)
 		{
-			ImageDocumentViewModel doc = (sender as ImageControl).Document;
+			ImageDocumentViewModel doc = (ImageDocumentViewModel)(sender as ImageControl).Document;
 			ImageControl.ImageDragMode mode = (ImageControl.ImageDragMode)e.Mode;
 			// The end of a rapid-scroll drag is swallowed because its start was never passed to
 			// the base.

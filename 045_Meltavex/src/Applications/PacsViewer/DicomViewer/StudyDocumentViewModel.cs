@@ -1544,6 +1544,13 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             get { return _closestAnatomicalArea != null && _closestAnatomicalArea.Length > 0; }
         }
 
+        /// <summary>
+        /// Logs a verbose trace line, "method: message".
+        /// </summary>
+        private void Trace(string method, string message)
+        {
+            Meltavex.Instrumentation.Logging.Default.Verbose(string.Format("{0}: {1}", method, message));
+        }
 
         public override string ToString()
         {

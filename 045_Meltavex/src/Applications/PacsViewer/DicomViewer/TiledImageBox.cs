@@ -1017,6 +1017,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
         public event EventHandler ImageSelectionChanged;
         public event EventHandler ImagesScrolled;
+        public event EventHandler<ActionButtonClickEventArgs> ActionButtonClicked;
         #endregion
 
         public event DragOpEndedHandler DragOpEnded;
@@ -2494,12 +2495,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         {
             if (this.DisplaySetDocument != null && this.DisplaySetDocument.ApplyToAll)
             {
-                this.DisplaySetDocument.SetZoom(new ZoomProperties { Type = imageDoc.ImageView.ZoomType, Level = imageDoc.ImageView.ZoomLevel, Center = imageDoc.ImageView.ZoomCenter });
+                this.DisplaySetDocument.SetZoom(new Meltavex.Pacs.ViewerDicomImaging.ZoomProperties { Type = imageDoc.ImageView.ZoomType, Level = imageDoc.ImageView.ZoomLevel, Center = imageDoc.ImageView.ZoomCenter });
                 this.DisplaySetDocument.PerformOperationOnImages(ImageDocumentViewModel.Operation.SET_ZOOM_LEVEL, imageDoc, false, false);
             }
         }
-
-        public event EventHandler<ActionButtonClickEventArgs> ActionButtonClicked;
 
         protected void OnActionButtonClicked(object sender, ActionButtonClickEventArgs e)
         {

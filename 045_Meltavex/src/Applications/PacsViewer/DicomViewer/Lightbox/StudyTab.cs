@@ -461,7 +461,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer.Lightbox
                 {
                     // Takes the first non-aggregate series of the study; if there is none, the
                     // aggregate series is kept.
-                    foreach (var child in _study)
+                    foreach (DisplaySetDocumentViewModel child in _study)
                     {
                         if (child.IsAggregate == false)
                         {
