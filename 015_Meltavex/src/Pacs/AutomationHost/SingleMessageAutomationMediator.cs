@@ -15,6 +15,7 @@ namespace Meltavex.Pacs.AutomationHost
         QueryResultsAvailable,
         StudyLoaded,
         StudyCloseCommandFinished,
+        ControlViewModelHasDataChanged,
     }
     /// <summary>
     /// any class which wants to do a pull from automation host can use this one liner. A drop in class.

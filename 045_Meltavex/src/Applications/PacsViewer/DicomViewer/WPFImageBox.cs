@@ -102,7 +102,7 @@ using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 
                             // HACK!
                             // Encapsulated Documents may contain pixel data that serve only as a poster for them if the app doesn't support their type.
-                            // If there is pixel data, and no Encapsulated data, we want the default image display to be used. set the layout to pixel data.
+                            // If there is pixel data, and no Encapsulated data, we want the default image display to be used: set the tiled image layout.
                             var tag = dicomFile.GetIOD<ImagePixelModuleIOD>();
                             // When there is pixel data but no document, the normal image layout is
                             // used and no WPF viewer is built.
@@ -111,7 +111,7 @@ using KeyEventArgs = System.Windows.Input.KeyEventArgs;
                                 var vm = DataContext;
                                 if (vm != null)
                                 {
-                                    vm.LayoutType = Common.DicomData.ImageBoxLayoutType.PixelData;
+                                    vm.LayoutType = Common.DicomData.ImageBoxLayoutType.Tiled;
                                 }
 
                                 return;
@@ -191,7 +191,7 @@ using KeyEventArgs = System.Windows.Input.KeyEventArgs;
                                 var studyVm = App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox.ActiveStudy;
                                 if (studyVm != null && studyVm.Model != null && studyVm.Model.DocumentData != null)
                                 {
-                                    Meltavex.Pacs.ViewerStatistics.Mediators.StudyEventsMediator.Instance.NotifyColleagues(Meltavex.Pacs.ViewerStatistics.Mediators.StudyEventsMessages.DisplaySetViewed, new Meltavex.Pacs.StudyBrowserView.Models.Studies.BrowserStudyModel() { Accession = studyVm.Model.DocumentData.AccessionNumber, StudyUID = (string)studyVm.Model.DocumentData.StudyInstanceUID, Modality = studyVm.Model.DocumentData.Modality });
+                                    Meltavex.Pacs.ViewerStatistics.Mediators.StudyEventsMediator.Instance.NotifyColleagues(Meltavex.Pacs.ViewerStatistics.Mediators.StudyEventsMessages.FirstImageVisible, new Meltavex.Pacs.StudyBrowserView.Models.Studies.BrowserStudyModel() { Accession = studyVm.Model.DocumentData.AccessionNumber, StudyUID = (string)studyVm.Model.DocumentData.StudyInstanceUID, Modality = studyVm.Model.DocumentData.Modality });
                                 }
                             }
                             //Bug 17285 - WPF, when forward & back is pressed lose a capture
