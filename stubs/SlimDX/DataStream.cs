@@ -11,28 +11,32 @@ namespace SlimDX
     /// </summary>
     public class DataStream : MemoryStream
     {
-        private readonly byte[] _buffer;
         private GCHandle _pin;
 
-        public DataStream(byte[] buffer) : base(buffer, 0, buffer.Length, true, true) { _buffer = buffer; }
+        public DataStream(byte[] buffer) : base(buffer, 0, buffer.Length, true, true) { }
 
         /// <summary>
-        /// The address of the locked memory: the buffer is pinned until the stream is disposed.
+        /// The address of the buffer, pinned until the resource is unlocked or the stream disposed.
         /// </summary>
         public IntPtr DataPointer
         {
             get
             {
                 if (!_pin.IsAllocated)
-                    _pin = GCHandle.Alloc(_buffer, GCHandleType.Pinned);
+                    _pin = GCHandle.Alloc(GetBuffer(), GCHandleType.Pinned);
                 return _pin.AddrOfPinnedObject();
             }
         }
 
-        protected override void Dispose(bool disposing)
+        internal void Unpin()
         {
             if (_pin.IsAllocated)
                 _pin.Free();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            Unpin();
             base.Dispose(disposing);
         }
 

@@ -83,7 +83,8 @@ namespace Meltavex.PACS.Data
             /// <summary>
             /// A NovaPACS server reached through an anonymizing data filter; it keeps its type when edited.
             /// </summary>
-            AnonymizedDataFilter
+            AnonymizedDataFilter,
+            Remote
         }
 
         #endregion // Enums
