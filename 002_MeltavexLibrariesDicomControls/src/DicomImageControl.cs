@@ -309,10 +309,21 @@ namespace Meltavex.Libraries.DicomControls
             get { return _isDragging; }
         }
 
-        /// <summary> The part of the client area the image is laid out in. </summary>
+        /// <summary>
+        /// The part of the client area the view's source rectangle is shown in (the whole client
+        /// area without a view); the image is laid out in the whole client area.
+        /// </summary>
         public Rectangle ImageRectangle
         {
-            get { return ClientRectangle; }
+            get
+            {
+                Rectangle shown = ClientRectangle;
+                if (_imageView != null)
+                {
+                    _imageView.CalculateDestinationClientRect(ClientRectangle, out shown, new ZoomProperties());
+                }
+                return shown;
+            }
         }
 
         #endregion
@@ -383,7 +394,7 @@ namespace Meltavex.Libraries.DicomControls
             {
                 return new RenderImageParameters();
             }
-            RenderImageParameters renderParams = new RenderImageParameters(Handle, ClientRectangle, _imageView, ImageRectangle);
+            RenderImageParameters renderParams = new RenderImageParameters(Handle, ClientRectangle, _imageView, ClientRectangle);
             renderParams.DataReady = _imageView.DicomImage != null && _imageView.DicomImage.Model != null;
             renderParams.HideOverlays = _hideOverlays || DicomImageView.HideAllAnnotationsInAllViews;
             renderParams.IsCinePlaying = _isCinePlaying;

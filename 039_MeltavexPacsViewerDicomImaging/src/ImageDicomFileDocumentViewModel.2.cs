@@ -1041,6 +1041,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging {
                 }
             }
 
+            // The buffer is a copy of the frame's data, so it is stored back.
+            _frames[0].SetPixelDataBuffer(pixelBuffer);
             FirePixelDataChangedEvent(0, false);
         }
 

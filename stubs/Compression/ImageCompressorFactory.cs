@@ -5,8 +5,8 @@ using System;
 namespace Meltavex.Libraries.Compression
 {
     /// <summary>
-    /// Hands out the compressor for a compression method. Only baseline JPEG has an engine here
-    /// (GDI+); JPEG lossless and JPEG 2000 have none and are refused.
+    /// Hands out the compressor for a compression method: baseline JPEG through GDI+, JPEG 2000
+    /// through OpenJPEG (any version asked for); JPEG lossless has no engine here and is refused.
     /// </summary>
     public static class ImageCompressorFactory
     {
@@ -17,6 +17,9 @@ namespace Meltavex.Libraries.Compression
                 case ImageCompressionMethod.Lossy:
                 case ImageCompressionMethod.JPEG:
                     return new JpegBaselineCompressor();
+                case ImageCompressionMethod.JPEG2000:
+                case ImageCompressionMethod.Jpeg2000:
+                    return new Jpeg2000Compressor();
                 default:
                     throw new NotSupportedException(string.Format("No {0} compression engine is available.", method));
             }
