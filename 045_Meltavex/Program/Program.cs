@@ -7,6 +7,7 @@ using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.AppCore;
 using Meltavex.Applications.PacsViewer.ThirdPartyIntegration;
 using Meltavex.Common.Configuration;
+using Meltavex.Pacs.AutomationHost;
 using Meltavex.Pacs.PacsViewer.Services.AnalysisService;
 using Meltavex.Pacs.StudyBrowserView.Views.MainWindow;
 using Meltavex.Utilities;
@@ -68,6 +69,12 @@ namespace Meltavex.Pacs.PacsViewer
                     app.AnalysisService = AnalysisServiceFactory.Create();
                     app.AnalysisServiceMonitor = new AnalysisServiceMonitor(app.AnalysisService);
 
+                    // The automation host, up before the data sources log in (their credentials may
+                    // come through it): HostAddresses.PacsViewer unless /AutomationHost=URL names another.
+                    App.AutomationHost = new PacsViewerAutomationHost(App.CommandLine.ContainsKey("AutomationHost") ? App.CommandLine["AutomationHost"] : HostAddresses.PacsViewer);
+                    App.AutomationHost.SetUIDispatcher(app.UIDispatcher);
+                    App.AutomationHost.Start();
+
                     app.DataSources = new DataSources();
                     new UserAuthentication(app.DataSources);
                     app.MainForm = new MainForm();
@@ -85,8 +92,10 @@ namespace Meltavex.Pacs.PacsViewer
                     {
                         app.MainForm.SetFinishedLoading();
                         app.MainForm.OpenInitialStudies();
+                        App.AutomationHost.SignalReady();
                     };
                     Application.Run(app.MainForm);
+                    App.AutomationHost.Stop();
                 }
             }
             finally

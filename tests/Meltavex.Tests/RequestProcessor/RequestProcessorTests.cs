@@ -17,8 +17,8 @@ namespace Meltavex.Tests.RequestProcessor
             }
         }
 
-        // RequestProcessorManager.CreateRequestProcessor builds this internal class; the manager
-        // itself holds a WPF window field, which Mono cannot load.
+        // RequestProcessorManager.CreateRequestProcessor builds this internal class; these tests
+        // make it directly (RequestProcessorManagerTests go through the manager).
         private static IRequestProcessor CreateRequestProcessor()
         {
             Type type = typeof(IRequestProcessor).Assembly.GetType("RequestProcessor2", true);

@@ -62,7 +62,11 @@ namespace Meltavex.Pacs.PacsViewer
         // Command line, set by Main before anything else runs.
         public static Arguments CommandLine { get; set; }
 
-        public static bool IsAutomated { get; set; }
+        // True once an outside program has called the viewer's automation host.
+        public static bool IsAutomated
+        {
+            get { return AutomationHost != null && AutomationHost.IsAutomated; }
+        }
 
         public static IAutomationHost AutomationHost { get; set; }
 

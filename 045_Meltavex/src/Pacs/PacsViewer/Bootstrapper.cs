@@ -194,6 +194,8 @@ namespace Meltavex.Pacs.PacsViewer
 
             StudyQueryForStudyBrowserView.RegisterForQueryRequests();
             StudyQueryForViewerStatistics.RegisterForQueryRequests();
+            // The statistics listeners the saved logging settings enable (the NCC configuration adds more when it changes).
+            Meltavex.Pacs.ViewerStatistics.Startup.Instance.RegisterForMessages();
         }
 
         private void ProcessCommandLine(Arguments cmdLine)

@@ -16,7 +16,9 @@ namespace Meltavex.Pacs.RequestProcessor
         #region Member Variables
 
         private object mLock;
-        private RequestProcessorManagerView requestProcessormanagerView = null;
+        // Held as its dispatcher object: a field of the WPF window's own type would make the manager
+        // unloadable where WPF's window assembly is absent (Mono); the window is made on its thread.
+        private DispatcherObject requestProcessormanagerView = null;
         private IList<IRequestProcessor> requestProcessors = null;
 
         #endregion Member Variables
@@ -225,7 +227,7 @@ namespace Meltavex.Pacs.RequestProcessor
             // later ShowRequestProcessorManager can open a new window.
             lock (mLock)
             {
-                requestProcessormanagerView.Closed -= RequestProcessorManagerViewClosed;
+                ((RequestProcessorManagerView)requestProcessormanagerView).Closed -= RequestProcessorManagerViewClosed;
                 // Ends Dispatcher.Run in the worker thread so that thread can exit.
                 requestProcessormanagerView.Dispatcher.InvokeShutdown();
                 requestProcessormanagerView = null;
@@ -252,13 +254,14 @@ namespace Meltavex.Pacs.RequestProcessor
         {
             // The field is assigned on the new thread, after StartRequestProcessorManagerView has
             // already returned and its lock is released.
-            requestProcessormanagerView = new RequestProcessorManagerView();
-            requestProcessormanagerView.DataContext = new RequestProcessorManagerViewModel(this);
-            requestProcessormanagerView.Closed += RequestProcessorManagerViewClosed;
+            var view = new RequestProcessorManagerView();
+            requestProcessormanagerView = view;
+            view.DataContext = new RequestProcessorManagerViewModel(this);
+            view.Closed += RequestProcessorManagerViewClosed;
 
             // Allows keyboard input in the modeless window when hosted by Windows Forms
-            ElementHost.EnableModelessKeyboardInterop(requestProcessormanagerView);
-            requestProcessormanagerView.Show();
+            ElementHost.EnableModelessKeyboardInterop(view);
+            view.Show();
             // Blocks this thread and pumps its messages until the dispatcher is shut down, either
             // when the window closes or on Dispose.
             Dispatcher.Run();
