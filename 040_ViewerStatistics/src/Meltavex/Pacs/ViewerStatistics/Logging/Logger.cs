@@ -103,9 +103,9 @@ namespace Meltavex.Pacs.ViewerStatistics.Logging
 
 
         /// <summary>
-        /// Only a change in the enable flags counts; a new name or output directory alone is
-        /// neither saved nor registered. Registration runs before the write so newly enabled types
-        /// start logging.
+        /// Only a change in the enable flags counts, and only the flags are taken: the NCC setting
+        /// keeps its name and output directory. Registration runs before the write so newly enabled
+        /// types start logging.
         /// </summary>
         public void NCCConfigurationChanged(LoggerSetting newSetting)
         {
@@ -117,7 +117,14 @@ namespace Meltavex.Pacs.ViewerStatistics.Logging
             {
                 if (!mLoggerSettings.NCCSetting.IsSame(newSetting))
                 {
-                    mLoggerSettings.NCCSetting = newSetting;
+                    // Copied into the NCC setting itself: AllSettings, which the logging reads, holds
+                    // that object (a replacement would stay unseen and lack the output directory).
+                    var nccSetting = mLoggerSettings.NCCSetting;
+                    nccSetting.Enabled = newSetting.Enabled;
+                    nccSetting.StudyBrowserMenuEvents = newSetting.StudyBrowserMenuEvents;
+                    nccSetting.StudyOpenCloseTimes = newSetting.StudyOpenCloseTimes;
+                    nccSetting.StudyOpenCloseStatistics = newSetting.StudyOpenCloseStatistics;
+                    nccSetting.ViewerCommandEvents = newSetting.ViewerCommandEvents;
                     Startup.Instance.RegisterForMessages();
                     lock (mLock)
                     {
