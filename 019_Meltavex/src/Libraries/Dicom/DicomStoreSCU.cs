@@ -155,9 +155,10 @@ namespace Meltavex.Libraries.Dicom {
 
 
             // add list of wanted services
-            foreach (string abstractSyntax in abstractSyntaxes) {
+            // The request holds AbstractSyntax objects; ToString gives their UID (a string gives itself).
+            foreach (object abstractSyntax in abstractSyntaxes) {
                 // create a new abstract syntax if it doesn't exist.
-                AbstractSyntax newAbstractSyntax = WellKnownASNs.GetOrCreatePrivateASN(abstractSyntax);
+                AbstractSyntax newAbstractSyntax = WellKnownASNs.GetOrCreatePrivateASN(abstractSyntax.ToString());
 
                 // One presentation context per abstract syntax and transfer syntax pair. For
                 // example, 2 classes with 2 syntaxes make 4 contexts.
