@@ -9,6 +9,18 @@ namespace Meltavex.Common.DicomCommunications
   /// </summary>
   public class NormalizedService : DicomService
   {
+    /// <summary>
+    /// SOP class of each request sent, by message ID. Responses may leave out their affected SOP
+    /// class (PS3.7 10.1), so SopClassOf finds it from the request that a response answers.
+    /// </summary>
+    private readonly Dictionary<ushort, AbstractSyntax> requestSopClasses = new Dictionary<ushort, AbstractSyntax>();
+
+    protected AbstractSyntax SopClassOf(Message message)
+    {
+      AbstractSyntax sop;
+      return message.AffectedSopClassUID ?? (requestSopClasses.TryGetValue(message.MsgId, out sop) ? sop : null);
+    }
+
     public NormalizedService(AbstractSyntax asn, Role role, TransferSyntax tsn)
         : base(asn, role, tsn)
     {
@@ -26,6 +38,7 @@ namespace Meltavex.Common.DicomCommunications
     public ushort NCreateRequest(ElementList iod, Uid instanceUID, AbstractSyntax affectedSopClassUID)
     {
       ushort msgID = NextMessageID();
+      requestSopClasses[msgID] = affectedSopClassUID;
 
       ushort hasDataset = 0x0001;
       if (iod != null)
@@ -114,6 +127,7 @@ namespace Meltavex.Common.DicomCommunications
       }
 
       ushort msgID = NextMessageID();
+      requestSopClasses[msgID] = affectedSopClassUID;
 
       ushort hasDataset = 0x0001;
       if (iod != null)
@@ -194,6 +208,7 @@ namespace Meltavex.Common.DicomCommunications
       }
 
       ushort msgID = NextMessageID();
+      requestSopClasses[msgID] = affectedSopClassUID;
 
       ushort hasDataset = 0x0001;
       if (iod != null)
@@ -274,6 +289,7 @@ namespace Meltavex.Common.DicomCommunications
       }
 
       ushort msgID = NextMessageID();
+      requestSopClasses[msgID] = affectedSopClassUID;
 
       ushort hasDataset = 0x0001;
       if (iod != null)
@@ -337,6 +353,7 @@ namespace Meltavex.Common.DicomCommunications
       }
 
       ushort msgID = NextMessageID();
+      requestSopClasses[msgID] = affectedSopClassUID;
 
       Message req = new Message(Message.CommandId.NDeleteRequest, msgID, pci, null, (ushort)0x0101, affectedSopClassUID, AcceptedTsn);
       req.CommandSet.Add(new Element(VrDictionary.Tags.AffectedSopInstanceUid, VR.UI, ((Uid)instanceUID).ToString()));
@@ -382,6 +399,7 @@ namespace Meltavex.Common.DicomCommunications
       }
 
       ushort msgID = NextMessageID();
+      requestSopClasses[msgID] = affectedSopClassUID;
 
       ushort hasDataset = 0x0001;
       if (iod != null)

@@ -407,7 +407,7 @@ namespace Meltavex.Common.DicomCommunications.Print
                 // The affected SOP class picks which event is raised. A SOP class this service
                 // does not handle for a known command falls through every branch, so no event is
                 // raised and the message is dropped.
-                AbstractSyntax sop = curMessage.AffectedSopClassUID;
+                AbstractSyntax sop = SopClassOf(curMessage);
 
                 // Requests from the other side become Indication events and replies become
                 // Confirmation events. Handlers get the whole decoded message, including its

@@ -138,7 +138,7 @@ namespace Meltavex.Common.DicomCommunications.Print
             {
                 // The affected SOP class picks which event is raised. A known command with an SOP
                 // class not listed under it raises no event and is still discarded.
-                AbstractSyntax asn = curMessage.AffectedSopClassUID;
+                AbstractSyntax asn = SopClassOf(curMessage);
                 switch (curMessage.Command)
                 {
                     // Requests become indication events for the serving side, and responses become

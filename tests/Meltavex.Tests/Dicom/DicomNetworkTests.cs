@@ -130,7 +130,7 @@ namespace Meltavex.Tests.Dicom
                     "FilmSizeID = 8INX10IN\nMediumType = PAPER\nFilmDestination = MAGAZINE\nBorderDensity = BLACK\nMagnificationType = REPLICATE\nMaxPDU = 16384\n", peer.Port));
                 Directory.CreateDirectory(Path.Combine(peer.Dir, "db"));
                 string file = Image(peer, "image.dcm", "P3", "1.2.826.0.1.3680043.2.4.1", "1.2.826.0.1.3680043.2.4.1.1", "1.2.826.0.1.3680043.2.4.1.1.1");
-                peer.Start("dcmprscp", "-v -c print.cfg -p PRN");
+                peer.Start("dcmprscp", "-c print.cfg -p PRN");
 
                 using (var job = new DicomPrintJob { PrintPriority = "MED", FilmDestination = "MAGAZINE", MediumType = "PAPER", FilmSessionLabel = "Default",
                     DisplayType = "STANDARD", FilmSize = "8INX10IN", FilmOrientation = "PORTRAIT", BorderDensity = "BLACK",
@@ -139,7 +139,10 @@ namespace Meltavex.Tests.Dicom
                     job.AddImage(new DicomImage(file));
                     new DicomPrintSCU("MELTAVEX").SendRequest("PRINTSCP", Host, peer.Port, job);
                 }
-                Assert.Contains("Film Session", peer.Output);
+                // The print action makes the printer store the film (session, box) and the image box's image.
+                string db = Path.Combine(peer.Dir, "db");
+                Assert.Single(Directory.GetFiles(db, "SP_*"));
+                Assert.Contains("4000\\ff80", peer.Run("dcmdump", "-q " + Directory.GetFiles(db, "HG_*").Single()));
             }
         }
 

@@ -269,7 +269,10 @@ namespace Meltavex.Libraries.Dicom
 				{
 					FilmSessionIOD _filmSet = new FilmSessionIOD();
 					_filmSessionUID = Uid.Generate(0x1BD83);
-					_filmSet.SOPCommonModule.SOPInstanceUID = _filmSessionUID;
+					// The session's UIDs go in the N-CREATE command only; its attribute list may not
+					// carry the SOP Common elements that the IOD starts with (PS3.4 H.4.1.2.1).
+					_filmSet.BaseElementList.Remove(VrDictionary.Tags.SopClassUid);
+					_filmSet.BaseElementList.Remove(VrDictionary.Tags.SopInstanceUid);
 					_filmSet.BasicFilmSessionPresentation.PrintPriority = _job.PrintPriority;
 					_filmSet.BasicFilmSessionPresentation.FilmDestination= _job.FilmDestination;
 					_filmSet.BasicFilmSessionPresentation.MediumType = _job.MediumType;
@@ -301,7 +304,10 @@ namespace Meltavex.Libraries.Dicom
 				{
 					FilmSessionIOD _filmSet = new FilmSessionIOD();
 					_filmSessionUID = Uid.Generate(0x1BD83);
-					_filmSet.SOPCommonModule.SOPInstanceUID = _filmSessionUID;
+					// The session's UIDs go in the N-CREATE command only; its attribute list may not
+					// carry the SOP Common elements that the IOD starts with (PS3.4 H.4.1.2.1).
+					_filmSet.BaseElementList.Remove(VrDictionary.Tags.SopClassUid);
+					_filmSet.BaseElementList.Remove(VrDictionary.Tags.SopInstanceUid);
 					_filmSet.BasicFilmSessionPresentation.PrintPriority = _job.PrintPriority;
 					_filmSet.BasicFilmSessionPresentation.FilmDestination= _job.FilmDestination;
 					_filmSet.BasicFilmSessionPresentation.MediumType = _job.MediumType;
@@ -387,6 +393,9 @@ namespace Meltavex.Libraries.Dicom
 				// The stream is rewound so the whole frame is sent, even if it was read before.
 				rawStream.Position = 0;
 				_boxSet.BasicGrayscaleImageSequence.PixelData = rawStream;
+				// The pixel data is the image's own stream: the sent message clears the box's
+				// elements, which must not close it.
+				_boxSet.BaseElementList.ElementsOwned = false;
 
 				// It seems to be required to store the film box attributes and query them directly as below...
 				// Otherwise, film box UIDs do NOT match (ie the printer does not match up the image boxes to the film box attribute list).
@@ -718,6 +727,9 @@ namespace Meltavex.Libraries.Dicom
 			{
 				rawStream.Position = 0;
 				_boxSet.BasicColorImageSequence.PixelData = rawStream;
+				// The pixel data is the image's own stream: the sent message clears the box's
+				// elements, which must not close it.
+				_boxSet.BaseElementList.ElementsOwned = false;
 				_boxSet.BasicColorImageSequence.PixelRepresentation = image.PixelRepresentation;
 				_boxSet.BasicColorImageSequence.Rows = image.Height;
 
