@@ -111,7 +111,7 @@ namespace Meltavex.Tests.Dicom
 
                 var items = (ArrayList)new DicomWorklistSCU(Host, peer.Port, "MELTAVEX", "WLMSCP").Query(
                     "W7", "", "", "", new DateTime(1970, 1, 1), "", "", "", "CT", "", new DateTime(2024, 3, 15, 9, 30, 0));
-                var item = (DicomWorklist)items.Cast<DicomWorklist>().Single();
+                var item = items.Cast<DicomWorklist>().Single();
                 string physician = null;
                 item.GetSequence(DicomDataset.Tag.SCHEDULED_PROCEDURE_STEP_SEQUENCE).GetString(DicomDataset.Tag.SCHEDULED_PERFORMING_PHYSICIANS_NAME, ref physician);
                 Assert.Equal("Rad^Ray", physician);
