@@ -2,8 +2,8 @@ namespace Meltavex.Libraries.Dicom.Properties
 {
     /// <summary>
     /// Accessors for the library's binary resources (Meltavex.Libraries.Dicom.Properties.Resources).
-    /// The TLS certificate of the secure SCP port is not part of the sources, so reading it throws
-    /// MissingManifestResourceException until a Resources.resx with MeltavexDicomSSL is supplied.
+    /// Resources.resx beside this file holds MeltavexDicomSSL, a self-signed certificate for
+    /// localhost that the limited-security SCP port presents.
     /// </summary>
     internal class Resources
     {
