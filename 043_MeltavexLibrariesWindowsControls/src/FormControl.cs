@@ -882,10 +882,12 @@ namespace Meltavex.Libraries.WindowsControls
                     OnMouseActivate();
                     break;
 
-                // WM_PAINT is swallowed here; border and caption are drawn only during background
-                // erasure, and the client area is painted by the inner panel.
+                // Border and caption are drawn during background erasure, and the client area is
+                // painted by the inner panel. WM_PAINT still goes on to the base handler, which
+                // validates the window: a message loop that is not Windows' (Mono's) repaints a
+                // window that stays invalid without end, so the control never opened there.
                 case WindowMessage.Paint:
-                    return;
+                    break;
 
                 // WParam 2 means the window was maximized, so the border padding is dropped to let
                 // the panel fill the window; WParam 0 means it was restored, so the padding comes
