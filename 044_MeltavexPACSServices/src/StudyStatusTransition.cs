@@ -24,6 +24,10 @@ namespace Meltavex.PACS.Services
         MarkAsDraft,
         CompleteReview,
         CompleteAddendum,
-        CompleteFinal
+        CompleteFinal,
+        // Status reports of the mammography workstation (048 BELLENOEnterpriseControlCallback).
+        ViewingInBELLENO,
+        UnreadToViewingInBELLENO,
+        ReadingInBELLENO
     }
 }

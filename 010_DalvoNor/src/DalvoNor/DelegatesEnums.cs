@@ -45,7 +45,26 @@ namespace DalvoNor
 		two_d_area,
 		two_d_arc_length,
 		two_d_volume,
-		three_d_volume
+		three_d_volume,
+		// Types the viewer's Miralio link requests and reports (048 MiralioInterface).
+		EndY_Derived,
+		EndY,
+		MaxY_Derived,
+		MaxY,
+		DeltaY,
+		Slope,
+		DeltaX,
+		PointY,
+		PointY_Derived,
+		Slope_Derived,
+		StartY,
+		StartY_Derived,
+		DeltaY_DeltaX,
+		Pulm_Path_Length,
+		LVOT_Area,
+		LVOT_Diameter,
+		LVOT_Vol,
+		Integral
 	};
 
 }

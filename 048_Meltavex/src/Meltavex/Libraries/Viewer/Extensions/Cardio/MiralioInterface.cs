@@ -77,7 +77,7 @@ namespace Meltavex.Libraries.Viewer.Extensions.Cardio
                                               StudyDateTime = DateTime.Parse(patientStudyParameters["STUDYDATETIME"]),
                                               Modality = patientStudyParameters["MODALITY"]
                                           };
-                MiralioComm.SendCommandMessage(miralioHeader, CommandMsg.CommandTypes.CloseStudy);
+                MiralioComm.SendCommandMessage(miralioHeader, CommandMsg.CommandTypes.CLOSED_STUDY);
             }
         }
 
@@ -98,7 +98,7 @@ namespace Meltavex.Libraries.Viewer.Extensions.Cardio
                     StudyDateTime = DateTime.Parse(patientStudyParameters["STUDYDATETIME"]),
                     Modality = patientStudyParameters["MODALITY"]
                 };
-                MiralioComm.SendCommandMessage(miralioHeader, CommandMsg.CommandTypes.ChangedStudy);
+                MiralioComm.SendCommandMessage(miralioHeader, CommandMsg.CommandTypes.VIEWING_STUDY);
             }
         }
 
@@ -115,13 +115,13 @@ namespace Meltavex.Libraries.Viewer.Extensions.Cardio
                 miralioHeader.StudyDateTime = DateTime.Parse(patientStudyParameters["STUDYDATETIME"]);
                 miralioHeader.Modality = patientStudyParameters["MODALITY"];
                 // Case-insensitive: "M" or "m" gives Male and "F" or "f" gives Female. Any other
-                // value gives Undefined, but a missing GENDER key throws.
+                // value gives Other, but a missing GENDER key throws.
                 if (string.Compare(patientStudyParameters["GENDER"], "m", true) == 0)
                     miralioHeader.Gender = GenderTypes.Male;
                 else if (string.Compare(patientStudyParameters["GENDER"], "f", true) == 0)
                     miralioHeader.Gender = GenderTypes.Female;
                 else
-                    miralioHeader.Gender = GenderTypes.Undefined;
+                    miralioHeader.Gender = GenderTypes.Other;
 
                 var metaData = MetaData;
                 foreach (String key in patientStudyParameters.Keys)
@@ -256,8 +256,8 @@ namespace Meltavex.Libraries.Viewer.Extensions.Cardio
             Dictionary<string, MeasurementType> measurementTypes = new Dictionary<string, MeasurementType>();
             switch (requestedMeasurement.MeasType)
             {
-                case MeasurementType.DT:
-                    measurementTypes["DT"] = MeasurementType.DT;
+                case MeasurementType.decel_time:
+                    measurementTypes["DT"] = MeasurementType.decel_time;
                     return ConvertMeasurements(finding, requestedMeasurement, measurementTypes);
 
                 case MeasurementType.EndY_Derived:
@@ -300,8 +300,8 @@ namespace Meltavex.Libraries.Viewer.Extensions.Cardio
                     measurementTypes["PointY Derived"] = MeasurementType.PointY_Derived;
                     return ConvertMeasurements(finding, requestedMeasurement, measurementTypes);
 
-                case MeasurementType.PHT:
-                    measurementTypes["PHT"] = MeasurementType.PHT;
+                case MeasurementType.pressure_half_time:
+                    measurementTypes["PHT"] = MeasurementType.pressure_half_time;
                     return ConvertMeasurements(finding, requestedMeasurement, measurementTypes);
 
                 // A derived slope returns every related endpoint and timing value found in the
@@ -312,8 +312,8 @@ namespace Meltavex.Libraries.Viewer.Extensions.Cardio
                     measurementTypes["StartY Derived"] = MeasurementType.StartY_Derived;
                     measurementTypes["EndY Derived"] = MeasurementType.EndY_Derived;
                     measurementTypes["Slope"] = MeasurementType.Slope_Derived;
-                    measurementTypes["DT"] = MeasurementType.DT;
-                    measurementTypes["PHT"] = MeasurementType.PHT;
+                    measurementTypes["DT"] = MeasurementType.decel_time;
+                    measurementTypes["PHT"] = MeasurementType.pressure_half_time;
                     return ConvertMeasurements(finding, requestedMeasurement, measurementTypes);
 
                 case MeasurementType.DeltaY_DeltaX:

@@ -185,8 +185,8 @@ namespace Meltavex.Libraries.Viewer.Extensions.Cardio
                     break;
                 case MeasurementType.DeltaY_DeltaX:
                 case MeasurementType.Slope_Derived:
-                case MeasurementType.PHT:
-                case MeasurementType.DT:
+                case MeasurementType.pressure_half_time:
+                case MeasurementType.decel_time:
                     measurementFormName = "StudyForm_MeasureLength";
                     break;
                 case MeasurementType.StartY_Derived:
