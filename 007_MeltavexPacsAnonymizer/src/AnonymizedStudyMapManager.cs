@@ -3,15 +3,9 @@ using System.Linq;
 using System.Transactions;
 using Meltavex.Data.Helper;
 using Meltavex.PACS.Services;
-using Meltavex.Common.Database;
 using Meltavex.Instrumentation;
-using Meltavex.DicomNetworking;
-using Meltavex.Common.Application;
 using Meltavex.Common.DicomData;
-using Meltavex.Common.Anonymizing;
 using Meltavex.Libraries.Dicom;
-using Meltavex.PACS.Image;
-using Meltavex.PACS.Services.Specifications;
 
 namespace Meltavex.Pacs.Anonymizer
 {

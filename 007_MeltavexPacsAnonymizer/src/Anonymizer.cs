@@ -244,7 +244,7 @@ namespace Meltavex.Pacs.Anonymizer
 
                     // Presentation states of the original study are read again for every image.
                     // Only annotations on this one original instance are taken.
-                    var prm = new PresentationStateManager(GraphicProvider.RetrievePRsForStudy(studyInfo.StudyUID), prCreator.CreateDicomFile);
+                    IAnnotationManager prm = new PresentationStateManager(GraphicProvider.RetrievePRsForStudy(studyInfo.StudyUID), prCreator.CreateDicomFile);
                     var orgSeriesUid = new Uid(dsInfo.SeriesUID);
                     List<Uid> imageUids = new List<Uid>();
                     imageUids.Add(new Uid(dsInfo.InstanceUID));
@@ -254,7 +254,7 @@ namespace Meltavex.Pacs.Anonymizer
                         cloneAnn.Dicomfile = df;
                         // The clone is attached to the anonymized file and keyed by the new image
                         // UID, so the markup points at the copy and not the source image.
-                        presentationStateManager.AddAnnotation(cloneAnn, new Uid(imageUidMap[dsInfo.InstanceUID]), df2.SOPClassUID, annotation.FrameNumber, false);
+                        presentationStateManager.AddAnnotation(cloneAnn, new Uid(imageUIDMap[dsInfo.InstanceUID]), df2.SOPClassUID, annotation.FrameNumber, false);
                     }
 
                     Logging.Default.Notify(string.Format("Server anonymized Teaching file ImageUID {0} completed; Elapse time: {1}", anonymizedImageUID, af.Elapsed.ToString()));

@@ -1,6 +1,5 @@
 using System;
 using Meltavex.Instrumentation;
-using Meltavex.PACS.Image;
 using Meltavex.Common.DicomData;
 
 namespace Meltavex.Pacs.Anonymizer

@@ -6,17 +6,16 @@ using Meltavex.Common.DicomData.Iod;
 using Meltavex.Common.DicomData;
 using Meltavex.Common.DicomData.MeltavexIODs;
 using Meltavex.Libraries.Dicom;
-using Meltavex.Pacs.DataAccess;
+using Meltavex.PACS.Services.Implementation;
 using Meltavex.Instrumentation;
 using Meltavex.PACS.Services;
 using Meltavex.Pacs.Documents.Models;
-using Meltavex.Pacs.Documents.Utilities;
 using Meltavex.Security;
-using Meltavex.Common.Exceptions;
 
 
 namespace Meltavex.Pacs.Anonymizer
 {
+    using DicomFile = Meltavex.Libraries.Dicom.DicomFile;
 
     /// <summary>
     /// Holds the state of one file at a time in instance fields, so one instance must not process
@@ -123,8 +122,8 @@ namespace Meltavex.Pacs.Anonymizer
         {
             _srcPatientData = new DicomPatientData
             {
-                Group = df.GetString(DicomDataset.Tag.PatientGroup),
-                ID = df.GetString(DicomDataset.Tag.PatientId),
+                Group = df.GetString(DicomDataset.Tag.NR_PATIENT_GROUP),
+                ID = df.GetString(DicomDataset.Tag.PATIENT_ID),
             };
 
             _specifiedPatientData = DataExtractor.ExtractPatientData(df, _srcPatientData);
@@ -257,13 +256,13 @@ namespace Meltavex.Pacs.Anonymizer
 
             var tempPatientName = new Meltavex.Pacs.Documents.Models.PersonName { FirstName = _anonPatientInfo.AnonymizedFirstName, LastName = _anonPatientInfo.AnonymizedLastName };
 
-            var anonPatientName = new Meltavex.Common.DicomData.Iod.PersonName( new Element( CommonDicomTags.PatientName, VR.PersonName ) ) { GivenName = tempPatientName.FirstName, FamilyName = tempPatientName.LastName };
+            var anonPatientName = new Meltavex.Common.DicomData.Iod.PersonName( new Element( VrDictionary.Tags.PatientsName, VR.PN ) ) { GivenName = tempPatientName.FirstName, FamilyName = tempPatientName.LastName };
 
             // The physician name is derived from the substitute patient name, so it stays stable
             // per patient.
             var tempPhysicianName = Tools.GeneratePhysicianNameFromPatientName(tempPatientName);
 
-            var anonPhysicianName = new Meltavex.Common.DicomData.Iod.PersonName(new Element(0x081060, VR.PersonName)) { GivenName = tempPhysicianName.FirstName, FamilyName = tempPhysicianName.LastName };
+            var anonPhysicianName = new Meltavex.Common.DicomData.Iod.PersonName(new Element(0x081060, VR.PN)) { GivenName = tempPhysicianName.FirstName, FamilyName = tempPhysicianName.LastName };
 
             AnonymizerTools.ScrubDataset(df.MyDicomFile);
             //StudyModuleElements
@@ -276,18 +275,18 @@ namespace Meltavex.Pacs.Anonymizer
            // An accession number is only written when the source had one.
            if (_specifiedStudyData.Accession) _studyModule.AccessionNumber = _anonStudySeriesImageInfo.AnonymizedAccession;
 			
-           df.SetString((DicomDataset.Tag) CommonDicomTags.InstitutionName, Tools.GetInstitutionByGroup(_anonStudySeriesImageInfo.AnonymizedPatientGroup));
+           df.SetString(DicomDataset.Tag.INSTITUTION_NAME, Tools.GetInstitutionByGroup(_anonStudySeriesImageInfo.AnonymizedPatientGroup));
             //check here if the site prefix is not available (usecase: when loaded from an outside source), get this info
 			string institutionSiteCode = string.Empty;
 			// If the site code is missing or empty, the local site code is written. Otherwise the
 			// existing code is replaced with the substitute patient group.
-			if(!df.GetString((DicomDataset.Tag) CommonDicomTags.InstitutionSiteCode, ref institutionSiteCode) || institutionSiteCode.Length==0)
+			if(!df.GetString(DicomDataset.Tag.NR_SITE_CODE, ref institutionSiteCode) || institutionSiteCode.Length==0)
 			{
-				df.SetString((DicomDataset.Tag) CommonDicomTags.InstitutionSiteCode, SecuritySettingsProvider.Current.GetSiteCode());
+				df.SetString(DicomDataset.Tag.NR_SITE_CODE, SecuritySettingsProvider.Current.GetSiteCode());
 			}
 			else
 			{
-				df.SetString((DicomDataset.Tag) CommonDicomTags.InstitutionSiteCode, _anonPatientInfo.AnonymizedPatientGroup);
+				df.SetString(DicomDataset.Tag.NR_SITE_CODE, _anonPatientInfo.AnonymizedPatientGroup);
 			}
 			
             //SeriesModuleElements
@@ -390,7 +389,7 @@ namespace Meltavex.Pacs.Anonymizer
         private void ParseSRContentSequence(Element element, string contentId)
         {
             int obsContextCount = 0;
-            if (element.VR != VR.Sequence)
+            if (element.VR != VR.SQ)
                 return;
             
             for (int seqCnt = 0; seqCnt < element.SequenceItemCount; seqCnt++)
@@ -401,13 +400,13 @@ namespace Meltavex.Pacs.Anonymizer
                 // contentSeqEle.
                 foreach (Element el in element.GetSequenceItem(seqCnt))
                 {
-                    if (el.Tag == CommonDicomTags.ConceptNameCodeSequence)
+                    if (el.Tag == VrDictionary.Tags.ConceptNameCodeSequence)
                     {
                         var conceptNameCodeSequenceIod = new CodeSequenceMacroIOD(el);
                         if (conceptNameCodeSequenceIod.CodeValue == "111028" && conceptNameCodeSequenceIod.CodingSchemeDesignator == "DCM") //Finding (111028 DCM)
                             isFinding = true;
                     }
-                    if (el.Tag == CommonDicomTags.ContentSequence)
+                    if (el.Tag == VrDictionary.Tags.ContentSequence)
                     {
                         contentSeqEle = el;
                         obsContextCount++;

@@ -18,11 +18,11 @@ namespace Meltavex.Pacs.Anonymizer
         {
             return new PatientDataSpecified
             {
-                Group = dicom.Exists(DicomDataset.Tag.PatientGroup),
-                ID = dicom.GetString(DicomDataset.Tag.PatientID, ref patient.ID),
-                Name = GetName(dicom, DicomDataset.Tag.PatientName, ref patient.FirstName, ref patient.LastName),
-                BirthDate = dicom.GetDate(DicomDataset.Tag.PatientBirthDate, ref patient.BirthDate) && !(patient.BirthDate.Year < 1800),
-                Gender = dicom.GetString(DicomDataset.Tag.PatientSex, ref patient.Gender)
+                Group = dicom.Exists(DicomDataset.Tag.NR_PATIENT_GROUP),
+                ID = dicom.GetString(DicomDataset.Tag.PATIENT_ID, ref patient.ID),
+                Name = GetName(dicom, DicomDataset.Tag.PATIENT_NAME, ref patient.FirstName, ref patient.LastName),
+                BirthDate = dicom.GetDate(DicomDataset.Tag.PATIENT_BIRTH_DATE, ref patient.BirthDate) && !(patient.BirthDate.Year < 1800),
+                Gender = dicom.GetString(DicomDataset.Tag.PATIENT_GENDER, ref patient.Gender)
             };
         }
 
@@ -30,34 +30,34 @@ namespace Meltavex.Pacs.Anonymizer
         {
             var defined = new StudyDataSpecified();
 
-            defined.UID = dicom.GetString(DicomDataset.Tag.StudyInstanceUID, ref study.UID);
-            var studyDate = dicom.GetDate(DicomDataset.Tag.StudyDate, ref study.Date);
+            defined.UID = dicom.GetString(DicomDataset.Tag.STUDY_INSTANCE_UID, ref study.UID);
+            var studyDate = dicom.GetDate(DicomDataset.Tag.STUDY_DATE, ref study.Date);
             // StudyTime writes into the same field as StudyDate, so when both exist the second
             // read can overwrite the first.
-            var studyTime = dicom.GetDate(DicomDataset.Tag.StudyTime, ref study.Date);
+            var studyTime = dicom.GetDate(DicomDataset.Tag.STUDY_TIME, ref study.Date);
             defined.StudyDate = studyDate || studyTime;
-            defined.Modality = dicom.GetString(DicomDataset.Tag.Modality, ref study.Modality);
-            defined.PhysicianName = GetName(dicom, DicomDataset.Tag.ReferringPhysicianName, ref study.PhysicianFirstName, ref study.PhysicianLastName);
-            defined.RadiologistName = GetName(dicom, DicomDataset.Tag.NameOfPhysiciansReadingStudy, ref study.RadiologistFirstName, ref study.RadiologistLastName);
-            defined.TechName = GetName(dicom, DicomDataset.Tag.OperatorsName, ref study.TechFirstName, ref study.TechLastName);
-            defined.Accession = dicom.GetString(DicomDataset.Tag.AccessionNumber, ref study.Accession);
-            defined.StudyID = dicom.GetString(DicomDataset.Tag.StudyID, ref study.StudyID);
-            defined.Institution = dicom.GetString(DicomDataset.Tag.InstitutionName, ref study.Institution) && !String.IsNullOrEmpty(study.Institution);
+            defined.Modality = dicom.GetString(DicomDataset.Tag.MODALITY, ref study.Modality);
+            defined.PhysicianName = GetName(dicom, DicomDataset.Tag.REFERRING_PHYSICIAN, ref study.PhysicianFirstName, ref study.PhysicianLastName);
+            defined.RadiologistName = GetName(dicom, DicomDataset.Tag.PHYSICIAN_READING_STUDY, ref study.RadiologistFirstName, ref study.RadiologistLastName);
+            defined.TechName = GetName(dicom, DicomDataset.Tag.TECHNICIAN, ref study.TechFirstName, ref study.TechLastName);
+            defined.Accession = dicom.GetString(DicomDataset.Tag.ACCESSION_NUMBER, ref study.Accession);
+            defined.StudyID = dicom.GetString(DicomDataset.Tag.STUDY_ID, ref study.StudyID);
+            defined.Institution = dicom.GetString(DicomDataset.Tag.INSTITUTION_NAME, ref study.Institution) && !String.IsNullOrEmpty(study.Institution);
             // FacilityElement must be set; a null value throws InvalidOperationException here.
             defined.Facility = dicom.Exists((DicomDataset.Tag)(int)FacilityElement.Value);
-            defined.SiteCode = dicom.Exists(DicomDataset.Tag.SiteCode);
-            defined.AnatomicalArea = dicom.GetString(DicomDataset.Tag.StudyDescription, ref study.AnatomicalArea);
-            defined.IsTeachingFile = dicom.GetBool(DicomDataset.Tag.TeachingFile, ref study.IsTeachingFile);
+            defined.SiteCode = dicom.Exists(DicomDataset.Tag.NR_SITE_CODE);
+            defined.AnatomicalArea = dicom.GetString(DicomDataset.Tag.STUDY_DESCRIPTION, ref study.AnatomicalArea);
+            defined.IsTeachingFile = dicom.GetBool(DicomDataset.Tag.NR_TEACHING_FILE_FLAG, ref study.IsTeachingFile);
 
             var priorityDescription = "";
-            defined.Priority = dicom.GetString(DicomDataset.Tag.RequestedProcedurePriority, ref priorityDescription);
+            defined.Priority = dicom.GetString(DicomDataset.Tag.REQUESTED_PROCEDURE_PRIORITY, ref priorityDescription);
             // The nonempty test keeps DetermineStudyPriority from indexing an empty string.
             if(defined.Priority && !string.IsNullOrEmpty(priorityDescription))
             {
                 DetermineStudyPriority(study, priorityDescription);
             }
 
-            dicom.GetString(DicomDataset.Tag.OriginalStudyUID, ref study.OriginalUID);
+            dicom.GetString(DicomDataset.Tag.NR_ORIGINAL_STUDY_UID, ref study.OriginalUID);
 
             // Extra Elements (per tag only, we do not save values)
             for(var i = 1; i <= 3; i++)
@@ -73,17 +73,17 @@ namespace Meltavex.Pacs.Anonymizer
         {
             var defined = new SeriesDataSpecified
             {
-                UID = dicom.GetString(DicomDataset.Tag.SeriesInstanceUID, ref series.UID),
-                Modality = dicom.GetString(DicomDataset.Tag.Modality, ref series.Modality),
-                SeriesID = dicom.GetString(DicomDataset.Tag.SeriesNumber, ref series.Number)
+                UID = dicom.GetString(DicomDataset.Tag.SERIES_INSTANCE_UID, ref series.UID),
+                Modality = dicom.GetString(DicomDataset.Tag.MODALITY, ref series.Modality),
+                SeriesID = dicom.GetString(DicomDataset.Tag.SERIES_NUMBER, ref series.Number)
             };
-            defined.Description = dicom.GetString(DicomDataset.Tag.SeriesDescription, ref series.Description) && !String.IsNullOrEmpty(series.Description);
-            defined.Manufacturer = dicom.GetString(DicomDataset.Tag.Manufacturer, ref series.Manufacturer);
-            defined.EchoNumber = dicom.GetInteger(DicomDataset.Tag.EchoNumbers, ref series.EchoNumber);
+            defined.Description = dicom.GetString(DicomDataset.Tag.SERIES_DESCRIPTION, ref series.Description) && !String.IsNullOrEmpty(series.Description);
+            defined.Manufacturer = dicom.GetString(DicomDataset.Tag.MANUFACTURER, ref series.Manufacturer);
+            defined.EchoNumber = dicom.GetInteger(DicomDataset.Tag.ECHO_NUMBERS, ref series.EchoNumber);
 
-            defined.OriginalUID = dicom.GetString(DicomDataset.Tag.OriginalSeriesUID, ref series.OriginalUID);
+            defined.OriginalUID = dicom.GetString(DicomDataset.Tag.NR_ORIGINAL_SERIES_UID, ref series.OriginalUID);
 
-            series.Type = dicom.Type;
+            series.Type = (DatasetType)dicom.Type;
             // Type is always reported as specified because it comes from the dataset object, not
             // from an element.
             defined.Type = true;
@@ -95,22 +95,22 @@ namespace Meltavex.Pacs.Anonymizer
         {
             var defined = new DatasetDataSpecified();
 
-            defined.UID = dicom.GetString(DicomDataset.Tag.SOPInstanceUID, ref dataset.UID);
-            defined.Number = dicom.GetInteger(DicomDataset.Tag.InstanceNumber, ref dataset.Number);
-            defined.FileVersion = dicom.GetInteger(DicomDataset.Tag.FileVersion, ref dataset.Version);
-            defined.FrameCount = dicom.GetInteger(DicomDataset.Tag.NumberOfFrames, ref dataset.Frames);
-            defined.OriginalUID = dicom.GetString(DicomDataset.Tag.OriginalSopInstanceUID, ref dataset.OriginalUID);
+            defined.UID = dicom.GetString(DicomDataset.Tag.SOP_INSTANCE_UID, ref dataset.UID);
+            defined.Number = dicom.GetInteger(DicomDataset.Tag.INSTANCE_NUMBER, ref dataset.Number);
+            defined.FileVersion = dicom.GetInteger(DicomDataset.Tag.NR_FILE_VERSION, ref dataset.Version);
+            defined.FrameCount = dicom.GetInteger(DicomDataset.Tag.NUMBER_OF_FRAMES, ref dataset.Frames);
+            defined.OriginalUID = dicom.GetString(DicomDataset.Tag.NR_ORIGINAL_SOP_INSTANCE_UID, ref dataset.OriginalUID);
 
             int tmp = 0;
-            defined.OriginalNumber = dicom.GetInteger(DicomDataset.Tag.OriginalInstanceNumber, ref tmp);
+            defined.OriginalNumber = dicom.GetInteger(DicomDataset.Tag.NR_ORIGINAL_IMAGE_NUMBER, ref tmp);
             // The temporary lets an absent element become null instead of leaving a default 0.
             dataset.OriginalNumber = defined.OriginalNumber ? (int?)tmp : null;
 
-            defined.HasVoiceAnnotation = dicom.Exists(DicomDataset.Tag.VoiceAnnotation);
+            defined.HasVoiceAnnotation = dicom.Exists(DicomDataset.Tag.NR_AUDIO_ANNOTATION);
             dataset.HasVoiceAnnotation = defined.HasVoiceAnnotation;
-            defined.IsKeyImage = dicom.GetBool(DicomDataset.Tag.KeyImage, ref dataset.IsKeyImage);
+            defined.IsKeyImage = dicom.GetBool(DicomDataset.Tag.NR_KEY_IMAGE_FLAG, ref dataset.IsKeyImage);
 
-            defined.AeTitle = dicom.GetString(DicomDataset.Tag.SourceApplicationEntityTitle, ref dataset.AETitle);
+            defined.AeTitle = dicom.GetString(DicomDataset.Tag.SOURCE_APPLICATION_ENTITY_TITLE, ref dataset.AETitle);
             if (defined.AeTitle)
             {
                 // Only trimmed when present; otherwise AETitle keeps its previous value, which
@@ -139,14 +139,14 @@ namespace Meltavex.Pacs.Anonymizer
 
         private static void DetermineStudyPriority(DicomStudyData study, string priorityDescription)
         {
-            study.Priority = StudyPriority.ROUTINE;
+            study.Priority = StudyPriority.Routine;
             priorityDescription = priorityDescription.ToUpper();
             // Only the first letter is used, so "STAT" and "SOON" both map to STAT; unmatched
             // letters stay ROUTINE.
-            if (priorityDescription[0] == 'S') study.Priority = StudyPriority.STAT;
-            else if (priorityDescription[0] == 'H') study.Priority = StudyPriority.HIGH;
-            else if (priorityDescription[0] == 'M') study.Priority = StudyPriority.MEDIUM;
-            else if (priorityDescription[0] == 'L') study.Priority = StudyPriority.LOW;
+            if (priorityDescription[0] == 'S') study.Priority = StudyPriority.Stat;
+            else if (priorityDescription[0] == 'H') study.Priority = StudyPriority.High;
+            else if (priorityDescription[0] == 'M') study.Priority = StudyPriority.Medium;
+            else if (priorityDescription[0] == 'L') study.Priority = StudyPriority.Low;
         }
     }
 

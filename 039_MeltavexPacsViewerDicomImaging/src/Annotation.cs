@@ -210,6 +210,22 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         }
 
         /// <summary>
+        /// The file of an annotation that has no image view (the server-side anonymizer attaches a
+        /// copied annotation to the anonymized file).
+        /// </summary>
+        [XmlIgnore]
+        public Meltavex.Common.DicomData.DicomFile Dicomfile { get; set; }
+
+        /// <summary>
+        /// The frame of the image this annotation is drawn on.
+        /// </summary>
+        [XmlIgnore]
+        public int FrameNumber
+        {
+            get { return _frameNumber; }
+        }
+
+        /// <summary>
         /// The series of an annotation that is not tied to one image (3D annotations).
         /// </summary>
         [XmlIgnore]
