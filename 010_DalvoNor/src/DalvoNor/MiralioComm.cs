@@ -46,6 +46,12 @@ namespace DalvoNor
         private static ArrayList dataArray = new ArrayList();
 
         private static UTF8Encoding encoding = new UTF8Encoding();
+
+        /// <summary>
+        /// Address and port of the proxy server, set by the caller from its settings.
+        /// </summary>
+        public static string ProxyAddress = "127.0.0.1";
+        public static int ProxyPort = 9876;
         private static Thread receiveThread;
         private static ThreadStart receiveThreadWorkFunction;
 
@@ -419,9 +425,8 @@ namespace DalvoNor
                 // before it is ever connected.
                 socketConnection = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 socketConnection.SetSocketOption(SocketOptionLevel.Tcp, SocketOptionName.Debug, true);
-                IPAddress ipAdress = IPAddress.Parse("127.0.0.1");
-                // The port must fit in Int16 (at most 32767).
-                int port = Convert.ToInt16("9876");
+                IPAddress ipAdress = IPAddress.Parse(ProxyAddress);
+                int port = ProxyPort;
                 IPEndPoint endPoint = new IPEndPoint(ipAdress, port);
                 socketConnection.Connect(endPoint);
                 if (socketConnection.Connected)

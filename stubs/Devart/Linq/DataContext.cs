@@ -48,6 +48,14 @@ namespace Devart.Data.Linq
 		public void SubmitChanges()
 		{
 			Open();
+			// Inside an ambient transaction (TransactionScope) the connection is enlisted in it, so
+			// the changes commit with the scope.
+			if (System.Transactions.Transaction.Current != null)
+			{
+				foreach (var table in _tables.Values)
+					table.SubmitChanges();
+				return;
+			}
 			_transaction = _connection.BeginTransaction();
 			try
 			{

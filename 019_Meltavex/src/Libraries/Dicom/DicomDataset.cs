@@ -2309,6 +2309,15 @@ namespace Meltavex.Libraries.Dicom
                     retval = dictionary.Vr((uint)tag);
             }
 
+            // The private tags of group 0025 (site code, patient group, ...) are in 021's private
+            // dictionary.
+            if (retval == VR.UN)
+            {
+                dictionary = new Meltavex.Common.DicomData.PrivateDictionary();
+                if (dictionary.Exists((uint)tag))
+                    retval = dictionary.Vr((uint)tag);
+            }
+
             return retval;
         }
 

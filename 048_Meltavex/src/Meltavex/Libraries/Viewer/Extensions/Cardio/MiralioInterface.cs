@@ -56,6 +56,9 @@ namespace Meltavex.Libraries.Viewer.Extensions.Cardio
             MiralioComm.ReportDataReceivedEvent += OnReportDataRecieved;
             MiralioComm.MeasurementsRequestReceivedEvent += OnMeasurementsRequestRecieved;
             MiralioComm.ProxyConnectionUnexpectedlyClosedEvent += OnConnectionClosed;
+            // The workstation's proxy is found through the user's settings of this program.
+            MiralioComm.ProxyAddress = AppSettings.User.GetString("MiralioProxyAddress", MiralioComm.ProxyAddress);
+            MiralioComm.ProxyPort = AppSettings.User.GetInt("MiralioProxyPort", MiralioComm.ProxyPort);
             MiralioComm.EstablishConnection();
         }
 
