@@ -1,0 +1,58 @@
+// Stand-in for the PACS server's archive (its database and image storage, not in this source): the
+// DICOM files of one folder, indexed afresh on every request by the offline index of part 008.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Meltavex.PACS.Data;
+using Meltavex.Libraries.Dicom;
+
+namespace Meltavex.Stubs.PacsServer
+{
+    public class FolderArchive
+    {
+        private readonly string _folder;
+
+        public FolderArchive(string folder)
+        {
+            _folder = folder;
+        }
+
+        /// <summary>
+        /// The studies, series and datasets of the folder's files as they are now.
+        /// </summary>
+        public OfflinePatientData Index()
+        {
+            var index = new OfflinePatientData();
+            foreach (string path in Directory.GetFiles(_folder, "*", SearchOption.AllDirectories))
+            {
+                index.ProcessFile(path);
+            }
+            index.UpdateStudyModalities();
+            return index;
+        }
+
+        /// <summary>
+        /// The file of the dataset with this SOP instance UID, or of this series and instance number.
+        /// </summary>
+        public string FindFile(string seriesUID, int instanceNumber, string instanceUID)
+        {
+            foreach (string path in Directory.GetFiles(_folder, "*", SearchOption.AllDirectories))
+            {
+                string series = null, instance = null;
+                int number = -1;
+                using (var file = new DicomFile(path, Meltavex.Dicom.RequiredTags.Dataset))
+                {
+                    file.Close(true);
+                    file.GetString(DicomDataset.Tag.SERIES_INSTANCE_UID, ref series);
+                    file.GetString(DicomDataset.Tag.SOP_INSTANCE_UID, ref instance);
+                    file.GetInteger(DicomDataset.Tag.INSTANCE_NUMBER, ref number);
+                }
+                if (!string.IsNullOrEmpty(instanceUID) ? instance == instanceUID : series == seriesUID && number == instanceNumber)
+                {
+                    return path;
+                }
+            }
+            throw new FileNotFoundException("No dataset " + instanceUID + " (series " + seriesUID + ", image " + instanceNumber + ") in " + _folder);
+        }
+    }
+}

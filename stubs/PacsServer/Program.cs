@@ -1,0 +1,48 @@
+// Stand-in for the PACS server program, which is not in this source: it publishes on a TCP port of
+// this machine, over .NET Remoting, the server objects that the data sources of part 008 reach
+// through RemotingHelper.GetRemoteObject (authentication, site data and version, patient data,
+// dataset provider, diagnostics). Their answers come from the DICOM files of one folder.
+using System;
+using System.Threading;
+using Meltavex.Common.Remoting;
+
+namespace Meltavex.Stubs.PacsServer
+{
+    public static class Program
+    {
+        /// <summary>
+        /// PacsServer.exe PORT FOLDER USER PASSWORD: serves until the process is ended.
+        /// </summary>
+        public static int Main(string[] args)
+        {
+            if (args.Length != 4)
+            {
+                Console.Error.WriteLine("usage: PacsServer PORT FOLDER USER PASSWORD");
+                return 2;
+            }
+            Start(int.Parse(args[0]), args[1], args[2], args[3]);
+            Console.WriteLine("listening on port " + args[0]);
+            Thread.Sleep(Timeout.Infinite);
+            return 0;
+        }
+
+        /// <summary>
+        /// Publishes the server objects on the port, under the names the client asks for.
+        /// </summary>
+        public static void Start(int port, string folder, string userName, string password)
+        {
+            var archive = new FolderArchive(folder);
+            RemotingHelper.PrepareHost(port, false);
+            RemotingHelper.HostObjectForRemoteAccess(new AuthenticationService(userName, password), Meltavex.Security.ServiceNames.SecurityAuthentication.ToString());
+            RemotingHelper.HostObjectForRemoteAccess(new SiteDataService(), Meltavex.PACS.Services.PacsServiceNames.SiteDataService.ToString());
+            RemotingHelper.HostObjectForRemoteAccess(new PatientDataService(archive), Meltavex.PACS.Services.PacsServiceNames.PatientDataService.ToString());
+            // An object is published under one name only. The pass-through service answers from the same folder: no DICOM node stands behind it.
+            RemotingHelper.HostObjectForRemoteAccess(new PatientDataService(archive), Meltavex.PACS.Services.PacsServiceNames.DicomPassthroughPatientDataService.ToString());
+            RemotingHelper.HostObjectForRemoteAccess(new DatasetProviderService(archive), Meltavex.PACS.Services.PacsServiceNames.DatasetProviderService.ToString());
+            foreach (var name in new[] { Meltavex.Instrumentation.ServiceNames.Meltavex, Meltavex.Instrumentation.ServiceNames.RemoteDiagnostics, Meltavex.Instrumentation.ServiceNames.Diagnostics })
+            {
+                RemotingHelper.HostObjectForRemoteAccess(new DiagnosticsService(), name.ToString());
+            }
+        }
+    }
+}

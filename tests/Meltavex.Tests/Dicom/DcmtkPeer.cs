@@ -1,0 +1,92 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace Meltavex.Tests.Dicom
+{
+    /// <summary>
+    /// A dcmtk program run in a scratch folder on a free port of 127.0.0.1; Dispose stops it and
+    /// removes the folder.
+    /// </summary>
+    public sealed class DcmtkPeer : IDisposable
+    {
+        public readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dcmtk-" + Guid.NewGuid().ToString("N"))).FullName;
+        public readonly int Port = FreePort();
+        private Process process;
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>Starts the program and waits until it listens on Port.</summary>
+        public DcmtkPeer Start(string program, string args)
+        {
+            process = Process.Start(Info(program, args));
+            for (int i = 0; i < 100 && !process.HasExited && !Listening(); i++)
+                Thread.Sleep(100);
+            if (!Listening())
+                throw new InvalidOperationException(program + " does not listen on " + Port);
+            return this;
+        }
+
+        private bool Listening()
+        {
+            string local = ":" + Port.ToString("X4") + " ";
+            return File.ReadAllLines("/proc/net/tcp").Concat(File.ReadAllLines("/proc/net/tcp6"))
+                .Any(l => l.Contains(local) && l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[3] == "0A");
+        }
+
+        /// <summary>Runs a dcmtk tool to its end in Dir; throws when it fails.</summary>
+        public void Run(string program, string args)
+        {
+            using (var tool = Process.Start(Info(program, args)))
+            {
+                tool.WaitForExit();
+                if (tool.ExitCode != 0)
+                    throw new InvalidOperationException(program + " " + args + " failed");
+            }
+        }
+
+        /// <summary>
+        /// Starts dcmqrscp with AE title aeTitle, holding the given files, and knowing moveAE at
+        /// 127.0.0.1:movePort as a move destination.
+        /// </summary>
+        public static DcmtkPeer QueryRetrieve(string aeTitle, string moveAE, int movePort, params string[] files)
+        {
+            var peer = new DcmtkPeer();
+            string db = Directory.CreateDirectory(Path.Combine(peer.Dir, "db")).FullName;
+            File.WriteAllText(Path.Combine(peer.Dir, "dcmqrscp.cfg"), string.Format(
+                "NetworkTCPPort = {0}\nMaxPDUSize = 16384\nMaxAssociations = 16\n" +
+                "HostTable BEGIN\n{1} = ({1}, 127.0.0.1, {2})\nHostTable END\nVendorTable BEGIN\nVendorTable END\n" +
+                "AETable BEGIN\n{3} {4} RW (100, 64mb) ANY\nAETable END\n", peer.Port, moveAE, movePort, aeTitle, db));
+            if (files.Length > 0)
+                peer.Run("dcmqridx", "\"" + db + "\" " + string.Join(" ", files.Select(f => "\"" + f + "\"")));
+            // Forks for each association: dcmtk 3.6.7 crashes after the first one in single-process mode.
+            return peer.Start("dcmqrscp", "-c dcmqrscp.cfg");
+        }
+
+        private ProcessStartInfo Info(string program, string args)
+        {
+            return new ProcessStartInfo(program, args) { UseShellExecute = false, WorkingDirectory = Dir };
+        }
+
+        public void Dispose()
+        {
+            if (process != null && !process.HasExited)
+            {
+                process.Kill();
+                process.WaitForExit(10000);
+            }
+            try { Directory.Delete(Dir, true); } catch (IOException) { }
+        }
+    }
+}
