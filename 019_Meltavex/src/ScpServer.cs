@@ -876,11 +876,6 @@ internal class ScpServer
 		TimeSpan pauseTimeoutMinutes = TimeSpan.FromSeconds(1);
 
 		X509Certificate2 serverSSLCertificate = null;
-		if (level == ConnectionSecurityLevel.Limited)
-		{
-			serverSSLCertificate = new X509Certificate2(
-				Meltavex.Libraries.Dicom.Properties.Resources.MeltavexDicomSSL, "Place password here");
-		}
 
 		while (!stopEvent.WaitOne(pauseTimeoutMinutes))
 		{
@@ -890,6 +885,13 @@ internal class ScpServer
 
 				if (listener == null)
 				{
+					// Loaded here so that a missing certificate goes to the exception handlers
+					// (and the limited port waits) instead of ending the process.
+					if (level == ConnectionSecurityLevel.Limited && serverSSLCertificate == null)
+					{
+						serverSSLCertificate = new X509Certificate2(
+							Meltavex.Libraries.Dicom.Properties.Resources.MeltavexDicomSSL, "Place password here");
+					}
 					listener = new TcpListener(IPAddress.Any, port);
 					listener.Start();
 				}

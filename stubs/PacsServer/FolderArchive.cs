@@ -32,6 +32,20 @@ namespace Meltavex.Stubs.PacsServer
         }
 
         /// <summary>
+        /// Up to size bytes of the dataset's file from offset on.
+        /// </summary>
+        public byte[] ReadDataset(Meltavex.PACS.Services.DicomDatasetIdentifier dataset, int offset, int size)
+        {
+            using (var stream = File.OpenRead(FindFile(dataset.SeriesUID, dataset.ImageNum, dataset.InstanceUID)))
+            {
+                var chunk = new byte[Math.Max(0, Math.Min(size, stream.Length - offset))];
+                stream.Position = offset;
+                stream.Read(chunk, 0, chunk.Length);
+                return chunk;
+            }
+        }
+
+        /// <summary>
         /// The file of the dataset with this SOP instance UID, or of this series and instance number.
         /// </summary>
         public string FindFile(string seriesUID, int instanceNumber, string instanceUID)

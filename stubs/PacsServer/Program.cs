@@ -36,8 +36,8 @@ namespace Meltavex.Stubs.PacsServer
             RemotingHelper.HostObjectForRemoteAccess(new AuthenticationService(userName, password), Meltavex.Security.ServiceNames.SecurityAuthentication.ToString());
             RemotingHelper.HostObjectForRemoteAccess(new SiteDataService(), Meltavex.PACS.Services.PacsServiceNames.SiteDataService.ToString());
             RemotingHelper.HostObjectForRemoteAccess(new PatientDataService(archive), Meltavex.PACS.Services.PacsServiceNames.PatientDataService.ToString());
-            // An object is published under one name only. The pass-through service answers from the same folder: no DICOM node stands behind it.
-            RemotingHelper.HostObjectForRemoteAccess(new PatientDataService(archive), Meltavex.PACS.Services.PacsServiceNames.DicomPassthroughPatientDataService.ToString());
+            // The pass-through service answers from the same folder: no DICOM node stands behind it.
+            RemotingHelper.HostObjectForRemoteAccess(new PassThroughPatientDataService(archive), Meltavex.PACS.Services.PacsServiceNames.DicomPassthroughPatientDataService.ToString());
             RemotingHelper.HostObjectForRemoteAccess(new DatasetProviderService(archive), Meltavex.PACS.Services.PacsServiceNames.DatasetProviderService.ToString());
             foreach (var name in new[] { Meltavex.Instrumentation.ServiceNames.Meltavex, Meltavex.Instrumentation.ServiceNames.RemoteDiagnostics, Meltavex.Instrumentation.ServiceNames.Diagnostics })
             {

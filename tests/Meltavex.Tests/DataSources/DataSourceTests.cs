@@ -28,7 +28,7 @@ namespace Meltavex.Tests.DataSources
     /// </summary>
     public class DataSourceTests : IDisposable
     {
-        private const string PatientId = "P24", User = "reader", Password = "secret";
+        private const string PatientId = "P24", Group = "G24", User = "reader", Password = "secret";
         private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ds24-" + Guid.NewGuid().ToString("N"))).FullName;
         private readonly List<string> written = new List<string>();
         private Process server;
@@ -90,7 +90,8 @@ namespace Meltavex.Tests.DataSources
             viewer.SetInt("Dicom Port", viewerPort);
             using (var peer = DcmtkPeer.QueryRetrieve("QR24", "VIEWER24", viewerPort, written.ToArray()))
             {
-                var source = new DataSource { Type = DataSource.SourceType.Dicom, IPAddress = "127.0.0.1", Port = (ushort)peer.Port, AETitle = "QR24" };
+                var signIn = new SignIn();
+                var source = new DataSource { Type = DataSource.SourceType.Dicom, IPAddress = "127.0.0.1", Port = (ushort)peer.Port, AETitle = "QR24", Monitor = signIn };
                 List<PatientStudyInfo> found = source.PatientData.FindStudies(new PatientStudiesFilter { PatientID = PatientId });
                 Assert.Equal(studies.Keys.OrderBy(s => s), found.Select(s => s.StudyUID).OrderBy(s => s));
 
@@ -99,9 +100,11 @@ namespace Meltavex.Tests.DataSources
                 var received = new ConcurrentQueue<string>();
                 DicomPatientData.NewDatasetReceivedHandler handler = (uid, file) => received.Enqueue(new SOPCommonModuleIOD(file.DataSet).SOPInstanceUID);
                 data.NewDatasetReceived += handler;
+                Assert.True(DcmtkPeer.AwaitListener(viewerPort, () => false), "the viewer's storage service does not listen");
                 data.RetrieveDicomFiles(study.PatientGroup, PatientId, study.StudyUID, study.Modality);
                 for (int i = 0; i < 200 && received.Count < studies[study.StudyUID].Count(); i++)
                     Thread.Sleep(100);
+                Assert.Equal(new Exception[0], signIn.Errors);
                 Assert.Equal(studies[study.StudyUID], received.OrderBy(s => s));
             }
         }
@@ -129,7 +132,7 @@ namespace Meltavex.Tests.DataSources
                 for (int image = 1; image <= count; image++)
                 {
                     string instance = Meltavex.Common.DicomData.DicomData.GenerateUid();
-                    string path = pathOf(instance) ?? Path.Combine(DicomFileSystem.Instance.CreateCacheFolderName("", patient, study), DicomFileSystem.Instance.CreateFileName("CT", series, image));
+                    string path = pathOf(instance) ?? Path.Combine(DicomFileSystem.Instance.CreateCacheFolderName(Group, patient, study), DicomFileSystem.Instance.CreateFileName("CT", series, image));
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
                     MakeImage(patient, study, series, instance, image).SaveAs(path);
                     written.Add(path);
@@ -153,6 +156,7 @@ namespace Meltavex.Tests.DataSources
             file.DataSet.Add(new Element(Tags.Modality, VR.CS, "CT"));
             file.DataSet.Add(new Element(Tags.PatientsName, VR.PN, "Doe^" + patient));
             file.DataSet.Add(new Element(Tags.PatientId, VR.LO, patient));
+            file.DataSet.Add(new Element(Tags.OtherPatientIds, VR.LO, Group));
             file.DataSet.Add(new Element(Tags.StudyInstanceUid, VR.UI, study));
             file.DataSet.Add(new Element(Tags.SeriesInstanceUid, VR.UI, series));
             file.DataSet.Add(new Element(Tags.SeriesNumber, VR.IS, "1"));
@@ -200,7 +204,8 @@ namespace Meltavex.Tests.DataSources
 
             public void AuthenticationExpiring(DataSource dataSource) { }
             public void AuthenticationExpired(DataSource dataSource) { }
-            public void AsynchronousError(DataSource dataSource, string message, Exception ex) { }
+            public readonly List<Exception> Errors = new List<Exception>();
+            public void AsynchronousError(DataSource dataSource, string message, Exception ex) { Errors.Add(ex); }
         }
 
         public void Dispose()

@@ -31,18 +31,27 @@ namespace Meltavex.Tests.Dicom
         public DcmtkPeer Start(string program, string args)
         {
             process = Process.Start(Info(program, args));
-            for (int i = 0; i < 100 && !process.HasExited && !Listening(); i++)
-                Thread.Sleep(100);
-            if (!Listening())
+            process.OutputDataReceived += (s, e) => { };
+            process.ErrorDataReceived += (s, e) => { };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            if (!AwaitListener(Port, () => process.HasExited))
                 throw new InvalidOperationException(program + " does not listen on " + Port);
             return this;
         }
 
-        private bool Listening()
+        /// <summary>Waits up to ten seconds (or until gaveUp) for a socket listening on port.</summary>
+        public static bool AwaitListener(int port, Func<bool> gaveUp)
         {
-            string local = ":" + Port.ToString("X4") + " ";
-            return File.ReadAllLines("/proc/net/tcp").Concat(File.ReadAllLines("/proc/net/tcp6"))
-                .Any(l => l.Contains(local) && l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[3] == "0A");
+            string listening = ":" + port.ToString("X4") + " ";
+            for (int i = 0; i < 100 && !gaveUp(); i++)
+            {
+                if (File.ReadAllLines("/proc/net/tcp").Concat(File.ReadAllLines("/proc/net/tcp6"))
+                        .Any(l => l.Contains(listening) && l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[3] == "0A"))
+                    return true;
+                Thread.Sleep(100);
+            }
+            return false;
         }
 
         /// <summary>Runs a dcmtk tool to its end in Dir; throws when it fails.</summary>
@@ -50,9 +59,10 @@ namespace Meltavex.Tests.Dicom
         {
             using (var tool = Process.Start(Info(program, args)))
             {
+                string text = tool.StandardOutput.ReadToEnd() + tool.StandardError.ReadToEnd();
                 tool.WaitForExit();
                 if (tool.ExitCode != 0)
-                    throw new InvalidOperationException(program + " " + args + " failed");
+                    throw new InvalidOperationException(program + " " + args + ": " + text);
             }
         }
 
@@ -71,12 +81,12 @@ namespace Meltavex.Tests.Dicom
             if (files.Length > 0)
                 peer.Run("dcmqridx", "\"" + db + "\" " + string.Join(" ", files.Select(f => "\"" + f + "\"")));
             // Forks for each association: dcmtk 3.6.7 crashes after the first one in single-process mode.
-            return peer.Start("dcmqrscp", "-c dcmqrscp.cfg");
+            return peer.Start("dcmqrscp", "-d -c dcmqrscp.cfg");
         }
 
         private ProcessStartInfo Info(string program, string args)
         {
-            return new ProcessStartInfo(program, args) { UseShellExecute = false, WorkingDirectory = Dir };
+            return new ProcessStartInfo(program, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Dir };
         }
 
         public void Dispose()
