@@ -81,7 +81,7 @@ namespace Meltavex.Tests.Dicom
             if (files.Length > 0)
                 peer.Run("dcmqridx", "\"" + db + "\" " + string.Join(" ", files.Select(f => "\"" + f + "\"")));
             // Forks for each association: dcmtk 3.6.7 crashes after the first one in single-process mode.
-            return peer.Start("dcmqrscp", "-d -c dcmqrscp.cfg");
+            return peer.Start("dcmqrscp", "-c dcmqrscp.cfg");
         }
 
         private ProcessStartInfo Info(string program, string args)

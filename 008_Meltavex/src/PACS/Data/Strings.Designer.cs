@@ -278,19 +278,7 @@ namespace Meltavex.PACS.Data {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to 
-        /// StudyID = {0}
-        /// StudyUID = {1}
-        /// Accession = {2}
-        /// PatientGroup = {3}
-        /// Institution = {4}
-        /// StudyDate = {5}
-        /// StudyTime = {6}
-        /// Modality = {7}
-        /// AnatomicalArea = {8}
-        /// ReferringPhysician = {9}
-        /// StudiesRadiologist = {10}
-        /// StudiesPhysician = {11}.
+        ///   Looks up a localized string similar to Association established with {0} ({1}): {2}.
         /// </summary>
         internal static string DicomPatientData0011 {
             get {
@@ -299,7 +287,7 @@ namespace Meltavex.PACS.Data {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Return from GetTimeSinceLastQueryForStudyUID = {0} for studyUID = {1}.
+        ///   Looks up a localized string similar to Association closed with {0} ({1}): {2}.
         /// </summary>
         internal static string DicomPatientData0012 {
             get {
@@ -308,7 +296,7 @@ namespace Meltavex.PACS.Data {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Exception received, cleaning up outstanding streams.  Exception {0}.
+        ///   Looks up a localized string similar to Association aborted with {0} ({1}): {2}.
         /// </summary>
         internal static string DicomPatientData0013 {
             get {
@@ -317,7 +305,7 @@ namespace Meltavex.PACS.Data {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Patient {0}, Study {1}, series {2}, image {3}, {4} already in local cache. Moving on..
+        ///   Looks up a localized string similar to Protocol violation by {0} ({1}): {2}.
         /// </summary>
         internal static string DicomPatientData0014 {
             get {
@@ -326,7 +314,7 @@ namespace Meltavex.PACS.Data {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Requested download of image [Patient {0}, Study {1}, Series {2}, Image {3}].
+        ///   Looks up a localized string similar to Association requested by {0} ({1}): {2}.
         /// </summary>
         internal static string DicomPatientData0015 {
             get {
@@ -335,7 +323,7 @@ namespace Meltavex.PACS.Data {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Waiting for download of image [Patient {0}, Study {1}, Series {2}, Image {3}].
+        ///   Looks up a localized string similar to Error while receiving an image..
         /// </summary>
         internal static string DicomPatientData0016 {
             get {
@@ -344,7 +332,7 @@ namespace Meltavex.PACS.Data {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Update Patient Images called with NULL patient object.
+        ///   Looks up a localized string similar to Received an image of {0}, {1} image {2}..
         /// </summary>
         internal static string DicomPatientData0017 {
             get {
@@ -353,7 +341,7 @@ namespace Meltavex.PACS.Data {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Waiting for complete download of {0} images..
+        ///   Looks up a localized string similar to Stored the image of {0}, {1} image {2} sent by {3} ({4})..
         /// </summary>
         internal static string DicomPatientData0018 {
             get {
@@ -362,7 +350,7 @@ namespace Meltavex.PACS.Data {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Request stream from {0} for items without image metadata..
+        ///   Looks up a localized string similar to Invalid image of {0}, {1} image {2} sent by {3} ({4})..
         /// </summary>
         internal static string DicomPatientData0019 {
             get {
@@ -371,7 +359,7 @@ namespace Meltavex.PACS.Data {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Received {0} of {1} expected image headers..
+        ///   Looks up a localized string similar to Unable to store the image of {0}, {1} image {2} sent by {3} ({4})..
         /// </summary>
         internal static string DicomPatientData0020 {
             get {
