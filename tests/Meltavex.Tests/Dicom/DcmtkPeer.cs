@@ -4,19 +4,24 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 
 namespace Meltavex.Tests.Dicom
 {
     /// <summary>
-    /// A dcmtk program run in a scratch folder on a free port of 127.0.0.1; Dispose stops it and
-    /// removes the folder.
+    /// A dcmtk program (storescp, dcmqrscp, wlmscpfs, dcmprscp...) run in a scratch folder on a free
+    /// port of 127.0.0.1; Dispose stops it and removes the folder. In the arguments, {port} and {dir}
+    /// stand for Port and Dir.
     /// </summary>
     public sealed class DcmtkPeer : IDisposable
     {
         public readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dcmtk-" + Guid.NewGuid().ToString("N"))).FullName;
         public readonly int Port = FreePort();
+        private readonly StringBuilder output = new StringBuilder();
         private Process process;
+
+        public string Output { get { lock (output) return output.ToString(); } }
 
         public static int FreePort()
         {
@@ -31,12 +36,12 @@ namespace Meltavex.Tests.Dicom
         public DcmtkPeer Start(string program, string args)
         {
             process = Process.Start(Info(program, args));
-            process.OutputDataReceived += (s, e) => { };
-            process.ErrorDataReceived += (s, e) => { };
+            process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             if (!AwaitListener(Port, () => process.HasExited))
-                throw new InvalidOperationException(program + " does not listen on " + Port);
+                throw new InvalidOperationException(program + " does not listen on " + Port + ": " + Output);
             return this;
         }
 
@@ -54,8 +59,8 @@ namespace Meltavex.Tests.Dicom
             return false;
         }
 
-        /// <summary>Runs a dcmtk tool to its end in Dir; throws when it fails.</summary>
-        public void Run(string program, string args)
+        /// <summary>Runs a dcmtk tool to its end in Dir and returns its output; throws when it fails.</summary>
+        public string Run(string program, string args)
         {
             using (var tool = Process.Start(Info(program, args)))
             {
@@ -63,7 +68,25 @@ namespace Meltavex.Tests.Dicom
                 tool.WaitForExit();
                 if (tool.ExitCode != 0)
                     throw new InvalidOperationException(program + " " + args + ": " + text);
+                return text;
             }
+        }
+
+        /// <summary>Writes a DICOM file from dcmdump-style lines with dump2dcm and returns its path.</summary>
+        public string Dump2Dcm(string name, params string[] lines)
+        {
+            string dump = Path.Combine(Dir, name + ".txt"), file = Path.Combine(Dir, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllLines(dump, lines);
+            Run("dump2dcm", "\"" + dump + "\" \"" + file + "\"");
+            return file;
+        }
+
+        /// <summary>The data set of a file as dcmdump prints it, without the file meta information.</summary>
+        public string DataSet(string file)
+        {
+            string text = Run("dcmdump", "-q \"" + file + "\"");
+            return string.Join("\n", text.Substring(text.IndexOf("# Dicom-Data-Set")).Split('\n').Skip(2));
         }
 
         /// <summary>
@@ -80,13 +103,16 @@ namespace Meltavex.Tests.Dicom
                 "AETable BEGIN\n{3} {4} RW (100, 64mb) ANY\nAETable END\n", peer.Port, moveAE, movePort, aeTitle, db));
             if (files.Length > 0)
                 peer.Run("dcmqridx", "\"" + db + "\" " + string.Join(" ", files.Select(f => "\"" + f + "\"")));
-            // Forks for each association: dcmtk 3.6.7 crashes after the first one in single-process mode.
-            return peer.Start("dcmqrscp", "-c dcmqrscp.cfg");
+            // Forks for each association: 3.6.7 crashes after the first one in single-process mode.
+            return peer.Start("dcmqrscp", "-v -c dcmqrscp.cfg");
         }
 
         private ProcessStartInfo Info(string program, string args)
         {
-            return new ProcessStartInfo(program, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Dir };
+            return new ProcessStartInfo(program, args.Replace("{port}", Port.ToString()).Replace("{dir}", Dir))
+            {
+                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Dir
+            };
         }
 
         public void Dispose()
