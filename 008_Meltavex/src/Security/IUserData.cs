@@ -31,5 +31,10 @@ namespace Meltavex.Security
         /// The dates of the user's archived preference profiles.
         /// </summary>
         DateTime[] GetProfilesArchiveDates(int userId);
+
+        /// <summary>
+        /// The preferences profile (XML) of the user archived on the given date.
+        /// </summary>
+        string GetArchivedProfile(int userId, DateTime archiveDate);
     }
 }

@@ -1303,5 +1303,11 @@ namespace Meltavex.Applications.PacsViewer {
                 return ResourceManager.GetString("R_DcmPrintJob0003", resourceCulture);
             }
         }
+        
+        public static string ImageRetriever0001 {
+            get {
+                return ResourceManager.GetString("ImageRetriever0001", resourceCulture);
+            }
+        }
     }
 }

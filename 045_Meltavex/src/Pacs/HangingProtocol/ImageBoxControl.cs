@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -83,6 +84,15 @@ namespace Meltavex.Pacs.HangingProtocol
 		}
 
 		/// <summary>
+		/// The display sets handed to the box to choose from (e.g. one per slice location); the one
+		/// shown is the DataContext's Document.
+		/// </summary>
+		public DisplaySetDocumentViewModel[] DisplaySetDocuments
+		{
+			get { return _displaySetDocuments.ToArray(); }
+		}
+
+		/// <summary>
 		/// The light box the control is shown in, or null while it is not placed in one.
 		/// </summary>
 		public LightBox ParentLightBox
@@ -140,6 +150,22 @@ namespace Meltavex.Pacs.HangingProtocol
 		/// Carries out a command on the box.
 		/// </summary>
 		public abstract void PerformOperation(ref ImageBoxCommand command);
+
+		public void AddDisplaySetDocument(DisplaySetDocumentViewModel displaySet)
+		{
+			if (!_displaySetDocuments.Contains(displaySet))
+				_displaySetDocuments.Add(displaySet);
+		}
+
+		/// <summary>
+		/// Drops the display sets handed to the box; with closeViews the one shown is dropped too.
+		/// </summary>
+		public virtual void RemoveAllDisplaySetDocuments(bool closeViews)
+		{
+			_displaySetDocuments.Clear();
+			if (closeViews && _dataContext != null)
+				_dataContext.Document = null;
+		}
 
 		/// <summary>
 		/// Called on the active box when its study is about to close.
@@ -396,6 +422,7 @@ namespace Meltavex.Pacs.HangingProtocol
 		#region Member Variables
 
 		private ImageBoxDefinitionViewModel _dataContext;
+		private readonly List<DisplaySetDocumentViewModel> _displaySetDocuments = new List<DisplaySetDocumentViewModel>();
 
 		/// <summary>
 		/// The message shown over the box, or null.

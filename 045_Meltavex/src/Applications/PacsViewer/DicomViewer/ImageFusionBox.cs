@@ -26,18 +26,9 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         private StudyDocumentViewModel _studyDocument;
         private DisplaySetSelectorDialog _dialog;
         private StudyDocumentViewModel _study;
-        private readonly List<DisplaySetDocumentViewModel> _displaySetDocuments = new List<DisplaySetDocumentViewModel>();
         #endregion
 
         #region Display sets
-        /// <summary>
-        /// The series of the study offered for fusion.
-        /// </summary>
-        private DisplaySetDocumentViewModel[] DisplaySetDocuments
-        {
-            get { return _displaySetDocuments.ToArray(); }
-        }
-
         /// <summary>
         /// The series chosen for fusion and shown.
         /// </summary>
@@ -46,18 +37,12 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             get { return _docsToLoad.ToArray(); }
         }
 
-        private void AddDisplaySetDocument(DisplaySetDocumentViewModel displaySet)
-        {
-            if (!_displaySetDocuments.Contains(displaySet))
-                _displaySetDocuments.Add(displaySet);
-        }
-
         /// <summary>
         /// Drops the series offered; with closeViews the series shown are dropped too.
         /// </summary>
-        private void RemoveAllDisplaySetDocuments(bool closeViews)
+        public override void RemoveAllDisplaySetDocuments(bool closeViews)
         {
-            _displaySetDocuments.Clear();
+            base.RemoveAllDisplaySetDocuments(closeViews);
             if (closeViews)
             {
                 UnsubscribeEvents();

@@ -5,8 +5,11 @@ using System.Xml;
 using System.Xml.Serialization;
 using Meltavex.Applications.PacsViewer.Interfaces;
 using Meltavex.Common.Configuration;
+using Meltavex.Common.Remoting;
 using Meltavex.Instrumentation;
 using Meltavex.Pacs.PacsViewer;
+using Meltavex.PACS.Data;
+using Meltavex.Security;
 #pragma warning disable 1591
 
 namespace Meltavex.Applications.PacsViewer.AppCore.Options
@@ -148,6 +151,23 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
                 _preferences.AllowSave = true;
             }
             LoadedPreferences = true;
+        }
+
+        /// <summary>
+        /// Replaces the preferences with the profile that the primary archive backed up on the
+        /// given date, tells the listeners and saves them as the user's own.
+        /// </summary>
+        public void LoadArchivePreferencesFromDB(DateTime archiveDate)
+        {
+            DataSource pa = App.Instance.DataSources.PrimaryArchive;
+            IUserData profiles = RemotingHelper.GetRemoteObject<IUserData>(Meltavex.Security.ServiceNames.UserData.ToString(), pa.IPAddress, (int)pa.Port);
+            using (var reader = new StringReader(profiles.GetArchivedProfile(pa.UserID, archiveDate)))
+            {
+                _preferences = (AllPreferences)new XmlSerializer(typeof(AllPreferences)).Deserialize(reader);
+            }
+            _preferences.AllowSave = true;
+            SignalPreferencesLoadedEvents();
+            Save();
         }
 
         /// <summary>
