@@ -160,6 +160,11 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         }
 
         /// <summary>
+        /// True while the image box is being captured (between OnBeginCapture and OnEndCapture).
+        /// </summary>
+        public bool IsBusy { get; protected set; }
+
+        /// <summary>
         /// Called when the image box is about to be captured - the image box can be initiated capture from a user click of the "save as new series" toolbar button.
         /// </summary>
         protected virtual void OnBeginCapture()

@@ -50,10 +50,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             // Only autosize and layout selection are handled here. Other commands are ignored.
             switch (command.Command)
             {
-                case ImageBoxCommand.AutoSize:
+                case (uint)ImageBoxCommands.ZoomImagesTiled:
                     AutosizeImages();
                     break;
-                case ImageBoxCommand.MPR_ImageLayout:
+                case (uint)ImageBoxCommands.ChooseItemLayout:
                     ChooseImageLayout();
                     break;
             }
@@ -82,13 +82,13 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     if (_voxarControl.SpecializedIsPresent)
                     {
                         // The specialised view's window and level are written only while its slab
-                        // rendering method is MPR. A MIP view is switched to MPR for the write and
-                        // switched back afterwards, so the user still sees MIP. Any other method
-                        // is left as it is.
+                        // rendering method is the plain average (AvIP, the MPR slab). A MIP view is
+                        // switched to it for the write and switched back afterwards, so the user
+                        // still sees MIP. Any other method is left as it is.
                         var isMip = (_voxarControl.SlabRenderingMethod == SlabRenderingMethod.MIP);
                         if (isMip)
                         {
-                            _voxarControl.SlabRenderingMethod = SlabRenderingMethod.MPR;
+                            _voxarControl.SlabRenderingMethod = SlabRenderingMethod.AvIP;
                         }
                         _voxarControl.SpecializedLevel = value;
                         if (isMip)
@@ -118,13 +118,13 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
                     if (_voxarControl.SpecializedIsPresent)
                     {
-                        // This follows the same MIP-to-MPR-and-back order as the Level setter. The
+                        // This follows the same MIP-to-AvIP-and-back order as the Level setter. The
                         // rendering method that was active before the write is the one active
                         // after it.
                         var isMip = (_voxarControl.SlabRenderingMethod == SlabRenderingMethod.MIP);
                         if (isMip)
                         {
-                            _voxarControl.SlabRenderingMethod = SlabRenderingMethod.MPR;
+                            _voxarControl.SlabRenderingMethod = SlabRenderingMethod.AvIP;
                         }
                         _voxarControl.SpecializedWindow = value;
                         if (isMip)
@@ -168,7 +168,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     // is warned instead of the command being ignored silently.
                     if (_voxarControl.SpecializedIsPresent)
                     {
-                        _voxarControl.Rotate( MPRViewRotation.SpecializedFlipH );
+                        _voxarControl.Rotate( MPRViewRotation.Mirror180 );
                     }
                     else
                     {
@@ -187,7 +187,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 {
                     if (_voxarControl.SpecializedIsPresent)
                     {
-                        _voxarControl.Rotate( MPRViewRotation.SpecializedFlipV );
+                        _voxarControl.Rotate( MPRViewRotation.Flip180 );
                     }
                     else
                     {
@@ -206,7 +206,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 {
                     if (_voxarControl.SpecializedIsPresent)
                     {
-                        _voxarControl.Rotate( MPRViewRotation.SpecializedRotateRight );
+                        _voxarControl.Rotate( MPRViewRotation.RotateClockwise );
                     }
                     else
                     {
@@ -225,7 +225,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                 {
                     if (_voxarControl.SpecializedIsPresent)
                     {
-                        _voxarControl.Rotate( MPRViewRotation.SpecializedRotateLeft );
+                        _voxarControl.Rotate( MPRViewRotation.RotateCounterclockwise );
                     }
                     else
                     {
@@ -533,12 +533,12 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         {
             if (_voxarControl != null && _voxarControl.SpecializedIsPresent)
             {
-                // Window and level are both written inside a single MPR interval. The method is
+                // Window and level are both written inside a single AvIP interval. The method is
                 // switched at most once each way, rather than once per value.
                 var isMip = (_voxarControl.SlabRenderingMethod == SlabRenderingMethod.MIP);
                 if (isMip)
                 {
-                    _voxarControl.SlabRenderingMethod = SlabRenderingMethod.MPR;
+                    _voxarControl.SlabRenderingMethod = SlabRenderingMethod.AvIP;
                 }
                 _voxarControl.SpecializedWindow = window;
                 _voxarControl.SpecializedLevel = level;
