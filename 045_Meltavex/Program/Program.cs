@@ -62,8 +62,7 @@ namespace Meltavex.Pacs.PacsViewer
                     app.IsCdMode = new DriveInfo(Path.GetPathRoot(AppDomain.CurrentDomain.BaseDirectory)).DriveType == DriveType.CDRom;
                     app.IsRunningLimitedUseMode = App.CommandLine.ContainsKey(IntegrationParameters.RunWithoutAuthenticationUserLimitedUseToken.ToString());
 
-                    app.StudyBrowser = new StudyBrowserViewWindow(app.SupportsPreliminaryReports, app.IsCdMode);
-                    app.StudyBrowser.Show();
+                    ShowStudyBrowser(app);
                     SplashScreenAuthentication.RegisterForMessages();
 
                     app.AnalysisService = AnalysisServiceFactory.Create();
@@ -102,6 +101,14 @@ namespace Meltavex.Pacs.PacsViewer
             {
                 SingleInstance.SignalInstanceExit();
             }
+        }
+
+        // The WPF study browser is opened in a method of its own, so that Main compiles where WPF is
+        // not installed (Mono) and reaches the licence check.
+        private static void ShowStudyBrowser(App app)
+        {
+            app.StudyBrowser = new StudyBrowserViewWindow(app.SupportsPreliminaryReports, app.IsCdMode);
+            app.StudyBrowser.Show();
         }
     }
 }

@@ -90,9 +90,13 @@ namespace Meltavex.Pacs.PacsViewer
 
         public MainForm MainForm { get; set; }
 
-        public StudyBrowserViewWindow StudyBrowser { get; set; }
+        // The two WPF windows are held as object: a field of a WPF type would keep App from loading
+        // where WPF is not installed (Mono), before the licence check is reached.
+        public StudyBrowserViewWindow StudyBrowser { get { return (StudyBrowserViewWindow)_studyBrowser; } set { _studyBrowser = value; } }
+        private object _studyBrowser;
 
-        public Meltavex.Pacs.OrbitalMenu.Views.OrbitalMenu OrbitalMenu { get; set; }
+        public Meltavex.Pacs.OrbitalMenu.Views.OrbitalMenu OrbitalMenu { get { return (Meltavex.Pacs.OrbitalMenu.Views.OrbitalMenu)_orbitalMenu; } set { _orbitalMenu = value; } }
+        private object _orbitalMenu;
 
         public bool IsCdMode { get; set; }
 

@@ -41,7 +41,9 @@ namespace Meltavex.Pacs.PacsViewer
         private static extern bool AllocConsole();
 
         private Arguments CommandLine { get; set; }
-        private AppShell Shell { get; set; }
+        // The WPF shell (AppShell) is held by its base type, which loads without WPF (Mono), so the
+        // Bootstrapper loads and checks the licence.
+        private DependencyObject Shell { get; set; }
 
         public Bootstrapper(Arguments commandLine)
         {
