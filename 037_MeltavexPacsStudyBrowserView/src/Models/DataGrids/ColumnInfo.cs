@@ -13,6 +13,9 @@ namespace Meltavex.Pacs.StudyBrowserView.Models.DataGrids
     {
         public int DisplayIndex { get; set; }
         public int Width { get; set; }
-        public Visibility Visibility { get; set; }
+        // Held as its number: a field of the WPF type would keep the class (and the viewer's
+        // preferences that hold it) from loading where WPF is not installed (Mono).
+        public Visibility Visibility { get { return (Visibility)_visibility; } set { _visibility = (int)value; } }
+        private int _visibility;
     }
 }

@@ -462,9 +462,11 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
     public double Left { get; set; }
 
     /// <summary>
-    /// The window state of the StudyBrowser user control.
+    /// The window state of the StudyBrowser user control. Kept as the WinForms state (same names and
+    /// values as the WPF one, so the saved preferences read the same): the preferences then load
+    /// where WPF is not installed (Mono).
     /// </summary>
-    public System.Windows.WindowState WindowState { get; set; }
+    public FormWindowState WindowState { get; set; }
     
     /// <summary>
     /// The UI color set that is currently used by the StudyBrowser Browser
@@ -603,7 +605,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
         Width = Width,
         Left = Left,
         Top = Top,
-        WindowState = WindowState,
+        WindowState = (System.Windows.WindowState)WindowState,
 
         WorklistFilterTabVisible = WorklistTabVisible,
         TeachingFilesFilterTabVisible = TeachingFilesTabVisible,
@@ -1026,7 +1028,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
       this.Width = preferences.Width;
       this.Left = preferences.Left;
       this.Top = preferences.Top;
-      this.WindowState = preferences.WindowState;
+      this.WindowState = (FormWindowState)preferences.WindowState;
     }
 
     /// <summary>
