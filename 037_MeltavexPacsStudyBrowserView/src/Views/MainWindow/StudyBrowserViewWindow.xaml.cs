@@ -410,7 +410,7 @@ namespace Meltavex.Pacs.StudyBrowserView.Views.MainWindow {
             if (Preferences.Top >= 0)
                 this.Top = Preferences.Top;
             if (PreviousPreferences == null || PreviousPreferences.WindowState != Preferences.WindowState)
-                this.WindowState = Preferences.WindowState;
+                this.WindowState = (WindowState)Preferences.WindowState;
 
             MemoryStream compressedStream = new MemoryStream();
             if (!string.IsNullOrWhiteSpace(Preferences.DockingPreferences))
@@ -836,7 +836,7 @@ namespace Meltavex.Pacs.StudyBrowserView.Views.MainWindow {
                 Preferences.Width = (int)ActualWidth;
             }
             if (WindowState != WindowState.Minimized)
-                Preferences.WindowState = WindowState;
+                Preferences.WindowState = (System.Windows.Forms.FormWindowState)WindowState;
             // Not sent while an incoming message is being processed, for example the
             // ApplicationExiting save.
             if (StudyBrowserIncomingMediator.ProcessingIncomingMessage == false)

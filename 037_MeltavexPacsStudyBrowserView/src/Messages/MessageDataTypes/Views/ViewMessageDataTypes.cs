@@ -77,7 +77,9 @@ namespace Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Views
         public bool PreliminaryResultsTabVisible { get; set; }
         public int Height { get; set; }
         public int Width { get; set; }
-        public WindowState WindowState { get; set; }
+        // The WinForms state (same names and values as the WPF one), so that the viewer's
+        // preferences build this message where WPF is not installed (Mono).
+        public System.Windows.Forms.FormWindowState WindowState { get; set; }
         public double Left { get; set; }
         public double Top { get; set; }
         public int SelectedTab { get; set; }

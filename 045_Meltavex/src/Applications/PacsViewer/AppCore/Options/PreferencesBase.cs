@@ -605,7 +605,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
         Width = Width,
         Left = Left,
         Top = Top,
-        WindowState = (System.Windows.WindowState)WindowState,
+        WindowState = WindowState,
 
         WorklistFilterTabVisible = WorklistTabVisible,
         TeachingFilesFilterTabVisible = TeachingFilesTabVisible,
@@ -1028,7 +1028,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
       this.Width = preferences.Width;
       this.Left = preferences.Left;
       this.Top = preferences.Top;
-      this.WindowState = (FormWindowState)preferences.WindowState;
+      this.WindowState = preferences.WindowState;
     }
 
     /// <summary>
