@@ -17,6 +17,7 @@ namespace Meltavex.Tests.HangingProtocol
     /// with its image box lifetime manager makes one image box per box the selected presentation
     /// group names, and each display set takes the series its filter picks.
     /// </summary>
+    [Collection("WinForms")]
     public class HangingProtocolLayoutTests
     {
         private sealed class Protocol : HangingProtocolDefinition
@@ -83,24 +84,29 @@ namespace Meltavex.Tests.HangingProtocol
         [Fact]
         public void SelectedGroupLaysOutItsImageBoxesAndTheNextGroupReplacesThem()
         {
-            var hp = new HangingProtocolDefinitionViewModel(TwoGroupProtocol());
-            var surface = new DisplaySurfaceContentController(new StudyPresenterDisplaySurface(),
-                                                              new ImageBoxControlLifetimeManager(new TestImageBoxFactory()), null);
+            // The layout manager places the boxes on the viewer's monitors: behind the licence check.
+            Meltavex.Tests.PacsViewer.ViewerBehindTheCheck.Run(() =>
+            {
+                Meltavex.Tests.PacsViewer.ViewerBehindTheCheck.Start();
+                var hp = new HangingProtocolDefinitionViewModel(TwoGroupProtocol());
+                var surface = new DisplaySurfaceContentController(new StudyPresenterDisplaySurface(),
+                                                                  new ImageBoxControlLifetimeManager(new TestImageBoxFactory()), new ImageBoxControlLayoutManager());
 
-            surface.DisplaySetPresentationGroup = hp.SelectedPresentationGroup;
+                surface.DisplaySetPresentationGroup = hp.SelectedPresentationGroup;
 
-            Assert.Equal(1u, hp.SelectedPresentationGroup.Number);
-            Assert.Equal(new[] { new RectangleF(0, 0, 0.5f, 1), new RectangleF(0.5f, 0, 0.5f, 1) },
-                         surface.ImageBoxControls.Select(o => o.SpatialPosition).OrderBy(o => o.X).ToArray());
+                Assert.Equal(1u, hp.SelectedPresentationGroup.Number);
+                Assert.Equal(new[] { new RectangleF(0, 0, 0.5f, 1), new RectangleF(0.5f, 0, 0.5f, 1) },
+                             surface.ImageBoxControls.Select(o => o.SpatialPosition).OrderBy(o => o.X).ToArray());
 
-            Assert.True(hp.SelectNextDisplaySetPresentationGroup.CanExecute(null));
-            hp.SelectNextDisplaySetPresentationGroup.Execute(null);
-            surface.DisplaySetPresentationGroup = hp.SelectedPresentationGroup;
+                Assert.True(hp.SelectNextDisplaySetPresentationGroup.CanExecute(null));
+                hp.SelectNextDisplaySetPresentationGroup.Execute(null);
+                surface.DisplaySetPresentationGroup = hp.SelectedPresentationGroup;
 
-            Assert.Equal(2u, hp.SelectedPresentationGroup.Number);
-            Assert.Equal(new[] { new RectangleF(0, 0, 1, 1) }, surface.ImageBoxControls.Select(o => o.SpatialPosition).ToArray());
-            // The last group has no next one.
-            Assert.False(hp.SelectNextDisplaySetPresentationGroup.CanExecute(null));
+                Assert.Equal(2u, hp.SelectedPresentationGroup.Number);
+                Assert.Equal(new[] { new RectangleF(0, 0, 1, 1) }, surface.ImageBoxControls.Select(o => o.SpatialPosition).ToArray());
+                // The last group has no next one.
+                Assert.False(hp.SelectNextDisplaySetPresentationGroup.CanExecute(null));
+            });
         }
 
         [Fact]

@@ -27,7 +27,7 @@ namespace Meltavex.Tests.PacsViewer
         {
             try
             {
-                return typeof(PatientCDCreator).GetMethod(method, Any).Invoke(creator, null);
+                return typeof(PatientCDCreator).GetMethod(method, Any, null, Type.EmptyTypes, null).Invoke(creator, null);
             }
             catch (TargetInvocationException e)
             {

@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using Meltavex.Applications.PacsViewer.AppCore.Features;
 using Meltavex.Common.Configuration;
 using Meltavex.Pacs.ViewerDependencies;
@@ -9,7 +11,7 @@ namespace Meltavex.Tests.PacsViewer
 {
     /// <summary>
     /// The licence check the Bootstrapper makes, through its LicenseManagerService, before the
-    /// viewer builds anything. It shares the static License.LicenseName with LicenseTests, so the
+    /// viewer builds anything; PacsViewer started as the README says stops at it. It shares the static License.LicenseName with LicenseTests, so the
     /// two classes run one after the other.
     /// </summary>
     [Collection("License.LicenseName")]
@@ -40,6 +42,29 @@ namespace Meltavex.Tests.PacsViewer
             Assert.Throws<InvalidLicenseException>(() => licenseManager.ValidateLicense());
             Assert.False(License.Exists);
             Assert.Throws<ApplicationException>(() => licenseManager.Name);
+        }
+
+        [Fact]
+        public void StartWithoutLicenceStopsAtTheCheckWithItsMessage()
+        {
+            string exe = Path.Combine(Path.GetDirectoryName(typeof(StartLicenceTests).Assembly.Location), "PacsViewer.exe");
+            var start = new ProcessStartInfo("mono", "\"" + exe + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true,
+                RedirectStandardOutput = true
+            };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (Process viewer = Process.Start(start))
+            {
+                var errorText = viewer.StandardError.ReadToEndAsync();
+                string errors = viewer.StandardOutput.ReadToEnd() + errorText.Result;
+                // A main window would keep the message loop, and the process, running.
+                Assert.True(viewer.WaitForExit(60000));
+                Assert.NotEqual(0, viewer.ExitCode);
+                Assert.Contains("LicenseNotFoundException", errors);
+                Assert.Contains("Unable to locate license file", errors);
+            }
         }
     }
 }
