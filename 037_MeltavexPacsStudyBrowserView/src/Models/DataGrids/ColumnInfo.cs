@@ -17,5 +17,10 @@ namespace Meltavex.Pacs.StudyBrowserView.Models.DataGrids
         // preferences that hold it) from loading where WPF is not installed (Mono).
         public Visibility Visibility { get { return (Visibility)_visibility; } set { _visibility = (int)value; } }
         private int _visibility;
+
+        // Visible or hidden without the WPF type, for the viewer's code that runs where WPF is not
+        // installed (Mono).
+        [System.Xml.Serialization.XmlIgnore]
+        public bool Visible { get { return _visibility == (int)Visibility.Visible; } set { _visibility = (int)(value ? Visibility.Visible : Visibility.Hidden); } }
     }
 }

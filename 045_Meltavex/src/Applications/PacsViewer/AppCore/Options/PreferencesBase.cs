@@ -710,14 +710,14 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
       gridLayout.Add(new Meltavex.Pacs.StudyBrowserView.Models.DataGrids.ColumnInfo()
       {
         DisplayIndex = 0,
-        Visibility = System.Windows.Visibility.Visible,
+        Visible = true,
         Width = 50
       });
 
       gridLayout.Add(new Meltavex.Pacs.StudyBrowserView.Models.DataGrids.ColumnInfo()
       {
         DisplayIndex = 1,
-        Visibility = System.Windows.Visibility.Visible,
+        Visible = true,
         Width = 50
       });
 
@@ -726,7 +726,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
         gridLayout.Add(new Meltavex.Pacs.StudyBrowserView.Models.DataGrids.ColumnInfo()
         {
           DisplayIndex = ConvertStudyPosition(col.Position),
-          Visibility = col.Visible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden,
+          Visible = col.Visible,
           Width = col.Width
         });
       }
@@ -736,14 +736,14 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
       gridLayout.Add(new Meltavex.Pacs.StudyBrowserView.Models.DataGrids.ColumnInfo()
       {
         DisplayIndex = 40,
-        Visibility = System.Windows.Visibility.Hidden,
+        Visible = false,
         Width = 130
       });
 
       gridLayout.Add(new Meltavex.Pacs.StudyBrowserView.Models.DataGrids.ColumnInfo()
       {
         DisplayIndex = 41,
-        Visibility = System.Windows.Visibility.Hidden,
+        Visible = false,
         Width = 130
       });
     }
@@ -769,7 +769,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
         gridLayout.Add(new Meltavex.Pacs.StudyBrowserView.Models.DataGrids.ColumnInfo()
         {
           DisplayIndex = col.Position,
-          Visibility = col.Visible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Hidden,
+          Visible = col.Visible,
           Width = col.Width
         });
       }
