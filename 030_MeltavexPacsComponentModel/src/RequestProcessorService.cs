@@ -528,8 +528,9 @@ namespace Meltavex.Pacs.ComponentModel
         private void ProcessPendingRequests()
         {
             // Runs on a thread-pool thread via BeginInvoke, so the name and priority apply to that
-            // pooled thread.
-            System.Threading.Thread.CurrentThread.Name = this.Name;
+            // pooled thread; a thread's name can be set only once, so one named before keeps it.
+            if (String.IsNullOrEmpty(System.Threading.Thread.CurrentThread.Name))
+                System.Threading.Thread.CurrentThread.Name = this.Name;
             System.Threading.Thread.CurrentThread.Priority = this.ServicePriority;
             while (true)
             {

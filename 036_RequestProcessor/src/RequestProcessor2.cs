@@ -325,8 +325,10 @@ internal sealed class RequestProcessor2 : Model, IRequestProcessor
       return;
     }
 
-    // The thread comes from the pool, so its name and priority stay set after this call returns.
-    Thread.CurrentThread.Name = Name;
+    // The thread comes from the pool, so its name and priority stay set after this call returns;
+    // a thread's name can be set only once, so a pool thread named by an earlier loop keeps it.
+    if (String.IsNullOrEmpty(Thread.CurrentThread.Name))
+      Thread.CurrentThread.Name = Name;
     Thread.CurrentThread.Priority = ServicePriority;
     bool isCompleted = false;
 

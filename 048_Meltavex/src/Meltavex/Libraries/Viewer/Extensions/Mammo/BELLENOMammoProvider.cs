@@ -193,7 +193,10 @@ namespace Meltavex.Libraries.Viewer.Extensions.Mammo
                 }
               }
 
-                var binding = new NetTcpBinding();
+                // Without the transaction-flow element (flow is off in NetTcpBinding anyway): Mono's
+                // one opens a TransactionScope on this thread that is never disposed.
+                var binding = new System.ServiceModel.Channels.CustomBinding(new NetTcpBinding());
+                binding.Elements.Remove<System.ServiceModel.Channels.TransactionFlowBindingElement>();
                 var endpointAddress = new EndpointAddress(MammoSettings.MammoBELLENOWorkstationEndpoint);
                 _bellenoCallback = new BELLENOEnterpriseControlCallback();
                 _bellenoControl = new EnterpriseControlClient(new System.ServiceModel.InstanceContext(_bellenoCallback), binding, endpointAddress);
