@@ -2026,11 +2026,11 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
         protected override void Dispose(bool disposing)
         {
-			App.Instance.Preferences.Tool.ContextMenusChanged -= new ToolPreferences.ContextMenusChangedHandler(ChangeImageContextMenu);
-			App.Instance.Preferences.ToolPreferencesLoadedEvent -= new EventHandler(OnToolPreferencesLoaded);
-			App.Instance.MainForm.ToolManager.UnregisterIHPParentControlForEvents(this);
 			if (disposing)
 			{
+				App.Instance.Preferences.Tool.ContextMenusChanged -= new ToolPreferences.ContextMenusChangedHandler(ChangeImageContextMenu);
+				App.Instance.Preferences.ToolPreferencesLoadedEvent -= new EventHandler(OnToolPreferencesLoaded);
+				App.Instance.MainForm.ToolManager.UnregisterIHPParentControlForEvents(this);
 				if (components != null)
 					components.Dispose();
 				if (this.DisplaySetDocument != null)
