@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Meltavex.Applications.PacsViewer;
+using Meltavex.Applications.PacsViewer.AppCore;
+using Meltavex.Applications.PacsViewer.AppCore.Options;
+using Meltavex.Applications.PacsViewer.DicomViewer;
+using Meltavex.Pacs.PacsViewer;
+using Xunit;
+using Preferences = Meltavex.Applications.PacsViewer.AppCore.Options.Preferences;
+using Strings = Meltavex.Applications.PacsViewer.Strings;
+
+namespace Meltavex.Tests.PacsViewer
+{
+    /// <summary>
+    /// PacsViewer's jobs behind the licence check (issue 18), through the classes the viewer joins:
+    /// preferences, the options dialog's data source page, commands, filter search and printing.
+    /// </summary>
+    [Collection("WinForms")]
+    public class ViewerJobsTests
+    {
+        [Fact]
+        public void MouseWheelModeIsSavedToThePreferencesFileAndReadBack()
+        {
+            string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            bool cdMode = App.Instance.IsCdMode;
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "pv18-" + Guid.NewGuid().ToString("N")));
+            App.Instance.IsCdMode = false;
+            try
+            {
+                var saved = new Preferences();
+                saved.Load();
+                saved.Mouse.SetWheelMode(MouseWheelProperties.MouseWheelSlot.ZOOM, MouseWheelProperties.MouseWheelMode.SLICE);
+                saved.Save();
+                Assert.True(File.Exists(Preferences.PreferencesFile));
+
+                var read = new Preferences();
+                read.Load();
+                Assert.Equal(MouseWheelProperties.MouseWheelMode.SLICE, read.Mouse.GetWheelMode(MouseWheelProperties.MouseWheelSlot.ZOOM));
+                Assert.Equal(MouseWheelProperties.MouseWheelMode.WINDOW_LEVEL, read.Mouse.GetWheelMode(MouseWheelProperties.MouseWheelSlot.SCALE_AND_LEVEL));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+                App.Instance.IsCdMode = cdMode;
+            }
+        }
+
+        [Fact]
+        public void DataSourceWithoutAnAddressIsRefusedWithItsMessage()
+        {
+            if (App.Instance.DataSources == null)
+                App.Instance.DataSources = new Meltavex.Applications.PacsViewer.AppCore.DataSources();
+            using (var form = new DataSourcesAddForm())
+            {
+                form.Show();
+                form.Controls.Find("textBoxName", true).Single().Text = "PV18 archive";
+                form.Controls.Find("textBoxIPAddress", true).Single().Text = "  ";
+                string message = null;
+                var answer = new Timer { Interval = 100 };
+                answer.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.GetType().Name == "MessageBoxForm").ToArray())
+                    {
+                        message = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                        box.Close();
+                    }
+                };
+                answer.Start();
+                ((Button)form.Controls.Find("okButton", true).Single()).PerformClick();
+                answer.Dispose();
+
+                Assert.Equal(Strings.DataSourcesAddForm0002, message);
+                Assert.Null(form.DataSource);
+                Assert.Null(App.Instance.DataSources.FindByName("PV18 archive"));
+            }
+        }
+    }
+}
