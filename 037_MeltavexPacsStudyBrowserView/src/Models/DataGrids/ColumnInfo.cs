@@ -22,5 +22,10 @@ namespace Meltavex.Pacs.StudyBrowserView.Models.DataGrids
         [System.Xml.Serialization.XmlElement("Visibility")]
         public Visibilities SavedVisibility { get { return (Visibilities)_visibility; } set { _visibility = (int)value; } }
         public enum Visibilities { Visible, Hidden, Collapsed }
+
+        // Visible or hidden without the WPF type, for the viewer's code that runs where WPF is not
+        // installed (Mono).
+        [System.Xml.Serialization.XmlIgnore]
+        public bool Visible { get { return _visibility == (int)Visibility.Visible; } set { _visibility = (int)(value ? Visibility.Visible : Visibility.Hidden); } }
     }
 }
