@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -8,6 +9,10 @@ using Meltavex.Applications.PacsViewer.AppCore;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Pacs.PacsViewer;
+using Meltavex.Pacs.StudyBrowserView.Messages;
+using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters;
+using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
+using Meltavex.Pacs.StudyBrowserView.Models.Filters;
 using Xunit;
 using Preferences = Meltavex.Applications.PacsViewer.AppCore.Options.Preferences;
 using Strings = Meltavex.Applications.PacsViewer.Strings;
@@ -76,6 +81,53 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.Null(form.DataSource);
                 Assert.Null(App.Instance.DataSources.FindByName("PV18 archive"));
             }
+        }
+            [Fact]
+        public void InvertCommandRunThroughTheToolManagerInvertsTheShownImage()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = OpenStudy("PV-18A");
+                DisplaySetDocumentViewModel series = lightBox.ActiveImageBox.DisplaySetDocument;
+                Assert.All(series.GetImageList(), image => Assert.False(image.ImageView.Inverted));
+
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Invert", null);
+                Assert.All(series.GetImageList(), image => Assert.True(image.ImageView.Inverted));
+            });
+        }
+
+        [Fact]
+        public void FilterSearchOverTheOfflineDataSourceListsItsStudy()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
+                ViewerBehindTheCheck.WriteOfflineStudy("PV-18B", studyUid, new string[] { Meltavex.Common.DicomData.DicomData.GenerateUid() }, 1);
+                // What the Bootstrapper's RegisterTypes joins: the study browser's searches.
+                typeof(App).Assembly.GetType("Meltavex.Pacs.PacsViewer.StudyBrowser.StudyQueryForStudyBrowserView", true)
+                    .GetMethod("RegisterForQueryRequests").Invoke(null, null);
+                IEnumerable<object> found = null;
+                StudyBrowserIncomingMediator.Instance.Register(StudyBrowserIncomingMessages.NewQueryResultsLoaded, studies => found = ((System.Collections.IEnumerable)studies).Cast<object>().ToList());
+                var filter = new FilterData();
+                filter[StudyFilterType.DataSources].FilterValue = App.Instance.DataSources.PatientCDDataSource.SourceName;
+                filter[StudyFilterType.PatientId].FilterValue = "PV-18B";
+                StudyBrowserOutgoingMediator.Instance.NotifyColleagues(StudyBrowserOutgoingMessages.LoadStudiesList,
+                    new FilterQueryInfo { FilterDictionaries = new List<FilterData> { filter }, MaxStudies = 100 });
+                ViewerBehindTheCheck.PumpUntil(() => found != null);
+                object study = Assert.Single(found);
+                Assert.Equal(studyUid, study.GetType().GetProperty("StudyUID").GetValue(study).ToString());
+            });
+        }
+
+        private static LightBox OpenStudy(string patientId)
+        {
+            string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
+            ViewerBehindTheCheck.WriteOfflineStudy(patientId, studyUid, new string[] { Meltavex.Common.DicomData.DicomData.GenerateUid() }, 2);
+            ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
+            Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
+            ViewerBehindTheCheck.PumpUntil(() => active() != null && active().ActiveImageBox != null
+                && active().ActiveImageBox.DisplaySetDocument != null && active().ActiveImageBox.DisplaySetDocument.HasVisibleImage);
+            return active();
         }
     }
 }

@@ -31,6 +31,16 @@ namespace Meltavex.Pacs.HangingProtocolStudyPresenter
             NumberOfPriorsReferenced = 0;
         }
 
+        /// <summary>
+        /// Required for XML serialization (Uid has no parameterless constructor)
+        /// </summary>
+        public string SerializableInstanceUid
+        {
+            get { return InstanceUid.AsString; }
+            set { InstanceUid = new Uid(value); }
+        }
+
+        [XmlIgnore]
         public Uid InstanceUid
         {
             get
