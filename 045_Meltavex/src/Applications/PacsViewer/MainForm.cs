@@ -2387,6 +2387,7 @@ namespace Meltavex.Applications.PacsViewer
 			}
 
 			ShowStatus(Strings.R_MainForm0109, true);
+			StudyBrowserIncomingMediator.Instance.NotifyColleagues(StudyBrowserIncomingMessages.ApplicationExiting, null);
 			BackgroundTask.EndAllTasks();
 
 			#region Save Preferences
