@@ -26,7 +26,7 @@ namespace Meltavex.Tests.PacsViewer
     [Collection("WinForms")]
     public class ViewerJobsTests
     {
-        [Fact(Skip = "Waits on the preferences XML: two types named Modality share one XML name")]
+        [Fact]
         public void MouseWheelModeIsSavedToThePreferencesFileAndReadBack()
         {
             string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");

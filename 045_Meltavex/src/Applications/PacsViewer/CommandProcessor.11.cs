@@ -43,7 +43,7 @@ namespace Meltavex.Applications.PacsViewer
                     // before it replaces the user's preferences.
                     AllPreferences imported;
                     using (FileStream stream = File.OpenRead(dialog.FileName))
-                        imported = (AllPreferences)new XmlSerializer(typeof(AllPreferences)).Deserialize(stream);
+                        imported = (AllPreferences)Preferences.Serializer.Deserialize(stream);
                     Directory.CreateDirectory(Preferences.PreferencesDirectory);
                     App.Instance.Preferences.SaveToFile(Preferences.PreferencesFile, imported);
                     App.Instance.Preferences.Load();

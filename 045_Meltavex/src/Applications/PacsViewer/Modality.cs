@@ -3,6 +3,7 @@ namespace Meltavex.Applications.PacsViewer
     /// <summary>
     /// Modality filter values. Most members are DICOM modality codes; All matches any modality.
     /// </summary>
+    [System.Xml.Serialization.XmlType("PacsViewerModality")]
     public enum Modality
     {
         All,

@@ -849,6 +849,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options {
 	}
 
 	//Body Part aliases for hanging protocols
+	[System.Xml.Serialization.XmlType("BodyPartAlias")]
 	public class BodyPart {
 
 		public string Modality {

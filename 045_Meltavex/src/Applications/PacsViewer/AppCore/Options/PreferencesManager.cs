@@ -24,6 +24,26 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
     {
         private AllPreferences _preferences;
         private readonly List<ISavePreferences> _savers = new List<ISavePreferences>();
+        private static XmlSerializer _serializer;
+
+        /// <summary>
+        /// The serializer of the preferences file. Where WPF's PresentationCore cannot be loaded
+        /// (Mono), the orbital menu's categories, whose colours are WPF colours, stay out of it.
+        /// </summary>
+        internal static XmlSerializer Serializer
+        {
+            get
+            {
+                if (_serializer == null)
+                {
+                    var overrides = new XmlAttributeOverrides();
+                    if (Type.GetType("System.Windows.Media.Color, PresentationCore, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") == null)
+                        overrides.Add(typeof(OrbitalMenuPreferences), "OrbitalMenuCategories", new XmlAttributes { XmlIgnore = true });
+                    _serializer = new XmlSerializer(typeof(AllPreferences), overrides);
+                }
+                return _serializer;
+            }
+        }
 
         public event EventHandler GeneralPreferencesLoadedEvent;
         public event EventHandler ToolPreferencesLoadedEvent;
@@ -163,7 +183,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
             IUserData profiles = RemotingHelper.GetRemoteObject<IUserData>(Meltavex.Security.ServiceNames.UserData.ToString(), pa.IPAddress, (int)pa.Port);
             using (var reader = new StringReader(profiles.GetArchivedProfile(pa.UserID, archiveDate)))
             {
-                _preferences = (AllPreferences)new XmlSerializer(typeof(AllPreferences)).Deserialize(reader);
+                _preferences = (AllPreferences)Serializer.Deserialize(reader);
             }
             _preferences.AllowSave = true;
             SignalPreferencesLoadedEvents();
@@ -211,7 +231,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
         {
             using (var stream = File.Create(file))
             {
-                new XmlSerializer(typeof(AllPreferences)).Serialize(stream, preferences);
+                Serializer.Serialize(stream, preferences);
             }
         }
 
@@ -230,7 +250,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
             ExportToXMLDocument(document);
             using (var reader = new XmlNodeReader(document))
             {
-                return (AllPreferences)new XmlSerializer(typeof(AllPreferences)).Deserialize(reader);
+                return (AllPreferences)Serializer.Deserialize(reader);
             }
         }
 
@@ -238,7 +258,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
         {
             using (XmlWriter writer = document.CreateNavigator().AppendChild())
             {
-                new XmlSerializer(typeof(AllPreferences)).Serialize(writer, All);
+                Serializer.Serialize(writer, All);
             }
         }
 
@@ -251,7 +271,7 @@ namespace Meltavex.Applications.PacsViewer.AppCore.Options
         {
             using (var stream = File.OpenRead(file))
             {
-                return (AllPreferences)new XmlSerializer(typeof(AllPreferences)).Deserialize(stream);
+                return (AllPreferences)Serializer.Deserialize(stream);
             }
         }
     }
