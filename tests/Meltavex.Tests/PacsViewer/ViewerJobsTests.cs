@@ -9,6 +9,7 @@ using Meltavex.Applications.PacsViewer.AppCore;
 using Meltavex.Applications.PacsViewer.AppCore.Options;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Pacs.PacsViewer;
+using Meltavex.PACS.Services;
 using Meltavex.Pacs.StudyBrowserView.Messages;
 using Meltavex.Pacs.StudyBrowserView.Messages.MessageDataTypes.Filters;
 using Meltavex.Pacs.StudyBrowserView.Messages.Mediators;
@@ -117,6 +118,57 @@ namespace Meltavex.Tests.PacsViewer
                 object study = Assert.Single(found);
                 Assert.Equal(studyUid, study.GetType().GetProperty("StudyUID").GetValue(study).ToString());
             });
+        }
+
+        [Fact(Skip = "Waits on MainForm behind the check: MainForm_MainMenu.xml is not in the source yet")]
+        public void PaperPrintOfTheShownImageReachesItsPrinter()
+        {
+            using (var cups = new PrivateCups())
+            {
+                ViewerBehindTheCheck.Run(() =>
+                {
+                    LightBox lightBox = OpenStudy("PV-18C");
+                    // The print wizard: Next on the type page (paper), then Print on the options page.
+                    var next = new Timer { Interval = 100 };
+                    next.Tick += (s, e) => { foreach (PrintWizard wizard in Application.OpenForms.OfType<PrintWizard>().ToArray()) ((Button)wizard.Controls.Find("nextButton", true).Single()).PerformClick(); };
+                    next.Start();
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Print", null);
+                    next.Dispose();
+                    PrintBackgroundTask.WaitForPrintJobs();
+                });
+                Assert.StartsWith("%!PS", File.ReadAllText(Assert.Single(cups.Spooled())));
+            }
+        }
+
+        [Fact(Skip = "Waits on MainForm behind the check: MainForm_MainMenu.xml is not in the source yet")]
+        public void DicomPrintJobOfTheShownImageReachesThePrintScp()
+        {
+            using (var peer = new Meltavex.Tests.Dicom.DcmtkPeer())
+            {
+                File.WriteAllText(Path.Combine(peer.Dir, "print.cfg"), string.Format(
+                    "[[GENERAL]]\n[DATABASE]\nDirectory = db\n[PRINT]\nDirectory = spool\n[[COMMUNICATION]]\n[PRN]\n" +
+                    "Aetitle = PRINTSCP\nHostname = localhost\nPort = {0}\nType = LOCALPRINTER\nDisplayFormat = 1,1\n" +
+                    "FilmSizeID = 8INX10IN\nMediumType = PAPER\nFilmDestination = MAGAZINE\nBorderDensity = BLACK\nMagnificationType = REPLICATE\nMaxPDU = 16384\n", peer.Port));
+                Directory.CreateDirectory(Path.Combine(peer.Dir, "db"));
+                peer.Start("dcmprscp", "-c print.cfg -p PRN");
+                ViewerBehindTheCheck.Run(() =>
+                {
+                    LightBox lightBox = OpenStudy("PV-18D");
+                    // What the wizard's DICOM page copies into the job from the chosen printer.
+                    var job = new DcmPrintJob("pv18") { PrinterAETitle = "PRINTSCP", PrinterIP = "127.0.0.1", PrinterPort = peer.Port,
+                        Priority = PrinterOptions.PrintPriorities.Med, FilmDestination = PrinterOptions.FilmDestinations.MAGAZINE,
+                        MediumType = PrinterOptions.MediumTypes.Paper, FilmSize = PrinterOptions.FilmSizes._8inX10in,
+                        FilmOrientation = PrinterOptions.FilmOrientations.Portrait, BorderDensity = PrinterOptions.BorderDensities.Black,
+                        MagType = PrinterOptions.MagnificationTypes.Replicate, SmoothingType = PrinterOptions.SmoothingTypes.Default,
+                        ZoomType = Meltavex.Dicom.ZoomType.ToFit };
+                    job.ImagePrintQueue = new StudyFormImagePrintQueue(lightBox, StudyFormImagePrintQueue.SelectionOption.ALL_ACTIVE_SERIES,
+                        lightBox.ActiveStudy.Model.DocumentData.Datasource, false);
+                    PrintBackgroundTask.QueuePrintJob(job);
+                    PrintBackgroundTask.WaitForPrintJobs();
+                });
+                Assert.NotEmpty(Directory.GetFiles(Path.Combine(peer.Dir, "db"), "SP_*"));
+                Assert.Equal(2, Directory.GetFiles(Path.Combine(peer.Dir, "db"), "HG_*").Length);
+            }
         }
 
         private static LightBox OpenStudy(string patientId)

@@ -134,7 +134,17 @@ namespace Meltavex.Applications.PacsViewer
 
         public static void StudyForm_Print()
         {
+            if (ActiveLightBox == null || ActiveStudyDocument == null)
+            {
+                App.Instance.AnalysisService.TrackFeature(UnavailableFeatureUsageAttempt);
+                return;
+            }
             App.Instance.AnalysisService.TrackFeature("StudyForm_Print");
+            using (var wizard = new PrintWizard(ActiveLightBox))
+            {
+                if (wizard.ShowDialog(App.Instance.MainForm) == DialogResult.OK)
+                    PrintBackgroundTask.QueuePrintJob(wizard.PrintJob);
+            }
         }
 
         public static void StudyForm_AddCriticalFindings()
