@@ -43,7 +43,7 @@ namespace Meltavex.Applications.PacsViewer
                     // before it replaces the user's preferences.
                     AllPreferences imported;
                     using (FileStream stream = File.OpenRead(dialog.FileName))
-                        imported = (AllPreferences)new XmlSerializer(typeof(AllPreferences)).Deserialize(stream);
+                        imported = (AllPreferences)Preferences.Serializer.Deserialize(stream);
                     Directory.CreateDirectory(Preferences.PreferencesDirectory);
                     App.Instance.Preferences.SaveToFile(Preferences.PreferencesFile, imported);
                     App.Instance.Preferences.Load();
@@ -134,7 +134,17 @@ namespace Meltavex.Applications.PacsViewer
 
         public static void StudyForm_Print()
         {
+            if (ActiveLightBox == null || ActiveStudyDocument == null)
+            {
+                App.Instance.AnalysisService.TrackFeature(UnavailableFeatureUsageAttempt);
+                return;
+            }
             App.Instance.AnalysisService.TrackFeature("StudyForm_Print");
+            using (var wizard = new PrintWizard(ActiveLightBox))
+            {
+                if (wizard.ShowDialog(App.Instance.MainForm) == DialogResult.OK)
+                    PrintBackgroundTask.QueuePrintJob(wizard.PrintJob);
+            }
         }
 
         public static void StudyForm_AddCriticalFindings()
