@@ -18,14 +18,16 @@ namespace Meltavex.Pacs.WPFCommon.Models
     {
         #region Fields
 
-        private ControlTemplate _iconSource;
+        // WPF-typed values are held as object: Mono, which has no WPF, cannot load a class whose
+        // fields have WPF types, and WinForms menus build these items too.
+        private object _iconSource;
         private string _displayText;
-        private Color? _color;
+        private object _color;
         private bool _isChecked;
         private ICommand _commandToRun;
         private string _toolTip;
-        private Brush _brush;
-        private ImageSource _bitmapSource;
+        private object _brush;
+        private object _bitmapSource;
 
         #endregion
 
@@ -55,7 +57,7 @@ namespace Meltavex.Pacs.WPFCommon.Models
 
         public ControlTemplate IconSource
         {
-            get { return _iconSource; }
+            get { return (ControlTemplate)_iconSource; }
             set
             {
                 if (value != _iconSource)
@@ -83,14 +85,14 @@ namespace Meltavex.Pacs.WPFCommon.Models
         {
             // Reads as Transparent when unset, never null. The setter raises no change for Color
             // itself; bindings see it through the Brush notification.
-            get { return _color ?? System.Windows.Media.Colors.Transparent; }
+            get { return (Color?)_color ?? System.Windows.Media.Colors.Transparent; }
 
             set
             {
-                if (value != _color)
+                if (value != (Color?)_color)
                 {
                     _color = value;
-                    Brush = new SolidColorBrush(_color ?? System.Windows.Media.Colors.Transparent);
+                    Brush = new SolidColorBrush((Color?)_color ?? System.Windows.Media.Colors.Transparent);
                 }
             }
         }
@@ -138,7 +140,7 @@ namespace Meltavex.Pacs.WPFCommon.Models
 
         public Brush Brush
         {
-            get { return _brush; }
+            get { return (Brush)_brush; }
             set
             {
                 if (!Equals(_brush, value))
@@ -151,7 +153,7 @@ namespace Meltavex.Pacs.WPFCommon.Models
 
         public ImageSource BitmapSource
         {
-            get { return _bitmapSource; }
+            get { return (ImageSource)_bitmapSource; }
             set
             {
                 if (_bitmapSource != value)
@@ -165,7 +167,8 @@ namespace Meltavex.Pacs.WPFCommon.Models
         /// <summary>
         /// Static, so one brush is shared by every item.
         /// </summary>
-        public static Brush CurrentThemeBackgroundBrush { get; set; }
+        public static Brush CurrentThemeBackgroundBrush { get { return (Brush)_currentThemeBackgroundBrush; } set { _currentThemeBackgroundBrush = value; } }
+        private static object _currentThemeBackgroundBrush;
 
         #endregion
 
@@ -199,15 +202,15 @@ namespace Meltavex.Pacs.WPFCommon.Models
             // Toolbar buttons cycle through the first 12 colours by position, so i = 13 gets
             // colour 1. i must not be negative, because C# % keeps the sign and the index would
             // fall below zero.
-            Brush = new SolidColorBrush(_colorMap[i % 12]);
+            Brush = new SolidColorBrush(ColorMap._colorMap[i % 12]);
 
 
             // These checks run after the positional colour so that they replace it; for the same
             // reason a priority check placed later would win over these.
             if (CommandIdentifier == "StudyBrowser_Exit")
-                Brush = new SolidColorBrush(_colorMap[12]);
+                Brush = new SolidColorBrush(ColorMap._colorMap[12]);
             if (CommandIdentifier == "StudyBrowser_StudyVerified")
-                Brush = new SolidColorBrush(_colorMap[14]);
+                Brush = new SolidColorBrush(ColorMap._colorMap[14]);
 
             if (CommandIdentifier == "StudyBrowser_PriorityRoutine" ||
                 CommandIdentifier == "StudyBrowser_PriorityStat" ||
@@ -221,6 +224,8 @@ namespace Meltavex.Pacs.WPFCommon.Models
         /// Entries 0 to 11 form the positional rotation; entries 12 and 14 are kept for the exit
         /// and verified commands.
         /// </summary>
-        private static readonly Color[] _colorMap = { System.Windows.Media.Color.FromRgb(222, 122, 13), System.Windows.Media.Color.FromRgb(122, 105, 205), System.Windows.Media.Color.FromRgb(211, 154, 16), System.Windows.Media.Color.FromRgb(117, 159, 192), System.Windows.Media.Color.FromRgb(108, 135, 22), System.Windows.Media.Color.FromRgb(188, 101, 143), System.Windows.Media.Color.FromRgb(129, 190, 176), System.Windows.Media.Color.FromRgb(156, 145, 128), System.Windows.Media.Color.FromRgb(147, 159, 218), System.Windows.Media.Color.FromRgb(163, 164, 98), System.Windows.Media.Color.FromRgb(86, 117, 169), System.Windows.Media.Color.FromRgb(152, 64, 128), System.Windows.Media.Color.FromRgb(163, 59, 59), System.Windows.Media.Color.FromRgb(75, 75, 75), System.Windows.Media.Color.FromRgb(102, 170, 113), System.Windows.Media.Color.FromRgb(203, 203, 203), System.Windows.Media.Color.FromArgb(0, 0, 0, 0), System.Windows.Media.Color.FromRgb(144, 136, 117), System.Windows.Media.Color.FromRgb(63, 63, 63), System.Windows.Media.Color.FromRgb(75, 151, 67), System.Windows.Media.Color.FromRgb(99, 47, 98), System.Windows.Media.Color.FromRgb(155, 30, 51), System.Windows.Media.Color.FromRgb(74, 81, 162) };
+        // In a class of its own so that its initializer (WPF colours) runs only when a toolbar
+        // item is coloured: CommandItem itself is built for WinForms menus too, where Mono has no WPF.
+        private static class ColorMap { internal static readonly Color[] _colorMap = { System.Windows.Media.Color.FromRgb(222, 122, 13), System.Windows.Media.Color.FromRgb(122, 105, 205), System.Windows.Media.Color.FromRgb(211, 154, 16), System.Windows.Media.Color.FromRgb(117, 159, 192), System.Windows.Media.Color.FromRgb(108, 135, 22), System.Windows.Media.Color.FromRgb(188, 101, 143), System.Windows.Media.Color.FromRgb(129, 190, 176), System.Windows.Media.Color.FromRgb(156, 145, 128), System.Windows.Media.Color.FromRgb(147, 159, 218), System.Windows.Media.Color.FromRgb(163, 164, 98), System.Windows.Media.Color.FromRgb(86, 117, 169), System.Windows.Media.Color.FromRgb(152, 64, 128), System.Windows.Media.Color.FromRgb(163, 59, 59), System.Windows.Media.Color.FromRgb(75, 75, 75), System.Windows.Media.Color.FromRgb(102, 170, 113), System.Windows.Media.Color.FromRgb(203, 203, 203), System.Windows.Media.Color.FromArgb(0, 0, 0, 0), System.Windows.Media.Color.FromRgb(144, 136, 117), System.Windows.Media.Color.FromRgb(63, 63, 63), System.Windows.Media.Color.FromRgb(75, 151, 67), System.Windows.Media.Color.FromRgb(99, 47, 98), System.Windows.Media.Color.FromRgb(155, 30, 51), System.Windows.Media.Color.FromRgb(74, 81, 162) }; }
     }
 }
