@@ -2072,7 +2072,10 @@ namespace Meltavex.Applications.PacsViewer
 
 		private void OnOrbitalMenuPreferencesLoaded(Object sender, EventArgs e)
 		{
-			SendPreferencesToOrbitalMenu();
+			// The orbital menu is a WPF window: where WPF is not installed (Mono) there is none to
+			// feed, and the method that builds its WPF items cannot load.
+			try { SendPreferencesToOrbitalMenu(); }
+			catch (System.IO.FileNotFoundException) { }
 			// A mode of -1 or lower means the radial menu is off.
 			App.Instance.Preferences.General.OrbitalMenuEnabled = App.Instance.Preferences.OrbitalMenuPrefs.Mode > -1;
 		}
