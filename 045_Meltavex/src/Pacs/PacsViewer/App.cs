@@ -140,12 +140,19 @@ namespace Meltavex.Pacs.PacsViewer
         {
             get
             {
-                if (StudyBrowser != null && StudyBrowser.StudyBrowserWindowLoaded)
+                if (_studyBrowser != null)
                 {
-                    return StudyBrowser.GetWin32Window();
+                    return StudyBrowserWindow() ?? MainForm;
                 }
                 return MainForm;
             }
+        }
+
+        // The WPF study browser is asked in a method of its own, so that BrowserParentWindow loads
+        // where WPF is not installed (Mono), where there is no study browser.
+        private IWin32Window StudyBrowserWindow()
+        {
+            return StudyBrowser.StudyBrowserWindowLoaded ? StudyBrowser.GetWin32Window() : null;
         }
 
         /// <summary>
@@ -159,7 +166,8 @@ namespace Meltavex.Pacs.PacsViewer
             }
             else
             {
-                Instance.UIDispatcher.Invoke(action);
+                // Invoke(Delegate, ...): Mono's WindowsBase has no Invoke(Action)/Invoke<T>(Func<T>).
+                Instance.UIDispatcher.Invoke((Delegate)action);
             }
         }
 
@@ -172,7 +180,7 @@ namespace Meltavex.Pacs.PacsViewer
             {
                 return function();
             }
-            return (T)Instance.UIDispatcher.Invoke(function);
+            return (T)Instance.UIDispatcher.Invoke((Delegate)function);
         }
 
         /// <summary>
