@@ -244,7 +244,8 @@ namespace Meltavex.Pacs.StudyBrowserView.Models.Studies
                 {
                     this._fullyCached = value;
                     this.RaisePropertyChanged(() => this.FullyCached);
-                    this.RaisePropertyChanged(() => this.CachedSymbolVisible);
+                    // By name: the WPF-typed property cannot be named in an expression where WPF is not installed (Mono).
+                    this.OnPropertyChanged(nameof(CachedSymbolVisible));
                 }
             }
         }
@@ -423,7 +424,8 @@ namespace Meltavex.Pacs.StudyBrowserView.Models.Studies
                 {
                     _openInViewer = value;
                     RaisePropertyChanged(() => this.OpenInViewer);
-                    this.RaisePropertyChanged(() => this.ShowOpenInViewer);
+                    // By name: the WPF-typed property cannot be named in an expression where WPF is not installed (Mono).
+                    this.OnPropertyChanged(nameof(ShowOpenInViewer));
                 }
             }
         }
@@ -611,7 +613,8 @@ namespace Meltavex.Pacs.StudyBrowserView.Models.Studies
                 {
                     _cachedOnServer = value;
                     RaisePropertyChanged(() => this.CachedOnServer);
-                    this.RaisePropertyChanged(() => this.CachedOnServerVisibility);
+                    // By name: the WPF-typed property cannot be named in an expression where WPF is not installed (Mono).
+                    this.OnPropertyChanged(nameof(CachedOnServerVisibility));
                 }
             }
         }
