@@ -15,8 +15,10 @@ namespace Meltavex.Applications.PacsViewer
 {
   public class StudyReportForm : ViewerChildWindow
   {
-    private System.Windows.Forms.Integration.ElementHost ReportViewHost;
-    private Meltavex.Pacs.StudyBrowserView.Views.Reports.ReportView ReportView;
+    // The WPF host and view are held as Control/object: fields of WPF types keep the class from
+    // loading where WPF is not installed (Mono), and the preferences ask "is StudyReportForm".
+    private Control ReportViewHost;
+    private object ReportView;
 
     /// <summary>
     /// Holds the most recently opened report window; with several studies selected, only the last
@@ -151,7 +153,7 @@ namespace Meltavex.Applications.PacsViewer
       // 
       resources.ApplyResources(this.ReportViewHost, "ReportViewHost");
       this.ReportViewHost.Name = "ReportViewHost";
-      this.ReportViewHost.Child = ReportView;
+      ((System.Windows.Forms.Integration.ElementHost)this.ReportViewHost).Child = (System.Windows.UIElement)ReportView;
       // 
       // StudyReportForm
       // 
