@@ -49,11 +49,18 @@ namespace Meltavex.Pacs.HangingProtocol.Factories
       }
       else if (uid == ImageBoxControlUIDs.DocImageBoxUID)
       {
-        control = new WPFImageBox();
+        control = CreateWPFImageBox();
       }
 
       // Null for an unrecognised id; callers must handle that case.
       return control;
+    }
+
+    // The document pane hosts WPF: it is made in a method of its own, so that Create loads where WPF
+    // is not installed (Mono) for the other panes.
+    private static ImageBoxControl CreateWPFImageBox()
+    {
+      return new WPFImageBox();
     }
 
     #endregion
