@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Windows.Input;
+using Meltavex.Applications.PacsViewer;
+using Meltavex.Applications.PacsViewer.DicomViewer;
+using Meltavex.Common.DicomData;
+using Meltavex.Libraries;
+using Meltavex.Pacs.PacsViewer;
+using Meltavex.Applications.PacsViewer.DicomViewer.Lightbox;
+using Meltavex.Common.DicomData.Iod;
+using Meltavex.PACS.Data;
+using Meltavex.Pacs.MammographyStudyPresenter;
+using Meltavex.Pacs.SeriesStudyPresenter;
+using Meltavex.Pacs.StudyPresenter.ViewModels;
+using Meltavex.Pacs.StudyPresenter.WinForms;
+using Meltavex.Pacs.ViewerCore;
+using Meltavex.Pacs.ViewerDependencies.Interfaces;
+using Unity;
+using Xunit;
+using Tags = Meltavex.Common.DicomData.VrDictionary.Tags;
+
+namespace Meltavex.Tests.PacsViewer
+{
+    /// <summary>
+    /// The study presenters (issue 21) as the viewer joins them: the two presenter modules
+    /// registered in the start's container, the modality map filled through its view model and the
+    /// edit dialog, and the studies opened in the light box, whose study tab picks the presenter.
+    /// </summary>
+    [Collection("WinForms")]
+    public class StudyPresenterTests
+    {
+        private static readonly Guid SeriesPresenterUid = new Guid("{CE741E2E-5E96-431D-8CC6-9C41735B7CA5}");
+        private static readonly Guid MammographyPresenterUid = new Guid("{53EED73C-A892-4EEB-BCF1-A870CE3D15FB}");
+
+        [Fact]
+        public void TheMapPicksMammographyForMGAndSeriesForCTAndTheSeriesPresenterStepsToTheNextGroup()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                ViewerBehindTheCheck.Start();
+                var service = StudyTab.StudyPresenterFactoryService;
+                using (var manage = new ManageStudyPresentersViewModel(service))
+                {
+                    MapStudyPresentersViewModel map = manage.MapStudyPresentersDataContext;
+                    Map(map, "MG", MammographyPresenterUid);
+                    Map(map, "CT", SeriesPresenterUid);
+                    Assert.Equal(MammographyPresenterUid, service.Settings.ModalityStudyPresenterMap["MG"]);
+                    Assert.Contains(map.StudyPresenterMappings, row => row.Modality == "CT" && row.StudyPresenterFactory.UID == SeriesPresenterUid);
+                }
+
+                Assert.IsType<MammographyStudyPresenterAdapter>(Open(WriteStudy("MG", 4)));
+                var series = Assert.IsType<SeriesStudyPresenterAdapter>(Open(WriteStudy("CT", 2)));
+
+                // The series presenter's "next layout" command selects the next presentation group.
+                var groups = series.HangingProtocol.Layouts.ToList();
+                int before = groups.IndexOf(series.HangingProtocol.SelectedPresentationGroup);
+                ICommand next = Command("StudyForm_ApplyNextLayout", series);
+                Assert.True(next.CanExecute(null));
+                next.Execute(null);
+                Assert.Equal(before + 1, groups.IndexOf(series.HangingProtocol.SelectedPresentationGroup));
+            });
+        }
+
+        [Fact]
+        public void AStudyOfAnUnmappedModalityOpensInTheDefaultPresenter()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                ViewerBehindTheCheck.Start();
+                var service = StudyTab.StudyPresenterFactoryService;
+                Assert.False(service.Settings.ModalityStudyPresenterMap.ContainsKey("US"));
+                Assert.Equal(SeriesPresenterUid, service.Settings.DefaultStudyPresenter);
+                Assert.IsType<SeriesStudyPresenterAdapter>(Open(WriteStudy("US", 1)));
+            });
+        }
+
+        /// <summary>
+        /// The map's add command, its dialog answered as a user picks the modality and the presenter.
+        /// </summary>
+        private static void Map(MapStudyPresentersViewModel map, string modality, Guid presenter)
+        {
+            if (map.StudyPresenterMappings.Any(row => row.Modality == modality))
+                return;
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                var form = Application.OpenForms.OfType<EditStudyPresenterMapForm>().FirstOrDefault();
+                if (form == null)
+                    return;
+                timer.Stop();
+                Pick(Field<ComboBox>(form, "_cboModality"), modality);
+                Pick(Field<ComboBox>(form, "_cboStudyPresenter"), form.DataContext.AvailableStudyPresenters.Single(p => p.UID == presenter));
+                Field<Button>(form, "_btnOk").PerformClick();
+            };
+            timer.Start();
+            map.AddStudyPresenterMappingCommand.Execute(null);
+            timer.Dispose();
+        }
+
+        private static void Pick(ComboBox box, object item)
+        {
+            box.SelectedItem = item;
+            typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
+        }
+
+        private static ICommand Command(string name, object presenter)
+        {
+            ICommandAggregator aggregator = App.Instance.ServiceProvider.Resolve<ICommandAggregator>();
+            return aggregator.Commands.Where(c => c.CommandName == name).Select(c => c.Command).Single();
+        }
+
+        private static IStudyPresenterAdapter Open(string studyUid)
+        {
+            var dialogs = new List<Form>();
+            ViewerBehindTheCheck.OpenInitialStudy(studyUid, dialogs);
+            Assert.Empty(dialogs);
+            Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
+            ViewerBehindTheCheck.PumpUntil(() => active() != null && active().StudyPresenterAdapter != null
+                && active().StudyPresenterAdapter.Study != null && (string)active().StudyPresenterAdapter.Study.Model.DocumentData.StudyInstanceUID == studyUid);
+            return active().StudyPresenterAdapter;
+        }
+
+        /// <summary>
+        /// A study of one 8x8 image per series; MG series are the four screening views.
+        /// </summary>
+        private static string WriteStudy(string modality, int seriesCount)
+        {
+            string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid(), patientId = "SP-" + modality;
+            var index = (OfflinePatientData)App.Instance.DataSources.PatientCDDataSource.PatientData;
+            string folder = DicomFileSystem.Instance.CreateCacheFolderName("", patientId, studyUid);
+            Directory.CreateDirectory(folder);
+            string[] views = { "R MLO", "L MLO", "R CC", "L CC" };
+            for (int series = 0; series < seriesCount; series++)
+            {
+                string seriesUid = Meltavex.Common.DicomData.DicomData.GenerateUid(), instanceUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
+                var file = new DicomFile();
+                file.MetaData.Tsn = WellKnownTSNs.ExplicitVrLittleEndian;
+                file.MetaData.MediaStorageSopClassUid = WellKnownASNs.SecondaryCaptureImageStorage;
+                file.MetaData.MediaStorageSopInstanceUid = new Uid(instanceUid);
+                file.DataSet.Add(new Element(Tags.SopClassUid, VR.UI, "1.2.840.10008.5.1.4.1.1.7"));
+                file.DataSet.Add(new Element(Tags.SopInstanceUid, VR.UI, instanceUid));
+                file.DataSet.Add(new Element(Tags.StudyDate, VR.DA, "20240105"));
+                file.DataSet.Add(new Element(Tags.Modality, VR.CS, modality));
+                file.DataSet.Add(new Element(Tags.PatientsName, VR.PN, "Doe^" + modality));
+                file.DataSet.Add(new Element(Tags.PatientId, VR.LO, patientId));
+                file.DataSet.Add(new Element(Tags.StudyInstanceUid, VR.UI, studyUid));
+                file.DataSet.Add(new Element(Tags.SeriesInstanceUid, VR.UI, seriesUid));
+                file.DataSet.Add(new Element(Tags.StudyId, VR.SH, "21"));
+                file.DataSet.Add(new Element(Tags.SeriesNumber, VR.IS, (series + 1).ToString()));
+                file.DataSet.Add(new Element(Tags.InstanceNumber, VR.IS, "1"));
+                if (modality == "MG")
+                {
+                    file.DataSet.Add(new Element(Tags.ImageLaterality, VR.CS, views[series].Split(' ')[0]));
+                    file.DataSet.Add(new Element(Tags.ViewPosition, VR.CS, views[series].Split(' ')[1]));
+                }
+                var pixels = new ImagePixelModuleIOD(file.DataSet);
+                pixels.Rows = 8;
+                pixels.Columns = 8;
+                pixels.SamplesPerPixel = 1;
+                pixels.PhotometricInterpretation = "MONOCHROME2";
+                pixels.BitsAllocated = 16;
+                pixels.BitsStored = 12;
+                pixels.HighBit = 11;
+                pixels.PixelRepresentation = 0;
+                file.DataSet.Add(new Element(Tags.PixelData, VR.OW, new MemoryStream(Enumerable.Range(0, 128).Select(i => (byte)i).ToArray())));
+                string path = Path.Combine(folder, DicomFileSystem.Instance.CreateFileName(modality, seriesUid, 1));
+                file.SaveAs(path);
+                index.ProcessFile(path);
+            }
+            index.UpdateStudyModalities();
+            return studyUid;
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+    }
+}
