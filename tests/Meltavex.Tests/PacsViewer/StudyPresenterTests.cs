@@ -129,49 +129,17 @@ namespace Meltavex.Tests.PacsViewer
         /// </summary>
         private static string WriteStudy(string modality, int seriesCount)
         {
-            string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid(), patientId = "SP-" + modality;
-            var index = (OfflinePatientData)App.Instance.DataSources.PatientCDDataSource.PatientData;
-            string folder = DicomFileSystem.Instance.CreateCacheFolderName("", patientId, studyUid);
-            Directory.CreateDirectory(folder);
+            string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
             string[] views = { "R MLO", "L MLO", "R CC", "L CC" };
-            for (int series = 0; series < seriesCount; series++)
+            string[] seriesUids = Enumerable.Range(0, seriesCount).Select(n => Meltavex.Common.DicomData.DicomData.GenerateUid().ToString()).ToArray();
+            ViewerBehindTheCheck.WriteOfflineStudy("SP-" + modality, studyUid, seriesUids, 1, modality, (series, file) =>
             {
-                string seriesUid = Meltavex.Common.DicomData.DicomData.GenerateUid(), instanceUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
-                var file = new DicomFile();
-                file.MetaData.Tsn = WellKnownTSNs.ExplicitVrLittleEndian;
-                file.MetaData.MediaStorageSopClassUid = WellKnownASNs.SecondaryCaptureImageStorage;
-                file.MetaData.MediaStorageSopInstanceUid = new Uid(instanceUid);
-                file.DataSet.Add(new Element(Tags.SopClassUid, VR.UI, "1.2.840.10008.5.1.4.1.1.7"));
-                file.DataSet.Add(new Element(Tags.SopInstanceUid, VR.UI, instanceUid));
-                file.DataSet.Add(new Element(Tags.StudyDate, VR.DA, "20240105"));
-                file.DataSet.Add(new Element(Tags.Modality, VR.CS, modality));
-                file.DataSet.Add(new Element(Tags.PatientsName, VR.PN, "Doe^" + modality));
-                file.DataSet.Add(new Element(Tags.PatientId, VR.LO, patientId));
-                file.DataSet.Add(new Element(Tags.StudyInstanceUid, VR.UI, studyUid));
-                file.DataSet.Add(new Element(Tags.SeriesInstanceUid, VR.UI, seriesUid));
-                file.DataSet.Add(new Element(Tags.StudyId, VR.SH, "21"));
-                file.DataSet.Add(new Element(Tags.SeriesNumber, VR.IS, (series + 1).ToString()));
-                file.DataSet.Add(new Element(Tags.InstanceNumber, VR.IS, "1"));
                 if (modality == "MG")
                 {
                     file.DataSet.Add(new Element(Tags.ImageLaterality, VR.CS, views[series].Split(' ')[0]));
                     file.DataSet.Add(new Element(Tags.ViewPosition, VR.CS, views[series].Split(' ')[1]));
                 }
-                var pixels = new ImagePixelModuleIOD(file.DataSet);
-                pixels.Rows = 8;
-                pixels.Columns = 8;
-                pixels.SamplesPerPixel = 1;
-                pixels.PhotometricInterpretation = "MONOCHROME2";
-                pixels.BitsAllocated = 16;
-                pixels.BitsStored = 12;
-                pixels.HighBit = 11;
-                pixels.PixelRepresentation = 0;
-                file.DataSet.Add(new Element(Tags.PixelData, VR.OW, new MemoryStream(Enumerable.Range(0, 128).Select(i => (byte)i).ToArray())));
-                string path = Path.Combine(folder, DicomFileSystem.Instance.CreateFileName(modality, seriesUid, 1));
-                file.SaveAs(path);
-                index.ProcessFile(path);
-            }
-            index.UpdateStudyModalities();
+            });
             return studyUid;
         }
 
