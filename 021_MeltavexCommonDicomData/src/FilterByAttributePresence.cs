@@ -19,6 +19,10 @@ namespace Meltavex.Common.DicomData
         /// Absent
         /// </summary>
         Absent,
-        NoValue
+
+        /// <summary>
+        /// No presence test (a new filter's default): the same as Ignore.
+        /// </summary>
+        NoValue = Ignore
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for ClickOnce's System.Deployment.Application.ApplicationDeployment (the ClickOnce host),
-// which Mono's System.Deployment does not hold. Only the DictationLauncher and PacsViewer programs
-// compile against it. A program started from a command line is not network deployed, as under .NET:
+// which Mono's System.Deployment does not hold. The library and the DictationLauncher and PacsViewer
+// programs compile against it. A program started from a command line is not network deployed, as under .NET:
 // IsNetworkDeployed is false and CurrentDeployment throws.
 using System;
 
@@ -25,6 +25,26 @@ namespace System.Deployment.Application
         public Uri ActivationUri
         {
             get { return null; }
+        }
+
+        public Uri UpdateLocation
+        {
+            get { return null; }
+        }
+
+        public string DataDirectory
+        {
+            get { return null; }
+        }
+
+        public bool IsFileGroupDownloaded(string groupName)
+        {
+            return false;
+        }
+
+        public void DownloadFileGroup(string groupName)
+        {
+            throw new InvalidOperationException("Not deployed: there is no file group to download.");
         }
     }
 }

@@ -2,7 +2,9 @@
  * device AudioController records and plays through. There is no microphone or speaker here: a
  * "waveaudio" element keeps its mode, position and length per alias, recording and playing advance
  * with the clock, and "save" writes a WAV file of silence as long as what was recorded. Opening a
- * file reads its length from its WAV header (or an MP3 frame's bit rate). Built to libwinmm.so off
+ * file reads its length from its WAV header (or an MP3 frame's bit rate). The multimedia timer
+ * functions that cine playback paces its frames with (timeGetDevCaps, timeBeginPeriod,
+ * timeEndPeriod, timeGetTime) answer from the system's monotonic clock. Built to libwinmm.so off
  * Windows; Mono hands the strings over as UTF-8 (CharSet.Auto). */
 #include <ctype.h>
 #include <pthread.h>
@@ -364,4 +366,35 @@ int mciGetErrorStringW(int error, char *text, unsigned int size)
             return 1;
         }
     return 0;
+}
+
+/* The multimedia timer: periods of 1 ms to 1,000,000 ms, and milliseconds since boot. */
+#define TIMERR_NOERROR 0
+#define TIMERR_NOCANDO 97
+
+struct timecaps { int period_min, period_max; };
+
+int timeGetDevCaps(struct timecaps *caps, unsigned int size)
+{
+    if (!caps || size < sizeof *caps) return TIMERR_NOCANDO;
+    caps->period_min = 1;
+    caps->period_max = 1000000;
+    return TIMERR_NOERROR;
+}
+
+int timeBeginPeriod(unsigned int period)
+{
+    return period >= 1 && period <= 1000000 ? TIMERR_NOERROR : TIMERR_NOCANDO;
+}
+
+int timeEndPeriod(unsigned int period)
+{
+    return timeBeginPeriod(period);
+}
+
+unsigned int timeGetTime(void)
+{
+    struct timespec now;
+    clock_gettime(CLOCK_MONOTONIC, &now);
+    return (unsigned int)(now.tv_sec * 1000ULL + now.tv_nsec / 1000000);
 }

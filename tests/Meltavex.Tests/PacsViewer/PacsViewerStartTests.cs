@@ -35,9 +35,12 @@ namespace Meltavex.Tests.PacsViewer
 
                 Meltavex.Applications.PacsViewer.DicomViewer.DicomViewer viewer = ViewerBehindTheCheck.Start().DicomViewer;
                 Func<LightBox> active = () => viewer.ActiveWorkspace.ActiveLightbox;
+                // The series presenter's generated protocol has one tiled image box: it shows the
+                // first series, the second waits its turn.
                 ViewerBehindTheCheck.PumpUntil(() => active() != null && active().DisplaySetDocumentViewModels != null
                     && active().DisplaySetDocumentViewModels.Count() == 2
-                    && active().DisplaySetDocumentViewModels.All(series => series.ImageCount == 2 && series.HasVisibleImage));
+                    && active().DisplaySetDocumentViewModels.All(series => series.ImageCount == 2)
+                    && active().DisplaySetDocumentViewModels.First().HasVisibleImage);
                 LightBox lightBox = active();
                 StudyDocumentViewModel study = viewer.Studies.Cast<StudyDocumentViewModel>().Single(s => (string)s.Model.DocumentData.StudyInstanceUID == StudyUid);
                 Assert.Equal(SeriesUids.OrderBy(uid => uid), lightBox.DisplaySetDocumentViewModels.Select(series => (string)series.InstanceUID).OrderBy(uid => uid));

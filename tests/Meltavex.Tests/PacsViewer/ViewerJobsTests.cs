@@ -42,10 +42,20 @@ namespace Meltavex.Tests.PacsViewer
                 saved.Save();
                 Assert.True(File.Exists(Preferences.PreferencesFile));
 
-                var read = new Preferences();
-                read.Load();
-                Assert.Equal(MouseWheelProperties.MouseWheelMode.SLICE, read.Mouse.GetWheelMode(MouseWheelProperties.MouseWheelSlot.ZOOM));
-                Assert.Equal(MouseWheelProperties.MouseWheelMode.WINDOW_LEVEL, read.Mouse.GetWheelMode(MouseWheelProperties.MouseWheelSlot.SCALE_AND_LEVEL));
+                // Read back as the next start does: in a program domain of its own (in this one
+                // each section read registers with the running viewer's preferences, which write
+                // themselves out on a change).
+                AppDomain nextStart = AppDomain.CreateDomain(AppDomain.CurrentDomain.FriendlyName, null, AppDomain.CurrentDomain.SetupInformation);
+                try
+                {
+                    var read = (WheelModeReader)nextStart.CreateInstanceAndUnwrap(typeof(WheelModeReader).Assembly.FullName, typeof(WheelModeReader).FullName);
+                    Assert.Equal(MouseWheelProperties.MouseWheelMode.SLICE, read.Read(MouseWheelProperties.MouseWheelSlot.ZOOM));
+                    Assert.Equal(MouseWheelProperties.MouseWheelMode.WINDOW_LEVEL, read.Read(MouseWheelProperties.MouseWheelSlot.SCALE_AND_LEVEL));
+                }
+                finally
+                {
+                    AppDomain.Unload(nextStart);
+                }
             }
             finally
             {
@@ -180,6 +190,17 @@ namespace Meltavex.Tests.PacsViewer
             ViewerBehindTheCheck.PumpUntil(() => active() != null && active().ActiveImageBox != null
                 && active().ActiveImageBox.DisplaySetDocument != null && active().ActiveImageBox.DisplaySetDocument.HasVisibleImage);
             return active();
+        }
+
+        private sealed class WheelModeReader : MarshalByRefObject
+        {
+            public MouseWheelProperties.MouseWheelMode Read(MouseWheelProperties.MouseWheelSlot slot)
+            {
+                App.Instance.IsCdMode = false;
+                var preferences = new Preferences();
+                preferences.Load();
+                return preferences.Mouse.GetWheelMode(slot);
+            }
         }
     }
 }

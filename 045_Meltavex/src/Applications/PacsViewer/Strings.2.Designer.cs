@@ -918,7 +918,7 @@ namespace Meltavex.Applications.PacsViewer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {&lt;START&gt;val&gt;&lt;END&gt;0018,60A0&gt;&lt;START&gt;val&gt;&lt;END&gt;_#-&lt;START&gt;val&gt;&lt;END&gt;0028,0008&gt;}.
+        ///   Looks up a localized string similar to Zoom: {0}.
         /// </summary>
         public static string DicomImageLabel0004 {
             get {
@@ -927,7 +927,7 @@ namespace Meltavex.Applications.PacsViewer {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {&lt;START&gt;val&gt;&lt;END&gt;0008,0008&gt;&lt;START&gt;val&gt;&lt;END&gt;};{&lt;START&gt;val&gt;&lt;END&gt;0020,1002&gt;&lt;START&gt;val&gt;&lt;END&gt;};{&lt;START&gt;val&gt;&lt;END&gt;0020,0013&gt;&lt;START&gt;val&gt;&lt;END&gt;};{&lt;START&gt;val&gt;&lt;END&gt;0020,0012&gt;&lt;START&gt;val&gt;&lt;END&gt;};{&lt;START&gt;val&gt;&lt;END&gt;0008,0008&gt;&lt;START&gt;val&gt;&lt;END&gt;};{&lt;START&gt;val&gt;&lt;END&gt;0020,1002&gt;&lt;START&gt;val&gt;&lt;END&gt;};{&lt;START&gt;val&gt;&lt;END&gt;0020,0013&gt;&lt;START&gt;val&gt;&lt;END&gt;};{&lt;START&gt;val&gt;&lt;END&gt;0020,0012&gt;&lt;START&gt;val&gt;&lt;END&gt;}.
+        ///   Looks up a localized string similar to 0.00.
         /// </summary>
         public static string DicomImageLabel0005 {
             get {

@@ -186,6 +186,8 @@ namespace Meltavex.Pacs.PacsViewer
             container.RegisterType<ILoadDicomFileFromDataSourceRequestScheduler, LoadDicomFileFromDataSourceScheduler>(new ContainerControlledLifetimeManager());
             container.RegisterType<Meltavex.Pacs.RequestProcessor.RequestProcessorManager>(new ContainerControlledLifetimeManager());
             container.RegisterType<IMemoryManagementService, MemoryManagementService>(new ContainerControlledLifetimeManager());
+            // The document service provider that the DICOM file documents read their services from.
+            new Meltavex.Pacs.ComponentModel.PacsApplication(new PacsViewerDefinition(), container).Initialize();
             // These modules are initialized directly with the container, after the shared
             // registrations above.
             var seriesStudyPresenterModule = new Meltavex.Pacs.SeriesStudyPresenter.SeriesStudyPresenterModule(container);

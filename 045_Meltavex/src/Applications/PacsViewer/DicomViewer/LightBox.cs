@@ -4844,7 +4844,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 			App.Instance.Preferences.Tool.StudyForm_CustomToolBar.ToolEnable(false, "StudyForm_TabarFilter");
 			App.Instance.Preferences.Tool.StudyForm_CustomToolBar.SetToolCheckState(App.Instance.Preferences.General.ZoomMapEnabled, "StudyForm_ZoomMap");
 
-			LoadOrbitalMenuMasterList();
+			// The orbital menu is a WPF window: where WPF is not installed (Mono) its item type,
+			// which holds a WPF image, cannot load and there is no menu to feed (as in MainForm).
+			try { LoadOrbitalMenuMasterList(); }
+			catch (TypeInitializationException) { }
 		}
 
 		/// <summary>	Load orbital menu master list. </summary>

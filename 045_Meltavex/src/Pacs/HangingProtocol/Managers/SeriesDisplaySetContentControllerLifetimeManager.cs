@@ -365,6 +365,7 @@ namespace Meltavex.Pacs.HangingProtocol.Managers {
 			attribute.AddUIValue(series.DocumentData.SeriesInstanceUID);
 
 			var filter = new FilterOperation() {
+				Operator = FilterByOperator.MemberOf,
 				SelectorAttribute = attribute
 			};
 
