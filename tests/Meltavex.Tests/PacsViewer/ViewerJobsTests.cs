@@ -36,26 +36,20 @@ namespace Meltavex.Tests.PacsViewer
             App.Instance.IsCdMode = false;
             try
             {
-                var saved = new Preferences();
-                saved.Load();
-                saved.Mouse.SetWheelMode(MouseWheelProperties.MouseWheelSlot.ZOOM, MouseWheelProperties.MouseWheelMode.SLICE);
-                saved.Save();
+                // The program's one preferences object saves the user's file.
+                Preferences preferences = App.Instance.Preferences;
+                if (!preferences.LoadedPreferences)
+                    preferences.Load();
+                preferences.Mouse.SetWheelMode(MouseWheelProperties.MouseWheelSlot.ZOOM, MouseWheelProperties.MouseWheelMode.SLICE);
+                preferences.Save();
                 Assert.True(File.Exists(Preferences.PreferencesFile));
 
-                // Read back as the next start does: in a program domain of its own (in this one
-                // each section read registers with the running viewer's preferences, which write
-                // themselves out on a change).
-                AppDomain nextStart = AppDomain.CreateDomain(AppDomain.CurrentDomain.FriendlyName, null, AppDomain.CurrentDomain.SetupInformation);
-                try
-                {
-                    var read = (WheelModeReader)nextStart.CreateInstanceAndUnwrap(typeof(WheelModeReader).Assembly.FullName, typeof(WheelModeReader).FullName);
-                    Assert.Equal(MouseWheelProperties.MouseWheelMode.SLICE, read.Read(MouseWheelProperties.MouseWheelSlot.ZOOM));
-                    Assert.Equal(MouseWheelProperties.MouseWheelMode.WINDOW_LEVEL, read.Read(MouseWheelProperties.MouseWheelSlot.SCALE_AND_LEVEL));
-                }
-                finally
-                {
-                    AppDomain.Unload(nextStart);
-                }
+                // Read back as a stored profile: the sections read register with the running
+                // preferences, which write the user's file out on a change while it would be read.
+                File.Copy(Preferences.PreferencesFile, Path.Combine(Preferences.PreferencesDirectory, "ReadBack.xml"));
+                MousePreferences read = preferences.ReadPrefsForProfile("ReadBack").MousePrefs;
+                Assert.Equal(MouseWheelProperties.MouseWheelMode.SLICE, read.GetWheelMode(MouseWheelProperties.MouseWheelSlot.ZOOM));
+                Assert.Equal(MouseWheelProperties.MouseWheelMode.WINDOW_LEVEL, read.GetWheelMode(MouseWheelProperties.MouseWheelSlot.SCALE_AND_LEVEL));
             }
             finally
             {
@@ -190,17 +184,6 @@ namespace Meltavex.Tests.PacsViewer
             ViewerBehindTheCheck.PumpUntil(() => active() != null && active().ActiveImageBox != null
                 && active().ActiveImageBox.DisplaySetDocument != null && active().ActiveImageBox.DisplaySetDocument.HasVisibleImage);
             return active();
-        }
-
-        private sealed class WheelModeReader : MarshalByRefObject
-        {
-            public MouseWheelProperties.MouseWheelMode Read(MouseWheelProperties.MouseWheelSlot slot)
-            {
-                App.Instance.IsCdMode = false;
-                var preferences = new Preferences();
-                preferences.Load();
-                return preferences.Mouse.GetWheelMode(slot);
-            }
         }
     }
 }
