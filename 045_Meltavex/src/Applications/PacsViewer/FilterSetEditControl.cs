@@ -143,7 +143,7 @@ namespace Meltavex.Applications.PacsViewer
 		protected override void OnLoad(EventArgs e)
 		{
 			// get bitmap
-			var plus = global::Meltavex.Applications.PacsViewer.Resources.Bitmaps.GetBitmap("plus");
+			var plus = global::Meltavex.Applications.PacsViewer.Resources.Bitmaps.GetBitmap("plus.png");
 
 			_plusButton.Image = plus;
 			base.OnLoad(e);
@@ -211,7 +211,7 @@ namespace Meltavex.Applications.PacsViewer
 			{
 				Button minus = new Button();
 				// get bitmap
-				System.Drawing.Image minusBtn = Meltavex.Applications.PacsViewer.Resources.Bitmaps.GetBitmap("minus");
+				System.Drawing.Image minusBtn = Meltavex.Applications.PacsViewer.Resources.Bitmaps.GetBitmap("minus.png");
 
 				minus.Size = ImageSize;
 				minus.Image = minusBtn;
