@@ -28,6 +28,10 @@ namespace Meltavex.Tests.HangingProtocol
                 LightBox lightBox = App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
                 System.Func<TiledImageBox[]> boxes = () => Descendants(lightBox).OfType<TiledImageBox>()
                     .Where(box => box.DisplaySetDocument != null && seriesUids.Contains(box.DisplaySetDocument.DocumentData.SeriesInstanceUID.ToString())).OrderBy(box => box.Left).ToArray();
+                // The generated layout of a CT study is one tiled image box; the light box's
+                // vertical split button lays a second one beside it.
+                ViewerBehindTheCheck.PumpUntil(() => boxes().Length == 1);
+                lightBox.AddSeriesVerticalSplit();
                 ViewerBehindTheCheck.PumpUntil(() => boxes().Length == 2);
                 TiledImageBox left = boxes()[0], right = boxes()[1];
                 DisplaySetDocumentViewModel dragged = left.DisplaySetDocument, other = right.DisplaySetDocument;
@@ -40,6 +44,12 @@ namespace Meltavex.Tests.HangingProtocol
                 Raise(right, "OnDragDrop", e);
                 Assert.Equal(DragDropEffects.Copy, e.Effect);
                 ViewerBehindTheCheck.PumpUntil(() => right.DisplaySetDocument == dragged && left.DisplaySetDocument == other);
+
+                // Closed again, so no load of the study is left running after the test.
+                var viewer = App.Instance.MainForm.DicomViewer;
+                StudyDocumentViewModel study = dragged.Parent;
+                viewer.CloseStudy(study);
+                ViewerBehindTheCheck.PumpUntil(() => !viewer.Studies.Contains(study));
             });
         }
 
