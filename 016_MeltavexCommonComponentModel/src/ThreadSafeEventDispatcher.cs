@@ -8,9 +8,9 @@ namespace Meltavex.Common.ComponentModel
 
 	/// <summary>
 	/// Calls each listener of an event on the thread it belongs to: a Windows Forms control (or
-	/// other ISynchronizeInvoke) through Invoke, a WPF object through its Dispatcher, any other
-	/// listener on the calling thread. Listeners are called one after another, in order; an
-	/// exception from a listener reaches the caller unwrapped.
+	/// other ISynchronizeInvoke) through BeginInvoke, a WPF object through its Dispatcher's
+	/// BeginInvoke, any other listener on the calling thread, in order; an exception from a listener
+	/// called on the calling thread reaches the caller unwrapped.
 	/// </summary>
 	public sealed class ThreadSafeEventDispatcher
 	{
@@ -37,13 +37,15 @@ namespace Meltavex.Common.ComponentModel
 				ISynchronizeInvoke synchronizeInvoke = listener.Target as ISynchronizeInvoke ?? this._synchronizingObject;
 				DispatcherObject dispatcherObject = listener.Target as DispatcherObject;
 
+				// Another thread's listener is posted to it, not waited on: the models raise their
+				// events while they hold their collections' locks, which that thread may be waiting on.
 				if (synchronizeInvoke != null && synchronizeInvoke.InvokeRequired)
 				{
-					Unwrap(() => synchronizeInvoke.Invoke(listener, args));
+					synchronizeInvoke.BeginInvoke(listener, args);
 				}
 				else if (dispatcherObject != null && dispatcherObject.Dispatcher != null && !dispatcherObject.CheckAccess())
 				{
-					Unwrap(() => dispatcherObject.Dispatcher.Invoke(listener, args));
+					dispatcherObject.Dispatcher.BeginInvoke(listener, args);
 				}
 				else
 				{
