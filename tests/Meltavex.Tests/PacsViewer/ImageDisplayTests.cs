@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.PACS.Data;
+using Meltavex.Pacs.Documents;
 using Xunit;
 
 namespace Meltavex.Tests.PacsViewer
@@ -50,6 +52,10 @@ namespace Meltavex.Tests.PacsViewer
                 current.ImageView.SetZoom(Meltavex.Dicom.ZoomType.Custom, 2.0f, current.ImageView.ZoomCenter);
                 series.PerformOperationOnImages(ImageDocumentViewModel.Operation.SET_ZOOM_LEVEL, current, true, false);
                 Assert.All(series.GetImageList(), image => Assert.Equal(2.0f, image.ImageView.ZoomLevel));
+
+                // Closed as the light box closes a study, so no load of it reports after the test.
+                lightBox.CloseActiveStudy();
+                ViewerBehindTheCheck.PumpUntil(() => lightBox.ActiveStudy == null);
             });
         }
 
@@ -77,7 +83,13 @@ namespace Meltavex.Tests.PacsViewer
             Func<LightBox> active = () => ViewerBehindTheCheck.Start().DicomViewer.ActiveWorkspace.ActiveLightbox;
             ViewerBehindTheCheck.PumpUntil(() => active() != null && active().DisplaySetDocumentViewModels != null
                 && active().DisplaySetDocumentViewModels.Count() == 2
-                && active().DisplaySetDocumentViewModels.All(series => series.ImageCount == 3 && series.HasVisibleImage));
+                && active().DisplaySetDocumentViewModels.All(series => series.ImageCount == 3)
+                && active().DisplaySetDocumentViewModels.First().HasVisibleImage);
+            // The generated protocol shows one series at a time; "show all series" (the study
+            // form's command) tiles both side by side.
+            CommandProcessor.StudyForm_ShowAllSeries();
+            // Every image loaded, so no load is left to report on the viewer thread after the test.
+            ViewerBehindTheCheck.PumpUntil(() => active().DisplaySetDocumentViewModels.All(series => series.HasVisibleImage && series.State == DocumentState.Loaded));
             return active();
         }
 

@@ -13,7 +13,6 @@ using Meltavex.PACS.Graphics.Drawing.Controls;
 using Meltavex.Pacs.HangingProtocol;
 using Meltavex.Pacs.HangingProtocol.Factories;
 using Meltavex.Pacs.PacsViewer;
-using Meltavex.Tests.HangingProtocol;
 using Xunit;
 using Tags = Meltavex.Common.DicomData.VrDictionary.Tags;
 
@@ -32,18 +31,16 @@ namespace Meltavex.Tests.PacsViewer
             string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid(), seriesUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
             ViewerBehindTheCheck.Run(() =>
             {
-                ViewerBehindTheCheck.WriteOfflineStudy("PV-17M", studyUid, new[] { seriesUid }, 4);
-                for (int image = 1; image <= 4; image++)
+                // Slices in the order written, 2 mm apart along z: a volume of parallel slices.
+                int written = 0;
+                ViewerBehindTheCheck.WriteOfflineStudy("PV-17M", studyUid, new[] { seriesUid }, 4, "CT", (seriesIndex, file) =>
                 {
-                    string path = Path.Combine(DicomFileSystem.Instance.CreateCacheFolderName("", "PV-17M", studyUid), DicomFileSystem.Instance.CreateFileName("CT", seriesUid, image));
-                    DicomFile file = DicomFile.FromStream(new MemoryStream(File.ReadAllBytes(path)));
-                    string z = (2 * image).ToString();
+                    string z = (2 * ++written).ToString();
                     file.DataSet.Add(new Element(Tags.ImageOrientationPatient, VR.DS, "1\\0\\0\\0\\1\\0"));
                     file.DataSet.Add(new Element(Tags.ImagePositionPatient, VR.DS, "0\\0\\" + z));
                     file.DataSet.Add(new Element(Tags.PixelSpacing, VR.DS, "1\\1"));
                     file.DataSet.Add(new Element(Tags.SliceThickness, VR.DS, "2"));
-                    file.SaveAs(path);
-                }
+                });
                 ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
                 Func<DisplaySetDocumentViewModel> series = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox.DisplaySetDocumentViewModels
                     .FirstOrDefault(s => s.DocumentData.SeriesInstanceUID.ToString() == seriesUid && s.ImageCount == 4 && s.HasVisibleImage);
@@ -55,7 +52,7 @@ namespace Meltavex.Tests.PacsViewer
                 form.Controls.Add(box);
                 form.Show();
                 box.DataContext = new ImageBoxDefinitionViewModel(new ImageBoxDefinition()) { Document = series() };
-                Func<LayoutPanel> panel = () => DisplaySetDragDropTests.Descendants(box).OfType<LayoutPanel>().FirstOrDefault();
+                Func<LayoutPanel> panel = () => Descendants(box).OfType<LayoutPanel>().FirstOrDefault();
                 ViewerBehindTheCheck.PumpUntil(() => panel() != null && panel().Scene.GetAllDecendantsOfType<Image3DModel>().Any(v => v.ModelValid));
 
                 Image3DModel volume = panel().Scene.GetAllDecendantsOfType<Image3DModel>().Single();
@@ -73,6 +70,16 @@ namespace Meltavex.Tests.PacsViewer
                 });
                 form.Close();
             });
+        }
+
+        private static IEnumerable<Control> Descendants(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in Descendants(child))
+                    yield return grandChild;
+            }
         }
     }
 }

@@ -463,7 +463,10 @@ namespace Meltavex.Pacs.HangingProtocol.Managers
 
 			switch( ibvm.LayoutType )
 			{
+				// A single-image box (the presenter's grid and "show all series") is a tiled box
+				// of one tile.
 				case ImageBoxLayoutType.Tiled:
+				case ImageBoxLayoutType.Single:
 					ibc = _controlFactory.Create( ImageBoxControlUIDs.TiledImageBoxUID );
 					break;
 
