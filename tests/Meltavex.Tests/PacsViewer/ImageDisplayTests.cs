@@ -52,10 +52,6 @@ namespace Meltavex.Tests.PacsViewer
                 current.ImageView.SetZoom(Meltavex.Dicom.ZoomType.Custom, 2.0f, current.ImageView.ZoomCenter);
                 series.PerformOperationOnImages(ImageDocumentViewModel.Operation.SET_ZOOM_LEVEL, current, true, false);
                 Assert.All(series.GetImageList(), image => Assert.Equal(2.0f, image.ImageView.ZoomLevel));
-
-                // Closed as the light box closes a study, so no load of it reports after the test.
-                lightBox.CloseActiveStudy();
-                ViewerBehindTheCheck.PumpUntil(() => lightBox.ActiveStudy == null);
             });
         }
 
