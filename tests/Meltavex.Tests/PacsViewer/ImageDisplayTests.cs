@@ -84,7 +84,7 @@ namespace Meltavex.Tests.PacsViewer
             // The generated protocol shows one series at a time; "show all series" (the study
             // form's command) tiles both side by side.
             CommandProcessor.StudyForm_ShowAllSeries();
-            // Every image loaded, so no load is left to report on the viewer thread after the test.
+            // Both series shown and all their images loaded.
             ViewerBehindTheCheck.PumpUntil(() => active().DisplaySetDocumentViewModels.All(series => series.HasVisibleImage && series.State == DocumentState.Loaded));
             return active();
         }
