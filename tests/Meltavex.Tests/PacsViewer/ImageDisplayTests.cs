@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.PACS.Data;
+using Meltavex.Pacs.Documents;
 using Xunit;
 
 namespace Meltavex.Tests.PacsViewer
@@ -77,7 +79,13 @@ namespace Meltavex.Tests.PacsViewer
             Func<LightBox> active = () => ViewerBehindTheCheck.Start().DicomViewer.ActiveWorkspace.ActiveLightbox;
             ViewerBehindTheCheck.PumpUntil(() => active() != null && active().DisplaySetDocumentViewModels != null
                 && active().DisplaySetDocumentViewModels.Count() == 2
-                && active().DisplaySetDocumentViewModels.All(series => series.ImageCount == 3 && series.HasVisibleImage));
+                && active().DisplaySetDocumentViewModels.All(series => series.ImageCount == 3)
+                && active().DisplaySetDocumentViewModels.First().HasVisibleImage);
+            // The generated protocol shows one series at a time; "show all series" (the study
+            // form's command) tiles both side by side.
+            CommandProcessor.StudyForm_ShowAllSeries();
+            // Both series shown and all their images loaded.
+            ViewerBehindTheCheck.PumpUntil(() => active().DisplaySetDocumentViewModels.All(series => series.HasVisibleImage && series.State == DocumentState.Loaded));
             return active();
         }
 
