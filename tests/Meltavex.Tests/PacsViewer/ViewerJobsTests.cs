@@ -93,7 +93,7 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.Null(App.Instance.DataSources.FindByName("PV18 archive"));
             }
         }
-        [Fact(Skip = "Waits on MainForm behind the check: MainForm_MainMenu.xml is not in the source yet")]
+        [Fact]
         public void InvertCommandRunThroughTheToolManagerInvertsTheShownImage()
         {
             ViewerBehindTheCheck.Run(() =>
@@ -107,7 +107,7 @@ namespace Meltavex.Tests.PacsViewer
             });
         }
 
-        [Fact(Skip = "Waits on MainForm behind the check: MainForm_MainMenu.xml is not in the source yet")]
+        [Fact]
         public void FilterSearchOverTheOfflineDataSourceListsItsStudy()
         {
             ViewerBehindTheCheck.Run(() =>
@@ -115,8 +115,7 @@ namespace Meltavex.Tests.PacsViewer
                 string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
                 ViewerBehindTheCheck.WriteOfflineStudy("PV-18B", studyUid, new string[] { Meltavex.Common.DicomData.DicomData.GenerateUid() }, 1);
                 // What the Bootstrapper's RegisterTypes joins: the study browser's searches.
-                typeof(App).Assembly.GetType("Meltavex.Pacs.PacsViewer.StudyBrowser.StudyQueryForStudyBrowserView", true)
-                    .GetMethod("RegisterForQueryRequests").Invoke(null, null);
+                Meltavex.Pacs.PacsViewer.StudyBrowser.StudyQueryForStudyBrowserView.RegisterForQueryRequests();
                 IEnumerable<object> found = null;
                 StudyBrowserIncomingMediator.Instance.Register(StudyBrowserIncomingMessages.NewQueryResultsLoaded, studies => found = ((System.Collections.IEnumerable)studies).Cast<object>().ToList());
                 var filter = new FilterData();
@@ -130,7 +129,7 @@ namespace Meltavex.Tests.PacsViewer
             });
         }
 
-        [Fact(Skip = "Waits on MainForm behind the check: MainForm_MainMenu.xml is not in the source yet")]
+        [Fact]
         public void PaperPrintOfTheShownImageReachesItsPrinter()
         {
             using (var cups = new PrivateCups())
@@ -144,13 +143,16 @@ namespace Meltavex.Tests.PacsViewer
                     next.Start();
                     App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Print", null);
                     next.Dispose();
-                    PrintBackgroundTask.WaitForPrintJobs();
+                    // Not WaitForPrintJobs: it sleeps on this thread, to which the printing thread hands its events.
+                    ViewerBehindTheCheck.PumpUntil(() => !PrintBackgroundTask.HasActivePrintJobs);
+                    // As MainForm.OnClosed ends them: the print threads are foreground threads.
+                    BackgroundTask.EndAllTasks();
                 });
                 Assert.StartsWith("%!PS", File.ReadAllText(Assert.Single(cups.Spooled())));
             }
         }
 
-        [Fact(Skip = "Waits on MainForm behind the check: MainForm_MainMenu.xml is not in the source yet")]
+        [Fact(Skip = "dcmprscp refuses the film session's N-CREATE (No such attribute): FilmSessionIOD puts SOP Class UID and SOP Instance UID (0008,0016/0018) into the N-CREATE data set, which dcmprscp takes for unsupported attributes and no print.cfg setting lets pass; the print thread's error report then ends the test process (App.ShowError -> App.UIDispatch -> Mono's Dispatcher.Invoke(Delegate) throws NotImplementedException)")]
         public void DicomPrintJobOfTheShownImageReachesThePrintScp()
         {
             using (var peer = new Meltavex.Tests.Dicom.DcmtkPeer())
@@ -174,7 +176,10 @@ namespace Meltavex.Tests.PacsViewer
                     job.ImagePrintQueue = new StudyFormImagePrintQueue(lightBox, StudyFormImagePrintQueue.SelectionOption.ALL_ACTIVE_SERIES,
                         lightBox.ActiveStudy.Model.DocumentData.Datasource, false);
                     PrintBackgroundTask.QueuePrintJob(job);
-                    PrintBackgroundTask.WaitForPrintJobs();
+                    // Not WaitForPrintJobs: it sleeps on this thread, to which the printing thread hands its events.
+                    ViewerBehindTheCheck.PumpUntil(() => !PrintBackgroundTask.HasActivePrintJobs);
+                    // As MainForm.OnClosed ends them: the print threads are foreground threads.
+                    BackgroundTask.EndAllTasks();
                 });
                 Assert.NotEmpty(Directory.GetFiles(Path.Combine(peer.Dir, "db"), "SP_*"));
                 Assert.Equal(2, Directory.GetFiles(Path.Combine(peer.Dir, "db"), "HG_*").Length);
