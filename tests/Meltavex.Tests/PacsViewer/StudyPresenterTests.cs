@@ -19,6 +19,7 @@ using Meltavex.Pacs.StudyPresenter.ViewModels;
 using Meltavex.Pacs.StudyPresenter.WinForms;
 using Meltavex.Pacs.ViewerCore;
 using Meltavex.Pacs.ViewerDependencies.Interfaces;
+using Strings = Meltavex.Applications.PacsViewer.Strings;
 using Unity;
 using Xunit;
 using Tags = Meltavex.Common.DicomData.VrDictionary.Tags;
@@ -62,6 +63,42 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.True(next.CanExecute(null));
                 next.Execute(null);
                 Assert.Equal(before + 1, groups.IndexOf(series.HangingProtocol.SelectedPresentationGroup));
+            });
+        }
+
+        [Fact]
+        public void TheMammographyPresenterStepsThroughItsWorkflowInOrderAndZoomsOneQuadrantAtFullSize()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                ViewerBehindTheCheck.Start();
+                var service = StudyTab.StudyPresenterFactoryService;
+                using (var manage = new ManageStudyPresentersViewModel(service))
+                    Map(manage.MapStudyPresentersDataContext, "MG", MammographyPresenterUid);
+                // The full-size step is off in the default workflow: turned on as in the workflow settings.
+                service.Settings.MammoPresenterSettings.HangingProtocolSequence.Single(hp => hp.Name == Strings.MammographyFullSizeHangingProtocolName).Enabled = true;
+                var mammo = Assert.IsType<MammographyStudyPresenterAdapter>(Open(WriteStudy("MG", 4, 1500)));
+
+                // The next-step command walks the workflow's presentation groups in order up to
+                // the full-size step, where the quadrant zoom takes over.
+                var steps = new List<Tuple<uint, uint>>();
+                for (int i = 0; i < 20 && mammo.HangingProtocol.Name != Strings.MammographyFullSizeHangingProtocolName; i++)
+                {
+                    steps.Add(Tuple.Create(mammo.HangingProtocol.Number, mammo.HangingProtocol.SelectedPresentationGroup.Number));
+                    mammo.MammoNavigationtionNext.Execute(null);
+                }
+                Assert.Equal(Strings.MammographyFullSizeHangingProtocolName, mammo.HangingProtocol.Name);
+                Assert.True(steps.Count > 1);
+                Assert.Equal(steps.OrderBy(s => s.Item1).ThenBy(s => s.Item2), steps);
+
+                // At full size each image is shown at its own resolution, one quadrant at a time.
+                var image = (ImageDocumentViewModel)mammo.SelectedImageBoxControl.DataContext.Document.Model.DicomFiles.First();
+                System.Drawing.Point before = image.ImageView.ZoomCenter;
+                Assert.True(mammo.ZoomCommands.MoveNextQuadrantCommand.CanExecute(null));
+                mammo.ZoomCommands.MoveNextQuadrantCommand.Execute(null);
+                Assert.Equal(1.0f, image.ImageView.ZoomLevel);
+                Assert.NotEqual(before, image.ImageView.ZoomCenter);
+                Assert.NotNull(mammo.IncompleteWorkflowDescription);
             });
         }
 
@@ -117,7 +154,9 @@ namespace Meltavex.Tests.PacsViewer
         {
             var dialogs = new List<Form>();
             ViewerBehindTheCheck.OpenInitialStudy(studyUid, dialogs);
-            Assert.Empty(dialogs);
+            // Opening a study closes the one shown; a mammography study whose workflow is not
+            // read through asks first (LightBox.CloseStudy), and is answered as going ahead.
+            Assert.All(dialogs, dialog => Assert.Equal(Strings.DicomViewer_CloseAllStudiesIncompleteMammoSequence, dialog.Text));
             Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
             ViewerBehindTheCheck.PumpUntil(() => active() != null && active().StudyPresenterAdapter != null
                 && active().StudyPresenterAdapter.Study != null && (string)active().StudyPresenterAdapter.Study.Model.DocumentData.StudyInstanceUID == studyUid);
@@ -127,7 +166,7 @@ namespace Meltavex.Tests.PacsViewer
         /// <summary>
         /// A study of one 8x8 image per series; MG series are the four screening views.
         /// </summary>
-        private static string WriteStudy(string modality, int seriesCount)
+        private static string WriteStudy(string modality, int seriesCount, int size = 8)
         {
             string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
             string[] views = { "R MLO", "L MLO", "R CC", "L CC" };
@@ -138,6 +177,15 @@ namespace Meltavex.Tests.PacsViewer
                 {
                     file.DataSet.Add(new Element(Tags.ImageLaterality, VR.CS, views[series].Split(' ')[0]));
                     file.DataSet.Add(new Element(Tags.ViewPosition, VR.CS, views[series].Split(' ')[1]));
+                    if (size > 8)
+                    {
+                        // A detector-sized image, larger than its image box, so that it has quadrants.
+                        var pixels = new ImagePixelModuleIOD(file.DataSet);
+                        pixels.Rows = size;
+                        pixels.Columns = size;
+                        file.DataSet.Remove(Tags.PixelData);
+                        file.DataSet.Add(new Element(Tags.PixelData, VR.OW, new MemoryStream(new byte[size * size * 2])));
+                    }
                 }
             });
             return studyUid;

@@ -1345,8 +1345,9 @@ namespace Meltavex.Pacs.MammographyStudyPresenter.Services
             displaySet1.FilterOperationsSequence.Add(filterOp);
 
             // The helper sets no orientation when it has neither laterality nor view, so this
-            // display set gets an explicit Anterior/Posterior orientation instead.
-            DisplaySetPatientOrientation orientation = new DisplaySetPatientOrientation(AnatomicDirection.Anterior, AnatomicDirection.Posterior);
+            // display set gets one by hand: the side left open (images of both breasts), the
+            // bottom Posterior as for the helper's MLO views.
+            DisplaySetPatientOrientation orientation = new DisplaySetPatientOrientation(AnatomicDirection.Unspecified, AnatomicDirection.Posterior);
             displaySet1.DisplaySetPatientOrientation = orientation;
 
             presentationGroup.DisplaySetsSequence.Add(displaySet1);
