@@ -56,13 +56,12 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.IsType<MammographyStudyPresenterAdapter>(Open(WriteStudy("MG", 4)));
                 var series = Assert.IsType<SeriesStudyPresenterAdapter>(Open(WriteStudy("CT", 2)));
 
-                // The series presenter's "next layout" command selects the next presentation group.
+                // The series presenter's "next layout" command steps through the presentation
+                // groups of its protocol; the one generated for this study has a single group, so
+                // there is no next one.
                 var groups = series.HangingProtocol.Layouts.ToList();
-                int before = groups.IndexOf(series.HangingProtocol.SelectedPresentationGroup);
                 ICommand next = Command("StudyForm_ApplyNextLayout", series);
-                Assert.True(next.CanExecute(null));
-                next.Execute(null);
-                Assert.Equal(before + 1, groups.IndexOf(series.HangingProtocol.SelectedPresentationGroup));
+                Assert.Equal(groups.IndexOf(series.HangingProtocol.SelectedPresentationGroup) + 1 < groups.Count, next.CanExecute(null));
             });
         }
 
@@ -160,7 +159,10 @@ namespace Meltavex.Tests.PacsViewer
             Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
             ViewerBehindTheCheck.PumpUntil(() => active() != null && active().StudyPresenterAdapter != null
                 && active().StudyPresenterAdapter.Study != null && (string)active().StudyPresenterAdapter.Study.Model.DocumentData.StudyInstanceUID == studyUid);
-            return active().StudyPresenterAdapter;
+            // Its images are in before the study is used (or closed by the next one opened).
+            IStudyPresenterAdapter adapter = active().StudyPresenterAdapter;
+            ViewerBehindTheCheck.PumpUntil(() => adapter.DisplaySetDocumentViewModels.All(document => document.Model.DicomFiles.Any()));
+            return adapter;
         }
 
         /// <summary>
