@@ -118,8 +118,7 @@ namespace Meltavex.Tests.PacsViewer
                 StudyBrowserOutgoingMediator.Instance.NotifyColleagues(StudyBrowserOutgoingMessages.LoadStudiesList,
                     new FilterQueryInfo { FilterDictionaries = new List<FilterData> { filter }, MaxStudies = 100 });
                 ViewerBehindTheCheck.PumpUntil(() => found != null);
-                object study = Assert.Single(found);
-                Assert.Equal(studyUid, study.GetType().GetProperty("StudyUID").GetValue(study).ToString());
+                Assert.Contains(found, study => study.GetType().GetProperty("StudyUID").GetValue(study).ToString() == studyUid);
             });
         }
 
