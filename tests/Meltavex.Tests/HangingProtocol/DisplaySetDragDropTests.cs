@@ -26,7 +26,7 @@ namespace Meltavex.Tests.HangingProtocol
                 ViewerBehindTheCheck.WriteOfflineStudy("PV-20", studyUid, seriesUids, 2);
                 ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
                 LightBox lightBox = App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
-                System.Func<TiledImageBox[]> boxes = () => Descendants(lightBox).OfType<TiledImageBox>()
+                System.Func<TiledImageBox[]> boxes = () => ViewerBehindTheCheck.Descendants(lightBox).OfType<TiledImageBox>()
                     .Where(box => box.DisplaySetDocument != null && seriesUids.Contains(box.DisplaySetDocument.DocumentData.SeriesInstanceUID.ToString())).OrderBy(box => box.Left).ToArray();
                 // The generated layout of a CT study is one tiled image box; the light box's
                 // vertical split button lays a second one beside it.
@@ -56,11 +56,6 @@ namespace Meltavex.Tests.HangingProtocol
         private static void Raise(Control target, string handler, DragEventArgs e)
         {
             typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(target, new object[] { e });
-        }
-
-        internal static IEnumerable<Control> Descendants(Control parent)
-        {
-            return parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Descendants(child)));
         }
     }
 }

@@ -28,14 +28,14 @@ namespace Meltavex.Tests.PacsViewer
             ViewerBehindTheCheck.Run(() =>
             {
                 LightBox lightBox = OpenStudy();
-                TiledImageBox[] boxes = Descendants(lightBox).OfType<TiledImageBox>().Where(box => box.DisplaySetDocument != null).ToArray();
+                TiledImageBox[] boxes = ViewerBehindTheCheck.Descendants(lightBox).OfType<TiledImageBox>().Where(box => box.DisplaySetDocument != null).ToArray();
                 Assert.Equal(2, boxes.Length);
                 Assert.Equal(boxes[0].Top, boxes[1].Top);
                 Assert.NotEqual(boxes[0].Left, boxes[1].Left);
 
                 TiledImageBox first = boxes.OrderBy(box => box.Left).First();
                 DisplaySetDocumentViewModel series = first.DisplaySetDocument;
-                Func<ImageDocumentViewModel> shown = () => Descendants(first).OfType<ImageControl>().Select(c => c.Document).OfType<ImageDocumentViewModel>().First();
+                Func<ImageDocumentViewModel> shown = () => ViewerBehindTheCheck.Descendants(first).OfType<ImageControl>().Select(c => c.Document).OfType<ImageDocumentViewModel>().First();
                 Assert.Equal(1, shown().DocumentData.InstanceNumber);
 
                 series.FirstVisibleImageIdx = 1;
@@ -87,16 +87,6 @@ namespace Meltavex.Tests.PacsViewer
             // Both series shown and all their images loaded.
             ViewerBehindTheCheck.PumpUntil(() => active().DisplaySetDocumentViewModels.All(series => series.HasVisibleImage && series.State == DocumentState.Loaded));
             return active();
-        }
-
-        private static IEnumerable<Control> Descendants(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in Descendants(child))
-                    yield return grandChild;
-            }
         }
     }
 }

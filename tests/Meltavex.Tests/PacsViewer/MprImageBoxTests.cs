@@ -52,7 +52,7 @@ namespace Meltavex.Tests.PacsViewer
                 form.Controls.Add(box);
                 form.Show();
                 box.DataContext = new ImageBoxDefinitionViewModel(new ImageBoxDefinition()) { Document = series() };
-                Func<LayoutPanel> panel = () => Descendants(box).OfType<LayoutPanel>().FirstOrDefault();
+                Func<LayoutPanel> panel = () => ViewerBehindTheCheck.Descendants(box).OfType<LayoutPanel>().FirstOrDefault();
                 ViewerBehindTheCheck.PumpUntil(() => panel() != null && panel().Scene.GetAllDecendantsOfType<Image3DModel>().Any(v => v.ModelValid));
 
                 Image3DModel volume = panel().Scene.GetAllDecendantsOfType<Image3DModel>().Single();
@@ -70,16 +70,6 @@ namespace Meltavex.Tests.PacsViewer
                 });
                 form.Close();
             });
-        }
-
-        private static IEnumerable<Control> Descendants(Control parent)
-        {
-            foreach (Control child in parent.Controls)
-            {
-                yield return child;
-                foreach (Control grandChild in Descendants(child))
-                    yield return grandChild;
-            }
         }
     }
 }
