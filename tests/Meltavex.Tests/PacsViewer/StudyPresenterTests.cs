@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -13,8 +14,10 @@ using Meltavex.Pacs.PacsViewer;
 using Meltavex.Applications.PacsViewer.DicomViewer.Lightbox;
 using Meltavex.Common.DicomData.Iod;
 using Meltavex.PACS.Data;
+using Meltavex.Pacs.HangingProtocol;
 using Meltavex.Pacs.MammographyStudyPresenter;
 using Meltavex.Pacs.SeriesStudyPresenter;
+using Meltavex.Pacs.SeriesStudyPresenter.Models;
 using Meltavex.Pacs.StudyPresenter.ViewModels;
 using Meltavex.Pacs.StudyPresenter.WinForms;
 using Meltavex.Pacs.ViewerCore;
@@ -54,14 +57,49 @@ namespace Meltavex.Tests.PacsViewer
                 }
 
                 Assert.IsType<MammographyStudyPresenterAdapter>(Open(WriteStudy("MG", 4)));
-                var series = Assert.IsType<SeriesStudyPresenterAdapter>(Open(WriteStudy("CT", 2)));
 
-                // The series presenter's "next layout" command steps through the presentation
-                // groups of its protocol; the one generated for this study has a single group, so
-                // there is no next one.
-                var groups = series.HangingProtocol.Layouts.ToList();
-                ICommand next = Command("StudyForm_ApplyNextLayout", series);
-                Assert.Equal(groups.IndexOf(series.HangingProtocol.SelectedPresentationGroup) + 1 < groups.Count, next.CanExecute(null));
+                // A CT protocol of two presentation groups, stored as the hanging protocol settings
+                // store one: the generated group (one tiled box for the study), then the two series
+                // side by side. The lookup gives it to the CT study of its description (and, while
+                // stored, to any CT study: it is taken out again at the end).
+                var hpManager = SeriesStudyPresenterModule.ModuleServiceProvider.Resolve<Meltavex.Pacs.SeriesStudyPresenter.Interfaces.IHangingProtocolManagerService>();
+                var hp = (Meltavex.Pacs.SeriesStudyPresenter.Models.HangingProtocol)SeriesStudyPresenterModule.ModuleServiceProvider.Resolve<IHangingProtocolGeneratorService>().Generate("CT");
+                hp.DefinitionSequence[0].StudyDescription = "SP two groups";
+                var sideBySide = new DisplaySetPresentationGroupDefinition();
+                foreach (float left in new[] { 0f, 0.5f })
+                {
+                    var displaySet = new DisplaySetDefinition { Number = (uint)sideBySide.DisplaySetsSequence.Count + 1, ImageSetNumber = 1 };
+                    displaySet.ImageBoxesSequence.Add(new ImageBoxDefinition { LayoutType = ImageBoxLayoutType.Tiled, SpatialPosition = new RectangleF(left, 0, 0.5f, 1) });
+                    sideBySide.DisplaySetsSequence.Add(displaySet);
+                }
+                hp.LayoutsSequence.Add(new DisplaySetPresentationGroupPair { Number = 2, SingleStudyLayout = sideBySide });
+                hpManager.AddHangingProtocol(hp);
+                try
+                {
+                    var series = Assert.IsType<SeriesStudyPresenterAdapter>(Open(WriteStudy("CT", 2, description: "SP two groups")));
+                    Assert.Equal(new uint[] { 1, 2 }, series.HangingProtocol.Layouts.Select(group => group.Number).ToArray());
+                    Assert.Equal(1u, series.HangingProtocol.SelectedPresentationGroup.Number);
+                    Assert.Single(series.DisplaySurface.Controls.OfType<ImageBoxControl>());
+
+                    // The series presenter's "next layout" command shows the second group: the
+                    // light box holds its two image boxes side by side, each showing one series.
+                    ICommand next = Command("StudyForm_ApplyNextLayout", series);
+                    Assert.True(next.CanExecute(null));
+                    next.Execute(null);
+                    Assert.Equal(2u, series.HangingProtocol.SelectedPresentationGroup.Number);
+                    LightBox lightBox = App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
+                    Func<List<ImageBoxControl>> boxes = () => ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageBoxControl>().Where(box => box.Visible).OrderBy(box => box.SpatialPosition.X).ToList();
+                    ViewerBehindTheCheck.PumpUntil(() => boxes().Count == 2 && boxes().All(box => box.DisplaySetDocument != null && box.DisplaySetDocument.HasVisibleImage));
+                    Assert.Equal(new[] { new RectangleF(0, 0, 0.5f, 1), new RectangleF(0.5f, 0, 0.5f, 1) }, boxes().Select(box => box.SpatialPosition));
+                    Assert.Equal(series.DisplaySetDocumentViewModels.Select(document => (string)document.InstanceUID).OrderBy(uid => uid),
+                                 boxes().Select(box => (string)box.DisplaySetDocument.InstanceUID).OrderBy(uid => uid));
+                    // The last group has no next one.
+                    Assert.False(next.CanExecute(null));
+                }
+                finally
+                {
+                    hpManager.RemoveHangingProtocol(hp);
+                }
             });
         }
 
@@ -153,9 +191,10 @@ namespace Meltavex.Tests.PacsViewer
         {
             var dialogs = new List<Form>();
             ViewerBehindTheCheck.OpenInitialStudy(studyUid, dialogs);
-            // Opening a study closes the one shown; a mammography study whose workflow is not
-            // read through asks first (LightBox.CloseStudy), and is answered as going ahead.
-            Assert.All(dialogs, dialog => Assert.Equal(Strings.DicomViewer_CloseAllStudiesIncompleteMammoSequence, dialog.Text));
+            // Opening a study closes the one shown, behind its progress dialog; a mammography study
+            // whose workflow is not read through asks first (LightBox.CloseStudy), and is answered
+            // as going ahead.
+            Assert.All(dialogs, dialog => Assert.True(dialog is StudyCloseProgressDialog || dialog.Text == Strings.DicomViewer_CloseAllStudiesIncompleteMammoSequence, dialog.Text));
             Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
             ViewerBehindTheCheck.PumpUntil(() => active() != null && active().StudyPresenterAdapter != null
                 && active().StudyPresenterAdapter.Study != null && (string)active().StudyPresenterAdapter.Study.Model.DocumentData.StudyInstanceUID == studyUid);
@@ -165,16 +204,22 @@ namespace Meltavex.Tests.PacsViewer
             return adapter;
         }
 
+        private static int _patients;
+
         /// <summary>
-        /// A study of one 8x8 image per series; MG series are the four screening views.
+        /// A study of one 8x8 image per series; MG series are the four screening views. Each study
+        /// is of its own patient: a patient with an older study is shown the patient history when
+        /// a study opens (MainForm.PromptForRelatedStudies), the WPF study browser that Mono cannot load.
         /// </summary>
-        private static string WriteStudy(string modality, int seriesCount, int size = 8)
+        private static string WriteStudy(string modality, int seriesCount, int size = 8, string description = null)
         {
             string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
             string[] views = { "R MLO", "L MLO", "R CC", "L CC" };
             string[] seriesUids = Enumerable.Range(0, seriesCount).Select(n => Meltavex.Common.DicomData.DicomData.GenerateUid().ToString()).ToArray();
-            ViewerBehindTheCheck.WriteOfflineStudy("SP-" + modality, studyUid, seriesUids, 1, modality, (series, file) =>
+            ViewerBehindTheCheck.WriteOfflineStudy("SP-" + modality + "-" + ++_patients, studyUid, seriesUids, 1, modality, (series, file) =>
             {
+                if (description != null)
+                    file.DataSet.Add(new Element(Tags.StudyDescription, VR.LO, description));
                 if (modality == "MG")
                 {
                     file.DataSet.Add(new Element(Tags.ImageLaterality, VR.CS, views[series].Split(' ')[0]));
