@@ -98,6 +98,12 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.Equal(1.0f, image.ImageView.ZoomLevel);
                 Assert.NotEqual(before, image.ImageView.ZoomCenter);
                 Assert.NotNull(mammo.IncompleteWorkflowDescription);
+
+                // The next step zooms on and switches to the other image box, activated as by a click.
+                var first = mammo.SelectedImageBoxControl;
+                mammo.MammoNavigationtionNext.Execute(null);
+                Assert.NotNull(mammo.SelectedImageBoxControl);
+                Assert.NotSame(first, mammo.SelectedImageBoxControl);
             });
         }
 
@@ -153,9 +159,10 @@ namespace Meltavex.Tests.PacsViewer
         {
             var dialogs = new List<Form>();
             ViewerBehindTheCheck.OpenInitialStudy(studyUid, dialogs);
-            // Opening a study closes the one shown; a mammography study whose workflow is not
-            // read through asks first (LightBox.CloseStudy), and is answered as going ahead.
-            Assert.All(dialogs, dialog => Assert.Equal(Strings.DicomViewer_CloseAllStudiesIncompleteMammoSequence, dialog.Text));
+            // Opening a study closes the one shown, behind its progress dialog; a mammography study
+            // whose workflow is not read through asks first (LightBox.CloseStudy), and is answered
+            // as going ahead.
+            Assert.All(dialogs.Where(dialog => !(dialog is StudyCloseProgressDialog)), dialog => Assert.Equal(Strings.DicomViewer_CloseAllStudiesIncompleteMammoSequence, dialog.Text));
             Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
             ViewerBehindTheCheck.PumpUntil(() => active() != null && active().StudyPresenterAdapter != null
                 && active().StudyPresenterAdapter.Study != null && (string)active().StudyPresenterAdapter.Study.Model.DocumentData.StudyInstanceUID == studyUid);
@@ -165,15 +172,19 @@ namespace Meltavex.Tests.PacsViewer
             return adapter;
         }
 
+        private static int _patients;
+
         /// <summary>
-        /// A study of one 8x8 image per series; MG series are the four screening views.
+        /// A study of one 8x8 image per series; MG series are the four screening views. Each study
+        /// is its own patient's: a patient's second study opens the patient history first
+        /// (MainForm.PromptForRelatedStudies), a WPF view that Mono cannot load.
         /// </summary>
         private static string WriteStudy(string modality, int seriesCount, int size = 8)
         {
             string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
             string[] views = { "R MLO", "L MLO", "R CC", "L CC" };
             string[] seriesUids = Enumerable.Range(0, seriesCount).Select(n => Meltavex.Common.DicomData.DicomData.GenerateUid().ToString()).ToArray();
-            ViewerBehindTheCheck.WriteOfflineStudy("SP-" + modality, studyUid, seriesUids, 1, modality, (series, file) =>
+            ViewerBehindTheCheck.WriteOfflineStudy("SP-" + modality + "-" + ++_patients, studyUid, seriesUids, 1, modality, (series, file) =>
             {
                 if (modality == "MG")
                 {

@@ -332,6 +332,17 @@ namespace Meltavex.Pacs.HangingProtocol
 			_messagePanel = null;
 		}
 
+		/// <summary>
+		/// A box activated as by a mouse click (WM_MOUSEACTIVATE) becomes the selected box of its
+		/// presentation group, which deselects the others.
+		/// </summary>
+		protected override void OnMouseActivate()
+		{
+			base.OnMouseActivate();
+			if (_dataContext != null)
+				_dataContext.IsSelected = true;
+		}
+
 		protected override void OnMouseWheel(MouseEventArgs e)
 		{
 			base.OnMouseWheel(e);
