@@ -136,6 +136,12 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.Equal(1.0f, image.ImageView.ZoomLevel);
                 Assert.NotEqual(before, image.ImageView.ZoomCenter);
                 Assert.NotNull(mammo.IncompleteWorkflowDescription);
+
+                // The next step zooms on and switches to the other image box, activated as by a click.
+                var first = mammo.SelectedImageBoxControl;
+                mammo.MammoNavigationtionNext.Execute(null);
+                Assert.NotNull(mammo.SelectedImageBoxControl);
+                Assert.NotSame(first, mammo.SelectedImageBoxControl);
             });
         }
 
