@@ -255,7 +255,10 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                     // A fresh film session UID is generated per job; later film box creates and
                     // the final print and delete refer to it.
                     filmSessionIUID = Uid.Generate(114051UL);
-                    filmSession.SOPCommonModule.SOPInstanceUID = filmSessionIUID;
+                    // The session's UIDs go in the N-CREATE command only; its attribute list may not
+                    // carry the SOP Common elements that the IOD starts with (PS3.4 H.4.1.2.1).
+                    filmSession.BaseElementList.Remove(Tags.SopClassUid);
+                    filmSession.BaseElementList.Remove(Tags.SopInstanceUid);
                     filmSession.BasicFilmSessionPresentation.PrintPriority = printJob.PrintPriority;
                     filmSession.BasicFilmSessionPresentation.FilmDestination = printJob.FilmDestination;
                     filmSession.BasicFilmSessionPresentation.MediumType = printJob.MediumType;
@@ -284,7 +287,10 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 
                     Print.FilmSessionIOD filmSession = new Print.FilmSessionIOD();
                     filmSessionIUID = Uid.Generate(114051UL);
-                    filmSession.SOPCommonModule.SOPInstanceUID = filmSessionIUID;
+                    // The session's UIDs go in the N-CREATE command only; its attribute list may not
+                    // carry the SOP Common elements that the IOD starts with (PS3.4 H.4.1.2.1).
+                    filmSession.BaseElementList.Remove(Tags.SopClassUid);
+                    filmSession.BaseElementList.Remove(Tags.SopInstanceUid);
                     filmSession.BasicFilmSessionPresentation.PrintPriority = printJob.PrintPriority;
                     filmSession.BasicFilmSessionPresentation.FilmDestination = printJob.FilmDestination;
                     filmSession.BasicFilmSessionPresentation.MediumType = printJob.MediumType;

@@ -145,7 +145,7 @@ namespace Meltavex.Tests.PacsViewer
             }
         }
 
-        [Fact(Skip = "dcmprscp refuses the film session's N-CREATE (No such attribute): FilmSessionIOD puts SOP Class UID and SOP Instance UID (0008,0016/0018) into the N-CREATE data set, which dcmprscp takes for unsupported attributes and no print.cfg setting lets pass; the print thread's error report then ends the test process (App.ShowError -> App.UIDispatch -> Mono's Dispatcher.Invoke(Delegate) throws NotImplementedException)")]
+        [Fact]
         public void DicomPrintJobOfTheShownImageReachesThePrintScp()
         {
             using (var peer = new Meltavex.Tests.Dicom.DcmtkPeer())
@@ -186,7 +186,8 @@ namespace Meltavex.Tests.PacsViewer
             ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
             Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
             ViewerBehindTheCheck.PumpUntil(() => active() != null && active().ActiveImageBox != null
-                && active().ActiveImageBox.DisplaySetDocument != null && active().ActiveImageBox.DisplaySetDocument.HasVisibleImage);
+                && active().ActiveImageBox.DisplaySetDocument != null && active().ActiveImageBox.DisplaySetDocument.HasVisibleImage
+                && active().ActiveImageBox.DisplaySetDocument.ImageCount == 2);
             return active();
         }
     }
