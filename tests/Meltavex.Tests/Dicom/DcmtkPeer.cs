@@ -107,6 +107,20 @@ namespace Meltavex.Tests.Dicom
             return peer.Start("dcmqrscp", "-v -c dcmqrscp.cfg");
         }
 
+        /// <summary>
+        /// Starts dcmprscp as the printer aeTitle (one 8x10 paper film per page), storing what it
+        /// prints in Dir/db.
+        /// </summary>
+        public DcmtkPeer StartPrintScp(string aeTitle)
+        {
+            File.WriteAllText(Path.Combine(Dir, "print.cfg"), string.Format(
+                "[[GENERAL]]\n[DATABASE]\nDirectory = db\n[PRINT]\nDirectory = spool\n[[COMMUNICATION]]\n[PRN]\n" +
+                "Aetitle = {1}\nHostname = localhost\nPort = {0}\nType = LOCALPRINTER\nDisplayFormat = 1,1\n" +
+                "FilmSizeID = 8INX10IN\nMediumType = PAPER\nFilmDestination = MAGAZINE\nBorderDensity = BLACK\nMagnificationType = REPLICATE\nMaxPDU = 16384\n", Port, aeTitle));
+            Directory.CreateDirectory(Path.Combine(Dir, "db"));
+            return Start("dcmprscp", "-c print.cfg -p PRN");
+        }
+
         private ProcessStartInfo Info(string program, string args)
         {
             return new ProcessStartInfo(program, args.Replace("{port}", Port.ToString()).Replace("{dir}", Dir))

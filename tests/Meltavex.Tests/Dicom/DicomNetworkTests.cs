@@ -124,13 +124,8 @@ namespace Meltavex.Tests.Dicom
         {
             using (var peer = new DcmtkPeer())
             {
-                File.WriteAllText(Path.Combine(peer.Dir, "print.cfg"), string.Format(
-                    "[[GENERAL]]\n[DATABASE]\nDirectory = db\n[PRINT]\nDirectory = spool\n[[COMMUNICATION]]\n[PRN]\n" +
-                    "Aetitle = PRINTSCP\nHostname = localhost\nPort = {0}\nType = LOCALPRINTER\nDisplayFormat = 1,1\n" +
-                    "FilmSizeID = 8INX10IN\nMediumType = PAPER\nFilmDestination = MAGAZINE\nBorderDensity = BLACK\nMagnificationType = REPLICATE\nMaxPDU = 16384\n", peer.Port));
-                Directory.CreateDirectory(Path.Combine(peer.Dir, "db"));
                 string file = Image(peer, "image.dcm", "P3", "1.2.826.0.1.3680043.2.4.1", "1.2.826.0.1.3680043.2.4.1.1", "1.2.826.0.1.3680043.2.4.1.1.1");
-                peer.Start("dcmprscp", "-c print.cfg -p PRN");
+                peer.StartPrintScp("PRINTSCP");
 
                 using (var job = new DicomPrintJob { PrintPriority = "MED", FilmDestination = "MAGAZINE", MediumType = "PAPER", FilmSessionLabel = "Default",
                     DisplayType = "STANDARD", FilmSize = "8INX10IN", FilmOrientation = "PORTRAIT", BorderDensity = "BLACK",

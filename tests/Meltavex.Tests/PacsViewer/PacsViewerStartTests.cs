@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.DicomViewer;
@@ -65,15 +64,10 @@ namespace Meltavex.Tests.PacsViewer
                 ViewerBehindTheCheck.OpenInitialStudy(Meltavex.Common.DicomData.DicomData.GenerateUid(), dialogs);
 
                 ErrorBox error = Assert.IsType<ErrorBox>(Assert.Single(dialogs));
-                Assert.Equal(Strings.MainForm0023, Field<System.Windows.Forms.Label>(error, "messageLabel").Text);
-                Assert.Equal(Strings.MainForm0006, Field<System.Windows.Forms.Label>(error, "errorLabel").Text);
+                Assert.Equal(Strings.MainForm0023, ViewerBehindTheCheck.Field<System.Windows.Forms.Label>(error, "messageLabel").Text);
+                Assert.Equal(Strings.MainForm0006, ViewerBehindTheCheck.Field<System.Windows.Forms.Label>(error, "errorLabel").Text);
                 Assert.Equal(open, mainForm.DicomViewer.Studies.Count);
             });
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
     }
 }

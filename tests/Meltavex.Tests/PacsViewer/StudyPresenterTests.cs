@@ -172,9 +172,9 @@ namespace Meltavex.Tests.PacsViewer
                 if (form == null)
                     return;
                 timer.Stop();
-                Pick(Field<ComboBox>(form, "_cboModality"), modality);
-                Pick(Field<ComboBox>(form, "_cboStudyPresenter"), form.DataContext.AvailableStudyPresenters.Single(p => p.UID == presenter));
-                Field<Button>(form, "_btnOk").PerformClick();
+                Pick(ViewerBehindTheCheck.Field<ComboBox>(form, "_cboModality"), modality);
+                Pick(ViewerBehindTheCheck.Field<ComboBox>(form, "_cboStudyPresenter"), form.DataContext.AvailableStudyPresenters.Single(p => p.UID == presenter));
+                ViewerBehindTheCheck.Field<Button>(form, "_btnOk").PerformClick();
             };
             timer.Start();
             map.AddStudyPresenterMappingCommand.Execute(null);
@@ -242,11 +242,6 @@ namespace Meltavex.Tests.PacsViewer
                 }
             });
             return studyUid;
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
     }
 }

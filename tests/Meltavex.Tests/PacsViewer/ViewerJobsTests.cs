@@ -136,10 +136,7 @@ namespace Meltavex.Tests.PacsViewer
                     next.Start();
                     App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Print", null);
                     next.Dispose();
-                    // Not WaitForPrintJobs: it sleeps on this thread, to which the printing thread hands its events.
-                    ViewerBehindTheCheck.PumpUntil(() => !PrintBackgroundTask.HasActivePrintJobs);
-                    // As MainForm.OnClosed ends them: the print threads are foreground threads.
-                    BackgroundTask.EndAllTasks();
+                    AwaitPrintJobs();
                 });
                 Assert.StartsWith("%!PS", File.ReadAllText(Assert.Single(cups.Spooled())));
             }
@@ -150,12 +147,7 @@ namespace Meltavex.Tests.PacsViewer
         {
             using (var peer = new Meltavex.Tests.Dicom.DcmtkPeer())
             {
-                File.WriteAllText(Path.Combine(peer.Dir, "print.cfg"), string.Format(
-                    "[[GENERAL]]\n[DATABASE]\nDirectory = db\n[PRINT]\nDirectory = spool\n[[COMMUNICATION]]\n[PRN]\n" +
-                    "Aetitle = PRINTSCP\nHostname = localhost\nPort = {0}\nType = LOCALPRINTER\nDisplayFormat = 1,1\n" +
-                    "FilmSizeID = 8INX10IN\nMediumType = PAPER\nFilmDestination = MAGAZINE\nBorderDensity = BLACK\nMagnificationType = REPLICATE\nMaxPDU = 16384\n", peer.Port));
-                Directory.CreateDirectory(Path.Combine(peer.Dir, "db"));
-                peer.Start("dcmprscp", "-c print.cfg -p PRN");
+                peer.StartPrintScp("PRINTSCP");
                 ViewerBehindTheCheck.Run(() =>
                 {
                     LightBox lightBox = OpenStudy("PV-18D");
@@ -169,14 +161,19 @@ namespace Meltavex.Tests.PacsViewer
                     job.ImagePrintQueue = new StudyFormImagePrintQueue(lightBox, StudyFormImagePrintQueue.SelectionOption.ALL_ACTIVE_SERIES,
                         lightBox.ActiveStudy.Model.DocumentData.Datasource, false);
                     PrintBackgroundTask.QueuePrintJob(job);
-                    // Not WaitForPrintJobs: it sleeps on this thread, to which the printing thread hands its events.
-                    ViewerBehindTheCheck.PumpUntil(() => !PrintBackgroundTask.HasActivePrintJobs);
-                    // As MainForm.OnClosed ends them: the print threads are foreground threads.
-                    BackgroundTask.EndAllTasks();
+                    AwaitPrintJobs();
                 });
                 Assert.NotEmpty(Directory.GetFiles(Path.Combine(peer.Dir, "db"), "SP_*"));
                 Assert.Equal(2, Directory.GetFiles(Path.Combine(peer.Dir, "db"), "HG_*").Length);
             }
+        }
+
+        private static void AwaitPrintJobs()
+        {
+            // Not WaitForPrintJobs: it sleeps on this thread, to which the printing thread hands its events.
+            ViewerBehindTheCheck.PumpUntil(() => !PrintBackgroundTask.HasActivePrintJobs);
+            // As MainForm.OnClosed ends them: the print threads are foreground threads.
+            BackgroundTask.EndAllTasks();
         }
 
         private static LightBox OpenStudy(string patientId)
