@@ -8,7 +8,7 @@ using Meltavex.PACS.Services.DTOs;
 
 namespace Meltavex.Stubs.PacsServer
 {
-    public class PatientDataService : MarshalByRefObject, IReadPatientStudies, IReadSeries, IReadDatasets
+    public partial class PatientDataService : MarshalByRefObject, IReadPatientStudies, IReadSeries, IReadDatasets
     {
         private readonly FolderArchive _archive;
 

@@ -56,10 +56,11 @@ namespace Meltavex.Applications.PacsViewer
 
             // Scaling is done by hand with AutoScaleMode off, then restored. For example,
             // dimensions 8x16 against a base of 6x13 scale the form by about 1.33 x 1.23.
+            // The design dimensions are read before the mode changes: Mono clears them on any change of AutoScaleMode.
+            SizeF scaleDimensions = this.AutoScaleDimensions;
             AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             if (!DesignMode)
             {
-                SizeF scaleDimensions = this.AutoScaleDimensions;
                 if (scaleDimensions.Width != AutoScaleBaseSize.Width)
                 {
                     SizeF scaleFactor = new SizeF(scaleDimensions.Width / AutoScaleBaseSize.Width,

@@ -41,10 +41,11 @@ namespace Meltavex.Applications.PacsViewer
 
             // Scaling is done by hand while AutoScaleMode is None, so the framework does not scale
             // the form a second time. The mode is restored to Inherit afterward.
+            // The design dimensions are read before the mode changes: Mono clears them on any change of AutoScaleMode.
+            var designSize = AutoScaleDimensions;
             AutoScaleMode = AutoScaleMode.None;
             if (!DesignMode)
             {
-                var designSize = AutoScaleDimensions;
                 if (designSize.Width != AutoScaleBaseSize.Width)
                 {
                     // The factor is the design dimensions over the base size; for example 7x15

@@ -54,10 +54,11 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
             // Scaling is turned off while the form is rescaled by hand from AutoScaleBaseSize to
             // AutoScaleDimensions, then set back to Inherit. Scale runs only when the widths
             // differ; with a base of 6x13 and dimensions of 8x16 the factor is about 1.33x1.23.
+            // The design dimensions are read before the mode changes: Mono clears them on any change of AutoScaleMode.
+            SizeF factor = AutoScaleDimensions;
             AutoScaleMode = AutoScaleMode.None;
             if (!DesignMode)
             {
-                SizeF factor = AutoScaleDimensions;
                 if (factor.Width != AutoScaleBaseSize.Width)
                 {
                     SizeF scale = new SizeF(factor.Width / AutoScaleBaseSize.Width, factor.Height / AutoScaleBaseSize.Height);
