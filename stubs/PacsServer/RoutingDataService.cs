@@ -1,10 +1,12 @@
 // Stand-in for the PACS server's routing data service (RoutingDataService): the DICOM nodes it
-// routes to and its route queue. The nodes are those the environment variable
-// PACSSERVER_DESTINATIONS names ("AETITLE@HOST:PORT", several separated by ';'); a study, series or
-// image queued for one of them is sent to it at once by C-STORE, where the real server's routing
-// shell would send it later. Other members are refused.
+// routes to and its route queue. The nodes are the lines ("AETITLE@HOST:PORT") of the file beside
+// the archive folder named as the folder plus ".destinations", read at each call (the real server
+// keeps them in its database); a study, series or image queued for one of them is sent to it at
+// once by C-STORE, where the real server's routing shell would send it later. Other members are
+// refused.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Meltavex.Libraries.Dicom;
 using Meltavex.PACS.Services;
@@ -14,16 +16,12 @@ namespace Meltavex.Stubs.PacsServer
     public class RoutingDataService : MarshalByRefObject, IReadDestination, IRouteQueue
     {
         private readonly FolderArchive _archive;
-        private readonly List<Destination> _destinations = new List<Destination>();
+        private readonly string _destinationsFile;
 
-        public RoutingDataService(FolderArchive archive)
+        public RoutingDataService(FolderArchive archive, string folder)
         {
             _archive = archive;
-            foreach (string node in (Environment.GetEnvironmentVariable("PACSSERVER_DESTINATIONS") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                string[] parts = node.Split('@', ':');
-                _destinations.Add(new Destination { DestinationID = _destinations.Count + 1, Name = parts[0], AETitle = parts[0], Address = parts[1], Port = int.Parse(parts[2]), NumTries = 1 });
-            }
+            _destinationsFile = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + ".destinations";
         }
 
         public override object InitializeLifetimeService()
@@ -33,7 +31,13 @@ namespace Meltavex.Stubs.PacsServer
 
         public List<Destination> ReadDestinations()
         {
-            return _destinations;
+            var destinations = new List<Destination>();
+            foreach (string node in File.Exists(_destinationsFile) ? File.ReadAllLines(_destinationsFile).Where(line => line.Trim().Length > 0) : new string[0])
+            {
+                string[] parts = node.Trim().Split('@', ':');
+                destinations.Add(new Destination { DestinationID = destinations.Count + 1, Name = parts[0], AETitle = parts[0], Address = parts[1], Port = int.Parse(parts[2]), NumTries = 1 });
+            }
+            return destinations;
         }
 
         public void CreateRouteQueueEntriesFromStudy(RouteQueue routeQueue, string studyUID)
@@ -59,7 +63,7 @@ namespace Meltavex.Stubs.PacsServer
 
         private void Send(RouteQueue routeQueue, IEnumerable<string> files)
         {
-            Destination destination = _destinations.Single(o => o.DestinationID == routeQueue.DestinationID);
+            Destination destination = ReadDestinations().Single(o => o.DestinationID == routeQueue.DestinationID);
             using (var request = new DicomStoreRequest())
             {
                 foreach (string file in files)
