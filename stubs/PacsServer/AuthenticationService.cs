@@ -1,5 +1,6 @@
 // Stand-in for the PACS server's sign-in service (SecurityAuthentication): one user, given when the
-// server starts, logs in with its password and gets a session of one hour that activity renews.
+// server starts, logs in with its password and gets a session of one hour that activity renews; a
+// sign-in as a Windows user is refused as an unknown user.
 using System;
 using System.Collections.Generic;
 using Meltavex.Security;
@@ -80,7 +81,10 @@ namespace Meltavex.Stubs.PacsServer
             }
         }
 
-        AuthenticationToken IAuthentication.Authenticate() { throw new NotSupportedException(); }
+        /// <summary>
+        /// The sign-in as the caller's Windows user: no Windows user is a user of this server.
+        /// </summary>
+        AuthenticationToken IAuthentication.Authenticate() { throw new InvalidUserException("No Windows user is a user of this server."); }
         AuthenticationToken IAuthentication.Authenticate(Guid ticket) { throw new NotSupportedException(); }
         AuthenticationToken IAuthentication.AuthenticateWithEncryptedGuid(string userName, string encryptedGuid) { throw new NotSupportedException(); }
         Guid IAuthentication.GetAuthenticationTicket(AuthenticationToken token) { throw new NotSupportedException(); }

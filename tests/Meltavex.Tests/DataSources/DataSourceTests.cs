@@ -184,14 +184,23 @@ namespace Meltavex.Tests.DataSources
             return new StorageTypeInfo { Type = (byte)StorageTypes.DicomPassThrough, Context = text.ToString() };
         }
 
-        /// <summary>Starts the PacsServer stand-in on a free port, serving the archive folder.</summary>
         private int StartServer(string archive)
         {
-            int port = DcmtkPeer.FreePort();
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PacsServer.exe");
-            server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\" {3} {4}", exe, port, archive, User, Password)) { UseShellExecute = false, RedirectStandardOutput = true });
-            Assert.StartsWith("listening", server.StandardOutput.ReadLine());
+            server = StartPacsServer(archive, User, Password, "", out int port);
             return port;
+        }
+
+        /// <summary>
+        /// Starts the PacsServer stand-in on a free port, serving the archive folder; its user holds
+        /// the permissions of the list (NovaPacsPermission names separated by commas, or "all").
+        /// </summary>
+        internal static Process StartPacsServer(string archive, string user, string password, string permissions, out int port)
+        {
+            port = DcmtkPeer.FreePort();
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PacsServer.exe");
+            var server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" {1} \"{2}\" {3} {4} {5}", exe, port, archive, user, password, permissions)) { UseShellExecute = false, RedirectStandardOutput = true });
+            Assert.StartsWith("listening", server.StandardOutput.ReadLine());
+            return server;
         }
 
         /// <summary>The viewer's sign-in as a user would give it: the configured user name and password.</summary>

@@ -196,7 +196,8 @@ namespace Meltavex.Pacs.PacsViewer
         /// </summary>
         public bool IsSplashScreenVisible()
         {
-            return StudyBrowser != null && !StudyBrowser.StudyBrowserWindowLoaded;
+            // Asked through StudyBrowserWindow, so that this loads where WPF is not installed (Mono).
+            return _studyBrowser != null && StudyBrowserWindow() == null;
         }
 
         /// <summary>

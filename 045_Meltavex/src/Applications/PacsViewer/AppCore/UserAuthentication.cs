@@ -516,11 +516,14 @@ namespace Meltavex.Applications.PacsViewer.AppCore
 
             // We also need to provide the interface to the application so it can shut down if the user hits "Cancel" etc.
             // We will, from that background thread, Dispatch to the UI thread to have the UI update appropriately.
-            if (App.Instance.StudyBrowser != null && App.Instance.StudyBrowser.StudyBrowserWindowLoaded)
+            // The loaded study browser owns the dialogs (BrowserParentWindow), asked so without its
+            // WPF type, which does not load where WPF is not installed (Mono).
+            if (App.Instance.BrowserParentWindow != App.Instance.MainForm)
             {
                 // Invoke is synchronous, so the dialog has closed and set its result before the
                 // saved data is cleaned up below.
-                MediatorDispatcher.GetUIDDispatcher().Invoke(new Func<DialogResult>(() =>
+                // Invoke(Delegate, ...): Mono's WindowsBase has no Invoke<T>(Func<T>).
+                MediatorDispatcher.GetUIDDispatcher().Invoke((Delegate)new Func<DialogResult>(() =>
                 {
                     var result = dlg.ShowDialog(App.Instance.StudyBrowser.GetWin32Window());
 
