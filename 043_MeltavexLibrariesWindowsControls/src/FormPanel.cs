@@ -44,6 +44,24 @@ namespace Meltavex.Libraries.WindowsControls
         }
 
 
+        /// <summary>
+        /// A child whose window was made before the panel's (a control that asks for its handle
+        /// before it has a parent) is moved under the panel's window, as Windows Forms does when it
+        /// creates a control; Mono's Windows Forms leaves such a window on its hidden parking window.
+        /// </summary>
+        protected override void OnHandleCreated(System.EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            foreach (Control child in this.Controls)
+            {
+                if (child.IsHandleCreated)
+                {
+                    NativeMethods.SetParent(child.Handle, this.Handle);
+                }
+            }
+        }
+
+
         protected override void OnPaint(PaintEventArgs e)
         {
             if (this.onPaintHandler != null)

@@ -179,6 +179,9 @@ internal sealed class NativeMethods
     public static extern int SetForegroundWindow(IntPtr hWnd);
 
     [DllImport("USER32", SetLastError = true, CharSet = CharSet.Unicode, ExactSpelling = true) ]
+    public static extern IntPtr SetParent(IntPtr hWndChild, IntPtr hWndNewParent);
+
+    [DllImport("USER32", SetLastError = true, CharSet = CharSet.Unicode, ExactSpelling = true) ]
     public static extern bool SetProcessDefaultLayout(uint defaultLayout);
 
     /// <summary>

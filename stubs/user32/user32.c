@@ -1,10 +1,11 @@
-/* Stand-in for the few user32.dll window functions that 043's FormControl calls (DllImport "USER32"),
- * off Windows, where Mono's own window system (System.Windows.Forms.XplatUI) holds the windows.
- * SendMessageW and DestroyWindow hand the call to XplatUI through Mono's embedding API, so a message
- * reaches the window procedure as on Windows. ShowWindow keeps a window's maximized state, which
- * IsZoomed reports (the layout manager sizes maximized image boxes itself). BeginPaint gives no
- * device context, so FormControl paints no border of its own; EndPaint pairs it. Built to
- * libUSER32.so beside a program that shows image boxes. */
+/* Stand-in for the few user32.dll window functions that 043's FormControl and FormPanel call
+ * (DllImport "USER32"), off Windows, where Mono's own window system (System.Windows.Forms.XplatUI)
+ * holds the windows. SendMessageW, SetParent and DestroyWindow hand the call to XplatUI through
+ * Mono's embedding API, so a message reaches the window procedure and a window moves under its new
+ * parent as on Windows. ShowWindow keeps a window's maximized state, which IsZoomed reports (the
+ * layout manager sizes maximized image boxes itself). BeginPaint gives no device context, so
+ * FormControl paints no border of its own; EndPaint pairs it. Built to libUSER32.so beside a
+ * program that shows image boxes. */
 #include <pthread.h>
 #include <stdint.h>
 #include <string.h>
@@ -67,6 +68,17 @@ intptr_t SendMessageW(intptr_t hwnd, uint32_t msg, intptr_t wparam, intptr_t lpa
     void *method = xplatui_method("SendMessage", 4);
     if (!method) return 0;
     void *args[] = { &hwnd, &msg, &wparam, &lparam };
+    void *exc = NULL;
+    void *result = mono_runtime_invoke(method, NULL, args, &exc);
+    return result && !exc ? *(intptr_t *)mono_object_unbox(result) : 0;
+}
+
+/* Moves a window under a new parent (none: Mono's parking window); returns the previous parent. */
+intptr_t SetParent(intptr_t hwnd, intptr_t parent)
+{
+    void *method = xplatui_method("SetParent", 2);
+    if (!method) return 0;
+    void *args[] = { &hwnd, &parent };
     void *exc = NULL;
     void *result = mono_runtime_invoke(method, NULL, args, &exc);
     return result && !exc ? *(intptr_t *)mono_object_unbox(result) : 0;
