@@ -157,10 +157,13 @@ namespace Meltavex.Libraries.DicomControls
             ClickMode.None, ClickMode.None, ClickMode.CONTEXT_MENU, ClickMode.None, ClickMode.None
         };
 
-        /// <summary> Drag modes, indexed by DragSlot. </summary>
+        /// <summary>
+        /// Drag modes, indexed by DragSlot: left and right window/level (a selected tool takes the
+        /// left), left and right together zoom, the middle button pans.
+        /// </summary>
         public static DragMode[] DragModes = new DragMode[]
         {
-            DragMode.None, DragMode.WindowLevel, DragMode.Zoom, DragMode.Zoom, DragMode.Pan
+            DragMode.None, DragMode.WindowLevel, DragMode.WindowLevel, DragMode.Zoom, DragMode.Pan
         };
 
         /// <summary> True once the drag modes were loaded from preferences. </summary>
