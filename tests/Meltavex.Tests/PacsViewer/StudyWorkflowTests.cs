@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security;
+using System.Windows.Forms;
+using Meltavex.Applications.PacsViewer;
+using Meltavex.Applications.PacsViewer.DicomViewer;
+using Meltavex.Pacs.PacsViewer;
+using Meltavex.PACS.Services;
+using Meltavex.Tests.Dicom;
+using Xunit;
+
+namespace Meltavex.Tests.PacsViewer
+{
+    /// <summary>
+    /// The Study menu's work with the PACS server (issue 37): the viewer signed in to the PacsServer
+    /// stand-in, a study of the stand-in's open, each command called as the menu calls it, and what
+    /// reached the server read back through the viewer's data source (or at the DICOM node).
+    /// </summary>
+    [Collection("WinForms")]
+    public class StudyWorkflowTests
+    {
+        [Fact]
+        public void CommentAddedInTheCommentsFormIsKeptByTheServer()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                string studyUid = (string)OpenServerStudy("PV-37A", "all").ActiveStudy.Model.InstanceUID;
+                CommandProcessor.StudyForm_Comments();
+                CommentsForm form = Application.OpenForms.OfType<CommentsForm>().Single();
+                ViewerBehindTheCheck.Field<TextBox>(form, "newCommentsTB").Text = "Compare with the prior";
+                ViewerBehindTheCheck.Field<Button>(form, "okButton").PerformClick();
+
+                string stored = ViewerBehindTheCheck.Server.PatientData.ReadStudyComments(studyUid);
+                Assert.StartsWith(ViewerBehindTheCheck.Server.UserName + " (", stored);
+                Assert.EndsWith("): Compare with the prior", stored);
+            });
+        }
+
+        [Fact]
+        public void StatusAndPriorityCommandsSetTheServersStudy()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = OpenServerStudy("PV-37B", "all");
+                string studyUid = (string)lightBox.ActiveStudy.Model.InstanceUID;
+                Func<StudyStatus> status = () => ViewerBehindTheCheck.Server.PatientData.ReadStudyStatus(studyUid);
+                var dialogs = new List<Form>();
+                using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+                {
+                    CommandProcessor.StudyForm_Checkout();
+                    Assert.Equal(StudyStatus.Checked_Out, status());
+                    CommandProcessor.StudyForm_UndoCheckout();
+                    Assert.Equal(StudyStatus.New, status());
+                    CommandProcessor.StudyForm_Reviewed();
+                    Assert.Equal(StudyStatus.Reviewed, status());
+                    Assert.Equal(StudyStatus.Reviewed, lightBox.ActiveStudy.CollaborationStatus);
+                    CommandProcessor.StudyForm_StudyVerified(lightBox);
+                    Assert.Equal(StudyStatus.Verified, status());
+                    CommandProcessor.StudyForm_ResetStatus(lightBox);
+                    Assert.Equal(StudyStatus.New, status());
+                    CommandProcessor.StudyForm_PriorityStat(lightBox);
+                    Assert.Equal((byte)StudyPriority.Stat, ViewerBehindTheCheck.Server.PatientData.ReadStudy(studyUid).Priority);
+                }
+                // The one question asked: review a study whose images were not all seen.
+                Assert.IsType<DoNotShowAgainViewerChildMessageBox>(Assert.Single(dialogs));
+            });
+        }
+
+        [Fact]
+        public void RoutedStudyReachesTheDicomNode()
+        {
+            using (var node = new DcmtkPeer())
+            {
+                string received = Directory.CreateDirectory(Path.Combine(node.Dir, "in")).FullName;
+                node.Start("storescp", "-od " + received + " {port}");
+                ViewerBehindTheCheck.Run(() =>
+                {
+                    LightBox lightBox = OpenServerStudy("PV-37C", "all");
+                    // The server's destinations (stubs/PacsServer/RoutingDataService).
+                    File.WriteAllText(ViewerBehindTheCheck.ServerFolder + ".destinations", "STORESCP@127.0.0.1:" + node.Port);
+                    using (ViewerBehindTheCheck.Answer<RouteDialog>(dialog =>
+                    {
+                        ViewerBehindTheCheck.Field<ComboBox>(dialog, "m_cbDestinations").SelectedIndex = 0;
+                        ViewerBehindTheCheck.Field<TreeView>(dialog, "m_tree").Nodes[0].Checked = true;
+                        using (ViewerBehindTheCheck.DismissDialogs(new List<Form> { dialog }))
+                            ViewerBehindTheCheck.Field<Button>(dialog, "m_btnOk").PerformClick();
+                    }))
+                        CommandProcessor.StudyForm_Route(lightBox);
+                });
+                Assert.Equal(2, Directory.GetFiles(received).Length);
+            }
+        }
+
+        [Fact]
+        public void KeyImageAddedIsShownAndTheServerMarksTheStudy()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = OpenServerStudy("PV-37D", "all");
+                StudyDocumentViewModel study = lightBox.ActiveStudy;
+                CommandProcessor.StudyForm_AddToKeyImages(lightBox);
+                DisplaySetDocumentViewModel keyImages = study.Series.Single(series => series.DocumentData.IsKeyImages);
+                Assert.Equal(1, keyImages.ImageCount);
+                CommandProcessor.StudyForm_KeyImages(lightBox);
+                FloatingSeriesForm shown = Application.OpenForms.OfType<FloatingSeriesForm>().Single();
+                Assert.Same(keyImages, shown.DataContext.Document);
+                Assert.True(shown.Width > 200 && shown.Height > 200);
+
+                study.Save();
+                Assert.True(ViewerBehindTheCheck.Server.PatientData.ReadStudy(study.Model.InstanceUID).HasKeyImages);
+            });
+        }
+
+        [Fact]
+        public void WithoutThePermissionsRoutingAndKeyImagesAreRefused()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = OpenServerStudy("PV-37E", "ViewReports");
+                Assert.Throws<SecurityException>(() => CommandProcessor.StudyForm_Route(lightBox));
+                Assert.Throws<UnauthorizedAccessException>(() => CommandProcessor.StudyForm_AddToKeyImages(lightBox));
+                Assert.DoesNotContain(lightBox.ActiveStudy.Series, series => series.DocumentData.IsKeyImages);
+            });
+        }
+
+        /// <summary>
+        /// A study of two images written for the stand-in and opened from it, signed in with the
+        /// permissions (ViewerBehindTheCheck.SignIn).
+        /// </summary>
+        private static LightBox OpenServerStudy(string patientId, string permissions)
+        {
+            ViewerBehindTheCheck.SignIn(permissions);
+            string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
+            ViewerBehindTheCheck.WriteOfflineStudy(patientId, studyUid, new string[] { Meltavex.Common.DicomData.DicomData.GenerateUid() }, 2);
+            ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
+            Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
+            ViewerBehindTheCheck.PumpUntil(() => active() != null && active().ActiveStudy != null && (string)active().ActiveStudy.Model.InstanceUID == studyUid
+                && active().ActiveImageBox != null && active().ActiveImageBox.DisplaySetDocument != null
+                && active().ActiveImageBox.DisplaySetDocument.HasVisibleImage && active().ActiveImageBox.DisplaySetDocument.ImageCount == 2);
+            return active();
+        }
+    }
+}
