@@ -69,6 +69,54 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         [Fact]
+        public void PeerReviewOfTheReviewedStudyIsKeptByTheServer()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = OpenServerStudy("PV-37F", "all");
+                string studyUid = (string)lightBox.ActiveStudy.Model.InstanceUID;
+                using (ViewerBehindTheCheck.DismissDialogs(new List<Form>()))
+                    CommandProcessor.StudyForm_Reviewed();
+                using (ViewerBehindTheCheck.Answer<PeerReviewForm>(form =>
+                {
+                    ViewerBehindTheCheck.Field<RadioButton>(form, "radioDiscrepancy_Minor").Checked = true;
+                    ViewerBehindTheCheck.Field<TextBox>(form, "textBoxComment").Text = "Small nodule missed";
+                    ViewerBehindTheCheck.Field<Button>(form, "buttonOK").PerformClick();
+                }))
+                    CommandProcessor.StudyForm_PeerReview(lightBox);
+
+                PeerReviewInfo review = Assert.Single(ViewerBehindTheCheck.Server.PatientData.ReadPeerReviews(studyUid));
+                Assert.Equal(PeerReviewPositions.Discrepancy_Minor.ToString(), review.Position);
+                Assert.Equal("Small nodule missed", review.Comment);
+            });
+        }
+
+        [Fact]
+        public void RisInformationComesFromTheServerAndIsRefusedByThePatientCD()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = OpenServerStudy("PV-37G", "all");
+                CommandProcessor.StudyForm_RISInformation(null);
+                ViewerBehindTheCheck.PumpUntil(() => Application.OpenForms.OfType<RISInformationForm>().Any(form => form.Visible));
+                RISInformationForm shown = Application.OpenForms.OfType<RISInformationForm>().Single();
+                Assert.Equal("A-PV-37G", ViewerBehindTheCheck.Field<TextBox>(shown, "_accessionTextBox").Text);
+                shown.Close();
+
+                // The patient CD is no source with a RIS: the retrieval is refused with an error box.
+                ViewerBehindTheCheck.SignOut();
+                OpenStudy("PV-37H");
+                var dialogs = new List<Form>();
+                using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+                {
+                    CommandProcessor.StudyForm_RISInformation(null);
+                    ViewerBehindTheCheck.PumpUntil(() => dialogs.Any());
+                }
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), form => form is RISInformationForm);
+            });
+        }
+
+        [Fact]
         public void RoutedStudyReachesTheDicomNode()
         {
             using (var node = new DcmtkPeer())
@@ -126,12 +174,19 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         /// <summary>
-        /// A study of two images written for the stand-in and opened from it, signed in with the
-        /// permissions (ViewerBehindTheCheck.SignIn).
+        /// Signed in with the permissions (ViewerBehindTheCheck.SignIn), a study opened from the stand-in.
         /// </summary>
         private static LightBox OpenServerStudy(string patientId, string permissions)
         {
             ViewerBehindTheCheck.SignIn(permissions);
+            return OpenStudy(patientId);
+        }
+
+        /// <summary>
+        /// A study of two images opened from the stand-in when signed in, else from the patient CD.
+        /// </summary>
+        private static LightBox OpenStudy(string patientId)
+        {
             string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
             ViewerBehindTheCheck.WriteOfflineStudy(patientId, studyUid, new string[] { Meltavex.Common.DicomData.DicomData.GenerateUid() }, 2);
             ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
