@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.DicomViewer;
 using Meltavex.Pacs.PacsViewer;
+using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
 using Meltavex.Tests.Dicom;
 using Xunit;
@@ -158,6 +159,33 @@ namespace Meltavex.Tests.PacsViewer
 
                 study.Save();
                 Assert.True(ViewerBehindTheCheck.Server.PatientData.ReadStudy(study.Model.InstanceUID).HasKeyImages);
+            });
+        }
+
+        [Fact]
+        public void UploadToMileNexQueuesAnonymizedFilesWithTheirJobs()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                ViewerBehindTheCheck.SignOut();
+                OpenStudy("PV-37I");
+                Directory.CreateDirectory(NovaPacsPatientData.UploadDirectory);
+                string[] before = Directory.GetFiles(NovaPacsPatientData.UploadDirectory);
+                using (ViewerBehindTheCheck.Answer<MileNexDisclaimerDlg>(dialog =>
+                {
+                    ViewerBehindTheCheck.Field<RadioButton>(dialog, "_allImagesRadioButton").Checked = true;
+                    ViewerBehindTheCheck.Field<Button>(dialog, "okButton").PerformClick();
+                }))
+                using (ViewerBehindTheCheck.DismissDialogs(new List<Form>()))
+                    CommandProcessor.StudyForm_UploadToMileNex();
+
+                string[] queued = Directory.GetFiles(NovaPacsPatientData.UploadDirectory).Except(before).ToArray();
+                // Each image is the job's name with the DICOM extension, beside the job file.
+                string extension = Meltavex.Libraries.DicomFileSystem.Instance.DicomFileExtension;
+                string[] images = queued.Where(file => file.EndsWith(extension)).ToArray();
+                Assert.Equal(2, images.Length);
+                Assert.All(images, image => Assert.Contains(image.Substring(0, image.Length - extension.Length) + MileNexUploadJob.JobFileExtension, queued));
+                Assert.All(images, image => Assert.DoesNotContain("PV-37I", File.ReadAllText(image, System.Text.Encoding.ASCII)));
             });
         }
 
