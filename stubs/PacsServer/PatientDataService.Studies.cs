@@ -1,7 +1,8 @@
 // Stand-in for the PACS server's patient data service, continued: the study reads and changes the
-// viewer's Study menu makes (comments, status, priority, key-image and teaching-file flags, study
-// password, peer reviews, utilizations). A study's data come from the archive folder; what the
-// viewer changed is kept in StudyRecords for this run and read back. Other members are refused.
+// viewer's Study menu makes (comments, status, priority, key-image, teaching-file and
+// study-of-interest flags, study password, peer reviews, utilizations). A study's data come from
+// the archive folder; what the viewer changed is kept in StudyRecords for this run and read back.
+// Other members are refused.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,7 +37,8 @@ namespace Meltavex.Stubs.PacsServer
                 PreviousStatus = (int)record.PreviousStatus,
                 Priority = (byte)record.Priority,
                 HasKeyImages = record.HasKeyImages,
-                IsTeachingFile = record.IsTeachingFile
+                IsTeachingFile = record.IsTeachingFile,
+                IsStudyOfInterest = record.IsStudyOfInterest
             });
         }
 
@@ -73,6 +75,20 @@ namespace Meltavex.Stubs.PacsServer
             _records.With(studyUID, record => { record.HasKeyImages = hasKeyImages; record.IsTeachingFile = isTeachingFile; return record; });
         }
 
+        /// <summary>
+        /// A flag left null is not changed.
+        /// </summary>
+        public void UpdateStudyFlags(string studyUID, StudyFlagsInfo studyFlagsInfo)
+        {
+            _records.With(studyUID, record =>
+            {
+                record.HasKeyImages = studyFlagsInfo.HasKeyImages ?? record.HasKeyImages;
+                record.IsTeachingFile = studyFlagsInfo.IsTeachingFile ?? record.IsTeachingFile;
+                record.IsStudyOfInterest = studyFlagsInfo.IsStudyOfInterest ?? record.IsStudyOfInterest;
+                return record;
+            });
+        }
+
         public void InsertStudyPassword(string studyUID, string password, DateTime expiration)
         {
             _records.With(studyUID, record => { record.Password = password; record.PasswordExpiration = expiration; return record; });
@@ -103,7 +119,6 @@ namespace Meltavex.Stubs.PacsServer
         List<StudiesStorageInfo> IReadStudies.ReadStudyDetailByStudyUID(string studyUID) { throw new NotSupportedException(); }
         List<StudyInfo> IReadStudies.FindStudies(StudyFilter studyFilter) { throw new NotSupportedException(); }
         List<StudyDicomDetails> IReadStudies.ReadDicomDetailsForStudies(IEnumerable<string> studyUIDs) { throw new NotSupportedException(); }
-        void IChangeStudies.UpdateStudyFlags(string studyUID, StudyFlagsInfo studyFlagsInfo) { throw new NotSupportedException(); }
         long IChangeStudies.UpdateStudy(StudyInfo study) { throw new NotSupportedException(); }
         void IChangeStudies.UpdateStudyFiles(string currentStudyUID, PatientIdentifier newPatientID, Study newStudy) { throw new NotSupportedException(); }
         void IChangeStudies.UpdateStudyProcedureStatus(string studyUID, string accession, PatientIdentifier patientID, ProcedureStatus status) { throw new NotSupportedException(); }

@@ -1,6 +1,6 @@
 // Stand-in for the PACS server's study table (its database, not in this source): what the viewer
 // gave the server for a study during this run (comments, status, priority, key-image and
-// teaching-file flags, password, peer reviews, utilizations), kept in memory and read back.
+// teaching-file and study-of-interest flags, password, peer reviews, utilizations), kept in memory and read back.
 using System;
 using System.Collections.Generic;
 using Meltavex.PACS.Services;
@@ -17,6 +17,7 @@ namespace Meltavex.Stubs.PacsServer
             public StudyPriority Priority = StudyPriority.Routine;
             public bool HasKeyImages;
             public bool IsTeachingFile;
+            public bool IsStudyOfInterest;
             public string Password;
             public DateTime PasswordExpiration;
             public readonly List<PeerReview> PeerReviews = new List<PeerReview>();

@@ -63,9 +63,13 @@ namespace Meltavex.Tests.PacsViewer
                     Assert.Equal(StudyStatus.New, status());
                     CommandProcessor.StudyForm_PriorityStat(lightBox);
                     Assert.Equal((byte)StudyPriority.Stat, ViewerBehindTheCheck.Server.PatientData.ReadStudy(studyUid).Priority);
+                    CommandProcessor.StudyForm_StudyOfInterest(false, null);
+                    Assert.True(ViewerBehindTheCheck.Server.PatientData.ReadStudy(studyUid).IsStudyOfInterest);
                 }
-                // The one question asked: review a study whose images were not all seen.
-                Assert.IsType<DoNotShowAgainViewerChildMessageBox>(Assert.Single(dialogs));
+                // The questions asked: review a study whose images were not all seen; the study of
+                // interest's confirmation.
+                Assert.IsType<DoNotShowAgainViewerChildMessageBox>(dialogs.First());
+                Assert.Equal(2, dialogs.Count);
             });
         }
 
