@@ -415,6 +415,10 @@ namespace Meltavex.Libraries.DicomControls
                 base.OnPaint(e);
                 return;
             }
+            // The renderer draws the image and its overlays only: the rest is cleared to black
+            // first, as the Direct3D renderer clears its surface, or what a panned or zoomed image
+            // left behind stays around it.
+            e.Graphics.Clear(Color.Black);
             _renderer.RenderDocumentImage(e.Graphics, GetRenderParams(), _sizeChanged);
             _sizeChanged = false;
             base.OnPaint(e);

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -52,6 +54,45 @@ namespace Meltavex.Tests.PacsViewer
                 current.ImageView.SetZoom(Meltavex.Dicom.ZoomType.Custom, 2.0f, current.ImageView.ZoomCenter);
                 series.PerformOperationOnImages(ImageDocumentViewModel.Operation.SET_ZOOM_LEVEL, current, true, false);
                 Assert.All(series.GetImageList(), image => Assert.Equal(2.0f, image.ImageView.ZoomLevel));
+            });
+        }
+
+        /// <summary>
+        /// Issue 33: the screen (as the X server holds it) shows the image box's ramp, darker rows
+        /// above brighter ones, and a right-button drag that the window system delivers to the box
+        /// sets that image's window/level.
+        /// </summary>
+        [Fact]
+        public void AnImageBoxShowsItsImageOnTheScreenAndARightDragOnItSetsItsWindowLevel()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = OpenStudy();
+                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<TiledImageBox>().Where(box => box.DisplaySetDocument != null)
+                    .OrderBy(box => box.Left).SelectMany(box => ViewerBehindTheCheck.Descendants(box).OfType<ImageControl>()).First();
+                Rectangle image = control.RectangleToScreen(control.ImageRectangle);
+                Func<int, float> screen = row =>
+                {
+                    using (var shot = new Bitmap(1, 1))
+                    {
+                        using (var g = System.Drawing.Graphics.FromImage(shot))
+                            g.CopyFromScreen(image.X + image.Width / 2, image.Y + image.Height * row / 8 + image.Height / 16, 0, 0, shot.Size);
+                        return shot.GetPixel(0, 0).GetBrightness();
+                    }
+                };
+                ViewerBehindTheCheck.PumpUntil(() => Enumerable.Range(1, 7).All(row => screen(row) > screen(row - 1)));
+
+                var shown = (ImageDocumentViewModel)control.Document;
+                double width = shown.ImageView.WindowWidth, center = shown.ImageView.WindowCenter;
+                int x = image.X + image.Width / 2, y = image.Y + image.Height / 2;
+                foreach (string step in new[] { "mousemove " + x + " " + y, "mousedown 3", "mousemove " + (x + 20) + " " + (y - 10), "mousemove " + (x + 60) + " " + (y - 40), "mouseup 3" })
+                {
+                    Process.Start("xdotool", step).WaitForExit();
+                    var pause = Stopwatch.StartNew();
+                    while (pause.ElapsedMilliseconds < 300)
+                        Application.DoEvents();
+                }
+                Assert.True(shown.ImageView.WindowWidth != width || shown.ImageView.WindowCenter != center);
             });
         }
 
