@@ -58,9 +58,9 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         /// <summary>
-        /// Issue 33: the screen (as the X server holds it) shows the image box's ramp, darker rows
-        /// above brighter ones, and a right-button drag that the window system delivers to the box
-        /// sets that image's window/level.
+        /// Issue 33: the study tab names the study, the screen (as the X server holds it) shows the
+        /// image box's ramp, darker rows above brighter ones, and a right-button drag that the
+        /// window system delivers to the box sets that image's window/level.
         /// </summary>
         [Fact]
         public void AnImageBoxShowsItsImageOnTheScreenAndARightDragOnItSetsItsWindowLevel()
@@ -68,6 +68,7 @@ namespace Meltavex.Tests.PacsViewer
             ViewerBehindTheCheck.Run(() =>
             {
                 LightBox lightBox = OpenStudy();
+                Assert.Contains(PatientId, ViewerBehindTheCheck.Descendants(lightBox).OfType<Meltavex.Applications.PacsViewer.DicomViewer.Lightbox.StudyTab>().Single().TabText);
                 ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<TiledImageBox>().Where(box => box.DisplaySetDocument != null)
                     .OrderBy(box => box.Left).SelectMany(box => ViewerBehindTheCheck.Descendants(box).OfType<ImageControl>()).First();
                 Rectangle image = control.RectangleToScreen(control.ImageRectangle);

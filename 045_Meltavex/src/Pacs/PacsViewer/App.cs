@@ -219,6 +219,16 @@ namespace Meltavex.Pacs.PacsViewer
         public void LoadPreferences()
         {
             Preferences.Load();
+            // A patient CD's overlay and study-tab label definitions are the ones its creator wrote
+            // beside the viewer (SaveDicomLabelsToDir), read from where its preferences are read.
+            string labels = Path.Combine(Meltavex.Applications.PacsViewer.AppCore.Options.Preferences.PreferencesDirectory, "DicomLabels.xml");
+            if (IsCdMode && File.Exists(labels))
+            {
+                using (var stream = File.OpenRead(labels))
+                {
+                    _dicomLabels = (List<DicomLabelInfo>)new XmlSerializer(typeof(List<DicomLabelInfo>)).Deserialize(stream);
+                }
+            }
             Preferences.SignalPreferencesLoadedEvents();
         }
 
