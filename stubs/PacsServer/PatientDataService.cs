@@ -3,12 +3,13 @@
 // make, answered from the files of the archive folder. Other reads of the interfaces are refused.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Meltavex.PACS.Services;
 using Meltavex.PACS.Services.DTOs;
 
 namespace Meltavex.Stubs.PacsServer
 {
-    public class PatientDataService : MarshalByRefObject, IReadPatientStudies, IReadSeries, IReadDatasets
+    public class PatientDataService : MarshalByRefObject, IReadPatientStudies, IReadSeries, IReadDatasets, IReadStudies
     {
         private readonly FolderArchive _archive;
 
@@ -32,6 +33,11 @@ namespace Meltavex.Stubs.PacsServer
             return _archive.Index().FindStudies(filter);
         }
 
+        public List<PatientStudyInfo> ReadOlderRelatedPatientStudies(RelatedPatientStudyData primaryStudy, RelatedStudyCriteria relatedStudyCriteria)
+        {
+            return _archive.Index().ReadOlderRelatedPatientStudies(primaryStudy, relatedStudyCriteria);
+        }
+
         public List<SeriesStudyInfo> ReadSeriesForStudy(string studyUID)
         {
             return _archive.Index().ReadSeriesForStudy(studyUID);
@@ -42,8 +48,15 @@ namespace Meltavex.Stubs.PacsServer
             return _archive.Index().ReadDatasets(seriesUID);
         }
 
+        /// <summary>
+        /// The status the archive's index gives the study (the viewer asks it before opening one).
+        /// </summary>
+        public StudyStatus ReadStudyStatus(string studyUID)
+        {
+            return (StudyStatus)_archive.Index().FindStudies(new PatientStudiesFilter()).Single(study => study.StudyUID == studyUID).Status;
+        }
+
         PartialQueryResults<PatientStudyInfo> IReadPatientStudies.ReadExtendedPatientStudiesForPatient(PartialQueryParams<PatientIdentifier> patientID) { throw new NotSupportedException(); }
-        List<PatientStudyInfo> IReadPatientStudies.ReadOlderRelatedPatientStudies(RelatedPatientStudyData primaryStudy, RelatedStudyCriteria relatedStudyCriteria) { throw new NotSupportedException(); }
         List<PatientStudyInfo> IReadPatientStudies.ReadStudiesByUID(string studyUID) { throw new NotSupportedException(); }
         SeriesStudyInfo IReadSeries.ReadSeries(string seriesUID) { throw new NotSupportedException(); }
         SeriesDetailInfo IReadSeries.ReadSeriesDetailBySeriesUID(string seriesUID) { throw new NotSupportedException(); }
@@ -57,5 +70,13 @@ namespace Meltavex.Stubs.PacsServer
         List<StudyPresentationStatesInfo> IReadDatasets.ReadPRsForStudyByUID(string studyUID) { throw new NotSupportedException(); }
         List<DatasetReconciliationInfo> IReadDatasets.DatasetReconciliation(DateTime startDate, DateTime endDate) { throw new NotSupportedException(); }
         List<DatasetFileStorageInfo> IReadDatasets.ReadSeriesDatasetsFileInformation(string seriesUID) { throw new NotSupportedException(); }
+        List<string> IReadStudies.ReadDistinctStudyInstitutions() { throw new NotSupportedException(); }
+        List<StudyPasswordInfo> IReadStudies.ReadStudyPasswords(string password) { throw new NotSupportedException(); }
+        List<StudyInfo> IReadStudies.ReadStudiesForPatient(PatientIdentifier patientID) { throw new NotSupportedException(); }
+        List<StudiesStorageInfo> IReadStudies.ReadStudyDetailByStudyUID(string studyUID) { throw new NotSupportedException(); }
+        List<StudyInfo> IReadStudies.FindStudies(StudyFilter studyFilter) { throw new NotSupportedException(); }
+        StudyInfo IReadStudies.ReadStudy(string studyUID) { throw new NotSupportedException(); }
+        string IReadStudies.ReadStudyComments(string studyUID) { throw new NotSupportedException(); }
+        List<StudyDicomDetails> IReadStudies.ReadDicomDetailsForStudies(IEnumerable<string> studyUIDs) { throw new NotSupportedException(); }
     }
 }
