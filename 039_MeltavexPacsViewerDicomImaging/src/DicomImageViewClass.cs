@@ -547,10 +547,6 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             set
             {
                 _colorMapName = value;
-                if (SettingsProvider != null)
-                {
-                    SettingsProvider.ColorMapName = value;
-                }
             }
         }
 

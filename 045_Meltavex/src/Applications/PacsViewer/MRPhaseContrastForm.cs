@@ -1274,6 +1274,16 @@ namespace Meltavex.Applications.PacsViewer
             // tableLayoutPanel1
             // 
             resources.ApplyResources(tableLayoutPanel1, "tableLayoutPanel1");
+            // Two columns; row 0 holds the magnitude and phase images (RemovePhaseMagnitudePanels
+            // sets its height), rows 1-3 the options, unwrap and list panels.
+            tableLayoutPanel1.ColumnCount = 2;
+            tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 50F));
+            tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 50F));
+            tableLayoutPanel1.RowCount = 4;
+            tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle());
+            tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle());
+            tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle());
             tableLayoutPanel1.Controls.Add(_panelMagnitudeImg, 0, 0);
             tableLayoutPanel1.Controls.Add(_panelPhaseImg, 1, 0);
             tableLayoutPanel1.Controls.Add(_panelOptions, 0, 1);

@@ -348,6 +348,13 @@ public class WinLevelPresetsForm : NotificationForm
 
     private void OnNameValidating(object sender, CancelEventArgs e)
     {
+        // Mono validates every control when the form closes, disabled ones too (.NET only the
+        // focused one); the name is edited only once a preset is chosen.
+        if ( !textBoxName.Enabled )
+        {
+            return;
+        }
+
         // Text must not be empty.
         string presetName = textBoxName.Text = textBoxName.Text.Trim();
 
