@@ -176,10 +176,10 @@ namespace Meltavex.Tests.PacsViewer
             BackgroundTask.EndAllTasks();
         }
 
-        private static LightBox OpenStudy(string patientId)
+        internal static LightBox OpenStudy(string patientId, Action<int, Meltavex.Common.DicomData.DicomFile> perSeries = null)
         {
             string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
-            ViewerBehindTheCheck.WriteOfflineStudy(patientId, studyUid, new string[] { Meltavex.Common.DicomData.DicomData.GenerateUid() }, 2);
+            ViewerBehindTheCheck.WriteOfflineStudy(patientId, studyUid, new string[] { Meltavex.Common.DicomData.DicomData.GenerateUid() }, 2, "CT", perSeries);
             ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
             Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
             ViewerBehindTheCheck.PumpUntil(() => active() != null && active().ActiveImageBox != null

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Meltavex.Applications.PacsViewer;
+using Meltavex.Applications.PacsViewer.DicomViewer;
+using Meltavex.Common.DicomData;
+using Meltavex.Pacs.PacsViewer;
+using Xunit;
+using Tags = Meltavex.Common.DicomData.VrDictionary.Tags;
+
+namespace Meltavex.Tests.PacsViewer
+{
+    /// <summary>
+    /// The light box's image menu tools (issue 35), run through the ToolManager as the menus run
+    /// them, on a study of the patient-CD start; each result is read off the drawn image or the
+    /// window the tool opens.
+    /// </summary>
+    [Collection("WinForms")]
+    public class ImageToolsTests
+    {
+        [Fact]
+        public void ColorMapColorsTheShownImageAndResetColorsTakesItOff()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35A");
+                Assert.True(IsGray(CenterPixel(lightBox)));
+
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_ColorLUT3", null);
+                Assert.False(IsGray(CenterPixel(lightBox)));
+
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_ResetColors", null);
+                Assert.True(IsGray(CenterPixel(lightBox)));
+            });
+        }
+
+        [Fact]
+        public void WindowLevelPresetsFormListsModalitiesAndPresetsAndCloses()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                ViewerBehindTheCheck.Start();
+                // As the study browser's menu runs it.
+                CommandProcessor.StudyBrowser_WLPresets();
+                WinLevelPresetsForm form = WinLevelPresetsForm.Instance;
+                Application.DoEvents();
+                Assert.Equal(23, ViewerBehindTheCheck.Field<ComboBox>(form, "comboBoxModality").Items.Count);
+                Assert.Equal(12, ViewerBehindTheCheck.Field<ComboBox>(form, "comboBoxPreset").Items.Count);
+
+                form.Close();
+                Assert.True(form.IsDisposed);
+                Assert.Null(WinLevelPresetsForm.Instance);
+            });
+        }
+
+        [Fact]
+        public void RoiFlowVolumeAboutAndDetailsOpenTheirWindows()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                // The flow volume form takes a series' images by their position (ImagePositionPatient).
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35B", (series, file) =>
+                    file.DataSet.Add(new Element(Tags.ImagePositionPatient, VR.DS, "0\\0\\0")));
+                var dialogs = new List<Form>();
+                using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+                {
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_RoiFlowVolume", null);
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_About", null);
+                }
+                Assert.IsType<MRPhaseContrastForm>(dialogs[0]);
+                Assert.NotNull(ViewerBehindTheCheck.Field<PictureBox>(Assert.IsType<AboutForm>(dialogs[1]), "pictureBox").Image);
+
+                // The details viewer, DicomViewer.exe beside the program, opens the shown image's file.
+                string file = CommandProcessor.GetActiveImageDocument().ImageView.DicomImage.Model.CachedFilePath;
+                bool cdMode = App.Instance.IsCdMode;
+                App.Instance.IsCdMode = false;
+                try
+                {
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Details", null);
+                }
+                finally
+                {
+                    App.Instance.IsCdMode = cdMode;
+                }
+                Func<Process> viewer = () => Process.GetProcesses().FirstOrDefault(p => CommandLine(p).Contains("DicomViewer.exe") && CommandLine(p).Contains(file));
+                ViewerBehindTheCheck.PumpUntil(() => viewer() != null);
+                viewer().Kill();
+            });
+        }
+
+        private static string CommandLine(Process process)
+        {
+            try { return File.ReadAllText("/proc/" + process.Id + "/cmdline").Replace('\0', ' '); }
+            catch (IOException) { return ""; }
+            catch (UnauthorizedAccessException) { return ""; }
+        }
+
+        private static bool IsGray(Color color)
+        {
+            return color.R == color.G && color.G == color.B;
+        }
+
+        /// <summary>
+        /// The pixel in the middle of the active image box, as the image control draws it.
+        /// </summary>
+        private static Color CenterPixel(LightBox lightBox)
+        {
+            Control image = ViewerBehindTheCheck.Descendants(lightBox).First(c => c.GetType().Name == "ImageControl" && c.Visible);
+            using (var bitmap = new Bitmap(image.Width, image.Height))
+            {
+                image.DrawToBitmap(bitmap, new Rectangle(0, 0, image.Width, image.Height));
+                return bitmap.GetPixel(image.Width / 2, image.Height / 2);
+            }
+        }
+    }
+}
