@@ -3,13 +3,12 @@
 // make, answered from the files of the archive folder. Other reads of the interfaces are refused.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Meltavex.PACS.Services;
 using Meltavex.PACS.Services.DTOs;
 
 namespace Meltavex.Stubs.PacsServer
 {
-    public class PatientDataService : MarshalByRefObject, IReadPatientStudies, IReadSeries, IReadDatasets, IReadStudies
+    public partial class PatientDataService : MarshalByRefObject, IReadPatientStudies, IReadSeries, IReadDatasets
     {
         private readonly FolderArchive _archive;
 
@@ -48,14 +47,6 @@ namespace Meltavex.Stubs.PacsServer
             return _archive.Index().ReadDatasets(seriesUID);
         }
 
-        /// <summary>
-        /// The status the archive's index gives the study (the viewer asks it before opening one).
-        /// </summary>
-        public StudyStatus ReadStudyStatus(string studyUID)
-        {
-            return (StudyStatus)_archive.Index().FindStudies(new PatientStudiesFilter()).Single(study => study.StudyUID == studyUID).Status;
-        }
-
         PartialQueryResults<PatientStudyInfo> IReadPatientStudies.ReadExtendedPatientStudiesForPatient(PartialQueryParams<PatientIdentifier> patientID) { throw new NotSupportedException(); }
         List<PatientStudyInfo> IReadPatientStudies.ReadStudiesByUID(string studyUID) { throw new NotSupportedException(); }
         SeriesStudyInfo IReadSeries.ReadSeries(string seriesUID) { throw new NotSupportedException(); }
@@ -70,13 +61,5 @@ namespace Meltavex.Stubs.PacsServer
         List<StudyPresentationStatesInfo> IReadDatasets.ReadPRsForStudyByUID(string studyUID) { throw new NotSupportedException(); }
         List<DatasetReconciliationInfo> IReadDatasets.DatasetReconciliation(DateTime startDate, DateTime endDate) { throw new NotSupportedException(); }
         List<DatasetFileStorageInfo> IReadDatasets.ReadSeriesDatasetsFileInformation(string seriesUID) { throw new NotSupportedException(); }
-        List<string> IReadStudies.ReadDistinctStudyInstitutions() { throw new NotSupportedException(); }
-        List<StudyPasswordInfo> IReadStudies.ReadStudyPasswords(string password) { throw new NotSupportedException(); }
-        List<StudyInfo> IReadStudies.ReadStudiesForPatient(PatientIdentifier patientID) { throw new NotSupportedException(); }
-        List<StudiesStorageInfo> IReadStudies.ReadStudyDetailByStudyUID(string studyUID) { throw new NotSupportedException(); }
-        List<StudyInfo> IReadStudies.FindStudies(StudyFilter studyFilter) { throw new NotSupportedException(); }
-        StudyInfo IReadStudies.ReadStudy(string studyUID) { throw new NotSupportedException(); }
-        string IReadStudies.ReadStudyComments(string studyUID) { throw new NotSupportedException(); }
-        List<StudyDicomDetails> IReadStudies.ReadDicomDetailsForStudies(IEnumerable<string> studyUIDs) { throw new NotSupportedException(); }
     }
 }
