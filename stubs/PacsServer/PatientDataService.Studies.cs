@@ -11,7 +11,7 @@ using Meltavex.PACS.Services.DTOs;
 
 namespace Meltavex.Stubs.PacsServer
 {
-    public partial class PatientDataService : IReadStudies, IChangeStudies, IReadPatientPeerReviews, IChangePatientPeerReviews, IChangePatientUtilizations
+    public partial class PatientDataService : IReadStudies, IChangeStudies, IReadPatientPeerReviews, IChangePatientPeerReviews, IReadPatientUtilizations, IChangePatientUtilizations
     {
         private readonly StudyRecords _records = new StudyRecords();
 
@@ -94,9 +94,13 @@ namespace Meltavex.Stubs.PacsServer
             _records.With(studyUID, record => { record.Password = password; record.PasswordExpiration = expiration; return record; });
         }
 
+        /// <summary>
+        /// The studies given this password.
+        /// </summary>
         public List<StudyPasswordInfo> ReadStudyPasswords(string password)
         {
-            throw new NotSupportedException();
+            return _records.Where(record => record.Password == password)
+                .Select(o => new StudyPasswordInfo { StudyUID = o.Key, Password = o.Value.Password, Expires = o.Value.PasswordExpiration }).ToList();
         }
 
         public void InsertPeerReview(PeerReview review)
@@ -114,6 +118,12 @@ namespace Meltavex.Stubs.PacsServer
             _records.With(utilization.StudyUID, record => { record.Utilizations.Add(utilization); return record; });
         }
 
+        public List<UtilizationInfo> ReadUtilizations(string studyUID)
+        {
+            return _records.With(studyUID, record => record.Utilizations.Select(o => new UtilizationInfo { StudyUID = o.StudyUID, Position = o.Position, Comment = o.Comment, LastUpdate = o.LastUpdate }).ToList());
+        }
+
+        List<StudyUtilizationInfo> IReadPatientUtilizations.ReadUtilizations(StudyUtilizationFilter filter) { throw new NotSupportedException(); }
         List<string> IReadStudies.ReadDistinctStudyInstitutions() { throw new NotSupportedException(); }
         List<StudyInfo> IReadStudies.ReadStudiesForPatient(PatientIdentifier patientID) { throw new NotSupportedException(); }
         List<StudiesStorageInfo> IReadStudies.ReadStudyDetailByStudyUID(string studyUID) { throw new NotSupportedException(); }

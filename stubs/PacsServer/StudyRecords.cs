@@ -3,6 +3,7 @@
 // teaching-file and study-of-interest flags, password, peer reviews, utilizations), kept in memory and read back.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Meltavex.PACS.Services;
 
 namespace Meltavex.Stubs.PacsServer
@@ -39,6 +40,17 @@ namespace Meltavex.Stubs.PacsServer
                     _records[studyUID] = record = new Record();
                 }
                 return change(record);
+            }
+        }
+
+        /// <summary>
+        /// The studies whose records match, under the table's lock.
+        /// </summary>
+        public List<KeyValuePair<string, Record>> Where(Func<Record, bool> match)
+        {
+            lock (_records)
+            {
+                return _records.Where(o => match(o.Value)).ToList();
             }
         }
 

@@ -97,6 +97,40 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         [Fact]
+        public void UtilizationReviewAndStudyPasswordReachTheServer()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = OpenServerStudy("PV-37J", "all");
+                string studyUid = (string)lightBox.ActiveStudy.Model.InstanceUID;
+                using (ViewerBehindTheCheck.Answer<UtilizationForm>(form =>
+                {
+                    ViewerBehindTheCheck.Field<ComboBox>(form, "positionCombo").Text = "Appropriate";
+                    ViewerBehindTheCheck.Field<TextBox>(form, "commentBox").Text = "As ordered";
+                    ViewerBehindTheCheck.Field<Button>(form, "okButton").PerformClick();
+                }))
+                    CommandProcessor.StudyForm_UtilizationReview();
+                // The password's confirmation that follows is answered too.
+                IDisposable confirmation = null;
+                using (ViewerBehindTheCheck.Answer<StudyPasswordForm>(form =>
+                {
+                    ViewerBehindTheCheck.Field<TextBox>(form, "passwordBox").Text = "pw-37J";
+                    confirmation = ViewerBehindTheCheck.DismissDialogs(new List<Form> { form });
+                    ViewerBehindTheCheck.Field<Button>(form, "okButton").PerformClick();
+                }))
+                    CommandProcessor.StudyForm_AssignPassword(lightBox);
+                confirmation.Dispose();
+
+                // Read back through the server's patient data service, as the viewer's source reaches it.
+                IPatientData server = RemoteServices.GetPatientData(ViewerBehindTheCheck.Server.IPAddress, (int)ViewerBehindTheCheck.Server.Port);
+                UtilizationInfo utilization = Assert.Single(server.ReadUtilizations(studyUid));
+                Assert.Equal("Appropriate", utilization.Position);
+                Assert.Equal("As ordered", utilization.Comment);
+                Assert.Equal(studyUid, Assert.Single(server.ReadStudyPasswords("pw-37J")).StudyUID);
+            });
+        }
+
+        [Fact]
         public void RisInformationComesFromTheServerAndIsRefusedByThePatientCD()
         {
             ViewerBehindTheCheck.Run(() =>
