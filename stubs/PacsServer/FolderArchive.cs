@@ -18,6 +18,15 @@ namespace Meltavex.Stubs.PacsServer
         }
 
         /// <summary>
+        /// The path beside the folder named as the folder plus the suffix (where the server keeps
+        /// what is not a DICOM file of the archive).
+        /// </summary>
+        public string Beside(string suffix)
+        {
+            return Path.GetFullPath(_folder).TrimEnd(Path.DirectorySeparatorChar) + suffix;
+        }
+
+        /// <summary>
         /// The studies, series and datasets of the folder's files as they are now.
         /// </summary>
         public OfflinePatientData Index()

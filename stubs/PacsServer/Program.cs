@@ -44,8 +44,8 @@ namespace Meltavex.Stubs.PacsServer
             // The pass-through service answers from the same folder: no DICOM node stands behind it.
             RemotingHelper.HostObjectForRemoteAccess(new PassThroughPatientDataService(archive), Meltavex.PACS.Services.PacsServiceNames.DicomPassthroughPatientDataService.ToString());
             RemotingHelper.HostObjectForRemoteAccess(new DatasetProviderService(archive), Meltavex.PACS.Services.PacsServiceNames.DatasetProviderService.ToString());
-            RemotingHelper.HostObjectForRemoteAccess(new RoutingDataService(archive, folder), Meltavex.PACS.Services.PacsServiceNames.RoutingDataService.ToString());
-            RemotingHelper.HostObjectForRemoteAccess(new RISIntegrationService(archive, folder), Meltavex.PACS.Services.PacsServiceNames.RISIntegrationService.ToString());
+            RemotingHelper.HostObjectForRemoteAccess(new RoutingDataService(archive), Meltavex.PACS.Services.PacsServiceNames.RoutingDataService.ToString());
+            RemotingHelper.HostObjectForRemoteAccess(new RISIntegrationService(archive), Meltavex.PACS.Services.PacsServiceNames.RISIntegrationService.ToString());
             foreach (var name in new[] { Meltavex.Instrumentation.ServiceNames.Meltavex, Meltavex.Instrumentation.ServiceNames.RemoteDiagnostics, Meltavex.Instrumentation.ServiceNames.Diagnostics })
             {
                 RemotingHelper.HostObjectForRemoteAccess(new DiagnosticsService(), name.ToString());

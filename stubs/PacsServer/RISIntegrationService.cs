@@ -21,10 +21,10 @@ namespace Meltavex.Stubs.PacsServer
         private readonly FolderArchive _archive;
         private readonly string _reportsFolder;
 
-        public RISIntegrationService(FolderArchive archive, string folder)
+        public RISIntegrationService(FolderArchive archive)
         {
             _archive = archive;
-            _reportsFolder = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + ".reports";
+            _reportsFolder = archive.Beside(".reports");
         }
 
         public override object InitializeLifetimeService()

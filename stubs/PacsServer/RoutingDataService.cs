@@ -18,10 +18,10 @@ namespace Meltavex.Stubs.PacsServer
         private readonly FolderArchive _archive;
         private readonly string _destinationsFile;
 
-        public RoutingDataService(FolderArchive archive, string folder)
+        public RoutingDataService(FolderArchive archive)
         {
             _archive = archive;
-            _destinationsFile = Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + ".destinations";
+            _destinationsFile = archive.Beside(".destinations");
         }
 
         public override object InitializeLifetimeService()
