@@ -2147,8 +2147,12 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 
         public void SetAnnotationInProgressAsCompleted()
         {
+            Annotation completed = AnnotationInProgress;
             _image.SetAnnotationInProgressAsCompleted(_frameNumber);
             UpdateAnnotationReferences();
+            // A completed annotation is a finding: a measurements form that asked for it by name takes its figures.
+            if (completed != null && completed.Complete && FindingsProvider != null)
+                FindingsProvider.Report(_image.InstanceUidForAnnotations.ToString(), completed);
         }
 
         /// <summary> The annotations of this frame, oldest first. </summary>

@@ -23,8 +23,9 @@ namespace Meltavex.Applications.PacsViewer
         {
             MeasurementAnalysisDefinition definition;
 
-            // The measurements "definition" remains essentially hard coded
-            using (Stream stream = File.OpenRead(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Echocardiogram.analysis.xml")))
+            // The measurements "definition" remains essentially hard coded. Without an entry
+            // assembly (a test runner's domain) the folder of this assembly is used, as PatientCDCreator does.
+            using (Stream stream = File.OpenRead(Path.Combine(Path.GetDirectoryName((Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location), "Echocardiogram.analysis.xml")))
             {
                 XmlSerializer deserializer = new XmlSerializer(typeof(MeasurementAnalysisDefinition));
                 definition = deserializer.Deserialize(stream) as MeasurementAnalysisDefinition;

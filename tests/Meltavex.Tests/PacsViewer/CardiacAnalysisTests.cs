@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Meltavex.Applications.PacsViewer;
+using Meltavex.Applications.PacsViewer.DicomViewer;
+using Meltavex.Pacs.PacsViewer;
+using Meltavex.Common.DicomData;
+using Meltavex.PACS.Graphics.Drawing.Controls;
+using Xunit;
+using Tags = Meltavex.Common.DicomData.VrDictionary.Tags;
+using DragOp = Meltavex.Libraries.DicomControls.DicomImageControl.DragOpEventArgs;
+
+namespace Meltavex.Tests.PacsViewer
+{
+    /// <summary>
+    /// The viewer's cardiac and measurement analysis (issue 36), each opened by its command on a study
+    /// written here with the geometry it reads, its input drawn as the mouse draws it (the drag handlers
+    /// the tools call, in the image box's own coordinates), its figure checked against the shapes.
+    /// </summary>
+    [Collection("WinForms")]
+    public class CardiacAnalysisTests
+    {
+        [Fact]
+        public void EchoMeasurementsTakeTheLengthsCapturedOnTheMModeRegionAndComputeTheirCalculations()
+        {
+            var dialogs = new List<Form>();
+            ViewerBehindTheCheck.Run(() =>
+            {
+              using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+              {
+                // An M-mode strip: 0.01 s a column across, 0.1 cm a row down.
+                LightBox lightBox = OpenStudy("PV-36E", "US", 1, 64, (image, file) =>
+                {
+                    var regions = new Element(Tags.SequenceOfUltrasoundRegions, VR.SQ);
+                    regions.Add(new Element(Tags.RegionSpatialFormat, 0, VR.US, (ushort)3));
+                    regions.Add(new Element(Tags.RegionLocationMinX0, 0, VR.UL, 0u));
+                    regions.Add(new Element(Tags.RegionLocationMinY0, 0, VR.UL, 0u));
+                    regions.Add(new Element(Tags.RegionLocationMaxX1, 0, VR.UL, 63u));
+                    regions.Add(new Element(Tags.RegionLocationMaxY1, 0, VR.UL, 63u));
+                    regions.Add(new Element(Tags.PhysicalUnitsXDirection, 0, VR.US, (ushort)4));
+                    regions.Add(new Element(Tags.PhysicalUnitsYDirection, 0, VR.US, (ushort)3));
+                    regions.Add(new Element(Tags.PhysicalDeltaX, 0, VR.FD, 0.01));
+                    regions.Add(new Element(Tags.PhysicalDeltaY, 0, VR.FD, 0.1));
+                    file.DataSet.Add(regions);
+                    return 100;
+                });
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_EchocardiogramMeasurements", null);
+                var form = Application.OpenForms.OfType<MeasurementAnalysisForm>().Single();
+                Func<string, Control> box = name => ViewerBehindTheCheck.Descendants(form).Single(c =>
+                    (c as MeasurementBox)?.Definition.Name == name || (c as CalculationBox)?.Definition.Name == name);
+                Func<string, string> shown = name => ViewerBehindTheCheck.Descendants(box(name)).OfType<ValueBox>().Single().Text;
+
+                // A length drawn without the form asking for it names no measurement: nothing is taken.
+                Drag(lightBox, "StudyForm_MeasureLength", CommandProcessor.AnnotateMeasure, new Point(10, 5), new Point(20, 55));
+                Assert.Equal("", shown("LVIDd"));
+
+                // Capture (the group's "C" button) arms the length tool for the measurement; the line drawn gives its DeltaY.
+                foreach (var length in new[] { Tuple.Create("LVIDd", 50), Tuple.Create("LVIDs", 32) })
+                {
+                    ViewerBehindTheCheck.Descendants(box(length.Item1)).OfType<Button>().First().PerformClick();
+                    Drag(lightBox, null, CommandProcessor.AnnotateMeasure, new Point(30, 5), new Point(40, 5 + length.Item2));
+                }
+                Assert.Equal("5.00", shown("LVIDd"));
+                Assert.Equal("3.20", shown("LVIDs"));
+                Assert.Equal("36.00", shown("FS"));
+                double edv = 7.0 / (2.4 + 5) * Math.Pow(5, 3), esv = 7.0 / (2.4 + 3.2) * Math.Pow(3.2, 3);
+                Assert.Equal(edv.ToString("F2"), shown("EDV"));
+                Assert.Equal(esv.ToString("F2"), shown("ESV"));
+                Assert.Equal(((edv - esv) / edv * 100).ToString("F2"), shown("EF"));
+                form.Close();
+              }
+            });
+        }
+
+        [Fact]
+        public void RoiOverTimePlotsTheRegionsMeanAtEachTriggerTime()
+        {
+            var dialogs = new List<Form>();
+            ViewerBehindTheCheck.Run(() =>
+            {
+              using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+              {
+                // Four phases of one slice, 100 ms apart; the bright square holds 10, 20, 30, 40.
+                LightBox lightBox = OpenStudy("PV-36R", "MR", 4, 16, (image, file) =>
+                {
+                    file.DataSet.Add(new Element(Tags.TriggerTime, VR.DS, (100 * image).ToString()));
+                    file.DataSet.Add(new Element(Tags.SliceLocation, VR.DS, "12.5"));
+                    return (ushort)(10 * image);
+                });
+                // No region drawn: the graph has no curve.
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_ROIOverTime", null);
+                RoiOverTime empty = Application.OpenForms.OfType<RoiOverTime>().Single();
+                Assert.Empty(ViewerBehindTheCheck.Field<GraphXY>(empty, "graph").Series);
+                empty.Close();
+
+                Drag(lightBox, "StudyForm_ROIRectangle", CommandProcessor.AnnotateDragRoiRect, new Point(5, 5), new Point(10, 10));
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_ROIOverTime", null);
+                RoiOverTime form = Application.OpenForms.OfType<RoiOverTime>().Single();
+                var curve = (SeriesXYCurve)Assert.Single(ViewerBehindTheCheck.Field<GraphXY>(form, "graph").Series);
+                Assert.Equal(new[] { new PointF(0.1f, 10), new PointF(0.2f, 20), new PointF(0.3f, 30), new PointF(0.4f, 40) }, curve.Points.ToArray());
+                form.Close();
+              }
+            });
+        }
+
+        /// <summary>
+        /// A study of one series of square images, each black but for a centred square of half the
+        /// side whose value the callback returns (after adding the elements it writes).
+        /// </summary>
+        internal static LightBox OpenStudy(string patientId, string modality, int images, int size, Func<int, DicomFile, int> write)
+        {
+            string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
+            ViewerBehindTheCheck.WriteOfflineStudy(patientId, studyUid, new string[] { Meltavex.Common.DicomData.DicomData.GenerateUid() }, images, modality, (series, file) =>
+            {
+                int image = int.Parse(file.DataSet.Get(Tags.InstanceNumber).GetValue(0).ToString());
+                int value = write(image, file);
+                Set(file, new Element(Tags.Rows, VR.US, (ushort)size));
+                Set(file, new Element(Tags.Columns, VR.US, (ushort)size));
+                var data = new byte[size * size * 2];
+                for (int y = size / 4; y < size * 3 / 4; y++)
+                    for (int x = size / 4; x < size * 3 / 4; x++)
+                        data[2 * (y * size + x)] = (byte)value;
+                Set(file, new Element(Tags.PixelData, VR.OW, new MemoryStream(data)));
+            });
+            ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
+            Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
+            ViewerBehindTheCheck.PumpUntil(() => active() != null && active().ActiveImageBox != null
+                && active().ActiveImageBox.DisplaySetDocument != null && active().ActiveImageBox.DisplaySetDocument.HasVisibleImage
+                && active().ActiveImageBox.DisplaySetDocument.ImageCount == images);
+            return active();
+        }
+
+        internal static void Set(DicomFile file, Element element)
+        {
+            file.DataSet.Remove(element.Tag);
+            file.DataSet.Add(element);
+        }
+
+        /// <summary>
+        /// Draws with a tool (picked by its command unless null) through image points (pixel centres)
+        /// on the first image shown, through the drag handler the tool calls, in the box's client space.
+        /// </summary>
+        internal static void Drag(LightBox lightBox, string tool,
+            Func<Meltavex.Libraries.DicomControls.DicomImageControl, DragOp, CommandProcessor.DragSubOp, object> handler, params Point[] imagePoints)
+        {
+            if (tool != null)
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, tool, null);
+            ImageControl control = null;
+            ViewerBehindTheCheck.PumpUntil(() => (control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().FirstOrDefault(c => c.ImageView != null)) != null);
+            Point[] points = imagePoints.Select(p => Point.Round(control.ImageView.ConvertPointToClientSpace(new PointF(p.X + 0.5f, p.Y + 0.5f)))).ToArray();
+            handler(control, new DragOp(0, points[0], Point.Empty), CommandProcessor.DragSubOp.DragBegin);
+            for (int i = 1; i < points.Length; i++)
+                handler(control, new DragOp(0, points[i], Point.Empty), CommandProcessor.DragSubOp.DragMove);
+            handler(control, new DragOp(0, points.Last(), Point.Empty), CommandProcessor.DragSubOp.DragEnd);
+        }
+    }
+}
