@@ -11,7 +11,8 @@ using Meltavex.Common.DicomData;
 using Meltavex.PACS.Graphics.Drawing.Controls;
 using Xunit;
 using Tags = Meltavex.Common.DicomData.VrDictionary.Tags;
-using DragOp = Meltavex.Libraries.DicomControls.DicomImageControl.DragOpEventArgs;
+using System.Reflection;
+using Meltavex.Libraries.DicomControls;
 
 namespace Meltavex.Tests.PacsViewer
 {
@@ -54,14 +55,14 @@ namespace Meltavex.Tests.PacsViewer
                 Func<string, string> shown = name => ViewerBehindTheCheck.Descendants(box(name)).OfType<ValueBox>().Single().Text;
 
                 // A length drawn without the form asking for it names no measurement: nothing is taken.
-                Drag(lightBox, "StudyForm_MeasureLength", CommandProcessor.AnnotateMeasure, new Point(10, 5), new Point(20, 55));
+                Drag(lightBox, "StudyForm_MeasureLength", new Point(10, 5), new Point(20, 55));
                 Assert.Equal("", shown("LVIDd"));
 
                 // Capture (the group's "C" button) arms the length tool for the measurement; the line drawn gives its DeltaY.
                 foreach (var length in new[] { Tuple.Create("LVIDd", 50), Tuple.Create("LVIDs", 32) })
                 {
                     ViewerBehindTheCheck.Descendants(box(length.Item1)).OfType<Button>().First().PerformClick();
-                    Drag(lightBox, null, CommandProcessor.AnnotateMeasure, new Point(30, 5), new Point(40, 5 + length.Item2));
+                    Drag(lightBox, null, new Point(30, 5), new Point(40, 5 + length.Item2));
                 }
                 Assert.Equal("5.00", shown("LVIDd"));
                 Assert.Equal("3.20", shown("LVIDs"));
@@ -81,6 +82,8 @@ namespace Meltavex.Tests.PacsViewer
             var dialogs = new List<Form>();
             ViewerBehindTheCheck.Run(() =>
             {
+              // Signed in before the dialogs are dismissed: the sign-in's own dialogs are answered.
+              ViewerBehindTheCheck.SignIn(Permissions);
               using (ViewerBehindTheCheck.DismissDialogs(dialogs))
               {
                 // Four phases of one slice, 100 ms apart; the bright square holds 10, 20, 30, 40.
@@ -96,7 +99,7 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.Empty(ViewerBehindTheCheck.Field<GraphXY>(empty, "graph").Series);
                 empty.Close();
 
-                Drag(lightBox, "StudyForm_ROIRectangle", CommandProcessor.AnnotateDragRoiRect, new Point(5, 5), new Point(10, 10));
+                Drag(lightBox, "StudyForm_ROIRectangle", new Point(5, 5), new Point(10, 10));
                 App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_ROIOverTime", null);
                 RoiOverTime form = Application.OpenForms.OfType<RoiOverTime>().Single();
                 var curve = (SeriesXYCurve)Assert.Single(ViewerBehindTheCheck.Field<GraphXY>(form, "graph").Series);
@@ -105,6 +108,42 @@ namespace Meltavex.Tests.PacsViewer
               }
             });
         }
+
+        [Fact]
+        public void CalciumScoringScoresTheCalciumInsideTheCircleDrawn()
+        {
+            var dialogs = new List<Form>();
+            ViewerBehindTheCheck.Run(() =>
+            {
+              // Signed in before the dialogs are dismissed: the sign-in's own dialogs are answered.
+              ViewerBehindTheCheck.SignIn(Permissions);
+              using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+              {
+                // One slice 3 mm thick of 0.5 mm pixels; the square of 16x16 pixels (64 mm²) holds 250 HU.
+                LightBox lightBox = OpenStudy("PV-36C", "CT", 1, 32, (image, file) =>
+                {
+                    file.DataSet.Add(new Element(Tags.PixelSpacing, VR.DS, "0.5\\0.5"));
+                    file.DataSet.Add(new Element(Tags.SliceThickness, VR.DS, "3"));
+                    return 250;
+                });
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_CalciumScoring", null);
+                CalciumScoringForm form = Application.OpenForms.OfType<CalciumScoringForm>().Single();
+                Func<string[][]> rows = () => ViewerBehindTheCheck.Field<ListView>(form, "_scoresList").Items.Cast<ListViewItem>()
+                    .Select(item => item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(sub => sub.Text).ToArray()).ToArray();
+                // Nothing marked: only the total, with no lesion.
+                Assert.Equal(new[] { new[] { "All", "0", "0.0", "0.0" } }, rows());
+
+                // A circle around the square: its pixels above 130 HU are one lesion of the active
+                // artery (LM); volume 64 mm² x 3 mm, Agatston score 64 mm² x 2 (peak 200-299 HU) x 3 mm / 3 mm.
+                Drag(lightBox, null, new Point(1, 15), new Point(30, 15));
+                Assert.Equal(new[] { new[] { "LM", "1", "192.0", "128.0" }, new[] { "All", "1", "192.0", "128.0" } }, rows());
+                form.Close();
+              }
+            });
+        }
+
+        /// <summary> What the signed-in user may do here: draw regions, score calcium, QCA and QLVA. </summary>
+        private const string Permissions = "AnnotateROI,CalciumScoring,QCA,QLVA";
 
         /// <summary>
         /// A study of one series of square images, each black but for a centred square of half the
@@ -125,7 +164,7 @@ namespace Meltavex.Tests.PacsViewer
                         data[2 * (y * size + x)] = (byte)value;
                 Set(file, new Element(Tags.PixelData, VR.OW, new MemoryStream(data)));
             });
-            ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
+            ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>(), true);
             Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
             ViewerBehindTheCheck.PumpUntil(() => active() != null && active().ActiveImageBox != null
                 && active().ActiveImageBox.DisplaySetDocument != null && active().ActiveImageBox.DisplaySetDocument.HasVisibleImage
@@ -141,20 +180,23 @@ namespace Meltavex.Tests.PacsViewer
 
         /// <summary>
         /// Draws with a tool (picked by its command unless null) through image points (pixel centres)
-        /// on the first image shown, through the drag handler the tool calls, in the box's client space.
+        /// on the first image shown: the drag its image control reports on a drag with the button the
+        /// selected tool takes, in the control's client space.
         /// </summary>
-        internal static void Drag(LightBox lightBox, string tool,
-            Func<Meltavex.Libraries.DicomControls.DicomImageControl, DragOp, CommandProcessor.DragSubOp, object> handler, params Point[] imagePoints)
+        internal static void Drag(LightBox lightBox, string tool, params Point[] imagePoints)
         {
             if (tool != null)
                 App.Instance.MainForm.ToolManager.ActivateTool(lightBox, tool, null);
             ImageControl control = null;
             ViewerBehindTheCheck.PumpUntil(() => (control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().FirstOrDefault(c => c.ImageView != null)) != null);
             Point[] points = imagePoints.Select(p => Point.Round(control.ImageView.ConvertPointToClientSpace(new PointF(p.X + 0.5f, p.Y + 0.5f)))).ToArray();
-            handler(control, new DragOp(0, points[0], Point.Empty), CommandProcessor.DragSubOp.DragBegin);
-            for (int i = 1; i < points.Length; i++)
-                handler(control, new DragOp(0, points[i], Point.Empty), CommandProcessor.DragSubOp.DragMove);
-            handler(control, new DragOp(0, points.Last(), Point.Empty), CommandProcessor.DragSubOp.DragEnd);
+            var mode = DicomImageControl.DragModes[(int)App.Instance.Preferences.Mouse.SelectedToolDragSlot];
+            Action<string, Point> report = (name, point) => ((Delegate)typeof(DicomImageControl).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control))
+                .DynamicInvoke(control, new DicomImageControl.DragOpEventArgs(mode, point, Point.Empty));
+            report("DragOpBeginning", points[0]);
+            foreach (Point point in points.Skip(1))
+                report("DragOpPerformed", point);
+            report("DragOpEnded", points.Last());
         }
     }
 }
