@@ -164,7 +164,7 @@ namespace Meltavex.Tests.PacsViewer
                         data[2 * (y * size + x)] = (byte)value;
                 Set(file, new Element(Tags.PixelData, VR.OW, new MemoryStream(data)));
             });
-            ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>(), true);
+            ViewerBehindTheCheck.OpenInitialStudyFrom(App.Instance.DataSources.PatientCDDataSource, studyUid, new List<Form>());
             Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
             ViewerBehindTheCheck.PumpUntil(() => active() != null && active().ActiveImageBox != null
                 && active().ActiveImageBox.DisplaySetDocument != null && active().ActiveImageBox.DisplaySetDocument.HasVisibleImage
