@@ -85,6 +85,7 @@ namespace Meltavex.Tests.PacsViewer
               // Signed in before the dialogs are dismissed: the sign-in's own dialogs are answered.
               ViewerBehindTheCheck.SignIn(Permissions);
               using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+              try
               {
                 // Four phases of one slice, 100 ms apart; the bright square holds 10, 20, 30, 40.
                 LightBox lightBox = OpenStudy("PV-36R", "MR", 4, 16, (image, file) =>
@@ -106,6 +107,10 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.Equal(new[] { new PointF(0.1f, 10), new PointF(0.2f, 20), new PointF(0.3f, 30), new PointF(0.4f, 40) }, curve.Points.ToArray());
                 form.Close();
               }
+              finally
+              {
+                  ViewerBehindTheCheck.SignOut();
+              }
             });
         }
 
@@ -118,6 +123,7 @@ namespace Meltavex.Tests.PacsViewer
               // Signed in before the dialogs are dismissed: the sign-in's own dialogs are answered.
               ViewerBehindTheCheck.SignIn(Permissions);
               using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+              try
               {
                 // One slice 3 mm thick of 0.5 mm pixels; the square of 16x16 pixels (64 mm²) holds 250 HU.
                 LightBox lightBox = OpenStudy("PV-36C", "CT", 1, 32, (image, file) =>
@@ -138,6 +144,10 @@ namespace Meltavex.Tests.PacsViewer
                 Drag(lightBox, null, new Point(1, 15), new Point(30, 15));
                 Assert.Equal(new[] { new[] { "LM", "1", "192.0", "128.0" }, new[] { "All", "1", "192.0", "128.0" } }, rows());
                 form.Close();
+              }
+              finally
+              {
+                  ViewerBehindTheCheck.SignOut();
               }
             });
         }
