@@ -2,6 +2,8 @@ namespace Meltavex.Pacs.ViewerCore
 {
     using System;
     using System.Windows.Forms;
+    using Meltavex.Pacs.HangingProtocol;
+    using Meltavex.Pacs.PacsViewer;
 
     /// <summary>
     /// The surface a study presenter lays its image box controls out on.
@@ -28,6 +30,26 @@ namespace Meltavex.Pacs.ViewerCore
             EventHandler handler = DockingChanged;
             if (handler != null)
                 handler(sender, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// An image box laid out on the surface hands its wheel turns to the viewer's tool manager,
+        /// which acts on them by the wheel preferences, until it is taken off again.
+        /// </summary>
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            ImageBoxControl box = e.Control as ImageBoxControl;
+            if (box != null)
+                App.Instance.MainForm.ToolManager.RegisterImageBoxControlForMouseWheel(box);
+        }
+
+        protected override void OnControlRemoved(ControlEventArgs e)
+        {
+            base.OnControlRemoved(e);
+            ImageBoxControl box = e.Control as ImageBoxControl;
+            if (box != null)
+                App.Instance.MainForm.ToolManager.UnregisterImageBoxControlForMouseWheel(box);
         }
 
         #endregion
