@@ -92,6 +92,51 @@ namespace Meltavex.Tests.PacsViewer
             });
         }
 
+        [Fact]
+        public void FlipOfTheSelectedImagesTurnsTheShownImageOver()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                // The images grow brighter to the right.
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35C");
+                float[] before = LeftAndRight(lightBox);
+                Assert.True(before[0] < before[1]);
+
+                // With no image selected the flip only warns (the light box's selection warning).
+                var warnings = new List<Form>();
+                using (ViewerBehindTheCheck.DismissDialogs(warnings))
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_FlipHorizontal", null);
+                Assert.Single(warnings);
+                Assert.Equal(before, LeftAndRight(lightBox));
+
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_SelectAllImages", null);
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_FlipHorizontal", null);
+                float[] after = LeftAndRight(lightBox);
+                Assert.True(after[0] > after[1]);
+            });
+        }
+
+        [Fact]
+        public void SmoothSpreadsABrightPointOverItsNeighbours()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                // One bright pixel in the middle of black 8x8 images.
+                var point = new byte[8 * 8 * 2];
+                point[2 * (4 * 8 + 4) + 1] = 0x0f;
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35D", (series, file) =>
+                {
+                    file.DataSet.Remove(Tags.PixelData);
+                    file.DataSet.Add(new Element(Tags.PixelData, VR.OW, new MemoryStream(point)));
+                });
+                int before = LitPixels(lightBox);
+
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_SelectAllImages", null);
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Smooth", null);
+                Assert.True(LitPixels(lightBox) > before);
+            });
+        }
+
         private static string CommandLine(Process process)
         {
             try { return File.ReadAllText("/proc/" + process.Id + "/cmdline").Replace('\0', ' '); }
@@ -109,12 +154,34 @@ namespace Meltavex.Tests.PacsViewer
         /// </summary>
         private static Color CenterPixel(LightBox lightBox)
         {
-            Control image = ViewerBehindTheCheck.Descendants(lightBox).First(c => c.GetType().Name == "ImageControl" && c.Visible);
-            using (var bitmap = new Bitmap(image.Width, image.Height))
+            using (Bitmap drawn = Drawn(lightBox))
+                return drawn.GetPixel(drawn.Width / 2, drawn.Height / 2);
+        }
+
+        /// <summary>
+        /// The brightness left and right of the middle of the image fitted into the box.
+        /// </summary>
+        private static float[] LeftAndRight(LightBox lightBox)
+        {
+            using (Bitmap drawn = Drawn(lightBox))
             {
-                image.DrawToBitmap(bitmap, new Rectangle(0, 0, image.Width, image.Height));
-                return bitmap.GetPixel(image.Width / 2, image.Height / 2);
+                int quarter = Math.Min(drawn.Width, drawn.Height) / 4;
+                return new[] { drawn.GetPixel(drawn.Width / 2 - quarter, drawn.Height / 2).GetBrightness(), drawn.GetPixel(drawn.Width / 2 + quarter, drawn.Height / 2).GetBrightness() };
             }
+        }
+
+        private static int LitPixels(LightBox lightBox)
+        {
+            using (Bitmap drawn = Drawn(lightBox))
+                return Enumerable.Range(0, drawn.Width * drawn.Height).Count(i => drawn.GetPixel(i % drawn.Width, i / drawn.Width).GetBrightness() > 0.05);
+        }
+
+        private static Bitmap Drawn(LightBox lightBox)
+        {
+            Control image = ViewerBehindTheCheck.Descendants(lightBox).First(c => c.GetType().Name == "ImageControl" && c.Visible);
+            var bitmap = new Bitmap(image.Width, image.Height);
+            image.DrawToBitmap(bitmap, new Rectangle(0, 0, image.Width, image.Height));
+            return bitmap;
         }
     }
 }
