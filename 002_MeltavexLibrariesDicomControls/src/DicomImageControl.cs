@@ -157,10 +157,13 @@ namespace Meltavex.Libraries.DicomControls
             ClickMode.None, ClickMode.None, ClickMode.CONTEXT_MENU, ClickMode.None, ClickMode.None
         };
 
-        /// <summary> Drag modes, indexed by DragSlot. </summary>
+        /// <summary>
+        /// Drag modes, indexed by DragSlot: left and right window/level (a selected tool takes the
+        /// left), left and right together zoom, the middle button pans.
+        /// </summary>
         public static DragMode[] DragModes = new DragMode[]
         {
-            DragMode.None, DragMode.WindowLevel, DragMode.Zoom, DragMode.Zoom, DragMode.Pan
+            DragMode.None, DragMode.WindowLevel, DragMode.WindowLevel, DragMode.Zoom, DragMode.Pan
         };
 
         /// <summary> True once the drag modes were loaded from preferences. </summary>
@@ -412,6 +415,10 @@ namespace Meltavex.Libraries.DicomControls
                 base.OnPaint(e);
                 return;
             }
+            // The renderer draws the image and its overlays only: the rest is cleared to black
+            // first, as the Direct3D renderer clears its surface, or what a panned or zoomed image
+            // left behind stays around it.
+            e.Graphics.Clear(Color.Black);
             _renderer.RenderDocumentImage(e.Graphics, GetRenderParams(), _sizeChanged);
             _sizeChanged = false;
             base.OnPaint(e);

@@ -8,7 +8,7 @@ using Meltavex.PACS.Services.DTOs;
 
 namespace Meltavex.Stubs.PacsServer
 {
-    public class PatientDataService : MarshalByRefObject, IReadPatientStudies, IReadSeries, IReadDatasets
+    public partial class PatientDataService : MarshalByRefObject, IReadPatientStudies, IReadSeries, IReadDatasets
     {
         private readonly FolderArchive _archive;
 
@@ -32,6 +32,11 @@ namespace Meltavex.Stubs.PacsServer
             return _archive.Index().FindStudies(filter);
         }
 
+        public List<PatientStudyInfo> ReadOlderRelatedPatientStudies(RelatedPatientStudyData primaryStudy, RelatedStudyCriteria relatedStudyCriteria)
+        {
+            return _archive.Index().ReadOlderRelatedPatientStudies(primaryStudy, relatedStudyCriteria);
+        }
+
         public List<SeriesStudyInfo> ReadSeriesForStudy(string studyUID)
         {
             return _archive.Index().ReadSeriesForStudy(studyUID);
@@ -43,7 +48,6 @@ namespace Meltavex.Stubs.PacsServer
         }
 
         PartialQueryResults<PatientStudyInfo> IReadPatientStudies.ReadExtendedPatientStudiesForPatient(PartialQueryParams<PatientIdentifier> patientID) { throw new NotSupportedException(); }
-        List<PatientStudyInfo> IReadPatientStudies.ReadOlderRelatedPatientStudies(RelatedPatientStudyData primaryStudy, RelatedStudyCriteria relatedStudyCriteria) { throw new NotSupportedException(); }
         List<PatientStudyInfo> IReadPatientStudies.ReadStudiesByUID(string studyUID) { throw new NotSupportedException(); }
         SeriesStudyInfo IReadSeries.ReadSeries(string seriesUID) { throw new NotSupportedException(); }
         SeriesDetailInfo IReadSeries.ReadSeriesDetailBySeriesUID(string seriesUID) { throw new NotSupportedException(); }
