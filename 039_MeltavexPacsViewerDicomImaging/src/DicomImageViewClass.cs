@@ -547,6 +547,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             set
             {
                 _colorMapName = value;
+                // The color map is applied when drawing, so the shown image is drawn again.
+                FireRedraw();
             }
         }
 
