@@ -137,6 +137,41 @@ namespace Meltavex.Tests.PacsViewer
             });
         }
 
+        [Fact]
+        public void ExportToFileSignedInWithItsPermissionWritesTheShownImage()
+        {
+            string png = Path.Combine(Path.GetTempPath(), "pv35-" + Guid.NewGuid().ToString("N") + ".png");
+            ViewerBehindTheCheck.Run(() =>
+            {
+                try
+                {
+                    ViewerBehindTheCheck.SignIn("ExportLocalFile");
+                    LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35E");
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_SelectAllImages", null);
+                    // The save dialog (Mono's own) takes the file name as a user types it and is saved.
+                    var save = new Timer { Interval = 200 };
+                    save.Tick += (sender, e) =>
+                    {
+                        foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "DialogForm").ToArray())
+                        {
+                            save.Stop();
+                            ViewerBehindTheCheck.Descendants(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = png;
+                            ViewerBehindTheCheck.Descendants(dialog).OfType<Button>().First(b => b.Text == "Save").PerformClick();
+                        }
+                    };
+                    save.Start();
+                    using (save)
+                        App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_ExportToFile", null);
+                }
+                finally
+                {
+                    ViewerBehindTheCheck.SignOut();
+                }
+            });
+            using (var exported = new Bitmap(png))
+                Assert.True(exported.GetPixel(exported.Width / 2, exported.Height / 4).GetBrightness() < exported.GetPixel(exported.Width / 2, 3 * exported.Height / 4).GetBrightness());
+        }
+
         private static string CommandLine(Process process)
         {
             try { return File.ReadAllText("/proc/" + process.Id + "/cmdline").Replace('\0', ' '); }
