@@ -93,6 +93,23 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         [Fact]
+        public void AutoWindowLevelBringsBackTheImageFromAWindowThatHidesIt()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35F");
+                // A window far above the pixels draws the image all black.
+                lightBox.ActiveImageBox.DisplaySetDocument.SetImageWindowLevel(1, 30000, true, true);
+                float[] hidden = LeftAndRight(lightBox);
+                Assert.Equal(hidden[0], hidden[1]);
+
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_AutoWinLevel", null);
+                float[] shown = LeftAndRight(lightBox);
+                Assert.True(shown[0] < shown[1]);
+            });
+        }
+
+        [Fact]
         public void FlipOfTheSelectedImagesTurnsTheShownImageOver()
         {
             ViewerBehindTheCheck.Run(() =>
