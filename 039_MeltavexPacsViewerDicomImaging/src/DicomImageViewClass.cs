@@ -399,6 +399,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 _frameData = null;
                 _processedData = null;
                 _subtracted = _smoothed = _sharpened = _equalized = _localContrastEnhanced = false;
+                _intercept = _image.Intercept;
                 _pixelPadding = null;
                 if (_sourceRect.Right > sender.Width || _sourceRect.Bottom > sender.Height)
                 {
@@ -1700,6 +1701,9 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 values[i] = values[i] - referenceValues[i] + offset;
             }
             WriteValues(values);
+            // The intercept takes the offset back, so the shown values are the differences
+            // themselves (around 0, as the subtraction's window of 143 at level 1 expects).
+            _intercept = -offset * _slope;
             _subtracted = true;
             CalculateWindowLevel(false);
             FireRedraw();

@@ -155,6 +155,30 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         [Fact]
+        public void SubtractSignedInTakesTheActiveImageFromItsSeries()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                try
+                {
+                    ViewerBehindTheCheck.SignIn("UseDynamicImageProcessing");
+                    // Image n holds the ramp times n: the second image less the first is the ramp.
+                    LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35G");
+                    DisplaySetDocumentViewModel series = lightBox.ActiveImageBox.DisplaySetDocument;
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Subtract", null);
+
+                    // The differences (a few tens) fall inside the subtraction's window of 143 at level 1.
+                    Assert.All(LeftAndRight(lightBox), brightness => Assert.InRange(brightness, 0.1f, 0.9f));
+                    Assert.Contains(series.GetImageList(), image => image.ImageView.Subtracted);
+                }
+                finally
+                {
+                    ViewerBehindTheCheck.SignOut();
+                }
+            });
+        }
+
+        [Fact]
         public void ExportToFileSignedInWithItsPermissionWritesTheShownImage()
         {
             string png = Path.Combine(Path.GetTempPath(), "pv35-" + Guid.NewGuid().ToString("N") + ".png");
