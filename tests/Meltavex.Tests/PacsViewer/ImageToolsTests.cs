@@ -110,6 +110,31 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         [Fact]
+        public void MeasureLengthDragGivesMillimetresFromThePixelSpacing()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                // Pixels 0.5 mm apart; the drag crosses 6 of the 8 columns: 3 mm.
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35H", (series, file) =>
+                    file.DataSet.Add(new Element(Tags.PixelSpacing, VR.DS, "0.5\\0.5")));
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MeasureLength", null);
+                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
+                Rectangle image = control.RectangleToScreen(control.ImageRectangle);
+                int y = image.Y + image.Height / 2;
+                foreach (string step in new[] { "mousemove " + (image.X + image.Width / 8) + " " + y, "mousedown 1",
+                    "mousemove " + (image.X + image.Width / 2) + " " + y, "mousemove " + (image.X + 7 * image.Width / 8) + " " + y, "mouseup 1" })
+                {
+                    Process.Start("xdotool", step).WaitForExit();
+                    var pause = Stopwatch.StartNew();
+                    while (pause.ElapsedMilliseconds < 300)
+                        Application.DoEvents();
+                }
+                var line = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureLength>(((ImageDocumentViewModel)control.Document).ImageView.LastAnnotation);
+                Assert.InRange(line.Length, 2.5, 3.5);
+            });
+        }
+
+        [Fact]
         public void FlipOfTheSelectedImagesTurnsTheShownImageOver()
         {
             ViewerBehindTheCheck.Run(() =>
