@@ -92,6 +92,152 @@ namespace Meltavex.Tests.PacsViewer
             });
         }
 
+        [Fact]
+        public void AutoWindowLevelBringsBackTheImageFromAWindowThatHidesIt()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35F");
+                // A window far above the pixels draws the image all black.
+                lightBox.ActiveImageBox.DisplaySetDocument.SetImageWindowLevel(1, 30000, true, true);
+                float[] hidden = LeftAndRight(lightBox);
+                Assert.Equal(hidden[0], hidden[1]);
+
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_AutoWinLevel", null);
+                float[] shown = LeftAndRight(lightBox);
+                Assert.True(shown[0] < shown[1]);
+            });
+        }
+
+        [Fact]
+        public void MeasureLengthDragGivesMillimetresFromThePixelSpacing()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                // Pixels 0.5 mm apart; the drag crosses 6 of the 8 columns: 3 mm.
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35H", (series, file) =>
+                    file.DataSet.Add(new Element(Tags.PixelSpacing, VR.DS, "0.5\\0.5")));
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MeasureLength", null);
+                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
+                Rectangle image = control.RectangleToScreen(control.ImageRectangle);
+                int y = image.Y + image.Height / 2;
+                foreach (string step in new[] { "mousemove " + (image.X + image.Width / 8) + " " + y, "mousedown 1",
+                    "mousemove " + (image.X + image.Width / 2) + " " + y, "mousemove " + (image.X + 7 * image.Width / 8) + " " + y, "mouseup 1" })
+                {
+                    Process.Start("xdotool", step).WaitForExit();
+                    var pause = Stopwatch.StartNew();
+                    while (pause.ElapsedMilliseconds < 300)
+                        Application.DoEvents();
+                }
+                var line = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureLength>(((ImageDocumentViewModel)control.Document).ImageView.LastAnnotation);
+                Assert.InRange(line.Length, 2.5, 3.5);
+            });
+        }
+
+        [Fact]
+        public void FlipOfTheSelectedImagesTurnsTheShownImageOver()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                // The images grow brighter to the right.
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35C");
+                float[] before = LeftAndRight(lightBox);
+                Assert.True(before[0] < before[1]);
+
+                // With no image selected the flip only warns (the light box's selection warning).
+                var warnings = new List<Form>();
+                using (ViewerBehindTheCheck.DismissDialogs(warnings))
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_FlipHorizontal", null);
+                Assert.Single(warnings);
+                Assert.Equal(before, LeftAndRight(lightBox));
+
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_SelectAllImages", null);
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_FlipHorizontal", null);
+                float[] after = LeftAndRight(lightBox);
+                Assert.True(after[0] > after[1]);
+            });
+        }
+
+        [Fact]
+        public void SmoothSpreadsABrightPointOverItsNeighbours()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                // One bright pixel in the middle of black 8x8 images.
+                var point = new byte[8 * 8 * 2];
+                point[2 * (4 * 8 + 4) + 1] = 0x0f;
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35D", (series, file) =>
+                {
+                    file.DataSet.Remove(Tags.PixelData);
+                    file.DataSet.Add(new Element(Tags.PixelData, VR.OW, new MemoryStream(point)));
+                });
+                int before = LitPixels(lightBox);
+
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_SelectAllImages", null);
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Smooth", null);
+                Assert.True(LitPixels(lightBox) > before);
+            });
+        }
+
+        [Fact]
+        public void SubtractSignedInTakesTheActiveImageFromItsSeries()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                try
+                {
+                    ViewerBehindTheCheck.SignIn("UseDynamicImageProcessing");
+                    // Image n holds the ramp times n: the second image less the first is the ramp.
+                    LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35G");
+                    DisplaySetDocumentViewModel series = lightBox.ActiveImageBox.DisplaySetDocument;
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Subtract", null);
+
+                    // The differences (a few tens) fall inside the subtraction's window of 143 at level 1.
+                    Assert.All(LeftAndRight(lightBox), brightness => Assert.InRange(brightness, 0.1f, 0.9f));
+                    Assert.Contains(series.GetImageList(), image => image.ImageView.Subtracted);
+                }
+                finally
+                {
+                    ViewerBehindTheCheck.SignOut();
+                }
+            });
+        }
+
+        [Fact]
+        public void ExportToFileSignedInWithItsPermissionWritesTheShownImage()
+        {
+            string png = Path.Combine(Path.GetTempPath(), "pv35-" + Guid.NewGuid().ToString("N") + ".png");
+            ViewerBehindTheCheck.Run(() =>
+            {
+                try
+                {
+                    ViewerBehindTheCheck.SignIn("ExportLocalFile");
+                    LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35E");
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_SelectAllImages", null);
+                    // The save dialog (Mono's own) takes the file name as a user types it and is saved.
+                    var save = new Timer { Interval = 200 };
+                    save.Tick += (sender, e) =>
+                    {
+                        foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "DialogForm").ToArray())
+                        {
+                            save.Stop();
+                            ViewerBehindTheCheck.Descendants(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = png;
+                            ViewerBehindTheCheck.Descendants(dialog).OfType<Button>().First(b => b.Text == "Save").PerformClick();
+                        }
+                    };
+                    save.Start();
+                    using (save)
+                        App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_ExportToFile", null);
+                }
+                finally
+                {
+                    ViewerBehindTheCheck.SignOut();
+                }
+            });
+            using (var exported = new Bitmap(png))
+                Assert.True(exported.GetPixel(exported.Width / 2, exported.Height / 4).GetBrightness() < exported.GetPixel(exported.Width / 2, 3 * exported.Height / 4).GetBrightness());
+        }
+
         private static string CommandLine(Process process)
         {
             try { return File.ReadAllText("/proc/" + process.Id + "/cmdline").Replace('\0', ' '); }
@@ -109,12 +255,34 @@ namespace Meltavex.Tests.PacsViewer
         /// </summary>
         private static Color CenterPixel(LightBox lightBox)
         {
-            Control image = ViewerBehindTheCheck.Descendants(lightBox).First(c => c.GetType().Name == "ImageControl" && c.Visible);
-            using (var bitmap = new Bitmap(image.Width, image.Height))
+            using (Bitmap drawn = Drawn(lightBox))
+                return drawn.GetPixel(drawn.Width / 2, drawn.Height / 2);
+        }
+
+        /// <summary>
+        /// The brightness left and right of the middle of the image fitted into the box.
+        /// </summary>
+        private static float[] LeftAndRight(LightBox lightBox)
+        {
+            using (Bitmap drawn = Drawn(lightBox))
             {
-                image.DrawToBitmap(bitmap, new Rectangle(0, 0, image.Width, image.Height));
-                return bitmap.GetPixel(image.Width / 2, image.Height / 2);
+                int quarter = Math.Min(drawn.Width, drawn.Height) / 4;
+                return new[] { drawn.GetPixel(drawn.Width / 2 - quarter, drawn.Height / 2).GetBrightness(), drawn.GetPixel(drawn.Width / 2 + quarter, drawn.Height / 2).GetBrightness() };
             }
+        }
+
+        private static int LitPixels(LightBox lightBox)
+        {
+            using (Bitmap drawn = Drawn(lightBox))
+                return Enumerable.Range(0, drawn.Width * drawn.Height).Count(i => drawn.GetPixel(i % drawn.Width, i / drawn.Width).GetBrightness() > 0.05);
+        }
+
+        private static Bitmap Drawn(LightBox lightBox)
+        {
+            Control image = ViewerBehindTheCheck.Descendants(lightBox).First(c => c.GetType().Name == "ImageControl" && c.Visible);
+            var bitmap = new Bitmap(image.Width, image.Height);
+            image.DrawToBitmap(bitmap, new Rectangle(0, 0, image.Width, image.Height));
+            return bitmap;
         }
     }
 }
