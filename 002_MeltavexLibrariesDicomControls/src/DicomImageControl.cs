@@ -35,7 +35,9 @@ namespace Meltavex.Libraries.DicomControls
             PLAY = 19,
             SHUTTER_CIRCLE = 20,
             PAN = 21,
-            ZOOM = 22
+            // The default of the plain left click (ClickSlot.ZOOM, the selected tool's slot, which
+            // Workspace gives back with no tool): the viewer reads it as SELECT_ACTIVE_IMAGE.
+            ZOOM = 5
         }
 
         /// <summary>

@@ -23,9 +23,10 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         ShowContextMenu,
         SubtractReference,
         ToggleActiveSelected,
-        SelectImage,
-        SelectToggleImage,
-        SelectFromLastSelectedImage,
-        SendOrBurn
+        SendOrBurn,
+        // CommandProcessor's selection commands send these names, TiledImageBox reads the ones above.
+        SelectImage = SelectActiveChild,
+        SelectToggleImage = ToggleActiveSelected,
+        SelectFromLastSelectedImage = SelectFromLastSelectedChild
     }
 }
