@@ -86,15 +86,45 @@ namespace Meltavex.Tests.PacsViewer
                 var shown = (ImageDocumentViewModel)control.Document;
                 double width = shown.ImageView.WindowWidth, center = shown.ImageView.WindowCenter;
                 int x = image.X + image.Width / 2, y = image.Y + image.Height / 2;
-                foreach (string step in new[] { "mousemove " + x + " " + y, "mousedown 3", "mousemove " + (x + 20) + " " + (y - 10), "mousemove " + (x + 60) + " " + (y - 40), "mouseup 3" })
-                {
-                    Process.Start("xdotool", step).WaitForExit();
-                    var pause = Stopwatch.StartNew();
-                    while (pause.ElapsedMilliseconds < 300)
-                        Application.DoEvents();
-                }
+                Xdo("mousemove " + x + " " + y, "mousedown 3", "mousemove " + (x + 20) + " " + (y - 10), "mousemove " + (x + 60) + " " + (y - 40), "mouseup 3");
                 Assert.True(shown.ImageView.WindowWidth != width || shown.ImageView.WindowCenter != center);
             });
+        }
+
+        /// <summary>
+        /// Issue 33: with no tool chosen, a plain left click that the window system delivers to an
+        /// image selects that image, and "flip horizontal" (the study form's command) then flips it.
+        /// </summary>
+        [Fact]
+        public void ALeftClickOnAnImageSelectsItAndFlipThenFlipsIt()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = OpenStudy();
+                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<TiledImageBox>().Where(box => box.DisplaySetDocument != null)
+                    .OrderBy(box => box.Left).SelectMany(box => ViewerBehindTheCheck.Descendants(box).OfType<ImageControl>()).First();
+                var shown = (ImageDocumentViewModel)control.Document;
+                Rectangle image = control.RectangleToScreen(control.ImageRectangle);
+                Assert.False(shown.IsSelected);
+
+                Xdo("mousemove " + (image.X + image.Width / 2) + " " + (image.Y + image.Height / 2), "click 1");
+                Assert.True(shown.IsSelected);
+                bool flipped = shown.ImageView.DicomImage.FlipAlongVerticalAxis;
+                CommandProcessor.StudyForm_FlipHorizontal(lightBox);
+                Assert.NotEqual(flipped, shown.ImageView.DicomImage.FlipAlongVerticalAxis);
+            });
+        }
+
+        /// <summary> Hands each xdotool step to the X server and lets the viewer take it in. </summary>
+        private static void Xdo(params string[] steps)
+        {
+            foreach (string step in steps)
+            {
+                Process.Start("xdotool", step).WaitForExit();
+                var pause = Stopwatch.StartNew();
+                while (pause.ElapsedMilliseconds < 300)
+                    Application.DoEvents();
+            }
         }
 
         [Fact]
