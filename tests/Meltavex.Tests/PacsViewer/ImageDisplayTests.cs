@@ -115,6 +115,38 @@ namespace Meltavex.Tests.PacsViewer
             });
         }
 
+        /// <summary>
+        /// Issue 33: with the plain wheel given "show next image" (Options, mouse page: the default
+        /// table gives it no mode), a wheel turn the X server delivers over a clicked image steps
+        /// that image box's series.
+        /// </summary>
+        [Fact]
+        public void AWheelTurnOverAnImageStepsItsSeries()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = OpenStudy();
+                TiledImageBox box = ViewerBehindTheCheck.Descendants(lightBox).OfType<TiledImageBox>().Where(b => b.DisplaySetDocument != null).OrderBy(b => b.Left).First();
+                ImageControl control = ViewerBehindTheCheck.Descendants(box).OfType<ImageControl>().First();
+                Rectangle image = control.RectangleToScreen(control.ImageRectangle);
+                var mouse = Meltavex.Pacs.PacsViewer.App.Instance.Preferences.Mouse;
+                mouse.SetWheelMode(MouseWheelProperties.MouseWheelSlot.DOWN, MouseWheelProperties.MouseWheelMode.SHOW_NEXT_IMAGE);
+                try
+                {
+                    Xdo("mousemove " + (image.X + image.Width / 2) + " " + (image.Y + image.Height / 2), "click 1", "click 5");
+                    Assert.Equal(1, box.DisplaySetDocument.FirstVisibleImageIdx);
+                }
+                finally
+                {
+                    // The other tests open the same study in the same viewer: as it was opened.
+                    mouse.SetWheelMode(MouseWheelProperties.MouseWheelSlot.DOWN, MouseWheelProperties.MouseWheelMode.NONE);
+                    box.DisplaySetDocument.FirstVisibleImageIdx = 0;
+                    foreach (ImageDocumentViewModel shown in box.DisplaySetDocument.GetImageList())
+                        shown.IsSelected = false;
+                }
+            });
+        }
+
         /// <summary> Hands each xdotool step to the X server and lets the viewer take it in. </summary>
         private static void Xdo(params string[] steps)
         {
