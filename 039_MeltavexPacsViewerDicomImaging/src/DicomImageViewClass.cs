@@ -399,6 +399,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 _frameData = null;
                 _processedData = null;
                 _subtracted = _smoothed = _sharpened = _equalized = _localContrastEnhanced = false;
+                _intercept = _image.Intercept;
                 _pixelPadding = null;
                 if (_sourceRect.Right > sender.Width || _sourceRect.Bottom > sender.Height)
                 {
@@ -547,6 +548,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             set
             {
                 _colorMapName = value;
+                // The color map is applied when drawing, so the shown image is drawn again.
+                FireRedraw();
             }
         }
 
@@ -1698,6 +1701,9 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 values[i] = values[i] - referenceValues[i] + offset;
             }
             WriteValues(values);
+            // The intercept takes the offset back, so the shown values are the differences
+            // themselves (around 0, as the subtraction's window of 143 at level 1 expects).
+            _intercept = -offset * _slope;
             _subtracted = true;
             CalculateWindowLevel(false);
             FireRedraw();
@@ -2143,8 +2149,12 @@ namespace Meltavex.Pacs.ViewerDicomImaging
 
         public void SetAnnotationInProgressAsCompleted()
         {
+            Annotation completed = AnnotationInProgress;
             _image.SetAnnotationInProgressAsCompleted(_frameNumber);
             UpdateAnnotationReferences();
+            // A completed annotation is a finding: a measurements form that asked for it by name takes its figures.
+            if (completed != null && completed.Complete && FindingsProvider != null)
+                FindingsProvider.Report(_image.InstanceUidForAnnotations.ToString(), completed);
         }
 
         /// <summary> The annotations of this frame, oldest first. </summary>
