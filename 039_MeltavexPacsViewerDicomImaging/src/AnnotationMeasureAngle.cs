@@ -45,8 +45,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         }
 
         /// <summary>
-        /// Cached angle in degrees; _bAngleValid is never cleared in this class, so a later point
-        /// move keeps the old value.
+        /// Angle in degrees; GetText works it out again from the points each time, as the third
+        /// point moves while its drag goes on.
         /// </summary>
         double _angle;
         bool _bAngleValid;
@@ -100,8 +100,8 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             if (!IsValid())
                 return "";
 
-            if (!_bAngleValid)
-                CalculateAngle();
+            _bAngleValid = false;
+            CalculateAngle();
 
             // "F" formats with two decimals under the current culture.
             return _angle.ToString("F") + "º";

@@ -121,16 +121,40 @@ namespace Meltavex.Tests.PacsViewer
                 ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
                 Rectangle image = control.RectangleToScreen(control.ImageRectangle);
                 int y = image.Y + image.Height / 2;
-                foreach (string step in new[] { "mousemove " + (image.X + image.Width / 8) + " " + y, "mousedown 1",
-                    "mousemove " + (image.X + image.Width / 2) + " " + y, "mousemove " + (image.X + 7 * image.Width / 8) + " " + y, "mouseup 1" })
-                {
-                    Process.Start("xdotool", step).WaitForExit();
-                    var pause = Stopwatch.StartNew();
-                    while (pause.ElapsedMilliseconds < 300)
-                        Application.DoEvents();
-                }
+                Xdo("mousemove " + (image.X + image.Width / 8) + " " + y, "mousedown 1",
+                    "mousemove " + (image.X + image.Width / 2) + " " + y, "mousemove " + (image.X + 7 * image.Width / 8) + " " + y, "mouseup 1");
                 var line = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureLength>(((ImageDocumentViewModel)control.Document).ImageView.LastAnnotation);
                 Assert.InRange(line.Length, 2.5, 3.5);
+            });
+        }
+
+        [Fact]
+        public void MeasureAngleAndAreaGiveDegreesAndSquareMillimetresFromThePixelSpacing()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                // 64x64 pixels 0.5 mm apart; the points lie 1/8 and 7/8 across the image, 48 pixels apart.
+                LightBox lightBox = CardiacAnalysisTests.OpenStudy("PV-35I", "CT", 1, 64, (image, file) =>
+                {
+                    CardiacAnalysisTests.Set(file, new Element(Tags.PixelSpacing, VR.DS, "0.5\\0.5"));
+                    return 200;
+                });
+                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
+                Rectangle shown = control.RectangleToScreen(control.ImageRectangle);
+                Func<int, int, string> at = (x, y) => "mousemove " + (shown.X + shown.Width * x / 8) + " " + (shown.Y + shown.Height * y / 8);
+                var view = ((ImageDocumentViewModel)control.Document).ImageView;
+
+                // Each short drag places a point where it ends: two arms meeting at a right angle.
+                CommandProcessor.StudyForm_MeasureAngle(lightBox);
+                Xdo(at(2, 2), "mousedown 1", at(1, 1), "mouseup 1", at(2, 6), "mousedown 1", at(1, 7), "mouseup 1", at(6, 6), "mousedown 1", at(7, 7), "mouseup 1");
+                var angle = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureAngle>(view.LastAnnotation);
+                Assert.InRange(double.Parse(angle.GetText().TrimEnd('º')), 88, 92);
+
+                // One drag round a square of 48 by 48 pixels: 576 mm².
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MeasureArea", null);
+                Xdo(at(1, 1), "mousedown 1", at(4, 1), at(7, 1), at(7, 4), at(7, 7), at(4, 7), at(1, 7), at(1, 4), "mouseup 1");
+                var area = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureArea>(view.LastAnnotation);
+                Assert.InRange(((Meltavex.Pacs.ViewerDicomImaging.IFinding)area).Measurements.First(m => m.Name == "Area").Value, 540, 620);
             });
         }
 
@@ -236,6 +260,20 @@ namespace Meltavex.Tests.PacsViewer
             });
             using (var exported = new Bitmap(png))
                 Assert.True(exported.GetPixel(exported.Width / 2, exported.Height / 4).GetBrightness() < exported.GetPixel(exported.Width / 2, 3 * exported.Height / 4).GetBrightness());
+        }
+
+        /// <summary>
+        /// Moves and presses the mouse on the screen (xdotool steps), letting the viewer take each step.
+        /// </summary>
+        private static void Xdo(params string[] steps)
+        {
+            foreach (string step in steps)
+            {
+                Process.Start("xdotool", step).WaitForExit();
+                var pause = Stopwatch.StartNew();
+                while (pause.ElapsedMilliseconds < 300)
+                    Application.DoEvents();
+            }
         }
 
         private static string CommandLine(Process process)

@@ -642,7 +642,7 @@ namespace Meltavex.Applications.PacsViewer
         public static void StudyForm_MeasureAngle(LightBox studyForm)
         {
             App.Instance.AnalysisService.TrackFeature("StudyForm_MeasureAngle");
-            App.Instance.MainForm.ToolManager.ProcessMenuItemClick(studyForm, "StudyForm_Pen");
+            App.Instance.MainForm.ToolManager.ProcessMenuItemClick(studyForm, "StudyForm_MeasureAngle");
         }
 
         public static void StudyForm_CobbAngle(LightBox studyForm)
