@@ -159,6 +159,35 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         [Fact]
+        public void MagnifyModeEnlargesTheImageUnderTheCursor()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                // The images grow brighter downwards: enlarged, the span about the cursor holds less of the ramp.
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35J");
+                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
+                Rectangle shown = control.RectangleToScreen(control.ImageRectangle);
+                Xdo("mousemove " + (shown.X + shown.Width / 2) + " " + (shown.Y + shown.Height / 2));
+                Func<float> spread = () =>
+                {
+                    using (Bitmap drawn = Drawn(lightBox))
+                        return drawn.GetPixel(drawn.Width / 2, drawn.Height / 2 + shown.Height / 10).GetBrightness() - drawn.GetPixel(drawn.Width / 2, drawn.Height / 2 - shown.Height / 10).GetBrightness();
+                };
+                float plain = spread();
+
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MagnifyMode", null);
+                try
+                {
+                    Assert.InRange(spread(), 0.01f, plain * 0.95f);
+                }
+                finally
+                {
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MagnifyMode", null);
+                }
+            });
+        }
+
+        [Fact]
         public void FlipOfTheSelectedImagesTurnsTheShownImageOver()
         {
             ViewerBehindTheCheck.Run(() =>
