@@ -16,7 +16,7 @@ namespace Meltavex.Common.ComponentModel
 		private bool _isDisposing;
 		private bool _isDisposed;
 		private bool _isDisposeValidationEnabled;
-		private bool _isTracingEnabled = true;
+		private bool _isTracingEnabled;
 		private bool _isTimingEnabled = true;
 
 		public event EventHandler Disposed;
@@ -72,7 +72,9 @@ namespace Meltavex.Common.ComponentModel
 		protected bool ThrowOnInvalidPropertyName { get; set; }
 
 		/// <summary>
-		/// Whether the model's verbose trace lines are logged (on unless a model turns it off).
+		/// Whether the model's verbose trace lines are logged (off unless a model turns it on: the
+		/// loaders' scheduler traces each pass, and every line posted to the main window's thread
+		/// flooded it).
 		/// </summary>
 		public bool IsTracingEnabled
 		{
