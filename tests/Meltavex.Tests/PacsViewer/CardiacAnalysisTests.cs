@@ -13,6 +13,8 @@ using Xunit;
 using Tags = Meltavex.Common.DicomData.VrDictionary.Tags;
 using System.Reflection;
 using Meltavex.Libraries.DicomControls;
+using Meltavex.Pacs.ViewerDependencies;
+using Meltavex.Pacs.ViewerDicomImaging;
 
 namespace Meltavex.Tests.PacsViewer
 {
@@ -152,6 +154,67 @@ namespace Meltavex.Tests.PacsViewer
             });
         }
 
+        [Fact]
+        public void MREjectionFractionSumsTheVentricleDrawnAtEachPhaseIntoVolumes()
+        {
+            var dialogs = new List<Form>();
+            ViewerBehindTheCheck.Run(() =>
+            {
+              ViewerBehindTheCheck.SignIn(Permissions);
+              try
+              {
+                // One short-axis slice 8 mm thick at two phases; the bright 16x16 square is the blood
+                // pool: 1 mm pixels at end-diastole (256 mm²), 0.5 mm at end-systole (64 mm²).
+                LightBox lightBox;
+                using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+                lightBox = OpenStudy("PV-36M", "MR", 2, 32, (image, file) =>
+                {
+                    file.DataSet.Add(new Element(Tags.TriggerTime, VR.DS, (400 * (image - 1)).ToString()));
+                    Set(file, new Element(Tags.ImagePositionPatient, VR.DS, "0\\0\\40"));
+                    Set(file, new Element(Tags.ImageOrientationPatient, VR.DS, "1\\0\\0\\0\\1\\0"));
+                    Set(file, new Element(Tags.PixelSpacing, VR.DS, image == 1 ? "1\\1" : "0.5\\0.5"));
+                    Set(file, new Element(Tags.SliceThickness, VR.DS, "8"));
+                    return 200;
+                });
+                var volumes = new List<double>();
+                using (ViewerBehindTheCheck.Answer<MREjectionFractionForm>(form =>
+                {
+                    // It opens at its saved size (200x400 here), too small to draw in: the user enlarges it.
+                    form.Size = new Size(1000, 700);
+                    Application.DoEvents();
+                    var selection = ViewerBehindTheCheck.Field<TiledImageBox>(form, "_selectionControl");
+                    foreach (string phase in new[] { "_diastole", "_systole" })
+                    {
+                        // The phase's image dragged from the selection box onto its edit panel, then
+                        // its ventricle marked: the muscle traced first, the circle around the pool after.
+                        ImageDocumentViewModel image = selection.DisplaySetDocuments[0][phase == "_diastole" ? 0 : 1];
+                        var drop = typeof(Control).GetMethod("OnDragDrop", BindingFlags.NonPublic | BindingFlags.Instance);
+                        drop.Invoke(ViewerBehindTheCheck.Field<Control>(form, phase + "EditPanel"), new object[] { new DragEventArgs(
+                            new DataObject(typeof(DragDropData).FullName, new DragDropData(image)), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+                        ViewerBehindTheCheck.Field<Button>(form, "_mark" + char.ToUpper(phase[1]) + phase.Substring(2) + "VentricleBtn").PerformClick();
+                        var box = ViewerBehindTheCheck.Field<TiledImageBox>(form, phase + "Control");
+                        ViewerBehindTheCheck.PumpUntil(() => ViewerBehindTheCheck.Descendants(box).OfType<ImageControl>().Any(c => c.ImageRectangle.Width > 64));
+                        Drag(box, null, new Point(2, 2), new Point(29, 2), new Point(29, 29), new Point(2, 29));
+                        Drag(box, null, new Point(1, 15), new Point(30, 15));
+                        ImageDocumentViewModel copy = box.DisplaySetDocuments.Single()[0];
+                        var drawn = (AnnotationEjectionFraction)copy.ImageView.DicomImage.AnnotationManager
+                            .GetAnnotations(copy.ImageView.DicomImage, copy.ImageView.OriginalFrameNumber).Single();
+                        volumes.Add((double)typeof(MREjectionFractionForm).GetMethod("CalculateVolumeOfPoints", BindingFlags.NonPublic | BindingFlags.Instance)
+                            .Invoke(form, new object[] { copy, drawn.VentriclePoints }));
+                    }
+                    form.DialogResult = DialogResult.Cancel;
+                }))
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MREjectionFraction", null);
+                // End-diastolic 256 mm² x 8 mm, end-systolic 64 mm² x 8 mm: ejection fraction 75%.
+                Assert.Equal(new[] { 2048.0, 512.0 }, volumes);
+              }
+              finally
+              {
+                  ViewerBehindTheCheck.SignOut();
+              }
+            });
+        }
+
         /// <summary> What the signed-in user may do here: draw regions, score calcium, QCA and QLVA. </summary>
         private const string Permissions = "AnnotateROI,CalciumScoring,QCA,QLVA";
 
@@ -193,10 +256,10 @@ namespace Meltavex.Tests.PacsViewer
         /// on the first image shown: the drag its image control reports on a drag with the button the
         /// selected tool takes, in the control's client space.
         /// </summary>
-        internal static void Drag(LightBox lightBox, string tool, params Point[] imagePoints)
+        internal static void Drag(Control lightBox, string tool, params Point[] imagePoints)
         {
             if (tool != null)
-                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, tool, null);
+                App.Instance.MainForm.ToolManager.ActivateTool((LightBox)lightBox, tool, null);
             ImageControl control = null;
             ViewerBehindTheCheck.PumpUntil(() => (control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().FirstOrDefault(c => c.ImageView != null)) != null);
             Point[] points = imagePoints.Select(p => Point.Round(control.ImageView.ConvertPointToClientSpace(new PointF(p.X + 0.5f, p.Y + 0.5f)))).ToArray();
