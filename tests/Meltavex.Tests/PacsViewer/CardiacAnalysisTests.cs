@@ -215,6 +215,31 @@ namespace Meltavex.Tests.PacsViewer
             });
         }
 
+        [Fact]
+        public void MREjectionFractionAsksBeforeMeasuringASeriesWithoutPixelSpacing()
+        {
+            var dialogs = new List<Form>();
+            ViewerBehindTheCheck.Run(() =>
+            {
+              ViewerBehindTheCheck.SignIn(Permissions);
+              using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+              try
+              {
+                LightBox lightBox = OpenStudy("PV-36N", "MR", 1, 16, (image, file) => 100);
+                int before = dialogs.Count;
+                // The question whether to go on uncalibrated is not answered Yes: no form opens.
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MREjectionFraction", null);
+                Form asked = Assert.Single(dialogs.Skip(before));
+                Assert.Equal(Strings.CommandProcessor0061, asked.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(asked));
+                Assert.Empty(Application.OpenForms.OfType<MREjectionFractionForm>());
+              }
+              finally
+              {
+                  ViewerBehindTheCheck.SignOut();
+              }
+            });
+        }
+
         /// <summary> What the signed-in user may do here: draw regions, score calcium, QCA and QLVA. </summary>
         private const string Permissions = "AnnotateROI,CalciumScoring,QCA,QLVA";
 
