@@ -240,6 +240,44 @@ namespace Meltavex.Tests.PacsViewer
             });
         }
 
+        [Fact]
+        public void QLVAGoesOnOnlyFromAnOutlineOfMoreThanTenPoints()
+        {
+            var dialogs = new List<Form>();
+            ViewerBehindTheCheck.Run(() =>
+            {
+              ViewerBehindTheCheck.SignIn(Permissions);
+              try
+              {
+                LightBox lightBox;
+                using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+                lightBox = OpenStudy("PV-36Q", "XA", 1, 32, (image, file) =>
+                {
+                    Set(file, new Element(Tags.PixelSpacing, VR.DS, "0.5\\0.5"));
+                    return 200;
+                });
+                var enabled = new List<bool>();
+                using (ViewerBehindTheCheck.Answer<QLVAForm>(form =>
+                {
+                    form.Size = new Size(800, 600);
+                    ViewerBehindTheCheck.PumpUntil(() => ViewerBehindTheCheck.Descendants(form).OfType<ImageControl>().Any(c => c.ImageRectangle.Width > 64));
+                    // The systolic outline traced with the pen: four points, then sixteen round the square.
+                    Drag(form, null, new Point(8, 8), new Point(23, 8), new Point(23, 23), new Point(8, 23));
+                    enabled.Add(ViewerBehindTheCheck.Field<Button>(form, "nextButton").Enabled);
+                    Drag(form, null, Enumerable.Range(0, 16).Select(i => new Point(i < 4 ? 8 + 5 * i : i < 8 ? 23 : i < 12 ? 23 - 5 * (i - 8) : 8, i < 4 ? 8 : i < 8 ? 8 + 5 * (i - 4) : i < 12 ? 23 : 23 - 5 * (i - 12))).ToArray());
+                    enabled.Add(ViewerBehindTheCheck.Field<Button>(form, "nextButton").Enabled);
+                    form.DialogResult = DialogResult.Cancel;
+                }))
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_EjectionFraction", null);
+                Assert.Equal(new[] { false, true }, enabled);
+              }
+              finally
+              {
+                  ViewerBehindTheCheck.SignOut();
+              }
+            });
+        }
+
         /// <summary> What the signed-in user may do here: draw regions, score calcium, QCA and QLVA. </summary>
         private const string Permissions = "AnnotateROI,CalciumScoring,QCA,QLVA";
 
