@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -86,7 +85,7 @@ namespace Meltavex.Tests.PacsViewer
                 var shown = (ImageDocumentViewModel)control.Document;
                 double width = shown.ImageView.WindowWidth, center = shown.ImageView.WindowCenter;
                 int x = image.X + image.Width / 2, y = image.Y + image.Height / 2;
-                Xdo("mousemove " + x + " " + y, "mousedown 3", "mousemove " + (x + 20) + " " + (y - 10), "mousemove " + (x + 60) + " " + (y - 40), "mouseup 3");
+                ViewerBehindTheCheck.Xdo("mousemove " + x + " " + y, "mousedown 3", "mousemove " + (x + 20) + " " + (y - 10), "mousemove " + (x + 60) + " " + (y - 40), "mouseup 3");
                 Assert.True(shown.ImageView.WindowWidth != width || shown.ImageView.WindowCenter != center);
             });
         }
@@ -107,7 +106,7 @@ namespace Meltavex.Tests.PacsViewer
                 Rectangle image = control.RectangleToScreen(control.ImageRectangle);
                 Assert.False(shown.IsSelected);
 
-                Xdo("mousemove " + (image.X + image.Width / 2) + " " + (image.Y + image.Height / 2), "click 1");
+                ViewerBehindTheCheck.Xdo("mousemove " + (image.X + image.Width / 2) + " " + (image.Y + image.Height / 2), "click 1");
                 Assert.True(shown.IsSelected);
                 bool flipped = shown.ImageView.DicomImage.FlipAlongVerticalAxis;
                 CommandProcessor.StudyForm_FlipHorizontal(lightBox);
@@ -133,7 +132,7 @@ namespace Meltavex.Tests.PacsViewer
                 mouse.SetWheelMode(MouseWheelProperties.MouseWheelSlot.DOWN, MouseWheelProperties.MouseWheelMode.SHOW_NEXT_IMAGE);
                 try
                 {
-                    Xdo("mousemove " + (image.X + image.Width / 2) + " " + (image.Y + image.Height / 2), "click 1", "click 5");
+                    ViewerBehindTheCheck.Xdo("mousemove " + (image.X + image.Width / 2) + " " + (image.Y + image.Height / 2), "click 1", "click 5");
                     Assert.Equal(1, box.DisplaySetDocument.FirstVisibleImageIdx);
                 }
                 finally
@@ -145,18 +144,6 @@ namespace Meltavex.Tests.PacsViewer
                         shown.IsSelected = false;
                 }
             });
-        }
-
-        /// <summary> Hands each xdotool step to the X server and lets the viewer take it in. </summary>
-        private static void Xdo(params string[] steps)
-        {
-            foreach (string step in steps)
-            {
-                Process.Start("xdotool", step).WaitForExit();
-                var pause = Stopwatch.StartNew();
-                while (pause.ElapsedMilliseconds < 300)
-                    Application.DoEvents();
-            }
         }
 
         [Fact]

@@ -121,7 +121,7 @@ namespace Meltavex.Tests.PacsViewer
                 ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
                 Rectangle image = control.RectangleToScreen(control.ImageRectangle);
                 int y = image.Y + image.Height / 2;
-                Xdo("mousemove " + (image.X + image.Width / 8) + " " + y, "mousedown 1",
+                ViewerBehindTheCheck.Xdo("mousemove " + (image.X + image.Width / 8) + " " + y, "mousedown 1",
                     "mousemove " + (image.X + image.Width / 2) + " " + y, "mousemove " + (image.X + 7 * image.Width / 8) + " " + y, "mouseup 1");
                 var line = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureLength>(((ImageDocumentViewModel)control.Document).ImageView.LastAnnotation);
                 Assert.InRange(line.Length, 2.5, 3.5);
@@ -146,13 +146,13 @@ namespace Meltavex.Tests.PacsViewer
 
                 // Each short drag places a point where it ends: two arms meeting at a right angle.
                 CommandProcessor.StudyForm_MeasureAngle(lightBox);
-                Xdo(at(2, 2), "mousedown 1", at(1, 1), "mouseup 1", at(2, 6), "mousedown 1", at(1, 7), "mouseup 1", at(6, 6), "mousedown 1", at(7, 7), "mouseup 1");
+                ViewerBehindTheCheck.Xdo(at(2, 2), "mousedown 1", at(1, 1), "mouseup 1", at(2, 6), "mousedown 1", at(1, 7), "mouseup 1", at(6, 6), "mousedown 1", at(7, 7), "mouseup 1");
                 var angle = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureAngle>(view.LastAnnotation);
                 Assert.InRange(double.Parse(angle.GetText().TrimEnd('º')), 88, 92);
 
                 // One drag round a square of 48 by 48 pixels: 576 mm².
                 App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MeasureArea", null);
-                Xdo(at(1, 1), "mousedown 1", at(4, 1), at(7, 1), at(7, 4), at(7, 7), at(4, 7), at(1, 7), at(1, 4), "mouseup 1");
+                ViewerBehindTheCheck.Xdo(at(1, 1), "mousedown 1", at(4, 1), at(7, 1), at(7, 4), at(7, 7), at(4, 7), at(1, 7), at(1, 4), "mouseup 1");
                 var area = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureArea>(view.LastAnnotation);
                 Assert.InRange(((Meltavex.Pacs.ViewerDicomImaging.IFinding)area).Measurements.First(m => m.Name == "Area").Value, 540, 620);
             });
@@ -167,7 +167,7 @@ namespace Meltavex.Tests.PacsViewer
                 LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35J");
                 ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
                 Rectangle shown = control.RectangleToScreen(control.ImageRectangle);
-                Xdo("mousemove " + (shown.X + shown.Width / 2) + " " + (shown.Y + shown.Height / 2));
+                ViewerBehindTheCheck.Xdo("mousemove " + (shown.X + shown.Width / 2) + " " + (shown.Y + shown.Height / 2));
                 Func<float> spread = () =>
                 {
                     using (Bitmap drawn = Drawn(lightBox))
@@ -289,20 +289,6 @@ namespace Meltavex.Tests.PacsViewer
             });
             using (var exported = new Bitmap(png))
                 Assert.True(exported.GetPixel(exported.Width / 2, exported.Height / 4).GetBrightness() < exported.GetPixel(exported.Width / 2, 3 * exported.Height / 4).GetBrightness());
-        }
-
-        /// <summary>
-        /// Moves and presses the mouse on the screen (xdotool steps), letting the viewer take each step.
-        /// </summary>
-        private static void Xdo(params string[] steps)
-        {
-            foreach (string step in steps)
-            {
-                Process.Start("xdotool", step).WaitForExit();
-                var pause = Stopwatch.StartNew();
-                while (pause.ElapsedMilliseconds < 300)
-                    Application.DoEvents();
-            }
         }
 
         private static string CommandLine(Process process)
