@@ -155,7 +155,7 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         [Fact]
-        public void MREjectionFractionSumsTheVentricleDrawnAtEachPhaseIntoVolumes()
+        public void MREjectionFractionSumsTheVentricleDrawnAtEachPhaseIntoVolumesAndItsEjectionFraction()
         {
             var dialogs = new List<Form>();
             ViewerBehindTheCheck.Run(() =>
@@ -176,7 +176,7 @@ namespace Meltavex.Tests.PacsViewer
                     Set(file, new Element(Tags.SliceThickness, VR.DS, "8"));
                     return 200;
                 });
-                var volumes = new List<double>();
+                DisplaySetDocumentViewModel report = null;
                 using (ViewerBehindTheCheck.Answer<MREjectionFractionForm>(form =>
                 {
                     // It opens at its saved size (200x400 here), too small to draw in: the user enlarges it.
@@ -196,17 +196,18 @@ namespace Meltavex.Tests.PacsViewer
                         ViewerBehindTheCheck.PumpUntil(() => ViewerBehindTheCheck.Descendants(box).OfType<ImageControl>().Any(c => c.ImageRectangle.Width > 64));
                         Drag(box, null, new Point(2, 2), new Point(29, 2), new Point(29, 29), new Point(2, 29));
                         Drag(box, null, new Point(1, 15), new Point(30, 15));
-                        ImageDocumentViewModel copy = box.DisplaySetDocuments.Single()[0];
-                        var drawn = (AnnotationEjectionFraction)copy.ImageView.DicomImage.AnnotationManager
-                            .GetAnnotations(copy.ImageView.DicomImage, copy.ImageView.OriginalFrameNumber).Single();
-                        volumes.Add((double)typeof(MREjectionFractionForm).GetMethod("CalculateVolumeOfPoints", BindingFlags.NonPublic | BindingFlags.Instance)
-                            .Invoke(form, new object[] { copy, drawn.VentriclePoints }));
                     }
-                    form.DialogResult = DialogResult.Cancel;
+                    // OK: the report (a DICOM image here: the server has no report template) becomes a new series of the study.
+                    ViewerBehindTheCheck.Field<Button>(form, "_okBtn").PerformClick();
+                    report = form.EjectionFractionSeries;
                 }))
                     App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MREjectionFraction", null);
-                // End-diastolic 256 mm² x 8 mm, end-systolic 64 mm² x 8 mm: ejection fraction 75%.
-                Assert.Equal(new[] { 2048.0, 512.0 }, volumes);
+                Assert.Contains(report, lightBox.ActiveImageBox.DisplaySetDocument.Parent.Series);
+                // End-diastolic 256 mm² x 8 mm, end-systolic 64 mm² x 8 mm (in ml): ejection fraction 75%.
+                // The value column of the report's table: 60-pixel rows from y 225.
+                string[] figures = { "2.048", "0.512", "1.536", "75.0%" };
+                for (int i = 0; i < figures.Length; i++)
+                    Assert.True(Shows(report[0], new Rectangle(512, 225 + 60 * i, 192, 60), figures[i]), figures[i]);
               }
               finally
               {
@@ -241,7 +242,7 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         [Fact]
-        public void QLVAGoesOnOnlyFromAnOutlineOfMoreThanTenPoints()
+        public void QLVAGoesOnOnlyFromOutlinesOfMoreThanTenPointsAndReportsTheirAreaLengthVolumes()
         {
             var dialogs = new List<Form>();
             ViewerBehindTheCheck.Run(() =>
@@ -251,25 +252,49 @@ namespace Meltavex.Tests.PacsViewer
               {
                 LightBox lightBox;
                 using (ViewerBehindTheCheck.DismissDialogs(dialogs))
-                lightBox = OpenStudy("PV-36Q", "XA", 1, 32, (image, file) =>
+                lightBox = OpenStudy("PV-36Q", "XA", 2, 32, (image, file) =>
                 {
                     Set(file, new Element(Tags.PixelSpacing, VR.DS, "0.5\\0.5"));
                     return 200;
                 });
+                // A square outline of sixteen pen points from the corner (a, a), side 3 x step, closed at its start.
+                Func<int, int, Point[]> square = (a, step) => Enumerable.Range(0, 16).Select(i => new Point(i < 4 ? a + step * i : i < 8 ? a + 3 * step : i < 12 ? a + 3 * step - step * (i - 8) : a,
+                    i < 4 ? a : i < 8 ? a + step * (i - 4) : i < 12 ? a + 3 * step : a + 3 * step - step * (i - 12))).ToArray();
                 var enabled = new List<bool>();
+                DisplaySetDocumentViewModel result = null;
                 using (ViewerBehindTheCheck.Answer<QLVAForm>(form =>
                 {
+                    // It opens at the size its preferences took from the base window before it laid itself out.
                     form.Size = new Size(800, 600);
                     ViewerBehindTheCheck.PumpUntil(() => ViewerBehindTheCheck.Descendants(form).OfType<ImageControl>().Any(c => c.ImageRectangle.Width > 64));
-                    // The systolic outline traced with the pen: four points, then sixteen round the square.
+                    Button next = ViewerBehindTheCheck.Field<Button>(form, "nextButton");
+                    // The systolic outline traced with the pen on the first image: four points, then sixteen (side 15).
                     Drag(form, null, new Point(8, 8), new Point(23, 8), new Point(23, 23), new Point(8, 23));
-                    enabled.Add(ViewerBehindTheCheck.Field<Button>(form, "nextButton").Enabled);
-                    Drag(form, null, Enumerable.Range(0, 16).Select(i => new Point(i < 4 ? 8 + 5 * i : i < 8 ? 23 : i < 12 ? 23 - 5 * (i - 8) : 8, i < 4 ? 8 : i < 8 ? 8 + 5 * (i - 4) : i < 12 ? 23 : 23 - 5 * (i - 12))).ToArray());
-                    enabled.Add(ViewerBehindTheCheck.Field<Button>(form, "nextButton").Enabled);
-                    form.DialogResult = DialogResult.Cancel;
+                    enabled.Add(next.Enabled);
+                    Drag(form, null, square(8, 5));
+                    enabled.Add(next.Enabled);
+                    // Next: the diastolic outline on the second image (side 24), then the results, then Finish.
+                    next.PerformClick();
+                    ViewerBehindTheCheck.Field<Button>(form, "_nextImageBtn").PerformClick();
+                    Drag(form, null, square(4, 8));
+                    next.PerformClick();
+                    result = form.NewSeries;
+                    next.PerformClick();
                 }))
                     App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_EjectionFraction", null);
                 Assert.Equal(new[] { false, true }, enabled);
+                Assert.Contains(result, lightBox.ActiveImageBox.DisplaySetDocument.Parent.Series);
+
+                // Area-length: a square outline of side d (0.5 mm pixels) has area (d/2)² and its long
+                // axis, from the start to the farthest point, is its diagonal; V = 8A²/(3πL), in ml.
+                Func<int, double> volume = d => 8 * Math.Pow(d * d / 4.0, 2) / (3 * Math.PI * d / 2.0 * Math.Sqrt(2)) / 1000;
+                double diastolic = volume(24), systolic = volume(15);
+                // The value column of the result table: 60-pixel rows from y 125 (the first is the header).
+                Func<int, string, bool> row = (i, text) => Shows(result[0], new Rectangle(588, 125 + 60 * i, 308, 60), text);
+                Assert.True(row(1, diastolic.ToString("F3")), diastolic.ToString("F3"));
+                Assert.True(row(2, systolic.ToString("F3")), systolic.ToString("F3"));
+                Assert.True(row(3, (diastolic - systolic).ToString("F3")));
+                Assert.True(row(4, ((diastolic - systolic) / diastolic * 100).ToString("F1") + "%"));
               }
               finally
               {
@@ -306,6 +331,29 @@ namespace Meltavex.Tests.PacsViewer
                 && active().ActiveImageBox.DisplaySetDocument != null && active().ActiveImageBox.DisplaySetDocument.HasVisibleImage
                 && active().ActiveImageBox.DisplaySetDocument.ImageCount == images);
             return active();
+        }
+
+        /// <summary>
+        /// Whether a result image (8-bit grey, as the forms write their result bitmaps) shows the
+        /// text in the table cell: the text drawn white in Arial 20, centred in the cell as the forms
+        /// draw their figures, gives the same pixels inside the cell's lines.
+        /// </summary>
+        internal static bool Shows(ImageDocumentViewModel result, Rectangle cell, string text)
+        {
+            var image = result.ImageView.DicomImage;
+            byte[] grey = image.GetPixelData(0).GetPixelDataBuffer();
+            using (var bitmap = new Bitmap(image.Width, image.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+            using (var g = System.Drawing.Graphics.FromImage(bitmap))
+            using (var font = new Font("Arial", 20))
+            {
+                SizeF size = g.MeasureString(text, font);
+                g.DrawString(text, font, Brushes.White, cell.X + cell.Width / 2 - size.Width / 2, cell.Y + cell.Height / 2 - size.Height / 2);
+                for (int y = cell.Top + 2; y < cell.Bottom - 2; y++)
+                    for (int x = cell.Left + 2; x < cell.Right - 2; x++)
+                        if (grey[y * image.Width + x] != Math.Max(bitmap.GetPixel(x, y).R, Math.Max(bitmap.GetPixel(x, y).G, bitmap.GetPixel(x, y).B)))
+                            return false;
+            }
+            return true;
         }
 
         internal static void Set(DicomFile file, Element element)

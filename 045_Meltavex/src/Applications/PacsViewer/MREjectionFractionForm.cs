@@ -63,6 +63,7 @@ namespace Meltavex.Applications.PacsViewer
         
         Panel _controlPanel;
         
+        Button _okBtn;
         Button _cancelButton;
 
         SplitContainer _leftRightSplitter;
@@ -829,8 +830,9 @@ namespace Meltavex.Applications.PacsViewer
         }
 
         /// <summary>
-        /// Only the secondary-capture fallback produces a series. It is marked dirty so that the
-        /// caller can store it through EjectionFractionSeries.
+        /// Only the secondary-capture fallback produces a series. It is marked dirty and the form
+        /// closes with OK so that the caller stores it through EjectionFractionSeries; the result
+        /// is set after the report is made, since closing erases the outlines it is made from.
         /// </summary>
         private void OnOkBtnClicked(object sender, EventArgs e)
         {
@@ -845,6 +847,7 @@ namespace Meltavex.Applications.PacsViewer
                 _ejectionFractionSeries.AddImage(image);
                 image.IsDirty = true;
                 _ejectionFractionSeries.IsDirty = true;
+                DialogResult = DialogResult.OK;
             }
         }
 
@@ -1715,6 +1718,7 @@ namespace Meltavex.Applications.PacsViewer
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MREjectionFractionForm));
             this._controlPanel = new System.Windows.Forms.Panel();
             this._previewBtn = new System.Windows.Forms.Button();
+            this._okBtn = new System.Windows.Forms.Button();
             this._cancelButton = new System.Windows.Forms.Button();
             this._leftRightSplitter = new System.Windows.Forms.SplitContainer();
             this._selectionSplitter = new System.Windows.Forms.SplitContainer();
@@ -1758,6 +1762,7 @@ namespace Meltavex.Applications.PacsViewer
             // 
             this._controlPanel.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
             this._controlPanel.Controls.Add(this._previewBtn);
+            this._controlPanel.Controls.Add(this._okBtn);
             this._controlPanel.Controls.Add(this._cancelButton);
             resources.ApplyResources(this._controlPanel, "_controlPanel");
             this._controlPanel.Name = "_controlPanel";
@@ -1770,6 +1775,15 @@ namespace Meltavex.Applications.PacsViewer
             this._previewBtn.Name = "_previewBtn";
             this._previewBtn.UseVisualStyleBackColor = false;
             this._previewBtn.Click += new System.EventHandler(this.OnPreviewButtonClicked);
+            // 
+            // _okBtn
+            // 
+            resources.ApplyResources(this._okBtn, "_okBtn");
+            this._okBtn.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
+            this._okBtn.ForeColor = System.Drawing.Color.Black;
+            this._okBtn.Name = "_okBtn";
+            this._okBtn.UseVisualStyleBackColor = false;
+            this._okBtn.Click += new System.EventHandler(this.OnOkBtnClicked);
             // 
             // _cancelButton
             // 

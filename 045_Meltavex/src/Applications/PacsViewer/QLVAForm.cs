@@ -1025,10 +1025,11 @@ namespace Meltavex.Applications.PacsViewer
                if (AreAxisRegionCalibrationsValid(imageDoc, rc1, rc2))
                {
                   // Region deltas are taken as millimetres, so a centimetre region is scaled to mm
-                  // squared. The axis length itself is still in pixels and is never scaled.
+                  // squared; the axis length goes from pixels to millimetres with the pixel's side.
                   unitArea = rc1.UnitDeltaX * rc1.UnitDeltaY;
                   if (rc1.UnitTypeX == UnitType.Centimeters)
                      unitArea *= 100; //1cm = 10mm, so 1cm squared is 100mm squared
+                  axisDistance *= Math.Sqrt(unitArea);
                }
                else
                {
@@ -1044,6 +1045,7 @@ namespace Meltavex.Applications.PacsViewer
                // Pixel spacing is used when no regions exist. This branch also runs when only
                // HasBeenCalibrated made _showUnits true.
                unitArea = imageDoc.ImageView.DicomImage.PixelSpacingX * imageDoc.ImageView.DicomImage.PixelSpacingY;
+               axisDistance *= Math.Sqrt(unitArea);
             }
          }
 
