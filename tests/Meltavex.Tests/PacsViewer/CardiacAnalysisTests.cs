@@ -179,7 +179,8 @@ namespace Meltavex.Tests.PacsViewer
                 DisplaySetDocumentViewModel report = null;
                 using (ViewerBehindTheCheck.Answer<MREjectionFractionForm>(form =>
                 {
-                    // It opens at its saved size (200x400 here), too small to draw in: the user enlarges it.
+                    // It asks to be maximized, which takes a window manager (Xvfb has none): it keeps the size
+                    // its preferences give a dialog they do not list (200x400), too small to draw in. The user enlarges it.
                     form.Size = new Size(1000, 700);
                     Application.DoEvents();
                     var selection = ViewerBehindTheCheck.Field<TiledImageBox>(form, "_selectionControl");
