@@ -1,6 +1,7 @@
 // Stand-in for the PACS server's sign-in service (SecurityAuthentication): one user, given when the
 // server starts, logs in with its password and gets a session of one hour that activity renews; a
-// sign-in as a Windows user is refused as an unknown user.
+// sign-in as a Windows user is refused as an unknown user. A signed-in session is given tickets
+// for the programs it starts (the dictation launcher carries one).
 using System;
 using System.Collections.Generic;
 using Meltavex.Security;
@@ -82,11 +83,22 @@ namespace Meltavex.Stubs.PacsServer
         }
 
         /// <summary>
+        /// A new ticket for another program of the session's user; an ended session gets none.
+        /// </summary>
+        public Guid GetAuthenticationTicket(AuthenticationToken token)
+        {
+            if (!IsValid(token))
+            {
+                throw new InvalidUserException("The session has ended.");
+            }
+            return Guid.NewGuid();
+        }
+
+        /// <summary>
         /// The sign-in as the caller's Windows user: no Windows user is a user of this server.
         /// </summary>
         AuthenticationToken IAuthentication.Authenticate() { throw new InvalidUserException("No Windows user is a user of this server."); }
         AuthenticationToken IAuthentication.Authenticate(Guid ticket) { throw new NotSupportedException(); }
         AuthenticationToken IAuthentication.AuthenticateWithEncryptedGuid(string userName, string encryptedGuid) { throw new NotSupportedException(); }
-        Guid IAuthentication.GetAuthenticationTicket(AuthenticationToken token) { throw new NotSupportedException(); }
     }
 }

@@ -1,8 +1,9 @@
 // Stand-in for the PACS server's RIS integration service (RISIntegrationService): a study's
-// procedure details, answered from the archive folder's DICOM files (the real server asks its RIS),
-// and the upload of a dictated report, whose body is written into the folder beside the archive
-// named as the folder plus ".reports" (the real server hands it to its RIS). Other members are
-// refused.
+// procedure details and the procedures that match a filter (the dictation launcher's search),
+// answered from the archive folder's DICOM files (the real server asks its RIS), and the upload of
+// a dictated report, whose body is written into the folder beside the archive named as the folder
+// plus ".reports" (the real server hands it to its RIS), where a study's reports are listed from.
+// Other members are refused.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,7 +38,33 @@ namespace Meltavex.Stubs.PacsServer
             PatientStudyInfo study = _archive.Index().FindStudies(new PatientStudiesFilter()).First(o => o.StudyUID == procedureID.StudyUID);
             patient = new Patient { PatientID = study.PatientID, PatientGroup = study.PatientGroup, LastName = study.LastName, FirstName = study.FirstName, Gender = study.Gender };
             order = new Order { Accession = study.Accession };
-            procedure = new Procedure { PatientID = study.PatientID, PatientGroup = study.PatientGroup, StudyUID = study.StudyUID, Accession = study.Accession, ModalityType = study.Modality, Description = study.AnatomicalArea, StartDate = study.StudyDate };
+            procedure = ToProcedure(study);
+        }
+
+        private static Procedure ToProcedure(PatientStudyInfo study)
+        {
+            return new Procedure { PatientID = study.PatientID, PatientGroup = study.PatientGroup, StudyUID = study.StudyUID, Accession = study.Accession, ModalityType = study.Modality, Description = study.AnatomicalArea, StartDate = study.StudyDate };
+        }
+
+        /// <summary>
+        /// The archive's studies that match each identifier the filter gives (patient, group, study, accession).
+        /// </summary>
+        public List<Procedure> FindProcedures(ProcedureFilter filter)
+        {
+            Func<string, string, bool> matches = (given, value) => string.IsNullOrEmpty(given) || given == value;
+            return _archive.Index().FindStudies(new PatientStudiesFilter())
+                .Where(o => matches(filter.PatientID, o.PatientID) && matches(filter.PatientGroup, o.PatientGroup) && matches(filter.StudyUID, o.StudyUID) && matches(filter.Accession, o.Accession))
+                .Select(ToProcedure).ToList();
+        }
+
+        /// <summary>
+        /// The reports uploaded for the study (UploadReport's files), oldest first.
+        /// </summary>
+        public List<DiagnosticReport> GetDiagnosticReports(ProcedureIdentifier procedureID)
+        {
+            return (Directory.Exists(_reportsFolder) ? Directory.GetFiles(_reportsFolder, procedureID.StudyUID + "-*") : new string[0])
+                .Select(file => new DiagnosticReport { ReportID = long.Parse(Path.GetFileNameWithoutExtension(file).Substring(procedureID.StudyUID.Length + 1)), ReportType = Path.GetExtension(file).Substring(1), CreationDate = File.GetLastWriteTime(file) })
+                .OrderBy(report => report.ReportID).ToList();
         }
 
         /// <summary>
@@ -54,7 +81,6 @@ namespace Meltavex.Stubs.PacsServer
         }
 
         List<Patient> IIntegration.FindPatients(PatientFilter filter) { throw new NotSupportedException(); }
-        List<Procedure> IIntegration.FindProcedures(ProcedureFilter filter) { throw new NotSupportedException(); }
         void IIntegration.CreateReport(ProcedureIdentifier procedure, ReportInfo report, byte[] reportBody) { throw new NotSupportedException(); }
         List<Physician> IIntegration.FindPhysicians(PhysicianFilter filter) { throw new NotSupportedException(); }
         List<Physician> IIntegration.GetProcedurePhysicians(ProcedureIdentifier procedure) { throw new NotSupportedException(); }
@@ -71,7 +97,6 @@ namespace Meltavex.Stubs.PacsServer
         string IIntegration.GetProcedureSummary(ProcedureIdentifier procedureID) { throw new NotSupportedException(); }
         string IIntegration.GetDefaultReportContent(ProcedureIdentifier procedureID) { throw new NotSupportedException(); }
         List<StandardDiagnosticReport> IIntegration.GetStandardDiagnosticReports(StandardDiagnosticReportFilter filter) { throw new NotSupportedException(); }
-        List<DiagnosticReport> IIntegration.GetDiagnosticReports(ProcedureIdentifier procedureID) { throw new NotSupportedException(); }
         string IIntegration.GetDiagnosticReportURL(ProcedureIdentifier procedureID, string locationHint) { throw new NotSupportedException(); }
         Procedure IIntegration.GetExactProcedure(ProcedureIdentifier procedureID) { throw new NotSupportedException(); }
         byte[] IIntegration.GetDiagnosticReport(ProcedureIdentifier procedureIdentifiers, ReportFormat format, string auditAsUsername) { throw new NotSupportedException(); }
