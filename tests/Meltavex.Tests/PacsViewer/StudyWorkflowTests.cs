@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security;
@@ -237,6 +238,47 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.Throws<UnauthorizedAccessException>(() => CommandProcessor.StudyForm_AddToKeyImages(lightBox));
                 Assert.DoesNotContain(lightBox.ActiveStudy.Series, series => series.DocumentData.IsKeyImages);
             });
+        }
+
+        [Fact]
+        public void DictationRecordedInTheLauncherReachesTheServer()
+        {
+            string launcher = Path.Combine(Path.GetDirectoryName(typeof(CommandProcessor).Assembly.Location), "Meltavex.DictationLauncher.exe");
+            try
+            {
+                ViewerBehindTheCheck.Run(() =>
+                {
+                    string studyUid = (string)OpenServerStudy("PV-37K", "all").ActiveStudy.Model.InstanceUID;
+                    using (ViewerBehindTheCheck.DismissDialogs(new List<Form>()))
+                        CommandProcessor.StudyForm_Dictate();
+                    // The launcher, a program of its own, shows its dictation window: Record, then Save.
+                    string window = null;
+                    ViewerBehindTheCheck.PumpUntil(() => (window = Xdotool("search --onlyvisible --name ^Dictation$")) != "");
+                    ViewerBehindTheCheck.Xdo("mousemove --window " + window + " 138 179", "click 1", "sleep 1", "mousemove --window " + window + " 52 210", "click 1");
+
+                    string report = Path.Combine(ViewerBehindTheCheck.ServerFolder + ".reports", studyUid + "-1.AUDIO");
+                    ViewerBehindTheCheck.PumpUntil(() => File.Exists(report));
+                    // The recording, compressed by lame to MP3, as the server's RIS took it.
+                    Assert.Contains("LAME", File.ReadAllText(report, System.Text.Encoding.ASCII));
+                });
+            }
+            finally
+            {
+                // Both starts of the launcher (the provider's and the dictation's) end with the test.
+                foreach (Process process in Process.GetProcesses())
+                    if (File.Exists("/proc/" + process.Id + "/cmdline") && File.ReadAllText("/proc/" + process.Id + "/cmdline").Contains(launcher))
+                        process.Kill();
+            }
+        }
+
+        private static string Xdotool(string arguments)
+        {
+            using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                string output = xdotool.StandardOutput.ReadToEnd().Trim();
+                xdotool.WaitForExit();
+                return output.Split('\n')[0];
+            }
         }
 
         /// <summary>
