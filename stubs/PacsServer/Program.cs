@@ -38,7 +38,7 @@ namespace Meltavex.Stubs.PacsServer
             RemotingHelper.PrepareHost(port, false);
             RemotingHelper.HostObjectForRemoteAccess(new AuthenticationService(userName, password), Meltavex.Security.ServiceNames.SecurityAuthentication.ToString());
             RemotingHelper.HostObjectForRemoteAccess(new AuthorizationService(permissions), Meltavex.Security.ServiceNames.Authorization.ToString());
-            RemotingHelper.HostObjectForRemoteAccess(new UserDataService(), Meltavex.Security.ServiceNames.UserData.ToString());
+            RemotingHelper.HostObjectForRemoteAccess(new UserDataService(userName), Meltavex.Security.ServiceNames.UserData.ToString());
             RemotingHelper.HostObjectForRemoteAccess(new SiteDataService(), Meltavex.PACS.Services.PacsServiceNames.SiteDataService.ToString());
             RemotingHelper.HostObjectForRemoteAccess(new PatientDataService(archive), Meltavex.PACS.Services.PacsServiceNames.PatientDataService.ToString());
             // The pass-through service answers from the same folder: no DICOM node stands behind it.
@@ -50,6 +50,13 @@ namespace Meltavex.Stubs.PacsServer
             {
                 RemotingHelper.HostObjectForRemoteAccess(new DiagnosticsService(), name.ToString());
             }
+            // The teaching files (a teaching-file server): their maps, the lists describing them, the features.
+            RemotingHelper.HostObjectForRemoteAccess(new TeachingFileDataService(archive), "TeachingFileDataService");
+            RemotingHelper.HostObjectForRemoteAccess(new PathologyDataService(archive), "PathologyDataService");
+            RemotingHelper.HostObjectForRemoteAccess(new SupportedFeatureService(), Meltavex.Configuration.ServiceNames.SupportedFeatures.ToString());
+            // The server's own anonymizer (007), over the archive folder as its store.
+            Meltavex.PACS.Services.Implementation.PatientDataManager.StoreFolder = folder;
+            RemotingHelper.HostObjectForRemoteAccess(new Meltavex.Pacs.Anonymizer.AnonymizerService(), Meltavex.Pacs.Anonymizer.ServiceNames.AnonymizationService.ToString());
         }
 
         /// <summary>

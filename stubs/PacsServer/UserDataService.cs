@@ -6,7 +6,7 @@ using Meltavex.Security;
 
 namespace Meltavex.Stubs.PacsServer
 {
-    public class UserDataService : MarshalByRefObject, IUserProducts
+    public partial class UserDataService : MarshalByRefObject, IUserProducts
     {
         private bool _accepted;
 

@@ -8,7 +8,7 @@ using Meltavex.Libraries.Dicom;
 // Stand-in for the PACS server's patient data manager (a class of the server program, which is not
 // in this source), with only the members the server-side anonymizer (007) calls. The server keeps
 // its studies in its own database; here stored files are kept in one folder (StoreFolder) and read
-// back by their DICOM tags.
+// back by their DICOM tags, with the files of its subfolders (the PacsServer stand-in's archive).
 namespace Meltavex.PACS.Services.Implementation
 {
     public class PatientDataManager
@@ -99,9 +99,12 @@ namespace Meltavex.PACS.Services.Implementation
             };
         }
 
+        /// <summary>
+        /// The stored file of the instance, else where it is stored (StoreFolder/INSTANCEUID.dcm).
+        /// </summary>
         internal static string PathOf(string instanceUid)
         {
-            return Path.Combine(StoreFolder, instanceUid + ".dcm");
+            return Stored().Where(f => f.InstanceUID == instanceUid).Select(f => f.Path).FirstOrDefault() ?? Path.Combine(StoreFolder, instanceUid + ".dcm");
         }
 
         private static Meltavex.Libraries.Dicom.DicomFile Open(string fileName)
@@ -111,7 +114,7 @@ namespace Meltavex.PACS.Services.Implementation
 
         private class StoredFile
         {
-            public string PatientID, PatientGroup, LastName, FirstName, Gender, StudyUID, Accession, SeriesUID, Modality, SeriesDescription, InstanceUID;
+            public string Path, PatientID, PatientGroup, LastName, FirstName, Gender, StudyUID, Accession, SeriesUID, Modality, SeriesDescription, InstanceUID;
             public DateTime StudyDate;
             public DateTime? BirthTime;
             public int InstanceNumber;
@@ -122,12 +125,13 @@ namespace Meltavex.PACS.Services.Implementation
             var files = new List<StoredFile>();
             if (!Directory.Exists(StoreFolder))
                 return files;
-            foreach (string path in Directory.GetFiles(StoreFolder, "*.dcm"))
+            foreach (string path in Directory.GetFiles(StoreFolder, "*.dcm", SearchOption.AllDirectories))
             {
                 using (var df = Open(path))
                 {
                     var stored = new StoredFile
                     {
+                        Path = path,
                         PatientID = df.GetString(DicomDataset.Tag.PATIENT_ID),
                         PatientGroup = df.GetString(DicomDataset.Tag.NR_PATIENT_GROUP),
                         Gender = df.GetString(DicomDataset.Tag.PATIENT_GENDER),

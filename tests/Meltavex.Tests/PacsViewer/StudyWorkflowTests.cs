@@ -7,6 +7,8 @@ using System.Security;
 using System.Windows.Forms;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.DicomViewer;
+using Meltavex.Common.Remoting;
+using Meltavex.Pacs.Anonymizer;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
@@ -269,6 +271,36 @@ namespace Meltavex.Tests.PacsViewer
                     if (File.Exists("/proc/" + process.Id + "/cmdline") && File.ReadAllText("/proc/" + process.Id + "/cmdline").Contains(launcher))
                         process.Kill();
             }
+        }
+
+        [Fact]
+        public void TeachingFileOfTheFlaggedImageIsRecordedByTheServer()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = OpenServerStudy("PV-37L", "all");
+                StudyDocumentViewModel study = lightBox.ActiveStudy;
+                // The server's lists a teaching file is described with (stubs/PacsServer/PathologyDataService).
+                File.WriteAllLines(ViewerBehindTheCheck.ServerFolder + ".pathology", new[] { "OrganSystem=Chest", "AnatomicLocation=Chest/Lung", "PathologicCategory=Neoplasm" });
+                // The image's teaching-file button (LightBox.OnActionButtonClicked) flags it.
+                ImageDocumentViewModel image = lightBox.ActiveImageBox.DisplaySetDocument.GetImageList().First();
+                study.TeachingStudy.AddRemoveTeachingStudyImage((string)image.InstanceUID, (string)image.Parent.InstanceUID);
+                using (ViewerBehindTheCheck.Answer<TeachingFileDlg>(dialog =>
+                {
+                    ViewerBehindTheCheck.Field<ComboBox>(dialog, "cbxOrganSystem").SelectedIndex = 0;
+                    ViewerBehindTheCheck.Field<ComboBox>(dialog, "cbxAnatomicLocation").SelectedIndex = 0;
+                    ViewerBehindTheCheck.Field<ComboBox>(dialog, "cbxPathologicCategory").SelectedIndex = 0;
+                    ViewerBehindTheCheck.Field<TextBox>(dialog, "txtPathologicEntity").Text = "Hamartoma";
+                    ViewerBehindTheCheck.Field<TextBox>(dialog, "txtStudyDescription").Text = "Solitary nodule";
+                    ViewerBehindTheCheck.Field<Button>(dialog, "okButton").PerformClick();
+                }))
+                    CommandProcessor.StudyForm_TeachingFile(false, null, null);
+
+                var maps = RemotingHelper.GetRemoteObject<ITeachingFileMapData>("TeachingFileDataService", ViewerBehindTheCheck.Server.IPAddress, (int)ViewerBehindTheCheck.Server.Port);
+                TeachingFileMapInfo map = Assert.Single(maps.GetTeachingFileMapInfoBySourceStudyUid((string)study.Model.InstanceUID));
+                Assert.Equal("Lung", map.AnatomicLocation);
+                Assert.Equal(new[] { (string)image.InstanceUID }, map.GetInProgressImageDictonary()[(string)image.Parent.InstanceUID]);
+            });
         }
 
         private static string Xdotool(string arguments)
