@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security;
 using System.Windows.Forms;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.DicomViewer;
+using Meltavex.Common.Remoting;
+using Meltavex.Pacs.Anonymizer;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
@@ -237,6 +240,77 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.Throws<UnauthorizedAccessException>(() => CommandProcessor.StudyForm_AddToKeyImages(lightBox));
                 Assert.DoesNotContain(lightBox.ActiveStudy.Series, series => series.DocumentData.IsKeyImages);
             });
+        }
+
+        [Fact]
+        public void DictationRecordedInTheLauncherReachesTheServer()
+        {
+            string launcher = Path.Combine(Path.GetDirectoryName(typeof(CommandProcessor).Assembly.Location), "Meltavex.DictationLauncher.exe");
+            try
+            {
+                ViewerBehindTheCheck.Run(() =>
+                {
+                    string studyUid = (string)OpenServerStudy("PV-37K", "all").ActiveStudy.Model.InstanceUID;
+                    using (ViewerBehindTheCheck.DismissDialogs(new List<Form>()))
+                        CommandProcessor.StudyForm_Dictate();
+                    // The launcher, a program of its own, shows its dictation window: Record, then Save.
+                    string window = null;
+                    ViewerBehindTheCheck.PumpUntil(() => (window = Xdotool("search --onlyvisible --name ^Dictation$")) != "");
+                    ViewerBehindTheCheck.Xdo("mousemove --window " + window + " 138 179", "click 1", "sleep 1", "mousemove --window " + window + " 52 210", "click 1");
+
+                    string report = Path.Combine(ViewerBehindTheCheck.ServerFolder + ".reports", studyUid + "-1.AUDIO");
+                    ViewerBehindTheCheck.PumpUntil(() => File.Exists(report));
+                    // The recording, compressed by lame to MP3, as the server's RIS took it.
+                    Assert.Contains("LAME", File.ReadAllText(report, System.Text.Encoding.ASCII));
+                });
+            }
+            finally
+            {
+                // Both starts of the launcher (the provider's and the dictation's) end with the test.
+                foreach (Process process in Process.GetProcesses())
+                    if (File.Exists("/proc/" + process.Id + "/cmdline") && File.ReadAllText("/proc/" + process.Id + "/cmdline").Contains(launcher))
+                        process.Kill();
+            }
+        }
+
+        [Fact]
+        public void TeachingFileOfTheFlaggedImageIsRecordedByTheServer()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = OpenServerStudy("PV-37L", "all");
+                StudyDocumentViewModel study = lightBox.ActiveStudy;
+                // The server's lists a teaching file is described with (stubs/PacsServer/PathologyDataService).
+                File.WriteAllLines(ViewerBehindTheCheck.ServerFolder + ".pathology", new[] { "OrganSystem=Chest", "AnatomicLocation=Chest/Lung", "PathologicCategory=Neoplasm" });
+                // The image's teaching-file button (LightBox.OnActionButtonClicked) flags it.
+                ImageDocumentViewModel image = lightBox.ActiveImageBox.DisplaySetDocument.GetImageList().First();
+                study.TeachingStudy.AddRemoveTeachingStudyImage((string)image.InstanceUID, (string)image.Parent.InstanceUID);
+                using (ViewerBehindTheCheck.Answer<TeachingFileDlg>(dialog =>
+                {
+                    ViewerBehindTheCheck.Field<ComboBox>(dialog, "cbxOrganSystem").SelectedIndex = 0;
+                    ViewerBehindTheCheck.Field<ComboBox>(dialog, "cbxAnatomicLocation").SelectedIndex = 0;
+                    ViewerBehindTheCheck.Field<ComboBox>(dialog, "cbxPathologicCategory").SelectedIndex = 0;
+                    ViewerBehindTheCheck.Field<TextBox>(dialog, "txtPathologicEntity").Text = "Hamartoma";
+                    ViewerBehindTheCheck.Field<TextBox>(dialog, "txtStudyDescription").Text = "Solitary nodule";
+                    ViewerBehindTheCheck.Field<Button>(dialog, "okButton").PerformClick();
+                }))
+                    CommandProcessor.StudyForm_TeachingFile(false, null, null);
+
+                var maps = RemotingHelper.GetRemoteObject<ITeachingFileMapData>("TeachingFileDataService", ViewerBehindTheCheck.Server.IPAddress, (int)ViewerBehindTheCheck.Server.Port);
+                TeachingFileMapInfo map = Assert.Single(maps.GetTeachingFileMapInfoBySourceStudyUid((string)study.Model.InstanceUID));
+                Assert.Equal("Lung", map.AnatomicLocation);
+                Assert.Equal(new[] { (string)image.InstanceUID }, map.GetInProgressImageDictonary()[(string)image.Parent.InstanceUID]);
+            });
+        }
+
+        private static string Xdotool(string arguments)
+        {
+            using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                string output = xdotool.StandardOutput.ReadToEnd().Trim();
+                xdotool.WaitForExit();
+                return output.Split('\n')[0];
+            }
         }
 
         /// <summary>
