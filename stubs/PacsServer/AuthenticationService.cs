@@ -82,11 +82,23 @@ namespace Meltavex.Stubs.PacsServer
         }
 
         /// <summary>
+        /// A ticket for another program of the signed-in user, which the viewer puts in the addresses
+        /// of the server's web pages (the ticket's sign-in, Authenticate(Guid), is not served here).
+        /// </summary>
+        public Guid GetAuthenticationTicket(AuthenticationToken token)
+        {
+            if (!IsValid(token))
+            {
+                throw new InvalidUserException("The session has ended.");
+            }
+            return Guid.NewGuid();
+        }
+
+        /// <summary>
         /// The sign-in as the caller's Windows user: no Windows user is a user of this server.
         /// </summary>
         AuthenticationToken IAuthentication.Authenticate() { throw new InvalidUserException("No Windows user is a user of this server."); }
         AuthenticationToken IAuthentication.Authenticate(Guid ticket) { throw new NotSupportedException(); }
         AuthenticationToken IAuthentication.AuthenticateWithEncryptedGuid(string userName, string encryptedGuid) { throw new NotSupportedException(); }
-        Guid IAuthentication.GetAuthenticationTicket(AuthenticationToken token) { throw new NotSupportedException(); }
     }
 }

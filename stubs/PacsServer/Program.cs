@@ -39,7 +39,7 @@ namespace Meltavex.Stubs.PacsServer
             RemotingHelper.HostObjectForRemoteAccess(new AuthenticationService(userName, password), Meltavex.Security.ServiceNames.SecurityAuthentication.ToString());
             RemotingHelper.HostObjectForRemoteAccess(new AuthorizationService(permissions), Meltavex.Security.ServiceNames.Authorization.ToString());
             RemotingHelper.HostObjectForRemoteAccess(new UserDataService(), Meltavex.Security.ServiceNames.UserData.ToString());
-            RemotingHelper.HostObjectForRemoteAccess(new SiteDataService(), Meltavex.PACS.Services.PacsServiceNames.SiteDataService.ToString());
+            RemotingHelper.HostObjectForRemoteAccess(new SiteDataService(archive), Meltavex.PACS.Services.PacsServiceNames.SiteDataService.ToString());
             RemotingHelper.HostObjectForRemoteAccess(new PatientDataService(archive), Meltavex.PACS.Services.PacsServiceNames.PatientDataService.ToString());
             // The pass-through service answers from the same folder: no DICOM node stands behind it.
             RemotingHelper.HostObjectForRemoteAccess(new PassThroughPatientDataService(archive), Meltavex.PACS.Services.PacsServiceNames.DicomPassthroughPatientDataService.ToString());

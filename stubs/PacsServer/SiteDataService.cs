@@ -1,12 +1,12 @@
 // Stand-in for the PACS server's site data service (SiteDataService): the server's version and its
-// NovaExchange settings, of which none is configured.
+// NovaExchange settings, of which none is configured (its site part, ISiteData, is in SiteDataService.Site.cs).
 using System;
 using Meltavex.Common.Remoting;
 using Meltavex.PACS.Services;
 
 namespace Meltavex.Stubs.PacsServer
 {
-    public class SiteDataService : MarshalByRefObject, IVersionData, INovaExchangeSettings
+    public partial class SiteDataService : MarshalByRefObject, IVersionData, INovaExchangeSettings
     {
         public override object InitializeLifetimeService()
         {
