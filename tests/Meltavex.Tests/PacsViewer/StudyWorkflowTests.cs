@@ -6,11 +6,13 @@ using System.Security;
 using System.Windows.Forms;
 using Meltavex.Applications.PacsViewer;
 using Meltavex.Applications.PacsViewer.DicomViewer;
+using Meltavex.Libraries.WindowsControls;
 using Meltavex.Pacs.PacsViewer;
 using Meltavex.PACS.Data;
 using Meltavex.PACS.Services;
 using Meltavex.Tests.Dicom;
 using Xunit;
+using Strings = Meltavex.Applications.PacsViewer.Strings;
 
 namespace Meltavex.Tests.PacsViewer
 {
@@ -261,6 +263,135 @@ namespace Meltavex.Tests.PacsViewer
                 && active().ActiveImageBox != null && active().ActiveImageBox.DisplaySetDocument != null
                 && active().ActiveImageBox.DisplaySetDocument.HasVisibleImage && active().ActiveImageBox.DisplaySetDocument.ImageCount == 2);
             return active();
+        }
+
+        [Fact]
+        public void StudyFindingRecordWithItsNotificationIsStoredByTheServer()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                string studyUid = (string)OpenServerStudy("PV-37K", "all").ActiveStudy.Model.InstanceUID;
+                string stored = ViewerBehindTheCheck.ServerFolder + ".findings";
+                File.Delete(stored);
+                using (ViewerBehindTheCheck.Answer<AddNotificationForm>(form =>
+                {
+                    ViewerBehindTheCheck.Field<ComboBox>(form, "_comboPhysicians").Text = "Dr. Grey";
+                    ViewerBehindTheCheck.Field<CheckBox>(form, "cbEmail").Checked = true;
+                    ViewerBehindTheCheck.Field<TextBox>(form, "tbEmailAddress").Text = "grey@example.org";
+                    ViewerBehindTheCheck.Field<Button>(form, "btnAdd").PerformClick();
+                }))
+                using (ViewerBehindTheCheck.Answer<StudyFindingsRecordForm>(form =>
+                {
+                    ViewerBehindTheCheck.Field<Button>(form, "btnAddNotification").PerformClick();
+                    // The store's confirmation is answered too.
+                    using (ViewerBehindTheCheck.DismissDialogs(new List<Form> { form }))
+                        ViewerBehindTheCheck.Field<Button>(form, "btnStore").PerformClick();
+                }))
+                    CommandProcessor.StudyForm_AddStudyFindingRecord();
+
+                // The study has no critical findings: the record holds none, the notification its method.
+                Assert.Equal(new[] { "RECORD\t1\t" + studyUid + "\t1\t", "NOTIFICATION\t1\tDr. Grey\tEmail\tgrey@example.org\tTrue\t" }, File.ReadAllLines(stored));
+            });
+        }
+
+        [Fact]
+        public void StudyDocumentsAddressComesFromTheServersSite()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = OpenServerStudy("PV-37L", "all");
+                WriteSite("DocumentsURL=http://127.0.0.1/documents", "StudyDocumentsParameterFormat=?study=[STUDYUID]&user=[USER]&ticket=[TICKET]");
+                ErrorBox shown = OpenPage(() => CommandProcessor.StudyForm_Documents(null));
+                Assert.Equal("Unable to open study documents for patient PV-37L.", shown.Message);
+                Assert.Equal(ShellFailure, shown.ErrorMessage);
+
+                // The address the command hands to the shell.
+                StudyDocumentViewModel study = lightBox.ActiveStudy;
+                string url = ViewerBehindTheCheck.Server.CreateStudyDocumentsURL("PV-37L", "A-PV-37L", study.Model.DocumentData.StudyDate, (string)study.Model.InstanceUID, false, study.Model.DocumentData.Patient.PatientGroup);
+                Assert.Matches("^http://127.0.0.1/documents\\?study=" + study.Model.InstanceUID.ToString().Replace(".", "\\.") + "&user=reader&ticket=[0-9a-f-]{36}$", url);
+            });
+        }
+
+        [Fact]
+        public void ViewOnAnotherWorkstationAndReportManagerOpenTheServersPages()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                OpenServerStudy("PV-37M", "all");
+                WriteSite("ViewStudyOnOtherWorkstationURL=http://127.0.0.1/view", "ViewStudyOnOtherWorkstationParameterFormat=?study=[STUDYUID]",
+                    "ReportManagerURL=http://127.0.0.1/reports", "ReportManagerParameterFormat=?ticket=[TICKET]");
+                ErrorBox shown = OpenPage(CommandProcessor.StudyForm_ViewStudyOnOtherWorkstation);
+                Assert.Equal(Strings.R_CommandProcessor0080, shown.Message);
+                Assert.Equal(ShellFailure, shown.ErrorMessage);
+                // The patient CD is a source too: the report manager lists the server, whose page opens (on
+                // a thread of its own) when it is checked.
+                var dialogs = new List<Form>();
+                IDisposable dismiss = null;
+                using (ViewerBehindTheCheck.Answer<ReportWorkflowMgrForm>(form =>
+                {
+                    ViewerBehindTheCheck.Field<CheckedListBox>(form, "listchkbxAvailableSources").SetItemChecked(0, true);
+                    dismiss = ViewerBehindTheCheck.DismissDialogs(dialogs = new List<Form> { form });
+                    ViewerBehindTheCheck.Field<Button>(form, "_Openbtn").PerformClick();
+                }))
+                {
+                    CommandProcessor.StudyForm_ManageReports();
+                    ViewerBehindTheCheck.PumpUntil(() => dialogs.Count == 2);
+                }
+                dismiss.Dispose();
+                shown = Assert.IsType<ErrorBox>(dialogs[1]);
+                Assert.Equal(string.Format(Strings.ReportManagerError, ViewerBehindTheCheck.Server.SourceName), shown.Message);
+                Assert.Equal(ShellFailure, shown.ErrorMessage);
+            });
+        }
+
+        [Fact]
+        public void WithoutThePermissionsOrTheSitesPagesTheStudysPagesAndRecordAreRefused()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                OpenServerStudy("PV-37N", "ViewReports");
+                WriteSite();
+                Assert.Equal(Strings.R_CommandProcessor0079, ShownMessage(CommandProcessor.StudyForm_ViewStudyOnOtherWorkstation));
+                Assert.Equal("Unable to open study document.", OpenPage(() => CommandProcessor.StudyForm_Documents(null)).Message);
+                Assert.Equal(Strings.CriticalFindings011, OpenPage(CommandProcessor.StudyForm_AddStudyFindingRecord).Message);
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), form => form is StudyFindingsRecordForm);
+            });
+        }
+
+        /// <summary>
+        /// The stand-in's site settings (stubs/PacsServer/SiteDataService.Site.cs), NAME=VALUE lines.
+        /// </summary>
+        private static void WriteSite(params string[] settings)
+        {
+            File.WriteAllLines(ViewerBehindTheCheck.ServerFolder + ".site", settings);
+        }
+
+        /// <summary>
+        /// The shell's failure to open a page's address: Mono's shell execute starts no opener (README).
+        /// </summary>
+        private static readonly string ShellFailure = new System.ComponentModel.Win32Exception(2).Message;
+
+        /// <summary>
+        /// The one error box the command shows.
+        /// </summary>
+        private static ErrorBox OpenPage(Action command)
+        {
+            var dialogs = new List<Form>();
+            using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+                command();
+            return Assert.IsType<ErrorBox>(Assert.Single(dialogs));
+        }
+
+        /// <summary>
+        /// The text of the one message box the command shows.
+        /// </summary>
+        private static string ShownMessage(Action command)
+        {
+            var dialogs = new List<Form>();
+            using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+                command();
+            Form box = Assert.Single(dialogs);
+            return (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
         }
     }
 }

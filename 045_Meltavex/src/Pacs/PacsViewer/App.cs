@@ -164,6 +164,12 @@ namespace Meltavex.Pacs.PacsViewer
             {
                 action();
             }
+            else if (Instance.MainForm != null)
+            {
+                // Through the main window, made on the UI thread: Mono's WindowsBase dispatcher neither
+                // invokes a delegate nor runs beside the WinForms message loop.
+                Instance.MainForm.Invoke(action);
+            }
             else
             {
                 // Invoke(Delegate, ...): Mono's WindowsBase has no Invoke(Action)/Invoke<T>(Func<T>).
@@ -180,7 +186,7 @@ namespace Meltavex.Pacs.PacsViewer
             {
                 return function();
             }
-            return (T)Instance.UIDispatcher.Invoke((Delegate)function);
+            return (T)(Instance.MainForm != null ? Instance.MainForm.Invoke(function) : Instance.UIDispatcher.Invoke((Delegate)function));
         }
 
         /// <summary>
