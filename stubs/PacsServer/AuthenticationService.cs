@@ -1,6 +1,7 @@
 // Stand-in for the PACS server's sign-in service (SecurityAuthentication): one user, given when the
 // server starts, logs in with its password and gets a session of one hour that activity renews; a
-// sign-in as a Windows user is refused as an unknown user.
+// sign-in as a Windows user is refused as an unknown user. A signed-in session is given tickets
+// for the programs it starts (the dictation launcher carries one).
 using System;
 using System.Collections.Generic;
 using Meltavex.Security;
@@ -82,8 +83,7 @@ namespace Meltavex.Stubs.PacsServer
         }
 
         /// <summary>
-        /// A ticket for another program of the signed-in user, which the viewer puts in the addresses
-        /// of the server's web pages (the ticket's sign-in, Authenticate(Guid), is not served here).
+        /// A new ticket for another program of the session's user; an ended session gets none.
         /// </summary>
         public Guid GetAuthenticationTicket(AuthenticationToken token)
         {
