@@ -330,7 +330,8 @@ namespace Meltavex.Tests.PacsViewer
                 using (ViewerBehindTheCheck.Answer<ReportWorkflowMgrForm>(form =>
                 {
                     ViewerBehindTheCheck.Field<CheckedListBox>(form, "listchkbxAvailableSources").SetItemChecked(0, true);
-                    dismiss = ViewerBehindTheCheck.DismissDialogs(dialogs = new List<Form> { form });
+                    dialogs.Add(form);
+                    dismiss = ViewerBehindTheCheck.DismissDialogs(dialogs);
                     ViewerBehindTheCheck.Field<Button>(form, "_Openbtn").PerformClick();
                 }))
                 {
