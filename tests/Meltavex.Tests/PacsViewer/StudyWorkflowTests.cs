@@ -273,6 +273,7 @@ namespace Meltavex.Tests.PacsViewer
                 string studyUid = (string)OpenServerStudy("PV-37K", "all").ActiveStudy.Model.InstanceUID;
                 string stored = ViewerBehindTheCheck.ServerFolder + ".findings";
                 File.Delete(stored);
+                StudyFindingsRecordForm record = null;
                 using (ViewerBehindTheCheck.Answer<AddNotificationForm>(form =>
                 {
                     ViewerBehindTheCheck.Field<ComboBox>(form, "_comboPhysicians").Text = "Dr. Grey";
@@ -282,12 +283,15 @@ namespace Meltavex.Tests.PacsViewer
                 }))
                 using (ViewerBehindTheCheck.Answer<StudyFindingsRecordForm>(form =>
                 {
+                    record = form;
                     ViewerBehindTheCheck.Field<Button>(form, "btnAddNotification").PerformClick();
                     // The store's confirmation is answered too.
                     using (ViewerBehindTheCheck.DismissDialogs(new List<Form> { form }))
                         ViewerBehindTheCheck.Field<Button>(form, "btnStore").PerformClick();
                 }))
                     CommandProcessor.StudyForm_AddStudyFindingRecord();
+                // The viewer leaves the closed dialog to its finalizer, which cannot take it down off its thread.
+                record.Dispose();
 
                 // The study has no critical findings: the record holds none, the notification its method.
                 Assert.Equal(new[] { "RECORD\t1\t" + studyUid + "\t1\t", "NOTIFICATION\t1\tDr. Grey\tEmail\tgrey@example.org\tTrue\t" }, File.ReadAllLines(stored));
