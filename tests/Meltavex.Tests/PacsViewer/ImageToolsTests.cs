@@ -291,6 +291,55 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.True(exported.GetPixel(exported.Width / 2, exported.Height / 4).GetBrightness() < exported.GetPixel(exported.Width / 2, 3 * exported.Height / 4).GetBrightness());
         }
 
+        [Fact]
+        public void CrossLocalizeSignedInDrawsTheActiveSliceAcrossTheSeriesAtAnAngle()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                try
+                {
+                    ViewerBehindTheCheck.SignIn("CreateCrossImages");
+                    // 8x8 ramps (white only in their last row) of 1 mm pixels in one frame of reference: axial slices at z = 3 and 6 mm,
+                    // and sagittal ones whose rows run down from z = 7 mm: the first axial slice crosses them at row 4.
+                    Func<string> uid = () => Meltavex.Common.DicomData.DicomData.GenerateUid();
+                    string studyUid = uid(), frame = uid(), sagittal = uid();
+                    ViewerBehindTheCheck.WriteOfflineStudy("PV-35K", studyUid, new[] { uid(), sagittal }, 2, "CT", (series, file) =>
+                    {
+                        int image = int.Parse(file.DataSet.Get(Tags.InstanceNumber).GetValue(0).ToString());
+                        CardiacAnalysisTests.Set(file, new Element(Tags.FrameOfReferenceUid, VR.UI, frame));
+                        CardiacAnalysisTests.Set(file, new Element(Tags.PixelSpacing, VR.DS, "1\\1"));
+                        CardiacAnalysisTests.Set(file, new Element(Tags.ImageOrientationPatient, VR.DS, series == 0 ? "1\\0\\0\\0\\1\\0" : "0\\1\\0\\0\\0\\-1"));
+                        CardiacAnalysisTests.Set(file, new Element(Tags.ImagePositionPatient, VR.DS, series == 0 ? "0\\0\\" + 3 * image : 2 * image + "\\0\\7"));
+                    });
+                    ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
+                    Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
+                    ViewerBehindTheCheck.PumpUntil(() => active() != null && active().DisplaySetDocumentViewModels != null && active().DisplaySetDocumentViewModels.Count() == 2
+                        && active().DisplaySetDocumentViewModels.First().HasVisibleImage);
+                    CommandProcessor.StudyForm_ShowAllSeries();
+                    ViewerBehindTheCheck.PumpUntil(() => active().DisplaySetDocumentViewModels.All(series => series.HasVisibleImage && series.State == Meltavex.Pacs.Documents.DocumentState.Loaded));
+                    ImageControl control = ViewerBehindTheCheck.Descendants(active()).OfType<ImageControl>().First(c => c.Visible && c.Document is ImageDocumentViewModel && ((ImageDocumentViewModel)c.Document).Parent.DocumentData.SeriesInstanceUID == sagittal);
+                    Func<int[]> lit = () =>
+                    {
+                        using (var drawn = new Bitmap(control.Width, control.Height))
+                        {
+                            control.DrawToBitmap(drawn, new Rectangle(0, 0, control.Width, control.Height));
+                            Point top = Point.Round(control.ImageView.ConvertPointToClientSpace(new PointF(2.5f, 1))), bottom = Point.Round(control.ImageView.ConvertPointToClientSpace(new PointF(2.5f, 7)));
+                            return Enumerable.Range(top.Y, bottom.Y - top.Y).Where(y => drawn.GetPixel(top.X, y).GetBrightness() > 0.9f)
+                                .Select(y => (int)control.ImageView.ConvertPointToImageSpace(new PointF(top.X, y)).Y).ToArray();
+                        }
+                    };
+                    Assert.Empty(lit());
+
+                    App.Instance.MainForm.ToolManager.ActivateTool(active(), "StudyForm_CrossLocalize", null);
+                    Assert.Equal(new[] { 4 }, lit().Distinct());
+                }
+                finally
+                {
+                    ViewerBehindTheCheck.SignOut();
+                }
+            });
+        }
+
         private static string CommandLine(Process process)
         {
             try { return File.ReadAllText("/proc/" + process.Id + "/cmdline").Replace('\0', ' '); }

@@ -4,8 +4,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
     /// Command codes an image box reads in PerformOperation (ImageBoxCommand.Command).
     /// The numbers given are the ones callers pass bare: 0 zoom none, 1 format chooser,
     /// 2 window level (two bools), 3 cross-localize (one image, null for none), 4 reload,
-    /// 10 sync with a series, 12 zoom to fit, 13 zoom to fill. No caller documents the
-    /// number of the other commands; they follow after the documented ones.
+    /// 5 select the active image, 7 image layout, 10 sync with a series, 12 zoom to fit,
+    /// 13 zoom to fill; the others have the numbers of PacsViewer's Commands of the same jobs.
     /// </summary>
     public enum ImageBoxCommands : uint
     {
@@ -17,13 +17,13 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
         SyncSeries = 10,
         ZoomImagesTiled = 12,
         ZoomImagesFill = 13,
-        SelectActiveChild,
+        SelectActiveChild = 5,
         SelectFromLastSelectedChild,
         ChangeItemLayout,
         ShowContextMenu,
         SubtractReference,
-        ToggleActiveSelected,
-        SendOrBurn,
+        ToggleActiveSelected = 11,
+        SendOrBurn = 14,
         // CommandProcessor's selection commands send these names, TiledImageBox reads the ones above.
         SelectImage = SelectActiveChild,
         SelectToggleImage = ToggleActiveSelected,
