@@ -129,6 +129,34 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         [Fact]
+        public void CalibrateMeasurementOnAnImageWithoutPixelSpacingGivesLengthsInTheMillimetresGiven()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                // The images carry no pixel spacing; the calibration line crosses 6 of the 8 columns, said to be 30 mm.
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35L");
+                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
+                Rectangle image = control.RectangleToScreen(control.ImageRectangle);
+                int y = image.Y + image.Height / 2;
+                string[] drag = { "mousemove " + (image.X + image.Width / 8) + " " + y, "mousedown 1", "mousemove " + (image.X + image.Width / 2) + " " + y, "mousemove " + (image.X + 7 * image.Width / 8) + " " + y, "mouseup 1" };
+                using (ViewerBehindTheCheck.Answer<CalibrationWarningDialog>(warning => ViewerBehindTheCheck.Field<Button>(warning, "okButton").PerformClick()))
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_CalibrateMeasurement", null);
+                using (ViewerBehindTheCheck.Answer<CalibrationDialog>(dialog =>
+                {
+                    ViewerBehindTheCheck.Field<TextBox>(dialog, "lengthBox").Text = "30";
+                    ViewerBehindTheCheck.Field<Button>(dialog, "okButton").PerformClick();
+                }))
+                    ViewerBehindTheCheck.Xdo(drag);
+
+                // The calibration line is taken off; a length measured along it is 30 mm.
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MeasureLength", null);
+                ViewerBehindTheCheck.Xdo(drag);
+                var line = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureLength>(((ImageDocumentViewModel)control.Document).ImageView.LastAnnotation);
+                Assert.InRange(line.Length, 28, 32);
+            });
+        }
+
+        [Fact]
         public void MeasureAngleAndAreaGiveDegreesAndSquareMillimetresFromThePixelSpacing()
         {
             ViewerBehindTheCheck.Run(() =>
@@ -155,6 +183,38 @@ namespace Meltavex.Tests.PacsViewer
                 ViewerBehindTheCheck.Xdo(at(1, 1), "mousedown 1", at(4, 1), at(7, 1), at(7, 4), at(7, 7), at(4, 7), at(1, 7), at(1, 4), "mouseup 1");
                 var area = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureArea>(view.LastAnnotation);
                 Assert.InRange(((Meltavex.Pacs.ViewerDicomImaging.IFinding)area).Measurements.First(m => m.Name == "Area").Value, 540, 620);
+            });
+        }
+
+        [Fact]
+        public void SpineLabelsArePlacedWhereClickedOneLevelAfterAnother()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35M");
+                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
+                Rectangle shown = control.RectangleToScreen(control.ImageRectangle);
+                var view = ((ImageDocumentViewModel)control.Document).ImageView;
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Spine", null);
+                var form = ViewerBehindTheCheck.Field<SpineLabelForm>(lightBox, "_spineLabelForm");
+
+                // Clicks into rows 4 and 6 on the right of the image (the label form stands at the top left), going down the spine from C2.
+                Func<int, string> at = row => "mousemove " + (shown.X + shown.Width * 7 / 8) + " " + (shown.Y + shown.Height * (2 * row + 1) / 16);
+                try
+                {
+                    foreach (var level in new[] { new { Row = 4, Button = "_vertebralBodyC2Button" }, new { Row = 6, Button = "_vertebralBodyC3Button" } })
+                    {
+                        ViewerBehindTheCheck.Xdo(at(level.Row), "click 1");
+                        var label = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationSpineLabel>(view.LastAnnotation);
+                        Assert.Equal(ViewerBehindTheCheck.Field<Button>(form, level.Button).Text, label.Text);
+                        Assert.Equal(level.Row, (int)label.TextAnchor.Y);
+                    }
+                }
+                finally
+                {
+                    // Labelling ends as the user ends it, closing the form while the light box is up.
+                    form.Close();
+                }
             });
         }
 
@@ -253,6 +313,50 @@ namespace Meltavex.Tests.PacsViewer
                 {
                     ViewerBehindTheCheck.SignOut();
                 }
+            });
+        }
+
+        [Fact]
+        public void AdvancedAnalysisSignedInSubtractsTheActiveImageIntoANewNamedSeries()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                try
+                {
+                    ViewerBehindTheCheck.SignIn("UseDynamicImageProcessing");
+                    LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35N");
+                    using (ViewerBehindTheCheck.Answer<ImageComputationDialog>(dialog =>
+                    {
+                        ViewerBehindTheCheck.Field<TextBox>(dialog, "seriesNameBox").Text = "Difference";
+                        ViewerBehindTheCheck.Field<Button>(dialog, "okButton").PerformClick();
+                    }))
+                        App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_AdvancedAnalysis", null);
+                    DisplaySetDocumentViewModel difference = lightBox.ActiveStudy.Cast<DisplaySetDocumentViewModel>().Single(series => series.DocumentData.SeriesDescription == "Difference");
+                    Assert.Equal(2, difference.ImageCount);
+                    Assert.Contains(difference.GetImageList(), image => image.ImageView.Subtracted);
+                }
+                finally
+                {
+                    ViewerBehindTheCheck.SignOut();
+                }
+            });
+        }
+
+        [Fact]
+        public void DiagnosticDetailsListsThePropertiesOfTheShownImage()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35O");
+                object shown = CommandProcessor.GetActiveImageDocument().ImageView.DicomImage;
+                object listed = null;
+                using (ViewerBehindTheCheck.Answer<MissionForm>(form =>
+                {
+                    listed = ViewerBehindTheCheck.Field<PropertyGrid>(form, "propertyGrid").SelectedObject;
+                    form.Close();
+                }))
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_DiagnosticDetails", null);
+                Assert.Same(shown, listed);
             });
         }
 
