@@ -129,6 +129,34 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         [Fact]
+        public void CalibrateMeasurementOnAnImageWithoutPixelSpacingGivesLengthsInTheMillimetresGiven()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                // The images carry no pixel spacing; the calibration line crosses 6 of the 8 columns, said to be 30 mm.
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35L");
+                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
+                Rectangle image = control.RectangleToScreen(control.ImageRectangle);
+                int y = image.Y + image.Height / 2;
+                string[] drag = { "mousemove " + (image.X + image.Width / 8) + " " + y, "mousedown 1", "mousemove " + (image.X + image.Width / 2) + " " + y, "mousemove " + (image.X + 7 * image.Width / 8) + " " + y, "mouseup 1" };
+                using (ViewerBehindTheCheck.Answer<CalibrationWarningDialog>(warning => ViewerBehindTheCheck.Field<Button>(warning, "okButton").PerformClick()))
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_CalibrateMeasurement", null);
+                using (ViewerBehindTheCheck.Answer<CalibrationDialog>(dialog =>
+                {
+                    ViewerBehindTheCheck.Field<TextBox>(dialog, "lengthBox").Text = "30";
+                    ViewerBehindTheCheck.Field<Button>(dialog, "okButton").PerformClick();
+                }))
+                    ViewerBehindTheCheck.Xdo(drag);
+
+                // The calibration line is taken off; a length measured along it is 30 mm.
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MeasureLength", null);
+                ViewerBehindTheCheck.Xdo(drag);
+                var line = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureLength>(((ImageDocumentViewModel)control.Document).ImageView.LastAnnotation);
+                Assert.InRange(line.Length, 28, 32);
+            });
+        }
+
+        [Fact]
         public void MeasureAngleAndAreaGiveDegreesAndSquareMillimetresFromThePixelSpacing()
         {
             ViewerBehindTheCheck.Run(() =>
@@ -155,6 +183,38 @@ namespace Meltavex.Tests.PacsViewer
                 ViewerBehindTheCheck.Xdo(at(1, 1), "mousedown 1", at(4, 1), at(7, 1), at(7, 4), at(7, 7), at(4, 7), at(1, 7), at(1, 4), "mouseup 1");
                 var area = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureArea>(view.LastAnnotation);
                 Assert.InRange(((Meltavex.Pacs.ViewerDicomImaging.IFinding)area).Measurements.First(m => m.Name == "Area").Value, 540, 620);
+            });
+        }
+
+        [Fact]
+        public void SpineLabelsArePlacedWhereClickedOneLevelAfterAnother()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35M");
+                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
+                Rectangle shown = control.RectangleToScreen(control.ImageRectangle);
+                var view = ((ImageDocumentViewModel)control.Document).ImageView;
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Spine", null);
+                var form = ViewerBehindTheCheck.Field<SpineLabelForm>(lightBox, "_spineLabelForm");
+
+                // Clicks into rows 4 and 6 on the right of the image (the label form stands at the top left), going down the spine from C2.
+                Func<int, string> at = row => "mousemove " + (shown.X + shown.Width * 7 / 8) + " " + (shown.Y + shown.Height * (2 * row + 1) / 16);
+                try
+                {
+                    foreach (var level in new[] { new { Row = 4, Button = "_vertebralBodyC2Button" }, new { Row = 6, Button = "_vertebralBodyC3Button" } })
+                    {
+                        ViewerBehindTheCheck.Xdo(at(level.Row), "click 1");
+                        var label = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationSpineLabel>(view.LastAnnotation);
+                        Assert.Equal(ViewerBehindTheCheck.Field<Button>(form, level.Button).Text, label.Text);
+                        Assert.Equal(level.Row, (int)label.TextAnchor.Y);
+                    }
+                }
+                finally
+                {
+                    // Labelling ends as the user ends it, closing the form while the light box is up.
+                    form.Close();
+                }
             });
         }
 
@@ -257,6 +317,50 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         [Fact]
+        public void AdvancedAnalysisSignedInSubtractsTheActiveImageIntoANewNamedSeries()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                try
+                {
+                    ViewerBehindTheCheck.SignIn("UseDynamicImageProcessing");
+                    LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35N");
+                    using (ViewerBehindTheCheck.Answer<ImageComputationDialog>(dialog =>
+                    {
+                        ViewerBehindTheCheck.Field<TextBox>(dialog, "seriesNameBox").Text = "Difference";
+                        ViewerBehindTheCheck.Field<Button>(dialog, "okButton").PerformClick();
+                    }))
+                        App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_AdvancedAnalysis", null);
+                    DisplaySetDocumentViewModel difference = lightBox.ActiveStudy.Cast<DisplaySetDocumentViewModel>().Single(series => series.DocumentData.SeriesDescription == "Difference");
+                    Assert.Equal(2, difference.ImageCount);
+                    Assert.Contains(difference.GetImageList(), image => image.ImageView.Subtracted);
+                }
+                finally
+                {
+                    ViewerBehindTheCheck.SignOut();
+                }
+            });
+        }
+
+        [Fact]
+        public void DiagnosticDetailsListsThePropertiesOfTheShownImage()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35O");
+                object shown = CommandProcessor.GetActiveImageDocument().ImageView.DicomImage;
+                object listed = null;
+                using (ViewerBehindTheCheck.Answer<MissionForm>(form =>
+                {
+                    listed = ViewerBehindTheCheck.Field<PropertyGrid>(form, "propertyGrid").SelectedObject;
+                    form.Close();
+                }))
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_DiagnosticDetails", null);
+                Assert.Same(shown, listed);
+            });
+        }
+
+        [Fact]
         public void ExportToFileSignedInWithItsPermissionWritesTheShownImage()
         {
             string png = Path.Combine(Path.GetTempPath(), "pv35-" + Guid.NewGuid().ToString("N") + ".png");
@@ -289,6 +393,55 @@ namespace Meltavex.Tests.PacsViewer
             });
             using (var exported = new Bitmap(png))
                 Assert.True(exported.GetPixel(exported.Width / 2, exported.Height / 4).GetBrightness() < exported.GetPixel(exported.Width / 2, 3 * exported.Height / 4).GetBrightness());
+        }
+
+        [Fact]
+        public void CrossLocalizeSignedInDrawsTheActiveSliceAcrossTheSeriesAtAnAngle()
+        {
+            ViewerBehindTheCheck.Run(() =>
+            {
+                try
+                {
+                    ViewerBehindTheCheck.SignIn("CreateCrossImages");
+                    // 8x8 ramps (white only in their last row) of 1 mm pixels in one frame of reference: axial slices at z = 3 and 6 mm,
+                    // and sagittal ones whose rows run down from z = 7 mm: the first axial slice crosses them at row 4.
+                    Func<string> uid = () => Meltavex.Common.DicomData.DicomData.GenerateUid();
+                    string studyUid = uid(), frame = uid(), sagittal = uid();
+                    ViewerBehindTheCheck.WriteOfflineStudy("PV-35K", studyUid, new[] { uid(), sagittal }, 2, "CT", (series, file) =>
+                    {
+                        int image = int.Parse(file.DataSet.Get(Tags.InstanceNumber).GetValue(0).ToString());
+                        CardiacAnalysisTests.Set(file, new Element(Tags.FrameOfReferenceUid, VR.UI, frame));
+                        CardiacAnalysisTests.Set(file, new Element(Tags.PixelSpacing, VR.DS, "1\\1"));
+                        CardiacAnalysisTests.Set(file, new Element(Tags.ImageOrientationPatient, VR.DS, series == 0 ? "1\\0\\0\\0\\1\\0" : "0\\1\\0\\0\\0\\-1"));
+                        CardiacAnalysisTests.Set(file, new Element(Tags.ImagePositionPatient, VR.DS, series == 0 ? "0\\0\\" + 3 * image : 2 * image + "\\0\\7"));
+                    });
+                    ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
+                    Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
+                    ViewerBehindTheCheck.PumpUntil(() => active() != null && active().DisplaySetDocumentViewModels != null && active().DisplaySetDocumentViewModels.Count() == 2
+                        && active().DisplaySetDocumentViewModels.First().HasVisibleImage);
+                    CommandProcessor.StudyForm_ShowAllSeries();
+                    ViewerBehindTheCheck.PumpUntil(() => active().DisplaySetDocumentViewModels.All(series => series.HasVisibleImage && series.State == Meltavex.Pacs.Documents.DocumentState.Loaded));
+                    ImageControl control = ViewerBehindTheCheck.Descendants(active()).OfType<ImageControl>().First(c => c.Visible && c.Document is ImageDocumentViewModel && ((ImageDocumentViewModel)c.Document).Parent.DocumentData.SeriesInstanceUID == sagittal);
+                    Func<int[]> lit = () =>
+                    {
+                        using (var drawn = new Bitmap(control.Width, control.Height))
+                        {
+                            control.DrawToBitmap(drawn, new Rectangle(0, 0, control.Width, control.Height));
+                            Point top = Point.Round(control.ImageView.ConvertPointToClientSpace(new PointF(2.5f, 1))), bottom = Point.Round(control.ImageView.ConvertPointToClientSpace(new PointF(2.5f, 7)));
+                            return Enumerable.Range(top.Y, bottom.Y - top.Y).Where(y => drawn.GetPixel(top.X, y).GetBrightness() > 0.9f)
+                                .Select(y => (int)control.ImageView.ConvertPointToImageSpace(new PointF(top.X, y)).Y).ToArray();
+                        }
+                    };
+                    Assert.Empty(lit());
+
+                    App.Instance.MainForm.ToolManager.ActivateTool(active(), "StudyForm_CrossLocalize", null);
+                    Assert.Equal(new[] { 4 }, lit().Distinct());
+                }
+                finally
+                {
+                    ViewerBehindTheCheck.SignOut();
+                }
+            });
         }
 
         private static string CommandLine(Process process)
