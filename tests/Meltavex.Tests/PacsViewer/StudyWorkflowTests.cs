@@ -344,7 +344,7 @@ namespace Meltavex.Tests.PacsViewer
         {
             ViewerBehindTheCheck.Run(() =>
             {
-                string studyUid = (string)OpenServerStudy("PV-37K", "all").ActiveStudy.Model.InstanceUID;
+                string studyUid = (string)OpenServerStudy("PV-37P", "all").ActiveStudy.Model.InstanceUID;
                 string stored = ViewerBehindTheCheck.ServerFolder + ".findings";
                 File.Delete(stored);
                 StudyFindingsRecordForm record = null;
@@ -377,15 +377,15 @@ namespace Meltavex.Tests.PacsViewer
         {
             ViewerBehindTheCheck.Run(() =>
             {
-                LightBox lightBox = OpenServerStudy("PV-37L", "all");
+                LightBox lightBox = OpenServerStudy("PV-37Q", "all");
                 WriteSite("DocumentsURL=http://127.0.0.1/documents", "StudyDocumentsParameterFormat=?study=[STUDYUID]&user=[USER]&ticket=[TICKET]");
                 ErrorBox shown = OpenPage(() => CommandProcessor.StudyForm_Documents(null));
-                Assert.Equal("Unable to open study documents for patient PV-37L.", shown.Message);
+                Assert.Equal("Unable to open study documents for patient PV-37Q.", shown.Message);
                 Assert.Equal(ShellFailure, shown.ErrorMessage);
 
                 // The address the command hands to the shell.
                 StudyDocumentViewModel study = lightBox.ActiveStudy;
-                string url = ViewerBehindTheCheck.Server.CreateStudyDocumentsURL("PV-37L", "A-PV-37L", study.Model.DocumentData.StudyDate, (string)study.Model.InstanceUID, false, study.Model.DocumentData.Patient.PatientGroup);
+                string url = ViewerBehindTheCheck.Server.CreateStudyDocumentsURL("PV-37Q", "A-PV-37Q", study.Model.DocumentData.StudyDate, (string)study.Model.InstanceUID, false, study.Model.DocumentData.Patient.PatientGroup);
                 Assert.Matches("^http://127.0.0.1/documents\\?study=" + study.Model.InstanceUID.ToString().Replace(".", "\\.") + "&user=reader&ticket=[0-9a-f-]{36}$", url);
             });
         }
