@@ -283,9 +283,9 @@ namespace Meltavex.Tests.PacsViewer
 
         /// <summary>
         /// A study of one series of square images, each black but for a centred square of half the
-        /// side whose value the callback returns (after adding the elements it writes).
+        /// side (or the shape given: its pixels) whose value the callback returns (after adding the elements it writes).
         /// </summary>
-        internal static LightBox OpenStudy(string patientId, string modality, int images, int size, Func<int, DicomFile, int> write)
+        internal static LightBox OpenStudy(string patientId, string modality, int images, int size, Func<int, DicomFile, int> write, Func<int, int, bool> shape = null)
         {
             string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
             ViewerBehindTheCheck.WriteOfflineStudy(patientId, studyUid, new string[] { Meltavex.Common.DicomData.DicomData.GenerateUid() }, images, modality, (series, file) =>
@@ -295,9 +295,10 @@ namespace Meltavex.Tests.PacsViewer
                 Set(file, new Element(Tags.Rows, VR.US, (ushort)size));
                 Set(file, new Element(Tags.Columns, VR.US, (ushort)size));
                 var data = new byte[size * size * 2];
-                for (int y = size / 4; y < size * 3 / 4; y++)
-                    for (int x = size / 4; x < size * 3 / 4; x++)
-                        data[2 * (y * size + x)] = (byte)value;
+                for (int y = 0; y < size; y++)
+                    for (int x = 0; x < size; x++)
+                        if (shape != null ? shape(x, y) : x >= size / 4 && x < size * 3 / 4 && y >= size / 4 && y < size * 3 / 4)
+                            data[2 * (y * size + x)] = (byte)value;
                 Set(file, new Element(Tags.PixelData, VR.OW, new MemoryStream(data)));
             });
             ViewerBehindTheCheck.OpenInitialStudyFrom(App.Instance.DataSources.PatientCDDataSource, studyUid, new List<Form>());
@@ -333,6 +334,74 @@ namespace Meltavex.Tests.PacsViewer
             foreach (Point point in points.Skip(1))
                 report("DragOpPerformed", point);
             report("DragOpEnded", points.Last());
+        }
+
+        [Fact]
+        public void QCATakesTheStenosisFromTheVesselsNormalAndNarrowestDiameters()
+        {
+            var dialogs = new List<Form>();
+            ViewerBehindTheCheck.Run(() =>
+            {
+              ViewerBehindTheCheck.SignIn(Permissions);
+              try
+              {
+                // A vessel across the image 10 pixels wide (5 mm of 0.5 mm pixels), narrowed to 4
+                // pixels (2 mm) over 12 pixels (6 mm) of its length.
+                LightBox lightBox;
+                using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+                lightBox = OpenStudy("PV-36A", "XA", 1, 32, (image, file) =>
+                {
+                    Set(file, new Element(Tags.PixelSpacing, VR.DS, "0.5\\0.5"));
+                    return 200;
+                }, (x, y) => x >= 10 && x < 22 ? y >= 14 && y < 18 : y >= 11 && y < 21);
+                var figures = new List<object>();
+                using (ViewerBehindTheCheck.Answer<QCAForm>(form =>
+                {
+                    form.Size = new Size(800, 600);
+                    ViewerBehindTheCheck.PumpUntil(() => ViewerBehindTheCheck.Descendants(form).OfType<ImageControl>().Any(c => c.ImageRectangle.Width > 64));
+                    var next = ViewerBehindTheCheck.Field<Button>(form, "nextButton");
+                    figures.Add(next.Enabled);
+                    // Each step's line drawn from edge to edge, then Next: the normal diameter, the
+                    // narrowest one, the lesion's length along the vessel.
+                    foreach (Point[] line in new[] { new[] { new Point(4, 11), new Point(4, 21) }, new[] { new Point(16, 14), new Point(16, 18) }, new[] { new Point(10, 16), new Point(22, 16) } })
+                    {
+                        Drag(form, null, line);
+                        next.PerformClick();
+                    }
+                    foreach (string step in new[] { "_normalDiameterAnnotation", "_minimumDiameterAnnotation", "_lesionLengthAnnotation" })
+                        figures.Add(Math.Round(ViewerBehindTheCheck.Field<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureLength>(form, step).Length, 3));
+                    // The percentage is kept only in the result page: its table cell is compared
+                    // with (5 - 2) / 5 drawn as the page draws it.
+                    using (var page = new Bitmap(1024, 1024))
+                    using (var expected = new Bitmap(1024, 1024))
+                    using (var font = new Font("Arial", 20))
+                    {
+                        using (var g = System.Drawing.Graphics.FromImage(page))
+                        using (var view = ViewerBehindTheCheck.Field<ImageDocumentViewModel>(form, "_newImage").ImageView.DicomImage.CreateView(0, true))
+                        {
+                            var renderer = new Meltavex.Pacs.ViewerDicomImaging.GdiGraphicsRenderer();
+                            renderer.SetGraphics(g);
+                            view.DrawImage(renderer, new Rectangle(0, 0, 1024, 1024));
+                        }
+                        using (var g = System.Drawing.Graphics.FromImage(expected))
+                        {
+                            g.Clear(Color.Black);
+                            SizeF size = g.MeasureString("60.0%", font);
+                            g.DrawString("60.0%", font, Brushes.White, 742 - size.Width / 2, 395 - size.Height / 2);
+                        }
+                        figures.Add(Enumerable.Range(591, 302).SelectMany(x => Enumerable.Range(368, 54).Select(y => new Point(x, y)))
+                            .Count(p => Math.Abs(page.GetPixel(p.X, p.Y).R - expected.GetPixel(p.X, p.Y).R) > 64));
+                    }
+                    form.DialogResult = DialogResult.Cancel;
+                }))
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_PercentStenosis", null);
+                Assert.Equal(new object[] { false, 5.0, 2.0, 6.0, 0 }, figures);
+              }
+              finally
+              {
+                  ViewerBehindTheCheck.SignOut();
+              }
+            });
         }
     }
 }
