@@ -882,10 +882,10 @@ namespace Meltavex.Applications.PacsViewer
                     // Only regions whose units are neither RELATIVE nor PERCENT on both axes pass;
                     // a region with RELATIVE or PERCENT units on either axis makes the measurement
                     // invalid.
-                    if ((regionX.UnitTypeX != UnitType.Unknown
-                        && regionX.UnitTypeX != UnitType.Percent)
-                        || (regionX.UnitTypeY != UnitType.Unknown
-                        && regionX.UnitTypeY != UnitType.Percent))
+                    if (regionX.UnitTypeX == UnitType.Unknown
+                        || regionX.UnitTypeX == UnitType.Percent
+                        || regionX.UnitTypeY == UnitType.Unknown
+                        || regionX.UnitTypeY == UnitType.Percent)
                     {
                         return false;
                     }
