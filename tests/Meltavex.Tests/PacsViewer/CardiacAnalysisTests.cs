@@ -403,5 +403,68 @@ namespace Meltavex.Tests.PacsViewer
               }
             });
         }
+
+        [Fact]
+        public void QCARefusesOnlyALineThatCrossesFromOneCalibrationRegionIntoAnother()
+        {
+            var dialogs = new List<Form>();
+            ViewerBehindTheCheck.Run(() =>
+            {
+              ViewerBehindTheCheck.SignIn(Permissions);
+              try
+              {
+                // The vessel image calibrated in cm by two regions, its left and right halves.
+                LightBox lightBox;
+                using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+                lightBox = OpenStudy("PV-36B", "XA", 1, 32, (image, file) =>
+                {
+                    var regions = new Element(Tags.SequenceOfUltrasoundRegions, VR.SQ);
+                    for (int half = 0; half < 2; half++)
+                    {
+                        regions.Add(new Element(Tags.RegionSpatialFormat, half, VR.US, (ushort)1));
+                        regions.Add(new Element(Tags.RegionLocationMinX0, half, VR.UL, 16u * (uint)half));
+                        regions.Add(new Element(Tags.RegionLocationMinY0, half, VR.UL, 0u));
+                        regions.Add(new Element(Tags.RegionLocationMaxX1, half, VR.UL, 16u * (uint)half + 15));
+                        regions.Add(new Element(Tags.RegionLocationMaxY1, half, VR.UL, 31u));
+                        regions.Add(new Element(Tags.PhysicalUnitsXDirection, half, VR.US, (ushort)3));
+                        regions.Add(new Element(Tags.PhysicalUnitsYDirection, half, VR.US, (ushort)3));
+                        regions.Add(new Element(Tags.PhysicalDeltaX, half, VR.FD, 0.05));
+                        regions.Add(new Element(Tags.PhysicalDeltaY, half, VR.FD, 0.05));
+                    }
+                    file.DataSet.Add(regions);
+                    return 200;
+                }, (x, y) => x >= 10 && x < 22 ? y >= 14 && y < 18 : y >= 11 && y < 21);
+                var messages = new List<string>();
+                using (ViewerBehindTheCheck.Answer<QCAForm>(form =>
+                {
+                    form.Size = new Size(800, 600);
+                    ViewerBehindTheCheck.PumpUntil(() => ViewerBehindTheCheck.Descendants(form).OfType<ImageControl>().Any(c => c.ImageRectangle.Width > 64));
+                    dialogs.Add(form);
+                    using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+                    {
+                        // The three lines in the left region; then, back, the lesion's length drawn
+                        // again across into the right region.
+                        foreach (Point[] line in new[] { new[] { new Point(4, 11), new Point(4, 21) }, new[] { new Point(12, 14), new Point(12, 18) },
+                            new[] { new Point(10, 16), new Point(14, 16) }, new[] { new Point(10, 16), new Point(22, 16) } })
+                        {
+                            if (line[1].X == 22)
+                                ViewerBehindTheCheck.Field<Button>(form, "backButton").PerformClick();
+                            int before = dialogs.Count;
+                            Drag(form, null, line);
+                            ViewerBehindTheCheck.Field<Button>(form, "nextButton").PerformClick();
+                            messages.Add(string.Concat(dialogs.Skip(before).Select(d => d.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d))));
+                        }
+                    }
+                    form.DialogResult = DialogResult.Cancel;
+                }))
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_PercentStenosis", null);
+                Assert.Equal(new[] { "", "", "", Strings.InvalidMeasurements }, messages);
+              }
+              finally
+              {
+                  ViewerBehindTheCheck.SignOut();
+              }
+            });
+        }
     }
 }
