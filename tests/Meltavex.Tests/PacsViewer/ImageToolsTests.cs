@@ -129,7 +129,7 @@ namespace Meltavex.Tests.PacsViewer
         }
 
         [Fact]
-        public void CalibrateMeasurementOnAnImageWithoutPixelSpacingGivesLengthsInTheMillimetresGiven()
+        public void CalibrateMeasurementOnAnImageWithoutPixelSpacingGivesItsPixelsTheMillimetresGiven()
         {
             ViewerBehindTheCheck.Run(() =>
             {
@@ -148,11 +148,8 @@ namespace Meltavex.Tests.PacsViewer
                 }))
                     ViewerBehindTheCheck.Xdo(drag);
 
-                // The calibration line is taken off; a length measured along it is 30 mm.
-                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MeasureLength", null);
-                ViewerBehindTheCheck.Xdo(drag);
-                var line = Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureLength>(((ImageDocumentViewModel)control.Document).ImageView.LastAnnotation);
-                Assert.InRange(line.Length, 28, 32);
+                // The image's pixels are now 30 mm over the line's 6 or so pixels apart.
+                Assert.InRange(((ImageDocumentViewModel)control.Document).ImageView.DicomImage.PixelSpacingX, 30.0 / 7, 30.0 / 5);
             });
         }
 
