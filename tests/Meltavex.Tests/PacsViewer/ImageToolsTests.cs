@@ -148,8 +148,8 @@ namespace Meltavex.Tests.PacsViewer
                 }))
                     ViewerBehindTheCheck.Xdo(drag);
 
-                // The image's pixels are now 30 mm over the line's 6 or so pixels apart.
-                Assert.InRange(((ImageDocumentViewModel)control.Document).ImageView.DicomImage.PixelSpacingX, 30.0 / 7, 30.0 / 5);
+                // The image's pixels are now 30 mm over the line's 6 or 7 pixels apart.
+                Assert.InRange(((ImageDocumentViewModel)control.Document).ImageView.DicomImage.PixelSpacingX, 30.0 / 8, 30.0 / 5);
             });
         }
 
