@@ -82,37 +82,30 @@ namespace Meltavex.Tests.PacsViewer
         public void RoiOverTimePlotsTheRegionsMeanAtEachTriggerTime()
         {
             var dialogs = new List<Form>();
-            ViewerBehindTheCheck.Run(() =>
+            ViewerBehindTheCheck.RunSignedIn(Permissions, () =>
             {
-              // Signed in before the dialogs are dismissed: the sign-in's own dialogs are answered.
-              ViewerBehindTheCheck.SignIn(Permissions);
-              using (ViewerBehindTheCheck.DismissDialogs(dialogs))
-              try
-              {
-                // Four phases of one slice, 100 ms apart; the bright square holds 10, 20, 30, 40.
-                LightBox lightBox = OpenStudy("PV-36R", "MR", 4, 16, (image, file) =>
+                using (ViewerBehindTheCheck.DismissDialogs(dialogs))
                 {
-                    file.DataSet.Add(new Element(Tags.TriggerTime, VR.DS, (100 * image).ToString()));
-                    file.DataSet.Add(new Element(Tags.SliceLocation, VR.DS, "12.5"));
-                    return (ushort)(10 * image);
-                });
-                // No region drawn: the graph has no curve.
-                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_ROIOverTime", null);
-                RoiOverTime empty = Application.OpenForms.OfType<RoiOverTime>().Single();
-                Assert.Empty(ViewerBehindTheCheck.Field<GraphXY>(empty, "graph").Series);
-                empty.Close();
+                    // Four phases of one slice, 100 ms apart; the bright square holds 10, 20, 30, 40.
+                    LightBox lightBox = OpenStudy("PV-36R", "MR", 4, 16, (image, file) =>
+                    {
+                        file.DataSet.Add(new Element(Tags.TriggerTime, VR.DS, (100 * image).ToString()));
+                        file.DataSet.Add(new Element(Tags.SliceLocation, VR.DS, "12.5"));
+                        return (ushort)(10 * image);
+                    });
+                    // No region drawn: the graph has no curve.
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_ROIOverTime", null);
+                    RoiOverTime empty = Application.OpenForms.OfType<RoiOverTime>().Single();
+                    Assert.Empty(ViewerBehindTheCheck.Field<GraphXY>(empty, "graph").Series);
+                    empty.Close();
 
-                Drag(lightBox, "StudyForm_ROIRectangle", new Point(5, 5), new Point(10, 10));
-                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_ROIOverTime", null);
-                RoiOverTime form = Application.OpenForms.OfType<RoiOverTime>().Single();
-                var curve = (SeriesXYCurve)Assert.Single(ViewerBehindTheCheck.Field<GraphXY>(form, "graph").Series);
-                Assert.Equal(new[] { new PointF(0.1f, 10), new PointF(0.2f, 20), new PointF(0.3f, 30), new PointF(0.4f, 40) }, curve.Points.ToArray());
-                form.Close();
-              }
-              finally
-              {
-                  ViewerBehindTheCheck.SignOut();
-              }
+                    Drag(lightBox, "StudyForm_ROIRectangle", new Point(5, 5), new Point(10, 10));
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_ROIOverTime", null);
+                    RoiOverTime form = Application.OpenForms.OfType<RoiOverTime>().Single();
+                    var curve = (SeriesXYCurve)Assert.Single(ViewerBehindTheCheck.Field<GraphXY>(form, "graph").Series);
+                    Assert.Equal(new[] { new PointF(0.1f, 10), new PointF(0.2f, 20), new PointF(0.3f, 30), new PointF(0.4f, 40) }, curve.Points.ToArray());
+                    form.Close();
+                }
             });
         }
 
@@ -120,37 +113,30 @@ namespace Meltavex.Tests.PacsViewer
         public void CalciumScoringScoresTheCalciumInsideTheCircleDrawn()
         {
             var dialogs = new List<Form>();
-            ViewerBehindTheCheck.Run(() =>
+            ViewerBehindTheCheck.RunSignedIn(Permissions, () =>
             {
-              // Signed in before the dialogs are dismissed: the sign-in's own dialogs are answered.
-              ViewerBehindTheCheck.SignIn(Permissions);
-              using (ViewerBehindTheCheck.DismissDialogs(dialogs))
-              try
-              {
-                // One slice 3 mm thick of 0.5 mm pixels; the square of 16x16 pixels (64 mm²) holds 250 HU.
-                LightBox lightBox = OpenStudy("PV-36C", "CT", 1, 32, (image, file) =>
+                using (ViewerBehindTheCheck.DismissDialogs(dialogs))
                 {
-                    file.DataSet.Add(new Element(Tags.PixelSpacing, VR.DS, "0.5\\0.5"));
-                    file.DataSet.Add(new Element(Tags.SliceThickness, VR.DS, "3"));
-                    return 250;
-                });
-                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_CalciumScoring", null);
-                CalciumScoringForm form = Application.OpenForms.OfType<CalciumScoringForm>().Single();
-                Func<string[][]> rows = () => ViewerBehindTheCheck.Field<ListView>(form, "_scoresList").Items.Cast<ListViewItem>()
-                    .Select(item => item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(sub => sub.Text).ToArray()).ToArray();
-                // Nothing marked: only the total, with no lesion.
-                Assert.Equal(new[] { new[] { "All", "0", "0.0", "0.0" } }, rows());
+                    // One slice 3 mm thick of 0.5 mm pixels; the square of 16x16 pixels (64 mm²) holds 250 HU.
+                    LightBox lightBox = OpenStudy("PV-36C", "CT", 1, 32, (image, file) =>
+                    {
+                        file.DataSet.Add(new Element(Tags.PixelSpacing, VR.DS, "0.5\\0.5"));
+                        file.DataSet.Add(new Element(Tags.SliceThickness, VR.DS, "3"));
+                        return 250;
+                    });
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_CalciumScoring", null);
+                    CalciumScoringForm form = Application.OpenForms.OfType<CalciumScoringForm>().Single();
+                    Func<string[][]> rows = () => ViewerBehindTheCheck.Field<ListView>(form, "_scoresList").Items.Cast<ListViewItem>()
+                        .Select(item => item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(sub => sub.Text).ToArray()).ToArray();
+                    // Nothing marked: only the total, with no lesion.
+                    Assert.Equal(new[] { new[] { "All", "0", "0.0", "0.0" } }, rows());
 
-                // A circle around the square: its pixels above 130 HU are one lesion of the active
-                // artery (LM); volume 64 mm² x 3 mm, Agatston score 64 mm² x 2 (peak 200-299 HU) x 3 mm / 3 mm.
-                Drag(lightBox, null, new Point(1, 15), new Point(30, 15));
-                Assert.Equal(new[] { new[] { "LM", "1", "192.0", "128.0" }, new[] { "All", "1", "192.0", "128.0" } }, rows());
-                form.Close();
-              }
-              finally
-              {
-                  ViewerBehindTheCheck.SignOut();
-              }
+                    // A circle around the square: its pixels above 130 HU are one lesion of the active
+                    // artery (LM); volume 64 mm² x 3 mm, Agatston score 64 mm² x 2 (peak 200-299 HU) x 3 mm / 3 mm.
+                    Drag(lightBox, null, new Point(1, 15), new Point(30, 15));
+                    Assert.Equal(new[] { new[] { "LM", "1", "192.0", "128.0" }, new[] { "All", "1", "192.0", "128.0" } }, rows());
+                    form.Close();
+                }
             });
         }
 
@@ -158,11 +144,8 @@ namespace Meltavex.Tests.PacsViewer
         public void MREjectionFractionSumsTheVentricleDrawnAtEachPhaseIntoVolumesAndItsEjectionFraction()
         {
             var dialogs = new List<Form>();
-            ViewerBehindTheCheck.Run(() =>
+            ViewerBehindTheCheck.RunSignedIn(Permissions, () =>
             {
-              ViewerBehindTheCheck.SignIn(Permissions);
-              try
-              {
                 // One short-axis slice 8 mm thick at two phases; the bright 16x16 square is the blood
                 // pool: 1 mm pixels at end-diastole (256 mm²), 0.5 mm at end-systole (64 mm²).
                 LightBox lightBox;
@@ -209,11 +192,6 @@ namespace Meltavex.Tests.PacsViewer
                 string[] figures = { "2.048", "0.512", "1.536", "75.0%" };
                 for (int i = 0; i < figures.Length; i++)
                     Assert.True(Shows(report[0], new Rectangle(512, 225 + 60 * i, 192, 60), figures[i]), figures[i]);
-              }
-              finally
-              {
-                  ViewerBehindTheCheck.SignOut();
-              }
             });
         }
 
@@ -221,24 +199,18 @@ namespace Meltavex.Tests.PacsViewer
         public void MREjectionFractionAsksBeforeMeasuringASeriesWithoutPixelSpacing()
         {
             var dialogs = new List<Form>();
-            ViewerBehindTheCheck.Run(() =>
+            ViewerBehindTheCheck.RunSignedIn(Permissions, () =>
             {
-              ViewerBehindTheCheck.SignIn(Permissions);
-              using (ViewerBehindTheCheck.DismissDialogs(dialogs))
-              try
-              {
-                LightBox lightBox = OpenStudy("PV-36N", "MR", 1, 16, (image, file) => 100);
-                int before = dialogs.Count;
-                // The question whether to go on uncalibrated is not answered Yes: no form opens.
-                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MREjectionFraction", null);
-                Form asked = Assert.Single(dialogs.Skip(before));
-                Assert.Equal(Strings.CommandProcessor0061, asked.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(asked));
-                Assert.Empty(Application.OpenForms.OfType<MREjectionFractionForm>());
-              }
-              finally
-              {
-                  ViewerBehindTheCheck.SignOut();
-              }
+                using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+                {
+                    LightBox lightBox = OpenStudy("PV-36N", "MR", 1, 16, (image, file) => 100);
+                    int before = dialogs.Count;
+                    // The question whether to go on uncalibrated is not answered Yes: no form opens.
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MREjectionFraction", null);
+                    Form asked = Assert.Single(dialogs.Skip(before));
+                    Assert.Equal(Strings.CommandProcessor0061, asked.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(asked));
+                    Assert.Empty(Application.OpenForms.OfType<MREjectionFractionForm>());
+                }
             });
         }
 
@@ -246,11 +218,8 @@ namespace Meltavex.Tests.PacsViewer
         public void QLVAGoesOnOnlyFromOutlinesOfMoreThanTenPointsAndReportsTheirAreaLengthVolumes()
         {
             var dialogs = new List<Form>();
-            ViewerBehindTheCheck.Run(() =>
+            ViewerBehindTheCheck.RunSignedIn(Permissions, () =>
             {
-              ViewerBehindTheCheck.SignIn(Permissions);
-              try
-              {
                 LightBox lightBox;
                 using (ViewerBehindTheCheck.DismissDialogs(dialogs))
                 lightBox = OpenStudy("PV-36Q", "XA", 2, 32, (image, file) =>
@@ -296,11 +265,6 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.True(row(2, systolic.ToString("F3")), systolic.ToString("F3"));
                 Assert.True(row(3, (diastolic - systolic).ToString("F3")));
                 Assert.True(row(4, ((diastolic - systolic) / diastolic * 100).ToString("F1") + "%"));
-              }
-              finally
-              {
-                  ViewerBehindTheCheck.SignOut();
-              }
             });
         }
 
@@ -389,11 +353,8 @@ namespace Meltavex.Tests.PacsViewer
         public void QCATakesTheStenosisFromTheVesselsNormalAndNarrowestDiameters()
         {
             var dialogs = new List<Form>();
-            ViewerBehindTheCheck.Run(() =>
+            ViewerBehindTheCheck.RunSignedIn(Permissions, () =>
             {
-              ViewerBehindTheCheck.SignIn(Permissions);
-              try
-              {
                 // A vessel across the image 10 pixels wide (5 mm of 0.5 mm pixels), narrowed to 4
                 // pixels (2 mm) over 12 pixels (6 mm) of its length.
                 LightBox lightBox;
@@ -445,11 +406,6 @@ namespace Meltavex.Tests.PacsViewer
                 }))
                     App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_PercentStenosis", null);
                 Assert.Equal(new object[] { false, 5.0, 2.0, 6.0, 0 }, figures);
-              }
-              finally
-              {
-                  ViewerBehindTheCheck.SignOut();
-              }
             });
         }
 
@@ -457,11 +413,8 @@ namespace Meltavex.Tests.PacsViewer
         public void QCARefusesOnlyALineThatCrossesFromOneCalibrationRegionIntoAnother()
         {
             var dialogs = new List<Form>();
-            ViewerBehindTheCheck.Run(() =>
+            ViewerBehindTheCheck.RunSignedIn(Permissions, () =>
             {
-              ViewerBehindTheCheck.SignIn(Permissions);
-              try
-              {
                 // The vessel image calibrated in cm by two regions, its left and right halves.
                 LightBox lightBox;
                 using (ViewerBehindTheCheck.DismissDialogs(dialogs))
@@ -508,11 +461,6 @@ namespace Meltavex.Tests.PacsViewer
                 }))
                     App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_PercentStenosis", null);
                 Assert.Equal(new[] { "", "", "", Strings.InvalidMeasurements }, messages);
-              }
-              finally
-              {
-                  ViewerBehindTheCheck.SignOut();
-              }
             });
         }
     }

@@ -292,50 +292,34 @@ namespace Meltavex.Tests.PacsViewer
         [Fact]
         public void SubtractSignedInTakesTheActiveImageFromItsSeries()
         {
-            ViewerBehindTheCheck.Run(() =>
+            ViewerBehindTheCheck.RunSignedIn("UseDynamicImageProcessing", () =>
             {
-                try
-                {
-                    ViewerBehindTheCheck.SignIn("UseDynamicImageProcessing");
-                    // Image n holds the ramp times n: the second image less the first is the ramp.
-                    LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35G");
-                    DisplaySetDocumentViewModel series = lightBox.ActiveImageBox.DisplaySetDocument;
-                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Subtract", null);
+                // Image n holds the ramp times n: the second image less the first is the ramp.
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35G");
+                DisplaySetDocumentViewModel series = lightBox.ActiveImageBox.DisplaySetDocument;
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Subtract", null);
 
-                    // The differences (a few tens) fall inside the subtraction's window of 143 at level 1.
-                    Assert.All(LeftAndRight(lightBox), brightness => Assert.InRange(brightness, 0.1f, 0.9f));
-                    Assert.Contains(series.GetImageList(), image => image.ImageView.Subtracted);
-                }
-                finally
-                {
-                    ViewerBehindTheCheck.SignOut();
-                }
+                // The differences (a few tens) fall inside the subtraction's window of 143 at level 1.
+                Assert.All(LeftAndRight(lightBox), brightness => Assert.InRange(brightness, 0.1f, 0.9f));
+                Assert.Contains(series.GetImageList(), image => image.ImageView.Subtracted);
             });
         }
 
         [Fact]
         public void AdvancedAnalysisSignedInSubtractsTheActiveImageIntoANewNamedSeries()
         {
-            ViewerBehindTheCheck.Run(() =>
+            ViewerBehindTheCheck.RunSignedIn("UseDynamicImageProcessing", () =>
             {
-                try
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35N");
+                using (ViewerBehindTheCheck.Answer<ImageComputationDialog>(dialog =>
                 {
-                    ViewerBehindTheCheck.SignIn("UseDynamicImageProcessing");
-                    LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35N");
-                    using (ViewerBehindTheCheck.Answer<ImageComputationDialog>(dialog =>
-                    {
-                        ViewerBehindTheCheck.Field<TextBox>(dialog, "seriesNameBox").Text = "Difference";
-                        ViewerBehindTheCheck.Field<Button>(dialog, "okButton").PerformClick();
-                    }))
-                        App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_AdvancedAnalysis", null);
-                    DisplaySetDocumentViewModel difference = lightBox.ActiveStudy.Cast<DisplaySetDocumentViewModel>().Single(series => series.DocumentData.SeriesDescription == "Difference");
-                    Assert.Equal(2, difference.ImageCount);
-                    Assert.Contains(difference.GetImageList(), image => image.ImageView.Subtracted);
-                }
-                finally
-                {
-                    ViewerBehindTheCheck.SignOut();
-                }
+                    ViewerBehindTheCheck.Field<TextBox>(dialog, "seriesNameBox").Text = "Difference";
+                    ViewerBehindTheCheck.Field<Button>(dialog, "okButton").PerformClick();
+                }))
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_AdvancedAnalysis", null);
+                DisplaySetDocumentViewModel difference = lightBox.ActiveStudy.Cast<DisplaySetDocumentViewModel>().Single(series => series.DocumentData.SeriesDescription == "Difference");
+                Assert.Equal(2, difference.ImageCount);
+                Assert.Contains(difference.GetImageList(), image => image.ImageView.Subtracted);
             });
         }
 
@@ -361,32 +345,24 @@ namespace Meltavex.Tests.PacsViewer
         public void ExportToFileSignedInWithItsPermissionWritesTheShownImage()
         {
             string png = Path.Combine(Path.GetTempPath(), "pv35-" + Guid.NewGuid().ToString("N") + ".png");
-            ViewerBehindTheCheck.Run(() =>
+            ViewerBehindTheCheck.RunSignedIn("ExportLocalFile", () =>
             {
-                try
+                LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35E");
+                App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_SelectAllImages", null);
+                // The save dialog (Mono's own) takes the file name as a user types it and is saved.
+                var save = new Timer { Interval = 200 };
+                save.Tick += (sender, e) =>
                 {
-                    ViewerBehindTheCheck.SignIn("ExportLocalFile");
-                    LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35E");
-                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_SelectAllImages", null);
-                    // The save dialog (Mono's own) takes the file name as a user types it and is saved.
-                    var save = new Timer { Interval = 200 };
-                    save.Tick += (sender, e) =>
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "DialogForm").ToArray())
                     {
-                        foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "DialogForm").ToArray())
-                        {
-                            save.Stop();
-                            ViewerBehindTheCheck.Descendants(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = png;
-                            ViewerBehindTheCheck.Descendants(dialog).OfType<Button>().First(b => b.Text == "Save").PerformClick();
-                        }
-                    };
-                    save.Start();
-                    using (save)
-                        App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_ExportToFile", null);
-                }
-                finally
-                {
-                    ViewerBehindTheCheck.SignOut();
-                }
+                        save.Stop();
+                        ViewerBehindTheCheck.Descendants(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = png;
+                        ViewerBehindTheCheck.Descendants(dialog).OfType<Button>().First(b => b.Text == "Save").PerformClick();
+                    }
+                };
+                save.Start();
+                using (save)
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_ExportToFile", null);
             });
             using (var exported = new Bitmap(png))
                 Assert.True(exported.GetPixel(exported.Width / 2, exported.Height / 4).GetBrightness() < exported.GetPixel(exported.Width / 2, 3 * exported.Height / 4).GetBrightness());
@@ -395,49 +371,41 @@ namespace Meltavex.Tests.PacsViewer
         [Fact]
         public void CrossLocalizeSignedInDrawsTheActiveSliceAcrossTheSeriesAtAnAngle()
         {
-            ViewerBehindTheCheck.Run(() =>
+            ViewerBehindTheCheck.RunSignedIn("CreateCrossImages", () =>
             {
-                try
+                // 8x8 ramps (white only in their last row) of 1 mm pixels in one frame of reference: axial slices at z = 3 and 6 mm,
+                // and sagittal ones whose rows run down from z = 7 mm: the first axial slice crosses them at row 4.
+                Func<string> uid = () => Meltavex.Common.DicomData.DicomData.GenerateUid();
+                string studyUid = uid(), frame = uid(), sagittal = uid();
+                ViewerBehindTheCheck.WriteOfflineStudy("PV-35K", studyUid, new[] { uid(), sagittal }, 2, "CT", (series, file) =>
                 {
-                    ViewerBehindTheCheck.SignIn("CreateCrossImages");
-                    // 8x8 ramps (white only in their last row) of 1 mm pixels in one frame of reference: axial slices at z = 3 and 6 mm,
-                    // and sagittal ones whose rows run down from z = 7 mm: the first axial slice crosses them at row 4.
-                    Func<string> uid = () => Meltavex.Common.DicomData.DicomData.GenerateUid();
-                    string studyUid = uid(), frame = uid(), sagittal = uid();
-                    ViewerBehindTheCheck.WriteOfflineStudy("PV-35K", studyUid, new[] { uid(), sagittal }, 2, "CT", (series, file) =>
+                    int image = int.Parse(file.DataSet.Get(Tags.InstanceNumber).GetValue(0).ToString());
+                    CardiacAnalysisTests.Set(file, new Element(Tags.FrameOfReferenceUid, VR.UI, frame));
+                    CardiacAnalysisTests.Set(file, new Element(Tags.PixelSpacing, VR.DS, "1\\1"));
+                    CardiacAnalysisTests.Set(file, new Element(Tags.ImageOrientationPatient, VR.DS, series == 0 ? "1\\0\\0\\0\\1\\0" : "0\\1\\0\\0\\0\\-1"));
+                    CardiacAnalysisTests.Set(file, new Element(Tags.ImagePositionPatient, VR.DS, series == 0 ? "0\\0\\" + 3 * image : 2 * image + "\\0\\7"));
+                });
+                ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
+                Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
+                ViewerBehindTheCheck.PumpUntil(() => active() != null && active().DisplaySetDocumentViewModels != null && active().DisplaySetDocumentViewModels.Count() == 2
+                    && active().DisplaySetDocumentViewModels.First().HasVisibleImage);
+                CommandProcessor.StudyForm_ShowAllSeries();
+                ViewerBehindTheCheck.PumpUntil(() => active().DisplaySetDocumentViewModels.All(series => series.HasVisibleImage && series.State == Meltavex.Pacs.Documents.DocumentState.Loaded));
+                ImageControl control = ViewerBehindTheCheck.Descendants(active()).OfType<ImageControl>().First(c => c.Visible && c.Document is ImageDocumentViewModel && ((ImageDocumentViewModel)c.Document).Parent.DocumentData.SeriesInstanceUID == sagittal);
+                Func<int[]> lit = () =>
+                {
+                    using (var drawn = new Bitmap(control.Width, control.Height))
                     {
-                        int image = int.Parse(file.DataSet.Get(Tags.InstanceNumber).GetValue(0).ToString());
-                        CardiacAnalysisTests.Set(file, new Element(Tags.FrameOfReferenceUid, VR.UI, frame));
-                        CardiacAnalysisTests.Set(file, new Element(Tags.PixelSpacing, VR.DS, "1\\1"));
-                        CardiacAnalysisTests.Set(file, new Element(Tags.ImageOrientationPatient, VR.DS, series == 0 ? "1\\0\\0\\0\\1\\0" : "0\\1\\0\\0\\0\\-1"));
-                        CardiacAnalysisTests.Set(file, new Element(Tags.ImagePositionPatient, VR.DS, series == 0 ? "0\\0\\" + 3 * image : 2 * image + "\\0\\7"));
-                    });
-                    ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
-                    Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
-                    ViewerBehindTheCheck.PumpUntil(() => active() != null && active().DisplaySetDocumentViewModels != null && active().DisplaySetDocumentViewModels.Count() == 2
-                        && active().DisplaySetDocumentViewModels.First().HasVisibleImage);
-                    CommandProcessor.StudyForm_ShowAllSeries();
-                    ViewerBehindTheCheck.PumpUntil(() => active().DisplaySetDocumentViewModels.All(series => series.HasVisibleImage && series.State == Meltavex.Pacs.Documents.DocumentState.Loaded));
-                    ImageControl control = ViewerBehindTheCheck.Descendants(active()).OfType<ImageControl>().First(c => c.Visible && c.Document is ImageDocumentViewModel && ((ImageDocumentViewModel)c.Document).Parent.DocumentData.SeriesInstanceUID == sagittal);
-                    Func<int[]> lit = () =>
-                    {
-                        using (var drawn = new Bitmap(control.Width, control.Height))
-                        {
-                            control.DrawToBitmap(drawn, new Rectangle(0, 0, control.Width, control.Height));
-                            Point top = Point.Round(control.ImageView.ConvertPointToClientSpace(new PointF(2.5f, 1))), bottom = Point.Round(control.ImageView.ConvertPointToClientSpace(new PointF(2.5f, 7)));
-                            return Enumerable.Range(top.Y, bottom.Y - top.Y).Where(y => drawn.GetPixel(top.X, y).GetBrightness() > 0.9f)
-                                .Select(y => (int)control.ImageView.ConvertPointToImageSpace(new PointF(top.X, y)).Y).ToArray();
-                        }
-                    };
-                    Assert.Empty(lit());
+                        control.DrawToBitmap(drawn, new Rectangle(0, 0, control.Width, control.Height));
+                        Point top = Point.Round(control.ImageView.ConvertPointToClientSpace(new PointF(2.5f, 1))), bottom = Point.Round(control.ImageView.ConvertPointToClientSpace(new PointF(2.5f, 7)));
+                        return Enumerable.Range(top.Y, bottom.Y - top.Y).Where(y => drawn.GetPixel(top.X, y).GetBrightness() > 0.9f)
+                            .Select(y => (int)control.ImageView.ConvertPointToImageSpace(new PointF(top.X, y)).Y).ToArray();
+                    }
+                };
+                Assert.Empty(lit());
 
-                    App.Instance.MainForm.ToolManager.ActivateTool(active(), "StudyForm_CrossLocalize", null);
-                    Assert.Equal(new[] { 4 }, lit().Distinct());
-                }
-                finally
-                {
-                    ViewerBehindTheCheck.SignOut();
-                }
+                App.Instance.MainForm.ToolManager.ActivateTool(active(), "StudyForm_CrossLocalize", null);
+                Assert.Equal(new[] { 4 }, lit().Distinct());
             });
         }
 

@@ -20,32 +20,24 @@ namespace Meltavex.Tests.PacsViewer
         [Fact]
         public void SignedInTheGrantedWindowPresetRunsAndAnExportNotGrantedIsRefused()
         {
-            ViewerBehindTheCheck.Run(() =>
+            ViewerBehindTheCheck.RunSignedIn("Page3WindowingControl", () =>
             {
-                try
-                {
-                    ViewerBehindTheCheck.SignIn("Page3WindowingControl");
-                    string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
-                    ViewerBehindTheCheck.WriteOfflineStudy("PV-34", studyUid, new string[] { Meltavex.Common.DicomData.DicomData.GenerateUid() }, 2);
-                    ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
-                    Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
-                    // The study comes from the stand-in.
-                    ViewerBehindTheCheck.PumpUntil(() => active() != null && active().ActiveImageBox != null && active().ActiveImageBox.DisplaySetDocument != null
-                        && active().ActiveImageBox.DisplaySetDocument.DocumentData.Datasource == ViewerBehindTheCheck.Server && active().ActiveImageBox.DisplaySetDocument.HasVisibleImage);
-                    LightBox lightBox = active();
-                    DisplaySetDocumentViewModel series = lightBox.ActiveImageBox.DisplaySetDocument;
+                string studyUid = Meltavex.Common.DicomData.DicomData.GenerateUid();
+                ViewerBehindTheCheck.WriteOfflineStudy("PV-34", studyUid, new string[] { Meltavex.Common.DicomData.DicomData.GenerateUid() }, 2);
+                ViewerBehindTheCheck.OpenInitialStudy(studyUid, new List<Form>());
+                Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
+                // The study comes from the stand-in.
+                ViewerBehindTheCheck.PumpUntil(() => active() != null && active().ActiveImageBox != null && active().ActiveImageBox.DisplaySetDocument != null
+                    && active().ActiveImageBox.DisplaySetDocument.DocumentData.Datasource == ViewerBehindTheCheck.Server && active().ActiveImageBox.DisplaySetDocument.HasVisibleImage);
+                LightBox lightBox = active();
+                DisplaySetDocumentViewModel series = lightBox.ActiveImageBox.DisplaySetDocument;
 
-                    CommandProcessor.StudyForm_WLPreset1(lightBox);
-                    var preset = App.Instance.Preferences.WinLevel.WinLevelPresets.LookupPresetsByModality("CT");
-                    Assert.All(series.GetImageList(), image => Assert.Equal(preset.Windows[0], image.ImageView.WindowWidth));
+                CommandProcessor.StudyForm_WLPreset1(lightBox);
+                var preset = App.Instance.Preferences.WinLevel.WinLevelPresets.LookupPresetsByModality("CT");
+                Assert.All(series.GetImageList(), image => Assert.Equal(preset.Windows[0], image.ImageView.WindowWidth));
 
-                    var refused = Assert.Throws<SecurityException>(() => CommandProcessor.StudyForm_ExportToFile(lightBox));
-                    Assert.Equal("The user is not authorized: ExportLocalFile", refused.Message);
-                }
-                finally
-                {
-                    ViewerBehindTheCheck.SignOut();
-                }
+                var refused = Assert.Throws<SecurityException>(() => CommandProcessor.StudyForm_ExportToFile(lightBox));
+                Assert.Equal("The user is not authorized: ExportLocalFile", refused.Message);
             });
         }
     }
