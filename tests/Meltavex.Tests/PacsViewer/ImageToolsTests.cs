@@ -405,6 +405,7 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.Empty(lit());
 
                 App.Instance.MainForm.ToolManager.ActivateTool(active(), "StudyForm_CrossLocalize", null);
+                ViewerBehindTheCheck.PumpUntil(() => lit().Length > 0);
                 Assert.Equal(new[] { 4 }, lit().Distinct());
             });
         }
