@@ -451,7 +451,10 @@ namespace Meltavex.Tests.PacsViewer
 
         private static Bitmap Drawn(LightBox lightBox)
         {
-            Control image = ViewerBehindTheCheck.Descendants(lightBox).First(c => c.GetType().Name == "ImageControl" && c.Visible);
+            Func<Control> shown = () => ViewerBehindTheCheck.Descendants(lightBox).FirstOrDefault(c => c.GetType().Name == "ImageControl" && c.Visible);
+            // The box shows its image control a moment after the series has its image.
+            ViewerBehindTheCheck.PumpUntil(() => shown() != null);
+            Control image = shown();
             var bitmap = new Bitmap(image.Width, image.Height);
             image.DrawToBitmap(bitmap, new Rectangle(0, 0, image.Width, image.Height));
             return bitmap;
