@@ -118,7 +118,7 @@ namespace Meltavex.Tests.PacsViewer
                 LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35H", (series, file) =>
                     file.DataSet.Add(new Element(Tags.PixelSpacing, VR.DS, "0.5\\0.5")));
                 App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_MeasureLength", null);
-                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
+                ImageControl control = ShownImage(lightBox);
                 Rectangle image = control.RectangleToScreen(control.ImageRectangle);
                 int y = image.Y + image.Height / 2;
                 ViewerBehindTheCheck.Xdo("mousemove " + (image.X + image.Width / 8) + " " + y, "mousedown 1",
@@ -135,7 +135,7 @@ namespace Meltavex.Tests.PacsViewer
             {
                 // The images carry no pixel spacing; the calibration line crosses 6 of the 8 columns, said to be 30 mm.
                 LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35L");
-                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
+                ImageControl control = ShownImage(lightBox);
                 Rectangle image = control.RectangleToScreen(control.ImageRectangle);
                 int y = image.Y + image.Height / 2;
                 string[] drag = { "mousemove " + (image.X + image.Width / 8) + " " + y, "mousedown 1", "mousemove " + (image.X + image.Width / 2) + " " + y, "mousemove " + (image.X + 7 * image.Width / 8) + " " + y, "mouseup 1" };
@@ -164,7 +164,7 @@ namespace Meltavex.Tests.PacsViewer
                     CardiacAnalysisTests.Set(file, new Element(Tags.PixelSpacing, VR.DS, "0.5\\0.5"));
                     return 200;
                 });
-                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
+                ImageControl control = ShownImage(lightBox);
                 Rectangle shown = control.RectangleToScreen(control.ImageRectangle);
                 Func<int, int, string> at = (x, y) => "mousemove " + (shown.X + shown.Width * x / 8) + " " + (shown.Y + shown.Height * y / 8);
                 var view = ((ImageDocumentViewModel)control.Document).ImageView;
@@ -189,7 +189,7 @@ namespace Meltavex.Tests.PacsViewer
             ViewerBehindTheCheck.Run(() =>
             {
                 LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35M");
-                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
+                ImageControl control = ShownImage(lightBox);
                 Rectangle shown = control.RectangleToScreen(control.ImageRectangle);
                 var view = ((ImageDocumentViewModel)control.Document).ImageView;
                 App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_Spine", null);
@@ -222,7 +222,7 @@ namespace Meltavex.Tests.PacsViewer
             {
                 // The images grow brighter downwards: enlarged, the span about the cursor holds less of the ramp.
                 LightBox lightBox = ViewerJobsTests.OpenStudy("PV-35J");
-                ImageControl control = ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().First(c => c.Visible);
+                ImageControl control = ShownImage(lightBox);
                 Rectangle shown = control.RectangleToScreen(control.ImageRectangle);
                 ViewerBehindTheCheck.Xdo("mousemove " + (shown.X + shown.Width / 2) + " " + (shown.Y + shown.Height / 2));
                 Func<float> spread = () =>
@@ -449,12 +449,19 @@ namespace Meltavex.Tests.PacsViewer
                 return Enumerable.Range(0, drawn.Width * drawn.Height).Count(i => drawn.GetPixel(i % drawn.Width, i / drawn.Width).GetBrightness() > 0.05);
         }
 
+        /// <summary>
+        /// The image control the light box shows, once it shows one (a moment after the series has its image).
+        /// </summary>
+        private static ImageControl ShownImage(LightBox lightBox)
+        {
+            Func<ImageControl> shown = () => ViewerBehindTheCheck.Descendants(lightBox).OfType<ImageControl>().FirstOrDefault(c => c.Visible);
+            ViewerBehindTheCheck.PumpUntil(() => shown() != null);
+            return shown();
+        }
+
         private static Bitmap Drawn(LightBox lightBox)
         {
-            Func<Control> shown = () => ViewerBehindTheCheck.Descendants(lightBox).FirstOrDefault(c => c.GetType().Name == "ImageControl" && c.Visible);
-            // The box shows its image control a moment after the series has its image.
-            ViewerBehindTheCheck.PumpUntil(() => shown() != null);
-            Control image = shown();
+            Control image = ShownImage(lightBox);
             var bitmap = new Bitmap(image.Width, image.Height);
             image.DrawToBitmap(bitmap, new Rectangle(0, 0, image.Width, image.Height));
             return bitmap;
