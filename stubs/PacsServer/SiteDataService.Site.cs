@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Meltavex.Integration.RIS;
 using Meltavex.PACS.Services;
 using Meltavex.PACS.Services.DTOs;
@@ -42,10 +41,10 @@ namespace Meltavex.Stubs.PacsServer
         public IntegrationPoint GetBestIntegrationPoint(string serverAddress)
         {
             var point = new IntegrationPoint();
-            FieldInfo[] set = typeof(IntegrationPoint).GetFields().Where(field => Setting(field.Name) != null).ToArray();
-            foreach (FieldInfo field in set)
+            var set = typeof(IntegrationPoint).GetFields().Select(field => new { field, value = Setting(field.Name) }).Where(o => o.value != null).ToArray();
+            foreach (var o in set)
             {
-                field.SetValue(point, Setting(field.Name));
+                o.field.SetValue(point, o.value);
             }
             return set.Length == 0 ? null : point;
         }
