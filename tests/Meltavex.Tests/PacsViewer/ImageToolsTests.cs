@@ -405,8 +405,9 @@ namespace Meltavex.Tests.PacsViewer
                 Assert.Empty(lit());
 
                 App.Instance.MainForm.ToolManager.ActivateTool(active(), "StudyForm_CrossLocalize", null);
-                ViewerBehindTheCheck.PumpUntil(() => lit().Length > 0);
-                Assert.Equal(new[] { 4 }, lit().Distinct());
+                int[] seen = null;
+                ViewerBehindTheCheck.PumpUntil(() => (seen = lit()).Length > 0);
+                Assert.Equal(new[] { 4 }, seen.Distinct());
             });
         }
 
