@@ -2241,7 +2241,11 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 return false;
             }
             Annotation annotation = LastAnnotation;
-            bool undone = annotation != null && manager.UndoAnnotation(_image.InstanceUidForAnnotations, _frameNumber, annotation);
+            // One still being drawn is held only in the active slot (the manager undoes completed ones): dropping it takes it back.
+            bool inProgress = annotation != null && annotation == AnnotationInProgress;
+            if (inProgress)
+                AnnotationInProgress = null;
+            bool undone = inProgress || (annotation != null && manager.UndoAnnotation(_image.InstanceUidForAnnotations, _frameNumber, annotation));
             if (undone)
             {
                 UpdateAnnotationReferences();
@@ -2253,7 +2257,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
         public bool CanUndoAnnotation()
         {
             IAnnotationManager manager = AnnotationManager;
-            return manager != null && manager.CanUndo(_image.InstanceUidForAnnotations, _frameNumber);
+            return manager != null && (AnnotationInProgress != null || manager.CanUndo(_image.InstanceUidForAnnotations, _frameNumber));
         }
 
         public bool RedoAnnotation()

@@ -148,8 +148,14 @@ namespace Meltavex.Tests.PacsViewer
                 }))
                     ViewerBehindTheCheck.Xdo(drag);
 
-                // The image's pixels are now 30 mm over the line's 6 or 7 pixels apart.
-                Assert.InRange(((ImageDocumentViewModel)control.Document).ImageView.DicomImage.PixelSpacingX, 30.0 / 8, 30.0 / 5);
+                // The image's pixels are now 30 mm over the line's 6 or 7 pixels apart; the spent line is taken off the image.
+                var view = ((ImageDocumentViewModel)control.Document).ImageView;
+                Assert.InRange(view.DicomImage.PixelSpacingX, 30.0 / 8, 30.0 / 5);
+                Assert.Null(view.LastAnnotation);
+
+                // The same drag again is a new length line, in the calibrated millimetres.
+                ViewerBehindTheCheck.Xdo(drag);
+                Assert.InRange(Assert.IsType<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureLength>(view.LastAnnotation).Length, 28, 32);
             });
         }
 
