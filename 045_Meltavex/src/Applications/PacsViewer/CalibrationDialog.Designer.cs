@@ -26,6 +26,7 @@ namespace Meltavex.Applications.PacsViewer
 			// 
 			// labelLength
 			// 
+			this.labelLength.AutoSize = true;
 			this.labelLength.Location = new System.Drawing.Point(12, 15);
 			this.labelLength.Name = "labelLength";
 			this.labelLength.Size = new System.Drawing.Size(140, 13);
