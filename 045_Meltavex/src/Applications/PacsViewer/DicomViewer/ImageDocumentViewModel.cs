@@ -978,8 +978,9 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 		/// <summary>
 		/// A new DicomFile replaces the old image view model. The old one is closed first.
 		/// Justification and desired orientation are reapplied to the new one before the view is
-		/// built. DoEvents pumps pending UI messages, so this must run on the UI thread when it is
-		/// reached through the event.
+		/// built. Reached from a loader's completion it runs on that worker thread (see
+		/// OnModelPropertyChanged); there DoEvents has no messages of its own to pump, and under
+		/// Mono it would read the X display beside the UI thread, so it pumps on the UI thread only.
 		/// </summary>
 		private void ModelDicomFilePropertyChanged(DicomFile df) {
 			if (_dicomImage != null) {
@@ -997,7 +998,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 			LoadLabels();
 			OnDocumentChanged();
 			State = DocumentState.Loaded;
-			System.Windows.Forms.Application.DoEvents();
+			if (Meltavex.Pacs.PacsViewer.App.Instance.UIDispatcher.CheckAccess())
+				System.Windows.Forms.Application.DoEvents();
 		}
 
 		protected override DicomDocument CreateInstance() {
