@@ -199,8 +199,8 @@ namespace Meltavex.Tests.PacsViewer
             ViewerBehindTheCheck.OpenInitialStudy(studyUid, dialogs);
             // Opening a study closes the one shown, behind its progress dialog; a mammography study
             // whose workflow is not read through asks first (LightBox.CloseStudy), and is answered
-            // as going ahead.
-            Assert.All(dialogs, dialog => Assert.True(dialog is StudyCloseProgressDialog || dialog.Text == Strings.DicomViewer_CloseAllStudiesIncompleteMammoSequence, dialog.Text));
+            // as going ahead; the progress dialog closes itself.
+            Assert.All(dialogs, dialog => Assert.Equal(Strings.DicomViewer_CloseAllStudiesIncompleteMammoSequence, dialog.Text));
             Func<LightBox> active = () => App.Instance.MainForm.DicomViewer.ActiveWorkspace.ActiveLightbox;
             ViewerBehindTheCheck.PumpUntil(() => active() != null && active().StudyPresenterAdapter != null
                 && active().StudyPresenterAdapter.Study != null && (string)active().StudyPresenterAdapter.Study.Model.DocumentData.StudyInstanceUID == studyUid);
