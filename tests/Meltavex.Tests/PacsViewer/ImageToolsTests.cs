@@ -379,11 +379,12 @@ namespace Meltavex.Tests.PacsViewer
         {
             ViewerBehindTheCheck.RunSignedIn("CreateCrossImages", () =>
             {
-                // 8x8 ramps (white only in their last row) of 1 mm pixels in one frame of reference: axial slices at z = 3 and 6 mm,
-                // and sagittal ones whose rows run down from z = 7 mm: the first axial slice crosses them at row 4.
+                // 8x8 ramps (white only in their last row) of 1 mm pixels in one frame of reference: an axial slice at z = 3 mm, and a
+                // sagittal one whose rows run down from z = 7 mm: the axial slice crosses it at row 4. One image a series: with two, the box's
+                // active image, whose line is drawn, was at times the second slice.
                 Func<string> uid = () => Meltavex.Common.DicomData.DicomData.GenerateUid();
                 string studyUid = uid(), frame = uid(), sagittal = uid();
-                ViewerBehindTheCheck.WriteOfflineStudy("PV-35K", studyUid, new[] { uid(), sagittal }, 2, "CT", (series, file) =>
+                ViewerBehindTheCheck.WriteOfflineStudy("PV-35K", studyUid, new[] { uid(), sagittal }, 1, "CT", (series, file) =>
                 {
                     int image = int.Parse(file.DataSet.Get(Tags.InstanceNumber).GetValue(0).ToString());
                     CardiacAnalysisTests.Set(file, new Element(Tags.FrameOfReferenceUid, VR.UI, frame));
