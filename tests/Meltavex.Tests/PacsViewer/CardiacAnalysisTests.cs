@@ -268,6 +268,89 @@ namespace Meltavex.Tests.PacsViewer
             });
         }
 
+        [Fact]
+        public void MRPhaseContrastGivesTheFlowThroughTheRegionFromItsVelocityAndArea()
+        {
+            // A GE phase contrast slice of four phases 100 ms apart, the phase images (200 in the
+            // square) followed by their magnitude images (100); venc 150 cm/s (stored x10), venc scale
+            // 1, magnitude mask on: velocity = phase / magnitude x venc / (pi x scale).
+            string shown;
+            var result = Assert.Single(PhaseContrastResults("PV-39Ba", true, out shown));
+            // 1 mm pixels: the 16x16 square is 2.56 cm²; the region drawn around it takes its flow
+            // (the pixels around it are still). Over one beat of 0.4 s the flow gives its volume.
+            double flow = 200 / 100.0 * 150 / Math.PI * 2.56;
+            Assert.Equal(flow, result.Item1, 2);
+            Assert.Equal(flow * 0.4, result.Item2, 2);
+            Assert.Equal("", shown);
+        }
+
+        [Fact]
+        public void MRPhaseContrastRefusesASeriesWithoutVelocityEncoding()
+        {
+            // The same series without the GE (or Siemens) velocity encoding: the form says the images
+            // lack the data and computes nothing.
+            string shown;
+            Assert.Empty(PhaseContrastResults("PV-39Bb", false, out shown));
+            Assert.Equal("Unable to perform a Flow calculation.  The images do not contain required data.", shown);
+        }
+
+        /// <summary>
+        /// Opens the MR phase contrast form (StudyForm_RoiFlowVolume) on the phase contrast series
+        /// (with its velocity encoding or not), draws a region around the square with Specify region
+        /// and computes: each result's average flow rate (ml/s) and net volume per beat (ml), and the
+        /// error shown, if any.
+        /// </summary>
+        private static List<Tuple<double, double>> PhaseContrastResults(string patientId, bool venc, out string shown)
+        {
+            var dialogs = new List<Form>();
+            string error = null;
+            var results = new List<Tuple<double, double>>();
+            ViewerBehindTheCheck.RunSignedIn(Permissions + ",AnnotatePixel", () =>
+            {
+                LightBox lightBox;
+                using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+                lightBox = OpenStudy(patientId, "MR", 8, 32, (image, file) =>
+                {
+                    file.DataSet.Add(new Element(Tags.TriggerTime, VR.DS, (100 * ((image - 1) % 4)).ToString()));
+                    file.DataSet.Add(new Element(Tags.CardiacNumberOfImages, VR.IS, "4"));
+                    file.DataSet.Add(new Element(Tags.SliceLocation, VR.DS, "0"));
+                    Set(file, new Element(Tags.ImagePositionPatient, VR.DS, "0\\0\\0"));
+                    Set(file, new Element(Tags.PixelSpacing, VR.DS, "1\\1"));
+                    if (venc)
+                    {
+                        file.DataSet.Add(new Element(0x001910CCu, VR.IS, "1500"));
+                        file.DataSet.Add(new Element(0x001910E2u, VR.DS, "1"));
+                        file.DataSet.Add(new Element(0x00431032u, VR.IS, "2"));
+                    }
+                    return image <= 4 ? 200 : 100;
+                });
+                using (ViewerBehindTheCheck.Answer<MRPhaseContrastForm>(form =>
+                {
+                    // Its selection view opens at the splitter's least width (Mono keeps the options side the
+                    // resources give it): the user drags the splitter.
+                    ViewerBehindTheCheck.Field<SplitContainer>(form, "_leftRightSplitter").SplitterDistance = 500;
+                    ViewerBehindTheCheck.PumpUntil(() => ViewerBehindTheCheck.Descendants(form).OfType<ImageControl>().Any(c => c.ImageRectangle.Width > 64));
+                    dialogs.Add(form);
+                    using (ViewerBehindTheCheck.DismissDialogs(dialogs))
+                    {
+                        int before = dialogs.Count;
+                        ViewerBehindTheCheck.Field<Button>(form, "_btnSpecifyRegion").PerformClick();
+                        Drag(form, null, new Point(4, 4), new Point(27, 4), new Point(27, 27), new Point(4, 27));
+                        ViewerBehindTheCheck.Field<Button>(form, "_btnCompute").PerformClick();
+                        ViewerBehindTheCheck.PumpUntil(() => venc || dialogs.Count > before);
+                        error = string.Concat(dialogs.Skip(before).Select(d => ViewerBehindTheCheck.Field<Label>(d, "messageLabel").Text));
+                    }
+                    foreach (object result in ViewerBehindTheCheck.Field<System.Collections.IList>(form, "_results"))
+                        results.Add(Tuple.Create((double)result.GetType().GetProperty("AvgFlowRatePerBeat").GetValue(result),
+                            (double)result.GetType().GetProperty("NetVolumePerBeat").GetValue(result)));
+                    form.DialogResult = DialogResult.Cancel;
+                }))
+                    App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_RoiFlowVolume", null);
+            });
+            shown = error;
+            return results;
+        }
+
         /// <summary> What the signed-in user may do here: draw regions, score calcium, QCA and QLVA. </summary>
         private const string Permissions = "AnnotateROI,CalciumScoring,QCA,QLVA";
 

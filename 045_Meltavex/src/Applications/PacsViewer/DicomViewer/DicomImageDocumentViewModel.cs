@@ -160,9 +160,9 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
 
             try
             {
+                AnnotationReferencesProvider = series.AnnotationReferencesProvider;
                 InitImage(image, true);
                 LoadLabels();
-                AnnotationReferencesProvider = series.AnnotationReferencesProvider;
             }
             catch (System.Exception ex)
             {

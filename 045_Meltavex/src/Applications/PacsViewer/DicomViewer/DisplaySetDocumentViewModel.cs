@@ -629,6 +629,7 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer
                     else
                     {
                         base.Parent = _parent.Model;
+                        AnnotationReferencesProvider = _parent.AnnotationReferencesProvider;
                         IsMemberOfCurrentStudy = _parent.IsCurrentStudy;
                         IsMemberOfSecondStudy = _parent.IsSecondStudy;
                         AcquireLock(DicomFiles);
