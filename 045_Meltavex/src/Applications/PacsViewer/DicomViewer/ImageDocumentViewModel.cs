@@ -978,8 +978,9 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 		/// <summary>
 		/// A new DicomFile replaces the old image view model. The old one is closed first.
 		/// Justification and desired orientation are reapplied to the new one before the view is
-		/// built. DoEvents pumps pending UI messages, so this must run on the UI thread when it is
-		/// reached through the event.
+		/// built. DoEvents pumps pending UI messages on the UI thread; reached through the event on a
+		/// loader's thread, it pumps nothing (a thread without windows has none; Mono's X11 driver
+		/// crashes on it).
 		/// </summary>
 		private void ModelDicomFilePropertyChanged(DicomFile df) {
 			if (_dicomImage != null) {
@@ -997,7 +998,8 @@ namespace Meltavex.Applications.PacsViewer.DicomViewer {
 			LoadLabels();
 			OnDocumentChanged();
 			State = DocumentState.Loaded;
-			System.Windows.Forms.Application.DoEvents();
+			if (Meltavex.Pacs.PacsViewer.App.Instance.MainForm != null && !Meltavex.Pacs.PacsViewer.App.Instance.MainForm.InvokeRequired)
+				System.Windows.Forms.Application.DoEvents();
 		}
 
 		protected override DicomDocument CreateInstance() {
