@@ -33,18 +33,21 @@ namespace Meltavex.Applications.PacsViewer
 			// 
 			// productLabel
 			// 
+			this.productLabel.AutoSize = true;
 			this.productLabel.Location = new System.Drawing.Point(72, 12);
 			this.productLabel.Name = "productLabel";
 			this.productLabel.Size = new System.Drawing.Size(300, 13);
 			// 
 			// versionLabel
 			// 
+			this.versionLabel.AutoSize = true;
 			this.versionLabel.Location = new System.Drawing.Point(72, 32);
 			this.versionLabel.Name = "versionLabel";
 			this.versionLabel.Size = new System.Drawing.Size(300, 13);
 			// 
 			// licenseLabel
 			// 
+			this.licenseLabel.AutoSize = true;
 			this.licenseLabel.Location = new System.Drawing.Point(72, 52);
 			this.licenseLabel.Name = "licenseLabel";
 			this.licenseLabel.Size = new System.Drawing.Size(300, 13);

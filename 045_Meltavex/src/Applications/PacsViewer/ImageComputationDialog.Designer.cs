@@ -25,6 +25,7 @@ namespace Meltavex.Applications.PacsViewer
 			// 
 			// labelName
 			// 
+			this.labelName.AutoSize = true;
 			this.labelName.Location = new System.Drawing.Point(12, 15);
 			this.labelName.Name = "labelName";
 			this.labelName.Size = new System.Drawing.Size(100, 13);
