@@ -968,6 +968,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 {
                     _windowCenter = value;
                     _needToProcessIntensities = true;
+                    FireRedraw();
                 }
             }
         }
@@ -987,6 +988,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 {
                     _windowWidth = width;
                     _needToProcessIntensities = true;
+                    FireRedraw();
                 }
             }
         }
@@ -1084,6 +1086,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 _windowCenter = _image.WindowCenter;
                 _windowWidth = _image.WindowWidth;
                 _needToProcessIntensities = true;
+                FireRedraw();
                 return WindowLevelValueType.WindowLevel;
             }
 
@@ -1092,6 +1095,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 _windowCenter = 128;
                 _windowWidth = 256;
                 _needToProcessIntensities = true;
+                FireRedraw();
                 return WindowLevelValueType.Calculated;
             }
 
@@ -1105,6 +1109,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 _windowWidth = Math.Max(1, (int)((max - min) * Math.Abs(_slope)));
                 _windowCenter = (int)((min + max) / 2f * _slope + _intercept);
                 _needToProcessIntensities = true;
+                FireRedraw();
                 return WindowLevelValueType.Unknown;
             }
 
@@ -1129,6 +1134,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
             _windowWidth = Math.Max(1, (int)Math.Round(Math.Abs(modalityHigh - modalityLow)));
             _windowCenter = (int)Math.Round((modalityLow + modalityHigh) / 2f);
             _needToProcessIntensities = true;
+            FireRedraw();
             return WindowLevelValueType.Calculated;
         }
 
