@@ -1002,6 +1002,7 @@ namespace Meltavex.Pacs.ViewerDicomImaging
                 {
                     _inverted = value;
                     _needToProcessIntensities = true;
+                    FireRedraw();
                 }
             }
         }
