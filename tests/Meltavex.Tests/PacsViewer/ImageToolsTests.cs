@@ -103,7 +103,11 @@ namespace Meltavex.Tests.PacsViewer
                 float[] hidden = LeftAndRight(lightBox);
                 Assert.Equal(hidden[0], hidden[1]);
 
+                // The screen shows the new window only if the tool has the image control repainted.
+                bool repainted = false;
+                ShownImage(lightBox).Invalidated += (sender, e) => repainted = true;
                 App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_AutoWinLevel", null);
+                Assert.True(repainted);
                 float[] shown = LeftAndRight(lightBox);
                 Assert.True(shown[0] < shown[1]);
             });
