@@ -463,32 +463,12 @@ namespace Meltavex.Tests.PacsViewer
                     }
                     foreach (string step in new[] { "_normalDiameterAnnotation", "_minimumDiameterAnnotation", "_lesionLengthAnnotation" })
                         figures.Add(Math.Round(ViewerBehindTheCheck.Field<Meltavex.Pacs.ViewerDicomImaging.AnnotationMeasureLength>(form, step).Length, 3));
-                    // The percentage is kept only in the result page: its table cell is compared
-                    // with (5 - 2) / 5 drawn as the page draws it.
-                    using (var page = new Bitmap(1024, 1024))
-                    using (var expected = new Bitmap(1024, 1024))
-                    using (var font = new Font("Arial", 20))
-                    {
-                        using (var g = System.Drawing.Graphics.FromImage(page))
-                        using (var view = ViewerBehindTheCheck.Field<ImageDocumentViewModel>(form, "_newImage").ImageView.DicomImage.CreateView(0, true))
-                        {
-                            var renderer = new Meltavex.Pacs.ViewerDicomImaging.GdiGraphicsRenderer();
-                            renderer.SetGraphics(g);
-                            view.DrawImage(renderer, new Rectangle(0, 0, 1024, 1024));
-                        }
-                        using (var g = System.Drawing.Graphics.FromImage(expected))
-                        {
-                            g.Clear(Color.Black);
-                            SizeF size = g.MeasureString("60.0%", font);
-                            g.DrawString("60.0%", font, Brushes.White, 742 - size.Width / 2, 395 - size.Height / 2);
-                        }
-                        figures.Add(Enumerable.Range(591, 302).SelectMany(x => Enumerable.Range(368, 54).Select(y => new Point(x, y)))
-                            .Count(p => Math.Abs(page.GetPixel(p.X, p.Y).R - expected.GetPixel(p.X, p.Y).R) > 64));
-                    }
+                    // The percentage is kept only in the result page: its table cell shows (5 - 2) / 5.
+                    figures.Add(Shows(ViewerBehindTheCheck.Field<ImageDocumentViewModel>(form, "_newImage"), new Rectangle(589, 366, 306, 58), "60.0%"));
                     form.DialogResult = DialogResult.Cancel;
                 }))
                     App.Instance.MainForm.ToolManager.ActivateTool(lightBox, "StudyForm_PercentStenosis", null);
-                Assert.Equal(new object[] { false, 5.0, 2.0, 6.0, 0 }, figures);
+                Assert.Equal(new object[] { false, 5.0, 2.0, 6.0, true }, figures);
             });
         }
 
